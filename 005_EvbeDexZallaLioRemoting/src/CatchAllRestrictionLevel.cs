@@ -1,0 +1,11 @@
+namespace EvbeDex.ZallaLio.Remoting
+{
+    /// <summary>
+    /// There is no zero member, so an unset value must be handled by callers.
+    /// </summary>
+    public enum CatchAllRestrictionLevel
+    {
+        Enabled = 1,
+        Disabled = 2
+    }
+}

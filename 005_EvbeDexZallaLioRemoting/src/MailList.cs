@@ -1,0 +1,43 @@
+namespace EvbeDex.ZallaLio.Remoting {
+	
+	/// <summary>
+	/// Selects which text file of a mailing list GetMailListFile and SetMailListFile work on.
+	/// </summary>
+	public enum MailListFileType {
+		Header,		
+		Footer,		
+		DigestHeader,
+		DigestFooter,
+		DigestSeparator,
+		SubscribeResponse,
+		HelpResponse
+	}
+
+	/// <summary>
+	/// Who may post to a list, from anyone down to the moderator alone.
+	/// </summary>
+	public enum MailListPostOptions {
+		Anyone,
+		SubscribersOnly,
+		ModeratorOnly
+	}
+
+	public enum MailListDigestSendType {
+		Both,
+		HTML,
+		PlainText
+	}
+
+	/// <summary>
+	/// SizeExceeds triggers on digest size rather than on a schedule; Manual sends only when asked.
+	/// </summary>
+	public enum MailListDigestSendTriggerType {
+		Daily,
+		Weekly,
+		Biweekly,
+		Monthly,
+		SizeExceeds,
+		UserDefined,
+		Manual
+	}
+}

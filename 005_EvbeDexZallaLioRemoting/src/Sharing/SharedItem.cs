@@ -1,0 +1,9 @@
+namespace EvbeDex.ZallaLio.Remoting.Sharing {
+    /// <summary>
+    /// Holds no state.
+    /// </summary>
+    public class SharedItem {
+        public SharedItem() {
+        }
+    }
+}

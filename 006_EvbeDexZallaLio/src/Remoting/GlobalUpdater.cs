@@ -1,0 +1,1372 @@
+using System;
+using System.Threading;
+using System.Collections.Generic;
+using EvbeDex.Common;
+using EvbeDex.ZallaLio.MailStore;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+	/// <summary>
+	/// Allows multiple domains' settings to be updated.
+	/// </summary>
+	public class GlobalUpdater
+	{
+		/// <summary>
+		/// All of this state is static and shared by the three public entry points, so only one
+		/// update job of any kind runs at a time. The lock guards only the start of a job. The
+		/// worker thread reads and writes these fields without taking it.
+		/// </summary>
+		private static Thread globalSettingsUpdateThread = null;
+		private static object globalUpdateLockObj = new object();
+		private static GlobalUpdate[] globalDomainUpdateItems = null;
+		private static int globalUpdateIndex = 0;
+		private static bool globalUpdateIsRunning = false;
+		private static List<Domain> domainsList = null;
+		private static string domainName = "";
+		private static string userName = "";
+		private static GlobalUserUpdateType userUpdateType = GlobalUserUpdateType.settingsOnly;
+		
+		/// <summary>
+		/// Gets the status of the currently running global update
+		/// </summary>
+		public static GlobalUpdateStatus GetGlobalUpdateStatus()
+		{
+			// This is a new snapshot built on every call. Its fields are read without the lock
+			// while the worker may be changing them.
+			GlobalUpdateStatus status = new GlobalUpdateStatus();
+			if(globalUpdateIsRunning)
+			{
+				status.isRunning = true;
+				// domainsList is assigned only by passes that walk every domain. In any other job
+				// this total is either 0 or the count from an earlier pass.
+				status.totalUpdateCount = domainsList == null? 0:domainsList.Count;
+				// The index is of the last item finished, so one is added. For example, after item
+				// 0 of 5 completes this reports 1 of 5. While the first item is still in progress
+				// it already reports 1.
+				status.finishedCount = globalUpdateIndex + 1;
+			}
+			else
+			{
+				status.isRunning = false;
+			}
+			return status;
+		}
+
+		/// <summary>
+		/// Update settings for all domains
+		/// </summary>
+		public static void UpdateAllDomainSettings(GlobalUpdate[] updateItems)
+		{
+			lock(globalUpdateLockObj)
+			{
+				// A request that arrives while a job is still alive is dropped without any error
+				// or queueing. The caller cannot tell from this method whether its batch was
+				// started.
+				if(globalSettingsUpdateThread == null || !globalSettingsUpdateThread.IsAlive)
+				{
+					// The shared fields are assigned before Start(), so the new thread always sees
+					// this request's items and targets rather than those of the previous job.
+					globalUpdateIndex = 0;
+					globalDomainUpdateItems = updateItems;
+					// The parameterless UpdateAllDomainSettings overload is the thread body. The
+					// choice between it and UpdateUserSettings is made only by the delegate passed
+					// here.
+					globalSettingsUpdateThread = new Thread(new ThreadStart(UpdateAllDomainSettings));
+					globalSettingsUpdateThread.Start();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Updates all settings of the users for the specified domain.
+		/// </summary>
+		public static void UpdateAllUserSettings(GlobalUpdate[] updateItems, string domain, GlobalUserUpdateType updateType)
+		{
+			lock(globalUpdateLockObj)
+			{
+				if(globalSettingsUpdateThread == null || !globalSettingsUpdateThread.IsAlive)
+				{
+					globalUpdateIndex = 0;
+					globalDomainUpdateItems = updateItems;
+					domainName = domain;
+					// "*" is passed to Domain.ListUsers, so this job covers every user returned
+					// for the domain.
+					userName = "*";
+					userUpdateType = updateType;
+					// If the domain argument is "*", the worker walks every domain instead of
+					// looking up one by name.
+					globalSettingsUpdateThread = new Thread(new ThreadStart(UpdateUserSettings));
+					globalSettingsUpdateThread.Start();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Updates settings for the specified user.  Can use wildcards in the fields of the user's email address
+		/// </summary>
+		public static void UpdateUserSettings(GlobalUpdate[] updateItems, string email)
+		{
+			lock(globalUpdateLockObj)
+			{
+				if(globalSettingsUpdateThread == null || !globalSettingsUpdateThread.IsAlive)
+				{
+					globalUpdateIndex = 0;
+					globalDomainUpdateItems = updateItems;
+					// The address is split into domain and user parts, which are matched
+					// separately. Either part may be a wildcard, as understood by GetDomain and
+					// ListUsers.
+					domainName = Parser.StripDomain(email);
+					userName = Parser.StripUserName(email);
+					// A single-address request always uses settingsOnly, so it never changes a
+					// domain's new-user defaults.
+					userUpdateType = GlobalUserUpdateType.settingsOnly;
+					globalSettingsUpdateThread = new Thread(new ThreadStart(UpdateUserSettings));
+					globalSettingsUpdateThread.Start();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Update user settings threaded method
+		/// </summary>
+		private static void UpdateUserSettings()
+		{
+			try
+			{
+				// This flag, not the thread's IsAlive, is what GetGlobalUpdateStatus reports.
+				globalUpdateIsRunning = true;
+				// "*" selects the all-domains branch. Any other value is looked up as a single
+				// domain name.
+				if(domainName != "*")
+				{
+					Domain domain = null;
+					// If the domain is not found, the job ends without changing anything and
+					// without reporting an error.
+					if(Mail.mailman.GetDomain(domainName, out domain))
+					{
+						// userName comes straight from the request, so "*" or a wildcard address
+						// part can match many users.
+						User[] users = domain.ListUsers(userName);
+						for(int i = 0; i < users.Length; i++)
+						{
+							// The user is loaded before any field is assigned, so that Save()
+							// writes the user's stored data with only the requested fields
+							// changed.
+							if(!users[i].IsLoaded)
+								users[i].Load();
+							ChangeUserSettings(users[i], domain);
+							// Progress here is the index of the last user finished within the
+							// domain.
+							globalUpdateIndex = i;
+						}
+					}
+				}
+				else
+				{
+					// This replaces the shared domain list that GetGlobalUpdateStatus uses for its
+					// total.
+					domainsList = Mail.mailman.DomainsArr;
+					for(int i = 0; i < domainsList.Count; i++)
+					{
+						// There is no try/catch inside this loop, so an exception on any user ends
+						// the whole job. Domains and users after it are left unchanged.
+						User[] users = domainsList[i].ListUsers(userName);
+						for(int j = 0; j < users.Length; j++)
+						{
+							if(!users[j].IsLoaded)
+								users[j].Load();
+							ChangeUserSettings(users[j], domainsList[i]);
+							// The index restarts at 0 for each domain, so it counts users within
+							// the current domain, not overall.
+							globalUpdateIndex = j;
+						}
+					}
+				}
+			}
+			finally
+			{
+				// The flag is cleared even when the job ends with an exception, so the status
+				// never stays "running" after the thread exits.
+				globalUpdateIsRunning = false;
+			}
+		}
+
+		/// <summary>
+		/// Changes the settings of a user
+		/// </summary>
+		private static void ChangeUserSettings(User user, Domain domain)
+		{
+			// New-user defaults are changed only when a domain object is supplied and the mode is
+			// defaultsOnly or settingsAndDefaults.
+			bool updateDomain = false;
+			if(domain != null)
+				if(userUpdateType == GlobalUserUpdateType.defaultsOnly || userUpdateType == GlobalUserUpdateType.settingsAndDefaults)
+					updateDomain = true;
+
+			// The user's own settings are changed only in settingsOnly or settingsAndDefaults
+			// mode. In defaultsOnly mode the user is read and loaded but not saved.
+			bool updateUser = false;
+			if(userUpdateType == GlobalUserUpdateType.settingsOnly || userUpdateType == GlobalUserUpdateType.settingsAndDefaults)
+				updateUser = true;
+
+			// Each item is applied to the defaults and to the user in the same pass. Saving
+			// happens once, after all items, so a user gets all the changes in a single Save().
+			foreach(GlobalUpdate updateItem in globalDomainUpdateItems)
+			{
+				if(updateDomain)
+					UpdateDomainUserDefaults(domain, updateItem);
+				if(updateUser)
+					UpdateUserSettings(user, updateItem);
+			}
+
+			// The domain's defaults are saved once per user processed. A domain with 40 matching
+			// users therefore has SaveSettings called 40 times with the same values.
+			if(updateDomain)
+				domain.SaveSettings();
+			if(updateUser)
+				user.Save();
+		}
+
+		/// <summary>
+		/// Update the selected user setting
+		/// </summary>
+		private static void UpdateUserSettings(User user, GlobalUpdate updateItem)
+		{
+			// This switch is keyed on userField. The domain-level field member of GlobalUpdate is
+			// ignored on this path.
+			switch(updateItem.userField)
+			{
+				case GlobalUserUpdateFieldType.autoPopupReminders:
+					user.Settings.autoPopupReminders = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.autoSaveDraftTime:
+					user.Settings.autoSaveDraftTime = updateItem.intValue;
+					break;
+				case GlobalUserUpdateFieldType.blockImages:
+					user.Settings.blockImages = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.composeFont:
+					user.Settings.composeFont = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.composeFontSize:
+					user.Settings.composeFontSize = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.composeMethod:
+					user.Settings.composeMethod = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.deleteMailOnForward:
+					user.Settings.deleteMailOnForward = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.deleteOption:
+					// Matching is case-insensitive. A string that matches none of these cases
+					// leaves the user's delete option unchanged. A null strValue throws here.
+					switch(updateItem.strValue.ToLowerInvariant())
+					{
+						case "autopurge":
+							user.Settings.deleteOption = DeleteOptions.autoPurge;
+							break;
+						case "markdeleted":
+							user.Settings.deleteOption = DeleteOptions.markDeleted;
+							break;
+						case "markdeletedandhide":
+							user.Settings.deleteOption = DeleteOptions.markDeletedAndHide;
+							break;
+						// The accepted text is "movetodeletedfolder", which maps to
+						// moveToDeletedItems.
+						case "movetodeletedfolder":
+							user.Settings.deleteOption = DeleteOptions.moveToDeletedItems;
+							break;
+					}
+					break;
+				case GlobalUserUpdateFieldType.dictionaryLanguage:
+					user.Settings.dictionaryLanguage = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.disableGreylisting:
+					user.Settings.disableGreylisting = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.disableReminders:
+					user.Settings.disableReminders = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.embedReplies:
+					user.Settings.embedReplies = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.enableDomainKeySigning:
+					user.Settings.enableDomainKeySigning = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.enableSounds:
+					user.Settings.enableSounds = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.forwardAs:
+					user.Settings.forwardAs = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.forwardList:
+					user.ForwardList = updateItem.strValue.Split(',');
+					break;
+				case GlobalUserUpdateFieldType.headerDisplay:
+					// Only "basic" and "full" are recognised, in any case. Any other text leaves
+					// the user's setting as it was.
+					switch(updateItem.strValue.ToLowerInvariant())
+					{
+						case "basic":
+							user.Settings.headerDisplay = HeaderDisplayOptions.basic;
+							break;
+						case "full":
+							user.Settings.headerDisplay = HeaderDisplayOptions.full;
+							break;
+					}
+					break;
+				case GlobalUserUpdateFieldType.hiddenFromLDAP:
+					user.HiddenFromLDAP = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.lockPassword:
+					user.LockPassword = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.mailboxSize:
+					// This is assigned on the user object itself, not on user.Settings.
+					user.maxMailboxSize = updateItem.intValue;
+					break;
+                // The four per-hour sending limits below are handled only for existing users.
+                // UpdateDomainUserDefaults has no case for them, so these fields never change
+                // new-user defaults.
+                case GlobalUserUpdateFieldType.maxMessagesSentPerHourEnabled:
+                    user.Settings.maxMessagesSentPerHourEnabled = updateItem.boolValue;
+                    break;
+                case GlobalUserUpdateFieldType.maxMessagesSentPerHour:
+                    user.Settings.maxMessagesSentPerHour = updateItem.intValue;
+                    break;
+                case GlobalUserUpdateFieldType.maxSmtpOutBandwidthPerHourEnabled:
+                    user.Settings.maxSmtpOutBandwidthPerHourEnabled = updateItem.boolValue;
+                    break;
+                case GlobalUserUpdateFieldType.maxSmtpOutBandwidthPerHour:
+                    user.Settings.maxSmtpOutBandwidthPerHour = updateItem.intValue;
+                    break;
+				case GlobalUserUpdateFieldType.messageRefreshRate:
+					user.Settings.messageRefreshRateInSeconds = updateItem.intValue;
+					break;
+				case GlobalUserUpdateFieldType.messagesPerPage:
+					user.Settings.messagesPerPage = updateItem.intValue;
+					break;
+				case GlobalUserUpdateFieldType.openMessageInWindow:
+					user.Settings.openMessageInWindow = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.popupCalendars:
+					user.Settings.popupCalendars = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.popupContacts:
+					user.Settings.popupContacts = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.popupNotes:
+					user.Settings.popupNotes = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.popupTasks:
+					user.Settings.popupTasks = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.plusAddressingEnabled:
+					user.Settings.plusAddressingEnabled = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.plusAddressingFolder:
+					user.Settings.plusAddressingFolder = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.popupNewMessage:
+					user.Settings.popupNewMessage = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.closeMessage:
+					user.Settings.closeMessage = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.previewAutoPreview:
+					user.Settings.previewAutoPreview = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.previewOnRight:
+					user.Settings.previewOnRight = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.previewUsePreview:
+					user.Settings.previewUsePreview = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.replyMessageIndicator:
+					user.Settings.replyMessageIndicator = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.requestReceipts:
+					user.Settings.requestReceipts = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.saveCopyAsSent:
+					user.Settings.saveCopyAsSent = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.scrollMenu:
+					user.Settings.scrollMenu = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.sortBy:
+					// Accepted sort keys are date, from, internaldate, size and subject, in any
+					// case. "date" maps to the sent date and "internaldate" to the delivered date.
+					// Anything else leaves the sort order unchanged.
+					switch(updateItem.strValue.ToLowerInvariant())
+					{
+						case "date":
+							user.Settings.sortBy = MessageSortingOptions.sentDate;
+							break;
+						case "from":
+							user.Settings.sortBy = MessageSortingOptions.from;
+							break;
+						case "internaldate":
+							user.Settings.sortBy = MessageSortingOptions.deliveredDate;
+							break;
+						case "size":
+							user.Settings.sortBy = MessageSortingOptions.size;
+							break;
+						case "subject":
+							user.Settings.sortBy = MessageSortingOptions.subject;
+							break;
+					}
+					break;
+				case GlobalUserUpdateFieldType.sortDescending:
+					user.Settings.sortDescending = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.startupPage:
+					user.Settings.startupPage = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.syncPanels:
+					user.Settings.syncPanels = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.textEncoding:
+					// textEncoding and timeZoneIndex are stored as the raw integers supplied, with
+					// no range check.
+					user.Settings.textEncoding = updateItem.intValue;
+					break;
+				case GlobalUserUpdateFieldType.timeZoneIndex:
+					user.Settings.timeZoneIndex = updateItem.intValue;
+					break;
+				case GlobalUserUpdateFieldType.upcomingEventsDuration:
+					user.Settings.upcomingEventsDuration = updateItem.intValue;
+					break;
+				case GlobalUserUpdateFieldType.enablePopRetrieval:
+					user.enablePopRetrieval = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.viewMessagesAs:
+					user.Settings.viewMessagesAs = updateItem.strValue;
+					break;
+			}
+		}
+
+		/// <summary>
+		/// Update Default User Settings
+		/// </summary>
+		private static void UpdateDomainUserDefaults(Domain domain, GlobalUpdate updateItem)
+		{
+			// This mirrors UpdateUserSettings. Enum-like values such as deleteOption,
+			// headerDisplay and sortBy are stored here as the raw request string, without the
+			// parsing or filtering the user path applies.
+			switch(updateItem.userField)
+			{
+				case GlobalUserUpdateFieldType.autoPopupReminders:
+					domain.settings.NewUserDefaultSettings.autoPopupReminders = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.autoSaveDraftTime:
+					domain.settings.NewUserDefaultSettings.autoSaveDraftTime = updateItem.intValue;
+					break;
+				case GlobalUserUpdateFieldType.blockImages:
+					domain.settings.NewUserDefaultSettings.blockImages = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.composeFont:
+					domain.settings.NewUserDefaultSettings.composeFont = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.composeFontSize:
+					domain.settings.NewUserDefaultSettings.composeFontSize = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.composeMethod:
+					domain.settings.NewUserDefaultSettings.composeMethod = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.deleteMailOnForward:
+					domain.settings.NewUserDefaultSettings.deleteMailOnForward = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.deleteOption:
+					// The text is assigned unchanged, so a value that the user path would ignore
+					// is still stored as the new-user default.
+					domain.settings.NewUserDefaultSettings.DeletedMessageAction = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.dictionaryLanguage:
+					domain.settings.NewUserDefaultSettings.dictionaryLanguage = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.disableGreylisting:
+					domain.settings.NewUserDefaultSettings.disableGreylisting = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.disableReminders:
+					domain.settings.NewUserDefaultSettings.disableReminders = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.embedReplies:
+					domain.settings.NewUserDefaultSettings.embedReplies = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.enableDomainKeySigning:
+					domain.settings.NewUserDefaultSettings.enableDomainKeySigning = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.enableSounds:
+					domain.settings.NewUserDefaultSettings.enableSounds = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.forwardAs:
+					domain.settings.NewUserDefaultSettings.forwardAs = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.forwardList:
+					// The forwarding text is kept as one string here, while the user path splits
+					// it on commas.
+					domain.settings.NewUserDefaultSettings.forwardingAddress = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.headerDisplay:
+					domain.settings.NewUserDefaultSettings.headerDisplay = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.hiddenFromLDAP:
+					domain.settings.NewUserDefaultSettings.HideFromLdap = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.lockPassword:
+					domain.settings.NewUserDefaultSettings.lockPassword = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.mailboxSize:
+					// mailboxSize is written to MailboxSize on the defaults but to maxMailboxSize
+					// on the user.
+					domain.settings.NewUserDefaultSettings.MailboxSize = updateItem.intValue;
+					break;
+				case GlobalUserUpdateFieldType.messageRefreshRate:
+					domain.settings.NewUserDefaultSettings.messageRefreshRateInSeconds = updateItem.intValue;
+					break;
+				case GlobalUserUpdateFieldType.messagesPerPage:
+					domain.settings.NewUserDefaultSettings.messagesPerPage = updateItem.intValue;
+					break;
+				case GlobalUserUpdateFieldType.openMessageInWindow:
+					domain.settings.NewUserDefaultSettings.openMessageInWindow = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.popupCalendars:
+					domain.settings.NewUserDefaultSettings.popupCalendars = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.popupContacts:
+					domain.settings.NewUserDefaultSettings.popupContacts = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.popupNotes:
+					domain.settings.NewUserDefaultSettings.popupNotes = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.popupTasks:
+					domain.settings.NewUserDefaultSettings.popupTasks = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.plusAddressingEnabled:
+					domain.settings.NewUserDefaultSettings.plusAddressingEnabled = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.plusAddressingFolder:
+					domain.settings.NewUserDefaultSettings.plusAddressingFolder = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.popupNewMessage:
+					domain.settings.NewUserDefaultSettings.popupNewMessage = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.closeMessage:
+					domain.settings.NewUserDefaultSettings.closeMessage = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.previewAutoPreview:
+					domain.settings.NewUserDefaultSettings.previewAutoPreview = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.previewOnRight:
+					domain.settings.NewUserDefaultSettings.previewOnRight = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.previewUsePreview:
+					domain.settings.NewUserDefaultSettings.previewUsePreview = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.replyMessageIndicator:
+					domain.settings.NewUserDefaultSettings.replyMessageIndicator = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.requestReceipts:
+					domain.settings.NewUserDefaultSettings.requestReceipts = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.saveCopyAsSent:
+					domain.settings.NewUserDefaultSettings.saveCopyAsSent = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.scrollMenu:
+					domain.settings.NewUserDefaultSettings.scrollMenu = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.sortBy:
+					domain.settings.NewUserDefaultSettings.sortBy = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.sortDescending:
+					domain.settings.NewUserDefaultSettings.sortDescending = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.startupPage:
+					domain.settings.NewUserDefaultSettings.startupPage = updateItem.strValue;
+					break;
+				case GlobalUserUpdateFieldType.syncPanels:
+					domain.settings.NewUserDefaultSettings.syncPanels = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.textEncoding:
+					domain.settings.NewUserDefaultSettings.textEncoding = updateItem.intValue;
+					break;
+				case GlobalUserUpdateFieldType.timeZoneIndex:
+					domain.settings.NewUserDefaultSettings.timeZoneIndex = updateItem.intValue;
+					break;
+				case GlobalUserUpdateFieldType.upcomingEventsDuration:
+					domain.settings.NewUserDefaultSettings.upcomingEventsDuration = updateItem.intValue;
+					break;
+				case GlobalUserUpdateFieldType.enablePopRetrieval:
+					domain.settings.NewUserDefaultSettings.enablePopRetrieval = updateItem.boolValue;
+					break;
+				case GlobalUserUpdateFieldType.viewMessagesAs:
+					domain.settings.NewUserDefaultSettings.viewMessagesAs = updateItem.strValue;
+					break;
+			}
+		}
+		
+		/// <summary>
+		/// Threaded method that updates some or all of the settings for all domains
+		/// </summary>
+		private static void UpdateAllDomainSettings()
+		{
+			try
+			{
+				// The same running flag is shared with the user-update worker. Only one of them
+				// can run, because both are started under the same guard.
+				globalUpdateIsRunning = true;
+				// This captures the server's domain collection once, at the start. Indexing it
+				// assumes the collection does not shrink while the job runs.
+				domainsList = Mail.mailman.DomainsArr;
+				for(int i = 0; i < domainsList.Count; i++)
+				{
+					Domain domain = domainsList[i];
+					// Each domain has its own try block with an empty catch. A failure on one
+					// domain stops the remaining items for that domain, then moves on to the next
+					// domain, and nothing is reported.
+					try
+					{
+						foreach(GlobalUpdate updateItem in globalDomainUpdateItems)
+						{
+							// This switch is keyed on field. The userField member of each item is
+							// ignored on this path.
+							switch(updateItem.field)
+							{
+								case GlobalUpdateFieldType.ldapPort:
+									domain.settings.ldapPort = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.imapPort:
+									domain.settings.imapPort = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.isSmtpAuthRequired:
+									domain.settings.isSmtpAuthRequired = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.listCommandAddress:
+									domain.settings.listCommandAddress = updateItem.strValue;
+									break;
+								case GlobalUpdateFieldType.maxAliases:
+									domain.settings.maxAliases = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.maxDomainAliases:
+									domain.settings.maxDomainAliases = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.maxLists:
+									domain.settings.maxLists = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.maxMailboxSize:
+									domain.settings.maxMailboxSize = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.maxMessageSize:
+									domain.settings.maxMessageSize = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.maxRecipients:
+									domain.settings.maxRecipients = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.maxSize:
+									domain.settings.maxSize = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.maxUsers:
+									domain.settings.maxUsers = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.maxPopRetrievalAccounts:
+									domain.settings.maxPopRetrievalAccounts = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.maxMessagesPerHour:
+									domain.settings.maxMessagesPerHour = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.maxMessagesPerHourEnabled:
+									domain.settings.maxMessagesPerHourEnabled = updateItem.boolValue;
+									break;
+                                case GlobalUpdateFieldType.maxSmtpOutBandwidthPerHour:
+                                    domain.settings.maxSmtpOutBandwidthPerHour = updateItem.intValue;
+                                    break;
+                                case GlobalUpdateFieldType.maxSmtpOutBandwidthPerHourEnabled:
+                                    domain.settings.maxSmtpOutBandwidthPerHourEnabled = updateItem.boolValue;
+                                    break;
+                                case GlobalUpdateFieldType.maxBouncesReceivedPerHour:
+									domain.settings.maxBouncesReceivedPerHour = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.maxBouncesReceivedPerHourEnabled:
+									domain.settings.maxBouncesReceivedPerHourEnabled = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.popPort:
+									domain.settings.popPort = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.allowUnlimitedAutoResponders:
+									domain.settings.allowUnlimitedAutoResponders = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.serverIP:
+									domain.settings.serverIP = updateItem.strValue;
+									break;
+								case GlobalUpdateFieldType.showContentFilteringMenu:
+									domain.settings.showContentFilteringMenu = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.showDomainAliasMenu:
+									domain.settings.showDomainAliasMenu = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.showListMenu:
+									domain.settings.showListMenu = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.showSpamMenu:
+									domain.settings.showSpamMenu = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.enablePopRetrieval:
+									domain.settings.enablePopRetrieval = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.showUserReports:
+									domain.settings.showUserReports = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.showDomainReports:
+									domain.settings.showDomainReports = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.smtpPort:
+									domain.settings.smtpPort = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.altSmtpPortEnabled:
+									domain.settings.altSmtpPortEnabled = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.altSmtpPort:
+									domain.settings.altSmtpPort = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.ldapDisallowOptOut:
+									domain.settings.ldapDisallowOptOut = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.spamForwardOption:
+									// Spam levels map as none, then low to forward, medium to
+									// forwardMaybe and high to forwardNot. Any other text, unlike
+									// the user-setting parsers, resets the option to none instead
+									// of leaving it unchanged.
+									switch(updateItem.strValue.ToLowerInvariant())
+									{
+										case "none":
+											domain.settings.spamForwardOption = RelayForwardSpamType.none;
+											break;
+										case "low":
+											domain.settings.spamForwardOption = RelayForwardSpamType.forward;
+											break;
+										case "medium":
+											domain.settings.spamForwardOption = RelayForwardSpamType.forwardMaybe;
+											break;
+										case "high":
+											domain.settings.spamForwardOption = RelayForwardSpamType.forwardNot;
+											break;
+										default:
+											domain.settings.spamForwardOption = RelayForwardSpamType.none;
+											break;
+									}
+									break;
+								case GlobalUpdateFieldType.spamRelayOption:
+									// This uses the same level mapping as spamForwardOption,
+									// including the reset to none for unrecognised text.
+									switch(updateItem.strValue.ToLowerInvariant())
+									{
+										case "none":
+											domain.settings.spamRelayOption = RelayForwardSpamType.none;
+											break;
+										case "low":
+											domain.settings.spamRelayOption = RelayForwardSpamType.forward;
+											break;
+										case "medium":
+											domain.settings.spamRelayOption = RelayForwardSpamType.forwardMaybe;
+											break;
+										case "high":
+											domain.settings.spamRelayOption = RelayForwardSpamType.forwardNot;
+											break;
+										default:
+											domain.settings.spamRelayOption = RelayForwardSpamType.none;
+											break;
+									}
+									break;
+								case GlobalUpdateFieldType.messagePriority:
+									domain.settings.messagePriority = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.messagePriorityEnabled:
+									domain.settings.messagePriorityEnabled = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.messagePriority_AutoResponderPriority:
+									domain.settings.messagePriority_AutoResponderPriority = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.messagePriority_AutoResponderPriorityEnabled:
+									domain.settings.messagePriority_AutoResponderPriorityEnabled = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.messagePriority_BouncePriority:
+									domain.settings.messagePriority_BouncePriority = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.messagePriority_BouncePriorityEnabled:
+									domain.settings.messagePriority_BouncePriorityEnabled = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.messagePriority_EmailReportPriority:
+									domain.settings.messagePriority_EmailReportPriority = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.messagePriority_EmailReportPriorityEnabled:
+									domain.settings.messagePriority_EmailReportPriorityEnabled = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.messagePriority_EventEmailPriority:
+									domain.settings.messagePriority_EventEmailPriority = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.messagePriority_EventEmailPriorityEnabled:
+									domain.settings.messagePriority_EventEmailPriorityEnabled = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.messagePriority_FirstRetryPriority:
+									domain.settings.messagePriority_FirstRetryPriority = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.messagePriority_FirstRetryPriorityEnabled:
+									domain.settings.messagePriority_FirstRetryPriorityEnabled = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.messagePriority_SecondRetryPriority:
+									domain.settings.messagePriority_SecondRetryPriority = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.messagePriority_SecondRetryPriorityEnabled:
+									domain.settings.messagePriority_SecondRetryPriorityEnabled = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.messagePriority_MailingListPriority:
+									domain.settings.messagePriority_MailingListPriority = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.messagePriority_MailingListPriorityEnabled:
+									domain.settings.messagePriority_MailingListPriorityEnabled = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.messagePriority_SizeThreshold:
+									domain.settings.messagePriority_SizeThreshold = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.messagePriority_SizeThresholdPriority:
+									domain.settings.messagePriority_SizeThresholdPriority = updateItem.intValue;
+									break;
+								case GlobalUpdateFieldType.messagePriority_SizeThresholdEnabled:
+									domain.settings.messagePriority_SizeThresholdEnabled = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.bypassGreyListing:
+									domain.settings.bypassGreyListing = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.bypassForwardBlackList:
+									domain.settings.bypassForwardBlackList = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.enableEmailReports:
+									domain.settings.enableEmailReports = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.sharedCalendars:
+									domain.settings.sharedCalendars = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.sharedFolders:
+									domain.settings.sharedFolders = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.sharedTasks:
+									domain.settings.sharedTasks = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.sharedContacts:
+									domain.settings.sharedContacts = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.sharedNotes:
+									domain.settings.sharedNotes = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.sharedGlobalAddressList:
+									domain.settings.sharedGlobalAddressList = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.enableDomainKeySigning:
+									domain.settings.enableDomainKeySigning = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.showCalendar:
+									domain.settings.showCalendar = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.showContacts:
+									domain.settings.showContacts = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.showNotes:
+									domain.settings.showNotes = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.showSyncML:
+									// The showSyncML request sets the domain setting named syncML.
+									domain.settings.syncML = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.showTasks:
+									domain.settings.showTasks = updateItem.boolValue;
+									break;
+								case GlobalUpdateFieldType.showCatchAllMenu:
+									// The boolean becomes a restriction level: true gives
+									// catchAllsEnabled and false gives autoCatchAllsDisable.
+									domain.settings.caRestrictionLevel = updateItem.boolValue ? CatchAllRestrictionLevel.catchAllsEnabled : CatchAllRestrictionLevel.autoCatchAllsDisable;
+									break;
+							}
+							// Settings are saved after every single item, not once per domain. A
+							// domain with 3 items is saved 3 times, and items applied before a
+							// failure stay saved.
+							domain.SaveSettings();
+							// Progress is the domain index. Because it is set inside the item
+							// loop, it advances only once an item for that domain has been saved.
+							globalUpdateIndex = i;
+						}
+					}
+					catch {}
+				}
+			}
+			finally
+			{
+				globalUpdateIsRunning = false;
+			}
+		}
+
+
+		/// <summary>
+		/// Lists all possible update fields for Domain Update.
+		/// </summary>
+		public static GlobalUpdateField[] ListGlobalUpdateFields()
+		{
+			// This builds the catalogue of domain-level fields that clients can offer. Each
+			// entry's name is the enum member's ToString(), so renaming a GlobalUpdateFieldType
+			// member changes the name clients see.
+			List<GlobalUpdateField> updateFields = new List<GlobalUpdateField>();
+
+			GlobalUpdateField field = new GlobalUpdateField();
+			// Types are reported as plain strings such as "int", "boolean" and "string". The value
+			// a caller must fill is intValue, boolValue or strValue to match.
+			field.name = GlobalUpdateFieldType.imapPort.ToString();
+			field.type = "int";
+			field.description = "Port used to access Imap4";
+			// Defaults are descriptive text only. Nothing here applies them to any domain.
+			field.defaultValue = "143";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.isSmtpAuthRequired.ToString();
+			field.type = "boolean";
+			field.description = "Require smtp authentication to relay mail";
+			field.defaultValue = "false";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.listCommandAddress.ToString();
+			field.type = "string";
+			field.description = "Address at which mailing list commands are received";
+			// This default is shown as given and is not interpreted here.
+			field.defaultValue = "stserv";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.maxAliases.ToString();
+			field.type = "int";
+			field.description = "Maximum number of aliases allowed";
+			// Int32.MaxValue is reported as the text "2147483647".
+			field.defaultValue = Int32.MaxValue.ToString();
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.maxDomainAliases.ToString();
+			field.type = "int";
+			field.description = "Maximum number of domain aliases allowed";
+			field.defaultValue = "10";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.maxLists.ToString();
+			field.type = "int";
+			field.description = "Maximum number of lists allowed";
+			// The catalogue default for lists is 0.
+			field.defaultValue = "0";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.maxMailboxSize.ToString();
+			field.type = "int";
+			field.description = "Maximum size of a mailbox in kilobytes";
+			field.defaultValue = Int32.MaxValue.ToString();
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.maxMessageSize.ToString();
+			field.type = "int";
+			field.description = "Maximum allowed outgoing message size in kilobytes";
+			field.defaultValue = Int32.MaxValue.ToString();
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.maxRecipients.ToString();
+			field.type = "int";
+			field.description = "Maximum number of recipients for one message";
+			field.defaultValue = "100";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.maxSize.ToString();
+			field.type = "int";
+			field.description = "Maximum domain size in kilobytes";
+			field.defaultValue = Int32.MaxValue.ToString();
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.maxUsers.ToString();
+			field.type = "int";
+			field.description = "Maximum number of users a domain can have";
+			field.defaultValue = Int32.MaxValue.ToString();
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.maxPopRetrievalAccounts.ToString();
+			field.type = "int";
+			field.description = "Maximum number of pop retrieval accounts a domain can have";
+			field.defaultValue = Int32.MaxValue.ToString();
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.popPort.ToString();
+			field.type = "int";
+			field.defaultValue = "110";
+			field.description = "Port used to access Pop";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.ldapPort.ToString();
+			field.type = "int";
+			field.defaultValue = "389";
+			field.description = "Port used to access LDAP";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.ldapDisallowOptOut.ToString();
+			field.type = "boolean";
+			field.description = "Do not allow users to opt out from being listed in LDAP databases.";
+			field.defaultValue = "true";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.spamForwardOption.ToString();
+			// Although listed as a string, only none, low, medium and high are recognised when
+			// applied. Any other text is stored as none.
+			field.type = "string";
+			field.description = "Prevents forwards to spam depicted senders.";
+			field.defaultValue = "none";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.spamRelayOption.ToString();
+			field.type = "string";
+			field.description = "Prevents auto-responses to spam depicted senders.";
+			field.defaultValue = "none";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority.ToString();
+			field.type = "int";
+			field.description = "Priority level of messages sent by the domain";
+			field.defaultValue = "5";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriorityEnabled.ToString();
+			field.type = "boolean";
+			field.description = "Enables priority level for the domain";
+			field.defaultValue = "false";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority_AutoResponderPriority.ToString();
+			field.type = "int";
+			field.description = "Priority level of auto-responder messages sent by the domain";
+			field.defaultValue = "5";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority_AutoResponderPriorityEnabled.ToString();
+			field.type = "boolean";
+			field.description = "Enables auto-responder message priority level for the domain";
+			field.defaultValue = "false";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority_BouncePriority.ToString();
+			field.type = "int";
+			field.description = "Priority level of bounce messages on behalf of the domain";
+			field.defaultValue = "5";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority_BouncePriorityEnabled.ToString();
+			field.type = "boolean";
+			field.description = "Enables bounce message priority level for the domain";
+			field.defaultValue = "false";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority_EmailReportPriority.ToString();
+			field.type = "int";
+			field.description = "Priority level of email report messages sent by the domain";
+			field.defaultValue = "5";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority_EmailReportPriorityEnabled.ToString();
+			field.type = "boolean";
+			field.description = "Enables email report priority level for the domain";
+			field.defaultValue = "false";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority_EventEmailPriority.ToString();
+			field.type = "int";
+			field.description = "Priority level of event generated email messages sent by the domain";
+			field.defaultValue = "5";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority_EventEmailPriorityEnabled.ToString();
+			field.type = "boolean";
+			field.description = "Enables event generated message priority level for the domain";
+			field.defaultValue = "false";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority_FirstRetryPriority.ToString();
+			field.type = "int";
+			field.description = "Priority level of messages sent by the domain on their second or later delivery attempt";
+			field.defaultValue = "5";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority_FirstRetryPriorityEnabled.ToString();
+			field.type = "boolean";
+			field.description = "Enables priority level for the domain for message on their second or later delivery attempt";
+			field.defaultValue = "false";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority_SecondRetryPriority.ToString();
+			field.type = "int";
+			field.description = "Priority level of messages sent by the domain on their third or later delivery attempt";
+			field.defaultValue = "5";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority_SecondRetryPriorityEnabled.ToString();
+			field.type = "boolean";
+			field.description = "Enables priority level for the domain for message on their third or later delivery attempt";
+			field.defaultValue = "false";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority_MailingListPriority.ToString();
+			field.type = "int";
+			field.description = "Priority level of mailing list messages sent by the domain";
+			field.defaultValue = "5";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority_MailingListPriorityEnabled.ToString();
+			field.type = "boolean";
+			field.description = "Enables mailing list message priority level for the domain";
+			field.defaultValue = "false";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority_SizeThreshold.ToString();
+			field.type = "int";
+			field.description = "Priority size threshold of message sent by a domain";
+			// This default is the same 5 used for the priority levels, but here it is the
+			// threshold value itself.
+			field.defaultValue = "5";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority_SizeThresholdPriority.ToString();
+			field.type = "int";
+			field.description = "Priority level of messages sent by the domain over the size threshold";
+			field.defaultValue = "5";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.messagePriority_SizeThresholdEnabled.ToString();
+			field.type = "boolean";
+			field.description = "Enables priority level on message over the size threshold for the domain";
+			field.defaultValue = "false";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.serverIP.ToString();
+			field.type = "string";
+			field.description = "IP Address the domain is bound to";
+			// This is the literal text "none", and it is assigned to serverIP as-is if a caller
+			// sends it back.
+			field.defaultValue = "none";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.showContentFilteringMenu.ToString();
+			field.type = "boolean";
+			field.description = "Grant access to content filtering";
+			field.defaultValue = "true";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.showDomainAliasMenu.ToString();
+			field.type = "boolean";
+			field.description = "Grant access to domain aliases";
+			field.defaultValue = "false";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.showListMenu.ToString();
+			field.type = "boolean";
+			field.description = "Grant access to mailing lists";
+			field.defaultValue = "false";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.showSpamMenu.ToString();
+			field.type = "boolean";
+			field.description = "Grant access to spam filtering";
+			field.defaultValue = "true";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.enablePopRetrieval.ToString();
+			field.type = "boolean";
+			field.description = "Grant access to pop retrieval";
+			field.defaultValue = "true";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.showUserReports.ToString();
+			field.type = "boolean";
+			field.description = "Grant access to user level statistics";
+			field.defaultValue = "true";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.showDomainReports.ToString();
+			field.type = "boolean";
+			field.description = "Grant access to domain level statistics";
+			field.defaultValue = "true";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+            field.name = GlobalUpdateFieldType.enableEmailReports.ToString();
+			field.type = "boolean";
+			field.description = "Allow reports to be scheduled or manually sent via email";
+			field.defaultValue = "true";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.showCalendar.ToString();
+			field.type = "boolean";
+			field.description = "Grant access to calendar";
+			field.defaultValue = "true";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.showContacts.ToString();
+			field.type = "boolean";
+			field.description = "Grant access to contacts";
+			field.defaultValue = "true";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.showNotes.ToString();
+			field.type = "boolean";
+			field.description = "Grant access to notes";
+			field.defaultValue = "true";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.showSyncML.ToString();
+			field.type = "boolean";
+			field.description = "Grant access to SyncML";
+			field.defaultValue = "true";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.showTasks.ToString();
+			field.type = "boolean";
+			field.description = "Grant access to tasks";
+			field.defaultValue = "true";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			// When applied, true and false become catch-all restriction levels rather than a
+			// stored boolean.
+			field.name = GlobalUpdateFieldType.showCatchAllMenu.ToString();
+			field.type = "boolean";
+			field.description = "Grant access to catch-alls";
+			field.defaultValue = "false";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.smtpPort.ToString();
+			field.type = "int";
+			field.description = "Port used to access Smtp";
+			field.defaultValue = "25";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.altSmtpPortEnabled.ToString();
+			field.type = "bool";
+			field.description = "Enable an optional second port used to access Smtp";
+			field.defaultValue = "false";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.altSmtpPort.ToString();
+			field.type = "int";
+			field.description = "An optional second port used to access Smtp";
+			field.defaultValue = "8025";
+			updateFields.Add(field);
+
+			field = new GlobalUpdateField();
+			field.name = GlobalUpdateFieldType.bypassGreyListing.ToString();
+			field.type = "boolean";
+			field.description = "Bypass Greylisting";
+			field.defaultValue = "false";
+			updateFields.Add(field);
+
+            field = new GlobalUpdateField();
+            field.name = GlobalUpdateFieldType.bypassForwardBlackList.ToString();
+            field.type = "boolean";
+            field.description = "Bypass forward blacklist";
+            field.defaultValue = "false";
+            updateFields.Add(field);
+
+            field = new GlobalUpdateField();
+            field.name = GlobalUpdateFieldType.sharedCalendars.ToString();
+            field.type = "boolean";
+            field.description = "Grant access to shared calendars (Enterprise Edition only)";
+            field.defaultValue = "false";
+            updateFields.Add(field);
+
+            field = new GlobalUpdateField();
+            field.name = GlobalUpdateFieldType.sharedFolders.ToString();
+            field.type = "boolean";
+            field.description = "Grant access to shared folders (Enterprise Edition only)";
+            field.defaultValue = "false";
+            updateFields.Add(field);
+
+            field = new GlobalUpdateField();
+            field.name = GlobalUpdateFieldType.sharedTasks.ToString();
+            field.type = "boolean";
+            field.description = "Grant access to shared tasks (Enterprise Edition only)";
+            field.defaultValue = "false";
+            updateFields.Add(field);
+
+            field = new GlobalUpdateField();
+            field.name = GlobalUpdateFieldType.sharedContacts.ToString();
+            field.type = "boolean";
+            field.description = "Grant access to shared contacts (Enterprise Edition only)";
+            field.defaultValue = "false";
+            updateFields.Add(field);
+
+            field = new GlobalUpdateField();
+            field.name = GlobalUpdateFieldType.sharedNotes.ToString();
+            field.type = "boolean";
+            field.description = "Grant access to shared notes (Enterprise Edition only)";
+            field.defaultValue = "false";
+            updateFields.Add(field);
+
+            field = new GlobalUpdateField();
+            field.name = GlobalUpdateFieldType.sharedGlobalAddressList.ToString();
+            field.type = "boolean";
+            field.description = "Grant access to global address list (Enterprise Edition only)";
+            field.defaultValue = "false";
+            updateFields.Add(field);
+
+			// The returned array is built on every call. Its order is the order of the Add calls
+			// above, not enum order.
+			return updateFields.ToArray();
+		}
+	}
+}

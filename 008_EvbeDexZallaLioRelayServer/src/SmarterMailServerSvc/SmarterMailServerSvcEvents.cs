@@ -1,0 +1,5 @@
+namespace EvbeDex.ZallaLio.RelayServer.SmarterMailServerSvc
+{
+[System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "2.0.50727.1434")]
+public delegate void GetSpoolMessageCountCompletedEventHandler(object sender, GetSpoolMessageCountCompletedEventArgs e);
+}

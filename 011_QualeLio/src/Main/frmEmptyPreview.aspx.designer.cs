@@ -1,0 +1,7 @@
+namespace QualeLio.Main
+{
+	public partial class frmEmptyPreview
+	{
+        protected global::EvbeDex.Web.Controls.GlobalizedLabel GlobalizedLabel1;
+	}
+}

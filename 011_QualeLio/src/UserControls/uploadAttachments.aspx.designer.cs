@@ -1,0 +1,7 @@
+namespace QualeLio.UserControls
+{
+	public partial class UploadAttachments
+	{
+		protected QualeLio.UserControls.PanelBarTemplates.Attachments Attachments;
+	}
+}
