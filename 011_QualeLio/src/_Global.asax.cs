@@ -26,7 +26,6 @@ using EvbeDex.ReportEngine;
 using EvbeDex.Standards;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
-using EvbeDex.Web.Providers;
 using EvbeDex.Common;
 
 using EvbeDex.Web.HttpHandlers;

@@ -10,7 +10,7 @@ using System.Web.UI.WebControls;
 using QualeLio.HelperClasses;
 
 using EvbeDex.Web.Controls;
-using EvbeDex.Web.ChartHelper;
+using static EvbeDex.Web.ChartHelper;
 using EvbeDex.ZallaLio.Remoting;
 
 using Telerik.WebControls;

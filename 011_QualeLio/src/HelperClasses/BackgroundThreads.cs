@@ -6,7 +6,6 @@ using System.Threading;
 using System.Security.Cryptography;
 using EvbeDex.Web.Controls;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.Web.WebServices;
 using System.Security.Principal;
 
 namespace QualeLio.HelperClasses

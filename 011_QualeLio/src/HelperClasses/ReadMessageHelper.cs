@@ -9,7 +9,6 @@ using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Common.Text;
 using EvbeDex.Common;
 using EvbeDex.Web;
-using EvbeDex.Web.WebUI;
 using St = EvbeDex.ZallaLio.Remoting;
 using QualeLio.HelperClasses.Sharing;
 using QualeLio.UserControls;

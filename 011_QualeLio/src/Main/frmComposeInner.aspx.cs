@@ -10,7 +10,6 @@ namespace QualeLio.Main
     using EvbeDex.Standards;
     using EvbeDex.Web;
     using EvbeDex.Web.Controls;
-    using EvbeDex.Web.UI;
     using QualeLio.HelperClasses;
     using QualeLio.HelperClasses.Contacts;
     using QualeLio.HelperClasses.Handler;

@@ -9,7 +9,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 
 using EvbeDex.Web.Controls;
-using EvbeDex.Web.Skins;
 using EvbeDex.Common;
 using EvbeDex.Common.Text;
 using EvbeDex.ZallaLio.Remoting;

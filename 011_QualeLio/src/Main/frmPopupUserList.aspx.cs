@@ -10,7 +10,6 @@ using System.Text;
 using System.Web.SessionState;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using EvbeDex.HyperControls.Localization;
 using EvbeDex.Common;
 using System.Web.Services;
 using QualeLio;

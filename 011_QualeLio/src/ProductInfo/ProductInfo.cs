@@ -3,7 +3,6 @@ using System.Web.Services.Protocols;
 using System.Xml.Serialization;
 using EvbeDex.Common;
 using EvbeDex.Licensing;
-using EvbeDex.Hyper.Library;
 using QualeLio.HelperClasses;
 
 

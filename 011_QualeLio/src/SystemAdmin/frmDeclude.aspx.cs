@@ -4,7 +4,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using EvbeDex.Web;
-using EvbeDex.Web.UI;
 using EvbeDex.Web.Controls;
 using QualeLio.HelperClasses;
 using EvbeDex.ZallaLio.Remoting;

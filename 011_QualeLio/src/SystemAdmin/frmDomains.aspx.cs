@@ -15,7 +15,6 @@ namespace QualeLio.SystemAdmin
     using EvbeDex.Security.Authentication;
 
     using Telerik.WebControls;
-    using Telerik.WebControls.RadGridUtils;
 
     using EvbeDex.HyperControls;
     using EvbeDex.Web;

@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Telerik.WebControls;
 using EvbeDex.Web;
-using EvbeDex.Web.UI;
 using EvbeDex.Web.Controls;
 using EvbeDex.HyperControls;
 using QualeLio.HelperClasses;

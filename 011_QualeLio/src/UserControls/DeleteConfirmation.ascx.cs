@@ -1,6 +1,5 @@
 using System;
 
-using Telerik;
 using Telerik.WebControls;
 
 using EvbeDex.Web.Controls;

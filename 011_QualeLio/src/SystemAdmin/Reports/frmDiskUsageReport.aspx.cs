@@ -12,7 +12,7 @@ using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
 using QualeLio.HelperClasses;
 
-using EvbeDex.Web.ChartHelper;
+using static EvbeDex.Web.ChartHelper;
 using EvbeDex.Web.Controls;
 
 using QualeLio.UserControls;

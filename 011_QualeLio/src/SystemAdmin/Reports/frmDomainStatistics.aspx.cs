@@ -13,7 +13,7 @@ namespace QualeLio.SystemAdmin.Reports
 
 	using Telerik.WebControls;
 
-	using EvbeDex.Web.ChartHelper;
+	using static EvbeDex.Web.ChartHelper;
 	using EvbeDex.ZallaLio.Remoting;
 	using EvbeDex.Web.Controls;
 	using QualeLio.UserControls;

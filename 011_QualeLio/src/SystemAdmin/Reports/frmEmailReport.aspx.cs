@@ -9,7 +9,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.Web.ChartHelper;
+using static EvbeDex.Web.ChartHelper;
 using EvbeDex.Web.Controls;
 using EvbeDex.ZallaLio.Common;
 using QualeLio.HelperClasses;

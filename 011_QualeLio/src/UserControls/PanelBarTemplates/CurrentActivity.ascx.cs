@@ -7,7 +7,7 @@ using System.Web.UI.HtmlControls;
 
 using QualeLio.UserControls;
 using QualeLio.HelperClasses;
-using EvbeDex.Web.ChartHelper;
+using static EvbeDex.Web.ChartHelper;
 using EvbeDex.ZallaLio.Remoting;
 
 namespace QualeLio.UserControls.PanelBarTemplates

@@ -7,7 +7,7 @@ namespace QualeLio.UserControls.PanelBarTemplates
 		#region Protected Variables
 		protected System.Web.UI.WebControls.TextBox txtSearch;
 		protected System.Web.UI.WebControls.DropDownList ddType;
-		protected EvbeDex.Web.Controls.SkinTextImageButton SearchButton;
+		protected QualeLio.UserControls.SkinTextImageButton SearchButton;
 		#endregion
 
 		#region Events

@@ -1,0 +1,11 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace EvbeDex.HyperControls
+{
+	public class HGUrlColumn : HGColumn
+	{
+	}
+}

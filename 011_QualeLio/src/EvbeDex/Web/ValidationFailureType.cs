@@ -1,0 +1,10 @@
+namespace EvbeDex.Web
+{
+	public enum ValidationFailureType
+	{
+		Empty,
+		MissingField,
+		Integer,
+		LessThanMin
+	}
+}

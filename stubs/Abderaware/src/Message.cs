@@ -1,0 +1,2 @@
+// Stand-in for Abderaware.Net.Mime: placeholder.
+namespace Abderaware.Net.Mime { }

@@ -1,0 +1,8 @@
+// Stand-in for Telerik RadControls: how a menu opens and closes.
+namespace Telerik.WebControls
+{
+	public enum AnimationType
+	{
+		None
+	}
+}

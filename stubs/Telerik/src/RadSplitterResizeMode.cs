@@ -1,0 +1,8 @@
+// Stand-in for Telerik RadControls: which panes a splitter bar resizes.
+namespace Telerik.WebControls
+{
+	public enum RadSplitterResizeMode
+	{
+		AdjacentPane
+	}
+}

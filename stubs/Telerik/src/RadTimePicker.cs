@@ -1,0 +1,8 @@
+// Stand-in for Telerik RadControls: a time field.
+namespace Telerik.WebControls
+{
+	public class RadTimePicker : DatePickerBase
+	{
+		internal override string Format { get { return "HH:mm"; } }
+	}
+}

@@ -1,0 +1,15 @@
+// Stand-in for Telerik RadControls: holds the page's pop-up windows.
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace Telerik.WebControls
+{
+	public class RadWindowManager : RadSkinnedControl
+	{
+		public ControlCollection Windows { get { return Controls; } }
+
+		protected override void Render(HtmlTextWriter writer)
+		{
+		}
+	}
+}
