@@ -9,5 +9,6 @@ namespace Telerik.WebControls
 		public TimeSpan EndTime { get; set; }
 		public TimeSpan Interval { get; set; }
 		public int Columns { get; set; }
+		public System.Web.UI.WebControls.Unit Width { get; set; }
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for Telerik RadControls: RadTreeView.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Web.UI;
@@ -38,11 +39,11 @@ namespace Telerik.WebControls
 
 		public List<RadTreeViewContextMenu.ContextMenu> ContextMenus { get { return contextMenus; } }
 
-		public List<RadTreeNode> CheckedNodes
+		public ArrayList CheckedNodes
 		{
 			get
 			{
-				List<RadTreeNode> list = new List<RadTreeNode>();
+				ArrayList list = new ArrayList();
 				foreach (RadTreeNode node in AllItems(root))
 					if (node.Checked)
 						list.Add(node);

@@ -1,11 +1,16 @@
 using System;
-using System.Web;
-using System.Web.UI;
-using System.Web.UI.WebControls;
 
 namespace EvbeDex.HyperControls
 {
+	/// <summary>A column showing a field's text.</summary>
 	public class HGDataColumn : HGColumn
 	{
+		public HGDataColumn() : base(null, null)
+		{
+		}
+
+		public HGDataColumn(string dataField, string headerText) : base(dataField, headerText)
+		{
+		}
 	}
 }

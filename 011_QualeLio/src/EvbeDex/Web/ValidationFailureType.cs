@@ -1,10 +1,12 @@
 namespace EvbeDex.Web
 {
+	/// <summary>Why a form field was refused; names the message shown for it.</summary>
 	public enum ValidationFailureType
 	{
 		Empty,
 		MissingField,
 		Integer,
-		LessThanMin
+		LessThanMin,
+		FieldInvalid
 	}
 }

@@ -1,11 +1,14 @@
 using System;
-using System.Web;
-using System.Web.UI;
-using System.Web.UI.WebControls;
 
 namespace EvbeDex.Web.Controls
 {
+	/// <summary>The bar's "Edit" button (edit icon and text unless others are set).</summary>
 	public class ButtonBarEditIcon : ButtonBarIcon
 	{
+		public ButtonBarEditIcon()
+		{
+			ImageFile = "Icons/Edit.png";
+			ResourceIDGlobal = "@Edit";
+		}
 	}
 }

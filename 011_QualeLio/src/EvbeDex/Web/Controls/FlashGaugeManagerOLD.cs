@@ -1,11 +1,9 @@
 using System;
-using System.Web;
-using System.Web.UI;
-using System.Web.UI.WebControls;
 
 namespace EvbeDex.Web.Controls
 {
-	public class FlashGaugeManagerOLD : WebControl
+	/// <summary>The gauge manager of the older dashboard (same work as FlashGaugeManager).</summary>
+	public class FlashGaugeManagerOLD : FlashGaugeManager
 	{
 	}
 }

@@ -1,11 +1,11 @@
 using System;
-using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
 namespace EvbeDex.Web.Controls
 {
-	public class HyperTextBox : TextBox
+	/// <summary>A checked text box (see ValidatedTextBox) used in the newer pages.</summary>
+	public class HyperTextBox : ValidatedTextBox
 	{
 	}
 }

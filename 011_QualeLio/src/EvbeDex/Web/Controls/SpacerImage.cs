@@ -1,11 +1,12 @@
 using System;
-using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
 namespace EvbeDex.Web.Controls
 {
-	public class SpacerImage : Image
+	/// <summary>An empty block keeping a layout's width or height.</summary>
+	public class SpacerImage : WebControl
 	{
+		protected override HtmlTextWriterTag TagKey { get { return HtmlTextWriterTag.Div; } }
 	}
 }
