@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using EvbeDex.Standards.Contacts;
 
 namespace EvbeDex.ZallaLio.Remoting
 {
@@ -8,7 +9,7 @@ namespace EvbeDex.ZallaLio.Remoting
 	/// A contact of an address book (or a user's own contact information).
 	/// </summary>
 	[Serializable]
-	public partial class ContactData
+	public class ContactData
 	{
 		/// <summary>
 		/// The contact that stands for "no contact".
@@ -169,6 +170,129 @@ namespace EvbeDex.ZallaLio.Remoting
 				lines.Add(line);
 			}
 			return lines;
+		}
+
+		private static readonly string[] Home = new string[] { "HOME" };
+		private static readonly string[] Work = new string[] { "WORK" };
+
+		/// <summary>
+		/// Reads a contact from a vCard; a vCard with neither a name nor an email address gives Empty.
+		/// </summary>
+		public static ContactData FromVCard(VCard vCard)
+		{
+			ContactData cd = new ContactData();
+			string[] n = vCard.GetValues("N");
+			if (n != null)
+			{
+				cd.LastName = Part(n, 0);
+				cd.FirstName = Part(n, 1);
+				cd.MiddleName = Part(n, 2);
+				cd.Title = Part(n, 3);
+				cd.Suffix = Part(n, 4);
+			}
+			cd.DisplayAs = vCard.FormattedName;
+			if (cd.DisplayAs.Length == 0)
+				cd.DisplayAs = string.Join(" ", new List<string>(new string[] { cd.FirstName, cd.MiddleName, cd.LastName }).FindAll(delegate(string s) { return s.Length > 0; }).ToArray());
+			cd.fullName = cd.DisplayAs;
+			cd.email = vCard.GetValue("EMAIL");
+			if (cd.DisplayAs.Length == 0 && cd.email.Length == 0)
+				return Empty;
+
+			cd.im = vCard.GetValue("X-MS-IMADDRESS");
+			cd.birthDate = vCard.GetValue("BDAY");
+			cd.AdditionalInfo = vCard.GetValue("NOTE");
+			cd.jobTitle = vCard.GetValue("TITLE");
+			string[] org = vCard.GetValues("ORG");
+			if (org != null)
+			{
+				cd.company = Part(org, 0);
+				cd.CompanyDepartment = Part(org, 1);
+				cd.CompanyOffice = Part(org, 2);
+			}
+			cd.CompanyUrl = vCard.GetValue("URL", "WORK");
+			cd.webPage = vCard.GetValue("URL", "HOME");
+			if (cd.webPage.Length == 0 && cd.CompanyUrl.Length == 0)
+				cd.webPage = vCard.GetValue("URL");
+
+			cd.PersonalFax = vCard.GetValue("TEL", "HOME", "FAX");
+			cd.CompanyFax = vCard.GetValue("TEL", "WORK", "FAX");
+			cd.mobilePhone = vCard.GetValue("TEL", "CELL");
+			cd.BusinessPager = vCard.GetValue("TEL", "PAGER");
+			cd.BusinessIpPhone = vCard.GetValue("TEL", "WORK", "X-IP");
+			cd.homePhone = Voice(vCard, "HOME");
+			cd.busPhone = Voice(vCard, "WORK");
+
+			string[] adr = vCard.GetValues("ADR", "HOME");
+			if (adr != null)
+			{
+				cd.homeStreet = Part(adr, 2);
+				cd.homeCity = Part(adr, 3);
+				cd.homeState = Part(adr, 4);
+				cd.homeZip = Part(adr, 5);
+				cd.homeCountry = Part(adr, 6);
+			}
+			adr = vCard.GetValues("ADR", "WORK");
+			if (adr != null)
+			{
+				cd.busStreet = Part(adr, 2);
+				cd.busCity = Part(adr, 3);
+				cd.busState = Part(adr, 4);
+				cd.busZip = Part(adr, 5);
+				cd.busCountry = Part(adr, 6);
+			}
+
+			string categories = vCard.GetValue("CATEGORIES");
+			if (categories.Length > 0)
+				cd.categories = categories.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+			return cd;
+		}
+
+		/// <summary>
+		/// Writes the contact as a vCard.
+		/// </summary>
+		public VCard ToVCard()
+		{
+			VCard v = new VCard();
+			v.FormattedName = DisplayAs.Length > 0 ? DisplayAs : fullName;
+			v.Add("N", null, LastName, FirstName, MiddleName, Title, Suffix);
+			v.Add("EMAIL", new string[] { "INTERNET" }, email);
+			v.Add("X-MS-IMADDRESS", null, im);
+			v.Add("BDAY", null, birthDate);
+			v.Add("ORG", null, company, CompanyDepartment, CompanyOffice);
+			v.Add("TITLE", null, jobTitle);
+			v.Add("URL", Home, webPage);
+			v.Add("URL", Work, CompanyUrl);
+			v.Add("TEL", new string[] { "HOME", "VOICE" }, homePhone);
+			v.Add("TEL", new string[] { "WORK", "VOICE" }, busPhone);
+			v.Add("TEL", new string[] { "CELL", "VOICE" }, mobilePhone);
+			v.Add("TEL", new string[] { "HOME", "FAX" }, PersonalFax);
+			v.Add("TEL", new string[] { "WORK", "FAX" }, CompanyFax);
+			v.Add("TEL", new string[] { "PAGER" }, BusinessPager);
+			v.Add("TEL", new string[] { "WORK", "X-IP" }, BusinessIpPhone);
+			v.Add("ADR", Home, "", "", homeStreet, homeCity, homeState, homeZip, homeCountry);
+			v.Add("ADR", Work, "", "", busStreet, busCity, busState, busZip, busCountry);
+			v.Add("NOTE", null, AdditionalInfo);
+			v.Add("CATEGORIES", null, string.Join(",", categories ?? new string[0]));
+			return v;
+		}
+
+		private static string Part(string[] values, int index)
+		{
+			return index < values.Length ? values[index] ?? "" : "";
+		}
+
+		/// <summary>
+		/// The first voice number of HOME or WORK (a number of that type that is no fax, pager or IP phone).
+		/// </summary>
+		private static string Voice(VCard vCard, string type)
+		{
+			string voice = vCard.GetValue("TEL", type, "VOICE");
+			if (voice.Length > 0)
+				return voice;
+			string any = vCard.GetValue("TEL", type);
+			if (any.Length == 0 || any == vCard.GetValue("TEL", type, "FAX") || any == vCard.GetValue("TEL", type, "X-IP"))
+				return "";
+			return any;
 		}
 	}
 }
