@@ -95,7 +95,7 @@ namespace EvbeDex.ZallaLio.Remoting
 				}
 				if (key == null)
 					return m_name;
-				string translated = EvbeDex.Common.ResourceManager.GetGlobalResourceString(key);
+				string translated = EvbeDex.Common.ResourceManager.GetGlobalResourceStringNoReplaceIfNotPresent(key);
 				if (string.IsNullOrEmpty(translated) || translated == key)
 					return m_name;
 				return slash < 0 ? translated : translated + m_name.Substring(slash);
