@@ -39,7 +39,7 @@ namespace EvbeDex.Common
 		public static string GetRFC822Date()
 		{
 			DateTime now = DateTime.Now;
-			TimeSpan offset = TimeZone.CurrentTimeZone.GetUtcOffset(now);
+			TimeSpan offset = System.TimeZone.CurrentTimeZone.GetUtcOffset(now);
 			string zone = (offset < TimeSpan.Zero ? "-" : "+") + Math.Abs(offset.Hours).ToString("00") + Math.Abs(offset.Minutes).ToString("00");
 			return now.ToString("ddd, dd MMM yyyy HH:mm:ss ", CultureInfo.InvariantCulture) + zone;
 		}
