@@ -16,6 +16,7 @@ using EvbeDex.Common;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
+using EvbeDex.Web.Localization;
 using EvbeDex.HyperControls;
 using System.Text;
 

@@ -30,6 +30,7 @@ using EvbeDex.Common;
 
 using EvbeDex.Web.HttpHandlers;
 using System.Timers;
+using LoggedInUserInfo = QualeLio.HelperClasses.LoggedInUserInfo;
 
 
 namespace QualeLio {

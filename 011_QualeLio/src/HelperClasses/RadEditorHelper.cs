@@ -19,7 +19,7 @@ namespace QualeLio.HelperClasses
 	{
 		public static void Setup(RadEditor RadAutoResponse, CustomPage thePage, System.Web.HttpBrowserCapabilities httpBrowserCapabilities)
 		{
-			RadAutoResponse.SpellCustomDictionarySuffix = "-" + HelperClasses.Global.CurrentUser.EmailAddress;
+			RadAutoResponse.SpellCustomDictionarySuffix = "-" + QualeLio.Global.CurrentUser.EmailAddress;
 
 			RadAutoResponse.SkinsPath = WebPath.VirtualSkinPath + thePage.Theme + "/Controls/";
 			RadAutoResponse.ToolsFile = "~/RadControls/Editor/EvbeDex_ToolsFile.xml";
@@ -32,7 +32,7 @@ namespace QualeLio.HelperClasses
 			try
             {
 				// Remember to set EnableViewState to true for RadSpell as for some reason it does not have its viewstate enabled by default.
-				UserMailSettingsData settings = HelperClasses.UserCache.GetUsersMailSettings(HelperClasses.Global.CurrentUser, HelperClasses.Global.CurrentUser.EmailAddress);
+				UserMailSettingsData settings = HelperClasses.UserCache.GetUsersMailSettings(QualeLio.Global.CurrentUser, QualeLio.Global.CurrentUser.EmailAddress);
 				if (settings.dictionaryLanguage == "")
 					settings.dictionaryLanguage = System.Globalization.CultureInfo.CurrentUICulture.Name;
 

@@ -74,7 +74,7 @@ namespace QualeLio.HelperClasses
 			string currFolder = folder.Trim().ToLowerInvariant();
 			if(folder.ToLowerInvariant() != "drafts")
 			{
-				foreach(Folder tempFolder in RemoteWrapper.ListFoldersRecursively(HelperClasses.Global.CurrentUser, HelperClasses.Global.CurrentUser.EmailAddress))
+				foreach(Folder tempFolder in RemoteWrapper.ListFoldersRecursively(QualeLio.Global.CurrentUser, QualeLio.Global.CurrentUser.EmailAddress))
 				{
 					string temp = tempFolder.Name.ToLowerInvariant();
 					switch(temp)

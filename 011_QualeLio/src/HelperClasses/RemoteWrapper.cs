@@ -32,7 +32,7 @@ namespace QualeLio.HelperClasses
             Login.loginattempts attempts = context.Cache["LoginFor_" + context.Request.UserHostAddress] as Login.loginattempts;
             if(attempts == null)
             {
-                attempts = new HelperClasses.Login.loginattempts();
+                attempts = new Login.loginattempts();
             }
 
             // First check if the user has exceeded the configured maximum number of tries and is waiting out their timeout period

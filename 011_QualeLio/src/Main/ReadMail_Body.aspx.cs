@@ -341,9 +341,9 @@ namespace QualeLio.Main
         private void ChangeFolderList()
         {
             // only update for your own folders
-            if (VSEmail != QualeLio.HelperClasses.Global.CurrentUser.EmailAddress) return;
+            if (VSEmail != QualeLio.Global.CurrentUser.EmailAddress) return;
 
-            FolderInfo fInfo = RemoteWrapper.GetFolderInfo(QualeLio.HelperClasses.Global.CurrentUser, VSEmail, VSFolder);
+            FolderInfo fInfo = RemoteWrapper.GetFolderInfo(QualeLio.Global.CurrentUser, VSEmail, VSFolder);
             string folderID = "fl" + TextHelper.HashString(VSFolder.ToLowerInvariant());
             string classStyle = "Unread";
             string normalOrBold = "normal";
@@ -529,7 +529,7 @@ namespace QualeLio.Main
                 }
                 try
                 {
-                    RemoteWrapper.MoveMessage(QualeLio.HelperClasses.Global.CurrentUser, srEmail, srFolder, destEmail, destFolder, VSMessageID);
+                    RemoteWrapper.MoveMessage(QualeLio.Global.CurrentUser, srEmail, srFolder, destEmail, destFolder, VSMessageID);
                     uint move = VSMessageID;
                     if (VSNextMessageID != uint.MaxValue)
                         move = VSNextMessageID;
@@ -561,8 +561,8 @@ namespace QualeLio.Main
                 {
                     if (VSFolder.ToLowerInvariant().Trim() == "junk e-mail")
                     {
-                        RemoteWrapper.ReportNotSpam(QualeLio.HelperClasses.Global.CurrentUser, Global.CurrentUser.EmailAddress, VSFolder, VSMessageID);
-                        RemoteWrapper.MoveMessage(QualeLio.HelperClasses.Global.CurrentUser, Global.CurrentUser.EmailAddress, VSFolder, Global.CurrentUser.EmailAddress, "Inbox", VSMessageID);
+                        RemoteWrapper.ReportNotSpam(QualeLio.Global.CurrentUser, Global.CurrentUser.EmailAddress, VSFolder, VSMessageID);
+                        RemoteWrapper.MoveMessage(QualeLio.Global.CurrentUser, Global.CurrentUser.EmailAddress, VSFolder, Global.CurrentUser.EmailAddress, "Inbox", VSMessageID);
 
                         uint move = VSMessageID;
                         if (VSNextMessageID != uint.MaxValue)
@@ -589,8 +589,8 @@ namespace QualeLio.Main
                     }
                     else
                     {
-                        RemoteWrapper.ReportSpam(QualeLio.HelperClasses.Global.CurrentUser, Global.CurrentUser.EmailAddress, VSFolder, VSMessageID);
-                        RemoteWrapper.MoveMessage(QualeLio.HelperClasses.Global.CurrentUser, Global.CurrentUser.EmailAddress, VSFolder, Global.CurrentUser.EmailAddress, "Junk E-Mail", VSMessageID);
+                        RemoteWrapper.ReportSpam(QualeLio.Global.CurrentUser, Global.CurrentUser.EmailAddress, VSFolder, VSMessageID);
+                        RemoteWrapper.MoveMessage(QualeLio.Global.CurrentUser, Global.CurrentUser.EmailAddress, VSFolder, Global.CurrentUser.EmailAddress, "Junk E-Mail", VSMessageID);
 
                         uint move = VSMessageID;
                         if (VSNextMessageID != uint.MaxValue)
@@ -625,7 +625,7 @@ namespace QualeLio.Main
             {
                 try
                 {
-                    RemoteWrapper.DeleteMessage(QualeLio.HelperClasses.Global.CurrentUser, VSEmail, VSFolder, VSMessageID, false);
+                    RemoteWrapper.DeleteMessage(QualeLio.Global.CurrentUser, VSEmail, VSFolder, VSMessageID, false);
                     uint move = VSMessageID;
                     if (VSNextMessageID != uint.MaxValue)
                         move = VSNextMessageID;
@@ -720,7 +720,7 @@ namespace QualeLio.Main
 
             try
             {
-                CenteredMessageListing listing = RemoteWrapper.GetMessageList(QualeLio.HelperClasses.Global.CurrentUser, VSEmail, VSFolder, VSMessageID, 1, 1, VSSortType, VSSortAscending);
+                CenteredMessageListing listing = RemoteWrapper.GetMessageList(QualeLio.Global.CurrentUser, VSEmail, VSFolder, VSMessageID, 1, 1, VSSortType, VSSortAscending);
 
                 try
                 {
@@ -850,7 +850,7 @@ namespace QualeLio.Main
                 if (Request["spoolmessage"] == null ||
                     Request["spoolmessage"].Length == 0)
                 {
-                    if (QualeLio.HelperClasses.Global.CurrentAdmin == null)
+                    if (QualeLio.Global.CurrentAdmin == null)
                     {
                         Literal1.Text = String.Format("<a target=\"_parent\" href=\"{0}\"><img src=\"{1}\" title=\"{2}\" alt=\"{2}\" class=\"AddContact\"></a>", AppendReturnPath(url, ParentUrl),
                             EvbeDex.Web.WebPath.VirtualSkinPath + Page.Theme + "/Images/Icons/AddContact.png",
@@ -1117,7 +1117,7 @@ namespace QualeLio.Main
                 if (part.fileName.Trim().ToLowerInvariant() == "winmail.dat")
                 {
                     MessagePartData Part_WinmailDat =
-                        RemoteWrapper.GetMessagePart(QualeLio.HelperClasses.Global.CurrentUser, WebHelper.Current.ResourceOwnerUsername + "@" + QualeLio.HelperClasses.Global.CurrentUser.domain, currentFolder, msg.uid, part.partID);
+                        RemoteWrapper.GetMessagePart(QualeLio.Global.CurrentUser, WebHelper.Current.ResourceOwnerUsername + "@" + QualeLio.Global.CurrentUser.domain, currentFolder, msg.uid, part.partID);
 
                     byte[] winMailBytes = Part_WinmailDat.GetBytes();
 
@@ -1192,7 +1192,7 @@ namespace QualeLio.Main
         private MessageData GetMessage()
         {
             if (Request.QueryString["spoolmessage"] != null && Request["spoolmessage"] != "")
-                return RemoteWrapper.GetSpoolMessage(QualeLio.HelperClasses.Global.CurrentUser, Request["spoolmessage"], Request["spoolpath"]);
+                return RemoteWrapper.GetSpoolMessage(QualeLio.Global.CurrentUser, Request["spoolmessage"], Request["spoolpath"]);
             else
                 return GetMessage(VSEmail, VSFolder, VSMessageID);
         }
@@ -1214,7 +1214,7 @@ namespace QualeLio.Main
                 if (Request.QueryString["markUnread"] != null && Request.QueryString["markUnread"] == "false")
                     markUnread = false;
 
-                MessageData message = RemoteWrapper.GetMessage(QualeLio.HelperClasses.Global.CurrentUser, email, folder, messageid, markUnread);
+                MessageData message = RemoteWrapper.GetMessage(QualeLio.Global.CurrentUser, email, folder, messageid, markUnread);
                 messageCache = message;
             }
             return messageCache;
@@ -1360,7 +1360,7 @@ namespace QualeLio.Main
             else
             {
                 CalendarImageButton.Visible = false;
-                CalendarData calData = RemoteWrapper.GetCalendarEvents(QualeLio.HelperClasses.Global.CurrentUser, QualeLio.HelperClasses.Global.CurrentUser.domain, QualeLio.HelperClasses.Global.CurrentUser.userName, "");
+                CalendarData calData = RemoteWrapper.GetCalendarEvents(QualeLio.Global.CurrentUser, QualeLio.Global.CurrentUser.domain, QualeLio.Global.CurrentUser.userName, "");
                 foreach (CalendarEventData calEv in calData.Events)
                 {
                     if (calEv.UID == ev.UID &&
@@ -1543,7 +1543,7 @@ namespace QualeLio.Main
             }
             else
             {
-                string rawFull = RemoteWrapper.GetFullMessageText(QualeLio.HelperClasses.Global.CurrentUser, VSEmail, VSFolder, VSMessageID);
+                string rawFull = RemoteWrapper.GetFullMessageText(QualeLio.Global.CurrentUser, VSEmail, VSFolder, VSMessageID);
                 rawFull = string.Format("<span class=\"ReadMailPlainText\">{0}</span>", HttpUtility.HtmlEncode(rawFull));
                 return rawFull;
             }
@@ -1563,7 +1563,7 @@ namespace QualeLio.Main
         /// <returns>The plain text as HTML</returns>
         private string GetPlainText(MessageData msg)
         {
-            UserMailSettingsData settings = RemoteWrapper.GetUsersMailSettings(QualeLio.HelperClasses.Global.CurrentUser, Global.CurrentUser.EmailAddress);
+            UserMailSettingsData settings = RemoteWrapper.GetUsersMailSettings(QualeLio.Global.CurrentUser, Global.CurrentUser.EmailAddress);
             bool wasOriginallyText;
             string t = msg.GetPlainText(out wasOriginallyText, EvbeDex.Common.Text.Encoder.GetEncoder(settings.textEncoding).BodyName);
 			if (wasOriginallyText)
@@ -1594,7 +1594,7 @@ namespace QualeLio.Main
         {
             bool printFriendly = Request.QueryString["printfriendly"] == "true";
 
-			UserMailSettingsData usersMailSettings = RemoteWrapper.GetUsersMailSettings(QualeLio.HelperClasses.Global.CurrentUser, Global.CurrentUser.EmailAddress);
+			UserMailSettingsData usersMailSettings = RemoteWrapper.GetUsersMailSettings(QualeLio.Global.CurrentUser, Global.CurrentUser.EmailAddress);
 
 			StringBuilder sb = new StringBuilder();
 			sb.Append(msg.GetHTML(EvbeDex.Common.Text.Encoder.GetEncoder(usersMailSettings.textEncoding).BodyName));
@@ -1698,7 +1698,7 @@ namespace QualeLio.Main
             {
                 MessageData mail = GetMessage();
                 VCalendar vCal = VCalendar.Parse(mail.mainPart.text);
-                CalendarData calData = RemoteWrapper.GetCalendarEvents(QualeLio.HelperClasses.Global.CurrentUser, QualeLio.HelperClasses.Global.CurrentUser.domain, QualeLio.HelperClasses.Global.CurrentUser.userName, "");
+                CalendarData calData = RemoteWrapper.GetCalendarEvents(QualeLio.Global.CurrentUser, QualeLio.Global.CurrentUser.domain, QualeLio.Global.CurrentUser.userName, "");
                 CalendarEventData calEv = new CalendarEventData();
                 calEv.UID = vCal.EventList[0].UID;
                 calEv.Data = vCal.ToString();
@@ -1715,7 +1715,7 @@ namespace QualeLio.Main
                         if (address.StartsWith("MAILTO:"))
                             address = address.Substring(7);
 
-                        if (address == QualeLio.HelperClasses.Global.CurrentUser.EmailAddress &&
+                        if (address == QualeLio.Global.CurrentUser.EmailAddress &&
                             attendee.RSVP.ToUpperInvariant() == "TRUE")
                         {
                             string organizer = ev.OrganizedBy.Address;
@@ -1739,13 +1739,13 @@ namespace QualeLio.Main
                             rsvp.Class = ev.Class;
 
                             Attendee newID = new Attendee();
-                            newID.Address = "MAILTO:" + QualeLio.HelperClasses.Global.CurrentUser.EmailAddress;
+                            newID.Address = "MAILTO:" + QualeLio.Global.CurrentUser.EmailAddress;
                             newID.ParticipationStatus = "ACCEPTED";
                             rsvp.AttendeeList.Add(newID);
 
                             vCalRSVP.EventList.Add(rsvp);
 
-                            UserMailSettingsData ums = RemoteWrapper.GetUsersMailSettings(QualeLio.HelperClasses.Global.CurrentUser, QualeLio.HelperClasses.Global.CurrentUser.EmailAddress);
+                            UserMailSettingsData ums = RemoteWrapper.GetUsersMailSettings(QualeLio.Global.CurrentUser, QualeLio.Global.CurrentUser.EmailAddress);
                             string replyto = ums.replyToAddress.Trim();
                             if (replyto.Length == 0)
                                 replyto = Global.CurrentUser.EmailAddress;
@@ -1766,7 +1766,7 @@ namespace QualeLio.Main
                                 reply.Dispose();
                                 reply = null;
 
-                                RemoteWrapper.SendMessage(QualeLio.HelperClasses.Global.CurrentUser, Global.CurrentUser.EmailAddress, new string[] { organizer }, mime);
+                                RemoteWrapper.SendMessage(QualeLio.Global.CurrentUser, Global.CurrentUser.EmailAddress, new string[] { organizer }, mime);
                             }
                             catch
                             {
@@ -1789,7 +1789,7 @@ namespace QualeLio.Main
                 }
                 calData.Events.Add(calEv);
 
-                RemoteWrapper.UpdateCalendarEvents(QualeLio.HelperClasses.Global.CurrentUser, QualeLio.HelperClasses.Global.CurrentUser.domain, QualeLio.HelperClasses.Global.CurrentUser.userName, "", calData);
+                RemoteWrapper.UpdateCalendarEvents(QualeLio.Global.CurrentUser, QualeLio.Global.CurrentUser.domain, QualeLio.Global.CurrentUser.userName, "", calData);
                 DisplayInvitation();
 
             }
@@ -1808,7 +1808,7 @@ namespace QualeLio.Main
             {
                 MessageData mail = GetMessage();
                 VCalendar vCal = VCalendar.Parse(mail.mainPart.text);
-                CalendarData calData = RemoteWrapper.GetCalendarEvents(QualeLio.HelperClasses.Global.CurrentUser, QualeLio.HelperClasses.Global.CurrentUser.domain, QualeLio.HelperClasses.Global.CurrentUser.userName, "");
+                CalendarData calData = RemoteWrapper.GetCalendarEvents(QualeLio.Global.CurrentUser, QualeLio.Global.CurrentUser.domain, QualeLio.Global.CurrentUser.userName, "");
                 
                 // only a minimal event is stored to record that the user declined
                 CalendarEventData calEv = new CalendarEventData();
@@ -1843,7 +1843,7 @@ namespace QualeLio.Main
                         if (address.StartsWith("MAILTO:"))
                             address = address.Substring(7);
 
-                        if (address == QualeLio.HelperClasses.Global.CurrentUser.EmailAddress &&
+                        if (address == QualeLio.Global.CurrentUser.EmailAddress &&
                             attendee.RSVP.ToUpperInvariant() == "TRUE")
                         {
                             string organizer = ev.OrganizedBy.Address;
@@ -1867,13 +1867,13 @@ namespace QualeLio.Main
                             rsvp.Class = ev.Class;
 
                             Attendee newID = new Attendee();
-                            newID.Address = "MAILTO:" + QualeLio.HelperClasses.Global.CurrentUser.EmailAddress;
+                            newID.Address = "MAILTO:" + QualeLio.Global.CurrentUser.EmailAddress;
                             newID.ParticipationStatus = "DECLINED";
                             rsvp.AttendeeList.Add(newID);
 
                             vCalRSVP.EventList.Add(rsvp);
 
-                            UserMailSettingsData ums = RemoteWrapper.GetUsersMailSettings(QualeLio.HelperClasses.Global.CurrentUser, QualeLio.HelperClasses.Global.CurrentUser.EmailAddress);
+                            UserMailSettingsData ums = RemoteWrapper.GetUsersMailSettings(QualeLio.Global.CurrentUser, QualeLio.Global.CurrentUser.EmailAddress);
                             string replyto = ums.replyToAddress.Trim();
                             if (replyto.Length == 0)
                                 replyto = Global.CurrentUser.EmailAddress;
@@ -1891,7 +1891,7 @@ namespace QualeLio.Main
                                 reply.Dispose();
                                 reply = null;
 
-                                RemoteWrapper.SendMessage(QualeLio.HelperClasses.Global.CurrentUser, Global.CurrentUser.EmailAddress, new string[] { organizer }, mime);
+                                RemoteWrapper.SendMessage(QualeLio.Global.CurrentUser, Global.CurrentUser.EmailAddress, new string[] { organizer }, mime);
                             }
                             catch
                             {
@@ -1903,7 +1903,7 @@ namespace QualeLio.Main
                     }
                 }
 
-                RemoteWrapper.UpdateCalendarEvents(QualeLio.HelperClasses.Global.CurrentUser, QualeLio.HelperClasses.Global.CurrentUser.domain, QualeLio.HelperClasses.Global.CurrentUser.userName, "", calData);
+                RemoteWrapper.UpdateCalendarEvents(QualeLio.Global.CurrentUser, QualeLio.Global.CurrentUser.domain, QualeLio.Global.CurrentUser.userName, "", calData);
                 DisplayInvitation();
             }
             catch

@@ -107,7 +107,7 @@ namespace QualeLio.Main
             if (taskssharing)
                 BuildRow(table, GlobalString("@MyTasks"), "tasks.gif", GlobalString("@Tasks"), SharingItem.Tasks.ToString(), "type=Tasks&data=");
 
-            EvbeDex.ZallaLio.Remoting.Folder[] folders = HelperClasses.RemoteWrapper.ListFolders(Global.CurrentUser, QualeLio.HelperClasses.Global.CurrentUser.EmailAddress);
+            EvbeDex.ZallaLio.Remoting.Folder[] folders = HelperClasses.RemoteWrapper.ListFolders(Global.CurrentUser, QualeLio.Global.CurrentUser.EmailAddress);
             foreach (EvbeDex.ZallaLio.Remoting.Folder folder in folders)
             {
                 bool foldersharing = HelperClasses.RemoteWrapper.IsItemShared(Global.CurrentUser, SharingItem.Folder, folder.Name);

@@ -271,7 +271,7 @@ namespace QualeLio.Main
                     if (connector.ShareType == EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.AddressBook &&
                         connector.FriendlyName.Trim().ToLowerInvariant() == friendlyNameLower)
                     {
-                        string contactListOwner = connector.OwnerUsername + "@" + QualeLio.HelperClasses.Global.CurrentUser.domain;
+                        string contactListOwner = connector.OwnerUsername + "@" + QualeLio.Global.CurrentUser.domain;
                         returnAB = QualeLio.HelperClasses.Contacts.AddressBook.LoadUserAB(contactListOwner);
                         break;
                     }

@@ -29,6 +29,9 @@ namespace EvbeDex.HyperControls
 			public string SortString { get; private set; }
 		}
 
+		/// <summary>Page the preview pane shows when no row is chosen.</summary>
+		public static string previewUrlDefault = "";
+
 		private readonly HGColumnCollection columns = new HGColumnCollection();
 
 		/// <summary>Raised when the grid's pager moved to another page: the page binds the grid again.</summary>

@@ -16,6 +16,7 @@ using EvbeDex.ReportEngine;
 using System.Data.SqlClient;
 using System.Resources;
 using QualeLio.Reports;
+using QualeLio;
 using QualeLio.HelperClasses;
 using EvbeDex.Common;
 using EvbeDex.Web;

@@ -14,6 +14,22 @@ namespace EvbeDex.Web
 			get { return Title; }
 		}
 
+		/// <summary>Whether this request only refreshes part of the page (an AJAX call back).</summary>
+		public bool AjaxCallback { get; set; }
+
+		/// <summary>Message of a successful action, shown at the top of the page.</summary>
+		public string ResultSuccess { get; set; }
+
+		/// <summary>Message of a failed action, shown at the top of the page.</summary>
+		public string ResultFailure { get; set; }
+
+		/// <summary>Adds markup (a meta tag, a base element ...) to the page's head.</summary>
+		public void AddHeadItem(string html)
+		{
+			if (Header != null)
+				Header.Controls.Add(new LiteralControl(html));
+		}
+
 		/// <summary>The server's local time, as shown on pages.</summary>
 		public static string ServerTimeString
 		{

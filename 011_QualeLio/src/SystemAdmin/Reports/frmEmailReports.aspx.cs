@@ -42,7 +42,7 @@ namespace QualeLio.SystemAdmin.Reports
 				if (Request.QueryString["del"] != null && Request.QueryString["del"] != "")
 				{
 					string guid = Request.QueryString["del"];
-					RemoteWrapper.RemoveEmailReport(HelperClasses.Global.CurrentUser, guid);
+					RemoteWrapper.RemoveEmailReport(QualeLio.Global.CurrentUser, guid);
 					Response.Redirect("frmEmailReports.aspx"); //This refreshes the page without the del request, as it would otherwise resubmit
 					return;
 				}
@@ -63,7 +63,7 @@ namespace QualeLio.SystemAdmin.Reports
 			dt.Columns.Add("deleteLink");
 			HoverGridResults.DataSource = dt;
 
-			EmailReport[] reports = RemoteWrapper.GetEmailReportList(HelperClasses.Global.CurrentUser);
+			EmailReport[] reports = RemoteWrapper.GetEmailReportList(QualeLio.Global.CurrentUser);
 			foreach (EmailReport report in reports)
 			{
 				DataRow dr = dt.NewRow();

@@ -7,6 +7,7 @@ using System.Web.UI.HtmlControls;
 using System.Web;
 using EvbeDex.Web;
 using EvbeDex.Common;
+using QualeLio;
 using QualeLio.HelperClasses;
 using EvbeDex.Web.Controls;
 using System.Web.UI;

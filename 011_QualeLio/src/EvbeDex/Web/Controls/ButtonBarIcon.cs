@@ -15,6 +15,9 @@ namespace EvbeDex.Web.Controls
 	{
 		public event EventHandler Click;
 
+		/// <summary>Root namespace of the application's pages, left out of page resource IDs.</summary>
+		public static string BaseNamespace = "";
+
 		/// <summary>Image file under the skin's Images folder.</summary>
 		public string ImageFile
 		{

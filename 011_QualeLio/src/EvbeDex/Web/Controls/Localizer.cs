@@ -21,9 +21,8 @@ namespace EvbeDex.Web.Controls
 			if (page == null)
 				return id;
 			string typeName = page.GetType().BaseType.ToString();
-			int dot = typeName.IndexOf('.');
-			if (dot >= 0)
-				typeName = typeName.Substring(dot + 1);
+			if (!string.IsNullOrEmpty(ButtonBarIcon.BaseNamespace) && typeName.StartsWith(ButtonBarIcon.BaseNamespace))
+				typeName = typeName.Substring(ButtonBarIcon.BaseNamespace.Length);
 			return ResourceManager.GetGlobalResourceString(typeName + "_" + id, typeName + "_");
 		}
 
