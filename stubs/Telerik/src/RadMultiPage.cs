@@ -51,8 +51,10 @@ namespace Telerik.WebControls
 			for (int i = 0; i < Controls.Count; i++)
 			{
 				PageView view = Controls[i] as PageView;
-				if (view != null)
-					view.Style["display"] = i == selected ? "" : "none";
+				if (view != null && i == selected)
+					view.Style.Remove("display");
+				else if (view != null)
+					view.Style["display"] = "none";
 				Controls[i].RenderControl(writer);
 			}
 		}
