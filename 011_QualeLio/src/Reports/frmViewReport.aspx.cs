@@ -222,7 +222,7 @@ namespace QualeLio.Reports
                             rpt.PreSummary.GenerateSummaryHTML(summs);
                         }
                         catch { }
-                        rpt.Target = ReportTarget.Web;
+                        rpt.Target = ReportDefinition.ReportTarget.Web;
                         this.litReport.Text += rpt.Generate();
                         count++;
                     }

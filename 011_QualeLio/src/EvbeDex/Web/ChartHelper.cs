@@ -3,8 +3,6 @@ using System.Data;
 using Nevron.Chart;
 using Nevron.Chart.WebForm;
 using Nevron.GraphicsCore;
-using Nevron.Dom;
-using Nevron.UI.WebForm.Controls;
 using System.Drawing.Drawing2D;
 using System.Drawing;
 using System.Web.UI.WebControls;

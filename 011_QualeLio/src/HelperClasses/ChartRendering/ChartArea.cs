@@ -18,8 +18,6 @@ using SmarterMail.Remoting;
 using EvbeDex.Common.Graphics;
 
 using Nevron.Utility;
-using Nevron.Dom;
-using Nevron.UI.WebForm.Controls;
 
 namespace QualeLio.HelperClasses.ChartRendering
 {

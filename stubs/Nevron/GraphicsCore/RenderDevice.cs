@@ -1,0 +1,13 @@
+// Stand-in for the Nevron charting library (a renderer, not rebuilt): RenderDevice, render devices.
+using System;
+
+namespace Nevron.GraphicsCore
+{
+    public enum RenderDevice
+    {
+        GDI,
+        GDIPlus,
+        Win32,
+        OpenGL
+    }
+}
