@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Text;
 using System.Xml;
-using EvbeDex.Standards.Security;
 using System.IO;
 using System.Collections.Generic;
 

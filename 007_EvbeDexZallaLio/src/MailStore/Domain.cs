@@ -1,0 +1,236 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace EvbeDex.ZallaLio.MailStore
+{
+	/// <summary>
+	/// A hosted domain. Its folder holds domainConfig.xml (settings), users.xml (users and their
+	/// settings), aliases.xml and accountList.xml (every address name with its kind).
+	/// </summary>
+	public class Domain
+	{
+		public string name = "";
+		private string path = "";
+		public DomainSettings settings = new DomainSettings();
+
+		private object userLock = new object();
+		private Dictionary<string, User> users = new Dictionary<string, User>();
+		private Dictionary<string, Alias> aliases = new Dictionary<string, Alias>();
+		private AccountList accountList = new AccountList();
+
+		public Domain(string name, string path)
+		{
+			this.name = name.Trim().ToLowerInvariant();
+			this.path = path;
+		}
+
+		public string Path { get { return path; } }
+
+		private string SettingsFile { get { return System.IO.Path.Combine(path, "domainConfig.xml"); } }
+		private string UsersFile { get { return System.IO.Path.Combine(path, "users.xml"); } }
+		private string AliasesFile { get { return System.IO.Path.Combine(path, "aliases.xml"); } }
+		private string AccountListFile { get { return System.IO.Path.Combine(path, "accountList.xml"); } }
+
+		private static string Key(string name)
+		{
+			name = name.Trim();
+			int at = name.IndexOf('@');
+			if (at >= 0)
+				name = name.Substring(0, at);
+			return name.ToUpperInvariant();
+		}
+
+		#region load and save
+
+		/// <summary>
+		/// Reads the domain's files; missing files leave the defaults.
+		/// </summary>
+		public void Load()
+		{
+			if (!Directory.Exists(path))
+				Directory.CreateDirectory(path);
+			LoadSettings();
+			lock (userLock)
+			{
+				users.Clear();
+				aliases.Clear();
+				accountList = new AccountList();
+				User[] loadedUsers = DataManager.LoadXml(UsersFile, typeof(User[])) as User[];
+				if (loadedUsers != null)
+					foreach (User user in loadedUsers)
+					{
+						user.domain = this;
+						users[Key(user.UserName)] = user;
+						accountList.AddUser(user.UserName);
+					}
+				Alias[] loadedAliases = DataManager.LoadXml(AliasesFile, typeof(Alias[])) as Alias[];
+				if (loadedAliases != null)
+					foreach (Alias alias in loadedAliases)
+					{
+						aliases[Key(alias.Name)] = alias;
+						accountList.AddAlias(alias.Name);
+					}
+			}
+		}
+
+		public void LoadSettings()
+		{
+			DomainSettings loaded = DataManager.LoadXml(SettingsFile, typeof(DomainSettings)) as DomainSettings;
+			settings = loaded == null ? new DomainSettings() : loaded;
+		}
+
+		public void SaveSettings()
+		{
+			DataManager.SaveXml(SettingsFile, settings);
+		}
+
+		public void SaveUsers()
+		{
+			lock (userLock)
+			{
+				DataManager.SaveXml(UsersFile, new List<User>(users.Values).ToArray());
+				accountList.Save(AccountListFile);
+			}
+		}
+
+		public void SaveAliases()
+		{
+			lock (userLock)
+			{
+				DataManager.SaveXml(AliasesFile, new List<Alias>(aliases.Values).ToArray());
+				accountList.Save(AccountListFile);
+			}
+		}
+
+		#endregion
+
+		#region users
+
+		public User[] UsersArr
+		{
+			get { lock (userLock) return new List<User>(users.Values).ToArray(); }
+		}
+
+		public int UserCount { get { lock (userLock) return users.Count; } }
+
+		public bool GetUser(string userName, ref User user)
+		{
+			lock (userLock)
+			{
+				User found;
+				if (userName == null || !users.TryGetValue(Key(userName), out found))
+					return false;
+				user = found;
+				return true;
+			}
+		}
+
+		public bool IsUser(string userName)
+		{
+			lock (userLock)
+				return userName != null && users.ContainsKey(Key(userName));
+		}
+
+		/// <summary>
+		/// Adds a user and writes the user file. A name any address of the domain has is refused.
+		/// </summary>
+		public bool AddUser(User user)
+		{
+			lock (userLock)
+			{
+				if (accountList.Exists(user.UserName))
+					throw new NameInUseException();
+				user.domain = this;
+				users[Key(user.UserName)] = user;
+				accountList.AddUser(user.UserName);
+				if (!Directory.Exists(user.MailboxPath))
+					Directory.CreateDirectory(user.MailboxPath);
+			}
+			SaveUsers();
+			return true;
+		}
+
+		public bool DeleteUser(string userName)
+		{
+			lock (userLock)
+			{
+				if (!users.Remove(Key(userName)))
+					return false;
+				accountList.RemoveUser(Key(userName));
+			}
+			SaveUsers();
+			return true;
+		}
+
+		#endregion
+
+		#region aliases
+
+		public Alias[] AliasArr
+		{
+			get { lock (userLock) return new List<Alias>(aliases.Values).ToArray(); }
+		}
+
+		public int AliasCount { get { lock (userLock) return aliases.Count; } }
+
+		public bool GetAlias(string aliasName, out Alias alias)
+		{
+			lock (userLock)
+			{
+				alias = null;
+				return aliasName != null && aliases.TryGetValue(Key(aliasName), out alias);
+			}
+		}
+
+		public bool AddAlias(string aliasName, string[] targets, bool bypassGreylist)
+		{
+			lock (userLock)
+			{
+				if (accountList.Exists(aliasName))
+					throw new NameInUseException();
+				Alias alias = new Alias(Key(aliasName).ToLowerInvariant(), targets, bypassGreylist);
+				aliases[Key(aliasName)] = alias;
+				accountList.AddAlias(alias.Name);
+			}
+			SaveAliases();
+			return true;
+		}
+
+		public bool UpdateAlias(string aliasName, string[] targets, bool bypassGreylist)
+		{
+			lock (userLock)
+			{
+				Alias alias;
+				if (!aliases.TryGetValue(Key(aliasName), out alias))
+					return false;
+				alias.AliasTargetList = targets;
+				alias.BypassGreylist = bypassGreylist;
+			}
+			SaveAliases();
+			return true;
+		}
+
+		public bool DeleteAlias(string aliasName)
+		{
+			lock (userLock)
+			{
+				if (!aliases.Remove(Key(aliasName)))
+					return false;
+				accountList.RemoveAlias(Key(aliasName));
+			}
+			SaveAliases();
+			return true;
+		}
+
+		#endregion
+
+		/// <summary>
+		/// True when the name is a user, alias or list of this domain.
+		/// </summary>
+		public bool Exists(string name)
+		{
+			return accountList.Exists(Key(name));
+		}
+	}
+}

@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using System.Xml.Serialization;
+
+namespace EvbeDex.ZallaLio.MailStore
+{
+	/// <summary>
+	/// A mailbox owner of a domain. Users are kept in the domain's users.xml; a user's mail and
+	/// own files lie in the domain folder's Users/&lt;name&gt; folder (MailboxPath).
+	/// </summary>
+	[Serializable]
+	public class User
+	{
+		private string userName = "";
+		private string password = "";
+		[XmlIgnore]
+		public Domain domain;
+
+		public string fullName = "";
+		public string Description = "";
+		public bool LockPassword;
+		public int maxMailboxSize;
+		public bool enablePopRetrieval = true;
+		public bool EnableAnimations = true;
+		public DateTime CreateDate = DateTime.Now;
+		public UserSettings Settings = new UserSettings();
+
+		public User() { }
+
+		public User(Domain domain, string userName, string password)
+		{
+			this.domain = domain;
+			this.userName = userName;
+			this.password = password;
+		}
+
+		/// <summary>
+		/// The name without the domain, as stored.
+		/// </summary>
+		public string UserName { get { return userName; } set { userName = value; } }
+
+		public string Password { get { return password; } set { password = value; } }
+
+		/// <summary>
+		/// user@domain
+		/// </summary>
+		[XmlIgnore]
+		public string EmailAddress { get { return domain == null ? userName : userName + "@" + domain.name; } }
+
+		[XmlIgnore]
+		public string MailboxPath
+		{
+			get { return domain == null ? "" : Path.Combine(Path.Combine(domain.Path, "Users"), userName); }
+		}
+
+		/// <summary>
+		/// Passwords compare exactly; user names compare without case.
+		/// </summary>
+		public bool CheckPassword(string password)
+		{
+			return password != null && this.password == password;
+		}
+
+		/// <summary>
+		/// Writes the domain's user file, which holds this user.
+		/// </summary>
+		public void Save()
+		{
+			if (domain != null)
+				domain.SaveUsers();
+		}
+	}
+}
