@@ -3865,7 +3865,7 @@ clear_unsafe_report_template
             Domain domain = null;
             User user = null;
 
-            if (!mailman.GetDomain(StripDomain(userName), out domain) || !mailman.GetUser(userName, out user))
+            if (!mailman.GetDomain(StripDomain(userName), out domain) || !mailman.GetUser(userName, ref user))
                 return;
 
             // Have we notified the user lately?
@@ -3938,7 +3938,7 @@ clear_unsafe_report_template
                 bool notifyDomain = false;
                 string domainMailBox = "";
 
-                if (localAddress.Length > 0 && mailman.GetUser(localAddress, out user))
+                if (localAddress.Length > 0 && mailman.GetUser(localAddress, ref user))
                 {
                     if (!forwardProhibitedHT.Contains(localAddress))
                     {
@@ -3958,7 +3958,7 @@ clear_unsafe_report_template
                 if (mailman.GetDomain(localDomain, out domain))
                 {
                     domainMailBox = domain.MainDomainAdminEmail.Trim().ToLowerInvariant();
-                    if (domainMailBox.Length > 0 && mailman.GetUser(domainMailBox, out user))
+                    if (domainMailBox.Length > 0 && mailman.GetUser(domainMailBox, ref user))
                     {
                         if (!forwardProhibitedHT.Contains(domainMailBox))
                         {

@@ -1012,7 +1012,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
 			//Look for a plus address ( sales+tagname@example.com )
 			//Only if the recipient is a valid user and the entire address isn't already a valid user below
-			while ( mailman.IsLocalAddress(rentry) && !mailman.GetUser(rentry, out recipientUser) && rentry.IndexOf("+") > -1 )
+			while ( mailman.IsLocalAddress(rentry) && !mailman.GetUser(rentry, ref recipientUser) && rentry.IndexOf("+") > -1 )
 			{
 				//Use the first + sign as the plus sign.  The remainder is the tag
 				string[] userTag = rentry.Split(new char[]{'@'});
@@ -1032,7 +1032,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 					//Build a tag from the pieces (starting on the right)
 					mailboxName = string.Join("+", userTag, i, userTag.Length - i).Replace("_", " ").Trim();
 					rentry = thisUser + "@" + DomainName;
-					if ( mailman.GetUser(rentry, out recipientUser) )
+					if ( mailman.GetUser(rentry, ref recipientUser) )
 					{
 						// A user is matched only if that user has plus addressing enabled.
 						// Otherwise the search goes on with shorter user parts.

@@ -27,7 +27,7 @@ namespace TcpServerLib.IMAP
 			{
 				if (_user == null)
 				{
-					Mailman.GetUser(userName, out _user);
+					Mailman.GetUser(userName, ref _user);
 				}
 				return _user;
 			}

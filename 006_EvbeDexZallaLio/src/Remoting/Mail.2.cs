@@ -638,7 +638,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			if(!mailman.GetDomain(domainName, out domain))
 				return aliasData;
 
-			if(!domain.GetAlias(aliasName, ref alias))
+			if(!domain.GetAlias(aliasName, out alias))
 				return aliasData;
 
 			aliasData = new AliasData(alias.Name, alias.AliasTargetList, alias.BypassGreylist);

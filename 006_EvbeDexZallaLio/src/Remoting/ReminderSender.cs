@@ -108,13 +108,13 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public void SendToUser()
         {
-            MailStore.User user;
+            MailStore.User user = null;
 
             try
             {
                 // recipient is taken as a user address. When the user is not found, the alert is
                 // dropped without notice.
-                if (MailStore.Mailman.Get().GetUser(recipient, out user))
+                if (MailStore.Mailman.Get().GetUser(recipient, ref user))
                 {
                     user.Settings.popupAlertTimeUTC = DateTime.UtcNow;
                     user.Settings.popupAlerts.Add(new Events.PopupAlertItem(subject, message, DateTime.UtcNow));

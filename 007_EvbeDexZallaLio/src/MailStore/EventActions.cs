@@ -43,8 +43,8 @@ namespace EvbeDex.ZallaLio.MailStore
 					return false;
 					
 				// Do nothing if the user could not be located
-				User user;
-				if(!Mailman.Get().GetUser(toAddress, out user))
+				User user = null;
+				if(!Mailman.Get().GetUser(toAddress, ref user))
 					return false;
 				
 				alertProfiles = user.Settings.alertProfiles;
@@ -129,7 +129,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				}
 				else
 				{
-					if(!Mailman.Get().GetUser(alertOwner, out user))
+					if(!Mailman.Get().GetUser(alertOwner, ref user))
 						return false;
 					
 					alertProfiles = user.Settings.alertProfiles;
@@ -219,13 +219,13 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			try
 			{
-				User userWhitelistOwner;
+				User userWhitelistOwner = null;
 				
 				string owner = ActionInput.GetValue(inputs, "owner");
 				string address = ActionInput.GetValue(inputs, "addaddress");
 				
 				// An unknown owner is not an error here; the method still returns true.
-				if(Mailman.Get().GetUser(owner, out userWhitelistOwner))
+				if(Mailman.Get().GetUser(owner, ref userWhitelistOwner))
 				{
 					// An address that is already whitelisted counts as success and is neither
 					// added again nor saved.

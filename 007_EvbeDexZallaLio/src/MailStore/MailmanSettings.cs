@@ -1,32 +1,390 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Xml.Serialization;
 
 namespace EvbeDex.ZallaLio.MailStore
 {
 	/// <summary>
 	/// The server's global settings, kept in mailConfig.xml in the data folder. A fresh folder
-	/// starts from the values below.
+	/// starts from the values below; paths left empty are folders of the data folder.
 	/// </summary>
 	[Serializable]
 	public class MailmanSettings
 	{
+		#region fields
+
+		public string DefaultOutboundDeliveryBinding = "";
+		public bool EnforceSMTPAuth;
+		public int LDAP_CommandIdleTimeout;
+		public bool LDAP_DisallowOptOut = true;
+		public int LDAP_LogLevel = 1000;
+		public int LDAP_Port = 389;
+		public int LDAP_SessionIdleTimeout;
+		public int LogLevel = 1000;
+		public int MaxBadConsecutiveRecipients = 20;
+		public ArrayList OutboundDeliveryBindings = new ArrayList();
+		public string ResolvedDns1 = "";
+		public string ResolvedDns2 = "";
+		public bool SubEnabled;
+		public int SubPort = 587;
+		public string SubPortIP = "";
+		public bool allowDomainsToOverrideUrl;
+		public bool allowSkinSettingForDomains;
+		public bool allowSystemResponsesToCatchallMessages;
+		public bool archiveAllIncomingMessages;
+		public bool archiveAllOutgoingMessages;
+		public string archivePath = "";
+		public bool autoCleanAllowDomainOverride = true;
+		public bool autoCleanAllowInbox;
+		public int bounceDNSErrorsAfterXAttempts = 2;
+		public bool bounceOutgoingBlocks = false;
+		public bool defaultAllowUnlimitedAutoResponders = true;
+		public int defaultAltSmtpPort;
+		public bool defaultAltSmtpPortEnabled = true;
+		public bool defaultAutoPopupReminders = true;
+		public int defaultAutoSaveDraftTime = 120000;
+		public bool defaultBlockImages;
+		public bool defaultBypassForwardBlackList;
+		public bool defaultBypassGreyListing;
+		public bool defaultCloseMessage = true;
+		public string defaultComposeFont = "Tahoma";
+		public string defaultComposeFontSize = "10pt";
+		public string defaultComposeMethod = "html";
+		public bool defaultDeleteMailOnForward;
+		public string defaultDictionaryLanguage = "";
+		public bool defaultDisableGreylisting;
+		public bool defaultDisableReminders;
+		public bool defaultEmbedReplies = true;
+		public bool defaultEnableDomainKeySigning = true;
+		public bool defaultEnableDomainKeys = true;
+		public bool defaultEnableEmailReports = true;
+		public bool defaultEnablePopRetrieval;
+		public bool defaultEnableSounds = true;
+		public string defaultForwardAs = "normal";
+		public string defaultForwardingAddress = "";
+		public string defaultHeaderDisplay = "basic";
+		public bool defaultHideFromLdap;
+		public int defaultImapPort = 143;
+		public bool defaultLockPassword;
+		public int defaultMailboxSize = 100;
+		public int defaultMaxAliases;
+		public int defaultMaxBouncesReceivedPerHour = 1000;
+		public bool defaultMaxBouncesReceivedPerHourEnabled;
+		public int defaultMaxDomainAliases;
+		public int defaultMaxDomainSize;
+		public int defaultMaxLists;
+		public int defaultMaxMailboxSize;
+		public int defaultMaxMessageSize = 30720;
+		public int defaultMaxMessagesPerHour = 5000;
+		public bool defaultMaxMessagesPerHourEnabled;
+		public int defaultMaxPopRetrievalAccounts;
+		public int defaultMaxRecipients;
+		public int defaultMaxSmtpOutBandwidthPerHour = 100;
+		public bool defaultMaxSmtpOutBandwidthPerHourEnabled;
+		public int defaultMaxUsers;
+		public int defaultMessagePriority = 5;
+		public bool defaultMessagePriorityEnabled;
+		public int defaultMessagePriority_AutoResponderPriority = 5;
+		public bool defaultMessagePriority_AutoResponderPriorityEnabled;
+		public int defaultMessagePriority_BouncePriority = 5;
+		public bool defaultMessagePriority_BouncePriorityEnabled;
+		public int defaultMessagePriority_EmailReportPriority = 5;
+		public bool defaultMessagePriority_EmailReportPriorityEnabled;
+		public int defaultMessagePriority_EventEmailPriority = 5;
+		public bool defaultMessagePriority_EventEmailPriorityEnabled;
+		public int defaultMessagePriority_FirstRetryPriority = 5;
+		public bool defaultMessagePriority_FirstRetryPriorityEnabled;
+		public int defaultMessagePriority_MailingListPriority = 5;
+		public bool defaultMessagePriority_MailingListPriorityEnabled;
+		public int defaultMessagePriority_SecondRetryPriority = 5;
+		public bool defaultMessagePriority_SecondRetryPriorityEnabled;
+		public int defaultMessagePriority_SizeThreshold = 2;
+		public bool defaultMessagePriority_SizeThresholdEnabled;
+		public int defaultMessagePriority_SizeThresholdPriority = 5;
+		public int defaultMessageRefreshRateInSeconds;
+		public int defaultMessagesPerPage = 20;
+		public bool defaultOpenMessageInWindow = true;
+		public bool defaultPlusAddressingEnable;
+		public string defaultPlusAddressingFolder = "";
+		public int defaultPopPort = 110;
+		public bool defaultPopupCalendars = true;
+		public bool defaultPopupContacts = true;
+		public bool defaultPopupNewMessage = true;
+		public bool defaultPopupNotes = true;
+		public bool defaultPopupTasks = true;
+		public bool defaultPreviewAutoPreview = true;
+		public bool defaultPreviewOnRight = true;
+		public bool defaultPreviewUsePreview = true;
+		public string defaultReplyMessageIndicator = ">";
+		public bool defaultRequestReceipts;
+		public List<int> defaultRestrictedEvents = new List<int>();
+		public bool defaultSaveCopyAsSent = true;
+		public bool defaultScrollMenu = true;
+		public bool defaultSharedCal;
+		public bool defaultSharedContact;
+		public bool defaultSharedFolder;
+		public bool defaultSharedGAL;
+		public bool defaultSharedNotes;
+		public bool defaultSharedTasks;
+		public bool defaultShowCalendar = true;
+		public bool defaultShowContacts = true;
+		public bool defaultShowContentFilteringMenu = true;
+		public bool defaultShowDomainAliasMenu = true;
+		public bool defaultShowDomainReports = true;
+		public bool defaultShowListMenu;
+		public bool defaultShowNotes = true;
+		public bool defaultShowSpamMenu = true;
+		public bool defaultShowTasks = true;
+		public bool defaultShowUserReports = true;
+		public string defaultSkin = "Default";
+		public bool defaultSmtpAuthenticationRequired;
+		public int defaultSmtpPort = 25;
+		public string defaultSortBy = "InternalDate";
+		public bool defaultSortDescending = true;
+		public string defaultStartupPage = "today";
+		public bool defaultSyncML = true;
+		public bool defaultSyncPanels = true;
+		public int defaultTextEncoding = 28591;
+		public int defaultTimeZoneIndex = -1;
+		public int defaultUpcomingEventsDuration = 3;
+		public bool defaultUserEnablePopRetrieval;
+		public string defaultViewMessagesAs = "html";
+		public string defaultWindowsDomainName = "";
+		public int deliveryCommandTimeout = 60;
+		public int deliveryLogLevel = 1000;
+		public bool disableOriginatingIP;
+		public bool disablePassStrength;
+		public int dkMaxKeySize = 1024;
+		public int dkMaxMessageSign;
+		public int dkMaxMessageVerify = 1;
+		public string dns1 = "";
+		public string dns2 = "";
+		public bool enableAsSmarthost;
+		public List<string> eventGroups = new List<string>();
+		public int eventsLogLevel = 1000;
+		public bool fallbackToPrimary = true;
+		public int greyList_BlockPeriodInMinutes = 15;
+		public bool greyList_Enabled;
+		public int greyList_PassedMessageExpirationInMinutes = 360;
+		public int greyList_RecordExpirationInDays = 36;
+		public bool greyList_Smarthost = true;
+		public bool greyList_UserOverrideEnabled;
+		public string hostName = "";
+		public int imapCommandIdleTimeoutInMinutes;
+		public int imapConnections = 1000;
+		public string imapHelloMessage = "";
+		public bool imapIdle;
+		public int imapIdleConnections = 500;
+		public int imapLogLevel = 1000;
+		public int imapMaxBadCommands;
+		public List<string> ipHostnameMaps = new List<string>();
+		public bool isBeta = false;
+		public string licenseKey = "";
+		public bool logCleaningEnabled;
+		public int logCleaningInterval;
+		public string logPath = "";
+		public int mailboxCacheTimeout = 10;
+		public int maxMessageSizeInMB = 30;
+		public int maxPopRetrievalThreads = 10;
+		public int maxPopThreads;
+		public int maxRelayThreads;
+		public int maxSmtpThreads;
+		public int maxSpamThreads;
+		public int maxUsers = 0;
+		public int messageCacheTimeout = 5;
+		public int messageIDLogLevel = 1000;
+		public string oldLicenseKey = "";
+		public bool passCapital;
+		public int passLength = 5;
+		public bool passLengthEnabled = true;
+		public bool passLower;
+		public bool passNotUsername = true;
+		public bool passNumber;
+		public bool passSymbol;
+		public int popCommandIdleTimeoutInMinutes;
+		public string popHelloMessage = "";
+		public int popLogLevel = 1000;
+		public int popMaxBadCommands;
+		public string popRetrievalDownloadPath = "";
+		public int popRetrievalInterval = 10;
+		public int popRetrievalLogLevel = 1000;
+		public string postMasterMailbox = "";
+		public bool redirectOnLogout;
+		public bool relay = true;
+		public string relayGateway = "";
+		public int relayInterval = 15000;
+		public string relayRetryTimes = "15, 30, 60, 90";
+		public int relayToGatewayOnRetry = -1;
+		public string rootMailPath = "";
+		public int rowsPerPage = 20;
+		public bool runExecutableOnSpoolMessages;
+		public string serverUrl = "";
+		public bool showNewFeatures3_5 = true;
+		public bool sideBarHelpEnabled = true;
+		public bool skipIntraDomainSpamFiltering = false;
+		public bool skipSmtpWhiteListedIPSpamCheck = false;
+		public bool smtpAuthBypassRelay = true;
+		public int smtpCommandIdleTimeout;
+		public bool smtpEnableExpn;
+		public bool smtpEnableVrfy;
+		public string smtpHelloMessage = "";
+		public int smtpLogLevel = 1000;
+		public int smtpMaxBadCommands;
+		public int smtpMaxHopCount = 20;
+		public bool smtpNoAuthLogin;
+		public int smtpSessionTimeout = 15;
+		public bool smtpSessionTimeoutEnabled;
+		public bool spamCheckAllowDomainOverride = true;
+		public bool spamCheckAllowUserOverride = true;
+		public bool spamCheckBayesianFilteringEnabled = true;
+		public int spamCheckBayesianFilteringWeight = 10;
+		public bool spamCheckClamDEnabled = false;
+		public int spamCheckClamDFailuresBeforeRestart = 5;
+		public string spamCheckClamDIP = "127.0.0.1";
+		public int spamCheckClamDPort = 3310;
+		public bool spamCheckClamDRemote = false;
+		public int spamCheckClamDTimeout = 10000;
+		public DateTime spamCheckClamDVirusDefs = DateTime.MinValue;
+		public bool spamCheckCustomHeaders = false;
+		public bool spamCheckDecludeEnabled = false;
+		public bool spamCheckDecludeEnabledOut = false;
+		public int spamCheckDecludeRecommendedWeight_High = 30;
+		public int spamCheckDecludeRecommendedWeight_Low = 10;
+		public int spamCheckDecludeRecommendedWeight_Medium = 20;
+		public bool spamCheckOutBayesianFilteringEnabled = false;
+		public bool spamCheckOutCustomHeaders = false;
+		public bool spamCheckReverseDnsEnabled = true;
+		public bool spamCheckReverseDnsOutgoingSmtpEnabled = false;
+		public bool spamCheckReverseDnsSmtpEnabled = false;
+		public int spamCheckReverseDnsWeight = 10;
+		public int spamCheckSpamAssassinAttempts = 5;
+		public int spamCheckSpamAssassinCheckTimeout = 60000;
+		public bool spamCheckSpamAssassinEnabled = false;
+		public bool spamCheckSpamAssassinEnabledOut = false;
+		public int spamCheckSpamAssassinFailuresBeforeRestart = 5;
+		public string spamCheckSpamAssassinIP = "127.0.0.1";
+		public int spamCheckSpamAssassinMaxSize = 10;
+		public bool spamCheckSpamAssassinMultithread = false;
+		public int spamCheckSpamAssassinPort = 783;
+		public int spamCheckSpamAssassinRecommendedWeight_High = 30;
+		public int spamCheckSpamAssassinRecommendedWeight_Low = 10;
+		public int spamCheckSpamAssassinRecommendedWeight_Medium = 20;
+		public int spamCheckSpamAssassinTimeout = 10;
+		public int spamCheckTimeout = 2;
+		public int spamLevelHighWeight = 30;
+		public int spamLevelLowWeight = 10;
+		public int spamLevelMedWeight = 20;
+		public int spamMaxMBForBayesianStats = 10;
+		public int spamOutgoingBlockThreshold = 30;
+		public bool spamOutgoingSpamBlockingEnabled = false;
+		public int spamProcessBayesianStatsThreshold = 3000;
+		public int spamSmtpBlockThreshold = 30;
+		public bool spamSmtpBlockingEnabled = false;
+		public string spoolExecutableCmdLine = "";
+		public int spoolExecutableTimeOut = 5;
+		public bool spoolExecutableVisible;
+		public string spoolPath = "";
+		public int spoolSubSpools;
+		public bool statCleanerAutoDeleteDomainStats = true;
+		public int statCleanerAutoDeleteDomainStatsMonths = 13;
+		public bool statCleanerAutoDeleteServerStats;
+		public int statCleanerAutoDeleteServerStatsMonths = 13;
+		public bool statCleanerAutoDeleteUserStats = true;
+		public int statCleanerAutoDeleteUserStatsMonths = 13;
+		public int syncMLLogLevel = 1000;
+		public bool syncMLServiceEnabled = true;
+		public bool useProcFolder = false;
+		public bool virusCommandEnabled;
+		public string virusCommandPath = "";
+		public string virusQuarentineDirectory = "";
+		public int welcomeWizardProgress;
+
 		public string sysAdminUserName = "admin";
 		public string sysAdminPassword = "admin";
-		public string hostName = "localhost";
-		public string logPath = "";
-		public string spoolPath = "";
-		public int smtpLogLevel = 100;
-		public int popLogLevel = 100;
-		public int imapLogLevel = 100;
-		public int deliveryLogLevel = 100;
-		public int popRetrievalLogLevel = 100;
-		public int LDAP_LogLevel = 100;
-		public int eventsLogLevel = 100;
-		public int syncMLLogLevel = 100;
-		public int messageIDLogLevel = 100;
-		public int LogLevel = 100;
+		public string Activation = "";
+		public bool BetaVersion;
+		public DateTime BetaExpiration = DateTime.MaxValue;
+		public bool IsLiteVersion;
+		public int functionality;
+		public bool LDAP_RunService = true;
+		public bool runSmtp = true;
+		public bool runPop = true;
+		public bool runImap = true;
+		public bool runSpool = true;
+		public bool runPopRetrieval = true;
+		public int archivedDataLimitInMB = 100;
+		public bool bypassDnsCache;
+		public bool globalFilter_EnableSubjectFilter;
+		public string globalFilter_SubjectSearchText = "";
+		public string lastAlertedVersion = "";
+		public int maxDomains = -1;
+		public string smtpResponseCode_mailboxSizeExceeded = "552";
+		public string spamAssassinCommandLineArgs = "";
+		public DateTime statCleanerLastCompletionDate = DateTime.MinValue;
+		public DateTime popupAlertTimeUTC = DateTime.MinValue;
+		public List<string> usedReminderIDs = new List<string>();
+
+		#endregion
+
+		/// <summary>
+		/// The largest message in bytes (maxMessageSizeInMB).
+		/// </summary>
+		public long maxMessageSizeInBytes { get { return (long)maxMessageSizeInMB * 1048576; } }
+
+		/// <summary>
+		/// The host name to greet with on a local address: the ipHostnameMaps entry "ip=hostname"
+		/// for the address, else hostName.
+		/// </summary>
+		public string GetHostName(EndPoint localEndPoint)
+		{
+			IPEndPoint ipEndPoint = localEndPoint as IPEndPoint;
+			if (ipEndPoint != null && ipHostnameMaps != null)
+			{
+				string ip = ipEndPoint.Address.ToString();
+				foreach (string map in ipHostnameMaps)
+				{
+					string[] parts = map.Split('=');
+					if (parts.Length == 2 && parts[0].Trim() == ip && parts[1].Trim().Length > 0)
+						return parts[1].Trim();
+				}
+			}
+			return hostName;
+		}
+
+		/// <summary>
+		/// The addresses of this machine.
+		/// </summary>
+		[XmlIgnore]
+		public IPAddress[] LocalIpList
+		{
+			get
+			{
+				List<IPAddress> list = new List<IPAddress>();
+				list.Add(IPAddress.Loopback);
+				try
+				{
+					foreach (IPAddress address in Dns.GetHostAddresses(Dns.GetHostName()))
+						if (!list.Contains(address))
+							list.Add(address);
+				}
+				catch { }
+				return list.ToArray();
+			}
+		}
+
+		/// <summary>
+		/// Drops the licence: the key and activation are cleared and saved.
+		/// </summary>
+		public void Deactivate()
+		{
+			oldLicenseKey = licenseKey;
+			licenseKey = "";
+			Activation = "";
+			Save();
+		}
 
 		/// <summary>
 		/// Fills the paths left empty with folders of the data folder.
@@ -37,6 +395,14 @@ namespace EvbeDex.ZallaLio.MailStore
 				logPath = Path.Combine(DataManager.mailRootPath, "Logs");
 			if (string.IsNullOrEmpty(spoolPath))
 				spoolPath = Path.Combine(DataManager.mailRootPath, "Spool");
+			if (string.IsNullOrEmpty(rootMailPath))
+				rootMailPath = Path.Combine(DataManager.mailRootPath, "Domains");
+			if (string.IsNullOrEmpty(popRetrievalDownloadPath))
+				popRetrievalDownloadPath = Path.Combine(DataManager.mailRootPath, "PopRetrieval");
+			if (string.IsNullOrEmpty(archivePath))
+				archivePath = Path.Combine(DataManager.mailRootPath, "Archive");
+			if (string.IsNullOrEmpty(hostName))
+				hostName = Dns.GetHostName();
 		}
 
 		public static MailmanSettings Load()

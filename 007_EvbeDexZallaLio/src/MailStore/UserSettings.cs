@@ -10,6 +10,65 @@ namespace EvbeDex.ZallaLio.MailStore
 	[Serializable]
 	public class UserSettings
 	{
+		public bool autoCleanOverrideActive = false;
+		public bool autoPopupReminders = true;
+		public bool autoRespondOnDirectMailOnly = false;
+		public int autoSaveDraftTime = 120000;
+		public bool blockImages = false;
+		public bool closeMessage = true;
+		public string composeFont = "Tahoma";
+		public string composeFontSize = "10pt";
+		public string composeMethod = "html";
+		public string defaultSkin = "Default";
+		public bool deleteMailOnForward = false;
+		public string dictionaryLanguage = "";
+		public bool disableGreylisting = false;
+		public bool disableReminders = false;
+		public bool embedReplies = true;
+		public bool enableAnimations = true;
+		public bool enableDomainKeySigning = true;
+		public bool enableSounds = true;
+		public List<string> eventGroups = new List<string>();
+		public string forwardAs = "normal";
+		public string headerDisplay = "BASIC";
+		public bool isEnabled = true;
+		public bool lockPassword;
+		public int maxMessagesSentPerHour = 1000;
+		public bool maxMessagesSentPerHourEnabled = false;
+		public int maxSmtpOutBandwidthPerHour = 100;
+		public bool maxSmtpOutBandwidthPerHourEnabled = false;
+		public int messageRefreshRateInSeconds = 0;
+		public int messagesPerPage = 20;
+		public bool openMessageInWindow = true;
 		public bool plusAddressingEnabled = false;
+		public string plusAddressingFolder = "";
+		public bool popupCalendars = true;
+		public bool popupContacts = true;
+		public bool popupNewMessage = true;
+		public bool popupNotes = true;
+		public bool popupTasks = true;
+		public bool previewAutoPreview = true;
+		public int previewLines;
+		public bool previewOnRight = true;
+		public bool previewUsePreview = true;
+		public string replyMessageIndicator = ">";
+		public string replyToAddress = string.Empty;
+		public bool requestReceipts = false;
+		public bool saveCopyAsSent = true;
+		public bool scrollMenu = true;
+		public bool seenWelcome = false;
+		public string signature = "";
+		public string sortBy = "";
+		public bool sortDescending = true;
+		public bool spamCheckOverrideActive = false;
+		public string startupPage = "today";
+		public bool syncPanels = true;
+		public int textEncoding = 28591;
+		public int timeZoneIndex = -1;
+		public int upcomingEventsDuration = 3;
+		public bool useAutoResponse;
+		public string viewMessagesAs = "html";
+		public int welcomeWizardProgress;
+		public DateTime popupAlertTimeUTC = DateTime.MinValue;
 	}
 }

@@ -14,7 +14,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports
             {
                 Mailman mailman = Mailman.Get();
                 User user = null;
-                if (mailman.GetUser(emailAddress, out user))
+                if (mailman.GetUser(emailAddress, ref user))
                     return user.Settings.timeZoneIndex;
             }
             catch { }
