@@ -1,0 +1,6 @@
+using System;
+
+namespace EvbeDex.ZallaLio.Mime
+{
+	public class MimeHeaderField { }
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace EvbeDex.ZallaLio.MailStore
+{
+	public delegate bool ImapIdleExpungeDelegate(System.Collections.ArrayList expungedIndices);
+}

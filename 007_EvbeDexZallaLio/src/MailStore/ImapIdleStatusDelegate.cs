@@ -1,0 +1,6 @@
+using System;
+
+namespace EvbeDex.ZallaLio.MailStore
+{
+	public delegate bool ImapIdleStatusDelegate(MessageID[] messageSet);
+}

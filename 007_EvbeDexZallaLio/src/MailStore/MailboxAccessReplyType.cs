@@ -1,0 +1,6 @@
+using System;
+
+namespace EvbeDex.ZallaLio.MailStore
+{
+	public enum MailboxAccessReplyType { OK, Accessed, Locked }
+}

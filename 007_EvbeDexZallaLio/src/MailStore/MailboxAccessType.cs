@@ -1,0 +1,6 @@
+using System;
+
+namespace EvbeDex.ZallaLio.MailStore
+{
+	public enum MailboxAccessType { None, Shared, Exclusive }
+}
