@@ -1,0 +1,25 @@
+using System;
+
+namespace EvbeDex.Common
+{
+	/// <summary>
+	/// String comparisons that ignore case under the invariant culture.
+	/// </summary>
+	public static class StringExtensions
+	{
+		public static bool EqualsInvariant(this string text, string value)
+		{
+			return String.Equals(text, value, StringComparison.InvariantCultureIgnoreCase);
+		}
+
+		public static bool ContainsInvariant(this string text, string value)
+		{
+			return text.IndexOf(value, StringComparison.InvariantCultureIgnoreCase) != -1;
+		}
+
+		public static bool StartsWithInvariant(this string text, string value)
+		{
+			return text.StartsWith(value, StringComparison.InvariantCultureIgnoreCase);
+		}
+	}
+}
