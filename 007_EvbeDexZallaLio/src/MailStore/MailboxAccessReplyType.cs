@@ -1,6 +1,17 @@
-using System;
-
 namespace EvbeDex.ZallaLio.MailStore
 {
-	public enum MailboxAccessReplyType { OK, Accessed, Locked }
+	/// <summary>
+	/// The answer to a request for a mailbox. Callers name the granted answer in several ways,
+	/// which all share one value.
+	/// </summary>
+	public enum MailboxAccessReplyType
+	{
+		OK = 0,
+		Success = 0,
+		AccessGranted = 0,
+		GrantedReadWrite = 0,
+		ExistingMailbox = 0,
+		Accessed = 1,
+		Locked = 2
+	}
 }

@@ -1,6 +1,12 @@
-using System;
-
 namespace EvbeDex.ZallaLio.MailStore
 {
-	public enum MailboxAccessType { None, Shared, Exclusive }
+	/// <summary>
+	/// How a folder is held: by nobody, by sessions that share it, or by one session alone.
+	/// </summary>
+	public enum MailboxAccessType
+	{
+		None,
+		Shared,
+		Exclusive
+	}
 }

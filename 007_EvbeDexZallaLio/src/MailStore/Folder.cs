@@ -1,6 +1,0 @@
-using System;
-
-namespace EvbeDex.ZallaLio.MailStore
-{
-	public class Folder { }
-}

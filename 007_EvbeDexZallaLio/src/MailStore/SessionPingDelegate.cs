@@ -1,0 +1,4 @@
+namespace EvbeDex.ZallaLio.MailStore
+{
+	public delegate void SessionPingDelegate(object sender, SessionPingEventArgs args);
+}
