@@ -251,12 +251,6 @@ namespace EvbeDex.ZallaLio.RelayServer
       
    }
 
-   public delegate void RemoteDeliveryResultsDelegate(RemoteDeliveryResultsEventArgs results);
-
-   public delegate void ForwardProhibitedDelegate(string localDomain, string targetAddress);
-
-   public delegate void OutgoingSpamCheckDelegate(string senderAddress);
-
    public class RemoteDeliveryQueue : MessageQueue
    {
       public event RemoteDeliveryResultsDelegate remoteDeliveryResultsEvent;

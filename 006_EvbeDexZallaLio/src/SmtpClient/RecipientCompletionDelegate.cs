@@ -1,0 +1,4 @@
+namespace EvbeDex.ZallaLio.SmtpClient
+{
+	public delegate void RecipientCompletionDelegate(string recipientAddress, SmtpRecipientResult result);
+}

@@ -1,0 +1,4 @@
+namespace EvbeDex.ZallaLio.SmtpClient
+{
+	public delegate void SmtpClientStatReportDelegate(SmtpClientStatType type, long total);
+}

@@ -1,0 +1,10 @@
+namespace EvbeDex.ZallaLio.SmtpClient
+{
+	public enum SmtpClientStatType
+	{
+		Bandwidth,
+		NewConnection,
+		FailedConnection,
+		TerminatedConnection
+	}
+}
