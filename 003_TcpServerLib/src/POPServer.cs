@@ -3,8 +3,6 @@ using System.Collections;
 using System.Net.Sockets;
 
 using EvbeDex.ZallaLio.MailStore;
-using EvbeDex.ZallaLio.MailDelivery;
-using EvbeDex.ZallaLio.Common;
 
 
 namespace TcpServerLib

@@ -4,8 +4,6 @@ using System.Net.Sockets;
 using System.Threading;
 
 using EvbeDex.ZallaLio.MailStore;
-using EvbeDex.ZallaLio.MailDelivery;
-using EvbeDex.ZallaLio.Common;
 
 
 namespace TcpServerLib

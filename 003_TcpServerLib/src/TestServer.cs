@@ -1,4 +1,3 @@
-using EvbeDex.ZallaLio.Common;
 
 namespace TcpServerLib
 {

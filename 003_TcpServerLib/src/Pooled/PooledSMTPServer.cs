@@ -3,7 +3,6 @@ using System.Net.Sockets;
 using System.Collections.Generic;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.Utilities;
-using EvbeDex.ZallaLio.Config;
 
 
 namespace TcpServerLib.Pooled

@@ -1,0 +1,245 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading;
+using EvbeDex.ZallaLio.MailStore;
+
+namespace TcpServerLib
+{
+	/// <summary>
+	/// One client connection of a TcpServer or PooledTcpServer. A plain server calls StartProcessing on
+	/// a thread of its own; a pooled server calls StartAsyncProcessing, then ProcessAsyncData for the
+	/// data that arrives and CheckAndPerformTimeOut between reads, and EndAsyncProcessing at the end.
+	/// </summary>
+	public abstract class TcpSession
+	{
+		public ClientCommandDelegate clientCommandEvent;
+		public ClientCommandDelegate serverResponseEvent;
+		public SessionErrorDelegate errorEvent;
+		public SessionIDDelegate clientConnectionOpenedEvent;
+		public SessionIDDelegate clientConnectionClosedEvent;
+
+		protected Socket clientSocket;
+		protected string sessionID;
+		protected Log log;
+		protected Log msgIDLog;
+		public string connectedIP = "";
+		public string localIP = "";
+		public int localPort;
+		public bool isSSL;
+		protected SSLSetting sslSetting;
+		protected TcpServerLib.Pooled.PooledTcpItem tcpItem;
+
+		private SslStream sslStream;
+		// Bytes read from the client and not yet handed out as a line.
+		private MemoryStream pending = new MemoryStream();
+
+		protected TcpSession(TcpSessionSettings sessionSettings)
+		{
+			clientSocket = sessionSettings.ClientSocket;
+			sessionID = sessionSettings.SessionID;
+			log = sessionSettings.Log;
+			msgIDLog = sessionSettings.MessageIDLog;
+			tcpItem = sessionSettings.tcpItem;
+
+			IPEndPoint remote = clientSocket.RemoteEndPoint as IPEndPoint;
+			if (remote != null)
+				connectedIP = remote.Address.ToString();
+			IPEndPoint local = clientSocket.LocalEndPoint as IPEndPoint;
+			if (local != null)
+			{
+				localIP = local.Address.ToString();
+				localPort = local.Port;
+			}
+
+			if (tcpItem != null)
+				sslSetting = tcpItem.sslSetting;
+			// An endpoint bound for SSL (rather than STARTTLS) is encrypted before the greeting.
+			if (sslSetting != null && sslSetting.Type != "TLS")
+			{
+				convertToSSL(sslSetting);
+				isSSL = true;
+			}
+		}
+
+		/// <summary>
+		/// Called with the number of bytes sent or received
+		/// </summary>
+		protected abstract void ReportBandwidth(int bandwidthUsage);
+
+		/// <summary>
+		/// Serves the whole connection on the calling thread
+		/// </summary>
+		public abstract void StartProcessing();
+
+		public virtual void StartAsyncProcessing()
+		{
+		}
+
+		/// <summary>
+		/// Handles data read from the client; returns true when the session should end
+		/// </summary>
+		public virtual bool ProcessAsyncData(byte[] data)
+		{
+			return true;
+		}
+
+		/// <summary>
+		/// Returns true when the session has timed out and should end
+		/// </summary>
+		public virtual bool CheckAndPerformTimeOut()
+		{
+			return false;
+		}
+
+		/// <summary>
+		/// True while the session takes client data in whole lines only
+		/// </summary>
+		public virtual bool WaitForCRLF()
+		{
+			return true;
+		}
+
+		public virtual void EndAsyncProcessing()
+		{
+			if (clientConnectionClosedEvent != null)
+				clientConnectionClosedEvent(sessionID);
+			clientSocket.Close();
+		}
+
+		/// <summary>
+		/// Encrypts the connection with the certificate the setting names (a certificate file)
+		/// </summary>
+		protected void convertToSSL(SSLSetting setting)
+		{
+			X509Certificate2 certificate = new X509Certificate2(setting.Certificate);
+			SslStream stream = new SslStream(new NetworkStream(clientSocket, false), false);
+			stream.AuthenticateAsServer(certificate);
+			sslStream = stream;
+		}
+
+		internal void CloseSocket()
+		{
+			clientSocket.Close();
+		}
+
+		internal Socket ClientSocket
+		{
+			get { return clientSocket; }
+		}
+
+		internal string SessionIDValue
+		{
+			get { return sessionID; }
+		}
+
+		/// <summary>
+		/// True when client data waits to be read
+		/// </summary>
+		internal bool DataAvailable
+		{
+			get { return pending.Length > 0 || clientSocket.Available > 0; }
+		}
+
+		/// <summary>
+		/// Reads what the client has sent (blocks until some data comes); returns an empty array at
+		/// the end of the connection
+		/// </summary>
+		internal byte[] ReadAvailable()
+		{
+			if (pending.Length > 0)
+			{
+				byte[] held = pending.ToArray();
+				pending.SetLength(0);
+				return held;
+			}
+			byte[] buffer = new byte[Math.Max(clientSocket.Available, 32768)];
+			int read = sslStream != null ? sslStream.Read(buffer, 0, buffer.Length) : clientSocket.Receive(buffer);
+			if (read > 0)
+				ReportBandwidth(read);
+			byte[] data = new byte[read];
+			Array.Copy(buffer, data, read);
+			return data;
+		}
+
+		/// <summary>
+		/// Reads one line, ending CRLF included. Gives null when nothing came within the timeout
+		/// (milliseconds) or the client closed; a part line is given when the timeout ends it.
+		/// </summary>
+		protected bool ReadLineFromSocket(int timeout, out string line)
+		{
+			int start = Environment.TickCount;
+			while (true)
+			{
+				byte[] held = pending.ToArray();
+				int lf = Array.IndexOf(held, (byte)'\n');
+				if (lf >= 0)
+				{
+					line = System.Text.Encoding.Default.GetString(held, 0, lf + 1);
+					pending.SetLength(0);
+					pending.Write(held, lf + 1, held.Length - lf - 1);
+					return true;
+				}
+				if (clientSocket.Available > 0 || (sslStream != null && clientSocket.Connected))
+				{
+					byte[] data;
+					try
+					{
+						if (sslStream != null)
+							sslStream.ReadTimeout = timeout;
+						data = ReadAvailable();
+					}
+					catch (IOException)
+					{
+						break;	// nothing came within the timeout
+					}
+					if (data.Length == 0)
+						break;
+					pending.Write(data, 0, data.Length);
+					continue;
+				}
+				if (!clientSocket.Connected || unchecked(Environment.TickCount - start) > timeout)
+					break;
+				if (clientSocket.Poll(0, SelectMode.SelectRead) && clientSocket.Available == 0)
+					break;	// the client closed the connection
+				Thread.Sleep(10);
+			}
+			line = pending.Length > 0 ? System.Text.Encoding.Default.GetString(pending.ToArray()) : null;
+			pending.SetLength(0);
+			return line != null;
+		}
+
+		protected void SendData(string data)
+		{
+			SendData(System.Text.Encoding.Default.GetBytes(data));
+		}
+
+		/// <summary>
+		/// Sends each string of the list in turn
+		/// </summary>
+		protected void SendData(ArrayList dataLines)
+		{
+			foreach (string data in dataLines)
+				SendData(data);
+		}
+
+		protected void SendData(byte[] data)
+		{
+			if (data.Length == 0)
+				return;
+			if (sslStream != null)
+				sslStream.Write(data, 0, data.Length);
+			else
+			{
+				int sent = 0;
+				while (sent < data.Length)
+					sent += clientSocket.Send(data, sent, data.Length - sent, SocketFlags.None);
+			}
+			ReportBandwidth(data.Length);
+		}
+	}
+}
