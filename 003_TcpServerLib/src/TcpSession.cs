@@ -22,6 +22,7 @@ namespace TcpServerLib
 		public SessionErrorDelegate errorEvent;
 		public SessionIDDelegate clientConnectionOpenedEvent;
 		public SessionIDDelegate clientConnectionClosedEvent;
+		public ClientConnectionLoginDelegate clientConnectionLoginEvent;
 
 		protected Socket clientSocket;
 		protected string sessionID;

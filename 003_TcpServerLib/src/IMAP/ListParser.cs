@@ -27,7 +27,7 @@ namespace TcpServerLib.IMAP
 			{
 				if (_user == null)
 				{
-					Mailman.GetUser(userName, out _user);
+					Mailman.GetUser(userName, ref _user);
 				}
 				return _user;
 			}
@@ -51,7 +51,7 @@ namespace TcpServerLib.IMAP
 
 			// The mailbox names and the subscribed list are copied before iterating, so a change
 			// made while iterating cannot break the loop.
-			foreach (MailboxInfo mi in new System.Collections.Generic.List<MailboxInfo>(mm.MailboxNames))
+			foreach (EvbeDex.ZallaLio.MailStore.MailboxInfo mi in new System.Collections.Generic.List<EvbeDex.ZallaLio.MailStore.MailboxInfo>(mm.MailboxNames))
 			{
 				mailbox = mm.GetMailbox(mi.name);
 				if (mailbox != null)
