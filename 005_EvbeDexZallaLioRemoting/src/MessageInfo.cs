@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System;
-using EvbeDex.Messaging;
 using EvbeDex.Common;
 
 namespace EvbeDex.ZallaLio.Remoting
