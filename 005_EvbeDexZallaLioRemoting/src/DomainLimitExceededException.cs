@@ -1,0 +1,20 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace EvbeDex.ZallaLio.Remoting
+{
+	/// <summary>
+	/// Thrown by the mail service when an addition would pass one of the domain's limits (users, aliases, lists ...).
+	/// </summary>
+	[Serializable]
+	public class DomainLimitExceededException : Exception
+	{
+		public DomainLimitExceededException() : base("The domain's limit has been reached.")
+		{
+		}
+
+		protected DomainLimitExceededException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{
+		}
+	}
+}
