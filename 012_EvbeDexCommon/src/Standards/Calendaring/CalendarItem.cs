@@ -30,6 +30,7 @@ namespace EvbeDex.Standards.Calendaring
 		public DateTimeZone TimeStamp = new DateTimeZone(DateTime.UtcNow, "UTC");
 		public Attendee OrganizedBy = new Attendee();
 		public List<Attendee> AttendeeList = new List<Attendee>();
+		public List<Alarm> AlarmList = new List<Alarm>();
 		public List<string> OtherLines = new List<string>();
 
 		/// <summary>
@@ -124,6 +125,7 @@ namespace EvbeDex.Standards.Calendaring
 			if (OrganizedBy != null && OrganizedBy.Address != "") CalendarLine.Write(sb, WriteAttendee("ORGANIZER", OrganizedBy, false));
 			foreach (Attendee a in AttendeeList) CalendarLine.Write(sb, WriteAttendee("ATTENDEE", a, true));
 			foreach (string l in OtherLines) CalendarLine.Write(sb, l);
+			foreach (Alarm a in AlarmList) a.Write(sb);
 		}
 
 		private static string WriteAttendee(string name, Attendee a, bool full)
@@ -132,6 +134,32 @@ namespace EvbeDex.Standards.Calendaring
 			if (a.CommonName != "") s += ";CN=\"" + a.CommonName + "\"";
 			if (full) s += ";ROLE=" + Attendee.RoleName(a.Role) + ";PARTSTAT=" + a.ParticipationStatus + (a.RSVP ? ";RSVP=TRUE" : "");
 			return s + ":" + a.Address;
+		}
+
+		/// <summary>
+		/// The UTC time the item's alarms are measured from.
+		/// </summary>
+		protected virtual DateTime AlarmBaseUtc(DateTime occurrenceLocal, VCalendar cal, TimeSpan bias)
+		{
+			return occurrenceLocal.Subtract(bias);
+		}
+
+		/// <summary>
+		/// The latest alarm time (UTC) after fromUtc and not after toUtc over the given occurrence starts, or MinValue.
+		/// </summary>
+		protected DateTime LatestAlert(DateTime fromUtc, DateTime toUtc, IEnumerable<DateTime> startsUtc)
+		{
+			DateTime best = DateTime.MinValue;
+			foreach (DateTime s in startsUtc)
+			{
+				foreach (Alarm a in AlarmList)
+				{
+					DateTime t = a.Trigger.UseAbsolute ? a.Trigger.Absolute : s.Add(a.Trigger.Relative);
+					if (t > fromUtc && t <= toUtc && t > best)
+						best = t;
+				}
+			}
+			return best;
 		}
 
 		internal abstract string ComponentName { get; }

@@ -14,6 +14,17 @@ namespace EvbeDex.Standards.Calendaring
 		public int PercentComplete = 0;
 		public string Contact = "";
 
+		/// <summary>
+		/// The latest alarm time (UTC) in fromUtc..toUtc, measured from the due time (or the start), or MinValue.
+		/// </summary>
+		public DateTime GetAlertsInRange(DateTime fromUtc, DateTime toUtc, VCalendar cal)
+		{
+			DateTimeZone basis = Due.Date != DateTime.MinValue ? Due : DateStart;
+			if (basis.Date == DateTime.MinValue)
+				return LatestAlert(fromUtc, toUtc, new DateTime[0]);
+			return LatestAlert(fromUtc, toUtc, new DateTime[] { basis.Date });
+		}
+
 		internal override string ComponentName { get { return "VTODO"; } }
 
 		protected override bool Read(CalendarLine l)

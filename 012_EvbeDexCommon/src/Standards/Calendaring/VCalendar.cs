@@ -27,8 +27,20 @@ namespace EvbeDex.Standards.Calendaring
 			VCalendar cal = new VCalendar();
 			CalendarItem current = null;
 			int otherDepth = 0, innerDepth = 0;
+			List<CalendarLine> alarm = null;
 			foreach (CalendarLine l in CalendarLine.Read(text))
 			{
+				if (alarm != null)
+				{
+					if (l.Name == "END" && l.Value.Trim().ToUpperInvariant() == "VALARM")
+					{
+						current.AlarmList.Add(Alarm.Read(alarm));
+						alarm = null;
+					}
+					else
+						alarm.Add(l);
+					continue;
+				}
 				if (innerDepth > 0)
 				{
 					// A component inside an event (VALARM ...) is kept whole with the event.
@@ -50,6 +62,7 @@ namespace EvbeDex.Standards.Calendaring
 					if (comp == "VCALENDAR") continue;
 					if (current == null && comp == "VEVENT") { current = new Event(); cal.EventList.Add((Event)current); continue; }
 					if (current == null && comp == "VTODO") { current = new Todo(); cal.TodoList.Add((Todo)current); continue; }
+					if (current != null && comp == "VALARM") { alarm = new List<CalendarLine>(); continue; }
 					if (current != null) { current.OtherLines.Add(l.Raw); innerDepth = 1; continue; }
 					cal.OtherLines.Add(l.Raw);
 					otherDepth = 1;
