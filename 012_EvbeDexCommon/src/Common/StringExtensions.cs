@@ -23,6 +23,14 @@ namespace EvbeDex.Common
 		}
 
 		/// <summary>
+		/// True when the text is null or empty.
+		/// </summary>
+		public static bool IsNullOrEmpty(this string text)
+		{
+			return String.IsNullOrEmpty(text);
+		}
+
+		/// <summary>
 		/// True when the text is neither null nor empty.
 		/// </summary>
 		public static bool HasValue(this string text)

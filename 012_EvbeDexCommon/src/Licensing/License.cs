@@ -80,6 +80,14 @@ namespace EvbeDex.Licensing
 			get { return verified && activationKey.Length > 0 && (LicenseKey.Length == 0 || string.Equals(this["licensekey"], LicenseKey, StringComparison.OrdinalIgnoreCase)); }
 		}
 
+		/// <summary>
+		/// True for a trial (demo) licence.
+		/// </summary>
+		public bool IsTrialKey
+		{
+			get { return LicensePurchaseType == LicensePurchaseType.Demo; }
+		}
+
 		public bool IsExpired
 		{
 			get { return ExpirationDate < DateTime.Now; }
