@@ -12,6 +12,10 @@ namespace EvbeDex.ZallaLio.Remoting
 		public long diskSpace;
 		public long maxDiskSpace;
 
+		public DiskSpaceUsage()
+		{
+		}
+
 		public DiskSpaceUsage(string name, long diskSpace)
 		{
 			this.name = name;

@@ -80,7 +80,7 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// <summary>
 		/// The server's id for a device item id, or null when the item is not mapped.
 		/// </summary>
-		public string GetSmarterMailGuid(string deviceGuid)
+		public string GetZallaLioGuid(string deviceGuid)
 		{
 			string smGuid;
 			if (deviceGuid != null && DeviceToZallaLioMap.TryGetValue(deviceGuid, out smGuid))
@@ -100,7 +100,7 @@ namespace EvbeDex.ZallaLio.Remoting
 
 		public void DeleteMappingByDeviceGuid(string deviceGuid)
 		{
-			string smGuid = GetSmarterMailGuid(deviceGuid);
+			string smGuid = GetZallaLioGuid(deviceGuid);
 			if (smGuid == null)
 				return;
 			DeleteMappingBySMGuid(smGuid);
