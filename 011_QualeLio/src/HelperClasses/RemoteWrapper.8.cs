@@ -156,9 +156,9 @@ namespace QualeLio.HelperClasses
 		/// Any exception brings on a new login and one more call. The empty array is only returned
 		/// when the remote call itself returns none.
 		/// </summary>
-		public static LoggedInUserInfo[] GetImapLoggedInUsers(UserData USER)
+		public static EvbeDex.ZallaLio.Remoting.LoggedInUserInfo[] GetImapLoggedInUsers(UserData USER)
 		{
-			LoggedInUserInfo[] loggedInUsers = new LoggedInUserInfo[0];
+			EvbeDex.ZallaLio.Remoting.LoggedInUserInfo[] loggedInUsers = new EvbeDex.ZallaLio.Remoting.LoggedInUserInfo[0];
 
 			try
 			{

@@ -11,8 +11,8 @@ namespace Telerik.WebControls
 	public abstract class DatePickerBase : RadSkinnedControl, IPostBackDataHandler
 	{
 		private readonly RadDateInput dateInput = new RadDateInput();
-		private readonly Image datePopupButton = new Image();
-		private readonly Image timePopupButton = new Image();
+		private readonly PickerPopupButton datePopupButton = new PickerPopupButton();
+		private readonly PickerPopupButton timePopupButton = new PickerPopupButton();
 		private readonly RadTimeView timeView = new RadTimeView();
 		private readonly RadCalendar calendar = new RadCalendar();
 
@@ -30,8 +30,8 @@ namespace Telerik.WebControls
 		public DateTime MinDate { get; set; } = new DateTime(1980, 1, 1);
 		public DateTime MaxDate { get; set; } = new DateTime(2099, 12, 31);
 		public RadDateInput DateInput { get { return dateInput; } }
-		public Image DatePopupButton { get { return datePopupButton; } }
-		public Image TimePopupButton { get { return timePopupButton; } }
+		public PickerPopupButton DatePopupButton { get { return datePopupButton; } }
+		public PickerPopupButton TimePopupButton { get { return timePopupButton; } }
 		public RadTimeView TimeView { get { return timeView; } }
 		public RadCalendar Calendar { get { return calendar; } }
 
