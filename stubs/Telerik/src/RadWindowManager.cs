@@ -4,6 +4,8 @@ using System.Web.UI.WebControls;
 
 namespace Telerik.WebControls
 {
+	[ParseChildren(false)]
+	[PersistChildren(true)]
 	public class RadWindowManager : RadSkinnedControl
 	{
 		public ControlCollection Windows { get { return Controls; } }

@@ -63,7 +63,7 @@ namespace EvbeDex.Web
 		/// <summary>The first section of the current user type.</summary>
 		public static NavigationSection GetDefaultSection()
 		{
-			return GetSection(GetUserType() == "Admin" ? "AdminSettings" : "UserMail");
+			return GetSection(GetUserType() == "Admin" ? "AdminManage" : "UserEmail");
 		}
 
 		public static NavigationSection GetCurrentSection(HttpSessionState session)

@@ -15,7 +15,7 @@ namespace EvbeDex.Web.Controls
 
 		protected override void RenderContents(HtmlTextWriter writer)
 		{
-			foreach (string section in Type == "Admin" ? new[] { "AdminSettings", "AdminManage", "AdminReports" } : new[] { "UserMail", "UserCollaboration", "UserSettings", "UserReports" })
+			foreach (string section in Type == "Admin" ? new[] { "AdminManage", "AdminSettings", "AdminReports" } : new[] { "UserEmail", "UserCollaboration", "UserSettings", "UserReports" })
 			{
 				if (section == "UserCollaboration" && !ShowCollaboration)
 					continue;

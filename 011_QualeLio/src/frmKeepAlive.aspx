@@ -1,0 +1,5 @@
+<%@ Page Language="C#" Inherits="QualeLio.frmKeepAlive" %>
+<html><head id="Head1" runat="server"><title></title></head><body><form id="form1" runat="server">
+<asp:Label ID="ContentLabel" runat="server" />
+<asp:LinkButton ID="lnkRefresh" runat="server" Text="" />
+</form></body></html>
