@@ -125,6 +125,21 @@ namespace EvbeDex.Common.Text
 		}
 
 		/// <summary>
+		/// The encoding of the code page (UTF-8 when the code page is unknown).
+		/// </summary>
+		public static Encoding GetEncoder(int codePage)
+		{
+			try
+			{
+				return Encoding.GetEncoding(codePage);
+			}
+			catch
+			{
+				return Encoding.UTF8;
+			}
+		}
+
+		/// <summary>
 		/// A header value with its encoded words decoded.
 		/// </summary>
 		public static string DecodeHeaderString(string text)
