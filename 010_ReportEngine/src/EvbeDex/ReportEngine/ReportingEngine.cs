@@ -199,13 +199,14 @@ namespace EvbeDex.ReportEngine
 
         /// <summary>
         /// A text starting with @ or ~ is a resource id and comes back translated; any other text
-        /// comes back as it is.
+        /// comes back as it is. An untranslated column title (~ReportColTitle_X) comes back as the
+        /// column name.
         /// </summary>
         public static string Translate(string text)
         {
             if (string.IsNullOrEmpty(text) || (text[0] != '@' && text[0] != '~'))
                 return text;
-            return EvbeDex.Common.ResourceManager.GetGlobalResourceString(text);
+            return EvbeDex.Common.ResourceManager.GetGlobalResourceString(text, "ReportColTitle_");
         }
 
         public static string GetErrorText(string message)

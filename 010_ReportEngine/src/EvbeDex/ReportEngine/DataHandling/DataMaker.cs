@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Data;
+using EvbeDex.Common;
 using EvbeDex.ReportEngine.Definition;
 
 namespace EvbeDex.ReportEngine.DataHandling

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Text;
 using System.Web.UI.WebControls;
+using EvbeDex.Common;
 using EvbeDex.ReportEngine.Definition;
 
 namespace EvbeDex.ReportEngine.Definition
