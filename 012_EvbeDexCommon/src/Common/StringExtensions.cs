@@ -21,5 +21,13 @@ namespace EvbeDex.Common
 		{
 			return text.StartsWith(value, StringComparison.InvariantCultureIgnoreCase);
 		}
+
+		/// <summary>
+		/// True when the text is neither null nor empty.
+		/// </summary>
+		public static bool HasValue(this string text)
+		{
+			return !String.IsNullOrEmpty(text);
+		}
 	}
 }
