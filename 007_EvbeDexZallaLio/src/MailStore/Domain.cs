@@ -225,6 +225,62 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		#endregion
 
+		#region statistics
+
+		private Dictionary<Stats.DomainStatType, long> domainStats = new Dictionary<Stats.DomainStatType, long>();
+		private Dictionary<string, Dictionary<Stats.UserStatType, long>> userStats = new Dictionary<string, Dictionary<Stats.UserStatType, long>>();
+
+		/// <summary>
+		/// Adds to one of the domain's counters.
+		/// </summary>
+		public void AddStat(Stats.DomainStatType type, long value)
+		{
+			lock (domainStats)
+			{
+				long total;
+				domainStats.TryGetValue(type, out total);
+				domainStats[type] = total + value;
+			}
+		}
+
+		public long GetStat(Stats.DomainStatType type)
+		{
+			long total;
+			lock (domainStats)
+				domainStats.TryGetValue(type, out total);
+			return total;
+		}
+
+		/// <summary>
+		/// Adds to one of a user's counters.
+		/// </summary>
+		public void AddUserStat(string userName, Stats.UserStatType type, long value)
+		{
+			lock (userStats)
+			{
+				Dictionary<Stats.UserStatType, long> stats;
+				if (!userStats.TryGetValue(Key(userName), out stats))
+					userStats[Key(userName)] = stats = new Dictionary<Stats.UserStatType, long>();
+				long total;
+				stats.TryGetValue(type, out total);
+				stats[type] = total + value;
+			}
+		}
+
+		public long GetUserStat(string userName, Stats.UserStatType type)
+		{
+			lock (userStats)
+			{
+				Dictionary<Stats.UserStatType, long> stats;
+				long total = 0;
+				if (userStats.TryGetValue(Key(userName), out stats))
+					stats.TryGetValue(type, out total);
+				return total;
+			}
+		}
+
+		#endregion
+
 		/// <summary>
 		/// True when the name is a user, alias or list of this domain.
 		/// </summary>

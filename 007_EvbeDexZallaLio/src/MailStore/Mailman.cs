@@ -137,8 +137,11 @@ namespace EvbeDex.ZallaLio.MailStore
 			{
 				if (domains.ContainsKey(DomainKey(domainName)) || domainAliases.ContainsKey(DomainAlias.GetHashKey(domainName)))
 					return false;
+				bool fresh = !File.Exists(Path.Combine(path, "domainConfig.xml"));
 				domain = new Domain(domainName, path);
 				domain.Load();
+				if (fresh)
+					domain.settings.ApplyDefaults(settings);
 				domains[DomainKey(domainName)] = domain;
 			}
 			domain.SaveSettings();
@@ -372,6 +375,24 @@ namespace EvbeDex.ZallaLio.MailStore
 			if (!GetDomain(domainName, out domain))
 				return false;
 			return domain.UpdateAlias(UserPart(aliasName), targets, bypassGreylist);
+		}
+
+		#endregion
+
+		#region statistics
+
+		public void AddDomainStat(string domainName, Stats.DomainStatType type, long value)
+		{
+			Domain domain;
+			if (type != Stats.DomainStatType.Nothing && GetDomain(domainName, out domain))
+				domain.AddStat(type, value);
+		}
+
+		public void AddUserStat(string address, Stats.UserStatType type, long value)
+		{
+			Domain domain;
+			if (type != Stats.UserStatType.Nothing && address != null && GetDomain(DomainPart(address.Trim()), out domain) && domain.IsUser(UserPart(address.Trim())))
+				domain.AddUserStat(UserPart(address.Trim()), type, value);
 		}
 
 		#endregion

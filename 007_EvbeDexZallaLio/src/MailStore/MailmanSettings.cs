@@ -326,6 +326,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public DateTime statCleanerLastCompletionDate = DateTime.MinValue;
 		public DateTime popupAlertTimeUTC = DateTime.MinValue;
 		public List<string> usedReminderIDs = new List<string>();
+		public SSLSettings sslSettings = new SSLSettings();
 
 		#endregion
 
