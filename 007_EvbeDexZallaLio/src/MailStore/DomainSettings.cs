@@ -104,6 +104,9 @@ namespace EvbeDex.ZallaLio.MailStore
 		public string mainDomainAdmin = "";
 		public DateTime popupAlertTimeUTC = DateTime.MinValue;
 		public List<string> ipAddresses = new List<string>();
+		public CatchAllRestrictionLevel caRestrictionLevel = CatchAllRestrictionLevel.autoCatchAllsDisable;
+		public RelayForwardSpamType spamForwardOption = RelayForwardSpamType.Default;
+		public RelayForwardSpamType spamRelayOption = RelayForwardSpamType.Default;
 
 		/// <summary>
 		/// Takes each setting that the global settings hold a default of ("default" + the name,

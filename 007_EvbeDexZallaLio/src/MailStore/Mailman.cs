@@ -16,6 +16,29 @@ namespace EvbeDex.ZallaLio.MailStore
 		private static object instanceLock = new object();
 
 		public MailmanSettings settings;
+		public Log activationLog;
+		public Log eventLog;
+		public Log syncMLLog;
+		public LastLoginList LastLoginTimes;
+
+		// counters of the Bayesian training files kept by the remoting and delivery code
+		public int bayesianUpdate_HamType1Count;
+		public bool bayesianUpdate_HamType1Full;
+		public int bayesianUpdate_HamType2Count;
+		public bool bayesianUpdate_HamType2Full;
+		public int bayesianUpdate_HamType3Count;
+		public bool bayesianUpdate_HamType3Full;
+		public int bayesianUpdate_HamType3Hour = -1;
+		public int bayesianUpdate_SpamType1Count;
+		public bool bayesianUpdate_SpamType1Full;
+		public int bayesianUpdate_SpamType2Count;
+		public bool bayesianUpdate_SpamType2Full;
+		public int bayesianUpdate_SpamType2Hour = -1;
+		public int bayesianUpdate_SpamType2ProcessCount;
+
+		private long messageDataSentSinceStart;
+		private long messageDataReceivedSinceStart;
+		private static long spoolNameCounter;
 
 		private object domainLock = new object();
 		private Dictionary<string, Domain> domains = new Dictionary<string, Domain>();
@@ -40,8 +63,91 @@ namespace EvbeDex.ZallaLio.MailStore
 			if (!Directory.Exists(DataManager.mailRootPath))
 				Directory.CreateDirectory(DataManager.mailRootPath);
 			settings = MailmanSettings.Load();
+			activationLog = new Log(Path.Combine(settings.logPath, "activation.log"), (int)LogLevels.Normal);
+			eventLog = new Log(Path.Combine(settings.logPath, "events.log"), settings.eventsLogLevel);
+			syncMLLog = new Log(Path.Combine(settings.logPath, "syncML.log"), settings.syncMLLogLevel);
+			LastLoginTimes = new LastLoginList();
 			LoadDomains();
 		}
+
+		#region licence and host
+
+		public string HostName { get { return settings.hostName; } }
+
+		/// <summary>
+		/// The free edition (functionality 0) runs without a key; a paid functionality needs its
+		/// licence key and activation, which Deactivate clears.
+		/// </summary>
+		public bool IsActivated
+		{
+			get { return settings.functionality == 0 || (settings.licenseKey != "" && settings.Activation != ""); }
+		}
+
+		public bool IsEnterprise { get { return IsActivated && settings.functionality == 2; } }
+
+		public bool IsLiteVersion { get { return settings.IsLiteVersion; } }
+
+		/// <summary>
+		/// True for an address of this machine or one a domain is bound to.
+		/// </summary>
+		public bool IsLocalIP(string ip)
+		{
+			foreach (System.Net.IPAddress address in settings.LocalIpList)
+				if (address.ToString() == ip)
+					return true;
+			return GetDomainByIP(ip) != null;
+		}
+
+		/// <summary>
+		/// The domain bound to a local IP address, or null.
+		/// </summary>
+		public Domain GetDomainByIP(string ip)
+		{
+			foreach (Domain domain in DomainsArr)
+				if (domain.settings.serverIP == ip)
+					return domain;
+			return null;
+		}
+
+		#endregion
+
+		#region spool and counters
+
+		/// <summary>
+		/// A name no other spool file has: the time in ticks and a running number.
+		/// </summary>
+		public string GetUniqueSpoolFileName()
+		{
+			long counter = System.Threading.Interlocked.Increment(ref spoolNameCounter);
+			return string.Format("{0}{1:D4}", DateTime.UtcNow.Ticks, counter % 10000);
+		}
+
+		public long MessageDataSentSinceStart { get { return System.Threading.Interlocked.Read(ref messageDataSentSinceStart); } }
+
+		public long MessageDataReceivedSinceStart { get { return System.Threading.Interlocked.Read(ref messageDataReceivedSinceStart); } }
+
+		public void AddMessageDataSentStat(long bytes)
+		{
+			System.Threading.Interlocked.Add(ref messageDataSentSinceStart, bytes);
+		}
+
+		public void AddMessageDataReceivedStat(long bytes)
+		{
+			System.Threading.Interlocked.Add(ref messageDataReceivedSinceStart, bytes);
+		}
+
+		public void ForceGarbageCollection()
+		{
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+		}
+
+		public void ManualFreeMemory()
+		{
+			ForceGarbageCollection();
+		}
+
+		#endregion
 
 		#region settings
 
@@ -95,6 +201,17 @@ namespace EvbeDex.ZallaLio.MailStore
 			lock (domainLock)
 				aliases = new List<DomainAlias>(domainAliases.Values).ToArray();
 			DataManager.SaveXml(DataManager.DomainAliasesFilePath, aliases);
+		}
+
+		public int UserCount
+		{
+			get
+			{
+				int count = 0;
+				foreach (Domain domain in DomainsArr)
+					count += domain.UserCount;
+				return count;
+			}
 		}
 
 		public List<Domain> DomainsArr
@@ -173,14 +290,40 @@ namespace EvbeDex.ZallaLio.MailStore
 			Domain domain;
 			lock (domainLock)
 			{
-				if (!domains.TryGetValue(DomainKey(domainName), out domain))
-					return;
-				domains.Remove(DomainKey(domainName));
+				if (domains.TryGetValue(DomainKey(domainName), out domain))
+					domains.Remove(DomainKey(domainName));
 			}
 			SaveDomainList();
 			DeleteDomainAliasByDomain(domainName, true);
-			if (deleteFiles && Directory.Exists(domain.Path))
+			if (domain != null && deleteFiles && Directory.Exists(domain.Path))
 				Directory.Delete(domain.Path, true);
+		}
+
+		/// <summary>
+		/// Takes a domain out of memory; the domain list on disk keeps it.
+		/// </summary>
+		public void UnloadDomain(string domainName)
+		{
+			lock (domainLock)
+				domains.Remove(DomainKey(domainName));
+		}
+
+		/// <summary>
+		/// Loads a domain named in the domain list on disk into memory.
+		/// </summary>
+		public void LoadDomain(string domainName)
+		{
+			DomainListEntry[] entries = DataManager.LoadXml(DataManager.DomainListFilePath, typeof(DomainListEntry[])) as DomainListEntry[];
+			if (entries == null)
+				return;
+			foreach (DomainListEntry entry in entries)
+				if (DomainKey(entry.name) == DomainKey(domainName))
+				{
+					Domain domain = new Domain(entry.name, entry.path);
+					domain.Load();
+					lock (domainLock)
+						domains[DomainKey(entry.name)] = domain;
+				}
 		}
 
 		/// <summary>
@@ -284,6 +427,39 @@ namespace EvbeDex.ZallaLio.MailStore
 				return false;
 			Domain domain;
 			return GetDomain(DomainPart(address.Trim()), out domain);
+		}
+
+		/// <summary>
+		/// True when the address is a user of a local domain.
+		/// </summary>
+		public bool IsMailbox(string address)
+		{
+			User user = null;
+			return GetUser(address, ref user);
+		}
+
+		/// <summary>
+		/// True when the address is the postmaster of a local domain.
+		/// </summary>
+		public bool IsLocalPostmasterAddress(string address)
+		{
+			return address != null && IsLocalAddress(address) && UserPart(address.Trim()).ToLowerInvariant() == "postmaster";
+		}
+
+		/// <summary>
+		/// True when the sender's address belongs to a local domain.
+		/// </summary>
+		public bool ValidateSender(string address)
+		{
+			return IsLocalAddress(address);
+		}
+
+		/// <summary>
+		/// Whether mail for remote addresses may be relayed without authentication.
+		/// </summary>
+		public bool IsRelayAllowed(string reversePath)
+		{
+			return settings.relayOption == RelayOption.any;
 		}
 
 		public bool GetUser(string address, ref User user)

@@ -193,7 +193,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public int maxRelayThreads;
 		public int maxSmtpThreads;
 		public int maxSpamThreads;
-		public int maxUsers = 0;
+		public int maxUsers = 10;
 		public int messageCacheTimeout = 5;
 		public int messageIDLogLevel = 1000;
 		public string oldLicenseKey = "";
@@ -320,13 +320,28 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool globalFilter_EnableSubjectFilter;
 		public string globalFilter_SubjectSearchText = "";
 		public string lastAlertedVersion = "";
-		public int maxDomains = -1;
+		public int maxDomains = 1;
 		public string smtpResponseCode_mailboxSizeExceeded = "552";
 		public string spamAssassinCommandLineArgs = "";
 		public DateTime statCleanerLastCompletionDate = DateTime.MinValue;
 		public DateTime popupAlertTimeUTC = DateTime.MinValue;
 		public List<string> usedReminderIDs = new List<string>();
 		public SSLSettings sslSettings = new SSLSettings();
+		public AutoResponseRestrictionLevel arRestrictionLevel = AutoResponseRestrictionLevel.NoWarnings;
+		public CatchAllRestrictionLevel caRestrictionLevel = CatchAllRestrictionLevel.autoCatchAllsDisable;
+		public CatchAllRestrictionLevel defaultCaRestrictionLevel = CatchAllRestrictionLevel.autoCatchAllsDisable;
+		public ContentFilterBounceRestrictionLevel cfBounceRestrictionLevel = ContentFilterBounceRestrictionLevel.NoWarnings;
+		public AuthenticationType defaultAuthType = AuthenticationType.SMTPAuth;
+		public DeleteOptionType defaultDeleteOption = DeleteOptionType.Default;
+		public RelayForwardSpamType defaultSpamForwardOption = RelayForwardSpamType.Default;
+		public RelayForwardSpamType defaultSpamRelayOption = RelayForwardSpamType.Default;
+		public RelayForwardSpamType spamForwardOption = RelayForwardSpamType.Default;
+		public RelayForwardSpamType spamRelayOption = RelayForwardSpamType.Default;
+		public DoubleBounceOption doubleBounceOption = DoubleBounceOption.Drop;
+		public OutboundDeliveryBindingOption outboundDeliveryBinding = OutboundDeliveryBindingOption.singleBinding;
+		public RelayOption relayOption = RelayOption.only_with_authentication;
+		public VirusActionOption virusAction = VirusActionOption.None;
+		public VirusScannerType virusScanner = VirusScannerType.none;
 
 		#endregion
 

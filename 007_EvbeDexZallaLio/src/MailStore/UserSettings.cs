@@ -70,5 +70,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public string viewMessagesAs = "html";
 		public int welcomeWizardProgress;
 		public DateTime popupAlertTimeUTC = DateTime.MinValue;
+		public DeleteOptionType deleteOption = DeleteOptionType.Default;
+		public RelayForwardSpamType spamForwardOption = RelayForwardSpamType.Default;
 	}
 }
