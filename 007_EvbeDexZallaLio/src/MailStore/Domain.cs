@@ -18,6 +18,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		private Dictionary<string, User> users = new Dictionary<string, User>();
 		private Dictionary<string, Alias> aliases = new Dictionary<string, Alias>();
 		private AccountList accountList = new AccountList();
+		private UserGroupCollection userGroups = new UserGroupCollection();
 
 		public Domain(string name, string path)
 		{
@@ -31,6 +32,14 @@ namespace EvbeDex.ZallaLio.MailStore
 		private string UsersFile { get { return System.IO.Path.Combine(path, "users.xml"); } }
 		private string AliasesFile { get { return System.IO.Path.Combine(path, "aliases.xml"); } }
 		private string AccountListFile { get { return System.IO.Path.Combine(path, "accountList.xml"); } }
+		private string UserGroupsFile { get { return System.IO.Path.Combine(path, "userGroups.xml"); } }
+
+		public UserGroupCollection UserGroups { get { return userGroups; } }
+
+		public void SaveUserGroupCollection()
+		{
+			DataManager.SaveXml(UserGroupsFile, userGroups.CustomUserGroups);
+		}
 
 		private static string Key(string name)
 		{
@@ -51,6 +60,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			if (!Directory.Exists(path))
 				Directory.CreateDirectory(path);
 			LoadSettings();
+			userGroups = new UserGroupCollection(DataManager.LoadXml(UserGroupsFile, typeof(CustomUserGroup[])) as CustomUserGroup[]);
 			lock (userLock)
 			{
 				users.Clear();

@@ -103,6 +103,9 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool syncML = true;
 		public string mainDomainAdmin = "";
 		public DateTime popupAlertTimeUTC = DateTime.MinValue;
+		public List<EvbeDex.Events.PopupAlertItem> popupAlerts = new List<EvbeDex.Events.PopupAlertItem>();
+		public List<EvbeDex.Events.AlertProfile> alertProfiles = new List<EvbeDex.Events.AlertProfile>();
+		public UserSettings NewUserDefaultSettings = new UserSettings();
 		public List<string> ipAddresses = new List<string>();
 		public CatchAllRestrictionLevel caRestrictionLevel = CatchAllRestrictionLevel.autoCatchAllsDisable;
 		public RelayForwardSpamType spamForwardOption = RelayForwardSpamType.Default;

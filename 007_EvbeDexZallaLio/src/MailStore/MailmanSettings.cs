@@ -325,6 +325,8 @@ namespace EvbeDex.ZallaLio.MailStore
 		public string spamAssassinCommandLineArgs = "";
 		public DateTime statCleanerLastCompletionDate = DateTime.MinValue;
 		public DateTime popupAlertTimeUTC = DateTime.MinValue;
+		public List<EvbeDex.Events.PopupAlertItem> popupAlerts = new List<EvbeDex.Events.PopupAlertItem>();
+		public List<EvbeDex.Events.AlertProfile> alertProfiles = new List<EvbeDex.Events.AlertProfile>();
 		public List<string> usedReminderIDs = new List<string>();
 		public SSLSettings sslSettings = new SSLSettings();
 		[XmlIgnore]

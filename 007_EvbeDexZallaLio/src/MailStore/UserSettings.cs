@@ -70,6 +70,18 @@ namespace EvbeDex.ZallaLio.MailStore
 		public string viewMessagesAs = "html";
 		public int welcomeWizardProgress;
 		public DateTime popupAlertTimeUTC = DateTime.MinValue;
+		public List<EvbeDex.Events.PopupAlertItem> popupAlerts = new List<EvbeDex.Events.PopupAlertItem>();
+		public List<EvbeDex.Events.AlertProfile> alertProfiles = new List<EvbeDex.Events.AlertProfile>();
+		public AuthenticationType AuthType = AuthenticationType.SMTPAuth;
+		public string DeletedMessageAction = "";
+		public bool HideFromLdap = false;
+		public int MailboxSize = 100;
+		public int PreviewLines = 0;
+		public UserGroup[] UserGroups = new UserGroup[0];
+		public string WindowsDomainName = "";
+		public string WindowsDomainOU = "";
+		public bool enablePopRetrieval;
+		public string forwardingAddress = "";
 		public DeleteOptionType deleteOption = DeleteOptionType.Default;
 		public RelayForwardSpamType spamForwardOption = RelayForwardSpamType.Default;
 	}
