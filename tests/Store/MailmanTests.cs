@@ -25,7 +25,7 @@ namespace Tests.Store
 		{
 			Mailman mailman = new Mailman();
 			Assert.True(mailman.AddDomain("example.com", ""));
-			Assert.True(mailman.AddUser("example.com", "alice", "s3cret", "Alice", false, false, 0, ""));
+			Assert.True(mailman.AddUser("example.com", "alice", "s3cret", "Alice", new SecurityFlags(), false, 0, ""));
 			Assert.True(mailman.AddDomainAlias("example.net", "example.com"));
 
 			Mailman reloaded = new Mailman();
@@ -42,7 +42,7 @@ namespace Tests.Store
 		{
 			Mailman mailman = new Mailman();
 			mailman.AddDomain("example.com", "");
-			mailman.AddUser("example.com", "alice", "s3cret", "Alice", false, false, 0, "");
+			mailman.AddUser("example.com", "alice", "s3cret", "Alice", new SecurityFlags(), false, 0, "");
 
 			Assert.False(mailman.Login("alice@example.com", "wrong"));
 			Assert.False(mailman.Login("alice@unknown.com", "s3cret"));

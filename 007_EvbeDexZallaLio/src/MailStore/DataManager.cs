@@ -60,6 +60,17 @@ namespace EvbeDex.ZallaLio.MailStore
 		}
 
 		/// <summary>
+		/// A deep copy of an object by way of its XML form.
+		/// </summary>
+		public static object CloneXml(object data)
+		{
+			System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(data.GetType());
+			StringWriter writer = new StringWriter();
+			ser.Serialize(writer, data);
+			return ser.Deserialize(new StringReader(writer.ToString()));
+		}
+
+		/// <summary>
 		/// Reads an object written by SaveXml; null when the file is missing or unreadable.
 		/// </summary>
 		public static object LoadXml(string path, Type type)

@@ -485,13 +485,20 @@ namespace EvbeDex.ZallaLio.MailStore
 			return domain.Exists(UserPart(address.Trim()));
 		}
 
-		public bool AddUser(string domainName, string userName, string password, string fullName, bool isDomainAdmin, bool lockPassword, int maxMailboxSize, string description)
+		public bool AddUser(string domainName, string userName, string password, string fullName, SecurityFlags security, bool lockPassword, int maxMailboxSize, string description)
 		{
 			Domain domain;
 			if (!GetDomain(domainName, out domain))
 				return false;
 			User user = new User(domain, UserPart(userName.Trim()).ToLowerInvariant(), password);
 			user.fullName = fullName;
+			user.ContactInformation.Name.FullName = fullName;
+			user.ContactInformation.Name.DisplayAs = fullName;
+			user.ContactInformation.EmailAddress = user.EmailAddress;
+			if (security != null)
+				user.Security = security;
+			if (domain.settings.NewUserDefaultSettings != null)
+				user.Settings = (UserSettings)DataManager.CloneXml(domain.settings.NewUserDefaultSettings);
 			user.LockPassword = lockPassword;
 			user.maxMailboxSize = maxMailboxSize;
 			user.Description = description;

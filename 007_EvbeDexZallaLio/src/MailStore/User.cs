@@ -24,6 +24,9 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool EnableAnimations = true;
 		public DateTime CreateDate = DateTime.Now;
 		public UserSettings Settings = new UserSettings();
+		public SecurityFlags Security = new SecurityFlags();
+		public ContactInfo ContactInformation = new ContactInfo();
+		public string Guid = System.Guid.NewGuid().ToString("N");
 		[XmlIgnore]
 		public PopAccountCollection popAccountCollection = new PopAccountCollection();
 
