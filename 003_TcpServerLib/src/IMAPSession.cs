@@ -2656,7 +2656,7 @@ namespace TcpServerLib {
                 }
             }
 
-            if (mailman.RequestMailbox(userName, sessionID, false, ref mailboxManager) != MailboxAccessReplyType.OK) {
+            if (mailman.RequestMailbox(userName, sessionID, false, out mailboxManager) != MailboxAccessReplyType.OK) {
                 rejectionInfo = "bad username or password";
                 return IMAP.CommandReplyType.NO;
             }            

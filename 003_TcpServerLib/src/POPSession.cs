@@ -1496,7 +1496,7 @@ namespace TcpServerLib
 				return;
 			}
 			
-			if (mailman.RequestMailbox(userName, sessionID, true, ref mailboxManager) != MailboxAccessReplyType.Success)
+			if (mailman.RequestMailbox(userName, sessionID, true, out mailboxManager) != MailboxAccessReplyType.Success)
 			{
 				BadCommand("-ERR Mailbox is locked\r\n");
 				return;
@@ -1660,7 +1660,7 @@ namespace TcpServerLib
 			
 			// The mailbox is locked to this session; EndAsyncProcessing and StartProcessing
 			// release it by sessionID.
-			if (mailman.RequestMailbox(userName, sessionID, true, ref mailboxManager) != MailboxAccessReplyType.Success)
+			if (mailman.RequestMailbox(userName, sessionID, true, out mailboxManager) != MailboxAccessReplyType.Success)
 				return false;
 			// The mailbox manager pings sessions to see if they are alive; answering keeps this
 			// session's lock from being treated as stale.

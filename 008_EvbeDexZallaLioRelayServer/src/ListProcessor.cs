@@ -353,7 +353,7 @@ public class ListProcessor
         string tempboxName = Path.GetFileName(message.FilePath);
         try
         {
-            if (mailman.RequestMailbox(listAddress, tempboxName, false, ref mbManager) != MailboxAccessReplyType.ExistingMailbox)
+            if (mailman.RequestMailbox(listAddress, tempboxName, false, out mbManager) != MailboxAccessReplyType.ExistingMailbox)
             {
                 if (!mailman.GetMailboxManager(listAddress, out mbManager))
                 {

@@ -1,6 +1,9 @@
-using System;
-
 namespace EvbeDex.ZallaLio.Mime
 {
-	public class RFC2822Formatter { }
+	/// <summary>
+	/// RFC 2822 value formats for the spool code; see GroupFileAccess.RFC2822Formatter.
+	/// </summary>
+	public class RFC2822Formatter : GroupFileAccess.RFC2822Formatter
+	{
+	}
 }

@@ -227,7 +227,7 @@ namespace EvbeDex.ZallaLio.Remoting
 
 			try
 			{
-				mailman.RequestMailbox(emailAddress, sessionStr, false, ref mman);
+				mailman.RequestMailbox(emailAddress, sessionStr, false, out mman);
 				if (mman == null)
 				{
 					throw new Exception(string.Format("User '{0}' not found", emailAddress));
@@ -426,7 +426,7 @@ namespace EvbeDex.ZallaLio.Remoting
 				Mailbox mailbox = null;
 				try
 				{
-					mailman.RequestMailbox(emailAddress, sessionStr, false, ref mman);
+					mailman.RequestMailbox(emailAddress, sessionStr, false, out mman);
 					if (oUser.maxMailboxSize == 0 || oUser.maxMailboxSize > (mman.Size / 1024 / 1024))
 					{
 						mailbox = mman.GetMailbox("Sent Items");

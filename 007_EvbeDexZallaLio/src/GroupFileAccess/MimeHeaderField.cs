@@ -7,30 +7,14 @@ namespace EvbeDex.ZallaLio.GroupFileAccess
 	/// One MIME header field such as 'Content-Type: text/plain; charset="utf-8"'. The value is
 	/// unfolded; the parameters after the first ';' are read through the indexer.
 	/// </summary>
-	public class MimeHeaderField
+	public class MimeHeaderField : RFC2822HeaderField
 	{
-		private string name;
-		private string value;
 		private string primaryValue;
 		private Dictionary<string, string> parameters;
 
 		public MimeHeaderField(string name, string value)
+			: base(name, value)
 		{
-			this.name = name.Trim();
-			this.value = value.Trim();
-		}
-
-		public string Name
-		{
-			get { return name; }
-		}
-
-		/// <summary>
-		/// The whole unfolded value, parameters included.
-		/// </summary>
-		public string Value
-		{
-			get { return value; }
 		}
 
 		/// <summary>
@@ -63,7 +47,7 @@ namespace EvbeDex.ZallaLio.GroupFileAccess
 		private void Parse()
 		{
 			Dictionary<string, string> found = new Dictionary<string, string>();
-			List<string> pieces = SplitOutsideQuotes(value);
+			List<string> pieces = SplitOutsideQuotes(Value);
 			primaryValue = pieces[0].Trim();
 
 			for (int i = 1; i < pieces.Count; i++)
@@ -101,11 +85,6 @@ namespace EvbeDex.ZallaLio.GroupFileAccess
 
 			pieces.Add(text.Substring(start));
 			return pieces;
-		}
-
-		public override string ToString()
-		{
-			return String.Format("{0}: {1}", name, value);
 		}
 	}
 }

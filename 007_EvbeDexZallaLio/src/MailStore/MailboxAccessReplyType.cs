@@ -12,6 +12,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		GrantedReadWrite = 0,
 		ExistingMailbox = 0,
 		Accessed = 1,
-		Locked = 2
+		Locked = 2,
+		NotFound = 3
 	}
 }

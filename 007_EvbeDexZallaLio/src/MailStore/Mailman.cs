@@ -10,7 +10,7 @@ namespace EvbeDex.ZallaLio.MailStore
 	/// aliases, all loaded from the data folder (DataManager.mailRootPath). Mailman.Get() gives the
 	/// one instance the servers share.
 	/// </summary>
-	public class Mailman
+	public partial class Mailman
 	{
 		private static Mailman instance;
 		private static object instanceLock = new object();

@@ -1,12 +1,14 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 
-namespace EvbeDex.ZallaLio.GroupFileAccess
+namespace EvbeDex.ZallaLio
 {
 	/// <summary>
 	/// A message header read field by field. ToString gives back the header text as stored,
-	/// with any field set through the indexer changed in place.
+	/// with any field set through the indexer changed in place. The group file reader, the
+	/// spool MIME reader and the delivery code all read headers through this one type.
 	/// </summary>
 	public class RFC2822Header
 	{
@@ -69,6 +71,52 @@ namespace EvbeDex.ZallaLio.GroupFileAccess
 					values.Add(Unfold(field.Value).Trim());
 			}
 			return values.ToArray();
+		}
+
+		/// <summary>
+		/// The address of the Return-Path field without its angle brackets.
+		/// </summary>
+		public string ReturnPath
+		{
+			get { return this["return-path"].Trim('<', '>', ' '); }
+		}
+
+		/// <summary>
+		/// The address in brackets of the topmost Received field, as the SMTP server writes it
+		/// ("Received: from helo [1.2.3.4] by ..."), or "".
+		/// </summary>
+		public string SendersIP
+		{
+			get { return GetSendersIP(null); }
+		}
+
+		/// <summary>
+		/// Like SendersIP, but Received fields whose address is one of skipIPs (gateways that
+		/// pass mail on) are passed over.
+		/// </summary>
+		public string GetSendersIP(IEnumerable skipIPs)
+		{
+			foreach (string received in GetValues("received"))
+			{
+				int open = received.IndexOf('[');
+				int close = open == -1 ? -1 : received.IndexOf(']', open);
+				if (close == -1)
+					continue;
+
+				string ip = received.Substring(open + 1, close - open - 1).Trim();
+				bool skip = false;
+				if (skipIPs != null)
+				{
+					foreach (object skipIP in skipIPs)
+					{
+						if (skipIP != null && skipIP.ToString() == ip)
+							skip = true;
+					}
+				}
+				if (!skip)
+					return ip;
+			}
+			return "";
 		}
 
 		private Field Find(string name)

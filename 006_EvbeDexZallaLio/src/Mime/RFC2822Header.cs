@@ -1,6 +1,0 @@
-using System;
-
-namespace EvbeDex.ZallaLio.Mime
-{
-	public class RFC2822Header { }
-}
