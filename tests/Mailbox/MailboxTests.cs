@@ -90,5 +90,31 @@ namespace Tests.Mailbox
 			manager.ReleaseAccess("imap1");
 			Assert.Equal(MailboxAccessReplyType.OK, manager.RequestAccess("pop1", true));
 		}
+			[Fact]
+		public void SearchCombinesKeysAndSets()
+		{
+			MailboxManager manager = new MailboxManager("user@example.com", root);
+			string[] texts = { "Subject: lunch\r\n\r\nat noon\r\n", "Subject: Report\r\n\r\nnumbers\r\n", "Subject: report 2\r\n\r\nmore NUMBERS\r\n" };
+			for (int i = 0; i < texts.Length; i++)
+				manager.AddMessage(ref texts[i], "Inbox", false);
+			EvbeDex.ZallaLio.MailStore.Mailbox inbox = manager.Inbox;
+			inbox.GetMessage(2).Flags.isSeen = true;
+
+			ArrayList found;
+			string error;
+			Assert.True(new MailboxAnalyzer().DoSearch(inbox, new string[] { "2:*", "UNSEEN", "BODY", "numbers" }, -1, -1, out found, out error));
+			Assert.Equal(new int[] { 3 }, Positions(found));
+			Assert.True(new MailboxAnalyzer().DoSearch(inbox, new string[] { "NOT", "SEEN", "SUBJECT", "\"lunch\"" }, -1, -1, out found, out error));
+			Assert.Equal(new int[] { 1 }, Positions(found));
+			Assert.False(new MailboxAnalyzer().DoSearch(inbox, new string[] { "LARGER", "x" }, -1, -1, out found, out error));
+		}
+
+		private static int[] Positions(ArrayList found)
+		{
+			int[] positions = new int[found.Count];
+			for (int i = 0; i < found.Count; i++)
+				positions[i] = ((MessageID)found[i]).Position;
+			return positions;
+		}
 	}
 }
