@@ -70,15 +70,15 @@ namespace EvbeDex.ZallaLio.SmtpClient
 		}
 
 		/// <summary>
-		/// The name for EHLO/HELO: the name of the bound local IP if one is known, else hostName,
-		/// else the machine's name.
+		/// The name for EHLO/HELO: what lookupDelegate gives for the bound local IP ("" for the
+		/// primary one), else hostName, else the machine's name.
 		/// </summary>
 		public string HeloName
 		{
 			get
 			{
 				string name = "";
-				if (localIp.Length > 0 && lookupDelegate != null)
+				if (lookupDelegate != null)
 					name = lookupDelegate(localIp);
 				if (name == null || name.Trim().Length == 0)
 					name = hostName;
