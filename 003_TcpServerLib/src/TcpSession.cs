@@ -36,7 +36,7 @@ namespace TcpServerLib
 		protected TcpServerLib.Pooled.PooledTcpItem tcpItem;
 
 		private SslStream sslStream;
-		// Bytes read from the client and not yet handed out as a line.
+		// Decrypted bytes read from an SSL client and not yet handed out.
 		private MemoryStream pending = new MemoryStream();
 
 		protected TcpSession(TcpSessionSettings sessionSettings)
@@ -168,50 +168,77 @@ namespace TcpServerLib
 		}
 
 		/// <summary>
-		/// Reads one line, ending CRLF included. Gives null when nothing came within the timeout
-		/// (milliseconds) or the client closed; a part line is given when the timeout ends it.
+		/// Reads one line, ending CRLF included, taking nothing past it from the socket (so
+		/// clientSocket.Available still shows what follows). Gives null when nothing came within the
+		/// timeout (milliseconds) or the client closed; a part line is given when the timeout ends it.
 		/// </summary>
 		protected bool ReadLineFromSocket(int timeout, out string line)
 		{
+			MemoryStream read = new MemoryStream();
 			int start = Environment.TickCount;
+			bool complete = false;
+			while (!complete)
+			{
+				if (sslStream != null)
+					complete = ReadSslLine(read, timeout);
+				else if (clientSocket.Available > 0)
+				{
+					byte[] peek = new byte[clientSocket.Available];
+					int count = clientSocket.Receive(peek, 0, peek.Length, SocketFlags.Peek);
+					int lf = Array.IndexOf(peek, (byte)'\n', 0, count);
+					int take = lf >= 0 ? lf + 1 : count;
+					byte[] data = new byte[take];
+					int got = 0;
+					while (got < take)
+						got += clientSocket.Receive(data, got, take - got, SocketFlags.None);
+					read.Write(data, 0, take);
+					ReportBandwidth(take);
+					complete = lf >= 0;
+					continue;
+				}
+				if (complete || !clientSocket.Connected || unchecked(Environment.TickCount - start) > timeout)
+					break;
+				if (sslStream != null || (clientSocket.Poll(0, SelectMode.SelectRead) && clientSocket.Available == 0))
+					break;	// the client closed the connection
+				Thread.Sleep(10);
+			}
+			line = read.Length > 0 ? System.Text.Encoding.Default.GetString(read.ToArray()) : null;
+			return line != null;
+		}
+
+		/// <summary>
+		/// Moves bytes from the encrypted stream (what an earlier read left first) into the line up to
+		/// and with LF; returns true when the LF came
+		/// </summary>
+		private bool ReadSslLine(MemoryStream line, int timeout)
+		{
 			while (true)
 			{
 				byte[] held = pending.ToArray();
 				int lf = Array.IndexOf(held, (byte)'\n');
 				if (lf >= 0)
 				{
-					line = System.Text.Encoding.Default.GetString(held, 0, lf + 1);
+					line.Write(held, 0, lf + 1);
 					pending.SetLength(0);
 					pending.Write(held, lf + 1, held.Length - lf - 1);
 					return true;
 				}
-				if (clientSocket.Available > 0 || (sslStream != null && clientSocket.Connected))
+				line.Write(held, 0, held.Length);
+				pending.SetLength(0);
+				byte[] data;
+				try
 				{
-					byte[] data;
-					try
-					{
-						if (sslStream != null)
-							sslStream.ReadTimeout = timeout;
-						data = ReadAvailable();
-					}
-					catch (IOException)
-					{
-						break;	// nothing came within the timeout
-					}
-					if (data.Length == 0)
-						break;
-					pending.Write(data, 0, data.Length);
-					continue;
+					sslStream.ReadTimeout = timeout;
+					data = ReadAvailable();
 				}
-				if (!clientSocket.Connected || unchecked(Environment.TickCount - start) > timeout)
-					break;
-				if (clientSocket.Poll(0, SelectMode.SelectRead) && clientSocket.Available == 0)
-					break;	// the client closed the connection
-				Thread.Sleep(10);
+				catch (IOException)
+				{
+					return false;	// nothing came within the timeout
+				}
+				if (data.Length == 0)
+					return false;
+				pending.Write(data, 0, data.Length);
 			}
-			line = pending.Length > 0 ? System.Text.Encoding.Default.GetString(pending.ToArray()) : null;
-			pending.SetLength(0);
-			return line != null;
 		}
 
 		protected void SendData(string data)
