@@ -44,8 +44,9 @@ namespace TcpServerLib.LDAP.ZallaLio
 				string address = user.UserName + "@" + domain.name;
 				DirectoryEntry entry = new DirectoryEntry("cn=" + address + ",dc=" + domain.name);
 				entry.Set("objectclass", "person");
-				entry.Set("cn", user.UserName);
-				entry.Set("displayname", user.UserName);
+				string name = user.fullName.Length > 0 ? user.fullName : user.UserName;
+				entry.Set("cn", name);
+				entry.Set("displayname", name);
 				entry.Set("mail", address);
 				entries.Add(entry);
 			}
