@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using EvbeDex.ZallaLio.MailStore;
+
+namespace Tests.Tcp
+{
+	/// <summary>
+	/// The mail store the server tests share (Mailman.Get() is one per process): a data folder made
+	/// here, with the domain tcp.test and its users alice (password pw1, Alice Smith) and bob (pw2).
+	/// </summary>
+	internal static class TcpTestStore
+	{
+		internal const string Domain = "tcp.test";
+		private static Mailman mailman;
+
+		internal static Mailman Get()
+		{
+			lock (typeof(TcpTestStore))
+			{
+				if (mailman == null)
+				{
+					string folder = Path.Combine(Path.GetTempPath(), "tcptest-" + Guid.NewGuid().ToString("N"));
+					DataManager.mailRootPath = folder;
+					mailman = Mailman.Get();
+					mailman.AddDomain(Domain, Path.Combine(folder, "Domains", Domain));
+					mailman.AddUser(Domain, "alice", "pw1", "Alice Smith", false, false, 0, "");
+					mailman.AddUser(Domain, "bob", "pw2", "", false, false, 0, "");
+				}
+				return mailman;
+			}
+		}
+	}
+}
