@@ -100,13 +100,13 @@ namespace Tests.Mailbox
 			EvbeDex.ZallaLio.MailStore.Mailbox inbox = manager.Inbox;
 			inbox.GetMessage(2).Flags.isSeen = true;
 
-			ArrayList found;
-			string error;
-			Assert.True(new MailboxAnalyzer().DoSearch(inbox, new string[] { "2:*", "UNSEEN", "BODY", "numbers" }, -1, -1, out found, out error));
+			ArrayList found = null;
+			string error = "";
+			Assert.True(new MailboxAnalyzer().DoSearch(inbox, new string[] { "2:*", "UNSEEN", "BODY", "numbers" }, -1, -1, ref found, ref error));
 			Assert.Equal(new int[] { 3 }, Positions(found));
-			Assert.True(new MailboxAnalyzer().DoSearch(inbox, new string[] { "NOT", "SEEN", "SUBJECT", "\"lunch\"" }, -1, -1, out found, out error));
+			Assert.True(new MailboxAnalyzer().DoSearch(inbox, new string[] { "NOT", "SEEN", "SUBJECT", "\"lunch\"" }, -1, -1, ref found, ref error));
 			Assert.Equal(new int[] { 1 }, Positions(found));
-			Assert.False(new MailboxAnalyzer().DoSearch(inbox, new string[] { "LARGER", "x" }, -1, -1, out found, out error));
+			Assert.False(new MailboxAnalyzer().DoSearch(inbox, new string[] { "LARGER", "x" }, -1, -1, ref found, ref error));
 		}
 
 		private static int[] Positions(ArrayList found)

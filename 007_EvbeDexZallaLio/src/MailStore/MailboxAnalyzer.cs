@@ -29,7 +29,7 @@ namespace EvbeDex.ZallaLio.MailStore
         /// malformed. In that case matchedMessages stays empty. On true, it holds MessageID entries
         /// built from each match's UID and one-based sequence number, in mailbox order.
         /// </summary>
-        public bool DoSearch(Mailbox mailbox, string[] searchArguments, int startIndex, int endIndex, out ArrayList matchedMessages, out string rejectionInfo)
+        public bool DoSearch(Mailbox mailbox, string[] searchArguments, int startIndex, int endIndex, ref ArrayList matchedMessages, ref string rejectionInfo)
         {
             int i;
             string arg;					// shortcut variable
