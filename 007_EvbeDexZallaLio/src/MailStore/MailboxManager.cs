@@ -7,8 +7,9 @@ using System.Text;
 namespace EvbeDex.ZallaLio.MailStore
 {
 	/// <summary>
-	/// The folders of one account. Each folder is a directory under the account's Mail
-	/// directory ("A/B" is Mail/A/B) holding the folder's mailbox.cfg index and group files.
+	/// The folders of one account. Folder names use '\' between levels ("A\B"; '/' is read
+	/// as '\' too). Each folder is a directory under the account's Mail directory ("A\B" is
+	/// Mail/A/B) holding the folder's mailbox.cfg index and group files.
 	/// Subscriptions are kept one name a line in Mail/subscriptions.txt. Sessions and deliveries
 	/// hold the manager by id through RequestAccess and ReleaseAccess.
 	/// </summary>
@@ -199,7 +200,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				string subscribed = (string)subscribedList[i];
 				if (String.Compare(subscribed, existing, true) == 0)
 					subscribedList[i] = newName;
-				else if (subscribed.StartsWith(existing + "/", StringComparison.OrdinalIgnoreCase))
+				else if (subscribed.StartsWith(existing + "\\", StringComparison.OrdinalIgnoreCase))
 					subscribedList[i] = newName + subscribed.Substring(existing.Length);
 			}
 			SaveSubscriptions();
@@ -228,7 +229,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			lock (subscribedList)
 			{
-				int index = IndexOfSubscription(name);
+				int index = IndexOfSubscription(CleanName(name));
 				if (index == -1)
 				{
 					rejectionInfo = "mailbox is not subscribed";
@@ -413,12 +414,12 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		private static string CleanName(string name)
 		{
-			return name.Trim().Trim('/');
+			return name.Replace('/', '\\').Trim().Trim('\\');
 		}
 
 		private string FolderPath(string name)
 		{
-			return Path.Combine(mailDirectory, name.Replace('/', Path.DirectorySeparatorChar));
+			return Path.Combine(mailDirectory, name.Replace('\\', Path.DirectorySeparatorChar));
 		}
 
 		private string FindName(string name)
@@ -451,7 +452,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			{
 				string relative = Path.GetDirectoryName(file).Substring(mailDirectory.Length).Trim(Path.DirectorySeparatorChar);
 				if (relative.Length > 0)
-					names.Add(new MailboxInfo(relative.Replace(Path.DirectorySeparatorChar, '/')));
+					names.Add(new MailboxInfo(relative.Replace(Path.DirectorySeparatorChar, '\\')));
 			}
 			names.Sort(delegate(MailboxInfo a, MailboxInfo b) { return String.Compare(a.name, b.name, StringComparison.OrdinalIgnoreCase); });
 
