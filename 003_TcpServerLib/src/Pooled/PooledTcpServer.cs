@@ -34,6 +34,8 @@ namespace TcpServerLib.Pooled
 		private long connectionsSinceStart;
 		private long blackListedConnectionCount;
 		private long blockedConnectionCount;
+		// Session ID to the user who logged in on it, from the sessions' login events.
+		private Dictionary<string, LoggedInUserInfo> loggedInUsers = new Dictionary<string, LoggedInUserInfo>();
 
 		protected PooledTcpServer(PooledTcpServerSettings tcpSettings)
 		{
@@ -200,6 +202,22 @@ namespace TcpServerLib.Pooled
 				EndItem(item);
 		}
 
+		/// <summary>
+		/// The users logged in on the open connections
+		/// </summary>
+		public List<LoggedInUserInfo> GetLoggedInUsers()
+		{
+			lock (sessionsHashLockObj)
+				return new List<LoggedInUserInfo>(loggedInUsers.Values);
+		}
+
+		private void SessionLogin(string sessionID, string userName, string clientIP)
+		{
+			lock (sessionsHashLockObj)
+				if (sessionsHash.ContainsKey(sessionID))
+					loggedInUsers[sessionID] = new LoggedInUserInfo(userName, clientIP, sessionID);
+		}
+
 		private PooledTcpItem[] SnapShot()
 		{
 			lock (sessionsHashLockObj)
@@ -261,6 +279,7 @@ namespace TcpServerLib.Pooled
 				sessionSettings.MessageIDLog = MessageIDLog;
 
 				item.session = TcpSessionClassFactory(sessionSettings);
+				item.session.clientConnectionLoginEvent += new ClientConnectionLoginDelegate(SessionLogin);
 				item.session.StartAsyncProcessing();
 				lock (sessionsHashLockObj)
 					sessionsHash[sessionSettings.SessionID] = item;
@@ -352,7 +371,10 @@ namespace TcpServerLib.Pooled
 		{
 			bool removed;
 			lock (sessionsHashLockObj)
+			{
 				removed = sessionsHash.Remove(item.session.SessionIDValue);
+				loggedInUsers.Remove(item.session.SessionIDValue);
+			}
 			if (!removed)
 				return;
 			try
