@@ -10,7 +10,6 @@ using EvbeDex.Common.Threading;
 using EvbeDex.Events;
 using EvbeDex.ZallaLio.Mime;
 using EvbeDex.ZallaLio.MailStore;
-using EvbeDex.ZallaLio.System;
 
 
 namespace EvbeDex.ZallaLio.RelayServer

@@ -79,7 +79,7 @@ using EvbeDex.ZallaLio.MailStore;
                 if (isList)
                 {
                     sw.WriteLine(String.Format("list: {0}", listAddress));
-                    sw.WriteLine(String.Format("messageType: {0}", (int)SpoolMessageType.MailListDistribution));
+                    sw.WriteLine(String.Format("messageType: {0}", (int)SpoolMessageType.MailingList));
                     sw.WriteLine(String.Format("auth: {0}", listAddress));
                 }
             }

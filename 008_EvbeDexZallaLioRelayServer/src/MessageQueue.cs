@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
 using EvbeDex.ZallaLio.Dk;
-using EvbeDex.ZallaLio.Encryption;
 using EvbeDex.ZallaLio.GroupFileAccess;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.Mime;
@@ -201,7 +200,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             {
                MessageQueueWorkItem workItem = messageList[i];
 
-               if (workItem.ProcessingState == MessageQueueProcessState.ToBeProcessed)
+               if (workItem.ProcessingState == MessageQueueProcessState.Pending)
                {
                   if (trace)
                   {

@@ -60,7 +60,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 		int decludeWt = -1;
 		int priority = 5;
 		bool priorityDetermined = false;
-		SpoolMessageType messageType = SpoolMessageType.Default;
+		SpoolMessageType messageType = SpoolMessageType.Normal;
 		ArrayList spamCheckList = new ArrayList();
 		int addSpamWeight = -1;
 		string returnPathDomain = "";
@@ -419,7 +419,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 			{
 				text.AppendFormat("bypassThrottling: {0}\r\n", bypassThrottling);
 			}
-			if (messageType != SpoolMessageType.Default)
+			if (messageType != SpoolMessageType.Normal)
 			{
 				text.AppendFormat("messageType: {0}\r\n", (int)messageType);
 			}

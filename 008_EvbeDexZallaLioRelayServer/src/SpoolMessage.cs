@@ -7,12 +7,10 @@ using EvbeDex.ZallaLio.MailStore.Spam1;
 using System.IO;
 using System.Collections;
 using EvbeDex.Common;
-using EvbeDex.ZallaLio.Filter;
 using System.Diagnostics;
 using EvbeDex.ZallaLio.MailStore.Stats;
 using System.Text;
 using System.Threading;
-using EvbeDex.ZallaLio.MailStore.SpoolControl;
 #endregion
 
 namespace EvbeDex.ZallaLio.RelayServer

@@ -1,9 +1,9 @@
 using System;
 using EvbeDex.ZallaLio.MailStore;
+using Stats = EvbeDex.ZallaLio.MailStore.Stats;
 using EvbeDex.ZallaLio.SmtpClient;
 using System.Collections;
 using EvbeDex.ZallaLio.SPF;
-using EvbeDex.Common.Generic;
 using EvbeDex.ZallaLio.DomainKeys;
 using EvbeDex.ZallaLio.Utilities;
 using EvbeDex.Common.Text;
@@ -504,7 +504,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 			
 			string cloudRelay = "";
 			RemoteRecipient rr;
-			Recipient smtpRecipient;
+			EvbeDex.ZallaLio.SmtpClient.Recipient smtpRecipient;
 			bool isCloudRecipient = false;
 			string returnpath = spoolMessage.HeaderFile.ReturnPath;
 			string senderDomain = StripDomain(returnpath);
@@ -661,7 +661,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 						// reports whatever state its result holds.
 						if (this.remoteDeliveryResultsHandler != null)
 						{
-							foreach (Recipient tempRecipient in normalDeliveries)
+							foreach (EvbeDex.ZallaLio.SmtpClient.Recipient tempRecipient in normalDeliveries)
 							{
 								rr = spoolMessage.GetRemoteRecipient(tempRecipient.address);
 								resultList.Add(new RemoteDeliveryRecipientResult(rr, tempRecipient.result));
@@ -690,7 +690,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 							try
 							{
 
-								smtpRecipient = (Recipient)cloudDeliveries[p];
+								smtpRecipient = (EvbeDex.ZallaLio.SmtpClient.Recipient)cloudDeliveries[p];
 								rr = spoolMessage.GetRemoteRecipient(smtpRecipient.address);
 								tempCloudDeliveries.Clear();
 								tempCloudDeliveries.Add(smtpRecipient);
@@ -731,7 +731,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 					{
 						if (this.remoteDeliveryResultsHandler != null)
 						{
-							foreach (Recipient tempRecipient in cloudDeliveries)
+							foreach (EvbeDex.ZallaLio.SmtpClient.Recipient tempRecipient in cloudDeliveries)
 							{
 								rr = spoolMessage.GetRemoteRecipient(tempRecipient.address);
 								resultList.Add(new RemoteDeliveryRecipientResult(rr, tempRecipient.result));
@@ -744,7 +744,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 				//send revoked delivery results
 				if (revokedDeliveries.Count > 0 && this.remoteDeliveryResultsHandler != null)
 				{
-					foreach (Recipient tempRecipient in revokedDeliveries)
+					foreach (EvbeDex.ZallaLio.SmtpClient.Recipient tempRecipient in revokedDeliveries)
 					{
 						rr = spoolMessage.GetRemoteRecipient(tempRecipient.address);
 						resultList.Add(new RemoteDeliveryRecipientResult(rr, tempRecipient.result));

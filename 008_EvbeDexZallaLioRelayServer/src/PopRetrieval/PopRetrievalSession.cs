@@ -6,7 +6,6 @@ using System.IO;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.Utilities;
 using EvbeDex.ZallaLio.POP3Client;
-using EvbeDex.ZallaLio.MailStore.QuotaManager;
 using System.Runtime.CompilerServices;
 
 namespace EvbeDex.ZallaLio.RelayServer.PopRetrieval
