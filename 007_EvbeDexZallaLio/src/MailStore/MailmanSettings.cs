@@ -325,8 +325,12 @@ namespace EvbeDex.ZallaLio.MailStore
 		public string spamAssassinCommandLineArgs = "";
 		public DateTime statCleanerLastCompletionDate = DateTime.MinValue;
 		public DateTime popupAlertTimeUTC = DateTime.MinValue;
+		public List<EvbeDex.Events.PopupAlertItem> popupAlerts = new List<EvbeDex.Events.PopupAlertItem>();
+		public List<EvbeDex.Events.AlertProfile> alertProfiles = new List<EvbeDex.Events.AlertProfile>();
 		public List<string> usedReminderIDs = new List<string>();
 		public SSLSettings sslSettings = new SSLSettings();
+		[XmlIgnore]
+		public GatewayCollection gatewayCollection = new GatewayCollection();
 		public AutoResponseRestrictionLevel arRestrictionLevel = AutoResponseRestrictionLevel.NoWarnings;
 		public CatchAllRestrictionLevel caRestrictionLevel = CatchAllRestrictionLevel.autoCatchAllsDisable;
 		public CatchAllRestrictionLevel defaultCaRestrictionLevel = CatchAllRestrictionLevel.autoCatchAllsDisable;
@@ -349,6 +353,21 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// The largest message in bytes (maxMessageSizeInMB).
 		/// </summary>
 		public long maxMessageSizeInBytes { get { return (long)maxMessageSizeInMB * 1048576; } }
+
+		/// <summary>
+		/// The gateways as the settings file holds them.
+		/// </summary>
+		public Gateway[] Gateways
+		{
+			get { return gatewayCollection.Gateways; }
+			set
+			{
+				gatewayCollection = new GatewayCollection();
+				if (value != null)
+					foreach (Gateway gateway in value)
+						gatewayCollection.AddGateway(gateway);
+			}
+		}
 
 		/// <summary>
 		/// The host name to greet with on a local address: the ipHostnameMaps entry "ip=hostname"
