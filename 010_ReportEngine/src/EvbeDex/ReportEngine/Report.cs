@@ -284,7 +284,7 @@ namespace EvbeDex.ReportEngine
         /// <summary>
         /// Draws a chart of the data into a png of the temporary directory. A pie shows the first
         /// value column; bar and line charts show one series for each value column. No more
-        /// points or series than the colour wheel has colours are drawn.
+        /// points or series than the colour wheel has colours are drawn; no rows, no chart.
         /// </summary>
         private string RenderChart(ReportChartConfig config)
         {
@@ -296,6 +296,8 @@ namespace EvbeDex.ReportEngine
 
             DataItem labelItem = ReportDefinition.ColumnsItem(new List<string> { config.LabelCol }, ReportingEngine.DataItems);
             DataRow[] rows = SortedRows(config).Take(colours).ToArray();
+            if (rows.Length == 0)
+                return "";
             List<ChartSeries> series = new List<ChartSeries>();
             foreach (int i in yCols.Take(colours))
             {
