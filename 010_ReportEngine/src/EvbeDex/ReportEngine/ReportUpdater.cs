@@ -31,20 +31,22 @@ namespace EvbeDex.ReportEngine
         #region Public Methods
 
         /// <summary>
-        /// Applies the choices to the report's definition. An empty choice changes nothing; Sort
-        /// "Default" keeps the definition's sort; ChartType "None" removes the charts; Value1 and
-        /// Value2 ("None" for no value) become the charts' value columns; a grouping replaces the
-        /// grouping column (Hourly, Daily ...) of the tables and charts.
+        /// Applies the choices to the report's definition, each only when the report's console
+        /// shows that option (the console keeps defaults for hidden ones). An empty choice changes
+        /// nothing; Sort "Default" keeps the definition's sort; ChartType "None" removes the
+        /// charts; Value1 and Value2 ("None" for no value) become the charts' value columns; a
+        /// grouping replaces the grouping column (Hourly, Daily ...) of the tables and charts.
         /// </summary>
         public static Report UpdateReportConfig(Report rpt)
         {
             ReportDefinition rd = rpt.UsedDefinition;
+            bool grouping = Offers(rd, "GroupBy") && IsGrouping(groupBy);
             foreach (ReportTableConfig table in rd.TableConfig)
             {
-                if (maxRows != "")
+                if (maxRows != "" && Offers(rd, "MaxRows"))
                     table.DefaultRows = maxRows;
-                UpdateSort(table);
-                if (IsGrouping(groupBy))
+                UpdateSort(rd, table);
+                if (grouping)
                 {
                     for (int i = 0; i < table.Data.Column.Count; i++)
                     {
@@ -59,21 +61,22 @@ namespace EvbeDex.ReportEngine
                 }
             }
 
-            if (chartType.ToLowerInvariant() == "none")
+            bool chartOption = Offers(rd, "Chart");
+            if (chartOption && chartType.ToLowerInvariant() == "none")
                 rd.ChartConfig.Clear();
             List<string> values = new List<string>();
-            if (value1 != "" && value1.ToLowerInvariant() != "none")
+            if (value1 != "" && value1.ToLowerInvariant() != "none" && Offers(rd, "Value1"))
                 values.Add(value1);
-            if (value2 != "" && value2.ToLowerInvariant() != "none")
+            if (value2 != "" && value2.ToLowerInvariant() != "none" && Offers(rd, "Value2"))
                 values.Add(value2);
             foreach (ReportChartConfig chart in rd.ChartConfig)
             {
-                if (chartType != "")
+                if (chartOption && chartType != "")
                     chart.ChartType = chartType;
-                UpdateSort(chart);
+                UpdateSort(rd, chart);
                 if (values.Count > 0)
                     chart.YDataItem = ReportDefinition.ColumnsItem(values, ReportingEngine.DataItems);
-                if (IsGrouping(groupBy) && IsGrouping(chart.LabelCol))
+                if (grouping && IsGrouping(chart.LabelCol))
                     chart.LabelCol = groupBy;
             }
             return rpt;
@@ -110,12 +113,17 @@ namespace EvbeDex.ReportEngine
 
         #region Private Methods
 
-        private static void UpdateSort(ReportItemConfig item)
+        private static void UpdateSort(ReportDefinition rd, ReportItemConfig item)
         {
-            if (sort != "" && sort.ToLowerInvariant() != "default")
+            if (sort != "" && sort.ToLowerInvariant() != "default" && Offers(rd, "Sort"))
                 item.Sort = sort;
-            if (sortOrder != "")
+            if (sortOrder != "" && Offers(rd, "SortOrder"))
                 item.SortOrder = DetermineDBSortOrder(sortOrder) ? "ASC" : "DESC";
+        }
+
+        private static bool Offers(ReportDefinition rd, string option)
+        {
+            return rd.RptOptions.Exists(o => o.Visible && string.Equals(o.Name, option, StringComparison.OrdinalIgnoreCase));
         }
 
         private static bool IsGrouping(string column)
