@@ -24,6 +24,26 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool EnableAnimations = true;
 		public DateTime CreateDate = DateTime.Now;
 		public UserSettings Settings = new UserSettings();
+		public SecurityFlags Security = new SecurityFlags();
+		public ContactInfo ContactInformation = new ContactInfo();
+		public string Guid = System.Guid.NewGuid().ToString("N");
+		[XmlIgnore]
+		public PopAccountCollection popAccountCollection = new PopAccountCollection();
+
+		/// <summary>
+		/// The POP retrieval accounts as the user file holds them.
+		/// </summary>
+		public PopAccount[] PopAccounts
+		{
+			get { return popAccountCollection.PopAccounts; }
+			set
+			{
+				popAccountCollection = new PopAccountCollection();
+				if (value != null)
+					foreach (PopAccount account in value)
+						popAccountCollection.AddPopAccount(account);
+			}
+		}
 
 		public User() { }
 
