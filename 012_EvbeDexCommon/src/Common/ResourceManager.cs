@@ -61,6 +61,7 @@ namespace EvbeDex.Common
 				string[] candidates = {
 					Path.Combine(baseDir, Path.Combine("App_Data", "Translations")),
 					Path.Combine(baseDir, "Translations"),
+					Path.Combine(baseDir, Path.Combine("bin", "Translations")),
 					Path.Combine(Path.GetDirectoryName(typeof(ResourceManager).Assembly.Location), "Translations")
 				};
 				foreach (string c in candidates)
