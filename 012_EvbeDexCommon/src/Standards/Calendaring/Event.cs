@@ -98,6 +98,48 @@ namespace EvbeDex.Standards.Calendaring
 			return LatestAlert(fromUtc, toUtc, startsUtc);
 		}
 
+		/// <summary>
+		/// Orders events by summary.
+		/// </summary>
+		public class EventDataSubjectComparer : IComparer<Event>
+		{
+			private readonly bool ascending;
+			public EventDataSubjectComparer(bool ascending) { this.ascending = ascending; }
+			public int Compare(Event x, Event y)
+			{
+				int c = string.Compare(x.Summary, y.Summary, StringComparison.CurrentCultureIgnoreCase);
+				return ascending ? c : -c;
+			}
+		}
+
+		/// <summary>
+		/// Orders events by start.
+		/// </summary>
+		public class EventDataStartTimeComparer : IComparer<Event>
+		{
+			private readonly bool ascending;
+			public EventDataStartTimeComparer(bool ascending) { this.ascending = ascending; }
+			public int Compare(Event x, Event y)
+			{
+				int c = x.DateStart.Date.CompareTo(y.DateStart.Date);
+				return ascending ? c : -c;
+			}
+		}
+
+		/// <summary>
+		/// Orders events by end.
+		/// </summary>
+		public class EventDataEndTimeComparer : IComparer<Event>
+		{
+			private readonly bool ascending;
+			public EventDataEndTimeComparer(bool ascending) { this.ascending = ascending; }
+			public int Compare(Event x, Event y)
+			{
+				int c = x.DateEnd.Date.CompareTo(y.DateEnd.Date);
+				return ascending ? c : -c;
+			}
+		}
+
 		internal override string ComponentName { get { return "VEVENT"; } }
 
 		protected override bool Read(CalendarLine l)

@@ -1,9 +1,7 @@
-using System;
-
-namespace EvbeDex.Common
+namespace System
 {
 	/// <summary>
-	/// String comparisons that ignore case under the invariant culture.
+	/// (In System so that every caller sees them.) String comparisons that ignore case under the invariant culture.
 	/// </summary>
 	public static class StringExtensions
 	{
