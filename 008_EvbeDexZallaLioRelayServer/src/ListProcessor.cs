@@ -10,7 +10,6 @@ using EvbeDex.Common.Threading;
 using EvbeDex.Events;
 using EvbeDex.ZallaLio.Mime;
 using EvbeDex.ZallaLio.MailStore;
-using EvbeDex.ZallaLio.System;
 
 
 namespace EvbeDex.ZallaLio.RelayServer
@@ -353,7 +352,7 @@ public class ListProcessor
         string tempboxName = Path.GetFileName(message.FilePath);
         try
         {
-            if (mailman.RequestMailbox(listAddress, tempboxName, false, ref mbManager) != MailboxAccessReplyType.ExistingMailbox)
+            if (mailman.RequestMailbox(listAddress, tempboxName, false, out mbManager) != MailboxAccessReplyType.ExistingMailbox)
             {
                 if (!mailman.GetMailboxManager(listAddress, out mbManager))
                 {

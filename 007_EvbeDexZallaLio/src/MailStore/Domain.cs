@@ -18,6 +18,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		private Dictionary<string, User> users = new Dictionary<string, User>();
 		private Dictionary<string, Alias> aliases = new Dictionary<string, Alias>();
 		private AccountList accountList = new AccountList();
+		private UserGroupCollection userGroups = new UserGroupCollection();
 
 		public Domain(string name, string path)
 		{
@@ -31,6 +32,14 @@ namespace EvbeDex.ZallaLio.MailStore
 		private string UsersFile { get { return System.IO.Path.Combine(path, "users.xml"); } }
 		private string AliasesFile { get { return System.IO.Path.Combine(path, "aliases.xml"); } }
 		private string AccountListFile { get { return System.IO.Path.Combine(path, "accountList.xml"); } }
+		private string UserGroupsFile { get { return System.IO.Path.Combine(path, "userGroups.xml"); } }
+
+		public UserGroupCollection UserGroups { get { return userGroups; } }
+
+		public void SaveUserGroupCollection()
+		{
+			DataManager.SaveXml(UserGroupsFile, userGroups.CustomUserGroups);
+		}
 
 		private static string Key(string name)
 		{
@@ -51,6 +60,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			if (!Directory.Exists(path))
 				Directory.CreateDirectory(path);
 			LoadSettings();
+			userGroups = new UserGroupCollection(DataManager.LoadXml(UserGroupsFile, typeof(CustomUserGroup[])) as CustomUserGroup[]);
 			lock (userLock)
 			{
 				users.Clear();
@@ -221,6 +231,62 @@ namespace EvbeDex.ZallaLio.MailStore
 			}
 			SaveAliases();
 			return true;
+		}
+
+		#endregion
+
+		#region statistics
+
+		private Dictionary<Stats.DomainStatType, long> domainStats = new Dictionary<Stats.DomainStatType, long>();
+		private Dictionary<string, Dictionary<Stats.UserStatType, long>> userStats = new Dictionary<string, Dictionary<Stats.UserStatType, long>>();
+
+		/// <summary>
+		/// Adds to one of the domain's counters.
+		/// </summary>
+		public void AddStat(Stats.DomainStatType type, long value)
+		{
+			lock (domainStats)
+			{
+				long total;
+				domainStats.TryGetValue(type, out total);
+				domainStats[type] = total + value;
+			}
+		}
+
+		public long GetStat(Stats.DomainStatType type)
+		{
+			long total;
+			lock (domainStats)
+				domainStats.TryGetValue(type, out total);
+			return total;
+		}
+
+		/// <summary>
+		/// Adds to one of a user's counters.
+		/// </summary>
+		public void AddUserStat(string userName, Stats.UserStatType type, long value)
+		{
+			lock (userStats)
+			{
+				Dictionary<Stats.UserStatType, long> stats;
+				if (!userStats.TryGetValue(Key(userName), out stats))
+					userStats[Key(userName)] = stats = new Dictionary<Stats.UserStatType, long>();
+				long total;
+				stats.TryGetValue(type, out total);
+				stats[type] = total + value;
+			}
+		}
+
+		public long GetUserStat(string userName, Stats.UserStatType type)
+		{
+			lock (userStats)
+			{
+				Dictionary<Stats.UserStatType, long> stats;
+				long total = 0;
+				if (userStats.TryGetValue(Key(userName), out stats))
+					stats.TryGetValue(type, out total);
+				return total;
+			}
 		}
 
 		#endregion
