@@ -623,7 +623,7 @@ namespace QualeLio.HelperClasses
             {
                 switch (listType)
                 {
-                    case ListTypes.Subscribers:
+                    case ListTypes.ListSubscribers:
                         result = RemoteMail.GetMailListSubscribers(usr.sessionStr, listAddress);
                         break;
                     case ListTypes.DigestSubscribers:
@@ -648,7 +648,7 @@ namespace QualeLio.HelperClasses
 
                 switch (listType)
                 {
-                    case ListTypes.Subscribers:
+                    case ListTypes.ListSubscribers:
                         result = RemoteMail.GetMailListSubscribers(usr.sessionStr, listAddress);
                         break;
                     case ListTypes.DigestSubscribers:
@@ -678,7 +678,7 @@ namespace QualeLio.HelperClasses
             {
                 switch (listType)
                 {
-                    case ListTypes.Subscribers:
+                    case ListTypes.ListSubscribers:
                         RemoteMail.SetMailListSubscribers(usr.sessionStr, listAddress, subscribers);
                         break;
                     case ListTypes.DigestSubscribers:
@@ -703,7 +703,7 @@ namespace QualeLio.HelperClasses
 
                 switch (listType)
                 {
-                    case ListTypes.Subscribers:
+                    case ListTypes.ListSubscribers:
                         RemoteMail.SetMailListSubscribers(usr.sessionStr, listAddress, subscribers);
                         break;
                     case ListTypes.DigestSubscribers:
@@ -731,7 +731,7 @@ namespace QualeLio.HelperClasses
             {
                 switch (listType)
                 {
-                    case ListTypes.Subscribers:
+                    case ListTypes.ListSubscribers:
                         RemoteMail.AddMailListSubscribers(usr.sessionStr, listAddress, subscribers);
                         break;
                     case ListTypes.DigestSubscribers:
@@ -778,7 +778,7 @@ namespace QualeLio.HelperClasses
 
                 switch (listType)
                 {
-                    case ListTypes.Subscribers:
+                    case ListTypes.ListSubscribers:
                         RemoteMail.AddMailListSubscribers(usr.sessionStr, listAddress, subscribers);
                         break;
                     case ListTypes.DigestSubscribers:

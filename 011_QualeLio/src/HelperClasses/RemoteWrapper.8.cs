@@ -25,7 +25,7 @@ namespace QualeLio.HelperClasses
 				// Subscribers and digest subscribers have removal calls of their own, while the
 				// poster and kill lists can only be read and written whole, so for those the new
 				// list is built here.
-				if (listType == ListTypes.Subscribers)
+				if (listType == ListTypes.ListSubscribers)
 					RemoteMail.RemoveMailListSubscribers(usr.sessionStr, listAddress, subscribers);
 				else if (listType == ListTypes.DigestSubscribers)
 					RemoteMail.RemoveMailListDigestSubscribers(usr.sessionStr, listAddress, subscribers);
@@ -73,7 +73,7 @@ namespace QualeLio.HelperClasses
 
 				// The retry does the read, filter and write again from the start, so a list read
 				// before the timeout is never written back.
-				if (listType == ListTypes.Subscribers)
+				if (listType == ListTypes.ListSubscribers)
 					RemoteMail.RemoveMailListSubscribers(usr.sessionStr, listAddress, subscribers);
 				else if (listType == ListTypes.DigestSubscribers)
 					RemoteMail.RemoveMailListDigestSubscribers(usr.sessionStr, listAddress, subscribers);

@@ -21,6 +21,7 @@ using EvbeDex.Web.HttpHandlers;
 
 namespace EvbeDex.MasterPages.V5
 {
+    using Licensing = QualeLio.HelperClasses.Licensing;
     /// <summary>
     /// Master page root for V5 apps
     /// </summary>
