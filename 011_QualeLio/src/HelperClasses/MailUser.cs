@@ -1,4 +1,3 @@
-using RemoteInterface;
 using System.IO;
 using System.Security.Principal;
 using EvbeDex.Common;

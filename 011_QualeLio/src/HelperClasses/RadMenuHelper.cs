@@ -9,7 +9,6 @@ using EvbeDex.Web;
 using EvbeDex.Common;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Remoting.Sharing;
-using EvbeDex.ZallaLio.SmarterMailX;
 using Telerik.WebControls;
 
 namespace QualeLio.HelperClasses

@@ -2,7 +2,6 @@ using System;
 using System.Web.Caching;
 using System.Web;
 using EvbeDex.Common;
-using EvbeDex.Common.Sorting;
 using EvbeDex.DNS;
 using EvbeDex.ZallaLio.Remoting;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Web.Caching;
 using System.Web;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Data;
 using EvbeDex.Common.RSS;
 using EvbeDex.Web.Controls;
 using EvbeDex.Web;

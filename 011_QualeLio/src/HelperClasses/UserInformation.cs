@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Web;
-using EvbeDex.Common.Sorting;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Common.TimeZone;
 using TimeZoneInfo = EvbeDex.Common.TimeZone.TimeZoneInfo;

@@ -10,7 +10,6 @@ using EvbeDex.HyperControls;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Data;
 using EvbeDex.Licensing;
 using EvbeDex.Common;
 using QualeLio.HelperClasses;

@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using QualeLio.HelperClasses;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Remoting.Management;
 using EvbeDex.Web;
 using Telerik.WebControls;
 using EvbeDex.Web.HttpHandlers;

@@ -8,7 +8,6 @@ using System.Web.UI.HtmlControls;
 using Telerik.WebControls;
 using QualeLio;
 using QualeLio.HelperClasses;
-using EvbeDex.Common.Serializing;
 using EvbeDex.Common;
 using EvbeDex.Web;
 
