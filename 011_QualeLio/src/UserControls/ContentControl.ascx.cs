@@ -7,7 +7,6 @@ namespace QualeLio.UserControls {
     using System.Reflection;
     using System.Text;
 
-    using TipType = QualeLio.HelperClasses.CustomPage.TipType;
     using QualeLio.HelperClasses;
     using EvbeDex.ZallaLio.Remoting;
     using EvbeDex.Web;
