@@ -9,25 +9,13 @@ namespace QualeLio.UserControls {
     using System.ComponentModel;
     using System.ComponentModel.Design;
     using System.Web.UI.Design;
-    using SmarterNotify.Connector;
 
     using ArrayList = System.Collections.ArrayList;
     using HttpContext = System.Web.HttpContext;
-    using MailboxType = EvbeDex.ZallaLio.Remoting.MailboxType;
     using WebPath = EvbeDex.Web.WebPath;
     using TextHelper = EvbeDex.Common.TextHelper;
-    using LogonResult = EvbeDex.ZallaLio.Remoting.LogonResult;
     using UserData = EvbeDex.ZallaLio.Remoting.UserData;
     using DomainData = EvbeDex.ZallaLio.Remoting.DomainData;
-    using GroupData = EvbeDex.ZallaLio.Remoting.GroupData;
-    using Error = EvbeDex.ZallaLio.Remoting.Error;
-    using InboxRule = EvbeDex.ZallaLio.Remoting.InboxRule;
-    using InboxRuleCriterion = EvbeDex.ZallaLio.Remoting.InboxRuleCriterion;
-    using InboxRuleAction = EvbeDex.ZallaLio.Remoting.InboxRuleAction;
-    using Disclaimer = EvbeDex.ZallaLio.Remoting.Disclaimer;
-    using SmtpServerData = EvbeDex.ZallaLio.Remoting.SmtpServerData;
-    using SmtpQueueData = EvbeDex.ZallaLio.Remoting.SmtpQueueData;
-    using GroupMember = EvbeDex.ZallaLio.Remoting.GroupMember;
 
 
     #region SearchBar Control
