@@ -1,9 +1,7 @@
-using System;
-
-namespace EvbeDex.Common
+namespace System
 {
 	/// <summary>
-	/// String comparisons that ignore case under the invariant culture.
+	/// (In System so that every caller sees them.) String comparisons that ignore case under the invariant culture.
 	/// </summary>
 	public static class StringExtensions
 	{
@@ -20,6 +18,14 @@ namespace EvbeDex.Common
 		public static bool StartsWithInvariant(this string text, string value)
 		{
 			return text.StartsWith(value, StringComparison.InvariantCultureIgnoreCase);
+		}
+
+		/// <summary>
+		/// True when the text is null or empty.
+		/// </summary>
+		public static bool IsNullOrEmpty(this string text)
+		{
+			return String.IsNullOrEmpty(text);
 		}
 
 		/// <summary>
