@@ -20,6 +20,8 @@ namespace EvbeDex.ZallaLio.MailStore
 		public Log eventLog;
 		public Log syncMLLog;
 		public LastLoginList LastLoginTimes;
+		public GreyListManager greyListManager = new GreyListManager();
+		public GreyListBypassManager greyListBypassManager = new GreyListBypassManager();
 
 		// counters of the Bayesian training files kept by the remoting and delivery code
 		public int bayesianUpdate_HamType1Count;
@@ -67,8 +69,29 @@ namespace EvbeDex.ZallaLio.MailStore
 			eventLog = new Log(Path.Combine(settings.logPath, "events.log"), settings.eventsLogLevel);
 			syncMLLog = new Log(Path.Combine(settings.logPath, "syncML.log"), settings.syncMLLogLevel);
 			LastLoginTimes = new LastLoginList();
+			GreyListManager.blockPeriodInMinutes = settings.greyList_BlockPeriodInMinutes;
+			GreyListManager.passedMessageExpirationInMinutes = settings.greyList_PassedMessageExpirationInMinutes;
+			GreyListManager.recordExpirationInDays = settings.greyList_RecordExpirationInDays;
+			greyListManager.Load(DataManager.GreyListFilePath);
+			greyListBypassManager.Entries = settings.greyListBypass;
 			LoadDomains();
 		}
+
+		#region greylisting and POP retrieval cache
+
+		public string[] GreyListBypassArr { get { return greyListBypassManager.Entries; } }
+
+		/// <summary>
+		/// Replaces the addresses greylisting lets through and saves the settings.
+		/// </summary>
+		public void SetGreyListBypass(string[] newBypassArr)
+		{
+			greyListBypassManager.Entries = newBypassArr;
+			settings.greyListBypass = greyListBypassManager.Entries;
+			settings.Save();
+		}
+
+		#endregion
 
 		#region licence and host
 

@@ -328,6 +328,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public List<EvbeDex.Events.PopupAlertItem> popupAlerts = new List<EvbeDex.Events.PopupAlertItem>();
 		public List<EvbeDex.Events.AlertProfile> alertProfiles = new List<EvbeDex.Events.AlertProfile>();
 		public List<string> usedReminderIDs = new List<string>();
+		public string[] greyListBypass = new string[0];
 		public SSLSettings sslSettings = new SSLSettings();
 		[XmlIgnore]
 		public GatewayCollection gatewayCollection = new GatewayCollection();
