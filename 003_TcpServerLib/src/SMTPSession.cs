@@ -1307,7 +1307,7 @@ namespace TcpServerLib
 					{
 						greyListIPWhiteListed = mailman.greyListBypassManager.Check(this.connectedIP);
 
-						foreach (var lst in mailman.settings.GreyList_IPAccessList)
+						foreach (IPAccess lst in mailman.settings.GreyList_IPAccessList)
 						{
 							if (greyListIPWhiteListed)
 								break;
@@ -1338,7 +1338,7 @@ namespace TcpServerLib
 					&& !isRecipientEmailWhitelisted && reversePath.Trim().Length > 0)
 				{
 					TimeSpan gldelay = TimeSpan.Zero;
-					if (mailman.greyListManager.IsBlocked(this.connectedIP, this.reversePath, recipientEmailAddress, ref gldelay))
+					if (mailman.greyListManager.IsBlocked(this.connectedIP, this.reversePath, recipientEmailAddress, out gldelay))
 					{
 						SendData("451 Greylisted, please try again in " + Math.Round(gldelay.TotalSeconds) + " seconds\r\n");
 						ReportGreyListingResult(recipientEmailAddress, false);
@@ -1373,7 +1373,7 @@ namespace TcpServerLib
 						{
 							localGreyListIPWhiteListed = mailman.greyListBypassManager.Check(this.connectedIP);
 
-							foreach (var lst in mailman.settings.GreyList_IPAccessList)
+							foreach (IPAccess lst in mailman.settings.GreyList_IPAccessList)
 							{
 								if (localGreyListIPWhiteListed)
 									break;
@@ -1402,7 +1402,7 @@ namespace TcpServerLib
 						&& !localGreyListIPWhiteListed && !localIsRecipientEmailWhiteListed && reversePath.Trim().Length > 0)
 					{
 						TimeSpan gldelay = TimeSpan.Zero;
-						if (mailman.greyListManager.IsBlocked(this.connectedIP, this.reversePath, recipientEmailAddress, ref gldelay))
+						if (mailman.greyListManager.IsBlocked(this.connectedIP, this.reversePath, recipientEmailAddress, out gldelay))
 						{
 							SendData("451 Greylisted, please try again in " + Math.Round(gldelay.TotalSeconds) + " seconds\r\n");
 							ReportGreyListingResult(recipientEmailAddress, false);
@@ -1458,7 +1458,7 @@ namespace TcpServerLib
 						{
 							greyListIPWhiteListed = mailman.greyListBypassManager.Check(this.connectedIP);
 
-							foreach (var lst in mailman.settings.GreyList_IPAccessList)
+							foreach (IPAccess lst in mailman.settings.GreyList_IPAccessList)
 							{
 								if (greyListIPWhiteListed)
 									break;
@@ -1490,7 +1490,7 @@ namespace TcpServerLib
 							&& !isRecipientEmailWhitelisted && reversePath.Trim().Length > 0)
 						{
 							TimeSpan gldelay = TimeSpan.Zero;
-							if (mailman.greyListManager.IsBlocked(this.connectedIP, this.reversePath, recipientEmailAddress, ref gldelay))
+							if (mailman.greyListManager.IsBlocked(this.connectedIP, this.reversePath, recipientEmailAddress, out gldelay))
 							{
 								SendData("451 Greylisted, please try again in " + Math.Round(gldelay.TotalSeconds) + " seconds\r\n");
 								ReportGreyListingResult(recipientEmailAddress, false);

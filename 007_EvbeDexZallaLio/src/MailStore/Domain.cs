@@ -235,6 +235,44 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		#endregion
 
+		#region size
+
+		private Dictionary<string, long> mailboxSizes = new Dictionary<string, long>();
+
+		/// <summary>
+		/// The bytes of all the domain's mailboxes, or -1 while the size of a user's mailbox is not
+		/// yet known (see UpdateMailboxManagerSize).
+		/// </summary>
+		public long Size
+		{
+			get
+			{
+				long total = 0;
+				lock (mailboxSizes)
+				{
+					foreach (User user in UsersArr)
+					{
+						long size;
+						if (!mailboxSizes.TryGetValue(Key(user.UserName), out size))
+							return -1;
+						total += size;
+					}
+				}
+				return total;
+			}
+		}
+
+		/// <summary>
+		/// Records the size of a user's mailbox (address or user name).
+		/// </summary>
+		public void UpdateMailboxManagerSize(string address, long size)
+		{
+			lock (mailboxSizes)
+				mailboxSizes[Key(address)] = size;
+		}
+
+		#endregion
+
 		#region statistics
 
 		private Dictionary<Stats.DomainStatType, long> domainStats = new Dictionary<Stats.DomainStatType, long>();

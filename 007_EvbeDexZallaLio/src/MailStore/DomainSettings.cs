@@ -103,6 +103,17 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool syncML = true;
 		public string mainDomainAdmin = "";
 		public DateTime popupAlertTimeUTC = DateTime.MinValue;
+		[XmlIgnore]
+		public EmailWhitelist emailWhitelist = new EmailWhitelist();
+
+		/// <summary>
+		/// The white-listed senders as the settings file holds them.
+		/// </summary>
+		public string[] EmailWhitelistItems
+		{
+			get { return emailWhitelist.Addresses; }
+			set { emailWhitelist = new EmailWhitelist(); emailWhitelist.SetList(value ?? new string[0]); }
+		}
 		public List<EvbeDex.Events.PopupAlertItem> popupAlerts = new List<EvbeDex.Events.PopupAlertItem>();
 		public List<EvbeDex.Events.AlertProfile> alertProfiles = new List<EvbeDex.Events.AlertProfile>();
 		public UserSettings NewUserDefaultSettings = new UserSettings();

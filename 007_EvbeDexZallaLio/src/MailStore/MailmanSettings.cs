@@ -329,6 +329,111 @@ namespace EvbeDex.ZallaLio.MailStore
 		public List<EvbeDex.Events.AlertProfile> alertProfiles = new List<EvbeDex.Events.AlertProfile>();
 		public List<string> usedReminderIDs = new List<string>();
 		public string[] greyListBypass = new string[0];
+
+		[XmlArrayItem(typeof(IPAccess))]
+		public ArrayList smtpIPAccessList = new ArrayList();
+		[XmlArrayItem(typeof(IPAccess))]
+		public ArrayList popIPAccessList = new ArrayList();
+		[XmlArrayItem(typeof(IPAccess))]
+		public ArrayList imapIPAccessList = new ArrayList();
+		[XmlArrayItem(typeof(IPAccess))]
+		public ArrayList LDAP_IPAccessList = new ArrayList();
+		[XmlArrayItem(typeof(IPAccess))]
+		public ArrayList GreyList_IPAccessList = new ArrayList();
+		public TemporaryIPBlocking[] TempBlocking_DosSmtp = new TemporaryIPBlocking[0];
+		public TemporaryIPBlocking[] TempBlocking_DosPop = new TemporaryIPBlocking[0];
+		public TemporaryIPBlocking[] TempBlocking_DosImap = new TemporaryIPBlocking[0];
+		public TemporaryIPBlocking[] TempBlocking_DosLdap = new TemporaryIPBlocking[0];
+		public TemporaryIPBlocking[] TempBlocking_EmailHarvest = new TemporaryIPBlocking[0];
+		public TemporaryIPBlocking[] TempBlocking_InternalSpam = new TemporaryIPBlocking[0];
+		private SMTPAuthBypassMS[] authBypassList = new SMTPAuthBypassMS[0];
+		private SmtpAuthBypassManager authBypassManager = new SmtpAuthBypassManager();
+		[XmlIgnore]
+		public BlackList forwardBlackList = new BlackList();
+
+		/// <summary>
+		/// The domains forwarding to which is refused, as the settings file holds them.
+		/// </summary>
+		public string[] ForwardBlackListItems
+		{
+			get { return forwardBlackList.Items; }
+			set { forwardBlackList = new BlackList(value ?? new string[0]); }
+		}
+
+		/// <summary>
+		/// Addresses (or "low-high" ranges) that may send without SMTP authentication; setting the
+		/// list sets smtpAuthBypassManager up anew.
+		/// </summary>
+		public SMTPAuthBypassMS[] smtpAuthBypassList
+		{
+			get { return authBypassList; }
+			set
+			{
+				authBypassList = value ?? new SMTPAuthBypassMS[0];
+				SmtpAuthBypassManager manager = new SmtpAuthBypassManager();
+				foreach (SMTPAuthBypassMS item in authBypassList)
+					if (item != null && !string.IsNullOrEmpty(item.address))
+						manager.Add(item.address.Trim());
+				authBypassManager = manager;
+			}
+		}
+
+		[XmlIgnore]
+		public SmtpAuthBypassManager smtpAuthBypassManager { get { return authBypassManager; } }
+
+		public string[] smarthostServers = new string[0];
+		[XmlIgnore]
+		public KillListManager killListManager = new KillListManager();
+
+		/// <summary>
+		/// The kill list as the settings file holds it.
+		/// </summary>
+		public KillListItem[] KillListItems
+		{
+			get { return (KillListItem[])killListManager.KillList.ToArray(typeof(KillListItem)); }
+			set { killListManager.KillList = new ArrayList(value ?? new KillListItem[0]); }
+		}
+
+		[XmlIgnore]
+		public Smarthost smarthost { get { return new Smarthost(this); } }
+
+		private IPAccessManager accessSmtp, accessPop, accessImap, accessLdap, accessEmailHarvesting;
+
+		/// <summary>
+		/// The access managers of the services, over the access lists and blocking rules above.
+		/// </summary>
+		[XmlIgnore]
+		public IPAccessManager AccessManagers_Smtp
+		{
+			get { return accessSmtp ?? (accessSmtp = new IPAccessManager(() => smtpIPAccessList, () => TempBlocking_DosSmtp)); }
+		}
+
+		[XmlIgnore]
+		public IPAccessManager AccessManagers_Pop
+		{
+			get { return accessPop ?? (accessPop = new IPAccessManager(() => popIPAccessList, () => TempBlocking_DosPop)); }
+		}
+
+		[XmlIgnore]
+		public IPAccessManager AccessManagers_Imap
+		{
+			get { return accessImap ?? (accessImap = new IPAccessManager(() => imapIPAccessList, () => TempBlocking_DosImap)); }
+		}
+
+		[XmlIgnore]
+		public IPAccessManager AccessManagers_Ldap
+		{
+			get { return accessLdap ?? (accessLdap = new IPAccessManager(() => LDAP_IPAccessList, () => TempBlocking_DosLdap)); }
+		}
+
+		/// <summary>
+		/// Counts attempts on unknown recipients; the SMTP access list's entries apply to it too.
+		/// </summary>
+		[XmlIgnore]
+		public IPAccessManager AccessManagers_EmailHarvesting
+		{
+			get { return accessEmailHarvesting ?? (accessEmailHarvesting = new IPAccessManager(() => smtpIPAccessList, () => TempBlocking_EmailHarvest)); }
+		}
 		public SSLSettings sslSettings = new SSLSettings();
 		[XmlIgnore]
 		public GatewayCollection gatewayCollection = new GatewayCollection();
@@ -353,7 +458,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// <summary>
 		/// The largest message in bytes (maxMessageSizeInMB).
 		/// </summary>
-		public long maxMessageSizeInBytes { get { return (long)maxMessageSizeInMB * 1048576; } }
+		public int maxMessageSizeInBytes { get { return maxMessageSizeInMB * 1048576; } }
 
 		/// <summary>
 		/// The gateways as the settings file holds them.
