@@ -23,8 +23,8 @@ namespace Tests.Tcp
 					DataManager.mailRootPath = folder;
 					mailman = Mailman.Get();
 					mailman.AddDomain(Domain, Path.Combine(folder, "Domains", Domain));
-					mailman.AddUser(Domain, "alice", "pw1", "Alice Smith", false, false, 0, "");
-					mailman.AddUser(Domain, "bob", "pw2", "", false, false, 0, "");
+					mailman.AddUser(Domain, "alice", "pw1", "Alice Smith", new SecurityFlags(), false, 0, "");
+					mailman.AddUser(Domain, "bob", "pw2", "", new SecurityFlags(), false, 0, "");
 				}
 				return mailman;
 			}
