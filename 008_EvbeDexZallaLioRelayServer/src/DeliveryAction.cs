@@ -1,5 +1,4 @@
 using System;
-using EvbeDex.ZallaLio.Remoting;
 
 namespace EvbeDex.ZallaLio.RelayServer
 {
@@ -8,10 +7,10 @@ namespace EvbeDex.ZallaLio.RelayServer
 	/// </summary>
 	public class DeliveryAction
 	{
-		public ContentFilterAction2 action;
+		public Remoting.ContentFilterAction2 action;
 		public bool isCompleted = false;
 
-		public DeliveryAction(ContentFilterAction2 action)
+		public DeliveryAction(Remoting.ContentFilterAction2 action)
 		{
 			this.action = action;
 		}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using EvbeDex.ZallaLio.MailStore;
-using EvbeDex.ZallaLio.Remoting;
 
 namespace EvbeDex.ZallaLio.RelayServer
 {
@@ -13,7 +12,6 @@ namespace EvbeDex.ZallaLio.RelayServer
 	public class LocalRecipient : Recipient
 	{
 		public string mailboxName = "";
-		public string spamLevel = "none";
 		public string filterName = "";
 		public bool bounced = false;
 		public bool deleted = false;
@@ -73,12 +71,12 @@ namespace EvbeDex.ZallaLio.RelayServer
 		/// <summary>
 		/// Queues the actions after those already loaded.
 		/// </summary>
-		public void LoadActions(ContentFilterAction2[] actions)
+		public void LoadActions(Remoting.ContentFilterAction2[] actions)
 		{
 			if (deliveryActions == null)
 				deliveryActions = new List<DeliveryAction>();
 
-			foreach (ContentFilterAction2 action in actions)
+			foreach (Remoting.ContentFilterAction2 action in actions)
 				deliveryActions.Add(new DeliveryAction(action));
 		}
 	}

@@ -25,6 +25,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 		public string targetServer = "";
 
 		public string lastError = "";
+		public string spamLevel = "none";
 		public bool ranGlobalFilter = false;
 		public bool ranDomainFilter = false;
 

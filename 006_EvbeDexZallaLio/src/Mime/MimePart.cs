@@ -36,6 +36,14 @@ namespace EvbeDex.ZallaLio.Mime
 		}
 
 		/// <summary>
+		/// Bytes of the part's body as stored (still transfer encoded).
+		/// </summary>
+		public long Size
+		{
+			get { return part.BodySize; }
+		}
+
+		/// <summary>
 		/// Where the part lies in the message file.
 		/// </summary>
 		public GroupFileAccess.MimePart FilePart

@@ -3,13 +3,12 @@ using System;
 namespace EvbeDex.ZallaLio.MailStore
 {
 	/// <summary>
-	/// What an auto-clean rule measures.
+	/// What triggers an auto-clean rule: the folder's size, or the age of its messages.
 	/// </summary>
+	[Serializable]
 	public enum AutoCleanType
 	{
-		Mailbox,
-		FolderSize,
-		ProcessBySize,
-		Size
+		Size,
+		Date
 	}
 }
