@@ -76,7 +76,7 @@ namespace EvbeDex.ZallaLio.RelayServer.PopRetrieval
 
         private string smarterMailAddress = "";
 
-        public string SmarterMailAddress
+        public string ZallaLioAddress
         {
             get { return smarterMailAddress; }
         }

@@ -1,0 +1,21 @@
+using System;
+
+namespace EvbeDex.ZallaLio.MailStore
+{
+	/// <summary>
+	/// A user with POP retrieval accounts, and how many.
+	/// </summary>
+	public class PopRetrievalUserCacheItem
+	{
+		public string userName;
+		public string domainName;
+		public int count;
+
+		public PopRetrievalUserCacheItem(string userName, string domainName, int count)
+		{
+			this.userName = userName;
+			this.domainName = domainName;
+			this.count = count;
+		}
+	}
+}
