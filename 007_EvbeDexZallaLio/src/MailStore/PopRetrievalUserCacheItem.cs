@@ -3,7 +3,7 @@ using System;
 namespace EvbeDex.ZallaLio.MailStore
 {
 	/// <summary>
-	/// A user with POP retrieval accounts, and how many.
+	/// A user with the number of POP retrieval accounts the user has.
 	/// </summary>
 	public class PopRetrievalUserCacheItem
 	{
