@@ -74,5 +74,34 @@ namespace Tests.Mailbox
 			Assert.Equal("Hi", attachment.Decode(message.ExtractPart(attachment)));
 			Assert.True(message.Contains("SECOND LINE"));
 		}
+			private static string Fetch(MailMessage message, string item)
+		{
+			MemoryStream bytes = new MemoryStream();
+			new ImapMessageWrapper(message, delegate(byte[] block) { bytes.Write(block, 0, block.Length); }).GetPart(item);
+			return Encoding.Default.GetString(bytes.ToArray());
+		}
+
+		[Fact]
+		public void FetchAnswersStructureSectionsAndPartials()
+		{
+			string text = Multipart;
+			MailboxManager manager = new MailboxManager("user@example.com", root);
+			manager.AddMessage(ref text, "Inbox", false);
+			MailMessage message = manager.Inbox.GetMessage(1);
+
+			Assert.Equal("BODYSTRUCTURE ((\"TEXT\" \"PLAIN\" (\"CHARSET\" \"us-ascii\") NIL NIL \"7BIT\" 24 2 NIL NIL NIL)" +
+				"(\"APPLICATION\" \"OCTET-STREAM\" (\"NAME\" \"a.bin\") NIL NIL \"BASE64\" 4 NIL (\"ATTACHMENT\" (\"FILENAME\" \"a.bin\")) NIL)" +
+				" \"MIXED\" (\"BOUNDARY\" \"XYZ\") NIL NIL)", Fetch(message, "BODYSTRUCTURE"));
+			Assert.Equal("ENVELOPE (NIL \"parts\" (({7}\r\nAnn Lee NIL \"ann\" \"example.com\")) (({7}\r\nAnn Lee NIL \"ann\" \"example.com\")) (({7}\r\nAnn Lee NIL \"ann\" \"example.com\")) " +
+				"((NIL NIL \"user\" \"example.com\")({3}\r\nBob NIL \"bob\" \"example.org\")) NIL NIL NIL NIL)", Fetch(message, "ENVELOPE"));
+
+			Assert.Equal("BODY[HEADER.FIELDS (SUBJECT)] {18}\r\nSubject: parts\r\n\r\n", Fetch(message, "BODY.PEEK[HEADER.FIELDS (SUBJECT)]"));
+			Assert.False(message.Flags.isSeen);
+			Assert.Equal("BODY[2] {4}\r\nSGk=", Fetch(message, "body[2]"));
+			Assert.True(message.Flags.isSeen);
+			Assert.Equal("BODY[1]<6> {5}\r\nthere", Fetch(message, "BODY[1]<6.5>"));
+			Assert.Equal("BODY[] {" + Multipart.Length + "}\r\n" + Multipart, Fetch(message, "BODY[]"));
+			Assert.Equal("RFC822.SIZE " + Multipart.Length, Fetch(message, "RFC822.SIZE"));
+		}
 	}
 }

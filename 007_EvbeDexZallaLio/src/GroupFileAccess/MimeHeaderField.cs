@@ -44,6 +44,19 @@ namespace EvbeDex.ZallaLio.GroupFileAccess
 			}
 		}
 
+		/// <summary>
+		/// Every parameter, by lower-case name.
+		/// </summary>
+		public Dictionary<string, string> Parameters
+		{
+			get
+			{
+				if (parameters == null)
+					Parse();
+				return parameters;
+			}
+		}
+
 		private void Parse()
 		{
 			Dictionary<string, string> found = new Dictionary<string, string>();
