@@ -1,24 +1,31 @@
 <<<<<<< HEAD
+<<<<<<< HEAD
 using System;
 =======
 using System.Text.RegularExpressions;
 >>>>>>> h-common
+=======
+using System.Text.RegularExpressions;
+>>>>>>> h-relay
 using EvbeDex.Common.Text;
 
 namespace EvbeDex.Common
 {
 	/// <summary>
 <<<<<<< HEAD
+<<<<<<< HEAD
 	/// Helpers that read email addresses.
+=======
+	/// Splits and checks email addresses.
+>>>>>>> h-relay
 	/// </summary>
 	public class Parser
 	{
-		/// <summary>
-		/// The display name of the first address of a header value ("John" &lt;j@x&gt; gives John), or
-		/// its bare address when it has no name; text without an address is given back trimmed.
-		/// </summary>
-		public static string GetFriendlyEmail(string address)
+		private static Regex rxEmail = new Regex(@"^[^@\s<>""]+@[A-Za-z0-9]([A-Za-z0-9\-]*[A-Za-z0-9])?(\.[A-Za-z0-9]([A-Za-z0-9\-]*[A-Za-z0-9])?)+$");
+
+		private Parser()
 		{
+<<<<<<< HEAD
 			EmailAddress[] all = EmailParser.GetEmailAddressesFromString(address);
 			if (all.Length > 0)
 				return all[0].FriendlyIfPossible;
@@ -32,6 +39,8 @@ namespace EvbeDex.Common
 
 		private Parser()
 		{
+=======
+>>>>>>> h-relay
 		}
 
 		/// <summary>
@@ -61,13 +70,21 @@ namespace EvbeDex.Common
 		}
 
 		/// <summary>
+<<<<<<< HEAD
 		/// The display name of the first address, or the address when it has none; the text itself
+=======
+		/// The display name of the first address, or the address when it has none; the text trimmed
+>>>>>>> h-relay
 		/// when it holds no address.
 		/// </summary>
 		public static string GetFriendlyEmail(string text)
 		{
 			EmailAddress[] all = EmailParser.GetEmailAddressesFromString(text);
+<<<<<<< HEAD
 			return all.Length == 0 ? text : all[0].FriendlyIfPossible;
+=======
+			return all.Length == 0 ? (text ?? "").Trim() : all[0].FriendlyIfPossible;
+>>>>>>> h-relay
 		}
 
 		/// <summary>
@@ -76,7 +93,10 @@ namespace EvbeDex.Common
 		public static bool VerifyEmail(string email)
 		{
 			return email != null && rxEmail.IsMatch(email.Trim());
+<<<<<<< HEAD
 >>>>>>> h-common
+=======
+>>>>>>> h-relay
 		}
 	}
 }
