@@ -71,20 +71,28 @@ namespace EvbeDex.Common
 
 		/// <summary>
 <<<<<<< HEAD
+<<<<<<< HEAD
 		/// The display name of the first address, or the address when it has none; the text itself
 =======
 		/// The display name of the first address, or the address when it has none; the text trimmed
 >>>>>>> h-relay
+=======
+		/// The display name of the first address, or the address when it has none; the text itself
+>>>>>>> h-tcp
 		/// when it holds no address.
 		/// </summary>
 		public static string GetFriendlyEmail(string text)
 		{
 			EmailAddress[] all = EmailParser.GetEmailAddressesFromString(text);
 <<<<<<< HEAD
+<<<<<<< HEAD
 			return all.Length == 0 ? text : all[0].FriendlyIfPossible;
 =======
 			return all.Length == 0 ? (text ?? "").Trim() : all[0].FriendlyIfPossible;
 >>>>>>> h-relay
+=======
+			return all.Length == 0 ? text : all[0].FriendlyIfPossible;
+>>>>>>> h-tcp
 		}
 
 		/// <summary>
