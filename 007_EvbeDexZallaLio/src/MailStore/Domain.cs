@@ -17,6 +17,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		private object userLock = new object();
 		private Dictionary<string, User> users = new Dictionary<string, User>();
 		private Dictionary<string, Alias> aliases = new Dictionary<string, Alias>();
+		private Dictionary<string, List> lists = new Dictionary<string, List>();
 		private AccountList accountList = new AccountList();
 		private UserGroupCollection userGroups = new UserGroupCollection();
 
@@ -73,6 +74,16 @@ namespace EvbeDex.ZallaLio.MailStore
 						user.domain = this;
 						users[Key(user.UserName)] = user;
 						accountList.AddUser(user.UserName);
+					}
+				lists.Clear();
+				if (Directory.Exists(ListsFolder))
+					foreach (string listDirectory in Directory.GetDirectories(ListsFolder))
+					{
+						if (!File.Exists(System.IO.Path.Combine(listDirectory, "list.xml")))
+							continue;
+						List list = new List(listDirectory, System.IO.Path.GetFileName(listDirectory));
+						lists[Key(list.name)] = list;
+						accountList.AddList(list.name);
 					}
 				Alias[] loadedAliases = DataManager.LoadXml(AliasesFile, typeof(Alias[])) as Alias[];
 				if (loadedAliases != null)
@@ -170,6 +181,76 @@ namespace EvbeDex.ZallaLio.MailStore
 				accountList.RemoveUser(Key(userName));
 			}
 			SaveUsers();
+			return true;
+		}
+
+		#endregion
+
+		#region mailing lists
+
+		/// <summary>
+		/// Each list has its own folder under the domain's Lists folder.
+		/// </summary>
+		private string ListsFolder { get { return System.IO.Path.Combine(path, "Lists"); } }
+
+		public List[] MailingListArr
+		{
+			get { lock (userLock) return new List<List>(lists.Values).ToArray(); }
+		}
+
+		public int MailingListCount { get { lock (userLock) return lists.Count; } }
+
+		public bool GetList(string listName, ref List list)
+		{
+			lock (userLock)
+			{
+				List found;
+				if (listName == null || !lists.TryGetValue(Key(listName), out found))
+					return false;
+				list = found;
+				return true;
+			}
+		}
+
+		public bool IsMailingList(string listName)
+		{
+			lock (userLock)
+				return listName != null && lists.ContainsKey(Key(listName));
+		}
+
+		/// <summary>
+		/// Creates a list in the domain's Lists folder. A name any address of the domain has is refused.
+		/// </summary>
+		public bool AddList(string listName, string moderator, string description)
+		{
+			lock (userLock)
+			{
+				if (accountList.Exists(listName))
+					throw new NameInUseException();
+				List list;
+				string name = Key(listName).ToLowerInvariant();
+				if (!List.Create(System.IO.Path.Combine(ListsFolder, name), name, this.name, moderator, description, out list) || list == null)
+					return false;
+				lists[Key(name)] = list;
+				accountList.AddList(name);
+				accountList.Save(AccountListFile);
+			}
+			return true;
+		}
+
+		public bool DeleteList(string listName)
+		{
+			List list;
+			lock (userLock)
+			{
+				if (!lists.TryGetValue(Key(listName), out list))
+					return false;
+				lists.Remove(Key(listName));
+				accountList.RemoveList(Key(listName));
+				accountList.Save(AccountListFile);
+			}
+			if (Directory.Exists(list.directory))
+				Directory.Delete(list.directory, true);
 			return true;
 		}
 

@@ -192,6 +192,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			lock (domainLock)
 			{
+				commandAddresses = null;
 				domains.Clear();
 				DomainListEntry[] entries = DataManager.LoadXml(DataManager.DomainListFilePath, typeof(DomainListEntry[])) as DomainListEntry[];
 				if (entries != null)
@@ -285,6 +286,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				domains[DomainKey(domainName)] = domain;
 			}
 			domain.SaveSettings();
+			commandAddresses = null;
 			SaveDomainList();
 			return true;
 		}
@@ -304,6 +306,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				domains.Remove(DomainKey(oldName));
 				domains[DomainKey(newName)] = domain;
 			}
+			commandAddresses = null;
 			SaveDomainList();
 			return true;
 		}
@@ -316,6 +319,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				if (domains.TryGetValue(DomainKey(domainName), out domain))
 					domains.Remove(DomainKey(domainName));
 			}
+			commandAddresses = null;
 			SaveDomainList();
 			DeleteDomainAliasByDomain(domainName, true);
 			if (domain != null && deleteFiles && Directory.Exists(domain.Path))
@@ -556,6 +560,74 @@ namespace EvbeDex.ZallaLio.MailStore
 				return false;
 			user = found;
 			return true;
+		}
+
+		/// <summary>
+		/// Finds the mailing list an address names.
+		/// </summary>
+		public bool GetList(string address, out List list)
+		{
+			list = null;
+			Domain domain;
+			if (address == null || !GetDomain(DomainPart(address.Trim()), out domain))
+				return false;
+			return domain.GetList(UserPart(address.Trim()), ref list);
+		}
+
+		public bool IsList(string address)
+		{
+			List list;
+			return GetList(address, out list);
+		}
+
+		public bool AddList(string domainName, string listName, string moderator, string description)
+		{
+			Domain domain;
+			if (!GetDomain(domainName, out domain))
+				return false;
+			return domain.AddList(UserPart(listName), moderator, description);
+		}
+
+		private Dictionary<string, string> commandAddresses;
+
+		/// <summary>
+		/// True for a domain's list command address (its listCommandAddress setting, at the domain).
+		/// </summary>
+		public bool IsCommandAddress(string address)
+		{
+			if (address == null)
+				return false;
+			lock (domainLock)
+			{
+				if (commandAddresses == null)
+				{
+					commandAddresses = new Dictionary<string, string>();
+					foreach (Domain domain in domains.Values)
+						if (!string.IsNullOrEmpty(domain.settings.listCommandAddress))
+							commandAddresses[(domain.settings.listCommandAddress + "@" + domain.name).ToLowerInvariant()] = domain.name;
+				}
+				Domain found;
+				string key = address.Trim().ToLowerInvariant();
+				if (GetDomain(DomainPart(key), out found))
+					key = UserPart(key) + "@" + found.name;
+				return commandAddresses.ContainsKey(key);
+			}
+		}
+
+		/// <summary>
+		/// Takes a domain's new list command address in place of the old one.
+		/// </summary>
+		public void UpdateListCommandAddressHash(string domainName, string newCommandAddress, string oldCommandAddress)
+		{
+			lock (domainLock)
+			{
+				if (commandAddresses == null)
+					return;
+				if (!string.IsNullOrEmpty(oldCommandAddress))
+					commandAddresses.Remove((oldCommandAddress + "@" + domainName).ToLowerInvariant());
+				if (!string.IsNullOrEmpty(newCommandAddress))
+					commandAddresses[(newCommandAddress + "@" + domainName).ToLowerInvariant()] = domainName;
+			}
 		}
 
 		public bool GetAlias(string address, out Alias alias)

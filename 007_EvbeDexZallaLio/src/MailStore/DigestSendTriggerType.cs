@@ -1,0 +1,18 @@
+using System;
+
+namespace EvbeDex.ZallaLio.MailStore
+{
+	/// <summary>
+	/// When a list digest is sent.
+	/// </summary>
+	public enum DigestSendTriggerType
+	{
+		Weekly,
+		Manual,
+		SizeExceeds,
+		Daily,
+		Biweekly,
+		Monthly,
+		UserDefined
+	}
+}
