@@ -13,6 +13,9 @@ namespace EvbeDex.ZallaLio.MailStore
 		public string name = "";
 		private string path = "";
 		public DomainSettings settings = new DomainSettings();
+		public ThrottleWatcher throttleWatcher_BouncesIn = new ThrottleWatcher();
+		public ThrottleWatcher throttleWatcher_MessagesOut = new ThrottleWatcher();
+		public ThrottleWatcher throttleWatcher_BandwidthOut = new ThrottleWatcher();
 
 		private object userLock = new object();
 		private Dictionary<string, User> users = new Dictionary<string, User>();

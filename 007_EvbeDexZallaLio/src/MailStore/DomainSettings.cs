@@ -103,6 +103,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool syncML = true;
 		public string mainDomainAdmin = "";
 		public DateTime popupAlertTimeUTC = DateTime.MinValue;
+		public AutoCleanSetting[] autoCleanDomainSettings = new AutoCleanSetting[0];
 		[XmlIgnore]
 		public EmailWhitelist emailWhitelist = new EmailWhitelist();
 

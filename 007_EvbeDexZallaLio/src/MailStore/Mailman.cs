@@ -21,6 +21,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public Log syncMLLog;
 		public LastLoginList LastLoginTimes;
 		public GreyListManager greyListManager = new GreyListManager();
+		public MailboxCleaner mailboxCleaner;
 		public GreyListBypassManager greyListBypassManager = new GreyListBypassManager();
 
 		// counters of the Bayesian training files kept by the remoting and delivery code
@@ -69,6 +70,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			eventLog = new Log(Path.Combine(settings.logPath, "events.log"), settings.eventsLogLevel);
 			syncMLLog = new Log(Path.Combine(settings.logPath, "syncML.log"), settings.syncMLLogLevel);
 			LastLoginTimes = new LastLoginList();
+			mailboxCleaner = new MailboxCleaner(this);
 			GreyListManager.blockPeriodInMinutes = settings.greyList_BlockPeriodInMinutes;
 			GreyListManager.passedMessageExpirationInMinutes = settings.greyList_PassedMessageExpirationInMinutes;
 			GreyListManager.recordExpirationInDays = settings.greyList_RecordExpirationInDays;
@@ -653,6 +655,43 @@ namespace EvbeDex.ZallaLio.MailStore
 			if (!GetDomain(domainName, out domain))
 				return false;
 			return domain.UpdateAlias(UserPart(aliasName), targets, bypassGreylist);
+		}
+
+		#endregion
+
+		#region sharing
+
+		/// <summary>
+		/// The right a user (address) has on a mailbox shared with the user: that of the share
+		/// naming the user, else the best of the shares naming a group of the owner's domain the
+		/// user belongs to; NoAccess when none does.
+		/// </summary>
+		public Sharing.SharingPermission GetMailboxSharePermission(string address, Sharing.ShareConnector connector, Mailbox mailbox)
+		{
+			User user = null;
+			Domain domain;
+			if (mailbox == null || !GetDomain(DomainPart(address.Trim()), out domain) || !domain.GetUser(UserPart(address.Trim()), ref user))
+				return Sharing.SharingPermission.NoAccess;
+			mailbox.LoadShares(domain);
+			Sharing.SharingPermission best = Sharing.SharingPermission.NoAccess;
+			foreach (Sharing.Share share in mailbox.Shares)
+			{
+				if (share.IsShareuserUserGroup)
+				{
+					UserGroup group = domain.UserGroups.GetUserGroup(share.ID);
+					if (group != null && group.Contains(user.UserName, user.Security.isDomainAdmin) && share.Permission > best)
+						best = share.Permission;
+				}
+				else if (string.Equals(UserPart(share.ID), user.UserName, StringComparison.OrdinalIgnoreCase))
+					return share.Permission;
+			}
+			return best;
+		}
+
+		public bool IsAllowedAccessToSharedMailbox(string address, Sharing.ShareConnector connector, Mailbox mailbox)
+		{
+			Sharing.SharingPermission permission = GetMailboxSharePermission(address, connector, mailbox);
+			return permission != Sharing.SharingPermission.NoAccess && permission != Sharing.SharingPermission.None;
 		}
 
 		#endregion

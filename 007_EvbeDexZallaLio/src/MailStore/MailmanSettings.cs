@@ -329,6 +329,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public List<EvbeDex.Events.AlertProfile> alertProfiles = new List<EvbeDex.Events.AlertProfile>();
 		public List<string> usedReminderIDs = new List<string>();
 		public string[] greyListBypass = new string[0];
+		public AutoCleanSetting[] autoCleanGlobalSettings = new AutoCleanSetting[0];
 
 		[XmlArrayItem(typeof(IPAccess))]
 		public ArrayList smtpIPAccessList = new ArrayList();

@@ -27,6 +27,49 @@ namespace EvbeDex.ZallaLio.MailStore
 		public SecurityFlags Security = new SecurityFlags();
 		public ContactInfo ContactInformation = new ContactInfo();
 		public string Guid = System.Guid.NewGuid().ToString("N");
+		private System.Collections.Generic.List<Sharing.ShareConnector> shareConnectors = new System.Collections.Generic.List<Sharing.ShareConnector>();
+
+		/// <summary>
+		/// The items other users share with this user that this user has connected to.
+		/// </summary>
+		public Sharing.ShareConnector[] ShareConnectors
+		{
+			get { lock (shareConnectors) return shareConnectors.ToArray(); }
+			set
+			{
+				lock (shareConnectors)
+				{
+					shareConnectors.Clear();
+					if (value != null)
+						shareConnectors.AddRange(value);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Adds a connector, in place of one with the same key.
+		/// </summary>
+		public void AddShareConnector(Sharing.ShareConnector connector)
+		{
+			RemoveShareConnector(connector.Key);
+			lock (shareConnectors)
+				shareConnectors.Add(connector);
+		}
+
+		public void RemoveShareConnector(string key)
+		{
+			lock (shareConnectors)
+				shareConnectors.RemoveAll(delegate(Sharing.ShareConnector c) { return string.Equals(c.Key, key, StringComparison.OrdinalIgnoreCase); });
+		}
+
+		public Sharing.ShareConnector GetShareConnector(string key)
+		{
+			lock (shareConnectors)
+				foreach (Sharing.ShareConnector connector in shareConnectors)
+					if (string.Equals(connector.Key, key, StringComparison.OrdinalIgnoreCase))
+						return connector;
+			return null;
+		}
 		[XmlIgnore]
 		public PopAccountCollection popAccountCollection = new PopAccountCollection();
 

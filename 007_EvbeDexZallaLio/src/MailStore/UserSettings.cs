@@ -70,6 +70,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public string viewMessagesAs = "html";
 		public int welcomeWizardProgress;
 		public DateTime popupAlertTimeUTC = DateTime.MinValue;
+		public AutoCleanSetting[] autoCleanUserSettings = new AutoCleanSetting[0];
 		[XmlIgnore]
 		public EmailWhitelist emailWhitelist = new EmailWhitelist();
 
