@@ -41,13 +41,13 @@ namespace EvbeDex.Common
 		}
 
 		/// <summary>
-		/// The display name of the first address, or the address when it has none; the text itself
+		/// The display name of the first address, or the address when it has none; the text trimmed
 		/// when it holds no address.
 		/// </summary>
 		public static string GetFriendlyEmail(string text)
 		{
 			EmailAddress[] all = EmailParser.GetEmailAddressesFromString(text);
-			return all.Length == 0 ? text : all[0].FriendlyIfPossible;
+			return all.Length == 0 ? (text ?? "").Trim() : all[0].FriendlyIfPossible;
 		}
 
 		/// <summary>
