@@ -2296,7 +2296,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             AutoCleanSetting autoCleanSetting = new AutoCleanSetting();
             try
             {
-                if (MailboxCleaner.GetAutoCleanSetting(localRecipient.Domain, localRecipient.User, folder, folderSize, out autoCleanSetting))
+                if (MailboxCleaner.GetAutoCleanSetting(localRecipient.Domain, localRecipient.User, folder, folderSize, ref autoCleanSetting))
                     mailman.mailboxCleaner.Add(localRecipient.RecipientAddress, folder, autoCleanSetting);
             }
             catch { }
@@ -2331,7 +2331,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             AutoCleanSetting autoCleanSetting = new AutoCleanSetting();
             try
             {
-                if (MailboxCleaner.GetAutoCleanSetting(localRecipient.Domain, localRecipient.User, folder, folderSize, out autoCleanSetting))
+                if (MailboxCleaner.GetAutoCleanSetting(localRecipient.Domain, localRecipient.User, folder, folderSize, ref autoCleanSetting))
                     mailman.mailboxCleaner.Add(localRecipient.RecipientAddress, folder, autoCleanSetting);
             }
             catch { }
