@@ -55,6 +55,8 @@ namespace Tests.Mailbox
 
 			MailboxManager reopened = new MailboxManager("user@example.com", root);
 			EvbeDex.ZallaLio.MailStore.Mailbox inbox2 = reopened.GetMailbox("INBOX");
+			Assert.NotEqual(0u, inbox2.UidValidityValue);
+			Assert.Equal(inbox.UidValidityValue, inbox2.UidValidityValue);
 			Assert.Equal(1, inbox2.MessageArr.Count);
 			Assert.Equal(uid2, inbox2.MessageArr[0].Uid);
 			Assert.True(inbox2.MessageArr[0].Flags.isSeen);

@@ -126,6 +126,14 @@ namespace EvbeDex.ZallaLio.MailStore
 			Mailbox mailbox;
 			Mailbox.Create(FolderPath(name), name, out mailbox);
 
+			// a new folder starts its UIDVALIDITY from the clock, so it is never 0 and a folder
+			// made again under an old name does not reuse the old value
+			if (mailbox.UidValidityValue == 0)
+			{
+				mailbox.UidValidityValue = (uint)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+				mailbox.SaveState(true);
+			}
+
 			lock (mailboxes)
 				mailboxes[name] = mailbox;
 			lock (mailboxNames)
