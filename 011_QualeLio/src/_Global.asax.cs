@@ -26,11 +26,11 @@ using EvbeDex.ReportEngine;
 using EvbeDex.Standards;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
-using EvbeDex.Web.Providers;
 using EvbeDex.Common;
 
 using EvbeDex.Web.HttpHandlers;
 using System.Timers;
+using LoggedInUserInfo = QualeLio.HelperClasses.LoggedInUserInfo;
 
 
 namespace QualeLio {
