@@ -10,7 +10,6 @@ using EvbeDex.ZallaLio.MailStore;
 using System.Threading;
 using System.Diagnostics;
 using System.Xml.Serialization;
-using EvbeDex.ZallaLio.MailStore.DataAccess;
 using System.Data;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;

@@ -24,6 +24,7 @@ using EvbeDex.Licensing;
 using TcpServerLib;
 using TcpServerLib.Pooled;
 using TcpServerLib.LDAP;
+using LoggedInUserInfo = TcpServerLib.LoggedInUserInfo;
 
 
 using EvbeDex.ZallaLio.RelayServer;

@@ -4,11 +4,9 @@ using System.Collections;
 using System.Management;
 
 using EvbeDex.ZallaLio.Remoting.EmailReports;
-using EvbeDex.ZallaLio.MailServer;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.MailStore.Spam1;
 using EvbeDex.ZallaLio.MailStore.Stats;
-using EvbeDex.ZallaLio.MailStore.Mail;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

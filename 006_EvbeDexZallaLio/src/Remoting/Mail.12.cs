@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using EvbeDex.Common;
 using EvbeDex.Events;
 using EvbeDex.Licensing;
-using EvbeDex.Remoting;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.Standards;
 

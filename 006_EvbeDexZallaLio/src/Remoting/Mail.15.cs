@@ -5,7 +5,6 @@ using EvbeDex.ZallaLio.Dk;
 using EvbeDex.ZallaLio.GroupFileAccess;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.SPF;
-using EvbeDex.SPF;
 
 namespace EvbeDex.ZallaLio.Remoting
 {

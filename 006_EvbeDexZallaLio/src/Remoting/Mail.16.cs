@@ -8,12 +8,9 @@ namespace EvbeDex.ZallaLio.Remoting
     using System.Runtime.Remoting.Channels.Http;
 
     using EvbeDex.ZallaLio.MailStore;
-    using EvbeDex.ZallaLio.MailStore.Search;
     using EvbeDex.ZallaLio.Remoting.Sharing;
 
-    using EvbeDex.Common.Collections;
     using EvbeDex.Licensing;
-    using EvbeDex.Data;
 
     //interface for remotely editing mail domains and users
     public partial class Mail : MarshalByRefObject, IMail

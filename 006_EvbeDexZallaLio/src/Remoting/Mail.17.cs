@@ -1,21 +1,9 @@
 namespace EvbeDex.ZallaLio.Remoting
 {
-    using EnterpriseDT.Mime;
     using EvbeDex.Common;
     using EvbeDex.ZallaLio.MailStore.Calendaring;
-    using EvbeDex.ZallaLio.MailStore.Events;
-    using EvbeDex.ZallaLio.MailStore.Folders;
-    using EvbeDex.ZallaLio.MailStore.Reports;
     using EvbeDex.ZallaLio.MailStore.Sharing;
-    using EvbeDex.ZallaLio.MailStore.Xml;
-    using EvbeDex.ZallaLio.Remoting.AddressBook;
-    using EvbeDex.ZallaLio.Remoting.Admin;
-    using EvbeDex.ZallaLio.Remoting.Calendar;
-    using EvbeDex.ZallaLio.Remoting.Notes;
-    using EvbeDex.ZallaLio.Remoting.Preferences;
     using EvbeDex.ZallaLio.Remoting.Sharing;
-    using EvbeDex.ZallaLio.Remoting.Tasks;
-    using EvbeDex.ZallaLio.Remoting.Templates;
     using System;
     using System.Collections;
     using System.Globalization;

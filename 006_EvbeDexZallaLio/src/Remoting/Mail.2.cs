@@ -14,9 +14,9 @@ using EvbeDex.ZallaLio.MailStore.Calendaring;
 
 namespace EvbeDex.ZallaLio.Remoting
 {
-	public class Mail : System.MarshalByRefObject, IMail
+	public partial class Mail : System.MarshalByRefObject, IMail
 	{
-		public static EvbeDex.ZallaLio.MailStore.Mailman mailman {get {return MailServer.mailman;}}
+		// mailman: Mail.cs holds it (Mailman.Get())
 
 		public string GetMIMEType(string fileExt)
 		{

@@ -6,8 +6,6 @@ using System.Runtime.Remoting;
 using System.Net.Sockets;
 using System.IO;
 using EvbeDex.ZallaLio.MailStore;
-using EvbeDex.ZallaLio.Remoting.ComponentWrappers;
-using EvbeDex.ZallaLio.Remoting.UtilityClasses;
 
 #endregion
 

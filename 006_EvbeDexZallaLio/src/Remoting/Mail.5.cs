@@ -5,11 +5,9 @@ using System.Text;
 using System.Security.Cryptography.X509Certificates;
 
 using EvbeDex.Common;
-using EvbeDex.ZallaLio.Common;
 using EvbeDex.Events;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.Standards;
-using EvbeDex.ZallaLio.MailStore.Spam.SpamAssassin;
 using EvbeDex.ZallaLio.GroupFileAccess;
 
 namespace EvbeDex.ZallaLio.Remoting

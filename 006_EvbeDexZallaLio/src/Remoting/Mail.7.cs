@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using EvbeDex.Common.Collections;
-using EvbeDex.Common.Data;
-using EvbeDex.Common.Net;
 using EvbeDex.ZallaLio.MailStore;
 
 namespace EvbeDex.ZallaLio.Remoting {

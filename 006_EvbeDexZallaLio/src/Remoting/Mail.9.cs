@@ -4,11 +4,7 @@ using System.Collections.Generic;
 using System.Management;
 using System.Net;
 using EvbeDex.Events;
-using EvbeDex.ZallaLio.IpSecurity;
 using EvbeDex.ZallaLio.MailStore;
-using EvbeDex.ZallaLio.Mmui;
-using EvbeDex.ZallaLio.SmarterTalk;
-using EvbeDex.ZallaLio.Webmail;
 using System.Security.Cryptography.X509Certificates;
 
 namespace EvbeDex.ZallaLio.Remoting

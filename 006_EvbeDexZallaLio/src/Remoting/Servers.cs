@@ -7,12 +7,10 @@ namespace EvbeDex.ZallaLio.Remoting
     using System.Net;
     using System.Reflection;
     using EvbeDex.Common.TimeZone;
-    using EvbeDex.Div.STI.Licensing;
     using EvbeDex.Licensing;
     using EvbeDex.ZallaLio;
     using EvbeDex.ZallaLio.MailStore;
     using EvbeDex.ZallaLio.MailStore.Stats;
-    using EvbeDex.ZallaLio.Processing;
     using EvbeDex.ZallaLio.RelayServer;
     using TcpServerLib;
 

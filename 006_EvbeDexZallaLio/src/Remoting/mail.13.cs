@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using EvbeDex.Common;
 using EvbeDex.Compression.Zip;
 using EvbeDex.ZallaLio.MailStore;
-using EvbeDex.ZallaLio.MailStore.Mta;
 using EvbeDex.ZallaLio.GroupFileAccess;
 using System.Management;
 

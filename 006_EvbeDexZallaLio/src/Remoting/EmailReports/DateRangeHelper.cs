@@ -1,7 +1,6 @@
 using System;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.Common.TimeZone;
-using EvbeDex.Standards.Globalization;
 using EvbeDex.Common;
 
 namespace EvbeDex.ZallaLio.Remoting.EmailReports

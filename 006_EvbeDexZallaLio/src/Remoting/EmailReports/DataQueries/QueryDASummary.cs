@@ -4,7 +4,6 @@ using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ReportEngine;
 using EvbeDex.Common;
 using EvbeDex.Common.TimeZone;
-using EvbeDex.Standards.Globalization;
 
 namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 {

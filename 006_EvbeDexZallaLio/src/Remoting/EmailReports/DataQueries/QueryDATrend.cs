@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Remoting.EmailReports.ReportEngine;
 
 namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 {
