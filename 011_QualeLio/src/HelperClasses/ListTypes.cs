@@ -1,5 +1,4 @@
 using System.Web;
-using li = EvbeDex.ZallaLio.Remoting.ListManagement;
 
 namespace QualeLio.HelperClasses
 {

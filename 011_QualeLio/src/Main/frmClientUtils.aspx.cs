@@ -85,7 +85,7 @@ namespace QualeLio.Main
 					dt.Columns.Add("DownloadLink");
 					dt.Columns.Add("MoreInfoLink");
 
-					MasterProductInfoEx[] prodInfoEx = prodService.GetSmarterMailSyncProductsEx(passVars);
+					MasterProductInfoEx[] prodInfoEx = prodService.GetZallaLioSyncProductsEx(passVars);
 					foreach (MasterProductInfoEx prodInfo in prodInfoEx)
 					{
 						string downloadPage = "#";

@@ -70,7 +70,7 @@ namespace QualeLio.Main
 					dt.Columns.Add("DownloadLink");
 					dt.Columns.Add("MoreInfoLink");
 
-					QualeLio.ProductInfo.MasterProductInfoEx[] products = masterInfo.GetSmarterMailSyncProductsEx(filters);
+					QualeLio.ProductInfo.MasterProductInfoEx[] products = masterInfo.GetZallaLioSyncProductsEx(filters);
 					foreach (QualeLio.ProductInfo.MasterProductInfoEx prod in products)
 					{
 						// Links default to "#" when the product variables lack a URL.

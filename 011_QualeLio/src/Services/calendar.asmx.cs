@@ -170,7 +170,7 @@ namespace QualeLio.Services
                     DateTime[] list = e.DatesInRange(n.AddMonths(-1), n.AddMonths(2), c, offset);
                     foreach (DateTime d in list)
                     {
-                        if (sa != ShareAccess.FreeBusy)
+                        if (sa != ShareAccess.Availability)
                         {
                             gen.AddEvent(++id, e.Summary, e.Description, e.Location, "", d.Subtract(offset), d.Add(e.Duration).Subtract(offset));
                         }
@@ -203,7 +203,7 @@ namespace QualeLio.Services
                 gen.AddEvent(++id, "SmarterMail Contacts Error", "Your password has been changed since you exported this Contact list. You will need to re-export each time you change your password", "Error", "Error", DateTime.Now.AddDays(-7), DateTime.Now.AddDays(7));
                 return;
             }
-            ShareAccess sa = WebHelper.GetAccessToShareWS(ud, cld.shareOwner, SharingItem.Contact, cld.calendarName);
+            ShareAccess sa = WebHelper.GetAccessToShareWS(ud, cld.shareOwner, SharingItem.AddressBook, cld.calendarName);
 
             if (cld.shareOwner != "" && sa == ShareAccess.None)
             {

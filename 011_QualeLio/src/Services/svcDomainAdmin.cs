@@ -2005,7 +2005,7 @@ namespace QualeLio.Services
                                 // Local and false becomes None. No other levels can be set through
                                 // this name.
                                 case "defaultenablecatchalls":
-                                    gms.defaultCaRestrictionLevel = Boolean.Parse(parts[1]) ? CatchAllRestrictionLevel.Local : CatchAllRestrictionLevel.None;
+                                    gms.defaultCaRestrictionLevel = Boolean.Parse(parts[1]) ? CatchAllRestrictionLevel.Enabled : CatchAllRestrictionLevel.Disabled;
                                     break;
 
                                 case "defaultmaxbouncesreceivedperhour":
@@ -2325,7 +2325,7 @@ namespace QualeLio.Services
                                 // Only two levels can be set here: true becomes Local and false
                                 // becomes None.
                                 case "enablecatchalls":
-                                    ds.caRestrictionLevel = Boolean.Parse(parts[1]) ? CatchAllRestrictionLevel.Local : CatchAllRestrictionLevel.None;
+                                    ds.caRestrictionLevel = Boolean.Parse(parts[1]) ? CatchAllRestrictionLevel.Enabled : CatchAllRestrictionLevel.Disabled;
                                     break;
 
                                 case "enabledomainkeys":
@@ -2673,10 +2673,10 @@ namespace QualeLio.Services
                     // Time zone index 0 is always used, so the day boundaries do not depend on the
                     // caller.
                     dsrq.timeZoneIndex = 0;
-                    dsrq.types = new DomainStatType[] { DomainStatType.KBytesReceived, DomainStatType.KBytesSent, DomainStatType.MessagesReceived, DomainStatType.MessagesSent };
+                    dsrq.types = new DomainStatType[] { DomainStatType.SmtpIn_Bandwidth, DomainStatType.SmtpOut_Bandwidth, DomainStatType.MessagesIn, DomainStatType.MessagesOut };
                     // The statistics are requested in daily steps, and only each type's total is
                     // used.
-                    dsrq.step = StatisticData2Step.Day;
+                    dsrq.step = StatisticData2Step.Daily;
                     DomainStatResult dsr = RemoteWrapper.GetTotalStatsForDomain(a, DomainName, dsrq);
 
                     try
@@ -2686,19 +2686,19 @@ namespace QualeLio.Services
                         {
                             switch (dsi.type)
                             {
-                                case DomainStatType.KBytesReceived:
+                                case DomainStatType.SmtpIn_Bandwidth:
                                     // The server reports kilobytes; this converts to bytes. The
                                     // cast to long comes first so the multiply cannot overflow an
                                     // int. For example, 2,500,000 KB becomes 2,560,000,000 bytes.
                                     r.BytesReceived = (long)dsi.total * 1024;
                                     continue;
-                                case DomainStatType.KBytesSent:
+                                case DomainStatType.SmtpOut_Bandwidth:
                                     r.BytesSent = (long)dsi.total * 1024;
                                     continue;
-                                case DomainStatType.MessagesReceived:
+                                case DomainStatType.MessagesIn:
                                     r.MessagesReceived = dsi.total;
                                     continue;
-                                case DomainStatType.MessagesSent:
+                                case DomainStatType.MessagesOut:
                                     r.MessagesSent = dsi.total;
                                     continue;
                                 default:
@@ -2813,8 +2813,8 @@ namespace QualeLio.Services
                     // two dates.
                     dsrq.endDate = EndDate.AddDays(1).AddSeconds(-1);
                     dsrq.timeZoneIndex = 0;
-                    dsrq.types = new DomainStatType[] { DomainStatType.KBytesReceived, DomainStatType.KBytesSent, DomainStatType.MessagesReceived, DomainStatType.MessagesSent };
-                    dsrq.step = StatisticData2Step.Day;
+                    dsrq.types = new DomainStatType[] { DomainStatType.SmtpIn_Bandwidth, DomainStatType.SmtpOut_Bandwidth, DomainStatType.MessagesIn, DomainStatType.MessagesOut };
+                    dsrq.step = StatisticData2Step.Daily;
                     
                     //Get the stats
                     DomainStatResult[] statArray = RemoteWrapper.GetStatsByDomain(a, dsrq);
@@ -2832,19 +2832,19 @@ namespace QualeLio.Services
                         {
                             switch (srt.type)
                             {
-                                case DomainStatType.KBytesReceived:
+                                case DomainStatType.SmtpIn_Bandwidth:
                                     // The cast to long happens before the multiply, so the product
                                     // is computed in 64 bits. For example, 3,000,000 KB gives
                                     // 3,072,000,000 bytes, which is beyond the range of an int.
                                     dsi.BytesReceived = (long)srt.total * 1024;
                                     continue;
-                                case DomainStatType.KBytesSent:
+                                case DomainStatType.SmtpOut_Bandwidth:
                                     dsi.BytesSent = (long)srt.total * 1024;
                                     continue;
-                                case DomainStatType.MessagesReceived:
+                                case DomainStatType.MessagesIn:
                                     dsi.MessagesReceived = srt.total;
                                     continue;
-                                case DomainStatType.MessagesSent:
+                                case DomainStatType.MessagesOut:
                                     dsi.MessagesSent = srt.total;
                                     continue;
                                 default:

@@ -248,11 +248,11 @@ namespace QualeLio.Services
                         destField.intValue = Convert.ToInt32(srcField.val);
                         break;
                     case "LDAPPORT":
-                        destField.field = GlobalUpdateFieldType.LdapPort;
+                        destField.field = GlobalUpdateFieldType.LDAPPort;
                         destField.intValue = Convert.ToInt32(srcField.val);
                         break;
                     case "LDAPDISALLOWOPTOUT":
-                        destField.field = GlobalUpdateFieldType.LdapDisallowOptOut;
+                        destField.field = GlobalUpdateFieldType.LDAPDisallowOptOut;
                         destField.boolValue = Convert.ToBoolean(srcField.val);
                         break;
                     case "SPAMFORWARDOPTION":
@@ -284,7 +284,7 @@ namespace QualeLio.Services
                         destField.boolValue = Convert.ToBoolean(srcField.val);
                         break;
                     case "ENABLESHAREDGAL":
-                        destField.field = GlobalUpdateFieldType.EnableSharedGal;
+                        destField.field = GlobalUpdateFieldType.EnableSharedGAL;
                         destField.boolValue = Convert.ToBoolean(srcField.val);
                         break;
                     case "CARESTRICTIONLEVEL":

@@ -7,10 +7,8 @@ using System.Web.Services.Protocols;
 using System.Web.UI;
 using System.ComponentModel;
 using QualeLio.HelperClasses;
-using QualeLio.HelperControls.Providers;
 using EvbeDex.ZallaLio.Remoting;
 using System.Net.Mime;
-using EvbeDex.ZallaLio.Client;
 using EvbeDex.ZallaLio;
 
 
@@ -147,7 +145,7 @@ namespace QualeLio.Services
                                             mlSettings.postingPermissions = MailListPostOptions.SubscribersOnly;
                                             break;
                                         case "anyone":
-                                            mlSettings.postingPermissions = MailListPostOptions.Everyone;
+                                            mlSettings.postingPermissions = MailListPostOptions.Anyone;
                                             break;
                                         // Any value not recognised above, including an empty one,
                                         // sets moderator-only posting.

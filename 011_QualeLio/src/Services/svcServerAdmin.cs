@@ -165,7 +165,7 @@ namespace QualeLio.Services
             /// <summary>
             /// True if the gateway is another SmarterMail server.
             /// </summary>
-            public bool isSmarterMailServer;
+            public bool isZallaLioServer;
             /// <summary>
             /// The URL for the other SmarterMail server.
             /// </summary>
@@ -986,7 +986,7 @@ namespace QualeLio.Services
                     gr.gatewayAddress = g.address;
                     gr.enabled = g.enabled;
                     gr.guid = g.guid;
-                    gr.isSmarterMailServer = g.isSmarterMailServer;
+                    gr.isZallaLioServer = g.isZallaLioServer;
                     gr.smPassword = g.smPassword;
                     gr.smUrl = g.smUrl;
                     gr.smUserName = g.smUserName;
@@ -1058,7 +1058,7 @@ namespace QualeLio.Services
                     result.gatewayAddress = g.address;
                     result.enabled = g.enabled;
                     result.guid = g.guid;
-                    result.isSmarterMailServer = g.isSmarterMailServer;
+                    result.isZallaLioServer = g.isZallaLioServer;
                     result.smPassword = g.smPassword;
                     result.smUrl = g.smUrl;
                     result.smUserName = g.smUserName;
@@ -1131,7 +1131,7 @@ namespace QualeLio.Services
                 Gateway g = new EvbeDex.ZallaLio.Remoting.Gateway();
                 g.enabled = enabled;
                 g.address = address;
-                g.isSmarterMailServer = false;
+                g.isZallaLioServer = false;
                 HelperClasses.RemoteWrapper.AddGateway(userData, g);
             }
             //BEGIN--Exception
@@ -1197,7 +1197,7 @@ namespace QualeLio.Services
                 Gateway g = new EvbeDex.ZallaLio.Remoting.Gateway();
                 g.enabled = enabled;
                 g.address = address;
-                g.isSmarterMailServer = true;
+                g.isZallaLioServer = true;
                 g.smUrl = smUrl;
                 g.smUserName = smUserName;
                 g.smPassword = smPassword;
@@ -1281,13 +1281,13 @@ namespace QualeLio.Services
         /// <param name="guid">The unique id of the gateway object to update.</param>
         /// <param name="address">The new gateway IP address</param>
         /// <param name="enabled">True if the gateway is enabled.</param>
-        /// <param name="isSmarterMailServer">True if the gateway is another SmarterMail server.</param>
+        /// <param name="isZallaLioServer">True if the gateway is another SmarterMail server.</param>
         /// <param name="smUrl">The URL for the other SmarterMail server.</param>
         /// <param name="smUserName">The username for the other SmarterMail server.</param>
         /// <param name="smPassword">The password for the other SmarterMail server.</param>
         /// <returns>GenericResult</returns>
         [WebMethod]
-        public GenericResult UpdateGateway(string AuthUserName, string AuthPassword, string guid, string address, bool enabled, bool isSmarterMailServer, string smUrl, string smUserName, string smPassword)
+        public GenericResult UpdateGateway(string AuthUserName, string AuthPassword, string guid, string address, bool enabled, bool isZallaLioServer, string smUrl, string smUserName, string smPassword)
         {
             GenericResult result = new GenericResult();
 
@@ -1327,7 +1327,7 @@ namespace QualeLio.Services
                 {
                     g.address = address;
                     g.enabled = enabled;
-                    g.isSmarterMailServer = isSmarterMailServer;
+                    g.isZallaLioServer = isZallaLioServer;
                     g.smUrl = smUrl;
                     g.smUserName = smUserName;
                     g.smPassword = smPassword;

@@ -2564,24 +2564,24 @@ namespace QualeLio.Services
                         UserStatRequest stats = new UserStatRequest();
                         stats.startDate = Start;
                         stats.endDate = End;
-                        stats.step = StatisticData2Step.Day;
+                        stats.step = StatisticData2Step.Daily;
                         stats.timeZoneIndex = 0;
-                        stats.types = new UserStatType[] { UserStatType.BytesReceived, UserStatType.BytesSent, UserStatType.MessagesReceived, UserStatType.MessagesSent };
+                        stats.types = new UserStatType[] { UserStatType.SmtpIn_Bandwidth, UserStatType.SmtpOut_Bandwidth, UserStatType.MessagesIn, UserStatType.MessagesOut };
 						UserStatResult data = HelperClasses.RemoteWrapper.GetTotalStatsForUser(userData, EmailAddress, stats);
                         foreach (EvbeDex.ZallaLio.Remoting.UserStatResultItem item in data.results)
                         {
                             switch (item.type)
                             {
-                                case UserStatType.BytesReceived:
+                                case UserStatType.SmtpIn_Bandwidth:
                                     result.BytesReceived = (item.total * 1024);
                                     break;
-                                case UserStatType.BytesSent:
+                                case UserStatType.SmtpOut_Bandwidth:
                                     result.BytesSent = (item.total * 1024);
                                     break;
-                                case UserStatType.MessagesReceived:
+                                case UserStatType.MessagesIn:
                                     result.MessagesReceived = item.total;
                                     break;
-                                case UserStatType.MessagesSent:
+                                case UserStatType.MessagesOut:
                                     result.MessagesSent = item.total;
                                     break;
                             }

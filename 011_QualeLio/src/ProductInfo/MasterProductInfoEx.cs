@@ -1,0 +1,11 @@
+namespace QualeLio.ProductInfo
+{
+    /// <summary>
+    /// A product the product-information service offers: its name and its "name=value" variables.
+    /// </summary>
+    public class MasterProductInfoEx
+    {
+        public string ProductName;
+        public string[] Variables;
+    }
+}
