@@ -3,7 +3,6 @@ using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Common;
 
 using QualeLio.HelperClasses;
-using QualeLio.CustomForms;
 
 namespace QualeLio.Reports.DataQueries
 {

@@ -8,7 +8,7 @@ namespace QualeLio.Reports.DataQueries
     /// <summary>
     /// Summary description for QuerySATrend
     /// </summary>
-    public class QuerySATrend : QueryBase
+    public class QuerySATrend : DataQuery
     {
         /// <summary>
         /// This query retrieves the base server status data.  It includes the Active Users, Free Disk Space, Free Memory, CPU Usage, and Process Count.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Web;
 using QualeLio.HelperClasses;
-using EvbeDex.Common.Collections;
 using EvbeDex.Standards;
 using EvbeDex.ReportEngine;
 using EvbeDex.ZallaLio.Remoting;
@@ -14,7 +13,7 @@ namespace QualeLio.Reports.DataQueries
     /// <summary>
     /// class for user reporting queries
     /// </summary>
-    public class QueryUR : QueryBase
+    public class QueryUR : DataQuery
     {
         /// <summary>
         /// The caller supplies a table already holding the expected columns; only its rows are
