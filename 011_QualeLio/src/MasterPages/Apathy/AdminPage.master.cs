@@ -31,7 +31,7 @@ namespace QualeLio.MasterPages.Apathy
         protected Spacer Spacer3;
         protected Spacer Spacer6;
         protected Spacer Spacer7;
-        protected LoggedInAs LIA;
+        protected QualeLio.UserControls.LoggedInAs LIA;
         protected Spacer Spacer13;
         protected HiddenField HiddenValue;
         protected Literal litExpand;
