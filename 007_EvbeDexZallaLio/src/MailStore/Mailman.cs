@@ -659,43 +659,6 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		#endregion
 
-		#region sharing
-
-		/// <summary>
-		/// The right a user (address) has on a mailbox shared with the user: that of the share
-		/// naming the user, else the best of the shares naming a group of the owner's domain the
-		/// user belongs to; NoAccess when none does.
-		/// </summary>
-		public Sharing.SharingPermission GetMailboxSharePermission(string address, Sharing.ShareConnector connector, Mailbox mailbox)
-		{
-			User user = null;
-			Domain domain;
-			if (mailbox == null || !GetDomain(DomainPart(address.Trim()), out domain) || !domain.GetUser(UserPart(address.Trim()), ref user))
-				return Sharing.SharingPermission.NoAccess;
-			mailbox.LoadShares(domain);
-			Sharing.SharingPermission best = Sharing.SharingPermission.NoAccess;
-			foreach (Sharing.Share share in mailbox.Shares)
-			{
-				if (share.IsShareuserUserGroup)
-				{
-					UserGroup group = domain.UserGroups.GetUserGroup(share.ID);
-					if (group != null && group.Contains(user.UserName, user.Security.isDomainAdmin) && share.Permission > best)
-						best = share.Permission;
-				}
-				else if (string.Equals(UserPart(share.ID), user.UserName, StringComparison.OrdinalIgnoreCase))
-					return share.Permission;
-			}
-			return best;
-		}
-
-		public bool IsAllowedAccessToSharedMailbox(string address, Sharing.ShareConnector connector, Mailbox mailbox)
-		{
-			Sharing.SharingPermission permission = GetMailboxSharePermission(address, connector, mailbox);
-			return permission != Sharing.SharingPermission.NoAccess && permission != Sharing.SharingPermission.None;
-		}
-
-		#endregion
-
 		#region statistics
 
 		public void AddDomainStat(string domainName, Stats.DomainStatType type, long value)
