@@ -22,6 +22,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public LastLoginList LastLoginTimes;
 		public GreyListManager greyListManager = new GreyListManager();
 		public MailboxCleaner mailboxCleaner;
+		public EvbeDex.Events.EventManager eventManager;
 		public GreyListBypassManager greyListBypassManager = new GreyListBypassManager();
 
 		// counters of the Bayesian training files kept by the remoting and delivery code
@@ -71,6 +72,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			syncMLLog = new Log(Path.Combine(settings.logPath, "syncML.log"), settings.syncMLLogLevel);
 			LastLoginTimes = new LastLoginList();
 			mailboxCleaner = new MailboxCleaner(this);
+			eventManager = new EvbeDex.Events.EventManager(Path.Combine(DataManager.mailRootPath, "eventHooks.xml"));
 			GreyListManager.blockPeriodInMinutes = settings.greyList_BlockPeriodInMinutes;
 			GreyListManager.passedMessageExpirationInMinutes = settings.greyList_PassedMessageExpirationInMinutes;
 			GreyListManager.recordExpirationInDays = settings.greyList_RecordExpirationInDays;

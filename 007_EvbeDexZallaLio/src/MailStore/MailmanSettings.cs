@@ -329,6 +329,12 @@ namespace EvbeDex.ZallaLio.MailStore
 		public List<EvbeDex.Events.AlertProfile> alertProfiles = new List<EvbeDex.Events.AlertProfile>();
 		public List<string> usedReminderIDs = new List<string>();
 		public string[] greyListBypass = new string[0];
+
+		/// <summary>
+		/// The system notifications of this run (Notification by ID); they are not saved.
+		/// </summary>
+		[XmlIgnore]
+		public Hashtable Notifications = new Hashtable();
 		public AutoCleanSetting[] autoCleanGlobalSettings = new AutoCleanSetting[0];
 
 		[XmlArrayItem(typeof(IPAccess))]
