@@ -23,6 +23,11 @@ namespace EvbeDex.ZallaLio.MailStore
 		public GreyListManager greyListManager = new GreyListManager();
 		public MailboxCleaner mailboxCleaner;
 		public EvbeDex.Events.EventManager eventManager;
+
+		/// <summary>
+		/// Raised for a message the store wants sent; delivery puts it in the spool.
+		/// </summary>
+		public event NewMessageDelegate newMessageEvent;
 		public GreyListBypassManager greyListBypassManager = new GreyListBypassManager();
 
 		// counters of the Bayesian training files kept by the remoting and delivery code

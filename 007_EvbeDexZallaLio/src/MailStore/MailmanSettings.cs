@@ -329,6 +329,32 @@ namespace EvbeDex.ZallaLio.MailStore
 		public List<EvbeDex.Events.AlertProfile> alertProfiles = new List<EvbeDex.Events.AlertProfile>();
 		public List<string> usedReminderIDs = new List<string>();
 		public string[] greyListBypass = new string[0];
+		public DnsLookupOption dnsLookupType = DnsLookupOption.normal;
+		private MessageArchiveRule[] archiveRules = new MessageArchiveRule[0];
+		private Hashtable archiveRuleHT = new Hashtable();
+
+		/// <summary>
+		/// The archive rules; setting them sets DomainArchiveRuleHT (rule by domain) up anew.
+		/// </summary>
+		public MessageArchiveRule[] domainArchiveRules
+		{
+			get { return archiveRules; }
+			set
+			{
+				archiveRules = value ?? new MessageArchiveRule[0];
+				Hashtable table = new Hashtable();
+				foreach (MessageArchiveRule rule in archiveRules)
+					if (rule != null)
+						table[MessageArchiveRule.GetHashKey(rule.domain)] = rule;
+				archiveRuleHT = table;
+			}
+		}
+
+		[XmlIgnore]
+		public Hashtable DomainArchiveRuleHT { get { return archiveRuleHT; } }
+		public ContentFilterAction2 spamLevelLowAction = new ContentFilterAction2(false, "None", "");
+		public ContentFilterAction2 spamLevelMedAction = new ContentFilterAction2(false, "None", "");
+		public ContentFilterAction2 spamLevelHighAction = new ContentFilterAction2(false, "None", "");
 
 		/// <summary>
 		/// The system notifications of this run (Notification by ID); they are not saved.
