@@ -22,6 +22,8 @@ namespace EvbeDex.ZallaLio.MailStore
 		public LastLoginList LastLoginTimes;
 		public GreyListManager greyListManager = new GreyListManager();
 		public MailboxCleaner mailboxCleaner;
+		public PopRetrievalUserCache popRetrievalUserCache;
+		public PriorityOverrideCollection PriorityOverrides = new PriorityOverrideCollection();
 		public EvbeDex.Events.EventManager eventManager;
 
 		/// <summary>
@@ -77,6 +79,8 @@ namespace EvbeDex.ZallaLio.MailStore
 			syncMLLog = new Log(Path.Combine(settings.logPath, "syncML.log"), settings.syncMLLogLevel);
 			LastLoginTimes = new LastLoginList();
 			mailboxCleaner = new MailboxCleaner(this);
+			popRetrievalUserCache = PopRetrievalUserCache.LoadFromFile(PopRetrievalCachePath);
+			PriorityOverrides.Load();
 			eventManager = new EvbeDex.Events.EventManager(Path.Combine(DataManager.mailRootPath, "eventHooks.xml"));
 			GreyListManager.blockPeriodInMinutes = settings.greyList_BlockPeriodInMinutes;
 			GreyListManager.passedMessageExpirationInMinutes = settings.greyList_PassedMessageExpirationInMinutes;
@@ -87,6 +91,18 @@ namespace EvbeDex.ZallaLio.MailStore
 		}
 
 		#region greylisting and POP retrieval cache
+
+		private static string PopRetrievalCachePath { get { return Path.Combine(DataManager.mailRootPath, "popRetrievalUsers.dat"); } }
+
+		public void SavePopRetrievalCache()
+		{
+			popRetrievalUserCache.WriteToFile(PopRetrievalCachePath);
+		}
+
+		public void SavePriorityOverrides()
+		{
+			PriorityOverrides.Save();
+		}
 
 		public string[] GreyListBypassArr { get { return greyListBypassManager.Entries; } }
 
@@ -177,6 +193,47 @@ namespace EvbeDex.ZallaLio.MailStore
 		public void ManualFreeMemory()
 		{
 			ForceGarbageCollection();
+		}
+
+		/// <summary>
+		/// Drops the messages the open mailboxes keep in memory.
+		/// </summary>
+		public void ManualCleanCache()
+		{
+			lock (mailboxManagers)
+				foreach (MailboxManager manager in mailboxManagers.Values)
+					manager.FreeMemory();
+			ForceGarbageCollection();
+		}
+
+		/// <summary>
+		/// Connections refused for intrusion detection since start: denial of service (all
+		/// services) or address harvesting.
+		/// </summary>
+		public long GetIntrusionDetectionBlockCount(IntrusionDetectionType type)
+		{
+			switch (type)
+			{
+				case IntrusionDetectionType.EmailHarvest:
+				case IntrusionDetectionType.EmailHarvestingAttempt:
+					return settings.AccessManagers_EmailHarvesting.BlockedConnections;
+				case IntrusionDetectionType.Timeout:
+				case IntrusionDetectionType.DenialOfServiceAttempt:
+					return settings.AccessManagers_Smtp.BlockedConnections + settings.AccessManagers_Pop.BlockedConnections
+						+ settings.AccessManagers_Imap.BlockedConnections + settings.AccessManagers_Ldap.BlockedConnections;
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// At shutdown: writes what the store keeps in memory (last logins, greylist, POP
+		/// retrieval users).
+		/// </summary>
+		public void KillThreads()
+		{
+			try { LastLoginTimes.Save(); } catch { }
+			try { greyListManager.Write(DataManager.GreyListFilePath); } catch { }
+			try { SavePopRetrievalCache(); } catch { }
 		}
 
 		#endregion
