@@ -37,6 +37,46 @@ namespace EvbeDex.ZallaLio.MailStore
 		private string AliasesFile { get { return System.IO.Path.Combine(path, "aliases.xml"); } }
 		private string AccountListFile { get { return System.IO.Path.Combine(path, "accountList.xml"); } }
 		private string UserGroupsFile { get { return System.IO.Path.Combine(path, "userGroups.xml"); } }
+		private string SharingFile { get { return System.IO.Path.Combine(path, "sharingUsers.xml"); } }
+		private List<string> sharingUsers = new List<string>();
+
+		/// <summary>
+		/// The users that share at least one item with others.
+		/// </summary>
+		public User[] SharingUsers
+		{
+			get
+			{
+				List<User> found = new List<User>();
+				lock (sharingUsers)
+					foreach (string name in sharingUsers)
+					{
+						User user = null;
+						if (GetUser(name, ref user))
+							found.Add(user);
+					}
+				return found.ToArray();
+			}
+		}
+
+		public void AddSharingUser(User user)
+		{
+			lock (sharingUsers)
+				if (!sharingUsers.Contains(Key(user.UserName)))
+					sharingUsers.Add(Key(user.UserName));
+		}
+
+		public void RemoveSharingUser(User user)
+		{
+			lock (sharingUsers)
+				sharingUsers.Remove(Key(user.UserName));
+		}
+
+		public void SaveSharingConfig()
+		{
+			lock (sharingUsers)
+				DataManager.SaveXml(SharingFile, sharingUsers.ToArray());
+		}
 
 		public UserGroupCollection UserGroups { get { return userGroups; } }
 
@@ -64,6 +104,13 @@ namespace EvbeDex.ZallaLio.MailStore
 			if (!Directory.Exists(path))
 				Directory.CreateDirectory(path);
 			LoadSettings();
+			string[] sharing = DataManager.LoadXml(SharingFile, typeof(string[])) as string[];
+			lock (sharingUsers)
+			{
+				sharingUsers.Clear();
+				if (sharing != null)
+					sharingUsers.AddRange(sharing);
+			}
 			userGroups = new UserGroupCollection(DataManager.LoadXml(UserGroupsFile, typeof(CustomUserGroup[])) as CustomUserGroup[]);
 			lock (userLock)
 			{
@@ -137,6 +184,49 @@ namespace EvbeDex.ZallaLio.MailStore
 		}
 
 		public int UserCount { get { lock (userLock) return users.Count; } }
+
+		/// <summary>
+		/// The users whose names hold the search text (without regard to case); "*" gives all.
+		/// </summary>
+		public User[] ListUsers(string searchStr)
+		{
+			List<User> found = new List<User>();
+			foreach (string name in accountList.SearchUsers(searchStr ?? "*"))
+			{
+				User user = null;
+				if (GetUser(name, ref user))
+					found.Add(user);
+			}
+			return found.ToArray();
+		}
+
+		/// <summary>
+		/// The address of the domain's main administrator (settings.mainDomainAdmin).
+		/// </summary>
+		public string MainDomainAdminEmail
+		{
+			get { return string.IsNullOrEmpty(settings.mainDomainAdmin) ? "" : settings.mainDomainAdmin + "@" + name; }
+		}
+
+		/// <summary>
+		/// The domain's DomainKeys signing key from its PEM private key; null when it has none.
+		/// </summary>
+		public System.Security.Cryptography.RSACryptoServiceProvider RsaKey
+		{
+			get
+			{
+				if (settings.domainKeysSettings == null || string.IsNullOrEmpty(settings.domainKeysSettings.privateKey))
+					return null;
+				try
+				{
+					return EvbeDex.ZallaLio.DomainKeys.PemHelper.GetPrivateRsaKeyFromPem(settings.domainKeysSettings.privateKey);
+				}
+				catch
+				{
+					return null;
+				}
+			}
+		}
 
 		public bool GetUser(string userName, ref User user)
 		{

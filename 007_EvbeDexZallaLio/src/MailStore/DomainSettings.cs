@@ -103,6 +103,8 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool syncML = true;
 		public string mainDomainAdmin = "";
 		public DateTime popupAlertTimeUTC = DateTime.MinValue;
+		public EvbeDex.ZallaLio.Dk.DK_Settings dkSettings = new EvbeDex.ZallaLio.Dk.DK_Settings();
+		public EvbeDex.ZallaLio.Dk.DK_DomainInfo domainKeysSettings = new EvbeDex.ZallaLio.Dk.DK_DomainInfo();
 		public ContentFilterGroup[] contentFilterGroups = new ContentFilterGroup[0];
 		public ContentFilterAction2 spamLevelLowAction = new ContentFilterAction2(false, "None", "");
 		public ContentFilterAction2 spamLevelMedAction = new ContentFilterAction2(false, "None", "");

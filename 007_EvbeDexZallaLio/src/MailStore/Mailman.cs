@@ -555,6 +555,14 @@ namespace EvbeDex.ZallaLio.MailStore
 			return settings.relayOption == RelayOption.any;
 		}
 
+		public bool GetUser(string domainName, string userName, ref User user)
+		{
+			Domain domain;
+			if (userName == null || !GetDomain(domainName, out domain))
+				return false;
+			return domain.GetUser(UserPart(userName.Trim()), ref user);
+		}
+
 		public bool GetUser(string address, ref User user)
 		{
 			if (address == null)

@@ -329,6 +329,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public List<EvbeDex.Events.AlertProfile> alertProfiles = new List<EvbeDex.Events.AlertProfile>();
 		public List<string> usedReminderIDs = new List<string>();
 		public string[] greyListBypass = new string[0];
+		public EvbeDex.ZallaLio.Dk.DK_Settings dkSettings = new EvbeDex.ZallaLio.Dk.DK_Settings();
 		public DnsLookupOption dnsLookupType = DnsLookupOption.normal;
 		private MessageArchiveRule[] archiveRules = new MessageArchiveRule[0];
 		private Hashtable archiveRuleHT = new Hashtable();

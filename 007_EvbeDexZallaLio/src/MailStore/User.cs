@@ -25,6 +25,18 @@ namespace EvbeDex.ZallaLio.MailStore
 		public DateTime CreateDate = DateTime.Now;
 		public UserSettings Settings = new UserSettings();
 		public SecurityFlags Security = new SecurityFlags();
+		public string[] ForwardList = new string[0];
+		public string[] contactCategories = new string[0];
+
+		/// <summary>
+		/// Whether the user is left out of the LDAP address book (ContactInformation.HideFromLdap).
+		/// </summary>
+		[XmlIgnore]
+		public bool HiddenFromLDAP
+		{
+			get { return ContactInformation.HideFromLdap; }
+			set { ContactInformation.HideFromLdap = value; }
+		}
 		public ContactInfo ContactInformation = new ContactInfo();
 		public string Guid = System.Guid.NewGuid().ToString("N");
 		private System.Collections.Generic.List<Sharing.ShareConnector> shareConnectors = new System.Collections.Generic.List<Sharing.ShareConnector>();
