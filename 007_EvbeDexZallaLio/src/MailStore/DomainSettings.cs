@@ -103,6 +103,36 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool syncML = true;
 		public string mainDomainAdmin = "";
 		public DateTime popupAlertTimeUTC = DateTime.MinValue;
+		[XmlIgnore]
+		public CustomVariable[] customVars = new CustomVariable[0];
+
+		/// <summary>
+		/// The custom variables as the settings file holds them, each "name=value".
+		/// </summary>
+		public string[] CustomVariables
+		{
+			get
+			{
+				List<string> list = new List<string>();
+				foreach (CustomVariable variable in customVars)
+					if (variable != null)
+						list.Add(variable.name + "=" + variable.val);
+				return list.ToArray();
+			}
+			set
+			{
+				List<CustomVariable> list = new List<CustomVariable>();
+				if (value != null)
+					foreach (string item in value)
+					{
+						int eq = item.IndexOf('=');
+						if (eq > 0)
+							list.Add(new CustomVariable(item.Substring(0, eq), item.Substring(eq + 1)));
+					}
+				customVars = list.ToArray();
+			}
+		}
+		public SyncToolLicense[] syncLicense = new SyncToolLicense[0];
 		public EvbeDex.ZallaLio.Dk.DK_Settings dkSettings = new EvbeDex.ZallaLio.Dk.DK_Settings();
 		public EvbeDex.ZallaLio.Dk.DK_DomainInfo domainKeysSettings = new EvbeDex.ZallaLio.Dk.DK_DomainInfo();
 		public ContentFilterGroup[] contentFilterGroups = new ContentFilterGroup[0];

@@ -329,6 +329,31 @@ namespace EvbeDex.ZallaLio.MailStore
 		public List<EvbeDex.Events.AlertProfile> alertProfiles = new List<EvbeDex.Events.AlertProfile>();
 		public List<string> usedReminderIDs = new List<string>();
 		public string[] greyListBypass = new string[0];
+		public List<GatewayIP> gatewayIPs = new List<GatewayIP>();
+		private string[] skipIPs;
+
+		/// <summary>
+		/// The gateway addresses (gatewayIPs) to skip when reading a message's sender address; set to
+		/// null to have it taken from gatewayIPs again.
+		/// </summary>
+		[XmlIgnore]
+		public string[] SkipIPs
+		{
+			get
+			{
+				string[] ips = skipIPs;
+				if (ips == null)
+				{
+					List<string> list = new List<string>();
+					foreach (GatewayIP gateway in gatewayIPs)
+						if (gateway != null && !string.IsNullOrEmpty(gateway.IP))
+							list.Add(gateway.IP.Trim());
+					skipIPs = ips = list.ToArray();
+				}
+				return ips;
+			}
+			set { skipIPs = value; }
+		}
 		public EvbeDex.ZallaLio.Dk.DK_Settings dkSettings = new EvbeDex.ZallaLio.Dk.DK_Settings();
 		public DnsLookupOption dnsLookupType = DnsLookupOption.normal;
 		private MessageArchiveRule[] archiveRules = new MessageArchiveRule[0];

@@ -70,6 +70,41 @@ namespace EvbeDex.ZallaLio.MailStore
 		public string viewMessagesAs = "html";
 		public int welcomeWizardProgress;
 		public DateTime popupAlertTimeUTC = DateTime.MinValue;
+		[XmlIgnore]
+		public CustomVariable[] customVars = new CustomVariable[0];
+
+		/// <summary>
+		/// The custom variables as the settings file holds them, each "name=value".
+		/// </summary>
+		public string[] CustomVariables
+		{
+			get
+			{
+				List<string> list = new List<string>();
+				foreach (CustomVariable variable in customVars)
+					if (variable != null)
+						list.Add(variable.name + "=" + variable.val);
+				return list.ToArray();
+			}
+			set
+			{
+				List<CustomVariable> list = new List<CustomVariable>();
+				if (value != null)
+					foreach (string item in value)
+					{
+						int eq = item.IndexOf('=');
+						if (eq > 0)
+							list.Add(new CustomVariable(item.Substring(0, eq), item.Substring(eq + 1)));
+					}
+				customVars = list.ToArray();
+			}
+		}
+		public AutoResponder autoResponder = new AutoResponder();
+
+		/// <summary>
+		/// When the last ten folders made by plus addressing were made, oldest first.
+		/// </summary>
+		public DateTime[] plusCreationTimes = new DateTime[10];
 		public ContentFilterGroup[] contentFilterGroups = new ContentFilterGroup[0];
 		public ContentFilterAction2 spamLevelLowAction = new ContentFilterAction2(false, "None", "");
 		public ContentFilterAction2 spamLevelMedAction = new ContentFilterAction2(false, "None", "");

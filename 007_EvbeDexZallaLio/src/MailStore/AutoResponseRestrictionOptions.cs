@@ -1,0 +1,15 @@
+using System;
+
+namespace EvbeDex.ZallaLio.MailStore
+{
+	/// <summary>
+	/// Whom an auto-responder answers and how often.
+	/// </summary>
+	public enum AutoResponseRestrictionOptions
+	{
+		All,
+		Internal,
+		allowLimited,
+		allowUnlimited
+	}
+}
