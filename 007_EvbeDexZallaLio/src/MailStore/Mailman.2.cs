@@ -13,21 +13,33 @@ namespace EvbeDex.ZallaLio.MailStore
 		private Dictionary<string, MailboxManager> mailboxManagers = new Dictionary<string, MailboxManager>(StringComparer.OrdinalIgnoreCase);
 
 		/// <summary>
-		/// The manager of a user's mailbox; false when the address is no local user.
+		/// The manager of a user's mailbox, or of a mailing list's (its digest folders live in the
+		/// list directory); false when the address is neither.
 		/// </summary>
 		public bool GetMailboxManager(string address, out MailboxManager manager)
 		{
 			manager = null;
 			User user = null;
-			if (!GetUser(address, ref user))
+			List list;
+			string key, directory;
+			if (GetUser(address, ref user))
+			{
+				key = user.EmailAddress;
+				directory = user.MailboxPath;
+			}
+			else if (GetList(address, out list))
+			{
+				key = address.Trim();
+				directory = list.directory;
+			}
+			else
 				return false;
 
-			string key = user.EmailAddress;
 			lock (mailboxManagers)
 			{
 				if (!mailboxManagers.TryGetValue(key, out manager))
 				{
-					manager = new MailboxManager(key, user.MailboxPath);
+					manager = new MailboxManager(key, directory);
 					mailboxManagers[key] = manager;
 				}
 			}
@@ -40,8 +52,8 @@ namespace EvbeDex.ZallaLio.MailStore
 		}
 
 		/// <summary>
-		/// Hands out a user's mailbox manager to a session or delivery that holds it under id
-		/// until it calls ReleaseAccess(id). NotFound when the address is no local user.
+		/// Hands out a mailbox manager to a session or delivery that holds it under id until it
+		/// calls ReleaseAccess(id). NotFound when the address is no local user or list.
 		/// </summary>
 		public MailboxAccessReplyType RequestMailbox(string address, string id, bool exclusive, out MailboxManager manager)
 		{
