@@ -190,7 +190,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                   digestBuilder.HeaderText = list.GetFileText(ListFileType.DigestHeader);
 
                if (list.digestSettings.useTrailer)
-                  digestBuilder.FooterText = list.GetFileText(ListFileType.DigestTrailer);
+                  digestBuilder.FooterText = list.GetFileText(ListFileType.DigestFooter);
 
                if (list.digestSettings.useSeparator)
                   digestBuilder.Separator = list.GetFileText(ListFileType.DigestSeparator);

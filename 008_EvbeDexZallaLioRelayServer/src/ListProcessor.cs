@@ -6,10 +6,10 @@ using System.Text;
 using System.Text.RegularExpressions;
 using EvbeDex.Common;
 using EvbeDex.Common.Text;
-using EvbeDex.Common.Threading;
 using EvbeDex.Events;
 using EvbeDex.ZallaLio.Mime;
 using EvbeDex.ZallaLio.MailStore;
+using Stats = EvbeDex.ZallaLio.MailStore.Stats;
 
 
 namespace EvbeDex.ZallaLio.RelayServer
@@ -203,7 +203,7 @@ public class ListProcessor
                 else
                     sw.WriteLine( string.Format( "auth: {0}", list.moderator ) );
                 sw.WriteLine( string.Format( "list: {0}", listAddress ) );
-                sw.WriteLine(string.Format("messageType: {0}", (int)MessageSource.Mailman));
+                sw.WriteLine(string.Format("messageType: {0}", (int)SpoolMessageType.MailingList));
             }
 
             processedRecipients += recipients.Length;
@@ -290,7 +290,7 @@ public class ListProcessor
                     (mimePart.Header.ContentSubtype.ToLowerInvariant() == "html"))
                 {
                     string header = list.GetFileText(ListFileType.Header) + "\r\n";
-                    string trailer = "\r\n" + list.GetFileText(ListFileType.Trailer);
+                    string trailer = "\r\n" + list.GetFileText(ListFileType.Footer);
                     if (mimePart.Header.ContentSubtype.ToLowerInvariant() == "html")
                     {
                         header = header.Replace("\r\n", "<br />");
@@ -525,7 +525,7 @@ public class ListProcessor
                         if (list.settings.sendSubscribeEmail)
                         {
                             SpoolMessage.AddMessageToSpool(spoolManager.NextPath, listname, new string[]{caller},
-                                string.Format("You have subscribed to {0}", listname), new string[] { }, list.GetFileText(ListFileType.SubscribeMsg));
+                                string.Format("You have subscribed to {0}", listname), new string[] { }, list.GetFileText(ListFileType.SubscribeResponse));
                         }
                     }
                     else
@@ -622,7 +622,7 @@ public class ListProcessor
                     listname = string.Format("{0}@{1}",list.name, domain.name);
                     SpoolMessage.AddMessageToSpool(spoolManager.NextPath, listname, new string[]{caller}, 
                         string.Format("Help response for {0}", listname), new string[]{},
-                        list.GetFileText(ListFileType.HelpMsg));
+                        list.GetFileText(ListFileType.HelpResponse));
                 }
                 else
                 {
