@@ -240,7 +240,7 @@ namespace EvbeDex.ZallaLio.Remoting
 					}								
 					if (mailbox != null)
 					{
-						newUid = mailbox.AddMessage(ref messageText, new MessageFlags(false, false, false, false, false, true, true));
+						newUid = mailbox.AddMessage(ref messageText, new MessageFlags(false, false, false, false, false, true, true), true);
 					}
 				}
 				else
