@@ -25,10 +25,5 @@ namespace EvbeDex.ZallaLio.GroupFileAccess
 		{
 			get { return value; }
 		}
-
-		public override string ToString()
-		{
-			return String.Format("{0}: {1}", name, value);
-		}
 	}
 }

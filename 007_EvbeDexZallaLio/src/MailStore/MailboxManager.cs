@@ -48,11 +48,6 @@ namespace EvbeDex.ZallaLio.MailStore
 				CreateMailbox(InboxName);
 		}
 
-		public string Address
-		{
-			get { return address; }
-		}
-
 		public List<MailboxInfo> MailboxNames
 		{
 			get
