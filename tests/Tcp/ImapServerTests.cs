@@ -1,0 +1,51 @@
+using System;
+using System.Net;
+using EvbeDex.ZallaLio.MailStore;
+using TcpServerLib.Pooled;
+using Xunit;
+
+namespace Tests.Tcp
+{
+	public class ImapServerTests
+	{
+		[Fact]
+		public void ImapLogsInSelectsFetchesAndStoresAFlag()
+		{
+			Mailman mailman = TcpTestStore.Get();
+			string subject = "imap " + Guid.NewGuid().ToString("N");
+			string text = "From: a@remote.test\r\nTo: alice@" + TcpTestStore.Domain + "\r\nSubject: " + subject + "\r\n\r\nhello\r\n";
+			MailboxManager manager;
+			Assert.True(mailman.GetMailboxManager("alice@" + TcpTestStore.Domain, out manager));
+			Assert.True(manager.AddMessage(ref text, "Inbox", false));
+
+			int port = TcpServerTests.FreePort();
+			PooledIMAPServer server = new PooledIMAPServer(PopServerTests.Settings("imap"));
+			server.AddEndPoint(new IPEndPoint(IPAddress.Loopback, port));
+			server.Start();
+			try
+			{
+				using (LineClient client = new LineClient(port))
+				{
+					Assert.StartsWith("* OK", client.ReadLine());
+					Assert.StartsWith("a1 NO", client.Send("a1 LOGIN alice@" + TcpTestStore.Domain + " wrong"));
+					Assert.StartsWith("a2 OK", client.Send("a2 LOGIN alice@" + TcpTestStore.Domain + " pw1"));
+					Assert.Contains("* 1 EXISTS", client.Send("a3 SELECT INBOX") + client.ReadUntil("a3 "));
+					string fetched = client.Send("a4 FETCH 1 (FLAGS BODY.PEEK[HEADER.FIELDS (SUBJECT)])") + client.ReadUntil("a4 ");
+					Assert.Contains("Subject: " + subject, fetched);
+					Assert.Contains("a4 OK", fetched);
+					string stored = client.Send("a5 STORE 1 +FLAGS (\\Flagged)") + client.ReadUntil("a5 ");
+					Assert.Contains("\\FLAGGED", stored.ToUpperInvariant());
+					Assert.Contains("a5 OK", stored);
+					string flags = client.Send("a6 FETCH 1 (FLAGS)") + client.ReadUntil("a6 ");
+					Assert.Contains("\\FLAGGED", flags.ToUpperInvariant());
+					client.Send("a7 LOGOUT");
+				}
+			}
+			finally
+			{
+				server.Stop();
+				server.KillSessions();
+			}
+		}
+	}
+}
