@@ -103,6 +103,12 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool syncML = true;
 		public string mainDomainAdmin = "";
 		public DateTime popupAlertTimeUTC = DateTime.MinValue;
+		public EvbeDex.ZallaLio.Dk.DK_Settings dkSettings = new EvbeDex.ZallaLio.Dk.DK_Settings();
+		public EvbeDex.ZallaLio.Dk.DK_DomainInfo domainKeysSettings = new EvbeDex.ZallaLio.Dk.DK_DomainInfo();
+		public ContentFilterGroup[] contentFilterGroups = new ContentFilterGroup[0];
+		public ContentFilterAction2 spamLevelLowAction = new ContentFilterAction2(false, "None", "");
+		public ContentFilterAction2 spamLevelMedAction = new ContentFilterAction2(false, "None", "");
+		public ContentFilterAction2 spamLevelHighAction = new ContentFilterAction2(false, "None", "");
 		public AutoCleanSetting[] autoCleanDomainSettings = new AutoCleanSetting[0];
 		[XmlIgnore]
 		public EmailWhitelist emailWhitelist = new EmailWhitelist();
