@@ -25,6 +25,7 @@ using TcpServerLib;
 using TcpServerLib.Pooled;
 using TcpServerLib.LDAP;
 using LoggedInUserInfo = TcpServerLib.LoggedInUserInfo;
+using IntrusionDetectionType = EvbeDex.ZallaLio.MailStore.IntrusionDetectionType;
 
 
 using EvbeDex.ZallaLio.RelayServer;
@@ -3484,7 +3485,7 @@ namespace EvbeDex.ZallaLio
             // boundaries are worked out in the chosen time zone. Example: hour step, 18 slots
             // starting at 10:00 local, gives three bins (10:00, 11:00, 12:00) of six slots each.
             int[] retVal = null;
-            if (step == StatisticData2Step.TenMinute)
+            if (step == StatisticData2Step.TenMinutes)
             {
                 retVal = srcValuesUtc;
             }
@@ -3580,18 +3581,18 @@ namespace EvbeDex.ZallaLio
             DateTime retVal;
             switch (step)
             {
-                case StatisticData2Step.Hour:
+                case StatisticData2Step.Hourly:
                     // The step end is the last whole second of the local hour. Example: 10:37
                     // becomes 10:59:59. Only equality with the previous end matters to the caller.
                     retVal = new DateTime(includedDate.Year, includedDate.Month, includedDate.Day, includedDate.Hour, 59, 59);
                     break;
 
-                case StatisticData2Step.Day:
+                case StatisticData2Step.Daily:
                     // Example: 14 March 08:10 becomes 14 March 23:59:59.
                     retVal = new DateTime(includedDate.Year, includedDate.Month, includedDate.Day, 23, 59, 59);
                     break;
 
-                case StatisticData2Step.Week:
+                case StatisticData2Step.Weekly:
                     // end of saturday date is the last item in the period
                     retVal = includedDate;
                     // Weeks close on Saturday. A Saturday date is its own week end. Example:
@@ -3603,14 +3604,14 @@ namespace EvbeDex.ZallaLio
                     retVal = new DateTime(retVal.Year, retVal.Month, retVal.Day, 23, 59, 5);
                     break;
 
-                case StatisticData2Step.Month:
+                case StatisticData2Step.Monthly:
                     // end of month is the last item in the period
                     retVal = new DateTime(includedDate.Year, includedDate.Month, 1, 0, 0, 0);
                         retVal = retVal.AddMonths(1);
                         retVal = retVal.AddSeconds(-1);
                     break;
 
-                case StatisticData2Step.Quarter:
+                case StatisticData2Step.Quarterly:
                     // end month of the quarter is the last item in the period
                     retVal = new DateTime(includedDate.Year, includedDate.Month, 1, 0, 0, 0);
                     // Quarters close on months 3, 6, 9 and 12. Example: February moves to March,
