@@ -21,6 +21,13 @@ namespace EvbeDex.ZallaLio.MailStore
 		public Log syncMLLog;
 		public LastLoginList LastLoginTimes;
 		public GreyListManager greyListManager = new GreyListManager();
+		public MailboxCleaner mailboxCleaner;
+		public EvbeDex.Events.EventManager eventManager;
+
+		/// <summary>
+		/// Raised for a message the store wants sent; delivery puts it in the spool.
+		/// </summary>
+		public event NewMessageDelegate newMessageEvent;
 		public GreyListBypassManager greyListBypassManager = new GreyListBypassManager();
 
 		// counters of the Bayesian training files kept by the remoting and delivery code
@@ -69,6 +76,8 @@ namespace EvbeDex.ZallaLio.MailStore
 			eventLog = new Log(Path.Combine(settings.logPath, "events.log"), settings.eventsLogLevel);
 			syncMLLog = new Log(Path.Combine(settings.logPath, "syncML.log"), settings.syncMLLogLevel);
 			LastLoginTimes = new LastLoginList();
+			mailboxCleaner = new MailboxCleaner(this);
+			eventManager = new EvbeDex.Events.EventManager(Path.Combine(DataManager.mailRootPath, "eventHooks.xml"));
 			GreyListManager.blockPeriodInMinutes = settings.greyList_BlockPeriodInMinutes;
 			GreyListManager.passedMessageExpirationInMinutes = settings.greyList_PassedMessageExpirationInMinutes;
 			GreyListManager.recordExpirationInDays = settings.greyList_RecordExpirationInDays;
