@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using EvbeDex.ZallaLio.MailStore.Sharing;
 
 namespace EvbeDex.ZallaLio.MailStore
 {
@@ -60,6 +61,42 @@ namespace EvbeDex.ZallaLio.MailStore
 				return MailboxAccessReplyType.NotFound;
 
 			return manager.RequestAccess(id, exclusive);
+		}
+				/// <summary>
+		/// What a user may do in another user's folder, from the folder's shares in the owner's
+		/// domain: a share naming the user decides; otherwise the widest share of a group the
+		/// user is in; otherwise None.
+		/// </summary>
+		public SharingPermission GetMailboxSharePermission(string userAddress, ShareConnector connector, Mailbox mailbox)
+		{
+			User user = null;
+			Domain domain;
+			string ownerDomain = connector.OwnerUsername.IndexOf('@') != -1 ? DomainPart(connector.OwnerUsername) : DomainPart(userAddress);
+			if (mailbox == null || !GetUser(userAddress, ref user) || !GetDomain(ownerDomain, out domain))
+				return SharingPermission.None;
+
+			mailbox.LoadShares(domain);
+			SharingPermission best = SharingPermission.None;
+			foreach (Share share in mailbox.Shares)
+			{
+				if (share.IsShareuserUserGroup)
+				{
+					UserGroup group = domain.UserGroups.GetUserGroup(share.ID);
+					if (group != null && group.Contains(user.UserName, user.Security.isDomainAdmin) && share.Permission > best)
+						best = share.Permission;
+				}
+				else if (String.Compare(share.ID.IndexOf('@') != -1 ? share.ID : share.ID + "@" + domain.name, user.EmailAddress, true) == 0)
+					return share.Permission;
+			}
+			return best;
+		}
+
+		/// <summary>
+		/// True when the user may read the shared folder (AppendOnly does not count).
+		/// </summary>
+		public bool IsAllowedAccessToSharedMailbox(string userAddress, ShareConnector connector, Mailbox mailbox)
+		{
+			return GetMailboxSharePermission(userAddress, connector, mailbox) > SharingPermission.AppendOnly;
 		}
 	}
 }
