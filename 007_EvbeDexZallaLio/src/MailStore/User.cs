@@ -22,7 +22,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public int maxMailboxSize;
 		public bool enablePopRetrieval = true;
 		public bool EnableAnimations = true;
-		public DateTime CreateDate = DateTime.Now;
+		public string CreateDate = DateTime.Now.ToString();
 		public UserSettings Settings = new UserSettings();
 		public SecurityFlags Security = new SecurityFlags();
 		public ContactInfo ContactInformation = new ContactInfo();
