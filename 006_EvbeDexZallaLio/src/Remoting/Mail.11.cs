@@ -96,9 +96,9 @@ namespace EvbeDex.ZallaLio.Remoting
       mailman.settings.spamCheckClamDIP = spamSettingsData.spamCheckClamDIP;
       mailman.settings.spamCheckClamDPort = spamSettingsData.spamCheckClamDPort;
       mailman.settings.spamCheckClamDVirusDefs = spamSettingsData.spamCheckClamDVirusDefs;
-      mailman.settings.spamLevelLowAction = new ContentFilterAction2(false, spamSettingsData.spamLevelLowAction.type.ToString(), spamSettingsData.spamLevelLowAction.argument);
-      mailman.settings.spamLevelMedAction = new ContentFilterAction2(false, spamSettingsData.spamLevelMedAction.type.ToString(), spamSettingsData.spamLevelMedAction.argument);
-      mailman.settings.spamLevelHighAction = new ContentFilterAction2(false, spamSettingsData.spamLevelHighAction.type.ToString(), spamSettingsData.spamLevelHighAction.argument);
+      mailman.settings.spamLevelLowAction = new MailStore.ContentFilterAction2(false, spamSettingsData.spamLevelLowAction.type.ToString(), spamSettingsData.spamLevelLowAction.argument);
+      mailman.settings.spamLevelMedAction = new MailStore.ContentFilterAction2(false, spamSettingsData.spamLevelMedAction.type.ToString(), spamSettingsData.spamLevelMedAction.argument);
+      mailman.settings.spamLevelHighAction = new MailStore.ContentFilterAction2(false, spamSettingsData.spamLevelHighAction.type.ToString(), spamSettingsData.spamLevelHighAction.argument);
       mailman.settings.spamCheckTimeout = spamSettingsData.timeOut;
 
       //we don't have functionality in place to turn SpamChecks on or off so we will set the enabled feilds here based on reverse DNS enabled and bayesian enabled

@@ -240,7 +240,7 @@ namespace EvbeDex.ZallaLio.Remoting
 					}								
 					if (mailbox != null)
 					{
-						newUid = mailbox.AddMessage(ref messageText, new MessageFlags(false, false, false, false, false, true, true), true);
+						newUid = mailbox.AddMessage(ref messageText, new MailStore.MessageFlags(false, false, false, false, false, true, true), true);
 					}
 				}
 				else
@@ -435,7 +435,7 @@ namespace EvbeDex.ZallaLio.Remoting
 						}
 						if (mailbox != null)
 						{
-							mailbox.AddMessage(ref messageText, new MessageFlags(true, false, false, false, false, false, true));
+							mailbox.AddMessage(ref messageText, new MailStore.MessageFlags(true, false, false, false, false, false, true));
 						}
 					}
 				}

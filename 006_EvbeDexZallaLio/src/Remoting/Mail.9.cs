@@ -465,9 +465,9 @@ namespace EvbeDex.ZallaLio.Remoting
             // Each spam-level action is rebuilt with false as its first argument and the action
             // type passed by name through ToString. The store side therefore depends on the remote
             // and store type names matching.
-            mailman.settings.spamLevelLowAction = new ContentFilterAction2(false, globalSettings.spamLevelLowAction.type.ToString(), globalSettings.spamLevelLowAction.argument);
-            mailman.settings.spamLevelMedAction = new ContentFilterAction2(false, globalSettings.spamLevelMedAction.type.ToString(), globalSettings.spamLevelMedAction.argument);
-            mailman.settings.spamLevelHighAction = new ContentFilterAction2(false, globalSettings.spamLevelHighAction.type.ToString(), globalSettings.spamLevelHighAction.argument);
+            mailman.settings.spamLevelLowAction = new MailStore.ContentFilterAction2(false, globalSettings.spamLevelLowAction.type.ToString(), globalSettings.spamLevelLowAction.argument);
+            mailman.settings.spamLevelMedAction = new MailStore.ContentFilterAction2(false, globalSettings.spamLevelMedAction.type.ToString(), globalSettings.spamLevelMedAction.argument);
+            mailman.settings.spamLevelHighAction = new MailStore.ContentFilterAction2(false, globalSettings.spamLevelHighAction.type.ToString(), globalSettings.spamLevelHighAction.argument);
             mailman.settings.greyList_UserOverrideEnabled = globalSettings.greyList_UserOverrideEnabled;
             mailman.settings.greyList_Enabled = globalSettings.greyList_Enabled;
             mailman.settings.greyList_BlockPeriodInMinutes = globalSettings.greyList_BlockPeriodInMinutes;
@@ -513,7 +513,7 @@ namespace EvbeDex.ZallaLio.Remoting
             // The binding option is matched by member name, ignoring case. If the remote name has
             // no counterpart, Enum.Parse throws ArgumentException before Save, so nothing from
             // this call is persisted.
-            mailman.settings.outboundDeliveryBinding = (OutboundDeliveryBindingOption)Enum.Parse(typeof(OutboundDeliveryBindingOption), globalSettings.outboundDeliveryBinding.ToString(), true);
+            mailman.settings.outboundDeliveryBinding = (MailStore.OutboundDeliveryBindingOption)Enum.Parse(typeof(MailStore.OutboundDeliveryBindingOption), globalSettings.outboundDeliveryBinding.ToString(), true);
 
             // Save runs only after every assignment above has succeeded. The steps below push
             // values into running components and are not part of what is persisted.
