@@ -16,8 +16,6 @@ using EvbeDex.ReportEngine;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Web;
 
-using EvbeDex.ZallaLio.DBI;
-using QualeLio.Secured.Menu;
 
 namespace QualeLio.Reports
 {

@@ -16,7 +16,6 @@ using static EvbeDex.Web.ChartHelper;
 using EvbeDex.Web.Controls;
 
 using QualeLio.UserControls;
-using EvbeDex.GlobalLanguageFiles;
 using QualeLio.HelperClasses.ChartRendering;
 
 namespace QualeLio.SystemAdmin.Reports

@@ -11,7 +11,6 @@ using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
 using static EvbeDex.Web.ChartHelper;
 using EvbeDex.Web.Controls;
-using EvbeDex.ZallaLio.Common;
 using QualeLio.HelperClasses;
 using QualeLio.HelperClasses.ChartRendering;
 using QualeLio.UserControls;

@@ -11,8 +11,6 @@ namespace QualeLio.SystemAdmin.Reports
 	using System.Web.UI;
 	using System.Web.UI.WebControls;
 	using System.Web.UI.HtmlControls;
-	using EvbeDex.Common.ScheduledTasks;
-	using EvbeDex.Common.Standards;
 	using EvbeDex.ZallaLio.Remoting;
 	using EvbeDex.Web.HttpHandlers;
 	using QualeLio.HelperClasses;
@@ -22,7 +20,6 @@ namespace QualeLio.SystemAdmin.Reports
 	using EvbeDex.Web.Controls;
 	using EvbeDex.Web;
 	using EvbeDex.ZallaLio;
-	using EvbeDex.ZallaLio.Standards;
 
     #endregion
 
