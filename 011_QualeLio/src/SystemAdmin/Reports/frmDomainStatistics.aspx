@@ -1,0 +1,23 @@
+<%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.Reports.frmDomainStatistics" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+<uc:SkinTextImageButton ID="GetReportButton" runat="server" />
+<evb:GlobalizedLabel ID="Globalizedlabel1" runat="server" />
+<uc:PopupCalendar ID="calStartDate" runat="server" />
+<evb:GlobalizedLabel ID="Globalizedlabel2" runat="server" />
+<uc:PopupCalendar ID="calStopDate" runat="server" />
+<evb:GlobalizedLabel ID="Globalizedlabel4" runat="server" />
+<evb:GlobalizedLabel ID="Globalizedlabel6" runat="server" />
+<asp:DropDownList ID="SortList" runat="server" />
+<asp:CheckBox ID="SortDescendingCheck" runat="server" />
+<table id="ResultsTable" runat="server"></table>
+<asp:Image ID="imgChart" runat="server" />
+<evb:HoverGrid ID="HoverGridStats" runat="server" AutoGenerateColumns="false"><Columns>
+<asp:BoundColumn DataField="rank" />
+<asp:HyperLinkColumn DataTextField="DomainName" DataNavigateUrlField="viewURL" />
+<asp:BoundColumn DataField="BytesReceivedFriendly" />
+<asp:BoundColumn DataField="BytesSentFriendly" />
+<asp:BoundColumn DataField="MessagesReceived" />
+<asp:BoundColumn DataField="MessagesSent" />
+<asp:BoundColumn DataField="SpaceUsedFriendly" />
+</Columns></evb:HoverGrid>
+</asp:Content>

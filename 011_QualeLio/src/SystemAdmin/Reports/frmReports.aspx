@@ -1,0 +1,10 @@
+<%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.Reports.frmReports" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+<uc:SkinTextImageButton ID="AddReportImageButton" runat="server" />
+<evb:HoverGrid ID="HoverGridResults" runat="server" AutoGenerateColumns="false"><Columns>
+<asp:HyperLinkColumn DataTextField="report" DataNavigateUrlField="editURL" />
+<asp:BoundColumn DataField="view" />
+<asp:BoundColumn DataField="deleteLink" />
+<asp:BoundColumn />
+</Columns></evb:HoverGrid>
+</asp:Content>

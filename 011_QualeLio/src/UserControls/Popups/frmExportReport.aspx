@@ -1,0 +1,8 @@
+<%@ Page Language="C#" Inherits="QualeLio.UserControls.Popups.frmExportReport" %>
+<html><body><form id="form1" runat="server">
+<asp:Label ID="InjectScript" runat="server" />
+<evb:ButtonBarIcon ID="CancelIcon" runat="server" />
+<evb:ButtonBarIcon ID="ExportReportButton" runat="server" />
+<evb:AutoLabel ID="ExportPrompt" runat="server" />
+<asp:DropDownList ID="ExportList" runat="server" />
+</form></body></html>
