@@ -182,7 +182,7 @@ namespace QualeLio.HelperClasses.Syncing
                                 itemData = SyncMisc.Decrypt(itemData, UserSession.Password);
 
                             object item = null;
-                            string smGuid = UserSession.DeviceSettings.GetSmarterMailGuid(itemGuid);
+                            string smGuid = UserSession.DeviceSettings.GetZallaLioGuid(itemGuid);
                             if (string.IsNullOrEmpty(smGuid))
                             {
                                 smGuid = System.Guid.NewGuid().ToString("n");
@@ -270,7 +270,7 @@ namespace QualeLio.HelperClasses.Syncing
                         if (string.Compare(childNode.Name, "item", true, System.Globalization.CultureInfo.InvariantCulture) == 0)
                         {
                             string itemGuid = XmlHelper.GetNodeValue("source", "locuri", childNode);
-                            string smGuid = UserSession.DeviceSettings.GetSmarterMailGuid(itemGuid);
+                            string smGuid = UserSession.DeviceSettings.GetZallaLioGuid(itemGuid);
                             statusText += "<Item><Source><LocURI>" + itemGuid + "</LocURI></Source></Item>";
 
                             if (string.IsNullOrEmpty(smGuid))
@@ -332,7 +332,7 @@ namespace QualeLio.HelperClasses.Syncing
                                 itemData = SyncMisc.Decrypt(itemData, UserSession.Password);
 
                             object item = null;
-                            string smGuid = UserSession.DeviceSettings.GetSmarterMailGuid(itemGuid);
+                            string smGuid = UserSession.DeviceSettings.GetZallaLioGuid(itemGuid);
                             if (string.IsNullOrEmpty(smGuid))
                             {
                                 smGuid = System.Guid.NewGuid().ToString("n");

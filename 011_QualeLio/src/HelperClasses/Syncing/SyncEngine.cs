@@ -10,17 +10,12 @@ using System.Web.UI.HtmlControls;
 using System.Xml;
 using System.IO;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Remoting.Sync;
 using System.Security.Cryptography;
-using EvbeDex.MsgProcessing.Xml;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
-using CustomObjects;
 using QualeLio.UserControls;
 using System.Xml.XPath;
-using EvbeDex.MsgProcessing;
 using EvbeDex.Common;
-using EvbeDex.MsgProcessing.Sync;
 using EvbeDex.Standards;
 using QualeLio.HelperClasses.XML;
 
