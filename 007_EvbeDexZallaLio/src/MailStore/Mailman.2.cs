@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using EvbeDex.ZallaLio.MailStore.Sharing;
 
 namespace EvbeDex.ZallaLio.MailStore
 {

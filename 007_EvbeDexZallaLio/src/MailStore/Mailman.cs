@@ -20,6 +20,9 @@ namespace EvbeDex.ZallaLio.MailStore
 		public Log eventLog;
 		public Log syncMLLog;
 		public LastLoginList LastLoginTimes;
+		public GreyListManager greyListManager = new GreyListManager();
+		public MailboxCleaner mailboxCleaner;
+		public GreyListBypassManager greyListBypassManager = new GreyListBypassManager();
 
 		// counters of the Bayesian training files kept by the remoting and delivery code
 		public int bayesianUpdate_HamType1Count;
@@ -67,8 +70,30 @@ namespace EvbeDex.ZallaLio.MailStore
 			eventLog = new Log(Path.Combine(settings.logPath, "events.log"), settings.eventsLogLevel);
 			syncMLLog = new Log(Path.Combine(settings.logPath, "syncML.log"), settings.syncMLLogLevel);
 			LastLoginTimes = new LastLoginList();
+			mailboxCleaner = new MailboxCleaner(this);
+			GreyListManager.blockPeriodInMinutes = settings.greyList_BlockPeriodInMinutes;
+			GreyListManager.passedMessageExpirationInMinutes = settings.greyList_PassedMessageExpirationInMinutes;
+			GreyListManager.recordExpirationInDays = settings.greyList_RecordExpirationInDays;
+			greyListManager.Load(DataManager.GreyListFilePath);
+			greyListBypassManager.Entries = settings.greyListBypass;
 			LoadDomains();
 		}
+
+		#region greylisting and POP retrieval cache
+
+		public string[] GreyListBypassArr { get { return greyListBypassManager.Entries; } }
+
+		/// <summary>
+		/// Replaces the addresses greylisting lets through and saves the settings.
+		/// </summary>
+		public void SetGreyListBypass(string[] newBypassArr)
+		{
+			greyListBypassManager.Entries = newBypassArr;
+			settings.greyListBypass = greyListBypassManager.Entries;
+			settings.Save();
+		}
+
+		#endregion
 
 		#region licence and host
 
@@ -169,6 +194,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			lock (domainLock)
 			{
+				commandAddresses = null;
 				domains.Clear();
 				DomainListEntry[] entries = DataManager.LoadXml(DataManager.DomainListFilePath, typeof(DomainListEntry[])) as DomainListEntry[];
 				if (entries != null)
@@ -262,6 +288,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				domains[DomainKey(domainName)] = domain;
 			}
 			domain.SaveSettings();
+			commandAddresses = null;
 			SaveDomainList();
 			return true;
 		}
@@ -281,6 +308,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				domains.Remove(DomainKey(oldName));
 				domains[DomainKey(newName)] = domain;
 			}
+			commandAddresses = null;
 			SaveDomainList();
 			return true;
 		}
@@ -293,6 +321,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				if (domains.TryGetValue(DomainKey(domainName), out domain))
 					domains.Remove(DomainKey(domainName));
 			}
+			commandAddresses = null;
 			SaveDomainList();
 			DeleteDomainAliasByDomain(domainName, true);
 			if (domain != null && deleteFiles && Directory.Exists(domain.Path))
@@ -535,6 +564,74 @@ namespace EvbeDex.ZallaLio.MailStore
 			return true;
 		}
 
+		/// <summary>
+		/// Finds the mailing list an address names.
+		/// </summary>
+		public bool GetList(string address, out List list)
+		{
+			list = null;
+			Domain domain;
+			if (address == null || !GetDomain(DomainPart(address.Trim()), out domain))
+				return false;
+			return domain.GetList(UserPart(address.Trim()), ref list);
+		}
+
+		public bool IsList(string address)
+		{
+			List list;
+			return GetList(address, out list);
+		}
+
+		public bool AddList(string domainName, string listName, string moderator, string description)
+		{
+			Domain domain;
+			if (!GetDomain(domainName, out domain))
+				return false;
+			return domain.AddList(UserPart(listName), moderator, description);
+		}
+
+		private Dictionary<string, string> commandAddresses;
+
+		/// <summary>
+		/// True for a domain's list command address (its listCommandAddress setting, at the domain).
+		/// </summary>
+		public bool IsCommandAddress(string address)
+		{
+			if (address == null)
+				return false;
+			lock (domainLock)
+			{
+				if (commandAddresses == null)
+				{
+					commandAddresses = new Dictionary<string, string>();
+					foreach (Domain domain in domains.Values)
+						if (!string.IsNullOrEmpty(domain.settings.listCommandAddress))
+							commandAddresses[(domain.settings.listCommandAddress + "@" + domain.name).ToLowerInvariant()] = domain.name;
+				}
+				Domain found;
+				string key = address.Trim().ToLowerInvariant();
+				if (GetDomain(DomainPart(key), out found))
+					key = UserPart(key) + "@" + found.name;
+				return commandAddresses.ContainsKey(key);
+			}
+		}
+
+		/// <summary>
+		/// Takes a domain's new list command address in place of the old one.
+		/// </summary>
+		public void UpdateListCommandAddressHash(string domainName, string newCommandAddress, string oldCommandAddress)
+		{
+			lock (domainLock)
+			{
+				if (commandAddresses == null)
+					return;
+				if (!string.IsNullOrEmpty(oldCommandAddress))
+					commandAddresses.Remove((oldCommandAddress + "@" + domainName).ToLowerInvariant());
+				if (!string.IsNullOrEmpty(newCommandAddress))
+					commandAddresses[(newCommandAddress + "@" + domainName).ToLowerInvariant()] = domainName;
+			}
+		}
+
 		public bool GetAlias(string address, out Alias alias)
 		{
 			alias = null;
@@ -558,6 +655,43 @@ namespace EvbeDex.ZallaLio.MailStore
 			if (!GetDomain(domainName, out domain))
 				return false;
 			return domain.UpdateAlias(UserPart(aliasName), targets, bypassGreylist);
+		}
+
+		#endregion
+
+		#region sharing
+
+		/// <summary>
+		/// The right a user (address) has on a mailbox shared with the user: that of the share
+		/// naming the user, else the best of the shares naming a group of the owner's domain the
+		/// user belongs to; NoAccess when none does.
+		/// </summary>
+		public Sharing.SharingPermission GetMailboxSharePermission(string address, Sharing.ShareConnector connector, Mailbox mailbox)
+		{
+			User user = null;
+			Domain domain;
+			if (mailbox == null || !GetDomain(DomainPart(address.Trim()), out domain) || !domain.GetUser(UserPart(address.Trim()), ref user))
+				return Sharing.SharingPermission.NoAccess;
+			mailbox.LoadShares(domain);
+			Sharing.SharingPermission best = Sharing.SharingPermission.NoAccess;
+			foreach (Sharing.Share share in mailbox.Shares)
+			{
+				if (share.IsShareuserUserGroup)
+				{
+					UserGroup group = domain.UserGroups.GetUserGroup(share.ID);
+					if (group != null && group.Contains(user.UserName, user.Security.isDomainAdmin) && share.Permission > best)
+						best = share.Permission;
+				}
+				else if (string.Equals(UserPart(share.ID), user.UserName, StringComparison.OrdinalIgnoreCase))
+					return share.Permission;
+			}
+			return best;
+		}
+
+		public bool IsAllowedAccessToSharedMailbox(string address, Sharing.ShareConnector connector, Mailbox mailbox)
+		{
+			Sharing.SharingPermission permission = GetMailboxSharePermission(address, connector, mailbox);
+			return permission != Sharing.SharingPermission.NoAccess && permission != Sharing.SharingPermission.None;
 		}
 
 		#endregion
