@@ -22,9 +22,21 @@ namespace EvbeDex.ZallaLio.MailStore
 		public int maxMailboxSize;
 		public bool enablePopRetrieval = true;
 		public bool EnableAnimations = true;
-		public DateTime CreateDate = DateTime.Now;
+		public string CreateDate = DateTime.Now.ToString();
 		public UserSettings Settings = new UserSettings();
 		public SecurityFlags Security = new SecurityFlags();
+		public string[] ForwardList = new string[0];
+		public string[] contactCategories = new string[0];
+
+		/// <summary>
+		/// Whether the user is left out of the LDAP address book (ContactInformation.HideFromLdap).
+		/// </summary>
+		[XmlIgnore]
+		public bool HiddenFromLDAP
+		{
+			get { return ContactInformation.HideFromLdap; }
+			set { ContactInformation.HideFromLdap = value; }
+		}
 		public ContactInfo ContactInformation = new ContactInfo();
 		public string Guid = System.Guid.NewGuid().ToString("N");
 		private System.Collections.Generic.List<Sharing.ShareConnector> shareConnectors = new System.Collections.Generic.List<Sharing.ShareConnector>();
