@@ -192,7 +192,7 @@ namespace QualeLio.HelperClasses
 					ShareConnectorData[] SharedPointers = thePage.Session["SharedItems"] as ShareConnectorData[];
 					if (SharedPointers != null) {
 						foreach (ShareConnectorData SP in SharedPointers) {
-							if (SP.ShareType == SharingItem.CalendarView) {
+							if (SP.ShareType == SharingItem.Calendar) {
 								subItem = new RadPanelItem();
 								item.Items.Add(subItem);
 								subItem.Text = SP.FriendlyName;
@@ -225,7 +225,7 @@ namespace QualeLio.HelperClasses
 					ShareConnectorData[] SharedPointers = thePage.Session["SharedItems"] as ShareConnectorData[];
 					if (SharedPointers != null) {
 						foreach (ShareConnectorData SP in SharedPointers) {
-							if (SP.ShareType == SharingItem.TaskList) {
+							if (SP.ShareType == SharingItem.Tasks) {
 								subItem = new RadPanelItem();
 								item.Items.Add(subItem);
 								subItem.Text = SP.FriendlyName;
@@ -257,7 +257,7 @@ namespace QualeLio.HelperClasses
 					ShareConnectorData[] SharedPointers = thePage.Session["SharedItems"] as ShareConnectorData[];
 					if (SharedPointers != null) {
 						foreach (ShareConnectorData SP in SharedPointers) {
-							if (SP.ShareType == SharingItem.NoteList) {
+							if (SP.ShareType == SharingItem.Notes) {
 								subItem = new RadPanelItem();
 								item.Items.Add(subItem);
 								subItem.Text = SP.FriendlyName;
@@ -371,7 +371,7 @@ namespace QualeLio.HelperClasses
 				ShareConnectorData[] SharedPointers = thePage.Session["SharedItems"] as ShareConnectorData[];
 				if (SharedPointers != null) {
 					foreach (ShareConnectorData SP in SharedPointers) {
-						if (SP.ShareType == SharingItem.CalendarView) {
+						if (SP.ShareType == SharingItem.Calendar) {
 							subItem = new RadPanelItem();
 							item.Items.Add(subItem);
 							subItem.Text = SP.FriendlyName;
@@ -417,7 +417,7 @@ namespace QualeLio.HelperClasses
 				ShareConnectorData[] SharedPointers = thePage.Session["SharedItems"] as ShareConnectorData[];
 				if (SharedPointers != null) {
 					foreach (ShareConnectorData SP in SharedPointers) {
-						if (SP.ShareType == SharingItem.TaskList) {
+						if (SP.ShareType == SharingItem.Tasks) {
 							subItem = new RadPanelItem();
 							item.Items.Add(subItem);
 							subItem.Text = SP.FriendlyName;
@@ -463,7 +463,7 @@ namespace QualeLio.HelperClasses
 				ShareConnectorData[] SharedPointers = thePage.Session["SharedItems"] as ShareConnectorData[];
 				if (SharedPointers != null) {
 					foreach (ShareConnectorData SP in SharedPointers) {
-						if (SP.ShareType == SharingItem.NoteList) {
+						if (SP.ShareType == SharingItem.Notes) {
 							subItem = new RadPanelItem();
 							item.Items.Add(subItem);
 							subItem.Text = SP.FriendlyName;

@@ -389,14 +389,14 @@ namespace QualeLio.HelperClasses
 
 			// Only messages already marked in this step get moved. A folder that is already
 			// Deleted Items or Junk E-mail is never moved from.
-			if (deleteOption == DeleteOptionType.MoveToDeletedItems && DoNotMove == false && isDeletedItems == false && isJunkMail == false)
+			if (deleteOption == DeleteOptionType.MoveToDeletedFolder && DoNotMove == false && isDeletedItems == false && isJunkMail == false)
 			{
 				// Move messages to deleted items... but do not expunge
 				MoveMessagesToDeletedItems(USER, ownerEmail, folder);
 			}
 
 			// Update folders cache...
-			if (deleteOption == DeleteOptionType.MoveToDeletedItems && DoNotMove == false)
+			if (deleteOption == DeleteOptionType.MoveToDeletedFolder && DoNotMove == false)
 			{
 				// Only need to update the folder names when we've actually moved the email
 				UserCache.UpdateFolderNames(USER, ownerEmail);
@@ -407,7 +407,7 @@ namespace QualeLio.HelperClasses
 			// Items or Junk E-mail, when a move was asked for but DoNotMove is set, or when the
 			// folder is exactly "drafts". Because || is checked after &&, the drafts test applies
 			// whatever the option is.
-			if (deleteOption == DeleteOptionType.PermanentlyDelete || isDeletedItems || isJunkMail || (deleteOption == DeleteOptionType.MoveToDeletedItems && DoNotMove != false || folder == "drafts"))
+			if (deleteOption == DeleteOptionType.AutoPurge || isDeletedItems || isJunkMail || (deleteOption == DeleteOptionType.MoveToDeletedFolder && DoNotMove != false || folder == "drafts"))
 			{
 				// Expunge regardless of option if we are actually viewing the "Deleted Items" folder
 				// Also permanently delete Junk Mail at all times...

@@ -113,7 +113,7 @@ namespace QualeLio.HelperClasses
 		public static EvbeDex.ZallaLio.Remoting.MessageSortType GetMessageSortType(string sortString)
 		{
 			// Arrival is the default sort if unkown or null.
-			EvbeDex.ZallaLio.Remoting.MessageSortType type = MessageSortType.Arrival;
+			EvbeDex.ZallaLio.Remoting.MessageSortType type = MessageSortType.InternalDate;
 
 			if (sortString == null)
 				return type;
@@ -412,16 +412,16 @@ namespace QualeLio.HelperClasses
 			if (s.IndexOf("digestfooter") > -1)
 				return MailListFileType.DigestFooter;
 			if (s.IndexOf("digestseparator") > -1)
-				return MailListFileType.DigestSubjectSeparator;
+				return MailListFileType.DigestSeparator;
 
 			if (s.IndexOf("header") > -1)
 				return MailListFileType.Header;
 			if (s.IndexOf("footer") > -1)
 				return MailListFileType.Footer;
 			if (s.IndexOf("help") > -1)
-				return MailListFileType.Help;
+				return MailListFileType.HelpResponse;
 			if (s.IndexOf("subscribe") > -1)
-				return MailListFileType.Subscribe;
+				return MailListFileType.SubscribeResponse;
 
 			throw new Exception("Invalid MailListFileType: " + s);
 		}
