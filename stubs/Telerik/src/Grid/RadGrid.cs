@@ -75,13 +75,58 @@ namespace Telerik.WebControls
 
 		protected override HtmlTextWriterTag TagKey { get { return HtmlTextWriterTag.Div; } }
 
+		/// <summary>On a post back without binding, the rows come back from view state (their texts) before the pager.</summary>
 		protected override void CreateChildControls()
 		{
 			Controls.Clear();
 			table = new Table();
+			table.ID = "Table";
 			table.CellSpacing = 0;
 			Controls.Add(table);
+			ArrayList saved = ViewState["Rows"] as ArrayList;
+			if (saved != null)
+				for (int r = 0; r < saved.Count; r++)
+				{
+					string[] texts = (string[])saved[r];
+					GridItem row = r == 0 ? (GridItem)new GridHeaderItem() : new GridDataItem();
+					row.ID = r == 0 ? "Header" : "Row" + (r - 1);
+					row.ItemIndex = r - 1;
+					row.CssClass = texts[0];
+					for (int i = 1; i < texts.Length; i++)
+					{
+						TableCell cell = r == 0 ? new TableHeaderCell() : new TableCell();
+						cell.Text = texts[i];
+						GridColumn column = i - 1 < masterTableView.Columns.Count ? masterTableView.Columns[i - 1] : null;
+						if (column != null)
+						{
+							cell.Visible = column.Visible && column.Display;
+							if (row is GridDataItem && !string.IsNullOrEmpty(column.UniqueName))
+								((GridDataItem)row).cells[column.UniqueName] = cell;
+						}
+						row.Cells.Add(cell);
+					}
+					table.Rows.Add(row);
+					if (row is GridDataItem)
+						items.Add((GridDataItem)row);
+				}
 			AddPager();
+		}
+
+		/// <summary>Keeps the rows' texts (and classes) so that a post back shows them without binding.</summary>
+		private void SaveRows()
+		{
+			ArrayList saved = new ArrayList();
+			foreach (TableRow row in table.Rows)
+			{
+				if (!(row is GridHeaderItem) && !(row is GridDataItem))
+					continue;
+				string[] texts = new string[row.Cells.Count + 1];
+				texts[0] = row.CssClass;
+				for (int i = 0; i < row.Cells.Count; i++)
+					texts[i + 1] = row.Cells[i].Text;
+				saved.Add(texts);
+			}
+			ViewState["Rows"] = saved;
 		}
 
 		public override void DataBind()
@@ -89,11 +134,13 @@ namespace Telerik.WebControls
 			OnDataBinding(EventArgs.Empty);
 			Controls.Clear();
 			table = new Table();
+			table.ID = "Table";
 			table.CellSpacing = 0;
 			Controls.Add(table);
 			items.Clear();
 
 			GridHeaderItem header = new GridHeaderItem();
+			header.ID = "Header";
 			foreach (GridColumn column in masterTableView.Columns)
 			{
 				TableHeaderCell cell = new TableHeaderCell();
@@ -115,6 +162,7 @@ namespace Telerik.WebControls
 				foreach (object dataItem in data)
 				{
 					GridDataItem row = new GridDataItem();
+					row.ID = "Row" + index;
 					row.ItemIndex = index++;
 					row.DataItem = dataItem;
 					foreach (GridColumn column in masterTableView.Columns)
@@ -144,6 +192,7 @@ namespace Telerik.WebControls
 				empty.Cells.Add(cell);
 				table.Rows.Add(empty);
 			}
+			SaveRows();
 			AddPager();
 			ChildControlsCreated = true;
 			if (DataBound != null)
@@ -153,6 +202,7 @@ namespace Telerik.WebControls
 		private void AddPager()
 		{
 			GridPagerItem pager = new GridPagerItem();
+			pager.ID = "Pager";
 			TableCell cell = new TableCell();
 			cell.ColumnSpan = Math.Max(1, masterTableView.Columns.Count);
 			pager.Cells.Add(cell);
