@@ -616,7 +616,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 						isCloudRecipient = true;
 
 					rr.irs.isForward = false;
-					if (mailman.settings.domainForwarding.GetTargetAddress(rr.DomainName, ref cloudRelay))
+					if (mailman.settings.domainForwarding.GetTargetAddress(rr.DomainName, out cloudRelay))
 					{
 						rr.targetServer = cloudRelay;
 						isCloudRecipient = true;

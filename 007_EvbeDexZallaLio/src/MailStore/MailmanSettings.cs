@@ -329,6 +329,29 @@ namespace EvbeDex.ZallaLio.MailStore
 		public List<EvbeDex.Events.AlertProfile> alertProfiles = new List<EvbeDex.Events.AlertProfile>();
 		public List<string> usedReminderIDs = new List<string>();
 		public string[] greyListBypass = new string[0];
+		private DomainForwarding forwarding;
+
+		/// <summary>
+		/// The domain forwarding table, kept in domainForwarding.xml in the data folder.
+		/// </summary>
+		[XmlIgnore]
+		public DomainForwarding domainForwarding
+		{
+			get
+			{
+				if (forwarding == null)
+					forwarding = File.Exists(DomainForwardingFilePath) ? DomainForwardingXml.Load(DomainForwardingFilePath) : new DomainForwarding();
+				return forwarding;
+			}
+			set { forwarding = value; }
+		}
+
+		private static string DomainForwardingFilePath { get { return Path.Combine(DataManager.mailRootPath, "domainForwarding.xml"); } }
+
+		public void SaveDomainForwarding()
+		{
+			DomainForwardingXml.Save(DomainForwardingFilePath, domainForwarding);
+		}
 		public List<GatewayIP> gatewayIPs = new List<GatewayIP>();
 		private string[] skipIPs;
 
