@@ -9,19 +9,19 @@ namespace EvbeDex.ZallaLio.MailStore
 	[Serializable]
 	public class ContentFilterAction2
 	{
-		public ContentFilterActionType type = ContentFilterActionType.None;
+		public ContentFilterActionType2 type = ContentFilterActionType2.None;
 		public string argument = "";
 		public bool isOverride;
 
 		public ContentFilterAction2() { }
 
 		/// <summary>
-		/// type names a ContentFilterActionType without regard to case.
+		/// type names a ContentFilterActionType2 without regard to case.
 		/// </summary>
 		public ContentFilterAction2(bool isOverride, string type, string argument)
 		{
 			this.isOverride = isOverride;
-			this.type = (ContentFilterActionType)Enum.Parse(typeof(ContentFilterActionType), type, true);
+			this.type = (ContentFilterActionType2)Enum.Parse(typeof(ContentFilterActionType2), type, true);
 			this.argument = argument ?? "";
 		}
 	}

@@ -103,6 +103,8 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool syncML = true;
 		public string mainDomainAdmin = "";
 		public DateTime popupAlertTimeUTC = DateTime.MinValue;
+		public EvbeDex.ZallaLio.SPF.SPF_Settings spfSettings = new EvbeDex.ZallaLio.SPF.SPF_Settings();
+		public SpamFilter[] spamFilters = new SpamFilter[0];
 		[XmlIgnore]
 		public CustomVariable[] customVars = new CustomVariable[0];
 

@@ -329,6 +329,43 @@ namespace EvbeDex.ZallaLio.MailStore
 		public List<EvbeDex.Events.AlertProfile> alertProfiles = new List<EvbeDex.Events.AlertProfile>();
 		public List<string> usedReminderIDs = new List<string>();
 		public string[] greyListBypass = new string[0];
+		public EvbeDex.ZallaLio.SPF.SPF_Settings spfSettings = new EvbeDex.ZallaLio.SPF.SPF_Settings();
+		public SpamCheck[] SpamChecks = new SpamCheck[] { new SpamCheck("Bayesian Filtering", ""), new SpamCheck("Reverse Dns Lookup", "") };
+		[XmlIgnore]
+		public Ip4rLookup[] spamIp4rLookups = new Ip4rLookup[0];
+
+		/// <summary>
+		/// The IP lookup lists as the settings file holds them, each
+		/// "name|lookupDomain|description|weight|enabled|smtpEnabled|smtpEnabledOut".
+		/// </summary>
+		public string[] Ip4rLookupItems
+		{
+			get
+			{
+				List<string> list = new List<string>();
+				foreach (Ip4rLookup lookup in spamIp4rLookups)
+					list.Add(string.Join("|", new string[] { lookup.name, lookup.lookupDomain, lookup.description, lookup.weight.ToString(), lookup.enabled.ToString(), lookup.smtpEnabled.ToString(), lookup.smtpEnabledOut.ToString() }));
+				return list.ToArray();
+			}
+			set
+			{
+				List<Ip4rLookup> list = new List<Ip4rLookup>();
+				if (value != null)
+					foreach (string item in value)
+					{
+						string[] parts = item.Split('|');
+						if (parts.Length < 7)
+							continue;
+						Ip4rLookup lookup = new Ip4rLookup(parts[0], parts[1], parts[2]);
+						int.TryParse(parts[3], out lookup.weight);
+						bool.TryParse(parts[4], out lookup.enabled);
+						bool.TryParse(parts[5], out lookup.smtpEnabled);
+						bool.TryParse(parts[6], out lookup.smtpEnabledOut);
+						list.Add(lookup);
+					}
+				spamIp4rLookups = list.ToArray();
+			}
+		}
 		private DomainForwarding forwarding;
 
 		/// <summary>

@@ -117,7 +117,7 @@ namespace EvbeDex.ZallaLio.MailStore
 					// Accept or no match clears the flag again, so on a later call the domain
 					// thresholds are tried anew and only a real action marks the domain filter as
 					// done.
-					if(foundAction == null || foundAction.type == ActionType.Accept)
+					if(foundAction == null || foundAction.type == ContentFilterActionType2.Accept)
 						ranDomainFilter = false;
 				}
 			}
@@ -144,7 +144,7 @@ namespace EvbeDex.ZallaLio.MailStore
 						foundAction = mailman.settings.spamLevelLowAction;
 					}
 					
-					if(foundAction == null || foundAction.type == ActionType.Accept)
+					if(foundAction == null || foundAction.type == ContentFilterActionType2.Accept)
 						ranGlobalFilter = false;
 				}
 			}

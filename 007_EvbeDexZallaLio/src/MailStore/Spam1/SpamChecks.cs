@@ -185,7 +185,7 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
 
                             try
                             {
-                                SmarterMail.SPF.SPFCheckResultType result = DoSPFCheck(args.sendersIp, args.sender, args.SendersDomain);
+                                SPF.SPFCheckResultType result = DoSPFCheck(args.sendersIp, args.sender, args.SendersDomain);
                                 results.Add(new SpamCheckResult("_SPF", result.ToString()));
                             }
                             catch (Exception ex)
@@ -459,7 +459,7 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
                     return 0;
             }
         }
-        public static SmarterMail.SPF.SPFCheckResultType DoSPFCheck(string sendersIp, string sendersAddress, string sendersDomain)
+        public static SPF.SPFCheckResultType DoSPFCheck(string sendersIp, string sendersAddress, string sendersDomain)
         {
             // Empty IP or domain throws, and RunChecks catches it and logs it as an SPF error.
             if (sendersIp.Length == 0)
@@ -467,7 +467,7 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
             if (sendersDomain.Length == 0)
                 throw new Exception("Spf check failed due to null sender's domain");
 
-            SmarterMail.SPF.SPFChecker checker = new SmarterMail.SPF.SPFChecker(sendersIp, sendersAddress, sendersDomain);
+            SPF.SPFChecker checker = new SPF.SPFChecker(sendersIp, sendersAddress, sendersDomain);
             checker.DoCheck();
             return checker.result;
         }

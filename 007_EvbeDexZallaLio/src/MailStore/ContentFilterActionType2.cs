@@ -5,15 +5,18 @@ namespace EvbeDex.ZallaLio.MailStore
 	/// <summary>
 	/// What a content filter or spam level does with a message.
 	/// </summary>
-	public enum ContentFilterActionType
+	public enum ContentFilterActionType2
 	{
 		None,
+		Accept,
 		Delete,
-		Forward,
 		Bounce,
+		Forward,
+		ForwardOriginal,
 		MoveToFolder,
-		AddHeader,
-		PrefixSubject,
-		CopyToAddress
+		HeaderAdd,
+		PreFixSubject,
+		CopyToAddress,
+		AddHeader = HeaderAdd
 	}
 }
