@@ -1,4 +1,5 @@
 using System;
+using EvbeDex.ZallaLio.MailStore;
 
 namespace EvbeDex.ZallaLio.RelayServer
 {
@@ -7,10 +8,10 @@ namespace EvbeDex.ZallaLio.RelayServer
 	/// </summary>
 	public class DeliveryAction
 	{
-		public Remoting.ContentFilterAction2 action;
+		public ContentFilterAction2 action;
 		public bool isCompleted = false;
 
-		public DeliveryAction(Remoting.ContentFilterAction2 action)
+		public DeliveryAction(ContentFilterAction2 action)
 		{
 			this.action = action;
 		}

@@ -71,12 +71,12 @@ namespace EvbeDex.ZallaLio.RelayServer
 		/// <summary>
 		/// Queues the actions after those already loaded.
 		/// </summary>
-		public void LoadActions(Remoting.ContentFilterAction2[] actions)
+		public void LoadActions(ContentFilterAction2[] actions)
 		{
 			if (deliveryActions == null)
 				deliveryActions = new List<DeliveryAction>();
 
-			foreach (Remoting.ContentFilterAction2 action in actions)
+			foreach (ContentFilterAction2 action in actions)
 				deliveryActions.Add(new DeliveryAction(action));
 		}
 	}
