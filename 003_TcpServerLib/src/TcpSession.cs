@@ -27,13 +27,11 @@ namespace TcpServerLib
 		protected Socket clientSocket;
 		protected string sessionID;
 		protected Log log;
-		protected Log msgIDLog;
 		public string connectedIP = "";
 		public string localIP = "";
 		public int localPort;
 		public bool isSSL;
 		protected SSLSetting sslSetting;
-		protected TcpServerLib.Pooled.PooledTcpItem tcpItem;
 
 		private SslStream sslStream;
 		// Decrypted bytes read from an SSL client and not yet handed out.
@@ -44,8 +42,6 @@ namespace TcpServerLib
 			clientSocket = sessionSettings.ClientSocket;
 			sessionID = sessionSettings.SessionID;
 			log = sessionSettings.Log;
-			msgIDLog = sessionSettings.MessageIDLog;
-			tcpItem = sessionSettings.tcpItem;
 
 			IPEndPoint remote = clientSocket.RemoteEndPoint as IPEndPoint;
 			if (remote != null)
@@ -57,8 +53,8 @@ namespace TcpServerLib
 				localPort = local.Port;
 			}
 
-			if (tcpItem != null)
-				sslSetting = tcpItem.sslSetting;
+			if (sessionSettings.tcpItem != null)
+				sslSetting = sessionSettings.tcpItem.sslSetting;
 			// An endpoint bound for SSL (rather than STARTTLS) is encrypted before the greeting.
 			if (sslSetting != null && sslSetting.Type != "TLS")
 			{

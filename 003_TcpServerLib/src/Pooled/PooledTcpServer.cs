@@ -247,7 +247,8 @@ namespace TcpServerLib.Pooled
 					SSLSetting sslSetting;
 					lock (listeners)
 						listenerSsl.TryGetValue(listener, out sslSetting);
-					HandleNewSocket(socket, sslSetting);
+					// A session's greeting (and SSL handshake) must not hold up the next accept.
+					ThreadPool.QueueUserWorkItem(delegate { HandleNewSocket(socket, sslSetting); });
 				}
 				if (!accepted)
 					Thread.Sleep(20);
