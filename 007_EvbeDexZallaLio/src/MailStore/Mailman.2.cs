@@ -62,7 +62,8 @@ namespace EvbeDex.ZallaLio.MailStore
 
 			return manager.RequestAccess(id, exclusive);
 		}
-			/// <summary>
+
+		/// <summary>
 		/// What a user may do in another user's folder, from the folder's shares in the owner's
 		/// domain: a share naming the user decides; otherwise the widest share of a group the
 		/// user is in; otherwise None.
