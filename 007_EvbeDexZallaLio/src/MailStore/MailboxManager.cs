@@ -315,29 +315,39 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// <summary>
 		/// Registers a holder. An exclusive request is refused (Locked) while anyone else holds
 		/// the manager, and any request is refused while another holds it exclusively. Before
-		/// refusing, the holders are pinged; those that do not check in are dropped as gone.
+		/// refusing, the holders are pinged, and those that do not check in are dropped as gone;
+		/// a holder that is just letting go (a POP session that has sent its QUIT answer) is
+		/// waited for up to three seconds.
 		/// </summary>
 		public MailboxAccessReplyType RequestAccess(string id, bool exclusive)
 		{
-			lock (sessions)
+			for (int attempt = 0; ; attempt++)
 			{
-				if (TryGrant(id, exclusive))
-					return MailboxAccessReplyType.OK;
-				checkedIn.Clear();
-			}
-
-			SessionPingDelegate ping = sessionPingEvent;
-			if (ping != null)
-				ping(this, new SessionPingEventArgs());
-
-			lock (sessions)
-			{
-				foreach (string holder in new List<string>(sessions.Keys))
+				lock (sessions)
 				{
-					if (holder != id && !checkedIn.Contains(holder))
-						sessions.Remove(holder);
+					if (TryGrant(id, exclusive))
+						return MailboxAccessReplyType.OK;
+					checkedIn.Clear();
 				}
-				return TryGrant(id, exclusive) ? MailboxAccessReplyType.OK : MailboxAccessReplyType.Locked;
+
+				SessionPingDelegate ping = sessionPingEvent;
+				if (ping != null)
+					ping(this, new SessionPingEventArgs());
+
+				lock (sessions)
+				{
+					foreach (string holder in new List<string>(sessions.Keys))
+					{
+						if (holder != id && !checkedIn.Contains(holder))
+							sessions.Remove(holder);
+					}
+					if (TryGrant(id, exclusive))
+						return MailboxAccessReplyType.OK;
+				}
+
+				if (attempt == 30)
+					return MailboxAccessReplyType.Locked;
+				System.Threading.Thread.Sleep(100);
 			}
 		}
 
