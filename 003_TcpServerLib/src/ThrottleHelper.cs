@@ -5,7 +5,7 @@ using EvbeDex.ZallaLio.MailStore.Stats;
 
 namespace TcpServerLib
 {
-    public class ThrottleHelper
+    public partial class ThrottleHelper
     {
         /// <summary>
         /// Last alert time per lowercased, trimmed domain name. Shared across threads with no lock.

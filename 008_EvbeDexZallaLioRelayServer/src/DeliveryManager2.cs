@@ -2,6 +2,7 @@ using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.Mime;
 using EvbeDex.ZallaLio.SmtpClient;
 using System;
+using TcpServerLib;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;

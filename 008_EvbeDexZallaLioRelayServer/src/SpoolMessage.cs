@@ -1,6 +1,7 @@
 #region Using directives
 
 using System;
+using TcpServerLib;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.Mime;
 using EvbeDex.ZallaLio.MailStore.Spam1;

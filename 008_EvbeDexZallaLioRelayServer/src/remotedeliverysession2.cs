@@ -1,4 +1,5 @@
 using System;
+using TcpServerLib;
 using EvbeDex.ZallaLio.MailStore;
 using Stats = EvbeDex.ZallaLio.MailStore.Stats;
 using EvbeDex.ZallaLio.SmtpClient;
