@@ -7,6 +7,10 @@ namespace EvbeDex.ZallaLio.Remoting
     public enum AuthenticationType
     {
         SmarterMail = 0,
-        MicrosoftActiveDirectory = 1
+        MicrosoftActiveDirectory = 1,
+        POPBeforeSMTPRestricted,
+        Plain,
+        SMTPAuth,
+        SMTPAuthentication
     }
 }

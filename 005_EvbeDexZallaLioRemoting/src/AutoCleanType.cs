@@ -10,6 +10,8 @@ namespace EvbeDex.ZallaLio.Remoting
     public enum AutoCleanType
     {
         Size,
-        Date
+        Date,
+        FolderSize,
+        Mailbox
     }
 }

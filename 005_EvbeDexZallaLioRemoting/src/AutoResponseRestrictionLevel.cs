@@ -8,6 +8,10 @@ namespace EvbeDex.ZallaLio.Remoting
         Enabled = 1,
         Disabled = 2,
         RequireSpfPass = 3,
-        RequireSpfNotFail = 4
+        RequireSpfNotFail = 4,
+        AllowEmail,
+        AllowSMS,
+        CampaignAllowEmail,
+        CampaignNoAllow
     }
 }

@@ -6,6 +6,8 @@ namespace EvbeDex.ZallaLio.Remoting
     public enum AutoResponseRestrictionType
     {
         None = 0,
-        OncePerDayPerSender = 1
+        OncePerDayPerSender = 1,
+        All,
+        Internal
     }
 }

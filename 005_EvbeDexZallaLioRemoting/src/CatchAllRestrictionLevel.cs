@@ -6,6 +6,11 @@ namespace EvbeDex.ZallaLio.Remoting
     public enum CatchAllRestrictionLevel
     {
         Enabled = 1,
-        Disabled = 2
+        Disabled = 2,
+        Alias,
+        NoAllow,
+        NoRestrictions,
+        UserListSenderRecipients,
+        UserListSenders
     }
 }

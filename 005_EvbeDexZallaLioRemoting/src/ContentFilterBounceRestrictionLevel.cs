@@ -9,6 +9,10 @@ namespace EvbeDex.ZallaLio.Remoting
         Enabled = 1,
         Disabled = 2,
         RequireSpfPass = 3,
-        RequireSpfNotFail = 4
+        RequireSpfNotFail = 4,
+        Blackhole,
+        Bounce,
+        FrozenSpool,
+        ReplyToSender
     }
 }

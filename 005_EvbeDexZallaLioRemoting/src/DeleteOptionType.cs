@@ -8,6 +8,17 @@ namespace EvbeDex.ZallaLio.Remoting
         MoveToDeletedFolder = 0,
         AutoPurge = 1,
         MarkDeleted = 2,
-        MarkDeletedAndHide = 3
+        MarkDeletedAndHide = 3,
+        Default,
+        DeleteSeconds,
+        DeleteToFolder,
+        EmptyTrash,
+        HardDelete,
+        MoveToFolder,
+        MoveToTrash,
+        None,
+        RetainSeconds,
+        ShiftDelete,
+        SoftDelete
     }
 }

@@ -6,6 +6,10 @@ namespace EvbeDex.ZallaLio.Remoting
     public enum DoubleBounceOptionType
     {
         Delete = 0,
-        SendToPostmaster = 1
+        SendToPostmaster = 1,
+        Catchall,
+        Drop,
+        Postmaster,
+        Rename
     }
 }

@@ -11,7 +11,7 @@ namespace EvbeDex.ZallaLio.Remoting
 	/// <summary>
 	/// Information needed for the Ip Access management
 	/// </summary>
-	public enum IPAccessDataType { WhiteList, BlackList }
+	public enum IPAccessDataType { WhiteList, BlackList, AllowMatch, DenyMatch }
 
 	/// <summary>
 	/// Remoting contract between the administration front end and the mail server; every argument

@@ -6,6 +6,12 @@ namespace EvbeDex.ZallaLio.Remoting {
   public enum IntrusionDetectionType {
   	DenialOfService,
   	EmailHarvesting,
-  	InternalSpammer
+  	InternalSpammer,
+  	EmailHarvest,
+  	SMTP,
+  	SmartBlocker,
+  	Spam,
+  	Timeout,
+  	Web
   }
 }

@@ -10,7 +10,14 @@ namespace EvbeDex.ZallaLio.Remoting {
 		DigestFooter,
 		DigestSeparator,
 		SubscribeResponse,
-		HelpResponse
+		HelpResponse,
+		BannedHosts,
+		BannedIPs,
+		BannedSenders,
+		Both,
+		HexFile,
+		Moderators,
+		Subscribers
 	}
 
 	/// <summary>
@@ -19,13 +26,21 @@ namespace EvbeDex.ZallaLio.Remoting {
 	public enum MailListPostOptions {
 		Anyone,
 		SubscribersOnly,
-		ModeratorOnly
+		ModeratorOnly,
+		AnyoneCanSend,
+		OnlyListCanSend,
+		OnlySubscribersCanSend
 	}
 
 	public enum MailListDigestSendType {
 		Both,
 		HTML,
-		PlainText
+		PlainText,
+		Download,
+		DownloadAndForward,
+		ForwardOnly,
+		OriginalsOnly,
+		ResponsesOnly
 	}
 
 	/// <summary>
@@ -38,6 +53,20 @@ namespace EvbeDex.ZallaLio.Remoting {
 		Monthly,
 		SizeExceeds,
 		UserDefined,
-		Manual
+		Manual,
+		AtEveryWeekday,
+		DateTime,
+		Days,
+		Disabled,
+		EmailSize,
+		EveryDayOnTheHour,
+		EveryFriday,
+		EveryMonday,
+		EverySaturday,
+		HourInterval,
+		MessageCount,
+		MinuteInterval,
+		Receipt,
+		SizeOfDigestInMB
 	}
 }

@@ -10,7 +10,9 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// </summary>
 		Leave,
 		True,
-		False
+		False,
+		Active,
+		Unchanged
 	}
 
 	/// <summary>

@@ -40,7 +40,14 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// The message is being processed for a remote delivery
         /// </summary>
-        RemoteDeliveryProcessing
+        RemoteDeliveryProcessing,
+        Busy,
+        Complete,
+        Failed,
+        Normal,
+        Processing,
+        UnDeliv,
+        Waiting
     }
 
     /// <summary>
@@ -55,6 +62,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Some recipients are pending
         /// </summary>
-        Pending
+        Pending,
+        Successful
     }
 }

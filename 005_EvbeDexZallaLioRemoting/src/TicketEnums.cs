@@ -227,7 +227,8 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// The sender is notified when a virus is found
         /// </summary>
-        InformSender
+        InformSender,
+        None
     }
 
     /// <summary>
@@ -243,7 +244,9 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Trend micro
         /// </summary>
-        TrendMicro
+        TrendMicro,
+        McAfee,
+        NAV
     }
 
 
@@ -270,7 +273,9 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// List
         /// </summary>
-        List = 3
+        List = 3,
+        LegacyUser,
+        UnknownType
     }
 
 
@@ -367,6 +372,12 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Grey List type
         /// </summary>
-        GreyList
+        GreyList,
+        EmailHarvest,
+        Frontier,
+        IMAP,
+        Ldap,
+        MailServer,
+        POP3
     }
 }

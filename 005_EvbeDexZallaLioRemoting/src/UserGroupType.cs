@@ -18,6 +18,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// A custom made user group
         /// </summary>
-        Custom
+        Custom,
+        Admin
     }
 }

@@ -53,7 +53,8 @@ namespace EvbeDex.ZallaLio.Remoting.Sharing
         /// <summary>
         /// Checks if the share has read/write rights
         /// </summary>
-        Full = 0x00000008
+        Full = 0x00000008,
+        ReadWrite
     }
 
     /// <summary>
@@ -90,6 +91,13 @@ namespace EvbeDex.ZallaLio.Remoting.Sharing
         /// <summary>
         /// A note type item
         /// </summary>
-        Notes
+        Notes,
+        CalendarEvents,
+        Contact,
+        DocumentFolder,
+        MailFolder,
+        Mailbox,
+        Task,
+        Unknown
     }
 }
