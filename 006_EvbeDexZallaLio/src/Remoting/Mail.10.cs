@@ -314,7 +314,7 @@ namespace EvbeDex.ZallaLio.Remoting {
             ArrayList spam = new ArrayList();
             foreach (TemporaryIPBlocking tip in tipb) {
                 switch (tip.type) {
-                    case IntrusionDetectionType.Timeout:
+                    case MailStore.IntrusionDetectionType.Timeout:
                         switch (tip.service) {
                             case EvbeDex.ZallaLio.MailStore.ServerType.Ldap:
                                 ldap.Add(tip);
@@ -330,10 +330,10 @@ namespace EvbeDex.ZallaLio.Remoting {
                                 break;
                         }
                         break;
-                    case IntrusionDetectionType.Spam:
+                    case MailStore.IntrusionDetectionType.Spam:
                         spam.Add(tip);
                         break;
-                    case IntrusionDetectionType.EmailHarvest:
+                    case MailStore.IntrusionDetectionType.EmailHarvest:
                         email.Add(tip);
                         break;
                 }

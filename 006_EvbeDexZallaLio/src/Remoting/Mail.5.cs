@@ -453,7 +453,7 @@ namespace EvbeDex.ZallaLio.Remoting
 					try
 					{
 						long mailboxSize = mailbox.Size;
-						AutoCleanSetting acs = default(AutoCleanSetting);
+						MailStore.AutoCleanSetting acs = default(MailStore.AutoCleanSetting);
 						if (MailboxCleaner.GetAutoCleanSetting(oDomain, oUser, "sent items", mailboxSize, ref acs))
 							mailman.mailboxCleaner.Add(emailAddress, "sent items", acs);
 					}

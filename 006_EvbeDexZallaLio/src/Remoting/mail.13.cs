@@ -389,7 +389,7 @@ namespace EvbeDex.ZallaLio.Remoting
                     return;
                 }
 
-                AutoCleanSetting acs = default(AutoCleanSetting);
+                MailStore.AutoCleanSetting acs = default(MailStore.AutoCleanSetting);
                 if (MailboxCleaner.GetAutoCleanSetting(goodDomain, goodUser, "Deleted Items", destSize, ref acs))
                 {
                     // there is an autoclean folder configuration so copy autoclean setting to the expiry manager
@@ -458,7 +458,7 @@ namespace EvbeDex.ZallaLio.Remoting
                 if (dom == null || user == null)
                     return;
 
-                AutoCleanSetting acs = default(AutoCleanSetting);
+                MailStore.AutoCleanSetting acs = default(MailStore.AutoCleanSetting);
                 if (MailboxCleaner.GetAutoCleanSetting(dom, user, destFolder, destSize, ref acs))
                 {
                     // there is an autoclean folder configuration so copy autoclean setting to the expiry manager
