@@ -22,6 +22,14 @@ namespace EvbeDex.ZallaLio.MailStore
 		public LastLoginList LastLoginTimes;
 		public GreyListManager greyListManager = new GreyListManager();
 		public MailboxCleaner mailboxCleaner;
+		public PopRetrievalUserCache popRetrievalUserCache;
+		public PriorityOverrideCollection PriorityOverrides = new PriorityOverrideCollection();
+		public EvbeDex.Events.EventManager eventManager;
+
+		/// <summary>
+		/// Raised for a message the store wants sent; delivery puts it in the spool.
+		/// </summary>
+		public event NewMessageDelegate newMessageEvent;
 		public GreyListBypassManager greyListBypassManager = new GreyListBypassManager();
 
 		// counters of the Bayesian training files kept by the remoting and delivery code
@@ -71,6 +79,9 @@ namespace EvbeDex.ZallaLio.MailStore
 			syncMLLog = new Log(Path.Combine(settings.logPath, "syncML.log"), settings.syncMLLogLevel);
 			LastLoginTimes = new LastLoginList();
 			mailboxCleaner = new MailboxCleaner(this);
+			popRetrievalUserCache = PopRetrievalUserCache.LoadFromFile(PopRetrievalCachePath);
+			PriorityOverrides.Load();
+			eventManager = new EvbeDex.Events.EventManager(Path.Combine(DataManager.mailRootPath, "eventHooks.xml"));
 			GreyListManager.blockPeriodInMinutes = settings.greyList_BlockPeriodInMinutes;
 			GreyListManager.passedMessageExpirationInMinutes = settings.greyList_PassedMessageExpirationInMinutes;
 			GreyListManager.recordExpirationInDays = settings.greyList_RecordExpirationInDays;
@@ -80,6 +91,18 @@ namespace EvbeDex.ZallaLio.MailStore
 		}
 
 		#region greylisting and POP retrieval cache
+
+		private static string PopRetrievalCachePath { get { return Path.Combine(DataManager.mailRootPath, "popRetrievalUsers.dat"); } }
+
+		public void SavePopRetrievalCache()
+		{
+			popRetrievalUserCache.WriteToFile(PopRetrievalCachePath);
+		}
+
+		public void SavePriorityOverrides()
+		{
+			PriorityOverrides.Save();
+		}
 
 		public string[] GreyListBypassArr { get { return greyListBypassManager.Entries; } }
 
@@ -170,6 +193,47 @@ namespace EvbeDex.ZallaLio.MailStore
 		public void ManualFreeMemory()
 		{
 			ForceGarbageCollection();
+		}
+
+		/// <summary>
+		/// Drops the messages the open mailboxes keep in memory.
+		/// </summary>
+		public void ManualCleanCache()
+		{
+			lock (mailboxManagers)
+				foreach (MailboxManager manager in mailboxManagers.Values)
+					manager.FreeMemory();
+			ForceGarbageCollection();
+		}
+
+		/// <summary>
+		/// Connections refused for intrusion detection since start: denial of service (all
+		/// services) or address harvesting.
+		/// </summary>
+		public long GetIntrusionDetectionBlockCount(IntrusionDetectionType type)
+		{
+			switch (type)
+			{
+				case IntrusionDetectionType.EmailHarvest:
+				case IntrusionDetectionType.EmailHarvestingAttempt:
+					return settings.AccessManagers_EmailHarvesting.BlockedConnections;
+				case IntrusionDetectionType.Timeout:
+				case IntrusionDetectionType.DenialOfServiceAttempt:
+					return settings.AccessManagers_Smtp.BlockedConnections + settings.AccessManagers_Pop.BlockedConnections
+						+ settings.AccessManagers_Imap.BlockedConnections + settings.AccessManagers_Ldap.BlockedConnections;
+			}
+			return 0;
+		}
+
+		/// <summary>
+		/// At shutdown: writes what the store keeps in memory (last logins, greylist, POP
+		/// retrieval users).
+		/// </summary>
+		public void KillThreads()
+		{
+			try { LastLoginTimes.Save(); } catch { }
+			try { greyListManager.Write(DataManager.GreyListFilePath); } catch { }
+			try { SavePopRetrievalCache(); } catch { }
 		}
 
 		#endregion
@@ -491,6 +555,14 @@ namespace EvbeDex.ZallaLio.MailStore
 			return settings.relayOption == RelayOption.any;
 		}
 
+		public bool GetUser(string domainName, string userName, ref User user)
+		{
+			Domain domain;
+			if (userName == null || !GetDomain(domainName, out domain))
+				return false;
+			return domain.GetUser(UserPart(userName.Trim()), ref user);
+		}
+
 		public bool GetUser(string address, ref User user)
 		{
 			if (address == null)
@@ -655,43 +727,6 @@ namespace EvbeDex.ZallaLio.MailStore
 			if (!GetDomain(domainName, out domain))
 				return false;
 			return domain.UpdateAlias(UserPart(aliasName), targets, bypassGreylist);
-		}
-
-		#endregion
-
-		#region sharing
-
-		/// <summary>
-		/// The right a user (address) has on a mailbox shared with the user: that of the share
-		/// naming the user, else the best of the shares naming a group of the owner's domain the
-		/// user belongs to; NoAccess when none does.
-		/// </summary>
-		public Sharing.SharingPermission GetMailboxSharePermission(string address, Sharing.ShareConnector connector, Mailbox mailbox)
-		{
-			User user = null;
-			Domain domain;
-			if (mailbox == null || !GetDomain(DomainPart(address.Trim()), out domain) || !domain.GetUser(UserPart(address.Trim()), ref user))
-				return Sharing.SharingPermission.NoAccess;
-			mailbox.LoadShares(domain);
-			Sharing.SharingPermission best = Sharing.SharingPermission.NoAccess;
-			foreach (Sharing.Share share in mailbox.Shares)
-			{
-				if (share.IsShareuserUserGroup)
-				{
-					UserGroup group = domain.UserGroups.GetUserGroup(share.ID);
-					if (group != null && group.Contains(user.UserName, user.Security.isDomainAdmin) && share.Permission > best)
-						best = share.Permission;
-				}
-				else if (string.Equals(UserPart(share.ID), user.UserName, StringComparison.OrdinalIgnoreCase))
-					return share.Permission;
-			}
-			return best;
-		}
-
-		public bool IsAllowedAccessToSharedMailbox(string address, Sharing.ShareConnector connector, Mailbox mailbox)
-		{
-			Sharing.SharingPermission permission = GetMailboxSharePermission(address, connector, mailbox);
-			return permission != Sharing.SharingPermission.NoAccess && permission != Sharing.SharingPermission.None;
 		}
 
 		#endregion
