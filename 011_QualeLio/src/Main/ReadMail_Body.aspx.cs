@@ -290,7 +290,7 @@ namespace QualeLio.Main
             {
                 if (ViewState["VSSortType"] != null)
                     return (MessageSortType)ViewState["VSSortType"];
-                return MessageSortType.None;
+                return MessageSortType.Date;
             }
             set
             {
@@ -391,7 +391,7 @@ namespace QualeLio.Main
                 {
                     VSEmail = WebHelper.Current.ResourceOwnerUsername + "@" + Global.CurrentUser.domain;
                     string folder = Request.QueryString["folder"];
-                    WebHelper.Current.VerifyAccess(SharingItem.Mail, folder, out m_shared, out m_access);
+                    WebHelper.Current.VerifyAccess(SharingItem.Folder, folder, out m_shared, out m_access);
 
                 }
                 catch (Exception ex)
@@ -1716,7 +1716,7 @@ namespace QualeLio.Main
                             address = address.Substring(7);
 
                         if (address == QualeLio.Global.CurrentUser.EmailAddress &&
-                            attendee.RSVP.ToUpperInvariant() == "TRUE")
+                            attendee.RSVP.ToString().ToUpperInvariant() == "TRUE")
                         {
                             string organizer = ev.OrganizedBy.Address;
                             if (organizer.StartsWith("MAILTO:"))
@@ -1844,7 +1844,7 @@ namespace QualeLio.Main
                             address = address.Substring(7);
 
                         if (address == QualeLio.Global.CurrentUser.EmailAddress &&
-                            attendee.RSVP.ToUpperInvariant() == "TRUE")
+                            attendee.RSVP.ToString().ToUpperInvariant() == "TRUE")
                         {
                             string organizer = ev.OrganizedBy.Address;
                             if (organizer.StartsWith("MAILTO:"))

@@ -15,8 +15,6 @@ namespace QualeLio.Main
     using QualeLio.HelperClasses.Handler;
     using QualeLio.HelperClasses.Licensing;
     using QualeLio.HelperClasses.Sharing;
-    using QualeLio.HelperClasses.UI;
-    using QualeLio.HelperClasses.UserMessages;
     using QualeLio.UserControls.PanelBarTemplates;
     using System;
     using System.Collections;
@@ -207,7 +205,7 @@ namespace QualeLio.Main
             try
             {
                 string sFolderName = Request.QueryString["folder"];
-                QualeLio.HelperClasses.Sharing.WebHelper.Current.VerifyAccess(SharingItem.Folders, sFolderName, out m_shared, out m_access);
+                QualeLio.HelperClasses.Sharing.WebHelper.Current.VerifyAccess(SharingItem.Folder, sFolderName, out m_shared, out m_access);
             }
             catch (Exception exc)
             {
@@ -1432,11 +1430,11 @@ namespace QualeLio.Main
                     MessageFlagsUpdateData data = new MessageFlagsUpdateData();
                     if (action == "forward")
                     {
-                        data.IsForwarded = MessageFlagUpdateType.Set;
+                        data.IsForwarded = MessageFlagUpdateType.True;
                     }
                     else if ((action == "reply") || (action == "replytoall"))
                     {
-                        data.IsReplied = MessageFlagUpdateType.Set;
+                        data.IsReplied = MessageFlagUpdateType.True;
                     }
                     RemoteWrapper.StoreMessageFlags(Global.CurrentUser, QualeLio.HelperClasses.Sharing.WebHelper.Current.ResourceOwnerUsername + "@" + Global.CurrentUser.domain, folder, uint.Parse(uid), data);
                 }
@@ -2078,7 +2076,7 @@ namespace QualeLio.Main
                 foreach (ShareConnectorData us in otherSharedUsers)
                 {
                     // Only share connectors of type Contacts contribute to address completion.
-                    if (us.ShareType != SharingItem.Contacts)
+                    if (us.ShareType != SharingItem.AddressBook)
                         continue;
 
                     string sharedUser = us.OwnerUsername + "@" + Global.CurrentUser.domain;

@@ -45,7 +45,7 @@ namespace QualeLio.Main
         /// <param name="e">Event arguments</param>
         void btnDelete_Click(object sender, EventArgs e)
         {
-            WebHelper.Current.VerifyAccess(SharingItem.Contact, string.Empty, out m_shared, out m_access);
+            WebHelper.Current.VerifyAccess(SharingItem.AddressBook, string.Empty, out m_shared, out m_access);
             if (m_shared && m_access != ShareAccess.Full)
                 return;
 
@@ -161,7 +161,7 @@ namespace QualeLio.Main
             {
                 try
                 {
-                    WebHelper.Current.VerifyAccess(SharingItem.Contact, string.Empty, out m_shared, out m_access);
+                    WebHelper.Current.VerifyAccess(SharingItem.AddressBook, string.Empty, out m_shared, out m_access);
                 }
                 catch (Exception ex)
                 {

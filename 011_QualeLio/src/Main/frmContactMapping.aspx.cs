@@ -207,7 +207,7 @@ namespace QualeLio.Main
                 // On failure the error is shown and the address book is not loaded into the
                 // session, so a later import would use whatever address book the session already
                 // holds.
-                WebHelper.Current.VerifyAccess(SharingItem.ContactFolder, string.Empty, out m_shared, out m_access);
+                WebHelper.Current.VerifyAccess(SharingItem.AddressBook, string.Empty, out m_shared, out m_access);
             }
             catch (Exception ex)
             {

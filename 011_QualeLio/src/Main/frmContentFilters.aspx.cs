@@ -994,10 +994,10 @@ namespace QualeLio.Main {
       }
       txtRuleName.Text = group.title;
       switch (group.matchType) {
-        case ContentFilterGroupMatchType.All:
+        case ContentFilterGroupMatchType.And:
           GroupTypeAnd.Checked = true;
           break;
-        case ContentFilterGroupMatchType.Any:
+        case ContentFilterGroupMatchType.Or:
           GroupTypeOr.Checked = true;
           break;
       }
@@ -1016,7 +1016,7 @@ namespace QualeLio.Main {
 
     public void LoadCheckState() {
       if (RadTV.Nodes.Count == 0) {
-        LoadTree(new ContentFilterGroup(0, "", ContentFilterGroupMatchType.All));
+        LoadTree(new ContentFilterGroup(0, "", ContentFilterGroupMatchType.And));
       }
       if (VS_FromAddress) { SetTreeChecked(ContentFilterFieldType2.FromAddress); }
       if (VS_FromDomain) { SetTreeChecked(ContentFilterFieldType2.FromDomain); }
@@ -1086,7 +1086,7 @@ namespace QualeLio.Main {
       string tmp = Request.QueryString["add"];
       if (tmp == null || tmp == "") return;
 
-      LoadTree(new ContentFilterGroup(0, "", ContentFilterGroupMatchType.All));
+      LoadTree(new ContentFilterGroup(0, "", ContentFilterGroupMatchType.And));
       ShowAddForm();
       TablePickFilters.Visible = true;
       TableAction.Visible = false;
@@ -1115,10 +1115,10 @@ namespace QualeLio.Main {
       LoadCheckState();
 
       switch (group.matchType) {
-        case ContentFilterGroupMatchType.All:
+        case ContentFilterGroupMatchType.And:
           GroupTypeAnd.Checked = true;
           break;
-        case ContentFilterGroupMatchType.Any:
+        case ContentFilterGroupMatchType.Or:
           GroupTypeOr.Checked = true;
           break;
       }
@@ -1647,7 +1647,7 @@ namespace QualeLio.Main {
           }
         }
 
-        ContentFilterGroupMatchType matchType = (GroupTypeAnd.Checked ? ContentFilterGroupMatchType.All : ContentFilterGroupMatchType.Any);
+        ContentFilterGroupMatchType matchType = (GroupTypeAnd.Checked ? ContentFilterGroupMatchType.And : ContentFilterGroupMatchType.Or);
         if (group == null) {
           //If it's an add, get a new ID
           int id = 0;

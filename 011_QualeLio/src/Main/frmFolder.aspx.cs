@@ -3,15 +3,12 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using EvbeDex.Common;
-using EvbeDex.Common.Localization;
 using EvbeDex.Standards;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Web;
 using QualeLio.HelperClasses;
-using RemoteInterface;
 using Telerik.WebControls;
 using QualeLio.UserControls;
-using SmarterMail.Remoting;
 
 namespace QualeLio.Main
 {

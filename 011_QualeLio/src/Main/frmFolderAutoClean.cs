@@ -9,7 +9,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Remoting.Attributes.Hardcoded_Values;
 using Telerik.WebControls;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
@@ -331,11 +330,11 @@ namespace QualeLio.Main
  
             switch (setting.Type)
             {
-                case AutoCleanType.DATE:
+                case AutoCleanType.Date:
                     row["Type"] = GlobalString("@Date");
                     row["More"] = string.Format(GlobalString("@AutoCleanDateSettingsTemplate"), setting.ThresholdDays);
                     break;
-                case AutoCleanType.SIZE:
+                case AutoCleanType.Size:
                     row["Type"] = GlobalString("@Size");
                     row["More"] = string.Format(GlobalString("@AutoCleanSizeSettingsTemplate"), setting.ProcessThresholdMB, setting.ProcessGoalMB);       
                     break;

@@ -239,7 +239,7 @@ namespace QualeLio.Main
             this.chkEnable.Checked = setting.Enabled;
             // Only the fields for the stored type are loaded. The hidden fields get the same
             // defaults as SetupNew so they still parse when the form is saved.
-            if (setting.Type == EvbeDex.ZallaLio.Remoting.AutoCleanType.BySize)
+            if (setting.Type == EvbeDex.ZallaLio.Remoting.AutoCleanType.Size)
             {
                 drpType.SelectedValue = "size";
                 txtBefore.Text = setting.ProcessThresholdMB.ToString();

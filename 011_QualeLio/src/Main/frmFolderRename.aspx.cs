@@ -8,7 +8,6 @@ namespace QualeLio.Main
 	using Telerik.WebControls;
 	using EvbeDex.Common;
 	using EvbeDex.Common.Text;
-	using EvbeDex.Localization;
 	using EvbeDex.Web;
 	using EvbeDex.Web.Controls;
 	using EvbeDex.ZallaLio.Remoting.Sharing;

@@ -16,7 +16,6 @@ using EvbeDex.ZallaLio.Remoting.Sharing;
 using EvbeDex.Compression;
 
 using QualeLio.HelperClasses;
-using QualeLio.HelperClasses.RemoteAdmin;
 using QualeLio.HelperClasses.Sharing;
 using Telerik.WebControls;
 
@@ -136,7 +135,7 @@ namespace QualeLio.Main
 			get
 			{
 				if (HelperClasses.UserCache.GetUsersMailSettings(
-					Global.CurrentUser, Global.CurrentUser.EmailAddress).autoPreview)
+					Global.CurrentUser, Global.CurrentUser.EmailAddress).previewAutoPreview)
 					return "true";
 
 				return "false";
@@ -418,7 +417,7 @@ namespace QualeLio.Main
 					m_shared, m_access,
 					true);
 
-				if (m_access == ShareAccess.Write)
+				if (m_access == ShareAccess.Full)
 					this.MoveMenu.Items[0].Visible = false;
 
 				UsageGraphLiteral.Text = UsageGraph;
@@ -1158,10 +1157,10 @@ namespace QualeLio.Main
 						RemoteWrapper.CopyMessage(Global.CurrentUser, tul.owner, tul.folder, ui, folder,
 							destOwner);
 					}
-					ShareAccess access = ShareAccess.Sysadmin;
+					ShareAccess access = ShareAccess.Full;
 					if (Session["Access"] != null)
 						access = (ShareAccess)Session["Access"];
-					if (access != ShareAccess.Write)
+					if (access != ShareAccess.Full)
 					{
 						HelperClasses.RemoteWrapper.DeleteMessages(Global.CurrentUser, tul.owner,
 							tul.folder, tul.selected, true);
@@ -1178,7 +1177,7 @@ namespace QualeLio.Main
 				if (deleteitem.Length < 3)
 					return true;
 				this.m_access = HelperClasses.Sharing.WebHelper.Current.GetAccessToShare(Global.CurrentUser, deleteitem[2], SharingItem.Folder, deleteitem[1]);
-				if (this.m_access >= ShareAccess.Sysadmin)
+				if (this.m_access >= ShareAccess.Full)
 					HelperClasses.RemoteWrapper.DeleteMessage(Global.CurrentUser,
 						deleteitem[2] + "@" + Global.CurrentUser.domain,
 						deleteitem[1],
@@ -1201,7 +1200,7 @@ namespace QualeLio.Main
 					foreach (uint ui in ml.selected)
 					{
 						MessageFlagsUpdateData mfud = new MessageFlagsUpdateData();
-						mfud.IsDeleted = MessageFlagUpdateType.Remove;
+						mfud.IsDeleted = MessageFlagUpdateType.False;
 						HelperClasses.RemoteWrapper.StoreMessageFlags(Global.CurrentUser, ml.owner, ml.folder, ui, mfud);
 					}
 			}
@@ -1213,7 +1212,7 @@ namespace QualeLio.Main
 					foreach (uint ui in ml.selected)
 					{
 						MessageFlagsUpdateData mfud = new MessageFlagsUpdateData();
-						mfud.IsSeen = MessageFlagUpdateType.Add;
+						mfud.IsSeen = MessageFlagUpdateType.True;
 						HelperClasses.RemoteWrapper.StoreMessageFlags(Global.CurrentUser, ml.owner, ml.folder, ui, mfud);
 					}
 			}
@@ -1225,7 +1224,7 @@ namespace QualeLio.Main
 					foreach (uint ui in ml.selected)
 					{
 						MessageFlagsUpdateData mfud = new MessageFlagsUpdateData();
-						mfud.IsSeen = MessageFlagUpdateType.Remove;
+						mfud.IsSeen = MessageFlagUpdateType.False;
 						HelperClasses.RemoteWrapper.StoreMessageFlags(Global.CurrentUser, ml.owner, ml.folder, ui, mfud);
 					}
 			}
@@ -1472,12 +1471,12 @@ namespace QualeLio.Main
 				Grid.ItemStyle.CssClass = "GridEmpty_Grid";
 
 			if (HelperClasses.UserCache.GetUsersMailSettings(
-				Global.CurrentUser, Global.CurrentUser.EmailAddress).autoPreview == true &&
+				Global.CurrentUser, Global.CurrentUser.EmailAddress).previewAutoPreview == true &&
 				HelperClasses.UserCache.GetUsersMailSettings(
-				Global.CurrentUser, Global.CurrentUser.EmailAddress).useAjax == true)
+				Global.CurrentUser, Global.CurrentUser.EmailAddress).previewUsePreview == true)
 			{
 				if (Grid.Items.Count > curRow && HelperClasses.UserCache.GetUsersMailSettings(
-					Global.CurrentUser, Global.CurrentUser.EmailAddress).useAjax)
+					Global.CurrentUser, Global.CurrentUser.EmailAddress).previewUsePreview)
 					Grid.Items[curRow].Selected = true;
 				else
 					if (Grid.Items.Count > 0)

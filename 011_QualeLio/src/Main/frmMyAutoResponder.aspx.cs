@@ -4,7 +4,6 @@ namespace QualeLio.Main
 	using Telerik.WebControls;
 	using EvbeDex.Web;
 	using EvbeDex.Common.Text;
-	using EvbeDex.Localization;
 	using EvbeDex.ZallaLio.Remoting;
 	using QualeLio.HelperClasses;
 	
@@ -204,13 +203,13 @@ namespace QualeLio.Main
 			{
 				if (chkLimit.Checked)
 				{
-					return AutoResponseRestrictionType.DailyLimit;
+					return AutoResponseRestrictionType.OncePerDayPerSender;
 				}
-				return AutoResponseRestrictionType.Unlimited;			
+				return AutoResponseRestrictionType.None;			
 			}
 			set
 			{
-				chkLimit.Checked = value == AutoResponseRestrictionType.DailyLimit;
+				chkLimit.Checked = value == AutoResponseRestrictionType.OncePerDayPerSender;
 			}
 		}
 	}

@@ -73,7 +73,7 @@ namespace QualeLio.Main
 		
 		private void btnDelete_Click(object sender, EventArgs e)
 		{
-			WebHelper.Current.VerifyAccess(SharingItem.Notepad, "", out isMapped, out shareAccess);
+			WebHelper.Current.VerifyAccess(SharingItem.Notes, "", out isMapped, out shareAccess);
 			
 			if (isMapped && shareAccess != ShareAccess.Full)
 				return;
@@ -251,7 +251,7 @@ namespace QualeLio.Main
 			string mapped = Request.QueryString["mapped"];
 			if (mapped != null && mapped.Trim().ToLowerInvariant() == "true")
 			{
-				WebHelper.Current.VerifyAccess(SharingItem.Notepad, "", out isMapped, out shareAccess);
+				WebHelper.Current.VerifyAccess(SharingItem.Notes, "", out isMapped, out shareAccess);
 				
 				if (!isMapped || shareAccess == ShareAccess.None)
 				{

@@ -184,7 +184,7 @@ namespace QualeLio.Main
         #region Page function
         private void SetButtonsAndBars()
         {
-            if (this.shareAccess == EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.AssignedCustody)
+            if (this.shareAccess == EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.Read)
             {
                 this.DeleteIcon.Visible = false;
                 this.EditIcon.ResourceIDGlobal = "ButtonBar_View";
@@ -337,7 +337,7 @@ namespace QualeLio.Main
                     "",
                     out this.isMapped,
                     out this.shareAccess);
-                if (!this.isMapped || this.shareAccess == EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.NoAccess)
+                if (!this.isMapped || this.shareAccess == EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.None)
                 {
                     this.ResultFailure = GlobalString("@Sharing_NoAccessToResource");
                     return;
@@ -351,7 +351,7 @@ namespace QualeLio.Main
                 this.notesOwner = Global.CurrentUser.EmailAddress;
             }
 
-            this.readOnly = this.isMapped && this.shareAccess != EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.FullAccess;
+            this.readOnly = this.isMapped && this.shareAccess != EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.Full;
         }
 
         public string PopupInNewWindow

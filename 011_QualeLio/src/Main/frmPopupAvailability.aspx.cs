@@ -79,7 +79,7 @@ namespace QualeLio.Main
                 {
                     if (isPublic)
                         break;
-                    if (shareItem.OwnerUsername == username && shareItem.ShareType == SharingItem.SMCalendar)
+                    if (shareItem.OwnerUsername == username && shareItem.ShareType == SharingItem.Calendar)
                         isPublic = true;
                 }
                 ImageLiteral.Text += string.Format("<tr><td class=\"AvailabilityLabel\">{0}{2}</td><td class=\"AvailabilitySetting\">{1}</td></tr>",
@@ -246,11 +246,11 @@ namespace QualeLio.Main
             {
                 if (isPublic)
                     break;
-                if (shareItem.OwnerUsername == user && shareItem.ShareType == SharingItem.SMCalendar)
+                if (shareItem.OwnerUsername == user && shareItem.ShareType == SharingItem.Calendar)
                     isPublic = true;
             }
             SortedList sl = new SortedList();
-            ShareAccess access = QualeLio.HelperClasses.Sharing.WebHelper.GetAccessToShareWS(Global.CurrentUser, user, SharingItem.SMCalendar, CalendarName);
+            ShareAccess access = QualeLio.HelperClasses.Sharing.WebHelper.GetAccessToShareWS(Global.CurrentUser, user, SharingItem.Calendar, CalendarName);
             if (isPublic || user == Global.CurrentUser.userName || access != ShareAccess.None)
             {
                 try 

@@ -137,7 +137,7 @@ namespace QualeLio.Main
 				{ 
 					// Only contact shares match, and the first share whose friendly name matches
 					// case-insensitively wins.
-					if (share.ShareType == EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.Contacts && share.FriendlyName.Trim().ToLowerInvariant() == lowerCaseFriendlyName)
+					if (share.ShareType == EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.AddressBook && share.FriendlyName.Trim().ToLowerInvariant() == lowerCaseFriendlyName)
 					{ 
 						// found the folder to load
 						string folderOwner = share.OwnerUsername + "@" + Global.CurrentUser.domain;

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Web;
 using System.Web.UI;
-using EvbeDex.Standards.Xml;
 using EvbeDex.Web.Controls;
 using EvbeDex.HyperControls;
 using System.Text;

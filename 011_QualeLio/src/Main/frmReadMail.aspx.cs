@@ -196,7 +196,7 @@ namespace QualeLio.Main
             try
             {
                 string IncomingFolder = Request.QueryString["folder"];
-                QualeLio.HelperClasses.Sharing.WebHelper.Current.VerifyAccess(EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.Email, IncomingFolder, out m_shared, out m_access);
+                QualeLio.HelperClasses.Sharing.WebHelper.Current.VerifyAccess(EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.Folder, IncomingFolder, out m_shared, out m_access);
             }
             catch (Exception ex)
             {
@@ -250,7 +250,7 @@ namespace QualeLio.Main
             SetLinks();
             LoadMailBody();
 
-            if ((int)m_access < (int)EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.Editor)
+            if ((int)m_access < (int)EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.Full)
             {
                 ReplyImageButton.Visible = false;
                 ReplyAllImageButton.Visible = false;
@@ -657,7 +657,7 @@ namespace QualeLio.Main
             {
                 RemoteWrapper.CopyMessage(Global.CurrentUser, sUser, sFolder, VSMessageID, sMoveFolder, sMoveUser);
                 // Detects if it is a mailbox shared for Coauthor access, and if so delete message in original restricted folder
-                if (m_access == EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.Coauthor)
+                if (m_access == EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.Full)
                     RemoteWrapper.DeleteMessages(Global.CurrentUser, sUser, sFolder, new uint[] { VSMessageID }, true);
 
                 uint uiNext = VSMessageID;

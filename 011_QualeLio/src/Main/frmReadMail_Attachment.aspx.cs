@@ -11,7 +11,6 @@ using QualeLio.HelperClasses;
 using EvbeDex.Common.TNEF;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Remoting.Sharing;
-using EvbeDex.ZallaLio.Remoting.Mail;
 using System.IO;
 using System.Text;
 using EvbeDex.Common;
@@ -41,7 +40,7 @@ namespace QualeLio.Main
                     folder = Request.QueryString["folder"];
                     // If the access check throws, the page returns with no content. It also sets
                     // m_shared and m_access.
-                    WebHelper.Current.VerifyAccess(SharingItem.Mail, folder, out m_shared, out m_access);
+                    WebHelper.Current.VerifyAccess(SharingItem.Folder, folder, out m_shared, out m_access);
                 }
                 catch
                 {

@@ -13,7 +13,6 @@ using EvbeDex.Web;
 using Telerik.WebControls;
 using System.IO;
 using EvbeDex.Common.RSS;
-using EvbeDex.ZallaLio.Remoting.Exceptions;
 using QualeLio.HelperClasses;
 using EvbeDex.Web.Controls;
 

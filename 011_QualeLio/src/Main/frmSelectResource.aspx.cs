@@ -54,12 +54,12 @@ namespace QualeLio.Main
         protected void btnSave_Click(object sender, EventArgs e)
         {
             // None stays set when no option is checked, and that is reported as an error below.
-            SharingItem item = SharingItem.None;
+            SharingItem item = SharingItem.Undefined;
             string data = "";
 
             if (radContacts.Checked)
             {
-                item = SharingItem.Contact;
+                item = SharingItem.AddressBook;
             }
             else if (radCals.Checked)
             {
@@ -67,11 +67,11 @@ namespace QualeLio.Main
             }
             else if (radTasks.Checked)
             {
-                item = SharingItem.Task;
+                item = SharingItem.Tasks;
             }
             else if (radNotes.Checked)
             {
-                item = SharingItem.Note;
+                item = SharingItem.Notes;
             }
             else if (radFolders.Checked)
             {
@@ -80,7 +80,7 @@ namespace QualeLio.Main
                 data = ddFolders.SelectedValue;
             }
 
-            if (item == SharingItem.None)
+            if (item == SharingItem.Undefined)
             {
                 ResultFailure = PageString("SelectResource");
                 return;

@@ -13,7 +13,6 @@ using QualeLio.HelperClasses.Sharing;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.ZallaLio.Remoting.Sharing;
 using EvbeDex.Web.Controls;
-using EvbeDex.ZallaLio.Remoting.User;
 
 namespace QualeLio.Main
 {
@@ -83,7 +82,7 @@ namespace QualeLio.Main
                 // kept from view state. Edit mode refills it later with the share's current
                 // access.
                 if (!IsPostBack)
-                    SetPermissionsDropdown(ShareAccess.LoginOnly);
+                    SetPermissionsDropdown(ShareAccess.None);
 
                 // Delete mode runs the removal straight from the page load, so a plain GET with
                 // mode=delete removes the share with no confirmation.

@@ -123,7 +123,7 @@ namespace QualeLio.Main
                     else if (entry.Group != null)
                     {
                         string gname = entry.Group.name;
-                        if (entry.Group.type == UserGroupType.Administrators)
+                        if (entry.Group.type == UserGroupType.Administrator)
                         {
                             gname = GlobalString("@AdministratorGroup");
                         }
@@ -234,7 +234,7 @@ namespace QualeLio.Main
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
         protected void DeleteIcon_Click(object sender, EventArgs e)
         {
-            string[] DelIDs = this.HyperGrid1.CheckedRows;
+            string[] DelIDs = this.HyperGrid1.CheckedRows.ToArray();
             foreach (string DelID in DelIDs)
             {
                 DeleteShare(DelID);

@@ -3,12 +3,10 @@ using System.Web;
 using System.Data;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using RemoteInterface;
 using EvbeDex.Common;
 using EvbeDex.Web;
 using EvbeDex.Standards;
 using EvbeDex.ZallaLio.Remoting;
-using SmarterMail.Remoting;
 
 namespace QualeLio.Main
 {

@@ -513,7 +513,7 @@ namespace QualeLio.Main
 			}
 
 			// Disable the right controls
-            if (m_shared && m_access == ShareAccess.ReadOnly)
+            if (m_shared && m_access == ShareAccess.Read)
             {
                 CancelTextImageButton.ResourceIDGlobal = "@back";
                 CancelTextImageButton.ImageFile = "back.png";
@@ -640,7 +640,7 @@ namespace QualeLio.Main
 		{
             WebHelper.Current.VerifyAccess(SharingItem.Tasks, string.Empty, out m_shared, out m_access);
 
-            if (m_shared && m_access == ShareAccess.ReadOnly)
+            if (m_shared && m_access == ShareAccess.Read)
                 return;
 
 			if (SubjectBox.Text.Length < 1)

@@ -351,7 +351,7 @@ namespace QualeLio.Main
             // This part of the code needs to distinctly deal with whether the user has deleted
             // access or not.  This affects how the tasks are displayed.
 
-            if (m_access == EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.Delete)
+            if (m_access == EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.Full)
             {
                 this.DeleteIcon.Visible = false;
                 this.EditIcon.ResourceIDGlobal = "ButtonBar_View";
@@ -376,7 +376,7 @@ namespace QualeLio.Main
 
             // Adding a task needs at least Add access on a shared resource; this depends on the
             // ShareAccess values being ordered by rights.
-            if (m_shared && m_access < EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.Add)
+            if (m_shared && m_access < EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.Full)
             {
                 NewTaskImageButton.Visible = false;
             }
@@ -417,7 +417,7 @@ namespace QualeLio.Main
                 return;
 
             HyperContextMenu1.CreateMenu(HyperGrid1, null, this.EditIcon, this.DeleteIcon);
-			EvbeDex.ZallaLio.Remoting.DomainSettings DomainSettings = RemoteWrapper.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain);
+			EvbeDex.ZallaLio.Remoting.DomainSettingsData DomainSettings = RemoteWrapper.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain);
 
             if (!Page.IsPostBack)
             {

@@ -444,7 +444,7 @@ namespace QualeLio.UserControls
                         // TRUE. A null RSVP throws and ends the whole accept, so nothing is saved.
                         if (address == Global.CurrentUser.EmailAddress)
                         {
-                            if (att.RSVP.ToUpperInvariant() == "TRUE")
+                            if (att.RSVP.ToString().ToUpperInvariant() == "TRUE")
                             {
                                 // Respond that we are accepting the invitation
                                 string to = evt.OrganizedBy.Address;
@@ -596,7 +596,7 @@ namespace QualeLio.UserControls
                         }
                         if (address == Global.CurrentUser.EmailAddress)
                         {
-                            if (att.RSVP.ToUpperInvariant() == "TRUE")
+                            if (att.RSVP.ToString().ToUpperInvariant() == "TRUE")
                             {
                                 // Respond that we are declining the invitation
                                 string to = evt.OrganizedBy.Address;

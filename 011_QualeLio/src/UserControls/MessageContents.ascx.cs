@@ -10,7 +10,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using EvbeDex.Common;
 using EvbeDex.Common.Text;
-using EvbeDex.Common.Remote.SharedTypes;
 using EvbeDex.Web;
 using EvbeDex.ZallaLio.Remoting;
 using QualeLio.HelperClasses;

@@ -37,7 +37,7 @@ namespace QualeLio.UserControls
         protected void lnkReadReceiptNo_Click(Object sender, EventArgs e)
         {
             EvbeDex.ZallaLio.Remoting.MessageFlagsUpdateData flagsData = new EvbeDex.ZallaLio.Remoting.MessageFlagsUpdateData();
-            flagsData.IsReceiptChecked = EvbeDex.ZallaLio.Remoting.MessageFlagUpdateType.Set;
+            flagsData.IsReceiptChecked = EvbeDex.ZallaLio.Remoting.MessageFlagUpdateType.True;
             QualeLio.HelperClasses.RemoteWrapper.StoreMessageFlags(Global.CurrentUser, ResourceOwnerEmail, FolderName, this.Message.uid, flagsData);
 
             divReadReceipt.Visible = false;
@@ -48,7 +48,7 @@ namespace QualeLio.UserControls
         protected void lnkReadReceiptYes_Click(Object sender, EventArgs e)
         {
             EvbeDex.ZallaLio.Remoting.MessageFlagsUpdateData flagsData = new EvbeDex.ZallaLio.Remoting.MessageFlagsUpdateData();
-            flagsData.IsReceiptChecked = EvbeDex.ZallaLio.Remoting.MessageFlagUpdateType.Set;
+            flagsData.IsReceiptChecked = EvbeDex.ZallaLio.Remoting.MessageFlagUpdateType.True;
             QualeLio.HelperClasses.RemoteWrapper.StoreMessageFlags(Global.CurrentUser, ResourceOwnerEmail, FolderName, this.Message.uid, flagsData);
 
             //Send Read Receipt

@@ -9,7 +9,6 @@ using QualeLio.HelperClasses;
 using EvbeDex.HyperControls;
 using EvbeDex.Common;
 using EvbeDex.ZallaLio.Remoting.Sharing;
-using EvbeDex.ZallaLio.Exceptions;
 
 namespace QualeLio.UserControls
 {

@@ -571,7 +571,7 @@ namespace QualeLio.Main.Alerts
             {
                 DataRow r = dt.NewRow();
                 r["Guid"] = a.Guid;
-                r["Type"] = this.GlobalString(a.ResourceID);
+                r["Type"] = this.GlobalString(a.NameResourceId);
 
                 StringBuilder properties = new StringBuilder();
                 bool first = true;

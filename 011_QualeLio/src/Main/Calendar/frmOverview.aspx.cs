@@ -291,7 +291,7 @@ namespace QualeLio.Main.Calendar
                 }
             }
 
-            if (m_access != ShareAccess.Edit)
+            if (m_access != ShareAccess.Full)
                 AddEventButton.Visible = false;
 
             if (m_shared)
@@ -443,7 +443,7 @@ namespace QualeLio.Main.Calendar
                             string icon = "";
                             if (evt.RRule.Frequency != RecurringRule.FrequencyTypes.None)
                                 icon = string.Format("<img src=\"{0}Misc/RecurringSM.gif\">", SkinImages);
-                            if (m_access == ShareAccess.Busy)
+                            if (m_access == ShareAccess.Availability)
                                 result.Add(new DayEvent("", startStop[0], startStop[1], PageString("Busy"), "", icon, "#", string.Format("[{0:t} - {1:t}]", startStop[0], startStop[1])));
                             else
                                 result.Add(new DayEvent(evt.UID, startStop[0], startStop[1], evt.Summary, evt.Location, icon, "frmEvent.aspx?edit=" + evt.UID + SharingQS + TimeFrameQS, title.Replace("\"", "'")));

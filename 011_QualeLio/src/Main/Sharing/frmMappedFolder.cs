@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Remoting.Attributes.Hardcoded_Values;
 using Telerik.WebControls;
 using EvbeDex.Web.Controls;
 using EvbeDex.ZallaLio.Remoting.Sharing;
@@ -86,20 +85,20 @@ namespace QualeLio.Main.Sharing
             lblFolderUsername.Text = displayName;
             switch (m_conn.ShareType)
             {
-                case SharingItem.CONTACTS:
+                case SharingItem.AddressBook:
                     lblFolderOriginalName.Text = GlobalString("@MyContacts");
                     break;
-                case SharingItem.CALENDAR:
+                case SharingItem.Calendar:
                     lblFolderOriginalName.Text = GlobalString("@MyCalendar");
                     break;
-                case SharingItem.EMAIL:
+                case SharingItem.Folder:
                     m_item = RemoteWrapper.GetFolderInfo(Global.CurrentUser, owner.EmailAddress, m_conn.ItemID);
                     lblFolderOriginalName.Text = EvbeDex.Common.Text.FolderNameTranslater.UnTranslate((m_item as FolderInfo).Name);
                     break;
-                case SharingItem.TASKS:
+                case SharingItem.Tasks:
                     lblFolderOriginalName.Text = GlobalString("@MyTasks");
                     break;
-                case SharingItem.NOTES:
+                case SharingItem.Notes:
                     lblFolderOriginalName.Text = GlobalString("@MyNotes");
                     lblFolderType.Text = GlobalString("@Notes");
                     break;

@@ -6,7 +6,6 @@ using System.Web;
 using QualeLio.HelperClasses;
 using QualeLio;
 using EvbeDex.Web.Controls;
-using QualeLio.HelperClasses.Client;
 using System.Web.UI;
 
 namespace QualeLio.Main.Sharing
@@ -121,16 +120,16 @@ namespace QualeLio.Main.Sharing
 
 				switch (data.ShareType)
 				{
-					case SharingItem.ContactsFolder:
+					case SharingItem.AddressBook:
 						GlobalString("@MyContacts");
 						break;
-					case SharingItem.CalendarFolder:
+					case SharingItem.Calendar:
 						GlobalString("@MyCalendar");
 						break;
-					case SharingItem.NotesFolder:
+					case SharingItem.Notes:
 						GlobalString("@MyNotes");
 						break;
-					case SharingItem.TasksFolder:
+					case SharingItem.Tasks:
 						GlobalString("@MyTasks");
 						break;
 					case SharingItem.Folder:
@@ -144,19 +143,19 @@ namespace QualeLio.Main.Sharing
 				string relIcon;
                 switch (data.ShareType)
 				{
-					case SharingItem.ContactsFolder:
+					case SharingItem.AddressBook:
 						dr["OriginalName"] = "";
 						relIcon = "contacts" ;
 						break;
-					case SharingItem.CalendarFolder:
+					case SharingItem.Calendar:
 						dr["OriginalName"] = "";
 						relIcon = "calendar" ;
 						break;
-					case SharingItem.TasksFolder:
+					case SharingItem.Tasks:
 						dr["OriginalName"] = "";
 						relIcon = "tasks" ;
 						break;
-					case SharingItem.NotesFolder:
+					case SharingItem.Notes:
 						// Notes replace the generic resource label set earlier with "@Notes".
 						dr["ResourceType"] = GlobalString("@Notes");
 						dr["OriginalName"] = "";

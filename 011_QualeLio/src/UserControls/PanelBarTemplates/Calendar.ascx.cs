@@ -108,7 +108,7 @@ namespace QualeLio.UserControls.PanelBarTemplates
             {
                 // Only calendar shares are listed here. Contact shares appear in the contacts
                 // panel.
-                if (scd.ShareType == EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.CalendarSharing)
+                if (scd.ShareType == EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.Calendar)
                 {
                     tree = new RadTreeNode();
                     tree.Text = scd.FriendlyName;

@@ -214,7 +214,7 @@ namespace QualeLio.UserControls.PanelBarTemplates
 
 			// Share connectors of other types, such as calendars, are skipped here.
 			foreach( ShareConnectorData scd in scds )
-				if( scd.ShareType == SharingItem.ContactSharing )
+				if( scd.ShareType == SharingItem.AddressBook )
 					AddItem(scd.FriendlyName, "contacts-mapped.gif", WebPath.VirtualAppPath + "Main/frmContacts.aspx?mapped=true&user=" + MakeUrlSafe(scd.OwnerUsername) + "&friendlyName=" + MakeUrlSafe(scd.FriendlyName), true, true, scd);
 		}
 	}

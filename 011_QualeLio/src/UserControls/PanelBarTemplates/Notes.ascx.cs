@@ -193,7 +193,7 @@ namespace QualeLio.UserControls.PanelBarTemplates
             if (scdArray != null)
                 foreach (ShareConnectorData i in scdArray)
                 {
-                    if (i.ShareType == SharingItem.NoteShared)
+                    if (i.ShareType == SharingItem.Notes)
                     {
                         // The owner and friendly name are URL-encoded, but category names added to
                         // URLs are not.

@@ -6,7 +6,6 @@ namespace QualeLio.UserControls.PanelBarTemplates {
 	using EvbeDex.ZallaLio.Remoting;
 	using System.Collections;
 	using EvbeDex.Standards.Calendaring;
-	using EvbeDex.Standards.VCards;
 
 	public partial class Reminders : System.Web.UI.UserControl 
 	{

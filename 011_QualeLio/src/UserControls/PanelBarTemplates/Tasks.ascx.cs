@@ -186,7 +186,7 @@ namespace QualeLio.UserControls.PanelBarTemplates
             if (scdArray != null)
                 foreach (ShareConnectorData i in scdArray)
                 {
-                    if (i.ShareType == SharingItem.TaskShared)
+                    if (i.ShareType == SharingItem.Tasks)
                     {
                         taskNode = AddTreeRoot(GW, i.FriendlyName, "tasks-mapped.gif", null);
                         

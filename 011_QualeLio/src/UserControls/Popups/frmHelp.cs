@@ -3,7 +3,6 @@ using System.Web;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using EvbeDex.ZallaLio.Remoting;
-using EvbeDex.ZallaLio.Data;
 using EvbeDex.Web;
 using EvbeDex.Web.Controls;
 using QualeLio.HelperClasses;
