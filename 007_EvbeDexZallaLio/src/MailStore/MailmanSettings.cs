@@ -329,6 +329,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public List<EvbeDex.Events.AlertProfile> alertProfiles = new List<EvbeDex.Events.AlertProfile>();
 		public List<string> usedReminderIDs = new List<string>();
 		public string[] greyListBypass = new string[0];
+		public List<CustomHeaderRule> customHeadersRules = new List<CustomHeaderRule>();
 		public EvbeDex.ZallaLio.SPF.SPF_Settings spfSettings = new EvbeDex.ZallaLio.SPF.SPF_Settings();
 		public SpamCheck[] SpamChecks = new SpamCheck[] { new SpamCheck("Bayesian Filtering", ""), new SpamCheck("Reverse Dns Lookup", "") };
 		[XmlIgnore]
