@@ -329,6 +329,91 @@ namespace EvbeDex.ZallaLio.MailStore
 		public List<EvbeDex.Events.AlertProfile> alertProfiles = new List<EvbeDex.Events.AlertProfile>();
 		public List<string> usedReminderIDs = new List<string>();
 		public string[] greyListBypass = new string[0];
+		[XmlIgnore]
+		public Queue<Spam1.SpamAssassinVars> spamAssassinServers = new Queue<Spam1.SpamAssassinVars>();
+
+		/// <summary>
+		/// The SpamAssassin servers as the settings file holds them, each "name|ip|port|multithread|enabled".
+		/// </summary>
+		public string[] SpamAssassinServerItems
+		{
+			get
+			{
+				List<string> list = new List<string>();
+				lock (spamAssassinServers)
+					foreach (Spam1.SpamAssassinVars server in spamAssassinServers)
+						list.Add(string.Join("|", new string[] { server.SpamAssassinServerName, server.SpamAssassinIP, server.SpamAssassinPort.ToString(), server.SpamAssassinMultithread.ToString(), server.Enabled.ToString() }));
+				return list.ToArray();
+			}
+			set
+			{
+				Queue<Spam1.SpamAssassinVars> queue = new Queue<Spam1.SpamAssassinVars>();
+				if (value != null)
+					foreach (string item in value)
+					{
+						string[] parts = item.Split('|');
+						int port;
+						bool multi, enabled;
+						if (parts.Length < 5 || !int.TryParse(parts[2], out port))
+							continue;
+						bool.TryParse(parts[3], out multi);
+						bool.TryParse(parts[4], out enabled);
+						queue.Enqueue(new Spam1.SpamAssassinVars(parts[0], parts[1], port, multi, enabled, DateTime.MinValue));
+					}
+				spamAssassinServers = queue;
+			}
+		}
+
+		/// <summary>
+		/// The next SpamAssassin server in turn, enabled ones first; with none listed, the single
+		/// server of spamCheckSpamAssassinIP and Port.
+		/// </summary>
+		[XmlIgnore]
+		public Spam1.SpamAssassinVars spamCheckSpamAssassinServer
+		{
+			get
+			{
+				Queue<Spam1.SpamAssassinVars> queue = spamAssassinServers;
+				lock (queue)
+				{
+					for (int i = 0; i < queue.Count; i++)
+					{
+						Spam1.SpamAssassinVars server = queue.Dequeue();
+						queue.Enqueue(server);
+						if (server.Enabled)
+							return server;
+					}
+				}
+				Spam1.SpamAssassinVars single = singleSpamAssassinServer;
+				if (single == null || single.SpamAssassinIP != spamCheckSpamAssassinIP || single.SpamAssassinPort != spamCheckSpamAssassinPort)
+					singleSpamAssassinServer = single = new Spam1.SpamAssassinVars("", spamCheckSpamAssassinIP, spamCheckSpamAssassinPort, spamCheckSpamAssassinMultithread, spamCheckSpamAssassinEnabled, DateTime.MinValue);
+				single.SpamAssassinMultithread = spamCheckSpamAssassinMultithread;
+				single.Enabled = spamCheckSpamAssassinEnabled;
+				return single;
+			}
+		}
+
+		private Spam1.SpamAssassinVars singleSpamAssassinServer;
+
+		/// <summary>
+		/// Each read gives the next of all the listed SpamAssassin servers in turn; null when none is listed.
+		/// </summary>
+		[XmlIgnore]
+		public Spam1.SpamAssassinVars spamCheckSpamAssassinServerAll
+		{
+			get
+			{
+				Queue<Spam1.SpamAssassinVars> queue = spamAssassinServers;
+				lock (queue)
+				{
+					if (queue.Count == 0)
+						return null;
+					Spam1.SpamAssassinVars server = queue.Dequeue();
+					queue.Enqueue(server);
+					return server;
+				}
+			}
+		}
 		public List<CustomHeaderRule> customHeadersRules = new List<CustomHeaderRule>();
 		public EvbeDex.ZallaLio.SPF.SPF_Settings spfSettings = new EvbeDex.ZallaLio.SPF.SPF_Settings();
 		public SpamCheck[] SpamChecks = new SpamCheck[] { new SpamCheck("Bayesian Filtering", ""), new SpamCheck("Reverse Dns Lookup", "") };
