@@ -22,6 +22,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public LastLoginList LastLoginTimes;
 		public GreyListManager greyListManager = new GreyListManager();
 		public MailboxCleaner mailboxCleaner;
+		public LdapConfig LDAP_Config;
 		public PopRetrievalUserCache popRetrievalUserCache;
 		public PriorityOverrideCollection PriorityOverrides = new PriorityOverrideCollection();
 		public EvbeDex.Events.EventManager eventManager;
@@ -88,6 +89,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			greyListManager.Load(DataManager.GreyListFilePath);
 			greyListBypassManager.Entries = settings.greyListBypass;
 			LoadDomains();
+			LDAP_Config = new LdapConfig(this);
 		}
 
 		#region greylisting and POP retrieval cache
