@@ -733,6 +733,47 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		#endregion
 
+		#region DomainKeys
+
+		/// <summary>
+		/// True when the TXT record selector._domainkey.domain publishes the given public key
+		/// (its "p=" value equals the key's base64 text, PEM armour and blanks left out).
+		/// </summary>
+		public bool TestDomainKeyDns(string domainName, string selector, string publicPemKey)
+		{
+			string key = KeyText(publicPemKey);
+			if (key.Length == 0)
+				return false;
+			string[] records;
+			try
+			{
+				records = EvbeDex.DNS.TXTLookup.Lookup(string.Format("{0}._domainkey.{1}", selector, domainName));
+			}
+			catch
+			{
+				return false;
+			}
+			foreach (string record in records)
+				foreach (string tag in record.Split(';'))
+				{
+					string[] parts = tag.Trim().Split(new char[] { '=' }, 2);
+					if (parts.Length == 2 && parts[0].Trim() == "p" && KeyText(parts[1]) == key)
+						return true;
+				}
+			return false;
+		}
+
+		private static string KeyText(string pem)
+		{
+			System.Text.StringBuilder text = new System.Text.StringBuilder();
+			foreach (string line in (pem ?? "").Split('\n'))
+				if (!line.StartsWith("-----"))
+					text.Append(line.Trim());
+			return text.ToString().Replace(" ", "").Replace("\t", "").Replace("\r", "");
+		}
+
+		#endregion
+
 		#region statistics
 
 		public void AddDomainStat(string domainName, Stats.DomainStatType type, long value)
