@@ -111,6 +111,25 @@ namespace Tests.Mailbox
 			Assert.False(new MailboxAnalyzer().DoSearch(inbox, new string[] { "LARGER", "x" }, -1, -1, ref found, ref error));
 		}
 
+		[Fact]
+		public void FlagsSurviveReopeningAFolderOfSeveralHundredMessages()
+		{
+			// the index is read back past the 200th record, where a check peeks at the next byte
+			MailboxManager manager = new MailboxManager("user@example.com", root);
+			for (int i = 0; i < 260; i++)
+			{
+				string text = "Subject: " + i + "\r\n\r\n" + new string('x', i) + "\r\n";
+				manager.AddMessage(ref text, "Inbox", false);
+				manager.Inbox.GetMessage(i + 1).Flags.FullValue = (uint)(i * 7919) & 0x1FF;
+			}
+			manager.Save();
+
+			EvbeDex.ZallaLio.MailStore.Mailbox reopened = new MailboxManager("user@example.com", root).Inbox;
+			Assert.Equal(260, reopened.MessageArr.Count);
+			for (int i = 0; i < 260; i++)
+				Assert.Equal((uint)(i * 7919) & 0x1FF, reopened.GetMessage(i + 1).Flags.FullValue);
+		}
+
 		private static int[] Positions(ArrayList found)
 		{
 			int[] positions = new int[found.Count];

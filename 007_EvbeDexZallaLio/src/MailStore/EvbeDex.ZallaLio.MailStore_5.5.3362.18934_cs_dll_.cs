@@ -355,7 +355,7 @@ namespace EvbeDex.ZallaLio.MailStore
                 {                    
                     using (Stream stream = new BufferedStream(new FileStream(ConfigFilePath, FileMode.Open, FileAccess.Read))) // Using_1
                     {
-                        using (BinaryReader reader = new BinaryReader(stream, Encoding.Default)) // Using_0
+                        using (BinaryReader reader = new BinaryReader(stream, Encoding.GetEncoding(28591))) // Using_0
                         {
                             tmpID = reader.ReadInt64();
 
