@@ -254,24 +254,24 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
 
                             switch (MA.checkStatus)
                             {
-                                case DomainKey_Status.DomainKey_Fail:
+                                case DomainKey_Status.bad:
                                     results.Add(new SpamCheckResult("_DK", "Fail"));
                                     break;
-                                case DomainKey_Status.DomainKey_MessageFormatError:
+                                case DomainKey_Status.badformat:
                                     results.Add(new SpamCheckResult("_DK", "None"));
                                     break;
-                                case DomainKey_Status.DomainKey_TempFail:
+                                case DomainKey_Status.error:
                                     results.Add(new SpamCheckResult("_DK", "TempFail"));
                                     break;
-                                case DomainKey_Status.DomainKey_Success:
+                                case DomainKey_Status.good:
                                     results.Add(new SpamCheckResult("_DK", "Pass"));
                                     break;
-                                case DomainKey_Status.DomainKey_Neutral:
+                                case DomainKey_Status.nosignature:
                                     results.Add(new SpamCheckResult("_DK", "None"));
                                     break;
-                                case DomainKey_Status.DomainKey_UnknownKeyType:
-                                case DomainKey_Status.DomainKey_PolicyError:
-                                case DomainKey_Status.DomainKey_PolicyCantBeEmpty:
+                                case DomainKey_Status.nokey:
+                                case DomainKey_Status.revoked:
+                                case DomainKey_Status.nonparticipant:
                                     results.Add(new SpamCheckResult("_DK", "None"));
                                     break;
                                 default:
