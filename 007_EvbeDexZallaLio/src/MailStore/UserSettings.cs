@@ -134,6 +134,6 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool enablePopRetrieval;
 		public string forwardingAddress = "";
 		public DeleteOptionType deleteOption = DeleteOptionType.Default;
-		public RelayForwardSpamType spamForwardOption = RelayForwardSpamType.Default;
+		public string spamForwardOption = "none";
 	}
 }
