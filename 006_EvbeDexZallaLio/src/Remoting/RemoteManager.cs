@@ -54,9 +54,18 @@ namespace EvbeDex.ZallaLio.Remoting
             channelProperties["exclusiveAddressUse"] = "false";
             channelProperties["portName"] = "ZallaLio";
             channelProperties["authorizedGroup"] = LocalizedGroupNames.GetUserName("S-1-1-0");
-            IPCchannel = new IpcServerChannel(channelProperties, sinkProvider);
+            // Under Mono no IPC server channel can be made once the TCP channel is registered (its
+            // constructor fails with NotSupportedException inside a TargetInvocationException); there
+            // the service is served over TCP only.
+            try
+            {
+                IPCchannel = new IpcServerChannel(channelProperties, sinkProvider);
 
-            ChannelServices.RegisterChannel(IPCchannel, false);
+                ChannelServices.RegisterChannel(IPCchannel, false);
+            }
+            catch (System.Reflection.TargetInvocationException)
+            {
+            }
         }
 
         public static void Start()
