@@ -12,6 +12,10 @@ namespace EvbeDex.ZallaLio.Remoting
         AllowEmail,
         AllowSMS,
         CampaignAllowEmail,
-        CampaignNoAllow
+        CampaignNoAllow,
+        OverrideUser,
+        NoSpam,
+        NoWarnings,
+        ConfirmedAddress
     }
 }

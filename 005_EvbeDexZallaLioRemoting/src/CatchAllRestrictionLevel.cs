@@ -11,6 +11,8 @@ namespace EvbeDex.ZallaLio.Remoting
         NoAllow,
         NoRestrictions,
         UserListSenderRecipients,
-        UserListSenders
+        UserListSenders,
+        OverrideUser,
+        NoSpam
     }
 }

@@ -13,6 +13,10 @@ namespace EvbeDex.ZallaLio.Remoting
         Blackhole,
         Bounce,
         FrozenSpool,
-        ReplyToSender
+        ReplyToSender,
+        OverrideUser,
+        NoSpam,
+        NoWarnings,
+        ConfirmedAddress
     }
 }
