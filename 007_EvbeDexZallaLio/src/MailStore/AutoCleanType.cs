@@ -9,6 +9,7 @@ namespace EvbeDex.ZallaLio.MailStore
 	public enum AutoCleanType
 	{
 		Size,
-		Date
+		Date,
+		ProcessBySize
 	}
 }

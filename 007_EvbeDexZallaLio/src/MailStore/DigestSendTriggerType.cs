@@ -13,6 +13,20 @@ namespace EvbeDex.ZallaLio.MailStore
 		Daily,
 		Biweekly,
 		Monthly,
-		UserDefined
+		UserDefined,
+		Days,
+		AtEveryWeekday,
+		EveryDayOnTheHour,
+		EveryFriday,
+		EveryMonday,
+		EverySaturday,
+		SizeOfDigestInMB,
+		DateTime,
+		Disabled,
+		EmailSize,
+		HourInterval,
+		MessageCount,
+		MinuteInterval,
+		Receipt
 	}
 }

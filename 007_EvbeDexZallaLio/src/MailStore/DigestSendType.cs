@@ -9,6 +9,11 @@ namespace EvbeDex.ZallaLio.MailStore
 	{
 		Both,
 		HTML,
-		PlainText
+		PlainText,
+		ForwardOnly,
+		Download,
+		DownloadAndForward,
+		OriginalsOnly,
+		ResponsesOnly
 	}
 }

@@ -9,6 +9,9 @@ namespace EvbeDex.ZallaLio.MailStore
 	{
 		Moderator,
 		Subscribers,
-		Anyone
+		Anyone,
+		AnyoneCanSend,
+		OnlySubscribersCanSend,
+		OnlyListCanSend
 	}
 }
