@@ -16,7 +16,7 @@ namespace QualeLio.Reports
         /// Builds the report's table with DataMaker, fills it through the query the definition names
         /// ("Class.Method", a static method of QualeLio.Reports.DataQueries taking ReportConsoleEventArgs)
         /// and sets it as the report's data. The report options come from the "EventArgs" parameter, else
-        /// from "StartDate" and "EndDate".
+        /// from "StartDate", "EndDate", "GroupBy", "ImpDomainName" and "ImpUserEmail".
         /// </summary>
         public static void ReportEngine_OnQueryData(object sender, ReportQueryEventArgs e)
         {
@@ -32,6 +32,12 @@ namespace QualeLio.Reports
                     args.DTStart = (DateTime)value;
                 if (rpt.Parameters.TryGetValue("EndDate", out value))
                     args.DTStop = (DateTime)value;
+                if (rpt.Parameters.TryGetValue("GroupBy", out value) && value != null)
+                    args.GroupBy = value.ToString();
+                if (rpt.Parameters.TryGetValue("ImpDomainName", out value) && value != null)
+                    args.ImpDomainName = value.ToString();
+                if (rpt.Parameters.TryGetValue("ImpUserEmail", out value) && value != null)
+                    args.ImpUserEmail = value.ToString();
             }
             args.DataTbl = new DataMaker(args.DTStart, args.DTStop).CreateTable(rpt.UsedDefinition);
 

@@ -4,6 +4,6 @@
 <asp:TextBox ID="txtName" runat="server" />
 <evb:GlobalizedLabel ID="DateRangeLabel" runat="server" />
 <asp:DropDownList ID="drpDateRange" runat="server" />
-<evb:ButtonBarIcon ID="SaveCustomReport" runat="server" />
+<evb:ButtonBarIcon ID="SaveCustomReport" runat="server" OnClick="SaveCustomReport_Click" />
 <rad:RadTabStrip ID="TabStrip" runat="server"><Tabs><rad:Tab ID="tabCustomReport" /></Tabs></rad:RadTabStrip>
 </asp:Content>

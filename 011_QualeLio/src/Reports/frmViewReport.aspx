@@ -4,7 +4,7 @@
 <evb:ButtonBarIcon ID="AddFavoritesIcon" runat="server" />
 <evb:ButtonBarIcon ID="EmailIcon" runat="server" />
 <evb:ButtonBarIcon ID="ExportIcon" runat="server" />
-<evb:ButtonBarIcon ID="ManageItemsIcon" runat="server" />
+<evb:ButtonBarIcon ID="ManageItemsIcon" runat="server" OnClick="ManageItemsIcon_Click" />
 <evb:ButtonBarIcon ID="DeleteReportIcon" runat="server" />
 <evb:ButtonBarIcon ID="PrinterIcon" runat="server" />
 <evb:ButtonBarIcon ID="BackIcon" runat="server" />
@@ -13,7 +13,7 @@
 <rad:RadPane ID="ContentLeftPanel" runat="server" />
 <asp:UpdatePanel ID="UP1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 <asp:Literal ID="litReport" runat="server" />
-<asp:Timer ID="tmrAutoRefresh" runat="server" />
+<asp:Timer ID="tmrAutoRefresh" runat="server" OnTick="tmrAutoRefresh_Tick" />
 <rad:RadSplitBar ID="VertSplit1" runat="server" />
 <rad:RadPane ID="ContentRightPanel" runat="server" />
 <ascx:ReportOptions ID="ReportOptions1" runat="server" />

@@ -16,6 +16,7 @@ using Nevron.GraphicsCore;
 
 using QualeLio.HelperClasses;
 
+using EvbeDex.Common;
 using EvbeDex.Web;
 using EvbeDex.ZallaLio.Remoting;
 

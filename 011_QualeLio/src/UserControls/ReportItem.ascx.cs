@@ -100,12 +100,12 @@ namespace QualeLio.UserControls
             ddChart1OffsetType.Items.Add(new ListItem(GlobalString("@Years"), ReportingOffsetType.Years.ToString()));
             // The values are ReportingTimeSpan names that GetReport parses back. SetReport selects
             // by the same names, so the lists must be filled before it runs.
-            ddChart1TimeSpan.Items.Add(new ListItem(GlobalString("@OneDay"), ReportingTimeSpan.Day.ToString()));
+            ddChart1TimeSpan.Items.Add(new ListItem(GlobalString("@OneDay"), ReportingTimeSpan.OneDay.ToString()));
             ddChart1TimeSpan.Items.Add(new ListItem(GlobalString("@SevenDays"), ReportingTimeSpan.SevenDays.ToString()));
-            ddChart1TimeSpan.Items.Add(new ListItem(GlobalString("@OneWeek"), ReportingTimeSpan.Week.ToString()));
+            ddChart1TimeSpan.Items.Add(new ListItem(GlobalString("@OneWeek"), ReportingTimeSpan.OneWeek.ToString()));
             ddChart1TimeSpan.Items.Add(new ListItem(GlobalString("@ThirtyDays"), ReportingTimeSpan.ThirtyDays.ToString()));
-            ddChart1TimeSpan.Items.Add(new ListItem(GlobalString("@OneMonth"), ReportingTimeSpan.Month.ToString()));
-            ddChart1TimeSpan.Items.Add(new ListItem(GlobalString("@OneYear"), ReportingTimeSpan.Year.ToString()));
+            ddChart1TimeSpan.Items.Add(new ListItem(GlobalString("@OneMonth"), ReportingTimeSpan.OneMonth.ToString()));
+            ddChart1TimeSpan.Items.Add(new ListItem(GlobalString("@OneYear"), ReportingTimeSpan.OneYear.ToString()));
 
             // Walks the whole control tree and fills every colour drop-down. This has to happen
             // before SetReport, because SetReport selects colours by value and a value must
@@ -143,27 +143,27 @@ namespace QualeLio.UserControls
                     chkChart1Memory.Checked = true;
                     chkChart1MemoryColor.SelectedValue = ri.color;
                 }
-                else if (ri.type == ReportingItems.POP)
+                else if (ri.type == ReportingItems.POPThreads)
                 {
                     chkChart1POP.Checked = true;
                     chkChart1POPColor.SelectedValue = ri.color;
                 }
-                else if (ri.type == ReportingItems.SMTP)
+                else if (ri.type == ReportingItems.SMTPThreads)
                 {
                     chkChart1SMTP.Checked = true;
                     chkChart1SMTPColor.SelectedValue = ri.color;
                 }
-                else if (ri.type == ReportingItems.Delivery)
+                else if (ri.type == ReportingItems.DeliveryThreads)
                 {
                     chkChart1Delivery.Checked = true;
                     chkChart1DeliveryColor.SelectedValue = ri.color;
                 }
-                else if (ri.type == ReportingItems.IMAP)
+                else if (ri.type == ReportingItems.IMAPThreads)
                 {
                     chkChart1IMAP.Checked = true;
                     chkChart1IMAPColor.SelectedValue = ri.color;
                 }
-                else if (ri.type == ReportingItems.LocalMessages)
+                else if (ri.type == ReportingItems.LocalMessagesDelivered)
                 {
                     chkChart1LocalMessages.Checked = true;
                     chkChart1LocalMessagesColor.SelectedValue = ri.color;
@@ -173,12 +173,12 @@ namespace QualeLio.UserControls
                     chkChart1OnlineUsers.Checked = true;
                     chkChart1OnlineUsersColor.SelectedValue = ri.color;
                 }
-                else if (ri.type == ReportingItems.POPRet)
+                else if (ri.type == ReportingItems.PopRetrievalThreads)
                 {
                     chkChart1POPRet.Checked = true;
                     chkChart1POPRetColor.SelectedValue = ri.color;
                 }
-                else if (ri.type == ReportingItems.RemoteMessages)
+                else if (ri.type == ReportingItems.RemoteMessagesDelivered)
                 {
                     chkChart1RemoteMessages.Checked = true;
                     chkChart1RemoteMessagesColor.SelectedValue = ri.color;
@@ -193,7 +193,7 @@ namespace QualeLio.UserControls
                     chkChart1SpoolCount.Checked = true;
                     chkChart1SpoolCountColor.SelectedValue = ri.color;
                 }
-                else if (ri.type == ReportingItems.TotalMessages)
+                else if (ri.type == ReportingItems.TotalMessagesDelivered)
                 {
                     chkChart1TotalMessages.Checked = true;
                     chkChart1TotalMessagesColor.SelectedValue = ri.color;
@@ -203,17 +203,17 @@ namespace QualeLio.UserControls
                     chkChart1VirusCount.Checked = true;
                     chkChart1VirusCountColor.SelectedValue = ri.color;
                 }
-                else if (ri.type == ReportingItems.BlockedIMAP)
+                else if (ri.type == ReportingItems.BlockedIMAPConnections)
                 {
                     chkChart1BlockedIMAP.Checked = true;
                     chkChart1BlockedIMAPColor.SelectedValue = ri.color;
                 }
-                else if (ri.type == ReportingItems.BlockedPOP)
+                else if (ri.type == ReportingItems.BlockedPOPConnections)
                 {
                     chkChart1BlockedPOP.Checked = true;
                     chkChart1BlockedPOPColor.SelectedValue = ri.color;
                 }
-                else if (ri.type == ReportingItems.BlockedSMTP)
+                else if (ri.type == ReportingItems.BlockedSMTPConnections)
                 {
                     chkChart1BlockedSMTP.Checked = true;
                     chkChart1BlockedSMTPColor.SelectedValue = ri.color;
@@ -248,12 +248,12 @@ namespace QualeLio.UserControls
                     chkChart1SpamHigh.Checked = true;
                     chkChart1SpamHighColor.SelectedValue = ri.color;
                 }
-                else if (ri.type == ReportingItems.GreyListAllow)
+                else if (ri.type == ReportingItems.GreyListAllowed)
                 {
                     chkChart1GreyListAllow.Checked = true;
                     chkChart1GreyListAllowColor.SelectedValue = ri.color;
                 }
-                else if (ri.type == ReportingItems.GreyListBlock)
+                else if (ri.type == ReportingItems.GreyListBlocked)
                 {
                     chkChart1GreyListBlock.Checked = true;
                     chkChart1GreyListBlockColor.SelectedValue = ri.color;
@@ -343,19 +343,19 @@ namespace QualeLio.UserControls
                                 ri.type = ReportingItems.Memory;
                                 break;
                             case "IMAP":
-                                ri.type = ReportingItems.IMAP;
+                                ri.type = ReportingItems.IMAPThreads;
                                 break;
                             case "SMTP":
-                                ri.type = ReportingItems.SMTP;
+                                ri.type = ReportingItems.SMTPThreads;
                                 break;
                             case "POP":
-                                ri.type = ReportingItems.POP;
+                                ri.type = ReportingItems.POPThreads;
                                 break;
                             case "Delivery":
-                                ri.type = ReportingItems.Delivery;
+                                ri.type = ReportingItems.DeliveryThreads;
                                 break;
                             case "POPRet":
-                                ri.type = ReportingItems.POPRet;
+                                ri.type = ReportingItems.PopRetrievalThreads;
                                 break;
                             case "SpoolCount":
                                 ri.type = ReportingItems.SpoolCount;
@@ -367,25 +367,25 @@ namespace QualeLio.UserControls
                                 ri.type = ReportingItems.VirusCount;
                                 break;
                             case "LocalMessages":
-                                ri.type = ReportingItems.LocalMessages;
+                                ri.type = ReportingItems.LocalMessagesDelivered;
                                 break;
                             case "RemoteMessages":
-                                ri.type = ReportingItems.RemoteMessages;
+                                ri.type = ReportingItems.RemoteMessagesDelivered;
                                 break;
                             case "TotalMessages":
-                                ri.type = ReportingItems.TotalMessages;
+                                ri.type = ReportingItems.TotalMessagesDelivered;
                                 break;
                             case "OnlineUsers":
                                 ri.type = ReportingItems.OnlineUsers;
                                 break;
                             case "BlockedIMAP":
-                                ri.type = ReportingItems.BlockedIMAP;
+                                ri.type = ReportingItems.BlockedIMAPConnections;
                                 break;
                             case "BlockedPOP":
-                                ri.type = ReportingItems.BlockedPOP;
+                                ri.type = ReportingItems.BlockedPOPConnections;
                                 break;
                             case "BlockedSMTP":
-                                ri.type = ReportingItems.BlockedSMTP;
+                                ri.type = ReportingItems.BlockedSMTPConnections;
                                 break;
                             case "BlockedIMAPIP":
                                 ri.type = ReportingItems.BlockedIMAPIP;
@@ -406,10 +406,10 @@ namespace QualeLio.UserControls
                                 ri.type = ReportingItems.SpamMed;
                                 break;
                             case "GreyListBlock":
-                                ri.type = ReportingItems.GreyListBlock;
+                                ri.type = ReportingItems.GreyListBlocked;
                                 break;
                             case "GreyListAllow":
-                                ri.type = ReportingItems.GreyListAllow;
+                                ri.type = ReportingItems.GreyListAllowed;
                                 break;
                         }
 

@@ -248,7 +248,7 @@ namespace QualeLio.SystemAdmin.Reports
 
                 // Split(',') lets several columns be charted, one legend name each; here there is
                 // one.
-                Chart.MakeChart(ChartTypes.Bar, false, data, "rank", sortString.Split(','), colNameFriendly.Split(','), imgChart, template);
+                Chart.MakeChart(ChartTypes.VerticalBar, false, data, "rank", sortString.Split(','), colNameFriendly.Split(','), imgChart, template);
                 imgChart.Visible = true;
             }
             catch { }

@@ -387,7 +387,7 @@ namespace QualeLio.SystemAdmin.Reports
 				
 				// hide the image since it's going to be changed anyway
 				imgChart.Visible = false;
-				ChartTypes chartType = ChartTypes.Bar;
+				ChartTypes chartType = ChartTypes.VerticalBar;
 				bool showAll = false;
 
 				// Both column and label strings are split on commas, so each comma-separated

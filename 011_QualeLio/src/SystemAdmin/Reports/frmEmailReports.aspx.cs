@@ -67,9 +67,9 @@ namespace QualeLio.SystemAdmin.Reports
 			foreach (EmailReport report in reports)
 			{
 				DataRow dr = dt.NewRow();
-				dr["editURL"] = string.Format("frmEmailReport.aspx?edit={0}", report.guid);
+				dr["editURL"] = string.Format("frmEmailReport.aspx?edit={0}", report.id);
 				dr["report"] = report.name;
-				dr["deleteLink"] = string.Format("<a href=\"frmEmailReports.aspx?del={0}\">{1}</a>", report.guid, GlobalString("@delete"));
+				dr["deleteLink"] = string.Format("<a href=\"frmEmailReports.aspx?del={0}\">{1}</a>", report.id, GlobalString("@delete"));
 				dr["email"] = report.sendTo;
 				dt.Rows.Add(dr);
 			}

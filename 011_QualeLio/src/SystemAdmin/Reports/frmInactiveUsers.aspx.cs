@@ -9,6 +9,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using EvbeDex.Web.Controls;
 using QualeLio.HelperClasses;
+using Paging = QualeLio.HelperClasses.Paging;
 
 namespace QualeLio.SystemAdmin.Reports
 {

@@ -14,6 +14,7 @@ namespace QualeLio.SystemAdmin.Reports
 	using EvbeDex.ZallaLio.Remoting;
 	using EvbeDex.Web.HttpHandlers;
 	using QualeLio.HelperClasses;
+	using ChartRendering = QualeLio.HelperClasses.ChartRendering;
 	using QualeLio.UserControls;
 
 	using EvbeDex.Common;

@@ -2,7 +2,7 @@
 <html><body><form id="form1" runat="server">
 <asp:Label ID="InjectScript" runat="server" />
 <evb:ButtonBarIcon ID="CancelIcon" runat="server" />
-<evb:ButtonBarIcon ID="AddFavoriteButton" runat="server" />
+<evb:ButtonBarIcon ID="AddFavoriteButton" runat="server" OnClick="OKButton_Click" />
 <asp:Label ID="lblResult" runat="server" />
 <asp:Label ID="lblID" runat="server" />
 <evb:GlobalizedLabel ID="lblReportItem" runat="server" />
