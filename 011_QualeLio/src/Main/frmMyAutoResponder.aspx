@@ -1,0 +1,21 @@
+<%@ Page Language="C#" Inherits="QualeLio.Main.frmMyAutoResponder" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" />
+<asp:UpdatePanel ID="Update2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
+<rad:RadTabStrip ID="TabStrip" runat="server" />
+<asp:UpdatePanel ID="Update1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
+<rad:RadMultiPage ID="MP1" runat="server" />
+<rad:PageView ID="OptionsTab" runat="server" />
+<asp:CheckBox ID="chkEnabled" runat="server" />
+<asp:Label ID="lblAutoRespondOnDirectMailOnly" runat="server" />
+<asp:CheckBox ID="chkAutoRespondOnDirectMailOnly" runat="server" />
+<asp:CheckBox ID="chkLimit" runat="server" />
+<rad:PageView ID="SetupTab" runat="server" />
+<evb:GlobalizedLabel ID="Globalizedlabel3" runat="server" />
+<asp:TextBox ID="txtSubject" runat="server" />
+<evb:GlobalizedLabel ID="Globalizedlabel1" runat="server" />
+<asp:DropDownList ID="drpOptions" runat="server" />
+<evb:GlobalizedLabel ID="Globalizedlabel2" runat="server" />
+<asp:TextBox ID="txtBody" runat="server" />
+<rad:RadEditor ID="RadAutoResponse" runat="server" />
+</asp:Content>

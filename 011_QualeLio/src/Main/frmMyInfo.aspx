@@ -1,0 +1,7 @@
+<%@ Page Language="C#" Inherits="QualeLio.Main.frmMyInfo" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Register TagPrefix="ascx" TagName="ContactInfo" Src="~/UserControls/ContactInfo.ascx" %>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+<evb:ButtonBarIcon ID="btnSave" runat="server" />
+<ascx:ContactInfo ID="wucContactInfo" runat="server" />
+<rad:RadTabStrip ID="TabStrip" runat="server" />
+</asp:Content>

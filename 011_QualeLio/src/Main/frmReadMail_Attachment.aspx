@@ -1,0 +1,4 @@
+<%@ Page Language="C#" Inherits="QualeLio.Main.frmReadMail_Attachment" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+
+</asp:Content>

@@ -1,0 +1,21 @@
+<%@ Page Language="C#" Inherits="QualeLio.Main.frmTasks" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+<evb:ButtonBarIcon ID="NewTaskImageButton" runat="server" />
+<evb:ButtonBarEditIcon ID="EditIcon" runat="server" />
+<evb:ButtonBarDeleteIcon ID="DeleteIcon" runat="server" />
+<evb:ButtonBarIcon ID="btnShowHideSearchBar" runat="server" />
+<asp:Literal ID="ShareLiteral" runat="server" />
+<evb:GlobalizedLabel ID="lblSearch" runat="server" />
+<asp:TextBox ID="txtSearchString" runat="server" />
+<asp:DropDownList ID="ddStatus" runat="server" />
+<asp:DropDownList ID="lstCategories" runat="server" />
+<evb:ButtonBarIcon ID="btnGo" runat="server" />
+<evb:ButtonBarIcon ID="btnClear" runat="server" />
+<evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
+<asp:UpdatePanel ID="UP1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
+<hyper:HyperGrid ID="HyperGrid1" runat="server" />
+<asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
+<hyper:HyperPager ID="HyperPager1" runat="server" />
+<asp:UpdatePanel ID="UpdatePanel3" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
+<asp:Label ID="CounterLabel" runat="server" />
+</asp:Content>

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="QualeLio.UserControls.DiskUsageBB" %>
+<evb:ButtonBarIcon ID="MailboxLimitIcon" runat="server" />

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="QualeLio.UserControls.PanelBarTemplates.AttachmentsIframe" %>
+<span id="UploadIFrame" runat="server"></span>

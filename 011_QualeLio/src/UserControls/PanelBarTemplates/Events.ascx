@@ -1,0 +1,3 @@
+<%@ Control Language="C#" Inherits="QualeLio.UserControls.PanelBarTemplates.Events" %>
+<evb:MiniButtonBar ID="MBB" runat="server" />
+<rad:RadTreeView ID="EventsTV" runat="server" />

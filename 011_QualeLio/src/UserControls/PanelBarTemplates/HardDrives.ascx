@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="QualeLio.UserControls.PanelBarTemplates.HardDrives" %>
+<asp:Literal ID="litReport" runat="server" />

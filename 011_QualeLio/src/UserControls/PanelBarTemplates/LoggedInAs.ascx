@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="QualeLio.UserControls.PanelBarTemplates.LoggedInAs" %>
+<uc:LoggedInAs ID="LIA" runat="server" />

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="QualeLio.UserControls.PanelBarTemplates.SidebarRSS" %>
+<uc:SidebarRss ID="VersionUpdate" runat="server" />

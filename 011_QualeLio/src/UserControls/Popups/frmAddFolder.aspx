@@ -1,0 +1,9 @@
+<%@ Page Language="C#" Inherits="QualeLio.UserControls.Popups.frmAddFolder" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+<evb:ButtonBarIcon ID="CancelButton" runat="server" />
+<evb:ButtonBarIcon ID="SaveButton" runat="server" />
+<asp:Label ID="InjectScript" runat="server" />
+<evb:GlobalizedLabel ID="Globalizedlabel5" runat="server" />
+<evb:GlobalizedLabel ID="Globalizedlabel1" runat="server" />
+<evb:HyperTextBox ID="txtFolderName" runat="server" />
+</asp:Content>
