@@ -21,7 +21,7 @@ namespace QualeLio.Main
         protected HtmlGenericControl tdMapFieldsContainer;
 
         bool m_shared = false;
-        ShareAccess m_access = null;
+        ShareAccess m_access = 0;
 
         /// <summary>
         /// Overriden OnInit method

@@ -556,7 +556,7 @@ namespace QualeLio.Main {
       this.HyperGrid1.DataBind();
     }
     public void SetLinks() {
-      if (HelperClasses.RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser).cfBounceRestrictionLevel == ContentFilterBounceRestrictionLevel.DomainAdminRestricted) {
+      if (HelperClasses.RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser).cfBounceRestrictionLevel == ContentFilterBounceRestrictionLevel.Disabled) {
         trBounce.Visible = false;
       }
       string levelStr = string.Empty;
@@ -714,7 +714,7 @@ namespace QualeLio.Main {
       AddNode(rt, PageString("MessageOverSize"), ContentFilterFieldType2.MessageSizeOver, group);
       AddNode(rt, PageString("MessageUnderSize"), ContentFilterFieldType2.MessageSizeUnder, group);
       AddNode(rt, PageString("ReceivedInDateRange"), ContentFilterFieldType2.DateRange, group);
-      AddNode(rt, PageString("SentThroughSpecificServer"), ContentFilterFieldType2.SendingServer, group);
+      AddNode(rt, PageString("SentThroughSpecificServer"), ContentFilterFieldType2.SendingServerIP, group);
       AddNode(rt, PageString("SpamWeight"), ContentFilterFieldType2.SpamWeight, group);
 
       AddNode(rt, PageString("HighPriority"), ContentFilterFieldType2.PriorityHigh, group);
@@ -928,7 +928,7 @@ namespace QualeLio.Main {
                                                            CultureInfo.InvariantCulture);
             VS_DateRange = true;
             break;
-          case ContentFilterFieldType2.SendingServer:
+          case ContentFilterFieldType2.SendingServerIP:
             txtSendingServerIP.Text = CombineStringArray(filter.searchArguments);
             VS_SendingServerIP = true;
             break;
@@ -949,7 +949,7 @@ namespace QualeLio.Main {
       txtActionForward.Checked = false;
       foreach (ContentFilterAction2 action in group.actions) {
         switch (action.type) {
-          case ContentFilterActionType.EmbedHeader:
+          case ContentFilterActionType.AddHeader:
             chkActionEmbedHeader.Checked = true;
             txtActionHeader.Text = action.argument;
             break;
@@ -986,7 +986,7 @@ namespace QualeLio.Main {
             chkActionPrefixSubject.Checked = true;
             txtSubjectPrefix.Text = action.argument;
             break;
-          case ContentFilterActionType.Copy:
+          case ContentFilterActionType.CopyToAddress:
             chkActionCopy.Checked = true;
             txtActionCopyAddress.Text = action.argument;
             break;
@@ -1045,7 +1045,7 @@ namespace QualeLio.Main {
       if (VS_MessageSizeOver) { SetTreeChecked(ContentFilterFieldType2.MessageSizeOver); }
       if (VS_MessageSizeUnder) { SetTreeChecked(ContentFilterFieldType2.MessageSizeUnder); }
       if (VS_DateRange) { SetTreeChecked(ContentFilterFieldType2.DateRange); }
-      if (VS_SendingServerIP) { SetTreeChecked(ContentFilterFieldType2.SendingServer); }
+      if (VS_SendingServerIP) { SetTreeChecked(ContentFilterFieldType2.SendingServerIP); }
       if (VS_SpamWeight) { SetTreeChecked(ContentFilterFieldType2.SpamWeight); }
     }
     private bool IsANodeChecked() {
@@ -1076,7 +1076,7 @@ namespace QualeLio.Main {
       if (IsTreeChecked(ContentFilterFieldType2.MessageSizeOver)) return true;
       if (IsTreeChecked(ContentFilterFieldType2.MessageSizeUnder)) return true;
       if (IsTreeChecked(ContentFilterFieldType2.DateRange)) return true;
-      if (IsTreeChecked(ContentFilterFieldType2.SendingServer)) return true;
+      if (IsTreeChecked(ContentFilterFieldType2.SendingServerIP)) return true;
       if (IsTreeChecked(ContentFilterFieldType2.SpamWeight)) return true;
       return false;
     }
@@ -1579,7 +1579,7 @@ namespace QualeLio.Main {
                 DetailDateRange.Visible = true;
                 DetailHeaderOther.Visible = true;
                 break;
-              case ContentFilterFieldType2.SendingServer:
+              case ContentFilterFieldType2.SendingServerIP:
                 VS_SendingServerIP = true;
                 DetailSendingServerIP.Visible = true;
                 DetailHeaderOther.Visible = true;
@@ -1675,12 +1675,12 @@ namespace QualeLio.Main {
         ArrayList arr = new ArrayList();
 
         if (VS_FromAddress) {
-          ContentFilter2 cf = new ContentFilter2(StripValues(txtFromAddresses), ContentFilterFieldType2.FromAddress.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(StripValues(txtFromAddresses), ContentFilterFieldType2.FromAddress.ToString(), ContentFilterType2.Contains.ToString());
           cf.ApplyLogicalNot = ddFromAddress.SelectedIndex == 1;
           arr.Add(cf);
         }
         if (VS_FromDomain) {
-          ContentFilter2 cf = new ContentFilter2(StripValues(txtFromDomains), ContentFilterFieldType2.FromDomain.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(StripValues(txtFromDomains), ContentFilterFieldType2.FromDomain.ToString(), ContentFilterType2.Contains.ToString());
           cf.ApplyLogicalNot = ddFromDomain.SelectedIndex == 1;
           arr.Add(cf);
         }
@@ -1693,81 +1693,81 @@ namespace QualeLio.Main {
           { str = "user"; }
 
           
-          ContentFilter2 cf = new ContentFilter2(new string[] { str }, ContentFilterFieldType2.FromTrustedSender.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(new string[] { str }, ContentFilterFieldType2.FromTrustedSender.ToString(), ContentFilterType2.Contains.ToString());
           arr.Add(cf);
         }
         if (VS_WordsInSubject) {
-          ContentFilter2 cf = new ContentFilter2(StripValues(txtWordsInSubject), ContentFilterFieldType2.WordsInSubject.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(StripValues(txtWordsInSubject), ContentFilterFieldType2.WordsInSubject.ToString(), ContentFilterType2.Contains.ToString());
           cf.ApplyLogicalNot = ddContainsWordsInSubject.SelectedIndex == 1;
           arr.Add(cf);
         }
         if (VS_WordsInBody) {
-          ContentFilter2 cf = new ContentFilter2(StripValues(txtWordsInBody), ContentFilterFieldType2.WordsInBody.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(StripValues(txtWordsInBody), ContentFilterFieldType2.WordsInBody.ToString(), ContentFilterType2.Contains.ToString());
           cf.ApplyLogicalNot = ddContainsWordsInBody.SelectedIndex == 1;
           arr.Add(cf);
         }
         if (VS_WordsInSubjectOrBody) {
-          ContentFilter2 cf = new ContentFilter2(StripValues(txtWordsInSubjectOrBody), ContentFilterFieldType2.WordsInSubjectOrBody.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(StripValues(txtWordsInSubjectOrBody), ContentFilterFieldType2.WordsInSubjectOrBody.ToString(), ContentFilterType2.Contains.ToString());
           cf.ApplyLogicalNot = ddContainsWordsInSubjectOrBody.SelectedIndex == 1;
           arr.Add(cf);
         }
         if (VS_WordsInFrom) {
-          ContentFilter2 cf = new ContentFilter2(StripValues(txtWordsInFrom), ContentFilterFieldType2.WordsInFrom.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(StripValues(txtWordsInFrom), ContentFilterFieldType2.WordsInFrom.ToString(), ContentFilterType2.Contains.ToString());
           cf.ApplyLogicalNot = ddContainsWordsInFromAddress.SelectedIndex == 1;
           arr.Add(cf);
         }
         if (VS_WordsInTo) {
-          ContentFilter2 cf = new ContentFilter2(StripValues(txtWordsInTo), ContentFilterFieldType2.WordsInTo.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(StripValues(txtWordsInTo), ContentFilterFieldType2.WordsInTo.ToString(), ContentFilterType2.Contains.ToString());
           cf.ApplyLogicalNot = ddContainsWordsInToAddress.SelectedIndex == 1;
           arr.Add(cf);
         }
         if (VS_WordsInHeaders) {
-          ContentFilter2 cf = new ContentFilter2(StripValues(txtWordsInHeaders), ContentFilterFieldType2.WordsInHeaders.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(StripValues(txtWordsInHeaders), ContentFilterFieldType2.WordsInHeaders.ToString(), ContentFilterType2.Contains.ToString());
           cf.ApplyLogicalNot = ddContainsWordsInHeaders.SelectedIndex == 1;
           arr.Add(cf);
         }
         if (VS_WordsInMessage) {
-          ContentFilter2 cf = new ContentFilter2(StripValues(txtWordsInMessage), ContentFilterFieldType2.WordsInMessage.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(StripValues(txtWordsInMessage), ContentFilterFieldType2.WordsInMessage.ToString(), ContentFilterType2.Contains.ToString());
           cf.ApplyLogicalNot = ddContainsWordsInMessage.SelectedIndex == 1;
           arr.Add(cf);
         }
         if (VS_ToAddress) {
-          ContentFilter2 cf = new ContentFilter2(StripValues(txtToAddress), ContentFilterFieldType2.ToAddress.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(StripValues(txtToAddress), ContentFilterFieldType2.ToAddress.ToString(), ContentFilterType2.Contains.ToString());
           cf.ApplyLogicalNot = ddToAddress.SelectedIndex == 1;
           arr.Add(cf);
         }
         if (VS_ToDomain) {
-          ContentFilter2 cf = new ContentFilter2(StripValues(txtToDomain), ContentFilterFieldType2.ToDomain.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(StripValues(txtToDomain), ContentFilterFieldType2.ToDomain.ToString(), ContentFilterType2.Contains.ToString());
           cf.ApplyLogicalNot = ddToDomain.SelectedIndex == 1;
           arr.Add(cf);
         }
         if (VS_ToMe) {
-          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.ToMe.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.ToMe.ToString(), ContentFilterType2.Contains.ToString());
           arr.Add(cf);
         }
         if (VS_MyNameInTo) {
-          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.MyNameInTo.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.MyNameInTo.ToString(), ContentFilterType2.Contains.ToString());
           arr.Add(cf);
         }
         if (VS_MyNameNotInTo) {
-          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.MyNameNotInTo.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.MyNameNotInTo.ToString(), ContentFilterType2.Contains.ToString());
           arr.Add(cf);
         }
         if (VS_MyNameInToOrCC) {
-          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.MyNameInToOrCC.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.MyNameInToOrCC.ToString(), ContentFilterType2.Contains.ToString());
           arr.Add(cf);
         }
         if (VS_AttHas) {
-          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.AttHas.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.AttHas.ToString(), ContentFilterType2.Contains.ToString());
           arr.Add(cf);
         }
         if (VS_AttFilename) {
-          ContentFilter2 cf = new ContentFilter2(StripValues(txtAttFilename), ContentFilterFieldType2.AttFilename.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(StripValues(txtAttFilename), ContentFilterFieldType2.AttFilename.ToString(), ContentFilterType2.Contains.ToString());
           cf.ApplyLogicalNot = ddAttFilename.SelectedIndex == 1;
           arr.Add(cf);
         }
         if (VS_AttExtension) {
-          ContentFilter2 cf = new ContentFilter2(StripValues(txtAttExtension), ContentFilterFieldType2.AttExtension.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(StripValues(txtAttExtension), ContentFilterFieldType2.AttExtension.ToString(), ContentFilterType2.Contains.ToString());
           cf.ApplyLogicalNot = ddAttExtension.SelectedIndex == 1;
           arr.Add(cf);
         }
@@ -1776,24 +1776,24 @@ namespace QualeLio.Main {
           if (num > Int32.MaxValue || num < 0) {
             num = Int32.MaxValue;
           }
-          ContentFilter2 cf = new ContentFilter2(new string[] {num.ToString()}, ContentFilterFieldType2.AttSize.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(new string[] {num.ToString()}, ContentFilterFieldType2.AttSize.ToString(), ContentFilterType2.Contains.ToString());
           cf.ApplyLogicalNot = ddAttFilename.SelectedIndex == 1;
           arr.Add(cf);
         }
         if (VS_PriorityHigh) {
-          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.PriorityHigh.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.PriorityHigh.ToString(), ContentFilterType2.Contains.ToString());
           arr.Add(cf);
         }
         if (VS_PriorityNormal) {
-          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.PriorityNormal.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.PriorityNormal.ToString(), ContentFilterType2.Contains.ToString());
           arr.Add(cf);
         }
         if (VS_PriorityLow) {
-          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.PriorityLow.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.PriorityLow.ToString(), ContentFilterType2.Contains.ToString());
           arr.Add(cf);
         }
         if (VS_AutomatedMessage) {
-          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.AutomatedMessage.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(new string[0], ContentFilterFieldType2.AutomatedMessage.ToString(), ContentFilterType2.Contains.ToString());
           arr.Add(cf);
         }
         if (VS_MessageSizeOver) {
@@ -1801,7 +1801,7 @@ namespace QualeLio.Main {
           if (num > Int32.MaxValue || num < 0) {
             num = Int32.MaxValue;
           }
-          ContentFilter2 cf = new ContentFilter2(new string[] {num.ToString()}, ContentFilterFieldType2.MessageSizeOver.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(new string[] {num.ToString()}, ContentFilterFieldType2.MessageSizeOver.ToString(), ContentFilterType2.Contains.ToString());
           arr.Add(cf);
         }
         if (VS_MessageSizeUnder) {
@@ -1809,7 +1809,7 @@ namespace QualeLio.Main {
           if (num > Int32.MaxValue || num < 0) {
             num = 0;
           }
-          ContentFilter2 cf = new ContentFilter2(new string[] {num.ToString()}, ContentFilterFieldType2.MessageSizeUnder.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(new string[] {num.ToString()}, ContentFilterFieldType2.MessageSizeUnder.ToString(), ContentFilterType2.Contains.ToString());
           arr.Add(cf);
         }
         if (VS_DateRange) {
@@ -1821,15 +1821,15 @@ namespace QualeLio.Main {
                                                                                                              InvariantCulture)
             , calDateRangeStop.SelectedDate.Value.ToString("d", System.Globalization.CultureInfo.InvariantCulture)},
                                                ContentFilterFieldType2.DateRange.ToString(),
-                                               ContentFilterType2.FilterType.ToString());
+                                               ContentFilterType2.Contains.ToString());
           arr.Add(cf);
         }
         if (VS_SendingServerIP) {
-          ContentFilter2 cf = new ContentFilter2(StripValues(txtSendingServerIP), ContentFilterFieldType2.SendingServer.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(StripValues(txtSendingServerIP), ContentFilterFieldType2.SendingServerIP.ToString(), ContentFilterType2.Contains.ToString());
           arr.Add(cf);
         }
         if (VS_SpamWeight) {
-          ContentFilter2 cf = new ContentFilter2(new string[] { lstSpamWeight.SelectedValue }, ContentFilterFieldType2.SpamWeight.ToString(), ContentFilterType2.FilterType.ToString());
+          ContentFilter2 cf = new ContentFilter2(new string[] { lstSpamWeight.SelectedValue }, ContentFilterFieldType2.SpamWeight.ToString(), ContentFilterType2.Contains.ToString());
           arr.Add(cf);
         }
         group.filters = (ContentFilter2[]) arr.ToArray(typeof(ContentFilter2));
@@ -1857,13 +1857,13 @@ namespace QualeLio.Main {
           actions.Add(new ContentFilterAction2(ContentFilterActionType.PrefixSubject.ToString(), txtSubjectPrefix.Text));
         }
         if (chkActionEmbedHeader.Checked) {
-          actions.Add(new ContentFilterAction2(ContentFilterActionType.EmbedHeader.ToString(), txtActionHeader.Text));
+          actions.Add(new ContentFilterAction2(ContentFilterActionType.AddHeader.ToString(), txtActionHeader.Text));
         }
         if (txtActionForward.Checked) {
           actions.Add(new ContentFilterAction2(ContentFilterActionType.Forward.ToString(), txtActionForwardAddress.Text));
         }
         if (chkActionCopy.Checked) {
-          actions.Add(new ContentFilterAction2(ContentFilterActionType.Copy.ToString(), txtActionCopyAddress.Text));
+          actions.Add(new ContentFilterAction2(ContentFilterActionType.CopyToAddress.ToString(), txtActionCopyAddress.Text));
         }
         group.actions = (ContentFilterAction2[]) actions.ToArray(typeof(ContentFilterAction2));
         #endregion

@@ -232,7 +232,7 @@ namespace QualeLio.UserControls
 			// Remove system admin options
 			this.tr_SystemAdminOptions.Visible = false;
 
-			UserSettings curDefaults = RemoteWrapper.GetNewUserDefaultSettings(Global.CurrentUser, domainName);
+			EvbeDex.ZallaLio.Remoting.UserSettings curDefaults = RemoteWrapper.GetNewUserDefaultSettings(Global.CurrentUser, domainName);
 			chkTimeZone.Text = this.CreateSettingTimeZone(PageString("PropTimeZone"), curDefaults.timeZoneIndex);
 			chkMailboxSizeLimit.Text = this.CreateSettingString(PageString("PropMailboxSizeLimit"), curDefaults.MailboxSize);
 			chkDisablePasswordChanges.Text = this.CreateSettingString(PageString("PropDisablePasswordChanges"), curDefaults.lockPassword);
@@ -326,112 +326,112 @@ namespace QualeLio.UserControls
          
 				// Propagate System Admin Settings
 				if (chkAutomaticPreview.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.previewAutoPreview, globalSettings.defaultPreviewAutoPreview)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PreviewAutoPreview, globalSettings.defaultPreviewAutoPreview)); 
 				if (chkBlockImages.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.BlockImagesPreview, globalSettings.defaultBlockImages));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.BlockImages, globalSettings.defaultBlockImages));
 				if (chkAutoRefresh.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.messageRefreshRateInSeconds, globalSettings.defaultMessageRefreshRateInSeconds)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.MessageRefreshRateInSeconds, globalSettings.defaultMessageRefreshRateInSeconds)); 
 				if (chkAutoSaveFreq.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.autoSaveDraftTime, globalSettings.defaultAutoSaveDraftTime)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.AutoSaveDraftTime, globalSettings.defaultAutoSaveDraftTime)); 
 				if (chkComposeFont.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.composeFont, globalSettings.defaultComposeFont)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.ComposeFont, globalSettings.defaultComposeFont)); 
 				if (chkComposeFontSize.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.composeFontSize, globalSettings.defaultComposeFontSize)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.ComposeFontSize, globalSettings.defaultComposeFontSize)); 
 				if (chkComposeFormat.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.composeMethod, globalSettings.defaultComposeMethod)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.ComposeMethod, globalSettings.defaultComposeMethod)); 
 				// The delete option enum goes across as its name string, not as its numeric value.
 				if (chkDeleteAction.Checked)
 					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.DeleteOption, globalSettings.defaultDeleteOption.ToString())); 
 				if (chkDisableGreylisting.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.disableGreylisting, globalSettings.defaultDisableGreylisting));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.DisableGreylisting, globalSettings.defaultDisableGreylisting));
 				if (chkDisablePasswordChanges.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.lockPassword, globalSettings.defaultLockPassword)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.LockPassword, globalSettings.defaultLockPassword)); 
 				if (chkDisableRemindersAppts.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.disableReminders, globalSettings.defaultDisableReminders)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.DisableReminders, globalSettings.defaultDisableReminders)); 
 				// The stored scrollMenu value is sent unchanged, not the negated value shown in
 				// the label.
 				if (chkDisableScrollBars.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.scrollMenu, globalSettings.defaultScrollMenu));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.ScrollMenu, globalSettings.defaultScrollMenu));
 				if (chkDisplayFormat.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.viewMessagesAs, globalSettings.defaultViewMessagesAs)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.ViewMessagesAs, globalSettings.defaultViewMessagesAs)); 
 				if (chkEnableAutoPopupReminder.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.autoPopupReminders, globalSettings.defaultAutoPopupReminders)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.AutoPopupReminders, globalSettings.defaultAutoPopupReminders)); 
 				if (chkEnableDeletionForward.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.deleteMailOnForward, globalSettings.defaultDeleteMailOnForward)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.DeleteMailOnForward, globalSettings.defaultDeleteMailOnForward)); 
 				if (chkEnableDomainKeys.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.enableDomainKeySigning, globalSettings.defaultEnableDomainKeySigning));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.EnableDomainKeySigning, globalSettings.defaultEnableDomainKeySigning));
 				if (chkEnablePlusAddress.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.plusAddressingEnable, globalSettings.defaultPlusAddressingEnable)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PlusAddressingEnable, globalSettings.defaultPlusAddressingEnable)); 
 				if (chkEnablePOPRetrieval.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.enablePopRetrieval, globalSettings.defaultUserEnablePopRetrieval));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.UserEnablePopRetrieval, globalSettings.defaultUserEnablePopRetrieval));
 				if (chkEnablePopupsMsgs.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.openMessageInWindow, globalSettings.defaultOpenMessageInWindow)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.OpenMessageInWindow, globalSettings.defaultOpenMessageInWindow)); 
 				if (chkPopupCalendars.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.popupCalendars, globalSettings.defaultPopupCalendars)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PopupCalendars, globalSettings.defaultPopupCalendars)); 
 				if (chkPopupContacts.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.popupContacts, globalSettings.defaultPopupContacts));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PopupContacts, globalSettings.defaultPopupContacts));
 				if (chkPopupNotes.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.popupNotes, globalSettings.defaultPopupNotes)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PopupNotes, globalSettings.defaultPopupNotes)); 
 				if (chkPopupTasks.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.popupTasks, globalSettings.defaultPopupTasks)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PopupTasks, globalSettings.defaultPopupTasks)); 
 				if (	this.chkCloseMessage.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.closeMessage, globalSettings.defaultCloseMessage));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.CloseMessage, globalSettings.defaultCloseMessage));
 				if (chkEnablePopupsNewMsgs.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.popupNewMessage, globalSettings.defaultPopupNewMessage)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PopupNewMessage, globalSettings.defaultPopupNewMessage)); 
 				if (chkEnableReadReceiptsDflt.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.requestReceipts, globalSettings.defaultRequestReceipts));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.RequestReceipts, globalSettings.defaultRequestReceipts));
 				if (chkEnableSentItems.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.saveCopyAsSent, globalSettings.defaultSaveCopyAsSent)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.SaveCopyAsSent, globalSettings.defaultSaveCopyAsSent)); 
 				if (chkEnableSounds.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.enableSounds, globalSettings.defaultEnableSounds)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.EnableSounds, globalSettings.defaultEnableSounds)); 
 				if (chkForwardingAddress.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.forwardingAddress, globalSettings.defaultForwardingAddress)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.ForwardingAddress, globalSettings.defaultForwardingAddress)); 
 				if (chkForwardingMethod.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.forwardAs, globalSettings.defaultForwardAs)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.ForwardAs, globalSettings.defaultForwardAs)); 
 				if (chkIncludePreviousReply.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.embedReplies, globalSettings.defaultEmbedReplies)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.EmbedReplies, globalSettings.defaultEmbedReplies)); 
 				if (chkInitialPageLogin.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.startupPage, globalSettings.defaultStartupPage)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.StartupPage, globalSettings.defaultStartupPage)); 
 				if (chkItemsPerPage.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.messagesPerPage, globalSettings.defaultMessagesPerPage)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.MessagesPerPage, globalSettings.defaultMessagesPerPage)); 
 				if (chkMailboxSizeLimit.Checked)
 					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.MailboxSize, globalSettings.defaultMailboxSize)); 
 				// The folder value is sent under the plusAddressingEnabled field, while the enable
 				// flag is sent under plusAddressingEnable.
 				if (chkPlusAddressAction.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.plusAddressingEnabled, globalSettings.defaultPlusAddressingFolder)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PlusAddressingEnable, globalSettings.defaultPlusAddressingFolder)); 
 				if (chkPreviewPane.Checked)
 				{
 					// The preview pane checkbox covers two stored fields, so both are sent
 					// together. This keeps a pane that is on from being moved to a side it was not
 					// shown with.
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.previewUsePreview, globalSettings.defaultPreviewUsePreview)); 
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.previewOnRight, globalSettings.defaultPreviewOnRight)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PreviewUsePreview, globalSettings.defaultPreviewUsePreview)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PreviewOnRight, globalSettings.defaultPreviewOnRight)); 
 				}
 				if (chkReplyHeader.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.headerDisplay, globalSettings.defaultHeaderDisplay));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.HeaderDisplay, globalSettings.defaultHeaderDisplay));
 				if (chkReplyTextIndicator.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.replyMessageIndicator, globalSettings.defaultReplyMessageIndicator)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.ReplyMessageIndicator, globalSettings.defaultReplyMessageIndicator)); 
 				if (chkSortMessageOrder.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.sortDescending, globalSettings.defaultSortDescending)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.SortDescending, globalSettings.defaultSortDescending)); 
 				if (chkSortMessagesBy.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.sortBy, globalSettings.defaultSortBy)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.SortBy, globalSettings.defaultSortBy)); 
 				if (chkSpellCheckDictionary.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.dictionaryLanguage, globalSettings.defaultDictionaryLanguage)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.DictionaryLanguage, globalSettings.defaultDictionaryLanguage)); 
 				if (chkTextEncoding.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.textEncoding, globalSettings.defaultTextEncoding)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.TextEncoding, globalSettings.defaultTextEncoding)); 
 				if (chkTimeZone.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.timeZoneIndex, globalSettings.defaultTimeZoneIndex)); 
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.TimeZoneIndex, globalSettings.defaultTimeZoneIndex)); 
 				if (chkUpcomingAppts.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.upcomingEventsDuration, globalSettings.defaultUpcomingEventsDuration));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.UpcomingEventsDuration, globalSettings.defaultUpcomingEventsDuration));
 				if (chkMaxMessagesPerHourEnabled.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.maxMessagesSentPerHourEnabled, globalSettings.defaultMaxMessagesPerHourEnabled));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.MaxMessagesSentPerHourEnabled, globalSettings.defaultMaxMessagesPerHourEnabled));
 				if (chkMaxMessagesPerHour.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.maxMessagesSentPerHour, globalSettings.defaultMaxMessagesPerHour));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.MaxMessagesSentPerHour, globalSettings.defaultMaxMessagesPerHour));
 				if (chkMaxSmtpOutBandwidthPerHourEnabled.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.maxSmtpOutBandwidthPerHourEnabled, globalSettings.defaultMaxSmtpOutBandwidthPerHourEnabled));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.MaxSmtpOutBandwidthPerHourEnabled, globalSettings.defaultMaxSmtpOutBandwidthPerHourEnabled));
 				if (chkMaxSmtpOutBandwidthPerHour.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.maxSmtpOutBandwidthPerHour, globalSettings.defaultMaxSmtpOutBandwidthPerHour));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.MaxSmtpOutBandwidthPerHour, globalSettings.defaultMaxSmtpOutBandwidthPerHour));
 
 				// The selected value is either "*" for all domains or a domain name, as filled in
 				// by SetupSystemForm. DetermineType controls whether user accounts, new-user
@@ -457,113 +457,113 @@ namespace QualeLio.UserControls
 				// The values come from the domain's new-user defaults, not from the global
 				// settings. They are read again at submit time, so a change made after the form
 				// was shown is the one that gets pushed.
-				UserSettings curDefaults = RemoteWrapper.GetNewUserDefaultSettings(Global.CurrentUser, domain);
+				EvbeDex.ZallaLio.Remoting.UserSettings curDefaults = RemoteWrapper.GetNewUserDefaultSettings(Global.CurrentUser, domain);
 				List<GlobalUpdate> propTrackers = new List<GlobalUpdate>();
          
 				// Propagate System Admin Settings
 				if (chkAutomaticPreview.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.previewAutoPreview, curDefaults.previewAutoPreview));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PreviewAutoPreview, curDefaults.previewAutoPreview));
 				if (chkBlockImages.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.BlockImagesPreview, curDefaults.blockImages));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.BlockImages, curDefaults.blockImages));
 				if (chkAutoRefresh.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.messageRefreshRateInSeconds, curDefaults.messageRefreshRateInSeconds));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.MessageRefreshRateInSeconds, curDefaults.messageRefreshRateInSeconds));
 				if (chkAutoSaveFreq.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.autoSaveDraftTime, curDefaults.autoSaveDraftTime));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.AutoSaveDraftTime, curDefaults.autoSaveDraftTime));
 				if (chkComposeFont.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.composeFont, curDefaults.composeFont));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.ComposeFont, curDefaults.composeFont));
 				if (chkComposeFontSize.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.composeFontSize, curDefaults.composeFontSize));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.ComposeFontSize, curDefaults.composeFontSize));
 				if (chkComposeFormat.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.composeMethod, curDefaults.composeMethod));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.ComposeMethod, curDefaults.composeMethod));
 				if (chkDeleteAction.Checked)
 					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.DeleteOption, curDefaults.DeleteOption.ToString()));
 				if (chkDisableGreylisting.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.disableGreylisting, curDefaults.disableGreylisting));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.DisableGreylisting, curDefaults.disableGreylisting));
 				if (chkDisablePasswordChanges.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.lockPassword, curDefaults.lockPassword));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.LockPassword, curDefaults.lockPassword));
 				if (chkDisableRemindersAppts.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.disableReminders, curDefaults.disableReminders));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.DisableReminders, curDefaults.disableReminders));
 				if (chkDisableScrollBars.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.scrollMenu, curDefaults.scrollMenu));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.ScrollMenu, curDefaults.scrollMenu));
 				if (chkDisplayFormat.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.viewMessagesAs, curDefaults.viewMessagesAs));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.ViewMessagesAs, curDefaults.viewMessagesAs));
 				if (chkEnableAutoPopupReminder.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.autoPopupReminders, curDefaults.autoPopupReminders));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.AutoPopupReminders, curDefaults.autoPopupReminders));
 				if (chkEnableDeletionForward.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.deleteMailOnForward, curDefaults.deleteMailOnForward));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.DeleteMailOnForward, curDefaults.deleteMailOnForward));
 				if (chkEnableDomainKeys.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.enableDomainKeySigning, curDefaults.enableDomainKeySigning));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.EnableDomainKeySigning, curDefaults.enableDomainKeySigning));
 				if (chkEnablePlusAddress.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.plusAddressingEnable, curDefaults.plusAddressingEnabled));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PlusAddressingEnable, curDefaults.plusAddressingEnabled));
 				if (chkEnablePOPRetrieval.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.enablePopRetrieval, curDefaults.enablePopRetrieval));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.UserEnablePopRetrieval, curDefaults.enablePopRetrieval));
 				if (chkEnablePopupsMsgs.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.openMessageInWindow, curDefaults.openMessageInWindow));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.OpenMessageInWindow, curDefaults.openMessageInWindow));
 				if (chkPopupCalendars.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.popupCalendars, curDefaults.popupCalendars));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PopupCalendars, curDefaults.popupCalendars));
 				if (chkPopupContacts.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.popupContacts, curDefaults.popupContacts));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PopupContacts, curDefaults.popupContacts));
 				if (chkPopupNotes.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.popupNotes, curDefaults.popupNotes));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PopupNotes, curDefaults.popupNotes));
 				if (chkPopupTasks.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.popupTasks, curDefaults.popupTasks));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PopupTasks, curDefaults.popupTasks));
 				if (chkCloseMessage.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.closeMessage, curDefaults.closeMessage));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.CloseMessage, curDefaults.closeMessage));
 				if (this.chkEnablePopupsNewMsgs.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.popupNewMessage, curDefaults.popupNewMessage));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PopupNewMessage, curDefaults.popupNewMessage));
 				if (chkEnableReadReceiptsDflt.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.requestReceipts, curDefaults.requestReceipts));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.RequestReceipts, curDefaults.requestReceipts));
 				if (chkEnableSentItems.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.saveCopyAsSent, curDefaults.saveCopyAsSent));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.SaveCopyAsSent, curDefaults.saveCopyAsSent));
 				if (chkEnableSounds.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.enableSounds, curDefaults.enableSounds));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.EnableSounds, curDefaults.enableSounds));
 				if (chkForwardingAddress.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.forwardingAddress, curDefaults.forwardingAddress));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.ForwardingAddress, curDefaults.forwardingAddress));
 				if (chkForwardingMethod.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.forwardAs, curDefaults.forwardAs));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.ForwardAs, curDefaults.forwardAs));
 				if (chkIncludePreviousReply.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.embedReplies, curDefaults.embedReplies));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.EmbedReplies, curDefaults.embedReplies));
 				if (chkInitialPageLogin.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.startupPage, curDefaults.startupPage));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.StartupPage, curDefaults.startupPage));
 				if (chkItemsPerPage.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.messagesPerPage, curDefaults.messagesPerPage));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.MessagesPerPage, curDefaults.messagesPerPage));
 				if (chkMailboxSizeLimit.Checked)
 					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.MailboxSize, curDefaults.MailboxSize));
 				// The plus addressing folder is sent under plusAddressingEnabled, and the enable
 				// flag goes under plusAddressingEnable, as in PropagateToDomain.
 				if (chkPlusAddressAction.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.plusAddressingEnabled, curDefaults.plusAddressingFolder));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PlusAddressingEnable, curDefaults.plusAddressingFolder));
 				if (chkPreviewPane.Checked)
 				{
 					// Both preview fields are sent together, matching the single combined label
 					// built by CreateSettingPreview.
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.previewUsePreview, curDefaults.previewUsePreview));
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.previewOnRight, curDefaults.previewOnRight));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PreviewUsePreview, curDefaults.previewUsePreview));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.PreviewOnRight, curDefaults.previewOnRight));
 				}
 				if (chkReplyHeader.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.headerDisplay, curDefaults.headerDisplay));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.HeaderDisplay, curDefaults.headerDisplay));
 				if (chkReplyTextIndicator.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.replyMessageIndicator, curDefaults.replyMessageIndicator));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.ReplyMessageIndicator, curDefaults.replyMessageIndicator));
 				if (chkSortMessageOrder.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.sortDescending, curDefaults.sortDescending));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.SortDescending, curDefaults.sortDescending));
 				if (chkSortMessagesBy.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.sortBy, curDefaults.sortBy));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.SortBy, curDefaults.sortBy));
 				if (chkSpellCheckDictionary.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.dictionaryLanguage, curDefaults.dictionaryLanguage));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.DictionaryLanguage, curDefaults.dictionaryLanguage));
 				if (chkTextEncoding.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.textEncoding, curDefaults.textEncoding));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.TextEncoding, curDefaults.textEncoding));
 				if (chkTimeZone.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.timeZoneIndex, curDefaults.timeZoneIndex));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.TimeZoneIndex, curDefaults.timeZoneIndex));
 				if (chkUpcomingAppts.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.upcomingEventsDuration, curDefaults.upcomingEventsDuration));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.UpcomingEventsDuration, curDefaults.upcomingEventsDuration));
 				if (chkMaxMessagesPerHourEnabled.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.maxMessagesSentPerHourEnabled, curDefaults.maxMessagesSentPerHourEnabled));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.MaxMessagesSentPerHourEnabled, curDefaults.maxMessagesSentPerHourEnabled));
 				if (chkMaxMessagesPerHour.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.maxMessagesSentPerHour, curDefaults.maxMessagesSentPerHour));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.MaxMessagesSentPerHour, curDefaults.maxMessagesSentPerHour));
 				if (chkMaxSmtpOutBandwidthPerHourEnabled.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.maxSmtpOutBandwidthPerHourEnabled, curDefaults.maxSmtpOutBandwidthPerHourEnabled));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.MaxSmtpOutBandwidthPerHourEnabled, curDefaults.maxSmtpOutBandwidthPerHourEnabled));
 				if (chkMaxSmtpOutBandwidthPerHour.Checked)
-					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.maxSmtpOutBandwidthPerHour, curDefaults.maxSmtpOutBandwidthPerHour));
+					propTrackers.Add(new GlobalUpdate(GlobalUserUpdateFieldType.MaxSmtpOutBandwidthPerHour, curDefaults.maxSmtpOutBandwidthPerHour));
 
 				// The selected value is either "*@domain" for every user of the signed-in admin's
 				// domain or one email address, as filled in by SetupDomainForm.
@@ -714,7 +714,7 @@ namespace QualeLio.UserControls
 			string retVal = GlobalString("@NA");
 			switch (authenticationType)
 			{
-				case AuthenticationType.NTAuthenication:
+				case AuthenticationType.MicrosoftActiveDirectory:
 					retVal = GlobalString("@ActiveDirectory");
 					break;
 				case AuthenticationType.SmarterMail:
@@ -881,13 +881,13 @@ namespace QualeLio.UserControls
 				case DeleteOptionType.AutoPurge:
 					retVal = GlobalString("@DeleteOption_AutoPurge");
 					break;
-				case DeleteOptionType.MarkAsDeleted:
+				case DeleteOptionType.MarkDeleted:
 					retVal = GlobalString("@DeleteOption_Mark");
 					break;
-				case DeleteOptionType.MarkAsDeletedAndHide:
+				case DeleteOptionType.MarkDeletedAndHide:
 					retVal = GlobalString("@DeleteOption_MarkAndHide");
 					break;
-				case DeleteOptionType.TrashCan:
+				case DeleteOptionType.MoveToDeletedFolder:
 					retVal = GlobalString("@DeleteOption_ToDeletedItems");
 					break;
 			}
@@ -963,9 +963,9 @@ namespace QualeLio.UserControls
 				return GlobalUserUpdateType.Both;
 
 			if (this.chkChangeDomUserDefaults.Checked)
-				return GlobalUserUpdateType.DefaultsOnly;
+				return GlobalUserUpdateType.UserDefaults;
 
-			return GlobalUserUpdateType.AccountsOnly;
+			return GlobalUserUpdateType.UserSettings;
 		}
 
 		/// <summary>

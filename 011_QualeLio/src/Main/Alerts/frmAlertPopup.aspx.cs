@@ -288,7 +288,7 @@ namespace QualeLio.Main.Alerts
 
 			if (!this.IsPostBack)
 			{
-				EvbeDex.ZallaLio.Remoting.MailSettings.UserMailSettings sett = UserCache.GetUsersMailSettings(this.Global.CurrentUser, this.Global.CurrentUser.EmailAddress);
+				EvbeDex.ZallaLio.Remoting.UserMailSettingsData sett = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
 				if (sett.enableSounds && this.Request.QueryString["auto"] == "true")
 				{
 					ScriptManager.RegisterStartupScript(this.Page, this.GetType(), "playSound", "PlaySound('" + this.SkinPath + "Sounds/NewReminder.wav');", true);
@@ -350,11 +350,11 @@ namespace QualeLio.Main.Alerts
 				return;
 			}
 
-			if (this.Global.CurrentUser != this.Global.CurrentAdmin)
+			if (Global.CurrentUser != Global.CurrentAdmin)
 			{
 				this.GenerateGridUser();
 				// Domain admins get the domain tab in addition to their own user tab.
-				if (this.Global.CurrentUser.securityFlags.IsDomainAdmin)
+				if (Global.CurrentUser.securityFlags.IsDomainAdmin)
 				{
 					this.GenerateGridDomain();
 					return;
