@@ -1,4 +1,5 @@
 <%@ Page Language="C#" Inherits="QualeLio.Main.frmComposeInner" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Register TagPrefix="ascx" TagName="AttachmentsIframe" Src="~/UserControls/PanelBarTemplates/AttachmentsIframe.ascx" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <evb:ButtonBarIcon ID="SendImagebutton" runat="server" />
 <evb:ButtonBarIcon ID="SaveImagebutton" runat="server" />
@@ -7,6 +8,7 @@
 <rad:RadMultiPage ID="MP1" runat="server" />
 <rad:PageView ID="BlankTab" runat="server" />
 <rad:PageView ID="AttachTab" runat="server" />
+<ascx:AttachmentsIframe ID="AttachmentsIFrame" runat="server" />
 <rad:PageView ID="ComposeTab" runat="server" />
 <evb:GlobalizedLabel ID="Globalizedlabel1" runat="server" />
 <rad:RadComboBox ID="txtTo" runat="server" />
