@@ -9,7 +9,7 @@ using System.Web.UI.Design;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Runtime.Remoting;
-
+using EvbeDex.Common;
 using Nevron.Chart.WebForm;
 using Nevron.Chart;
 using Nevron.GraphicsCore;
