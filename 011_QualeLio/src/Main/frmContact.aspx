@@ -10,5 +10,13 @@
 <ascx:ContactInfo ID="wucContactInfo" runat="server" />
 <rad:RadWindowManager ID="RadWindowManager1" runat="server" />
 <rad:RadWindow ID="GenericWindow" runat="server" />
-<rad:RadTabStrip ID="TabStrip" runat="server" />
+<rad:RadTabStrip ID="TabStrip" runat="server">
+	<Tabs>
+		<rad:Tab ID="Tab1" />
+		<rad:Tab ID="Tab2" />
+		<rad:Tab ID="Tab3" />
+		<rad:Tab ID="Tab5" />
+		<rad:Tab ID="Tab4" />
+	</Tabs>
+</rad:RadTabStrip>
 </asp:Content>

@@ -1,11 +1,13 @@
 <%@ Page Language="C#" Inherits="QualeLio.Main.frmSpamOptions" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<rad:RadMultiPage ID="MP1" runat="server" />
-<rad:PageView ID="OptionsTab" runat="server" />
+<rad:RadMultiPage ID="MP1" runat="server">
+	<rad:PageView ID="OptionsTab" runat="server"></rad:PageView>
+	<rad:PageView ID="SetupTab" runat="server"></rad:PageView>
+	<rad:PageView ID="TrustedTab" runat="server"></rad:PageView>
+</rad:RadMultiPage>
 <asp:UpdatePanel ID="UPMPH" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 <asp:RadioButton ID="OverrideOffRadio" runat="server" />
 <asp:RadioButton ID="OverrideOnRadio" runat="server" />
-<rad:PageView ID="SetupTab" runat="server" />
 <asp:UpdatePanel ID="UPSetupTab" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 <span id="OverrideUserArea" runat="server"></span>
 <evb:GlobalizedLabel ID="Globalizedlabel12" runat="server" />
@@ -71,7 +73,6 @@
 <evb:GlobalizedLabel ID="Globalizedlabel21" runat="server" />
 <asp:TextBox ID="TextBoxHigh" runat="server" />
 <asp:Label ID="lblTextHigh" runat="server" />
-<rad:PageView ID="TrustedTab" runat="server" />
 <asp:UpdatePanel ID="UP1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 <span id="UserWhitelistArea" runat="server"></span>
 <evb:GlobalizedLabel ID="GlobalizedLabel6" runat="server" />
@@ -80,6 +81,12 @@
 <evb:GlobalizedLabel ID="GlobalizedLabel9" runat="server" />
 <asp:TextBox ID="txtTrustedSenders" runat="server" />
 <evb:ButtonBarIcon ID="SaveImageButton" runat="server" />
-<rad:RadTabStrip ID="TabStrip" runat="server" />
+<rad:RadTabStrip ID="TabStrip" runat="server" MultiPageID="MP1">
+	<Tabs>
+		<rad:Tab ID="Tab1" PageViewID="OptionsTab" />
+		<rad:Tab ID="Tab2" PageViewID="SetupTab" />
+		<rad:Tab ID="Tab3" PageViewID="TrustedTab" />
+	</Tabs>
+</rad:RadTabStrip>
 <evb:ButtonBarIcon ID="btnBack" runat="server" />
 </asp:Content>

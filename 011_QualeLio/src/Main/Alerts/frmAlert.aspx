@@ -6,9 +6,16 @@
 <evb:ButtonBarEditIcon ID="btnEdit" runat="server" />
 <evb:ButtonBarDeleteIcon ID="btnDelete" runat="server" />
 <evb:ButtonBarIcon ID="btnCancel" runat="server" />
-<rad:RadTabStrip ID="TabStrip" runat="server" />
-<rad:RadMultiPage ID="MP1" runat="server" />
-<rad:PageView ID="OptionsTab" runat="server" />
+<rad:RadTabStrip ID="TabStrip" runat="server" MultiPageID="MP1">
+	<Tabs>
+		<rad:Tab ID="Tab1" PageViewID="OptionsTab" />
+		<rad:Tab ID="Tab2" PageViewID="ActionsTab" />
+	</Tabs>
+</rad:RadTabStrip>
+<rad:RadMultiPage ID="MP1" runat="server">
+	<rad:PageView ID="OptionsTab" runat="server"></rad:PageView>
+	<rad:PageView ID="ActionsTab" runat="server"></rad:PageView>
+</rad:RadMultiPage>
 <table id="Table1" runat="server"><tr><td></td></tr></table>
 <evb:GlobalizedLabel ID="GlobalizedLabel1" runat="server" />
 <asp:TextBox ID="txtHookName" runat="server" />
@@ -32,7 +39,6 @@
 <rad:RadTimePicker ID="condition_timeofday" runat="server" />
 <evb:GlobalizedLabel ID="GlobalizedLabel7" runat="server" />
 <rad:RadTimePicker ID="condition2_timeofday" runat="server" />
-<rad:PageView ID="ActionsTab" runat="server" />
 <evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 <hyper:HyperGrid ID="HyperGrid1" runat="server" />
