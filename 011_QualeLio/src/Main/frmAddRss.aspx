@@ -1,6 +1,6 @@
 <%@ Page Language="C#" Inherits="QualeLio.Main.frmAddRss" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:ButtonBarIcon ID="SaveNewFeed" runat="server" />
+<evb:ButtonBarIcon ID="SaveNewFeed" OnClick="SaveNewFeed_Click" runat="server" />
 <evb:ButtonBarIcon ID="CancelTextImageButton" runat="server" />
 <evb:GlobalizedLabel ID="GlobalizedLabel1" runat="server" />
 <asp:DropDownList ID="ddFolders" runat="server" />

@@ -2,8 +2,8 @@
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <span id="divView" runat="server"></span>
 <evb:ButtonBarIcon ID="AddRuleImageButton" runat="server" />
-<evb:ButtonBarEditIcon ID="EditIcon" runat="server" />
-<evb:ButtonBarDeleteIcon ID="DeleteIcon" runat="server" />
+<evb:ButtonBarEditIcon ID="EditIcon" OnClick="EditIcon_Click" runat="server" />
+<evb:ButtonBarDeleteIcon ID="DeleteIcon" OnClick="DeleteIcon_Click" runat="server" />
 <span id="divAdd" runat="server"></span>
 <evb:ButtonBarIcon ID="BackImageButton" runat="server" />
 <evb:ButtonBarIcon ID="NextImageButton" runat="server" />
@@ -15,7 +15,7 @@
 <span id="tblView" runat="server"></span>
 <evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
 <asp:UpdatePanel ID="UP1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
-<hyper:HyperGrid ID="HyperGrid1" runat="server" />
+<hyper:HyperGrid ID="HyperGrid1" OnRegenerateGrid="HyperGrid1_RegenerateGrid" runat="server" />
 <asp:LinkButton ID="MoveItem" runat="server" />
 <span id="tblAdd" runat="server"></span>
 <table id="TablePickFilters" runat="server"><tr><td></td></tr></table>

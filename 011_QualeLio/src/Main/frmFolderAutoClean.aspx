@@ -3,8 +3,8 @@
 <evb:ButtonBarIcon ID="SaveButton" runat="server" />
 <span id="GridButtons" runat="server"></span>
 <evb:ButtonBarIcon ID="AddTextImageButton" runat="server" />
-<evb:ButtonBarEditIcon ID="EditIcon" runat="server" />
-<evb:ButtonBarDeleteIcon ID="DeleteIcon" runat="server" />
+<evb:ButtonBarEditIcon ID="EditIcon" OnClick="EditIcon_Click" runat="server" />
+<evb:ButtonBarDeleteIcon ID="DeleteIcon" OnClick="DeleteIcon_Click" runat="server" />
 <evb:ButtonBarIcon ID="btnBack" runat="server" />
 <rad:RadTabStrip ID="TabStrip" runat="server" MultiPageID="MP1">
 	<Tabs>
@@ -24,5 +24,5 @@
 <asp:CheckBox ID="chkAllowUserOverride" runat="server" />
 <evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
 <asp:UpdatePanel ID="UP1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
-<hyper:HyperGrid ID="HyperGrid1" runat="server" />
+<hyper:HyperGrid ID="HyperGrid1" OnRegenerateGrid="HyperGrid1_RegenerateGrid" runat="server" />
 </asp:Content>

@@ -1,8 +1,8 @@
 <%@ Page Language="C#" Inherits="QualeLio.Main.frmNotes" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <evb:ButtonBarIcon ID="btnAddNote" runat="server" />
-<evb:ButtonBarEditIcon ID="EditIcon" runat="server" />
-<evb:ButtonBarDeleteIcon ID="DeleteIcon" runat="server" />
+<evb:ButtonBarEditIcon ID="EditIcon" OnClick="EditIcon_Click" runat="server" />
+<evb:ButtonBarDeleteIcon ID="DeleteIcon" OnClick="DeleteIcon_Click" runat="server" />
 <evb:ButtonBarIcon ID="btnShowHideSearchBar" runat="server" />
 <evb:GlobalizedLabel ID="lblSearch" runat="server" />
 <asp:TextBox ID="txtSearchString" runat="server" />
@@ -13,7 +13,7 @@
 <asp:Literal ID="ShareLiteral" runat="server" />
 <evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
 <asp:UpdatePanel ID="UP1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
-<hyper:HyperGrid ID="HyperGrid1" runat="server" />
+<hyper:HyperGrid ID="HyperGrid1" OnRegenerateGrid="HyperGrid1_RegenerateGrid" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 <hyper:HyperPager ID="HyperPager1" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel3" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>

@@ -6,5 +6,5 @@
 <asp:DropDownList ID="cmboContactLists" runat="server" />
 <asp:UpdatePanel ID="UP1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 <evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
-<hyper:HyperGrid ID="HyperGrid1" runat="server" />
+<hyper:HyperGrid ID="HyperGrid1" OnRegenerateGrid="HyperGrid1_RegenerateGrid" runat="server" />
 </asp:Content>

@@ -1,6 +1,6 @@
 <%@ Page Language="C#" Inherits="QualeLio.Main.frmSelectResource" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:ButtonBarIcon ID="btnSave" runat="server" />
+<evb:ButtonBarIcon ID="btnSave" OnClick="btnSave_Click" runat="server" />
 <evb:ButtonBarIcon ID="btnBack" runat="server" />
 <table><tr><td id="tdContacts" runat="server"></td></tr></table>
 <evb:GlobalizedRadioButton ID="radContacts" runat="server" />

@@ -9,17 +9,17 @@
 <table><tr id="multiDaysView" runat="server"><td></td></tr></table>
 <asp:Repeater ID="multiDaysRepeater" runat="server" />
 <table><tr id="monthView" runat="server"><td></td></tr></table>
-<rad:RadCalendar ID="MainCalendar" runat="server" />
+<rad:RadCalendar ID="MainCalendar" OnDayRender="MainCalendar_DayRender" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 <table id="tblDate" runat="server"><tr><td></td></tr></table>
 <table><tr id="tblDateMonth" runat="server"><td></td></tr></table>
 <table><tr id="RowCal" runat="server"><td></td></tr></table>
-<rad:RadCalendar ID="Calendar2" runat="server" />
+<rad:RadCalendar ID="Calendar2" OnSelectionChanged="Calendar2_SelectionChanged" OnDefaultViewChanged="Calendar2_DefaultViewChanged" OnDayRender="Calendar2_DayRender" runat="server" />
 <table><tr id="tblDateYear" runat="server"><td></td></tr></table>
 <table id="RowCalTable2" runat="server"><tr><td></td></tr></table>
 <table><tr id="tblDateMonth2" runat="server"><td></td></tr></table>
 <table><tr id="RowCal2" runat="server"><td></td></tr></table>
-<rad:RadCalendar ID="RightCalendar2" runat="server" />
+<rad:RadCalendar ID="RightCalendar2" OnDayRender="RightCalendar2_DayRender" runat="server" />
 <table id="LegendTable" runat="server"><tr><td></td></tr></table>
 <evb:GlobalizedLabel ID="Globalizedlabel6" runat="server" />
 <asp:Image ID="monthSelectImage" runat="server" />

@@ -1,9 +1,9 @@
 <%@ Page Language="C#" Inherits="QualeLio.Main.Sharing.frmMappedFolders" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <evb:ButtonBarIcon ID="btnAttach" runat="server" />
-<evb:ButtonBarEditIcon ID="EditIcon" runat="server" />
-<evb:ButtonBarDeleteIcon ID="DeleteIcon" runat="server" />
+<evb:ButtonBarEditIcon ID="EditIcon" OnClick="EditIcon_Click" runat="server" />
+<evb:ButtonBarDeleteIcon ID="DeleteIcon" OnClick="DeleteIcon_Click" runat="server" />
 <evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
 <asp:UpdatePanel ID="UP1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
-<hyper:HyperGrid ID="HyperGrid1" runat="server" />
+<hyper:HyperGrid ID="HyperGrid1" OnRegenerateGrid="HyperGrid1_RegenerateGrid" runat="server" />
 </asp:Content>
