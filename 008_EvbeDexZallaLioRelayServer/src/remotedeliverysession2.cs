@@ -1,4 +1,5 @@
 using System;
+using TcpServerLib;
 using EvbeDex.ZallaLio.MailStore;
 using Stats = EvbeDex.ZallaLio.MailStore.Stats;
 using EvbeDex.ZallaLio.SmtpClient;
@@ -616,7 +617,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 						isCloudRecipient = true;
 
 					rr.irs.isForward = false;
-					if (mailman.settings.domainForwarding.GetTargetAddress(rr.DomainName, ref cloudRelay))
+					if (mailman.settings.domainForwarding.GetTargetAddress(rr.DomainName, out cloudRelay))
 					{
 						rr.targetServer = cloudRelay;
 						isCloudRecipient = true;
