@@ -809,7 +809,7 @@ namespace QualeLio.Main
 							FolderName,
 							this.ServerSideSearch.type, 
 							this.ServerSideSearch.search, 
-							this.ServerSideSearch.newonly,
+							0, this.ServerSideSearch.newonly ? "unread" : "",
 							recordstart,
 							recordend
 							);
@@ -839,7 +839,7 @@ namespace QualeLio.Main
 				foldername,
 				type, 
 				search, 
-				newonly,
+				0, newonly ? "unread" : "",
 				-1,
 				-1
 				);
