@@ -11,8 +11,8 @@ namespace EvbeDex.ZallaLio.Remoting
 		Leave,
 		True,
 		False,
-		Active,
-		Unchanged
+		Active = True,
+		Unchanged = Leave
 	}
 
 	/// <summary>

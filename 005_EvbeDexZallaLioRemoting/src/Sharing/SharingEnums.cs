@@ -54,7 +54,7 @@ namespace EvbeDex.ZallaLio.Remoting.Sharing
         /// Checks if the share has read/write rights
         /// </summary>
         Full = 0x00000008,
-        ReadWrite
+        ReadWrite = 0x00000006
     }
 
     /// <summary>

@@ -36,7 +36,7 @@ namespace QualeLio.HelperClasses
 
             try
             {
-                ProductInfo info = new ProductInfo();
+                ProductInfo.ProductInfo info = new ProductInfo.ProductInfo();
                 info.Url = url;
                 List<string> vars = new List<string>();
                 vars.Add("MasterProductName=SmarterMail");
@@ -111,7 +111,7 @@ namespace QualeLio.HelperClasses
 
                     // Alerts are cached for two minutes, longer than the one-minute loop, so the
                     // cached entry is normally refreshed before it expires.
-                    Dictionary<string, int> results = RemoteWrapper.CheckForActiveAlerts((string[])null, emailAddresses);
+                    Dictionary<string, int> results = RemoteWrapper.CheckForActiveAlerts((UserData)null, emailAddresses);
                     foreach (string email in results.Keys)
                         UserCache.CacheItem("activealerts--" + email.ToLowerInvariant(), results[email], new TimeSpan(0, 2, 0));
                 }

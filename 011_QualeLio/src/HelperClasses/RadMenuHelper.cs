@@ -64,7 +64,7 @@ namespace QualeLio.HelperClasses
 			rmi.PostBack = false;
 			rmi.Visible = false;
 			
-            if(folderAccess < ShareAccess.SendReceiveDeleteAndManage)
+            if(folderAccess < ShareAccess.Full)
                 rmi.Text = ResourceManager.GetGlobalResourceString("@CopyToFolder");
 			else
                 rmi.Text = ResourceManager.GetGlobalResourceString("@MoveToFolder");
@@ -96,7 +96,7 @@ namespace QualeLio.HelperClasses
 				{
 					if(connector.ShareType != EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.Folder)
 						continue;
-					if(connector.Access != ShareAccess.SendReceiveDeleteAndManage)
+					if(connector.Access != ShareAccess.Full)
 						continue;
 					if(shared && currFolder == connector.ItemID.ToLowerInvariant())
 						continue;
@@ -250,7 +250,7 @@ namespace QualeLio.HelperClasses
                         case "AUTORESPONDER":
                             try
                             {
-                                if (UserCache.GetGlobalMailSettings(Global.CurrentUser).arRestrictionLevel == AutoResponseRestrictionLevel.DisableAll)
+                                if (UserCache.GetGlobalMailSettings(Global.CurrentUser).arRestrictionLevel == AutoResponseRestrictionLevel.Disabled)
                                     return false;
                             }
                             catch
@@ -317,7 +317,7 @@ namespace QualeLio.HelperClasses
                                 return false;
                             break;
                         case "REPORTS":
-                            if (!settings.showStatsMenu)
+                            if (!settings.showUserReports)
                                 return false;
                             break;
                         case "ADI":

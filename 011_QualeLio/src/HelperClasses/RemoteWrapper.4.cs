@@ -150,8 +150,8 @@ namespace QualeLio.HelperClasses
         public static CenteredMessageListing GetMessageList(UserData usr, string email, string folder, uint startingUID, int back, int forward, MessageSortType sortBy, bool sortAscending)
         {
             // check to make sure we're not telling the server to sort by 'default'
-            if (sortBy == MessageSortType.Default)
-                sortBy = MessageSortType.ReceivedDateTime; // if so, use ReceivedDateTime
+            if (sortBy == MessageSortType.Date)
+                sortBy = MessageSortType.InternalDate; // if so, use ReceivedDateTime
 
             CenteredMessageListing messageListing = null;
             try

@@ -322,8 +322,8 @@ namespace QualeLio.HelperClasses
 
         static public MessageListing GetMessageList(UserData userData, string ownerEmail, string folder, int startIndex, int count, MessageSortType sortType, bool SortAscending)
         {
-            if (sortType == MessageSortType.None)
-                sortType = MessageSortType.PostMarkDate;
+            if (sortType == MessageSortType.Date)
+                sortType = MessageSortType.Date;
             MessageListing messages = null;
             try
             {
@@ -561,8 +561,8 @@ namespace QualeLio.HelperClasses
 
         static public MessageListing GetMessageList(UserData usr, string email, string folderName, MessageSortType sortType, bool SortAscending)
         {
-            if (sortType == MessageSortType.None)
-                sortType = MessageSortType.PostMarkDate;
+            if (sortType == MessageSortType.Date)
+                sortType = MessageSortType.Date;
 
             MessageListing messages = null;
             try
@@ -693,8 +693,8 @@ namespace QualeLio.HelperClasses
         {
             MessageFlagsUpdateData flags = new MessageFlagsUpdateData();
 
-            flags.IsDeleted = MessageFlagUpdateType.ToValue;
-            flags.IsSeen = MessageFlagUpdateType.ToValue;
+            flags.IsDeleted = MessageFlagUpdateType.True;
+            flags.IsSeen = MessageFlagUpdateType.True;
 
             try
             {

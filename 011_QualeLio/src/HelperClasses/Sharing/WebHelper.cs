@@ -227,7 +227,7 @@ namespace QualeLio.HelperClasses.Sharing
 					{
 						// For every type except Mail, a SingleMessage connector is ignored. For
 						// Mail, every matching connector counts.
-						if((connector.Access != ShareAccess.SingleMessage && shareType != SharingItem.Mail) ||  shareType == SharingItem.Mail)
+						if((connector.Access != ShareAccess.None && shareType != SharingItem.Folder) ||  shareType == SharingItem.Folder)
 						{
 							if(highestAccess == null)
 								highestAccess = connector;
@@ -242,17 +242,17 @@ namespace QualeLio.HelperClasses.Sharing
 				// Owner is granted only when no connector matched. A user who holds a connector on
 				// their own item therefore gets that connector's access instead.
 				if(highestAccess == null && shareuser.userName.ToLowerInvariant() == ownerUsername)
-					return ShareAccess.Owner;
+					return ShareAccess.Full;
 
 				if(highestAccess == null)
-					return ShareAccess.NoAccess;
+					return ShareAccess.None;
 
 				return highestAccess.Access;
 
 			}
 			catch
 			{
-				return ShareAccess.NoAccess;
+				return ShareAccess.None;
 			}
 		}
 
@@ -333,7 +333,7 @@ namespace QualeLio.HelperClasses.Sharing
 			{
 				UserData owner = RemoteWrapper.GetUser(Global.CurrentUser, ResourceOwnerUsername + "@" + Global.CurrentUser.domain);
 				access = WebHelper.Current.GetAccessToShare(Global.CurrentUser, owner.userName, item, itemID);
-				if(access == ShareAccess.NoAccess)
+				if(access == ShareAccess.None)
 				{
 					shared = false;
 					// shared must be assigned before throwing, because an out parameter has to be
@@ -357,7 +357,7 @@ namespace QualeLio.HelperClasses.Sharing
 		public bool VerifyAccessAjax(SharingItem item, string itemID, out bool shared, out ShareAccess access)
 		{
 			shared = false;
-			access = ShareAccess.NoAccess;
+			access = ShareAccess.None;
 			// Both user and mapped must be present. Otherwise no check is made and the defaults
 			// false and NoAccess are returned.
 			if (System.Web.HttpContext.Current.Request.QueryString["user"] == null || System.Web.HttpContext.Current.Request.QueryString["mapped"] == null)
