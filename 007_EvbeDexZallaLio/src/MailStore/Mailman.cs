@@ -373,7 +373,11 @@ namespace EvbeDex.ZallaLio.MailStore
 				domain.Load();
 				domains.Remove(DomainKey(oldName));
 				domains[DomainKey(newName)] = domain;
+				foreach (DomainAlias alias in domainAliases.Values)
+					if (DomainKey(alias.domainName) == DomainKey(oldName))
+						alias.domainName = domain.name;
 			}
+			SaveDomainAliases();
 			commandAddresses = null;
 			SaveDomainList();
 			return true;
