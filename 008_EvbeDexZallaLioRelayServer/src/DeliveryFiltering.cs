@@ -360,7 +360,7 @@ int spamWeight = SpamAnalyzer.GetSpamWeight(spoolMessage, recipient, out isProba
 int spamThresholdHigh = 0;
 int spamThresholdMedium = 0;
 int spamThresholdLow = 0;
-Spam.GetSpamThresholds(recipient.Domain, ref spamThresholdHigh, ref spamThresholdMedium, ref spamThresholdLow);
+Spam.GetSpamThresholds(recipient.Domain, out spamThresholdHigh, out spamThresholdMedium, out spamThresholdLow);
 if (filter.searchArguments.Length > 0)
 {
 switch (filter.searchArguments[0].ToLowerInvariant())

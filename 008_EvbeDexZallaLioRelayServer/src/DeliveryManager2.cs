@@ -1,4 +1,5 @@
 using EvbeDex.ZallaLio.MailStore;
+using Stats = EvbeDex.ZallaLio.MailStore.Stats;
 using EvbeDex.ZallaLio.Mime;
 using EvbeDex.ZallaLio.SmtpClient;
 using System;
@@ -865,7 +866,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
             // Runs once per message. A size violation bounces every recipient, but the message
             // still goes on through the pipeline. Spam monitors count each sender's volume.
-            if (spoolMessage.DeliveryStatus == DeliveryStatus.Initial)
+            if (spoolMessage.DeliveryStatus == DeliveryStatus.Writing)
             {
                 // Check for size limitations exceeded
                 if (ViolatesSizeLimit(spoolMessage))
@@ -2422,7 +2423,7 @@ namespace EvbeDex.ZallaLio.RelayServer
             if (isWhiteListed)
                 ReportSenderIsWhiteListed(localRecipient);
 
-            ContentFilterAction2 spamAction = Spam.GetSpamAction(localRecipient.User, localRecipient.Domain, spamWeight, out localRecipient.ranDomainFilter, out localRecipient.ranGlobalFilter, out localRecipient.spamLevel);
+            ContentFilterAction2 spamAction = Spam.GetSpamAction(localRecipient.User, localRecipient.Domain, spamWeight, ref localRecipient.ranDomainFilter, ref localRecipient.ranGlobalFilter, ref localRecipient.spamLevel);
             switch (localRecipient.spamLevel)
             {
                 case "low":

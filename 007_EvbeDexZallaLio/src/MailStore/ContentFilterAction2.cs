@@ -24,5 +24,12 @@ namespace EvbeDex.ZallaLio.MailStore
 			this.type = (ContentFilterActionType2)Enum.Parse(typeof(ContentFilterActionType2), type, true);
 			this.argument = argument ?? "";
 		}
+
+		public ContentFilterAction2(bool isOverride, ContentFilterActionType2 type, string argument)
+		{
+			this.isOverride = isOverride;
+			this.type = type;
+			this.argument = argument ?? "";
+		}
 	}
 }
