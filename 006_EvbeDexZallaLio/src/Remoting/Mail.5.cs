@@ -544,10 +544,10 @@ namespace EvbeDex.ZallaLio.Remoting
 
 				//Domain Data Statistics
 				string domain = Parser.StripDomain(userAddress);
-				mailman.AddDomainStat(domain, Stats.DomainStatType.MessageDataSent, outboundBytes);
+				mailman.AddDomainStat(domain, MailStore.Stats.DomainStatType.MessageDataSent, outboundBytes);
 
 				//User Data So Far Statistics
-				mailman.AddUserStat(userAddress, Stats.UserStatType.MessageDataSent, outboundBytes);
+				mailman.AddUserStat(userAddress, MailStore.Stats.UserStatType.MessageDataSent, outboundBytes);
 			}
 			catch
 			{
