@@ -14,6 +14,8 @@ namespace EvbeDex.ZallaLio.MailStore
 		Download,
 		DownloadAndForward,
 		OriginalsOnly,
-		ResponsesOnly
+		ResponsesOnly,
+		SendPartsDigest,
+		SendMimeDigest
 	}
 }
