@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 
 using EvbeDex.Common;
 using EvbeDex.Common.Text;
+using Encoder = EvbeDex.Common.Text.Encoder;
 
 using Abderaware.Net.Mime;
 
