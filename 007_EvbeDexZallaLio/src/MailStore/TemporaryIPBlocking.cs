@@ -14,6 +14,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public int tempBlockPeriod;
 		public int tempBlockWatchPeriod;
 		public string notifyEmail = "";
+		public string description = "";
 		public IntrusionDetectionType type;
 		public ServerType service;
 	}
