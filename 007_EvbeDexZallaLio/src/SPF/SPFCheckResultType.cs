@@ -1,7 +1,9 @@
+using System;
+
 namespace EvbeDex.ZallaLio.SPF
 {
 	/// <summary>
-	/// The outcome of an SPF check (the RFC 4408 results, and Unknown).
+	/// The outcome of an SPF check (RFC 4408 results).
 	/// </summary>
 	public enum SPFCheckResultType
 	{
