@@ -358,6 +358,14 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		public int AliasCount { get { lock (userLock) return aliases.Count; } }
 
+		/// <summary>
+		/// The address of the domain's catch-all alias.
+		/// </summary>
+		public string CatchAllAddress
+		{
+			get { return settings.catchAll + "@" + name; }
+		}
+
 		public bool GetAlias(string aliasName, out Alias alias)
 		{
 			lock (userLock)
