@@ -34,19 +34,21 @@ namespace EvbeDex.ZallaLio.MailStore
 		public GreyListBypassManager greyListBypassManager = new GreyListBypassManager();
 
 		// counters of the Bayesian training files kept by the remoting and delivery code
-		public int bayesianUpdate_HamType1Count;
+		public int bayesianUpdate_HamType1Count = -1;
 		public bool bayesianUpdate_HamType1Full;
-		public int bayesianUpdate_HamType2Count;
+		public int bayesianUpdate_HamType2Count = -1;
 		public bool bayesianUpdate_HamType2Full;
-		public int bayesianUpdate_HamType3Count;
+		public int bayesianUpdate_HamType3Count = -1;
 		public bool bayesianUpdate_HamType3Full;
 		public int bayesianUpdate_HamType3Hour = -1;
-		public int bayesianUpdate_SpamType1Count;
+		public int bayesianUpdate_SpamType1Count = -1;
 		public bool bayesianUpdate_SpamType1Full;
-		public int bayesianUpdate_SpamType2Count;
+		public int bayesianUpdate_SpamType2Count = -1;
 		public bool bayesianUpdate_SpamType2Full;
 		public int bayesianUpdate_SpamType2Hour = -1;
 		public int bayesianUpdate_SpamType2ProcessCount;
+		// the filter trained on those files (null until both spam and ham were seen)
+		public Bayesian_Filtering.Filter BayesianFilter;
 
 		private long messageDataSentSinceStart;
 		private long messageDataReceivedSinceStart;
@@ -90,6 +92,25 @@ namespace EvbeDex.ZallaLio.MailStore
 			greyListBypassManager.Entries = settings.greyListBypass;
 			LoadDomains();
 			LDAP_Config = new LdapConfig(this);
+			if (settings.spamCheckBayesianFilteringEnabled)
+				UpdateStats();
+		}
+
+		/// <summary>
+		/// Trains a new Bayesian filter on the spam and ham files of the data folder, reading at most
+		/// spamMaxMBForBayesianStats megabytes of each kind.
+		/// </summary>
+		public void UpdateStats()
+		{
+			Bayesian_Filtering.Filter filter = new Bayesian_Filtering.Filter();
+			long max = settings.spamMaxMBForBayesianStats * 1024L * 1024L;
+			long read = 0;
+			foreach (string folder in new string[] { "Spam\\Type1", "Spam\\Type2" })
+				read += filter.TrainFolder(Path.Combine(DataManager.mailRootPath, folder), true, max - read);
+			read = 0;
+			foreach (string folder in new string[] { "Ham\\Type1", "Ham\\Type2", "Ham\\Type3" })
+				read += filter.TrainFolder(Path.Combine(DataManager.mailRootPath, folder), false, max - read);
+			BayesianFilter = filter.SpamMessages > 0 && filter.HamMessages > 0 ? filter : null;
 		}
 
 		#region greylisting and POP retrieval cache
