@@ -9,13 +9,14 @@ using System.Web.UI.Design;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Runtime.Remoting;
-
+using EvbeDex.Common;
 using Nevron.Chart.WebForm;
 using Nevron.Chart;
 using Nevron.GraphicsCore;
 
 using QualeLio.HelperClasses;
 
+using EvbeDex.Common;
 using EvbeDex.Web;
 using EvbeDex.ZallaLio.Remoting;
 
