@@ -597,7 +597,7 @@ namespace EvbeDex.ZallaLio.Remoting
             return SearchMailbox(box, searchArguments, user.Settings, startIndex, endIndex, ref totalCount);
         }
 
-        private MessageInfo[] SearchMailbox(Mailbox mailbox, string[] searchArguments, MailSettings userSettings, int startIndex, int endIndex, ref int totalCount )
+        private MessageInfo[] SearchMailbox(Mailbox mailbox, string[] searchArguments, MailStore.UserSettings userSettings, int startIndex, int endIndex, ref int totalCount )
         {
             MessageInfo[] mi = null;
             MailboxAnalyzer mAnalyzer = new MailboxAnalyzer();
