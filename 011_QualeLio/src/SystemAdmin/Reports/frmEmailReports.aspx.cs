@@ -63,7 +63,7 @@ namespace QualeLio.SystemAdmin.Reports
 			dt.Columns.Add("deleteLink");
 			HoverGridResults.DataSource = dt;
 
-			EmailReport[] reports = RemoteWrapper.GetEmailReportList(QualeLio.Global.CurrentUser);
+			EmailReport[] reports = RemoteWrapper.GetEmailReports(QualeLio.Global.CurrentUser);
 			foreach (EmailReport report in reports)
 			{
 				DataRow dr = dt.NewRow();
