@@ -1,5 +1,5 @@
 <%@ Page Language="C#" Inherits="QualeLio.UserControls.Popups.frmAddFavoriteReport" %>
-<html><body><form id="form1" runat="server">
+<html><head runat="server"><title></title></head><body><form id="form1" runat="server">
 <asp:Label ID="InjectScript" runat="server" />
 <evb:ButtonBarIcon ID="CancelIcon" runat="server" />
 <evb:ButtonBarIcon ID="AddFavoriteButton" runat="server" OnClick="OKButton_Click" />
