@@ -510,11 +510,11 @@ namespace QualeLio.Main
 		
 		private void SetLinks()
 		{
-			attString = "<img src=\"" + Global.SelectedSkinVPath + "Images/Misc/Paperclip.gif\">";
-			newString = "<img src=\"" + Global.SelectedSkinVPath + "Images/Misc/Unread.gif\">";
-			readString = "<img src=\"" + Global.SelectedSkinVPath + "Images/Misc/read.gif\">";
-			repliedString = "<img src=\"" + Global.SelectedSkinVPath + "Images/Misc/replied.gif\">";
-			forwardedString = "<img src=\"" + Global.SelectedSkinVPath + "Images/Misc/forwarded.gif\">";
+			attString = "<img src=\"" + SkinPath + "Images/Misc/Paperclip.gif\">";
+			newString = "<img src=\"" + SkinPath + "Images/Misc/Unread.gif\">";
+			readString = "<img src=\"" + SkinPath + "Images/Misc/read.gif\">";
+			repliedString = "<img src=\"" + SkinPath + "Images/Misc/replied.gif\">";
+			forwardedString = "<img src=\"" + SkinPath + "Images/Misc/forwarded.gif\">";
 
 			string folderName = FolderName.ToLowerInvariant();
 

@@ -464,7 +464,7 @@ namespace QualeLio.Main
         /// </summary>
 		public void LoadMailBody()
 		{
-            Global.LastMessageURL = Request.Url.ToString();
+            Session["LastMessageURL"] = Request.Url.ToString();
 			 
             // If it isn't a post back, get the message to put in the view state
             // otherwise get it from the view state so that we don't see it when
