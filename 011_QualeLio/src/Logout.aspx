@@ -1,2 +1,2 @@
 <%@ Page Language="C#" Inherits="QualeLio.Logout" %>
-<html><head><title></title></head><body><form id="form1" runat="server"></form></body></html>
+<html><head runat="server"><title></title></head><body><form id="form1" runat="server"></form></body></html>

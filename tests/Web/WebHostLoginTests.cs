@@ -19,7 +19,8 @@ namespace Tests.Web
 	{
 		/// <summary>
 		/// Login.aspx is served with the languages of the translation files; a login posted while no mail
-		/// service listens is answered by the page with its message that the service cannot be reached.
+		/// service listens is answered by the page with its message that the service cannot be reached;
+		/// Logout leads back to the login page.
 		/// </summary>
 		[Fact]
 		public void LoginPageServedAndLoginWithoutServiceRefused()
@@ -58,6 +59,9 @@ namespace Tests.Web
 				form["ctl00$MPH$txtPassword"] = "secret";
 				page = Send(url, form, cookies);
 				Assert.Contains(EvbeDex.Common.ResourceManager.GetGlobalResourceString("Login_ErrorCannotReachService"), page);
+
+				// Logout ends the session and leads back to the login page.
+				Assert.Contains("txtUserName", Send("http://127.0.0.1:" + port + "/Logout.aspx", null, cookies));
 			}
 			finally
 			{
