@@ -459,7 +459,7 @@ namespace QualeLio.HelperClasses
 
             // Without at least Allow access to the source folder, messages can only be copied, so
             // the item is labelled Copy.
-            if (access < ShareAccess.Allow)
+            if (access < ShareAccess.Full)
             {
                 rmi.Text = ResourceManager.GetGlobalResourceString("@Copy");
             }
@@ -495,7 +495,7 @@ namespace QualeLio.HelperClasses
                 foreach (ShareConnectorData scd in RemoteWrapper.GetUsersShareConnectors(Global.CurrentUser))
                 {
                     // Only include folders for now
-                    if (scd.ShareType == SharingItem.Folder && scd.Access == ShareAccess.Allow)
+                    if (scd.ShareType == SharingItem.Folder && scd.Access == ShareAccess.Full)
                     {
                         // When browsing a shared folder, that same share is left out so messages
                         // are not offered a move to where they already are.
@@ -615,7 +615,7 @@ namespace QualeLio.HelperClasses
                         case "AUTORESPONDER":
                             try
                             {
-                                if( gms.arRestrictionLevel == AutoResponseRestrictionLevel.None ) return false;
+                                if( gms.arRestrictionLevel == AutoResponseRestrictionLevel.Disabled ) return false;
                             }
                             catch
                             {
