@@ -9,6 +9,32 @@ namespace EvbeDex.Common.Text
 	/// </summary>
 	public class Encoder
 	{
+		/// <summary>
+		/// The code pages a message may be written in: ASCII, UTF-8, the ISO-8859 and Windows pages, and the
+		/// East Asian and Cyrillic mail character sets.
+		/// </summary>
+		public static readonly int[] EmailCodePages = {
+			20127, 65001, 28591, 28592, 28593, 28594, 28595, 28596, 28597, 28598, 28599, 28603, 28605,
+			1250, 1251, 1252, 1253, 1254, 1255, 1256, 1257, 1258, 874,
+			932, 50220, 51932, 936, 54936, 950, 949, 51949, 20866, 21866
+		};
+
+		/// <summary>
+		/// Whether this machine can encode text in the code page.
+		/// </summary>
+		public static bool Available(int codePage)
+		{
+			try
+			{
+				Encoding.GetEncoding(codePage);
+				return true;
+			}
+			catch
+			{
+				return false;
+			}
+		}
+
 		private static bool IsSevenBit(string text)
 		{
 			foreach (char c in text)
