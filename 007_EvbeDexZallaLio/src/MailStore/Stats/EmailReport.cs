@@ -1,6 +1,7 @@
 using System;
 using System.Net.Mail;
 using System.Xml;
+using EvbeDex.ZallaLio.Remoting;
 
 namespace EvbeDex.ZallaLio.MailStore.Stats
 {

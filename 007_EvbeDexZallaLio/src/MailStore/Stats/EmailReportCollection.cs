@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using EvbeDex.Common;
-using EvbeDex.DirectoryLocations;
 using EvbeDex.Events;
-using EvbeDex.Events.EventTypes;
 
 namespace EvbeDex.ZallaLio.MailStore.Stats
 {
