@@ -90,6 +90,14 @@ namespace EvbeDex.ZallaLio.Mime
 		}
 
 		/// <summary>
+		/// The whole message as stored.
+		/// </summary>
+		public void GetText(ref string text)
+		{
+			text = File.ReadAllText(filePath, Encoding.Default);
+		}
+
+		/// <summary>
 		/// True when the decoded text of a text part contains the string, in any case.
 		/// </summary>
 		public bool Contains(string text)

@@ -684,6 +684,15 @@ namespace EvbeDex.ZallaLio.MailStore
 		/// The host name to greet with on a local address: the ipHostnameMaps entry "ip=hostname"
 		/// for the address, else hostName.
 		/// </summary>
+		/// <summary>
+		/// The host name mapped to a local IP address given as text.
+		/// </summary>
+		public string GetHostName(string ip)
+		{
+			IPAddress address;
+			return GetHostName(IPAddress.TryParse(ip, out address) ? new IPEndPoint(address, 0) : null);
+		}
+
 		public string GetHostName(EndPoint localEndPoint)
 		{
 			IPEndPoint ipEndPoint = localEndPoint as IPEndPoint;
