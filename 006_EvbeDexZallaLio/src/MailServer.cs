@@ -2586,12 +2586,12 @@ namespace EvbeDex.ZallaLio
 		/// <param name="throttleViolations_Bounces"></param>
 		private static void GetThrottleInfo( out int throttledMessages, out int throttledMessages_MessagesSent, out int throttledMessages_Bandwidth, out int throttledConnections_Bounces, out int throttleViolations, out int throttleViolations_MessagesSent, out int throttleViolations_Bandwidth, out int throttleViolations_Bounces )
 		{
-			long totalThrottledMessages = EvbeDex.ZallaLio.RelayServer.ThrottleHelper.ThrottledMessages;
-			long totalThrottledMessages_MessagesSent = EvbeDex.ZallaLio.RelayServer.ThrottleHelper.ThrottledMessages_MessagesSent;
-			long totalThrottledMessages_Bandwidth = EvbeDex.ZallaLio.RelayServer.ThrottleHelper.ThrottledMessages_Bandwidth;
-			long totalThrottleViolations = EvbeDex.ZallaLio.RelayServer.ThrottleHelper.ThrottleViolations;
-			long totalThrottleViolations_MessagesSent = EvbeDex.ZallaLio.RelayServer.ThrottleHelper.ThrottleViolations_MessagesSent;
-			long totalThrottleViolations_Bandwidth = EvbeDex.ZallaLio.RelayServer.ThrottleHelper.ThrottleViolations_SmtpOutBandwidth;
+			long totalThrottledMessages = TcpServerLib.ThrottleHelper.ThrottledMessages;
+			long totalThrottledMessages_MessagesSent = TcpServerLib.ThrottleHelper.ThrottledMessages_MessagesSent;
+			long totalThrottledMessages_Bandwidth = TcpServerLib.ThrottleHelper.ThrottledMessages_Bandwidth;
+			long totalThrottleViolations = TcpServerLib.ThrottleHelper.ThrottleViolations;
+			long totalThrottleViolations_MessagesSent = TcpServerLib.ThrottleHelper.ThrottleViolations_MessagesSent;
+			long totalThrottleViolations_Bandwidth = TcpServerLib.ThrottleHelper.ThrottleViolations_SmtpOutBandwidth;
 			long totalThrottledConnections_Bounces = TcpServerLib.ThrottleHelper.ThrottledConnections_BouncesReceived;
 			long totalThrottleViolations_Bounces = TcpServerLib.ThrottleHelper.ThrottleViolations_BouncesReceived;
 
