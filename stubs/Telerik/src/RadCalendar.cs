@@ -29,6 +29,8 @@ namespace Telerik.WebControls
 		public bool ShowColumnHeaders { get; set; } = true;
 		public string RowHeaderImage { get; set; }
 		public string ViewSelectorImage { get; set; }
+		public bool EnableViewSelector { get; set; }
+		public bool UseColumnHeadersAsSelectors { get; set; } = true;
 
 		public DateTime FocusedDate
 		{

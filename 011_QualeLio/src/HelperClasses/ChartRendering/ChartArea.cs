@@ -3,7 +3,6 @@ using System.Security.Principal;
 using Nevron.GraphicsCore;
 using Nevron.Chart;
 
-using RemoteInterface;
 using EvbeDex.Common;
 using EvbeDex.Web;
 using EvbeDex.Standards;
@@ -14,7 +13,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Telerik.WebControls;
-using SmarterMail.Remoting;
 using EvbeDex.Common.Graphics;
 
 using Nevron.Utility;

@@ -8,7 +8,6 @@ using System.Drawing.Design;
 using Nevron.GraphicsCore;
 using Nevron.Chart;
 
-using RemoteInterface;
 using EvbeDex.Common;
 using EvbeDex.Web;
 using EvbeDex.Standards;
@@ -19,7 +18,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Telerik.WebControls;
-using SmarterMail.Remoting;
 using EvbeDex.Common.Graphics;
 
 using Nevron.Utility;
