@@ -463,6 +463,85 @@ namespace EvbeDex.ZallaLio.MailStore
 				domainStats.TryGetValue(type, out total);
 				domainStats[type] = total + value;
 			}
+			StatManager.AddStat(type, (int)value);
+		}
+
+		private Stats.DomainStatManager statManager;
+		private Dictionary<string, Stats.UserStatItem> userStatItems = new Dictionary<string, Stats.UserStatItem>();
+
+		private string StatFolder { get { return System.IO.Path.Combine(path, "Stats"); } }
+
+		/// <summary>
+		/// The domain's stat files (the Stats folder of the domain).
+		/// </summary>
+		public Stats.DomainStatManager StatManager
+		{
+			get
+			{
+				lock (userStatItems)
+				{
+					if (statManager == null)
+						statManager = new Stats.DomainStatManager(StatFolder);
+					return statManager;
+				}
+			}
+		}
+
+		/// <summary>
+		/// The statistics of a user or list (its folder under the domain's Stats folder).
+		/// </summary>
+		public Stats.UserStatItem GetUserStatItem(string userName)
+		{
+			lock (userStatItems)
+			{
+				Stats.UserStatItem item;
+				if (!userStatItems.TryGetValue(Key(userName), out item))
+				{
+					Stats.StatAccountType type = lists.ContainsKey(Key(userName)) ? Stats.StatAccountType.List : Stats.StatAccountType.User;
+					userStatItems[Key(userName)] = item = new Stats.UserStatItem(userName, StatFolder, type);
+				}
+				return item;
+			}
+		}
+
+		private GALCache gal;
+		private string GALFile { get { return System.IO.Path.Combine(path, "gal.xml"); } }
+
+		/// <summary>
+		/// The domain's global address list, loaded (or built from the users) on first use.
+		/// </summary>
+		public GALCache GetGAL()
+		{
+			lock (userStatItems)
+			{
+				if (gal == null)
+					gal = new GALCache(GALFile, UsersArr);
+				return gal;
+			}
+		}
+
+		/// <summary>
+		/// Drops the global address list so that the next GetGAL builds it again from the users.
+		/// </summary>
+		public void InvalidateGAL()
+		{
+			lock (userStatItems)
+			{
+				gal = null;
+				if (File.Exists(GALFile))
+					File.Delete(GALFile);
+			}
+		}
+
+		/// <summary>
+		/// The statistics of every user of the domain.
+		/// </summary>
+		public Stats.UserStatItem[] GetUserStatItems()
+		{
+			List<Stats.UserStatItem> items = new List<Stats.UserStatItem>();
+			foreach (User user in UsersArr)
+				items.Add(GetUserStatItem(user.UserName));
+			return items.ToArray();
 		}
 
 		public long GetStat(Stats.DomainStatType type)
@@ -487,6 +566,9 @@ namespace EvbeDex.ZallaLio.MailStore
 				stats.TryGetValue(type, out total);
 				stats[type] = total + value;
 			}
+			Stats.UserStatItem item = GetUserStatItem(userName);
+			item.AddStat(type, (int)value);
+			item.WriteStats();
 		}
 
 		public long GetUserStat(string userName, Stats.UserStatType type)

@@ -144,5 +144,52 @@ namespace EvbeDex.ZallaLio.MailStore
 			if (domain != null)
 				domain.SaveUsers();
 		}
+
+		private NoteCollection notes;
+		private string NotesFile { get { return Path.Combine(MailboxPath, "notes.xml"); } }
+
+		/// <summary>
+		/// The user's notes (one collection whatever the name asked for), loaded on first use.
+		/// </summary>
+		public NoteCollection GetNotes(string name)
+		{
+			lock (this)
+			{
+				if (notes == null)
+					notes = DataManager.LoadXml(NotesFile, typeof(NoteCollection)) as NoteCollection ?? new NoteCollection();
+				return notes;
+			}
+		}
+
+		public void SaveNotes()
+		{
+			DataManager.SaveXml(NotesFile, GetNotes(""));
+		}
+
+		private AddressBook addressBook;
+		private string AddressBookFile { get { return Path.Combine(MailboxPath, "addressBook.xml"); } }
+
+		/// <summary>
+		/// The user's address book, loaded on first use.
+		/// </summary>
+		[XmlIgnore]
+		public AddressBook AddressBook
+		{
+			get
+			{
+				lock (this)
+				{
+					if (addressBook == null)
+						addressBook = DataManager.LoadXml(AddressBookFile, typeof(AddressBook)) as AddressBook ?? new AddressBook(EmailAddress);
+					return addressBook;
+				}
+			}
+			set { addressBook = value; }
+		}
+
+		public void SaveAddressBook()
+		{
+			DataManager.SaveXml(AddressBookFile, AddressBook);
+		}
 	}
 }

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace EvbeDex.ZallaLio.MailStore.Stats
+{
+    /// <summary>
+    /// Keeps a domain's statistics in one stat file a month ("year.month.stat" in the domain's statistics
+    /// folder): one block per DomainStatType, one ten-minute slot (144 a day) per value.
+    /// </summary>
+    public class DomainStatManager
+    {
+        private const int SlotsPerDay = 144;
+
+        private string statDirectory;
+        private object lockObj = new object();
+        private static int typeCount = Enum.GetNames(typeof(DomainStatType)).Length;
+
+        public DomainStatManager(string statDirectory)
+        {
+            this.statDirectory = statDirectory;
+        }
+
+        /// <summary>
+        /// The ten-minute slot of a time within its month.
+        /// </summary>
+        public static int CalculateSlotOffset(int day, int hour, int minute)
+        {
+            return (day - 1) * SlotsPerDay + hour * 6 + minute / 10;
+        }
+
+        /// <summary>
+        /// Adds a value to the current (UTC) ten-minute slot of a type.
+        /// </summary>
+        public void AddStat(DomainStatType type, int value)
+        {
+            DateTime now = DateTime.UtcNow;
+            int slot = CalculateSlotOffset(now.Day, now.Hour, now.Minute);
+            lock (lockObj)
+            {
+                StatisticFile file = GetStatFile(now.Year, now.Month, true);
+                int[] old = file.ReadStats((int)type, slot, 1);
+                file.WriteStats(new StatisticFileWriteItem[] { new StatisticFileWriteItem((int)type, slot, (old.Length == 1 ? old[0] : 0) + value) });
+            }
+        }
+
+        /// <summary>
+        /// The ten-minute values of each type from the start of startDate's day to the end of endDate's
+        /// day; months without a file read as zeros.
+        /// </summary>
+        public DomainStatManagerFileReadItem[] ReadStats(DomainStatType[] types, DateTime startDate, DateTime endDate)
+        {
+            if (startDate > endDate)
+                throw new Exception("Start date is greater than the end date");
+            List<DomainStatManagerFileReadItem> result = new List<DomainStatManagerFileReadItem>();
+            lock (lockObj)
+            {
+                foreach (DomainStatType type in types)
+                {
+                    List<int> values = new List<int>();
+                    DateTime day = startDate.Date;
+                    while (day <= endDate.Date)
+                    {
+                        DateTime monthEnd = new DateTime(day.Year, day.Month, 1).AddMonths(1).AddDays(-1);
+                        DateTime last = monthEnd < endDate.Date ? monthEnd : endDate.Date;
+                        int count = (last.Day - day.Day + 1) * SlotsPerDay;
+                        StatisticFile file = GetStatFile(day.Year, day.Month, false);
+                        int[] read = file == null ? new int[0] : file.ReadStats((int)type, (day.Day - 1) * SlotsPerDay, count);
+                        values.AddRange(read.Length == count ? read : new int[count]);
+                        day = last.AddDays(1);
+                    }
+                    DomainStatManagerFileReadItem item = new DomainStatManagerFileReadItem();
+                    item.type = type;
+                    item.results = values.ToArray();
+                    result.Add(item);
+                }
+            }
+            return result.ToArray();
+        }
+
+        private StatisticFile GetStatFile(int year, int month, bool create)
+        {
+            string path = Path.Combine(statDirectory, year + "." + month + ".stat");
+            if (!File.Exists(path))
+            {
+                if (!create)
+                    return null;
+                Directory.CreateDirectory(statDirectory);
+            }
+            StatisticFile file = new StatisticFile(path);
+            int slots = DateTime.DaysInMonth(year, month) * SlotsPerDay;
+            for (int i = file.BlockCount; i < typeCount; i++)
+                file.AddBlock(slots);
+            return file;
+        }
+    }
+}

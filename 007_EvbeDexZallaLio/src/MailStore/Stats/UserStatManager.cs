@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace EvbeDex.ZallaLio.MailStore.Stats
+{
+    /// <summary>
+    /// Keeps a user's statistics in one stat file a month ("year.month.stat" in the user's statistics
+    /// folder): one block per UserStatType, one ten-minute slot (144 a day) per value.
+    /// </summary>
+    public class UserStatManager
+    {
+        private const int SlotsPerDay = 144;
+
+        private string statDirectory;
+        private object lockObj = new object();
+        private static int typeCount = Enum.GetNames(typeof(UserStatType)).Length;
+
+        public UserStatManager(string statDirectory)
+        {
+            this.statDirectory = statDirectory;
+        }
+
+        /// <summary>
+        /// The ten-minute slot of a time within its month.
+        /// </summary>
+        public static int CalculateSlotOffset(int day, int hour, int minute)
+        {
+            return (day - 1) * SlotsPerDay + hour * 6 + minute / 10;
+        }
+
+        /// <summary>
+        /// Writes each frame's counters into its slot (a frame holds its slot's whole total).
+        /// </summary>
+        public void WriteStats(List<UserStatsFrame> frames)
+        {
+            lock (lockObj)
+            {
+                foreach (UserStatsFrame frame in frames)
+                {
+                    StatisticFile file = GetStatFile(frame.year, frame.month, true);
+                    List<StatisticFileWriteItem> items = new List<StatisticFileWriteItem>();
+                    for (int type = 1; type < typeCount; type++)
+                        if (frame.values[type] != 0)
+                            items.Add(new StatisticFileWriteItem(type, frame.slot, frame.values[type]));
+                    file.WriteStats(items.ToArray());
+                }
+            }
+        }
+
+        /// <summary>
+        /// The ten-minute values of each type from the start of startDate's day to the end of endDate's
+        /// day; months without a file read as zeros.
+        /// </summary>
+        public UserStatManagerFileReadItem[] ReadStats(UserStatType[] types, DateTime startDate, DateTime endDate)
+        {
+            if (startDate > endDate)
+                throw new Exception("Start date is greater than the end date");
+            List<UserStatManagerFileReadItem> result = new List<UserStatManagerFileReadItem>();
+            lock (lockObj)
+            {
+                foreach (UserStatType type in types)
+                {
+                    List<int> values = new List<int>();
+                    DateTime day = startDate.Date;
+                    while (day <= endDate.Date)
+                    {
+                        DateTime monthEnd = new DateTime(day.Year, day.Month, 1).AddMonths(1).AddDays(-1);
+                        DateTime last = monthEnd < endDate.Date ? monthEnd : endDate.Date;
+                        int count = (last.Day - day.Day + 1) * SlotsPerDay;
+                        StatisticFile file = GetStatFile(day.Year, day.Month, false);
+                        int[] read = file == null ? new int[0] : file.ReadStats((int)type, (day.Day - 1) * SlotsPerDay, count);
+                        values.AddRange(read.Length == count ? read : new int[count]);
+                        day = last.AddDays(1);
+                    }
+                    UserStatManagerFileReadItem item = new UserStatManagerFileReadItem();
+                    item.type = type;
+                    item.results = values.ToArray();
+                    result.Add(item);
+                }
+            }
+            return result.ToArray();
+        }
+
+        private StatisticFile GetStatFile(int year, int month, bool create)
+        {
+            string path = Path.Combine(statDirectory, year + "." + month + ".stat");
+            if (!File.Exists(path))
+            {
+                if (!create)
+                    return null;
+                Directory.CreateDirectory(statDirectory);
+            }
+            StatisticFile file = new StatisticFile(path);
+            int slots = DateTime.DaysInMonth(year, month) * SlotsPerDay;
+            for (int i = file.BlockCount; i < typeCount; i++)
+                file.AddBlock(slots);
+            return file;
+        }
+    }
+}
