@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using EvbeDex.ZallaLio.Remoting;
 
 namespace EvbeDex.ZallaLio.MailStore
 {

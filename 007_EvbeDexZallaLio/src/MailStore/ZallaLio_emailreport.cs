@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using EvbeDex.ZallaLio.Remoting;
 
 namespace EvbeDex.ZallaLio.MailStore
 {
