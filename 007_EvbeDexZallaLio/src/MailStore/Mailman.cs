@@ -92,9 +92,69 @@ namespace EvbeDex.ZallaLio.MailStore
 			greyListBypassManager.Entries = settings.greyListBypass;
 			LoadDomains();
 			LDAP_Config = new LdapConfig(this);
+			LoadReports();
 			if (settings.spamCheckBayesianFilteringEnabled)
 				UpdateStats();
 		}
+
+		#region reports and statistics
+
+		public Stats.FavoriteReportCollection FavoriteReports;
+		public Stats.CustomReportCollection CustomReports;
+		public Stats.EmailReportCollection EmailReports;
+
+		private static string ReportsFilePath { get { return Path.Combine(DataManager.mailRootPath, "reports.xml"); } }
+
+		private void LoadReports()
+		{
+			Stats.ReportManager.LoadReports(ReportsFilePath, out FavoriteReports, out CustomReports, out EmailReports);
+		}
+
+		/// <summary>
+		/// Writes the system administrator's favorite, custom and email reports.
+		/// </summary>
+		public void SaveReports()
+		{
+			Stats.ReportManager.SaveReports(ReportsFilePath, FavoriteReports, CustomReports, EmailReports);
+		}
+
+		/// <summary>
+		/// Deletes the domain and user stat files older than the months the settings keep, then
+		/// records the completion date.
+		/// </summary>
+		public void RunStatCleaner()
+		{
+			foreach (Domain domain in DomainsArr)
+			{
+				string statFolder = Path.Combine(domain.Path, "Stats");
+				if (!Directory.Exists(statFolder))
+					continue;
+				if (settings.statCleanerAutoDeleteDomainStats)
+					DeleteStatFiles(statFolder, DateTime.Now.AddMonths(-settings.statCleanerAutoDeleteDomainStatsMonths));
+				if (settings.statCleanerAutoDeleteUserStats)
+					foreach (string userFolder in Directory.GetDirectories(statFolder))
+						DeleteStatFiles(userFolder, DateTime.Now.AddMonths(-settings.statCleanerAutoDeleteUserStatsMonths));
+			}
+			settings.statCleanerLastCompletionDate = DateTime.Now;
+			SaveSettings();
+		}
+
+		/// <summary>
+		/// Deletes the "year.month.stat" files of a folder whose month is before the date's month.
+		/// </summary>
+		private static void DeleteStatFiles(string folder, DateTime olderThan)
+		{
+			foreach (string file in Directory.GetFiles(folder, "*.stat"))
+			{
+				string[] parts = Path.GetFileNameWithoutExtension(file).Split('.');
+				int year, month;
+				if (parts.Length == 2 && int.TryParse(parts[0], out year) && int.TryParse(parts[1], out month)
+					&& year * 12 + month < olderThan.Year * 12 + olderThan.Month)
+					File.Delete(file);
+			}
+		}
+
+		#endregion
 
 		/// <summary>
 		/// Trains a new Bayesian filter on the spam and ham files of the data folder, reading at most

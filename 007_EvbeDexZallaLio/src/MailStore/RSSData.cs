@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Text;
 using System.Globalization;
+using EvbeDex.ZallaLio.Remoting;
 
 namespace EvbeDex.ZallaLio.MailStore
 {

@@ -166,6 +166,35 @@ namespace EvbeDex.ZallaLio.MailStore
 			DataManager.SaveXml(NotesFile, GetNotes(""));
 		}
 
+		private Stats.FavoriteReportCollection favoriteReports;
+		private Stats.CustomReportCollection customReports;
+		private Stats.EmailReportCollection emailReports;
+		private string ReportsFile { get { return Path.Combine(MailboxPath, "reports.xml"); } }
+
+		private void LoadReports()
+		{
+			lock (this)
+				if (favoriteReports == null)
+					Stats.ReportManager.LoadReports(ReportsFile, out favoriteReports, out customReports, out emailReports);
+		}
+
+		[XmlIgnore]
+		public Stats.FavoriteReportCollection FavoriteReports { get { LoadReports(); return favoriteReports; } }
+		[XmlIgnore]
+		public Stats.CustomReportCollection CustomReports { get { LoadReports(); return customReports; } }
+		[XmlIgnore]
+		public Stats.EmailReportCollection EmailReports { get { LoadReports(); return emailReports; } }
+
+		/// <summary>
+		/// Writes the user's favorite, custom and email reports.
+		/// </summary>
+		public void SaveReports()
+		{
+			LoadReports();
+			Directory.CreateDirectory(MailboxPath);
+			Stats.ReportManager.SaveReports(ReportsFile, favoriteReports, customReports, emailReports);
+		}
+
 		private AddressBook addressBook;
 		private string AddressBookFile { get { return Path.Combine(MailboxPath, "addressBook.xml"); } }
 
