@@ -331,6 +331,14 @@ namespace QualeLio.HelperClasses
 		}
 
 		/// <summary>
+		/// Shows that the named field was refused, with the reason the failure type names.
+		/// </summary>
+		public void SetFieldValidationFailure(string fieldName, EvbeDex.Web.ValidationFailureType failureType)
+		{
+			ResultFailure = string.Format("{0}<br />{1}: {2}", GlobalString("HelperClasses.CustomPage_PleaseCorrectFollowing"), fieldName, failureType);
+		}
+
+		/// <summary>
 		/// Verifies all controls on the page are valid and displays validation error messages
 		/// accordingly. Iterates all child controls and will check any it seems to be appropriate.
 		/// </summary>

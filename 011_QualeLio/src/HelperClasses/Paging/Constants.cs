@@ -6,6 +6,7 @@ namespace QualeLio.HelperClasses.Paging
 	internal class Constants
 	{
 		public const int User_MaxItemsOnPage = 25;
+		public const int Admin_MaxItemsOnPage = 25;
 		public const int FolderList_MaxItemsOnPage = 25;
 		public const int FolderList_MaxPagesInGroup = 10;
 		public const string GlobalPaging_FirstPageLabel = "&laquo;";
