@@ -5,7 +5,6 @@ namespace QualeLio.DomainAdmin
 	using System.Collections.Generic;
 		
 	using EvbeDex.Common;	
-	using EvbeDex.Localization;
 	using EvbeDex.Web.Controls;	
 
 	using EvbeDex.ZallaLio.Remoting;

@@ -11,8 +11,6 @@ using System.Collections.Generic;
 using EvbeDex.Web;
 using EvbeDex.Common;
 using EvbeDex.Web.Controls;
-using EvbeDex.SmarterNotify.Message;
-using EvbeDex.SmarterNotify.Connector;
 using Telerik.WebControls;
 using EvbeDex.ZallaLio.Remoting;
 using HyperControls = EvbeDex.HyperControls;
@@ -201,7 +199,7 @@ namespace QualeLio.DomainAdmin
                 else
                     tempUser.role = GlobalString("@User");
                 tempUser.user = filteredUserDatas[i].userName;
-                if (filteredUserDatas[i].securityFlags.AuthType == AuthenticationType.ActiveDirectory)
+                if (filteredUserDatas[i].securityFlags.AuthType == AuthenticationType.MicrosoftActiveDirectory)
                     tempUser.authMode = GlobalString("@ActiveDirectory");
                 else
                     tempUser.authMode = GlobalString("@ProductName_Short");

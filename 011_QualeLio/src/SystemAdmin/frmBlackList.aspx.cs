@@ -47,8 +47,8 @@ namespace QualeLio.SystemAdmin
 			// POP and IMAP only; greylist entries are left.
 			foreach (string item in HyperGrid1.CheckedRows)
 			{
-				RemoveBlacklist(item, ServerType.SMTP);
-				RemoveBlacklist(item, ServerType.POP);
+				RemoveBlacklist(item, ServerType.Smtp);
+				RemoveBlacklist(item, ServerType.Pop);
 				RemoveBlacklist(item, ServerType.IMAP);
 			}
 			FillGrid();
@@ -82,7 +82,7 @@ namespace QualeLio.SystemAdmin
 
 		private void RemoveBlacklist(string itemval, ServerType st)
 		{
-			RemoveBlackWhitelistItem(itemval, st, IPAccessDataType.Blacklist);
+			RemoveBlackWhitelistItem(itemval, st, IPAccessDataType.BlackList);
 		}
 
 		/// <summary>
@@ -110,7 +110,7 @@ namespace QualeLio.SystemAdmin
 		/// </summary>
 		private static BlacklistItem.EntryType MergeEntryType(BlacklistItem.EntryType current, IPAccessDataType type)
 		{
-			if (type == IPAccessDataType.Blacklist)
+			if (type == IPAccessDataType.BlackList)
 			{
 				if (current == BlacklistItem.EntryType.Whitelist)
 					return BlacklistItem.EntryType.Whitelist;
@@ -129,19 +129,19 @@ namespace QualeLio.SystemAdmin
 			Hashtable items = CollectionsUtil.CreateCaseInsensitiveHashtable();
 			BlacklistItem item;
 
-			foreach (IPAccessData data in RemoteWrapper.GetIpAccess(Global.CurrentUser, ServerType.Greylist))
+			foreach (IPAccessData data in RemoteWrapper.GetIpAccess(Global.CurrentUser, ServerType.GreyList))
 			{
 				item = GetListItem(items, data);
 				item.GreyList = MergeEntryType(item.GreyList, data.type);
 			}
 
-			foreach (IPAccessData data in RemoteWrapper.GetIpAccess(Global.CurrentUser, ServerType.SMTP))
+			foreach (IPAccessData data in RemoteWrapper.GetIpAccess(Global.CurrentUser, ServerType.Smtp))
 			{
 				item = GetListItem(items, data);
 				item.SMTP = MergeEntryType(item.SMTP, data.type);
 			}
 
-			foreach (IPAccessData data in RemoteWrapper.GetIpAccess(Global.CurrentUser, ServerType.POP))
+			foreach (IPAccessData data in RemoteWrapper.GetIpAccess(Global.CurrentUser, ServerType.Pop))
 			{
 				item = GetListItem(items, data);
 				item.POP = MergeEntryType(item.POP, data.type);

@@ -5,10 +5,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 
-using EvbeDex.ZallaLio.Data;
 using EvbeDex.ZallaLio.Remoting;
 using EvbeDex.Common;
-using Util = EvbeDex.ZallaLio.Utility;
 
 namespace QualeLio.SystemAdmin
 {

@@ -11,14 +11,11 @@ namespace QualeLio.SystemAdmin
 
     using EvbeDex.ZallaLio.Remoting;
     using EvbeDex.Web.Controls;
-    using EvbeDex.Standards.Dom;
-    using EvbeDex.Security.Authentication;
 
     using Telerik.WebControls;
 
     using EvbeDex.HyperControls;
     using EvbeDex.Web;
-    using QualeLio.LocalNode;
     using QualeLio.HelperClasses.Paging;
 
 
@@ -246,7 +243,7 @@ namespace QualeLio.SystemAdmin
             // The cached address book belongs to the previous user, so it is cleared before the
             // login changes CurrentUser.
             Global.UserAddressBook = null;  // reset Address book
-            Global.CurrentUser = Login.login(primaryAdmin.EmailAddress, primaryAdmin.password);
+            Global.CurrentUser = QualeLio.Login.login(primaryAdmin.EmailAddress, primaryAdmin.password);
 
 
             string page = Request.QueryString["page"];

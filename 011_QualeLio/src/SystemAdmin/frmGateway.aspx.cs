@@ -93,7 +93,7 @@ namespace QualeLio.SystemAdmin
                 chkEnabled.Checked = gt.enabled;
                 txtUserName.Text = gt.smUserName;
                 txtPassword.Text = gt.smPassword;
-                chkIsSmarterMailServer.Checked = gt.isSmarterMailServer;
+                chkIsSmarterMailServer.Checked = gt.isZallaLioServer;
                 txtSmarterMailUrl.Text = gt.smUrl;
                 lstPriorityLow.SelectedValue = gt.priorityLow.ToString();
                 lstPriorityHigh.SelectedValue = gt.priorityHigh.ToString();
@@ -121,7 +121,7 @@ namespace QualeLio.SystemAdmin
 
             g.address = txtGatewayAddress.Text.Trim();
             g.enabled = chkEnabled.Checked;
-            g.isSmarterMailServer = chkIsSmarterMailServer.Checked;
+            g.isZallaLioServer = chkIsSmarterMailServer.Checked;
             g.smUserName = txtUserName.Text;
             g.smUrl = CleanURL(txtSmarterMailUrl.Text);
 

@@ -128,7 +128,7 @@ namespace QualeLio.SystemAdmin
                 // A spool count is shown only for SmarterMail gateways whose stats were fetched
                 // successfully. A non-SmarterMail gateway, missing stats or a failed fetch all
                 // show "-".
-                if (rule.isSmarterMailServer)
+                if (rule.isZallaLioServer)
                 {
                     string guid = rule.guid.Trim().ToLowerInvariant();
                     if (statsDictionary.ContainsKey(guid))

@@ -11,7 +11,6 @@ using Telerik.WebControls;
 using EvbeDex.Web;
 using EvbeDex.HyperControls;
 using EvbeDex.Licensing;
-using SmarterNotify.Connector;
 using EvbeDex.ZallaLio.Remoting;
 
 namespace QualeLio.SystemAdmin

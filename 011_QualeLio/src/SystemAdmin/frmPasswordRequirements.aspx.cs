@@ -6,10 +6,8 @@ namespace QualeLio.SystemAdmin
 	using System.Web.UI.HtmlControls;
 	
 	using EvbeDex.Common;
-	using EvbeDex.Localization;
 	using EvbeDex.Web.Controls;
 	
-	using EvbeDex.ZallaLio.Client;
 	using EvbeDex.ZallaLio.Remoting;
 	using QualeLio.HelperClasses;
 

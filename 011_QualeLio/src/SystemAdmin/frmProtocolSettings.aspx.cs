@@ -245,13 +245,13 @@ namespace QualeLio.SystemAdmin
             {
                 switch (settings.outboundDeliveryBinding)
                 {
-                    case OutboundDeliveryBindingOption.Primary:
+                    case OutboundDeliveryBindingOption.PrimaryIP:
                         this.OutboundIP.SelectedIndex = 0;
                         break;
-                    case OutboundDeliveryBindingOption.EachDomainSpecifiedIP:
+                    case OutboundDeliveryBindingOption.DomainsIP:
                         this.OutboundIP.SelectedIndex = 1;
                         break;
-                    case OutboundDeliveryBindingOption.UseIP:
+                    case OutboundDeliveryBindingOption.SpecifiedIP:
                     // UseIP and any unknown option both select by the stored address text.
                     default:
                         this.OutboundIP.SelectedValue = settings.DefaultOutboundDeliveryBinding;
@@ -434,13 +434,13 @@ namespace QualeLio.SystemAdmin
                 switch (this.OutboundIP.SelectedValue.ToLowerInvariant())
                 {
                     case "primary":
-                        settings.outboundDeliveryBinding = OutboundDeliveryBindingOption.Primary;
+                        settings.outboundDeliveryBinding = OutboundDeliveryBindingOption.PrimaryIP;
                         break;
                     case "domainip":
-                        settings.outboundDeliveryBinding = OutboundDeliveryBindingOption.EachDomainSpecifiedIP;
+                        settings.outboundDeliveryBinding = OutboundDeliveryBindingOption.DomainsIP;
                         break;
                     default:
-                        settings.outboundDeliveryBinding = OutboundDeliveryBindingOption.UseIP;
+                        settings.outboundDeliveryBinding = OutboundDeliveryBindingOption.SpecifiedIP;
                         break;
                 }
 

@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using QualeLio.HelperClasses;
-using EvbeDex.Common.Collections;
 
 namespace QualeLio.SystemAdmin
 {

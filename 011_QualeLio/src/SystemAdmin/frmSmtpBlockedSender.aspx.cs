@@ -9,7 +9,6 @@ namespace QualeLio.SystemAdmin {
     using System.Web.UI.HtmlControls;
     using EvbeDex.ZallaLio.Remoting;
 
-    using UrlChecker = QualeLio.HelperClasses.UrlChecker;
     using RemoteWrapper = QualeLio.HelperClasses.RemoteWrapper;
     using EvbeDex.Common;
     using EvbeDex.Web;

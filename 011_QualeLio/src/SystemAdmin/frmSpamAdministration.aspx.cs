@@ -115,7 +115,7 @@ namespace QualeLio.SystemAdmin
             get
             {
                 if(globalSpamSettings == null)
-                    globalSpamSettings = RemoteWrapper.GetGlobalSpamSettings(this.Global.CurrentUser);
+                    globalSpamSettings = RemoteWrapper.GetGlobalSpamSettings(Global.CurrentUser);
 
                 return globalSpamSettings;
             }
@@ -247,7 +247,7 @@ namespace QualeLio.SystemAdmin
             if (delItem == null || delItem == "")
                 return;
             
-            RemoteWrapper.RemoveSpamAssassinServer(this.Global.CurrentUser, delItem);
+            RemoteWrapper.RemoveSpamAssassinServer(Global.CurrentUser, delItem);
         }
 
         /// <summary>
@@ -255,7 +255,7 @@ namespace QualeLio.SystemAdmin
         /// </summary>
         private GlobalMailSettingsData GlobalSettings
         {
-            get { return RemoteWrapper.GetGlobalMailSettings(this.Global.CurrentUser); }
+            get { return RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser); }
         }
 
         private void AddItems( DropDownList list)
@@ -635,7 +635,7 @@ namespace QualeLio.SystemAdmin
                         break;
                 }
 
-                RemoteWrapper.SetGlobalMailSettings(this.Global.CurrentUser, globalSettings);
+                RemoteWrapper.SetGlobalMailSettings(Global.CurrentUser, globalSettings);
 
                 //Global Settings
                 this.GlobalSpamSettings.spamCheckAllowDomainOverride = chkAllowDomainOverride.Checked;
@@ -778,7 +778,7 @@ namespace QualeLio.SystemAdmin
             get
             {
                 if(globalMailSettings == null)
-                    globalMailSettings = RemoteWrapper.GetGlobalMailSettings(this.Global.CurrentUser);
+                    globalMailSettings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
 
                 return globalMailSettings;
             }
@@ -797,9 +797,9 @@ namespace QualeLio.SystemAdmin
             {
                 try
                 {
-                    GlobalMailSettingsData gms = RemoteWrapper.GetGlobalMailSettings(this.Global.CurrentUser);
+                    GlobalMailSettingsData gms = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
                     gms.allowSystemResponsesToCatchallMessages = chkEnableAutomaticCatchallResponses.Checked;
-                    RemoteWrapper.SetGlobalMailSettings(this.Global.CurrentUser, gms);
+                    RemoteWrapper.SetGlobalMailSettings(Global.CurrentUser, gms);
 
                     if (decludeTurnedOn == false)
                     {
@@ -818,13 +818,13 @@ namespace QualeLio.SystemAdmin
                                 {
                                     GlobalMailSettings.runExecutableOnSpoolMessages = false;
                                     GlobalMailSettings.spoolExecutableCmdLine = "";
-                                    RemoteWrapper.SetGlobalMailSettings(this.Global.CurrentUser, GlobalMailSettings);
+                                    RemoteWrapper.SetGlobalMailSettings(Global.CurrentUser, GlobalMailSettings);
                                 }
                             }
                         }
                     }
 
-                    RemoteWrapper.SetGlobalSpamSettings(this.Global.CurrentUser, GlobalSpamSettings);
+                    RemoteWrapper.SetGlobalSpamSettings(Global.CurrentUser, GlobalSpamSettings);
 
                     if (failedToDisableDecludeOut)
                         this.ResultSuccess = PageString("DecludeEnableFailed");

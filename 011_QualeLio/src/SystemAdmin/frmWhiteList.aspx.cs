@@ -76,7 +76,7 @@ namespace QualeLio.SystemAdmin
             foreach (string sitem in HyperGrid1.CheckedRows)
             {
             
-                RemoveWhitelist(sitem, SmarterMail.Remoting.ServerType.SMTP);
+                RemoveWhitelist(sitem, SmarterMail.Remoting.ServerType.Smtp);
                 RemoveWhitelist(sitem, SmarterMail.Remoting.ServerType.POP3);
                 RemoveWhitelist(sitem, SmarterMail.Remoting.ServerType.IMAP);
 
@@ -120,11 +120,11 @@ namespace QualeLio.SystemAdmin
         }
         private void RemoveBlacklist(string itemval, SmarterMail.Remoting.ServerType st)
         {
-            RemoveBlackWhitelistItem(itemval, st, SmarterMail.Remoting.IPAccessDataType.Blacklist);
+            RemoveBlackWhitelistItem(itemval, st, SmarterMail.Remoting.IPAccessDataType.BlackList);
         }
         private void RemoveWhitelist(string itemval, SmarterMail.Remoting.ServerType st)
         {
-            RemoveBlackWhitelistItem(itemval, st, SmarterMail.Remoting.IPAccessDataType.Whitelist);
+            RemoveBlackWhitelistItem(itemval, st, SmarterMail.Remoting.IPAccessDataType.WhiteList);
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace QualeLio.SystemAdmin
                 // A whitelist entry for a service always wins over a blacklist entry for the same
                 // address. A blacklist entry only marks a service that is not already whitelisted,
                 // so the order of entries does not matter.
-                if (ip.type == SmarterMail.Remoting.IPAccessDataType.Blacklist)
+                if (ip.type == SmarterMail.Remoting.IPAccessDataType.BlackList)
                 {
                     if (item.GreyList != BlacklistItem.EntryType.Whitelist)
                     {
@@ -181,7 +181,7 @@ namespace QualeLio.SystemAdmin
 
             // This repeats the greylist merge for SMTP. The four loops differ only in the service
             // queried and the field they set.
-            SmarterMail.Remoting.IPAccessData[] smtp = HelperClasses.RemoteWrapper.GetIpAccess(Global.CurrentUser, SmarterMail.Remoting.ServerType.SMTP);
+            SmarterMail.Remoting.IPAccessData[] smtp = HelperClasses.RemoteWrapper.GetIpAccess(Global.CurrentUser, SmarterMail.Remoting.ServerType.Smtp);
             foreach (SmarterMail.Remoting.IPAccessData ip in smtp)
             {
                 object obj = items[ip.address.Trim()];
@@ -207,7 +207,7 @@ namespace QualeLio.SystemAdmin
                 {
                     item = (BlacklistItem)obj;
                 }
-                if (ip.type == SmarterMail.Remoting.IPAccessDataType.Blacklist)
+                if (ip.type == SmarterMail.Remoting.IPAccessDataType.BlackList)
                 {
                     if (item.SMTP != BlacklistItem.EntryType.Whitelist)
                     {
@@ -246,7 +246,7 @@ namespace QualeLio.SystemAdmin
                 {
                     item = (BlacklistItem)obj;
                 }
-                if (ip.type == SmarterMail.Remoting.IPAccessDataType.Blacklist)
+                if (ip.type == SmarterMail.Remoting.IPAccessDataType.BlackList)
                 {
                     if (item.POP != BlacklistItem.EntryType.Whitelist)
                     {
@@ -285,7 +285,7 @@ namespace QualeLio.SystemAdmin
                 {
                     item = (BlacklistItem)obj;
                 }
-                if (ip.type == SmarterMail.Remoting.IPAccessDataType.Blacklist)
+                if (ip.type == SmarterMail.Remoting.IPAccessDataType.BlackList)
                 {
                     if (item.IMAP != BlacklistItem.EntryType.Whitelist)
                     {
