@@ -162,7 +162,7 @@ namespace QualeLio.SystemAdmin
         private void GenerateGrid()
         {
             //Setup the pager to get the properties it needs
-            int maxItems = Paging.Constants.Admin_MaxItemsOnPage;
+            int maxItems = HelperClasses.Paging.Constants.Admin_MaxItemsOnPage;
 
             HyperGrid1.Columns.Clear();
             HyperGrid1.SortString = SortString;

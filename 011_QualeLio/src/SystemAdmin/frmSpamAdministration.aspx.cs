@@ -160,7 +160,7 @@ namespace QualeLio.SystemAdmin
 
         private void btnDeleteGateway_Click(object sender, EventArgs e)
         {
-            GlobalMailSettingsData mailSettings = RemoteWrapper.GetGlobalMailSettings(this.Global.CurrentAdmin);
+            GlobalMailSettingsData mailSettings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentAdmin);
             foreach (string guid in HyperGrid2.CheckedRows)
             {
                 GatewayIP gateway = null;
@@ -171,7 +171,7 @@ namespace QualeLio.SystemAdmin
                     mailSettings.gatewayIPs.Remove(gateway);
             }
 
-            RemoteWrapper.SetGlobalMailSettings(this.Global.CurrentAdmin, mailSettings);
+            RemoteWrapper.SetGlobalMailSettings(Global.CurrentAdmin, mailSettings);
             LoadGateways();
         }
         
@@ -269,7 +269,7 @@ namespace QualeLio.SystemAdmin
 
         public void LoadGateways()
         {
-            GlobalMailSettingsData settings = RemoteWrapper.GetGlobalMailSettings(this.Global.CurrentAdmin);
+            GlobalMailSettingsData settings = RemoteWrapper.GetGlobalMailSettings(Global.CurrentAdmin);
 
             HyperGrid2.Columns.Add(new HGCheckBoxColumn("UID"));
 
