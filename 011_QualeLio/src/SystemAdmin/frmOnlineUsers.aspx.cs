@@ -163,13 +163,13 @@ namespace QualeLio.SystemAdmin
             var table = new DataTable();
             if (SearchString == string.Empty || SearchString == "")
             {
-                table = Reports.DataQueries._Predefined.GetOnlineUsers("", "");
+                table = QualeLio.Reports.DataQueries._Predefined.GetOnlineUsers("", "");
             }
             else
             {
                 // Filters by the list's current selection, which may differ from the stored
                 // ColumnChoice if the user changed it without pressing Go.
-                table = Reports.DataQueries._Predefined.GetOnlineUsers(lstColumn.SelectedValue, SearchString);
+                table = QualeLio.Reports.DataQueries._Predefined.GetOnlineUsers(lstColumn.SelectedValue, SearchString);
             }
             HyperPager1.HyperGridControl = HyperGrid1.ClientID;
             // The pager is sized from the full row count before the page filter, so it shows every
