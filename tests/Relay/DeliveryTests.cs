@@ -13,7 +13,7 @@ namespace Tests.Relay
 		/// <summary>
 		/// Waits up to 30 s for the user's Inbox to hold a message whose text contains marker.
 		/// </summary>
-		private static bool InboxHas(Mailman mailman, string address, string marker)
+		internal static bool InboxHas(Mailman mailman, string address, string marker)
 		{
 			for (int i = 0; i < 60; i++)
 			{
@@ -43,13 +43,13 @@ namespace Tests.Relay
 			mailman.settings.maxRelayThreads = 2;
 			DeliveryManager2.Get().Start();
 			string marker = Guid.NewGuid().ToString("N");
-			SpoolMessage.AddMessageToSpool(new SpoolManager().NextPath, "bob@" + TcpTestStore.Domain,
-				new string[] { "alice@" + TcpTestStore.Domain, "nobody@" + TcpTestStore.Domain },
-				"From: bob@" + TcpTestStore.Domain + "\r\nSubject: " + marker + "\r\n\r\nhello\r\n");
+			SpoolMessage.AddMessageToSpool(new SpoolManager().NextPath, "carol@" + TcpTestStore.Domain,
+				new string[] { "dave@" + TcpTestStore.Domain, "nobody@" + TcpTestStore.Domain },
+				"From: carol@" + TcpTestStore.Domain + "\r\nSubject: " + marker + "\r\n\r\nhello\r\n");
 
-			Assert.True(InboxHas(mailman, "alice@" + TcpTestStore.Domain, marker));
+			Assert.True(InboxHas(mailman, "dave@" + TcpTestStore.Domain, marker));
 			// The report for nobody@ goes back to the sender and quotes the original header.
-			Assert.True(InboxHas(mailman, "bob@" + TcpTestStore.Domain, "nobody@" + TcpTestStore.Domain));
+			Assert.True(InboxHas(mailman, "carol@" + TcpTestStore.Domain, "nobody@" + TcpTestStore.Domain));
 		}
 	}
 }

@@ -27,9 +27,9 @@ namespace Tests.Tcp
 					Assert.StartsWith("250", client.Send("MAIL FROM:<sender@remote.test>"));
 					Assert.StartsWith("5", client.Send("RCPT TO:<nobody@" + TcpTestStore.Domain + ">"));
 					Assert.StartsWith("5", client.Send("RCPT TO:<someone@elsewhere.test>"));
-					Assert.StartsWith("250", client.Send("RCPT TO:<alice@" + TcpTestStore.Domain + ">"));
+					Assert.StartsWith("250", client.Send("RCPT TO:<dave@" + TcpTestStore.Domain + ">"));
 					Assert.StartsWith("354", client.Send("DATA"));
-					client.Write("From: sender@remote.test\r\nTo: alice@" + TcpTestStore.Domain + "\r\nSubject: " + subject + "\r\n\r\nhello\r\n.\r\n");
+					client.Write("From: sender@remote.test\r\nTo: dave@" + TcpTestStore.Domain + "\r\nSubject: " + subject + "\r\n\r\nhello\r\n.\r\n");
 					Assert.StartsWith("250", client.ReadLine());
 					Assert.StartsWith("221", client.Send("QUIT"));
 				}
@@ -42,7 +42,8 @@ namespace Tests.Tcp
 			bool spooled = false;
 			foreach (string file in Directory.GetFiles(mailman.settings.spoolPath, "*.eml", SearchOption.AllDirectories))
 				spooled |= File.ReadAllText(file).Contains("Subject: " + subject);
-			Assert.True(spooled);
+			// Once the delivery test has started delivery, the message may have left the spool already.
+			Assert.True(spooled || Tests.Relay.DeliveryTests.InboxHas(mailman, "dave@" + TcpTestStore.Domain, subject));
 		}
 	}
 }
