@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.RelayServer;
@@ -50,6 +53,40 @@ namespace Tests.Relay
 			Assert.True(InboxHas(mailman, "alice@" + TcpTestStore.Domain, marker));
 			// The report for nobody@ goes back to the sender and quotes the original header.
 			Assert.True(InboxHas(mailman, "bob@" + TcpTestStore.Domain, "nobody@" + TcpTestStore.Domain));
+		}
+			[Fact]
+		public void MessageForAnotherDomainIsHandedToTheGatewayOverSmtp()
+		{
+			Mailman mailman = TcpTestStore.Get();
+			mailman.settings.relayInterval = 100;
+			mailman.settings.maxSpamThreads = 2;
+			mailman.settings.maxRelayThreads = 2;
+			List<string> log = new List<string>();
+			StringBuilder data = new StringBuilder();
+			TcpListener listener;
+			int port = SmtpClientTests.StartMailHost(log, data, out listener);
+			try
+			{
+				// The remote domain's mail host is reached through a gateway setting.
+				Gateway gateway = new Gateway();
+				gateway.guid = Guid.NewGuid().ToString();
+				gateway.address = "127.0.0.1:" + port;
+				mailman.settings.gatewayCollection.AddGateway(gateway);
+				DeliveryManager2.Get().Start();
+				string marker = Guid.NewGuid().ToString("N");
+				SpoolMessage.AddMessageToSpool(new SpoolManager().NextPath, "alice@" + TcpTestStore.Domain,
+					new string[] { "carol@remote.test" }, "From: alice@" + TcpTestStore.Domain + "\r\nSubject: " + marker + "\r\n\r\nhi\r\n");
+
+				for (int i = 0; i < 60 && !data.ToString().Contains(marker); i++)
+					Thread.Sleep(500);
+				Assert.Contains(marker, data.ToString());
+				Assert.Contains("RCPT TO:<carol@remote.test>", log);
+			}
+			finally
+			{
+				listener.Stop();
+				mailman.settings.gatewayCollection.RemoveGateway(mailman.settings.gatewayCollection.Gateways[0].guid);
+			}
 		}
 	}
 }
