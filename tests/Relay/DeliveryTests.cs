@@ -13,6 +13,31 @@ namespace Tests.Relay
 {
 	public class DeliveryTests
 	{
+		private const string Domain = "relay.test";
+
+		/// <summary>
+		/// The process's one store (shared with the server tests), with a domain of its own here:
+		/// relay.test with users alice and bob.
+		/// </summary>
+		private static Mailman Store()
+		{
+			Mailman mailman = TcpTestStore.Get();
+			lock (typeof(DeliveryTests))
+			{
+				if (!mailman.IsLocalAddress("alice@" + Domain))
+				{
+					mailman.AddDomain(Domain, Path.Combine(Path.Combine(DataManager.mailRootPath, "Domains"), Domain));
+					mailman.AddUser(Domain, "alice", "pw1", "", new SecurityFlags(), false, 0, "");
+					mailman.AddUser(Domain, "bob", "pw2", "", new SecurityFlags(), false, 0, "");
+				}
+			}
+			// Delivery settings of the tests: a short virus-scan wait and a few queue threads.
+			mailman.settings.relayInterval = 100;
+			mailman.settings.maxSpamThreads = 2;
+			mailman.settings.maxRelayThreads = 2;
+			return mailman;
+		}
+
 		/// <summary>
 		/// Waits up to 30 s for the user's Inbox to hold a message whose text contains marker.
 		/// </summary>
@@ -39,28 +64,21 @@ namespace Tests.Relay
 		[Fact]
 		public void SpooledMessageReachesTheLocalInboxAndAnUnknownUserBouncesToTheSender()
 		{
-			Mailman mailman = TcpTestStore.Get();
-			// Delivery settings of the test: a short virus-scan wait and a few queue threads.
-			mailman.settings.relayInterval = 100;
-			mailman.settings.maxSpamThreads = 2;
-			mailman.settings.maxRelayThreads = 2;
+			Mailman mailman = Store();
 			DeliveryManager2.Get().Start();
 			string marker = Guid.NewGuid().ToString("N");
-			SpoolMessage.AddMessageToSpool(new SpoolManager().NextPath, "bob@" + TcpTestStore.Domain,
-				new string[] { "alice@" + TcpTestStore.Domain, "nobody@" + TcpTestStore.Domain },
-				"From: bob@" + TcpTestStore.Domain + "\r\nSubject: " + marker + "\r\n\r\nhello\r\n");
+			SpoolMessage.AddMessageToSpool(new SpoolManager().NextPath, "bob@" + Domain,
+				new string[] { "alice@" + Domain, "nobody@" + Domain },
+				"From: bob@" + Domain + "\r\nSubject: " + marker + "\r\n\r\nhello\r\n");
 
-			Assert.True(InboxHas(mailman, "alice@" + TcpTestStore.Domain, marker));
+			Assert.True(InboxHas(mailman, "alice@" + Domain, marker));
 			// The report for nobody@ goes back to the sender and quotes the original header.
-			Assert.True(InboxHas(mailman, "bob@" + TcpTestStore.Domain, "nobody@" + TcpTestStore.Domain));
+			Assert.True(InboxHas(mailman, "bob@" + Domain, "nobody@" + Domain));
 		}
 			[Fact]
 		public void MessageForAnotherDomainIsHandedToTheGatewayOverSmtp()
 		{
-			Mailman mailman = TcpTestStore.Get();
-			mailman.settings.relayInterval = 100;
-			mailman.settings.maxSpamThreads = 2;
-			mailman.settings.maxRelayThreads = 2;
+			Mailman mailman = Store();
 			List<string> log = new List<string>();
 			StringBuilder data = new StringBuilder();
 			TcpListener listener;
@@ -74,8 +92,8 @@ namespace Tests.Relay
 				mailman.settings.gatewayCollection.AddGateway(gateway);
 				DeliveryManager2.Get().Start();
 				string marker = Guid.NewGuid().ToString("N");
-				SpoolMessage.AddMessageToSpool(new SpoolManager().NextPath, "alice@" + TcpTestStore.Domain,
-					new string[] { "carol@remote.test" }, "From: alice@" + TcpTestStore.Domain + "\r\nSubject: " + marker + "\r\n\r\nhi\r\n");
+				SpoolMessage.AddMessageToSpool(new SpoolManager().NextPath, "alice@" + Domain,
+					new string[] { "carol@remote.test" }, "From: alice@" + Domain + "\r\nSubject: " + marker + "\r\n\r\nhi\r\n");
 
 				for (int i = 0; i < 60 && !data.ToString().Contains(marker); i++)
 					Thread.Sleep(500);
