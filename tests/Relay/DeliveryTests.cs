@@ -106,5 +106,24 @@ namespace Tests.Relay
 				mailman.settings.gatewayCollection.RemoveGateway(mailman.settings.gatewayCollection.Gateways[0].guid);
 			}
 		}
+			[Fact]
+		public void ListPostReachesEverySubscriber()
+		{
+			Mailman mailman = Store();
+			List list;
+			if (!mailman.GetList("team@" + Domain, out list))
+			{
+				Assert.True(mailman.AddList(Domain, "team", "alice@" + Domain, "Team"));
+				Assert.True(mailman.GetList("team@" + Domain, out list));
+				list.AddSubscribers(new string[] { "alice@" + Domain, "bob@" + Domain });
+			}
+			DeliveryManager2.Get().Start();
+			string marker = Guid.NewGuid().ToString("N");
+			SpoolMessage.AddMessageToSpool(new SpoolManager().NextPath, "alice@" + Domain, new string[] { "team@" + Domain },
+				"From: alice@" + Domain + "\r\nTo: team@" + Domain + "\r\nSubject: " + marker + "\r\n\r\nto all\r\n");
+
+			Assert.True(InboxHas(mailman, "alice@" + Domain, marker));
+			Assert.True(InboxHas(mailman, "bob@" + Domain, marker));
+		}
 	}
 }
