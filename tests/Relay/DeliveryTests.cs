@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.RelayServer;
@@ -10,6 +13,31 @@ namespace Tests.Relay
 {
 	public class DeliveryTests
 	{
+		private const string Domain = "relay.test";
+
+		/// <summary>
+		/// The process's one store (shared with the server tests), with a domain of its own here:
+		/// relay.test with users alice and bob.
+		/// </summary>
+		private static Mailman Store()
+		{
+			Mailman mailman = TcpTestStore.Get();
+			lock (typeof(DeliveryTests))
+			{
+				if (!mailman.IsLocalAddress("alice@" + Domain))
+				{
+					mailman.AddDomain(Domain, Path.Combine(Path.Combine(DataManager.mailRootPath, "Domains"), Domain));
+					mailman.AddUser(Domain, "alice", "pw1", "", new SecurityFlags(), false, 0, "");
+					mailman.AddUser(Domain, "bob", "pw2", "", new SecurityFlags(), false, 0, "");
+				}
+			}
+			// Delivery settings of the tests: a short virus-scan wait and a few queue threads.
+			mailman.settings.relayInterval = 100;
+			mailman.settings.maxSpamThreads = 2;
+			mailman.settings.maxRelayThreads = 2;
+			return mailman;
+		}
+
 		/// <summary>
 		/// Waits up to 30 s for the user's Inbox to hold a message whose text contains marker.
 		/// </summary>
@@ -36,20 +64,66 @@ namespace Tests.Relay
 		[Fact]
 		public void SpooledMessageReachesTheLocalInboxAndAnUnknownUserBouncesToTheSender()
 		{
-			Mailman mailman = TcpTestStore.Get();
-			// Delivery settings of the test: a short virus-scan wait and a few queue threads.
-			mailman.settings.relayInterval = 100;
-			mailman.settings.maxSpamThreads = 2;
-			mailman.settings.maxRelayThreads = 2;
+			Mailman mailman = Store();
 			DeliveryManager2.Get().Start();
 			string marker = Guid.NewGuid().ToString("N");
-			SpoolMessage.AddMessageToSpool(new SpoolManager().NextPath, "carol@" + TcpTestStore.Domain,
-				new string[] { "dave@" + TcpTestStore.Domain, "nobody@" + TcpTestStore.Domain },
-				"From: carol@" + TcpTestStore.Domain + "\r\nSubject: " + marker + "\r\n\r\nhello\r\n");
+			SpoolMessage.AddMessageToSpool(new SpoolManager().NextPath, "bob@" + Domain,
+				new string[] { "alice@" + Domain, "nobody@" + Domain },
+				"From: bob@" + Domain + "\r\nSubject: " + marker + "\r\n\r\nhello\r\n");
 
-			Assert.True(InboxHas(mailman, "dave@" + TcpTestStore.Domain, marker));
+			Assert.True(InboxHas(mailman, "alice@" + Domain, marker));
 			// The report for nobody@ goes back to the sender and quotes the original header.
-			Assert.True(InboxHas(mailman, "carol@" + TcpTestStore.Domain, "nobody@" + TcpTestStore.Domain));
+			Assert.True(InboxHas(mailman, "bob@" + Domain, "nobody@" + Domain));
+		}
+			[Fact]
+		public void MessageForAnotherDomainIsHandedToTheGatewayOverSmtp()
+		{
+			Mailman mailman = Store();
+			List<string> log = new List<string>();
+			StringBuilder data = new StringBuilder();
+			TcpListener listener;
+			int port = SmtpClientTests.StartMailHost(log, data, out listener);
+			try
+			{
+				// The remote domain's mail host is reached through a gateway setting.
+				Gateway gateway = new Gateway();
+				gateway.guid = Guid.NewGuid().ToString();
+				gateway.address = "127.0.0.1:" + port;
+				mailman.settings.gatewayCollection.AddGateway(gateway);
+				DeliveryManager2.Get().Start();
+				string marker = Guid.NewGuid().ToString("N");
+				SpoolMessage.AddMessageToSpool(new SpoolManager().NextPath, "alice@" + Domain,
+					new string[] { "carol@remote.test" }, "From: alice@" + Domain + "\r\nSubject: " + marker + "\r\n\r\nhi\r\n");
+
+				for (int i = 0; i < 60 && !data.ToString().Contains(marker); i++)
+					Thread.Sleep(500);
+				Assert.Contains(marker, data.ToString());
+				Assert.Contains("RCPT TO:<carol@remote.test>", log);
+			}
+			finally
+			{
+				listener.Stop();
+				mailman.settings.gatewayCollection.RemoveGateway(mailman.settings.gatewayCollection.Gateways[0].guid);
+			}
+		}
+			[Fact]
+		public void ListPostReachesEverySubscriber()
+		{
+			Mailman mailman = Store();
+			List list;
+			if (!mailman.GetList("team@" + Domain, out list))
+			{
+				Assert.True(mailman.AddList(Domain, "team", "alice@" + Domain, "Team"));
+				Assert.True(mailman.GetList("team@" + Domain, out list));
+				list.AddSubscribers(new string[] { "alice@" + Domain, "bob@" + Domain });
+			}
+			DeliveryManager2.Get().Start();
+			string marker = Guid.NewGuid().ToString("N");
+			SpoolMessage.AddMessageToSpool(new SpoolManager().NextPath, "alice@" + Domain, new string[] { "team@" + Domain },
+				"From: alice@" + Domain + "\r\nTo: team@" + Domain + "\r\nSubject: " + marker + "\r\n\r\nto all\r\n");
+
+			Assert.True(InboxHas(mailman, "alice@" + Domain, marker));
+			Assert.True(InboxHas(mailman, "bob@" + Domain, marker));
 		}
 	}
 }
