@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.RelayServer;
+using EvbeDex.ZallaLio.RelayServer.PopRetrieval;
 using Tests.Tcp;
 using Xunit;
 
@@ -124,6 +125,37 @@ namespace Tests.Relay
 
 			Assert.True(InboxHas(mailman, "alice@" + Domain, marker));
 			Assert.True(InboxHas(mailman, "bob@" + Domain, marker));
+		}
+			[Fact]
+		public void PopRetrievalFetchesTheOutsideAccountsMessagesIntoTheInbox()
+		{
+			Mailman mailman = Store();
+			string marker = Guid.NewGuid().ToString("N");
+			TcpListener listener;
+			int port = Pop3ClientTests.StartPopServer(new string[] { "Subject: one " + marker + "\r\n\r\nfirst\r\n", "Subject: two " + marker + "\r\n\r\nsecond\r\n" }, new List<string>(), out listener);
+			PopRetrievalManager manager = new PopRetrievalManager();
+			try
+			{
+				User user = null;
+				Assert.True(mailman.GetUser(Domain, "bob", ref user));
+				PopAccount account = new PopAccount();
+				account.guid = Guid.NewGuid().ToString();
+				account.server = "127.0.0.1";
+				account.port = port;
+				account.userName = "user";
+				account.password = "secret";
+				user.popAccountCollection.AddPopAccount(account);
+				mailman.popRetrievalUserCache.UpdateCache("bob@" + Domain, 1);
+				manager.Start();
+
+				Assert.True(InboxHas(mailman, "bob@" + Domain, "Subject: one " + marker));
+				Assert.True(InboxHas(mailman, "bob@" + Domain, "Subject: two " + marker));
+			}
+			finally
+			{
+				manager.Stop();
+				listener.Stop();
+			}
 		}
 	}
 }
