@@ -144,5 +144,81 @@ namespace EvbeDex.ZallaLio.MailStore
 			if (domain != null)
 				domain.SaveUsers();
 		}
+
+		private NoteCollection notes;
+		private string NotesFile { get { return Path.Combine(MailboxPath, "notes.xml"); } }
+
+		/// <summary>
+		/// The user's notes (one collection whatever the name asked for), loaded on first use.
+		/// </summary>
+		public NoteCollection GetNotes(string name)
+		{
+			lock (this)
+			{
+				if (notes == null)
+					notes = DataManager.LoadXml(NotesFile, typeof(NoteCollection)) as NoteCollection ?? new NoteCollection();
+				return notes;
+			}
+		}
+
+		public void SaveNotes()
+		{
+			DataManager.SaveXml(NotesFile, GetNotes(""));
+		}
+
+		private Stats.FavoriteReportCollection favoriteReports;
+		private Stats.CustomReportCollection customReports;
+		private Stats.EmailReportCollection emailReports;
+		private string ReportsFile { get { return Path.Combine(MailboxPath, "reports.xml"); } }
+
+		private void LoadReports()
+		{
+			lock (this)
+				if (favoriteReports == null)
+					Stats.ReportManager.LoadReports(ReportsFile, out favoriteReports, out customReports, out emailReports);
+		}
+
+		[XmlIgnore]
+		public Stats.FavoriteReportCollection FavoriteReports { get { LoadReports(); return favoriteReports; } }
+		[XmlIgnore]
+		public Stats.CustomReportCollection CustomReports { get { LoadReports(); return customReports; } }
+		[XmlIgnore]
+		public Stats.EmailReportCollection EmailReports { get { LoadReports(); return emailReports; } }
+
+		/// <summary>
+		/// Writes the user's favorite, custom and email reports.
+		/// </summary>
+		public void SaveReports()
+		{
+			LoadReports();
+			Directory.CreateDirectory(MailboxPath);
+			Stats.ReportManager.SaveReports(ReportsFile, favoriteReports, customReports, emailReports);
+		}
+
+		private AddressBook addressBook;
+		private string AddressBookFile { get { return Path.Combine(MailboxPath, "addressBook.xml"); } }
+
+		/// <summary>
+		/// The user's address book, loaded on first use.
+		/// </summary>
+		[XmlIgnore]
+		public AddressBook AddressBook
+		{
+			get
+			{
+				lock (this)
+				{
+					if (addressBook == null)
+						addressBook = DataManager.LoadXml(AddressBookFile, typeof(AddressBook)) as AddressBook ?? new AddressBook(EmailAddress);
+					return addressBook;
+				}
+			}
+			set { addressBook = value; }
+		}
+
+		public void SaveAddressBook()
+		{
+			DataManager.SaveXml(AddressBookFile, AddressBook);
+		}
 	}
 }
