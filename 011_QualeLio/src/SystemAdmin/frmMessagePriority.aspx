@@ -1,0 +1,19 @@
+<%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmMessagePriority" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+<evb:ButtonBarIcon ID="btnAdd" runat="server" />
+<evb:ButtonBarEditIcon ID="btnEdit" runat="server" />
+<evb:ButtonBarDeleteIcon ID="btnDelete" runat="server" />
+<evb:ButtonBarIcon ID="btnSearch" runat="server" />
+<evb:GlobalizedLabel ID="lblSearch" runat="server" />
+<asp:TextBox ID="txtSearchString" runat="server" />
+<asp:DropDownList ID="ddSearchType" runat="server" />
+<evb:ButtonBarIcon ID="btnGo" runat="server" />
+<evb:ButtonBarIcon ID="btnClear" runat="server" />
+<evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
+<asp:UpdatePanel ID="UpdatePanel1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
+<hyper:HyperGrid ID="HyperGrid1" runat="server" />
+<asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
+<hyper:HyperPager ID="HyperPager1" runat="server" />
+<asp:UpdatePanel ID="UpdatePanel3" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
+<asp:Label ID="CounterLabel" runat="server" />
+</asp:Content>

@@ -1,0 +1,9 @@
+<%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmSmtpBlockedSenders" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+<evb:ButtonBarIcon ID="AddIcon" runat="server" />
+<evb:ButtonBarEditIcon ID="EditIcon" runat="server" />
+<evb:ButtonBarDeleteIcon ID="DeleteIcon" runat="server" />
+<evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
+<asp:UpdatePanel ID="UP1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
+<hyper:HyperGrid ID="HyperGrid1" runat="server" />
+</asp:Content>

@@ -1,0 +1,5 @@
+<%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmSpoolDetails" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" />
+<asp:Label ID="lblStuff" runat="server" />
+</asp:Content>
