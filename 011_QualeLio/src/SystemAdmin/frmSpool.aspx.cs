@@ -240,16 +240,16 @@ namespace QualeLio.SystemAdmin
 		{
 			switch (msg.status)
 			{
-				case SpoolMessageStatus.StagedExe:
+				case SpoolMessageStatus.SpoolExecutable:
 					return PageString("Status_SpoolExecutable");
 
-				case SpoolMessageStatus.Defered:
+				case SpoolMessageStatus.Delay:
 					return PageString("Status_Delay");
 
-				case SpoolMessageStatus.DeliveryLocal:
+				case SpoolMessageStatus.LocalDelivery:
 					return PageString("Status_Local");
 
-				case SpoolMessageStatus.DeliveryQueued:
+				case SpoolMessageStatus.Waiting:
 					// A queued message with nothing pending has reached all its recipients;
 					// throttling is checked only when something is still pending.
 					if (msg.pending == 0)
@@ -259,13 +259,13 @@ namespace QualeLio.SystemAdmin
 					else
 						return PageString("Status_Waiting");
 
-				case SpoolMessageStatus.InProcess:
+				case SpoolMessageStatus.SpamCheck:
 					return GlobalString("@SpamCheck");
 
-				case SpoolMessageStatus.Opened:
+				case SpoolMessageStatus.Writing:
 					return PageString("Status_Writing");
 
-				case SpoolMessageStatus.DeliveryRemote:
+				case SpoolMessageStatus.RemoteDelivery:
 					return PageString("Status_Remote");
 			
 				default:
@@ -299,7 +299,7 @@ namespace QualeLio.SystemAdmin
 
 		private void PopulateSpool()
 		{
-			int maxRows = Constants.Admin_MaxItemsOnPage;
+			int maxRows = HelperClasses.Paging.Constants.Admin_MaxItemsOnPage;
 			
 			if (!RemoteServers.IsSpoolRunning)
 			{
@@ -476,7 +476,7 @@ namespace QualeLio.SystemAdmin
 				row["status"] = GetMessageStatusFriendlyStr(msg);
 				row["nextdeliveryattempt"] = msg.nextDeliveryAttempt;
 				// A message still being written has no preview link and no next attempt shown.
-				if (msg.status == SpoolMessageStatus.Opened)
+				if (msg.status == SpoolMessageStatus.Writing)
 				{
 					row["url"] = "";
 					row["nextdeliveryattemptfriendly"] = "-";
