@@ -164,9 +164,9 @@ namespace QualeLio.SystemAdmin
                     return GlobalString("@IMAP");
                 case ServerType.LDAP:
                     return GlobalString("@LDAP");
-                case ServerType.POP:
+                case ServerType.Pop:
                     return GlobalString("@POP");
-                case ServerType.SMTP:
+                case ServerType.Smtp:
                     return GlobalString("@SMTP");
                 default:
                     return "";
@@ -177,11 +177,11 @@ namespace QualeLio.SystemAdmin
         {
             switch (detectionType)
             {
-                case IntrusionDetectionType.DoS:
+                case IntrusionDetectionType.DenialOfService:
                     return PageString("DenialOfService");
-                case IntrusionDetectionType.HarvestingProtection:
+                case IntrusionDetectionType.EmailHarvesting:
                     return PageString("EmailHarvesting");
-                case IntrusionDetectionType.InternalSpammerProtection:
+                case IntrusionDetectionType.InternalSpammer:
                     return PageString("InternalSpammer");
                 default:
                     return "";
@@ -239,7 +239,7 @@ namespace QualeLio.SystemAdmin
                 ndr["Type"] = detectionTypeName;
                 // Only DoS rules are tied to a service. Other types show an empty Service cell
                 // whatever value their service field holds.
-                if (items.type == IntrusionDetectionType.DoS)
+                if (items.type == IntrusionDetectionType.DenialOfService)
                 {
                     ndr["Service"] = serviceName;
                 }
@@ -252,7 +252,7 @@ namespace QualeLio.SystemAdmin
                 ndr["ConnectionCount"] = items.tempBlockConnectionThreshold;
                 // Internal-spammer rules notify by email instead of blocking, so their block time
                 // is left blank.
-                if (items.type == IntrusionDetectionType.InternalSpammerProtection)
+                if (items.type == IntrusionDetectionType.InternalSpammer)
                 {
                     ndr["BlockTime"] = string.Empty;
                 }
@@ -284,7 +284,7 @@ namespace QualeLio.SystemAdmin
         protected void btnAddAbuseDetectionItem_Click(object sender, System.EventArgs e)
         {
             this.ShowFormHideGrid();
-            this.FillAbuseDetectionItemForm(IntrusionDetectionType.DoS, ServerType.SMTP, 0, 0, 0, string.Empty, string.Empty, string.Empty);
+            this.FillAbuseDetectionItemForm(IntrusionDetectionType.DenialOfService, ServerType.Smtp, 0, 0, 0, string.Empty, string.Empty, string.Empty);
         }
 
         /// <summary>
@@ -311,19 +311,19 @@ namespace QualeLio.SystemAdmin
             ddAbuseDetectionTypes.SelectedValue = ((int)type).ToString();
             switch (type)
             {
-                case IntrusionDetectionType.DoS:
+                case IntrusionDetectionType.DenialOfService:
                     this.trNotifyEmail.Attributes.Add("style", "display:none");
                     this.lblConnInt.Attributes.Add("style", "display:none");
                     this.lblConnHarv.Attributes.Add("style", "display:none");
                     this.lblIdenticalMessages.Attributes.Add("style", "display:none");
                     break;
-                case IntrusionDetectionType.InternalSpammerProtection:
+                case IntrusionDetectionType.InternalSpammer:
                     this.trServiceType.Attributes.Add("style", "display:none");
                     this.trBlockTime.Attributes.Add("style", "display:none");
                     this.lblConnDos.Attributes.Add("style", "display:none");
                     this.lblConnHarv.Attributes.Add("style", "display:none");
                     break;
-                case IntrusionDetectionType.HarvestingProtection:
+                case IntrusionDetectionType.EmailHarvesting:
                     this.trServiceType.Attributes.Add("style", "display:none");
                     this.trNotifyEmail.Attributes.Add("style", "display:none");
                     this.lblConnDos.Attributes.Add("style", "display:none");
@@ -339,7 +339,7 @@ namespace QualeLio.SystemAdmin
             StringBuilder sb = new StringBuilder();
 
             sb.Append("javascript:");
-            sb.AppendFormat("if(document.getElementById('" + this.ddAbuseDetectionTypes.ClientID + "').options[selectedIndex].value == '{0}') {{", (int)IntrusionDetectionType.DoS);
+            sb.AppendFormat("if(document.getElementById('" + this.ddAbuseDetectionTypes.ClientID + "').options[selectedIndex].value == '{0}') {{", (int)IntrusionDetectionType.DenialOfService);
             sb.Append("document.getElementById('" + this.trServiceType.ClientID + "').style.display = '';");
             sb.Append("document.getElementById('" + this.trBlockTime.ClientID + "').style.display = '';");
             sb.Append("document.getElementById('" + this.trNotifyEmail.ClientID + "').style.display = 'none';");
@@ -347,7 +347,7 @@ namespace QualeLio.SystemAdmin
             sb.Append("document.getElementById('" + this.lblConnInt.ClientID + "').style.display = 'none';");
             sb.Append("document.getElementById('" + this.lblConnHarv.ClientID + "').style.display = 'none';");
             sb.Append("document.getElementById('" + this.lblIdenticalMessages.ClientID + "').style.display = 'none'; }");
-            sb.AppendFormat("else if(document.getElementById('" + this.ddAbuseDetectionTypes.ClientID + "').options[selectedIndex].value == '{0}') {{", (int)IntrusionDetectionType.InternalSpammerProtection);
+            sb.AppendFormat("else if(document.getElementById('" + this.ddAbuseDetectionTypes.ClientID + "').options[selectedIndex].value == '{0}') {{", (int)IntrusionDetectionType.InternalSpammer);
             sb.Append("document.getElementById('" + this.trServiceType.ClientID + "').style.display = 'none';");
             sb.Append("document.getElementById('" + this.trBlockTime.ClientID + "').style.display = 'none';");
             sb.Append("document.getElementById('" + this.trNotifyEmail.ClientID + "').style.display = '';");
@@ -356,7 +356,7 @@ namespace QualeLio.SystemAdmin
             sb.Append("document.getElementById('" + this.lblConnHarv.ClientID + "').style.display = 'none';");
             sb.Append("document.getElementById('" + this.lblIdenticalMessages.ClientID + "').style.display = ''; }");
 
-            sb.AppendFormat("else if(document.getElementById('" + this.ddAbuseDetectionTypes.ClientID + "').options[selectedIndex].value == '{0}') {{", (int)IntrusionDetectionType.HarvestingProtection);
+            sb.AppendFormat("else if(document.getElementById('" + this.ddAbuseDetectionTypes.ClientID + "').options[selectedIndex].value == '{0}') {{", (int)IntrusionDetectionType.EmailHarvesting);
             sb.Append("document.getElementById('" + this.trServiceType.ClientID + "').style.display = 'none';");
             sb.Append("document.getElementById('" + this.trBlockTime.ClientID + "').style.display = '';");
             sb.Append("document.getElementById('" + this.trNotifyEmail.ClientID + "').style.display = 'none';");
@@ -376,13 +376,13 @@ namespace QualeLio.SystemAdmin
             ddServiceType.Items.Add(new ListItem(GlobalString("@POP"), "2"));
             switch (service)
             {
-                case ServerType.SMTP:
+                case ServerType.Smtp:
                     ddServiceType.SelectedValue = "0";
                     break;
                 case ServerType.IMAP:
                     ddServiceType.SelectedValue = "1";
                     break;
-                case ServerType.POP:
+                case ServerType.Pop:
                     ddServiceType.SelectedValue = "2";
                     break;
                 default:
@@ -425,25 +425,25 @@ namespace QualeLio.SystemAdmin
                 }
                 // The service is read only for DoS rules. Other types keep whatever default the
                 // new object has.
-                if (newItem.type == IntrusionDetectionType.DoS)
+                if (newItem.type == IntrusionDetectionType.DenialOfService)
                 {
                     switch (ddServiceType.SelectedValue)
                     {
                         case "0":
-                            newItem.service = ServerType.SMTP;
+                            newItem.service = ServerType.Smtp;
                             break;
                         case "1":
                             newItem.service = ServerType.IMAP;
                             break;
                         case "2":
-                            newItem.service = ServerType.POP;
+                            newItem.service = ServerType.Pop;
                             break;
                         default:
                             break;
                     }
                 }
 
-                if (newItem.type == IntrusionDetectionType.InternalSpammerProtection)
+                if (newItem.type == IntrusionDetectionType.InternalSpammer)
                 {
                     newItem.notifyEmail = txtNotifyEmail.Text;
                     if (newItem.notifyEmail.Trim().Length == 0)
