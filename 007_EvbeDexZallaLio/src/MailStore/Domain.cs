@@ -600,5 +600,85 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			return accountList.Exists(Key(name));
 		}
+
+		#region address book and reminders
+
+		private AddressBook addressBook;
+		private string AddressBookFile { get { return System.IO.Path.Combine(path, "addressBook.xml"); } }
+
+		/// <summary>
+		/// The domain's shared address book, loaded on first use.
+		/// </summary>
+		public AddressBook AddressBook
+		{
+			get
+			{
+				lock (this)
+				{
+					if (addressBook == null)
+						addressBook = DataManager.LoadXml(AddressBookFile, typeof(AddressBook)) as AddressBook ?? new AddressBook(name);
+					return addressBook;
+				}
+			}
+		}
+
+		public void SaveAddressBook()
+		{
+			DataManager.SaveXml(AddressBookFile, AddressBook);
+		}
+
+		private List<string> reminderUsers;
+		private object reminderLock = new object();
+		private string RemindersFile { get { return System.IO.Path.Combine(path, "reminderUsers.xml"); } }
+
+		/// <summary>
+		/// The users whose calendars or tasks hold items, so that their reminders are looked at.
+		/// </summary>
+		public User[] ReminderUsers
+		{
+			get
+			{
+				List<User> found = new List<User>();
+				lock (reminderLock)
+				{
+					LoadReminderUsers();
+					foreach (string name in reminderUsers)
+					{
+						User user = null;
+						if (GetUser(name, ref user))
+							found.Add(user);
+					}
+				}
+				return found.ToArray();
+			}
+		}
+
+		private void LoadReminderUsers()
+		{
+			if (reminderUsers == null)
+				reminderUsers = new List<string>(DataManager.LoadXml(RemindersFile, typeof(string[])) as string[] ?? new string[0]);
+		}
+
+		/// <summary>
+		/// Marks whether a user's reminders are to be looked at, and keeps the list in the
+		/// domain's folder.
+		/// </summary>
+		public void SetUsersReminders(string userName, bool hasReminders)
+		{
+			lock (reminderLock)
+			{
+				LoadReminderUsers();
+				string key = Key(userName);
+				if (hasReminders == reminderUsers.Contains(key))
+					return;
+				if (hasReminders)
+					reminderUsers.Add(key);
+				else
+					reminderUsers.Remove(key);
+				DataManager.SaveXml(RemindersFile, reminderUsers.ToArray());
+			}
+		}
+
+		#endregion
 	}
 }

@@ -876,5 +876,58 @@ namespace EvbeDex.ZallaLio.MailStore
 		}
 
 		#endregion
+
+		#region reminders
+
+		private DateTime lastEmailReminderCheckUtc = DateTime.UtcNow;
+
+		/// <summary>
+		/// Mails to their owners the email reminders (ACTION:EMAIL alarms) of calendar events and
+		/// tasks that fell due since the last run, for the users whose domains keep them in
+		/// ReminderUsers and who have not turned reminders off.
+		/// </summary>
+		public void ProcessEmailReminders()
+		{
+			DateTime fromUtc = lastEmailReminderCheckUtc;
+			DateTime toUtc = DateTime.UtcNow;
+			lastEmailReminderCheckUtc = toUtc;
+			foreach (Domain domain in DomainsArr)
+				foreach (User user in domain.ReminderUsers)
+				{
+					if (user.Settings.disableReminders)
+						continue;
+					foreach (Calendaring.CalendarEventData ev in user.GetCalendarEventList("").Events.ToArray())
+						SendEmailReminders(user, ev.Data, fromUtc, toUtc);
+					foreach (TaskEventData task in user.GetTaskList("").Events.ToArray())
+						SendEmailReminders(user, task.Data, fromUtc, toUtc);
+				}
+		}
+
+		private void SendEmailReminders(User user, string data, DateTime fromUtc, DateTime toUtc)
+		{
+			if (string.IsNullOrEmpty(data))
+				return;
+			EvbeDex.Standards.Calendaring.VCalendar cal = EvbeDex.Standards.Calendaring.VCalendar.Parse(data);
+			List<EvbeDex.Standards.Calendaring.CalendarItem> items = new List<EvbeDex.Standards.Calendaring.CalendarItem>();
+			items.AddRange(cal.EventList.ToArray());
+			items.AddRange(cal.TodoList.ToArray());
+			foreach (EvbeDex.Standards.Calendaring.CalendarItem item in items)
+			{
+				// only the email alarms count here; display alarms are shown by webmail
+				item.AlarmList = item.AlarmList.FindAll(delegate(EvbeDex.Standards.Calendaring.Alarm a) { return string.Equals(a.Action, "EMAIL", StringComparison.OrdinalIgnoreCase); });
+				if (item.AlarmList.Count == 0)
+					continue;
+				DateTime due = item is EvbeDex.Standards.Calendaring.Event
+					? ((EvbeDex.Standards.Calendaring.Event)item).GetAlertsInRange(fromUtc, toUtc, cal, TimeSpan.Zero)
+					: ((EvbeDex.Standards.Calendaring.Todo)item).GetAlertsInRange(fromUtc, toUtc, cal);
+				if (due == DateTime.MinValue)
+					continue;
+				EvbeDex.Standards.Calendaring.Alarm alarm = item.AlarmList[0];
+				EventHelper.SendEmailBCC(false, "postmaster@" + user.domain.name, user.EmailAddress, user.EmailAddress,
+					alarm.Summary != "" ? alarm.Summary : item.Summary, alarm.Description != "" ? alarm.Description : item.Description);
+			}
+		}
+
+		#endregion
 	}
 }

@@ -220,5 +220,97 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			DataManager.SaveXml(AddressBookFile, AddressBook);
 		}
+
+		/// <summary>
+		/// Users are read whole with their domain's users.xml, so a user of a domain is loaded.
+		/// </summary>
+		[XmlIgnore]
+		public bool IsLoaded { get { return domain != null; } }
+
+		/// <summary>
+		/// Nothing is left to read: the user came whole from the domain's users.xml.
+		/// </summary>
+		public void Load() { }
+
+		private System.Collections.Generic.Dictionary<string, Calendaring.CalendarData> calendars = new System.Collections.Generic.Dictionary<string, Calendaring.CalendarData>();
+		private System.Collections.Generic.Dictionary<string, TaskData> taskLists = new System.Collections.Generic.Dictionary<string, TaskData>();
+		private RSSData rssData;
+
+		/// <summary>
+		/// The file of a calendar or task list: "" and "default" name the default one.
+		/// </summary>
+		private string ItemFile(string kind, string name)
+		{
+			if (string.IsNullOrEmpty(name) || name.ToLowerInvariant() == "default")
+				return Path.Combine(MailboxPath, kind + ".xml");
+			foreach (char c in Path.GetInvalidFileNameChars())
+				name = name.Replace(c, '_');
+			return Path.Combine(MailboxPath, kind + "_" + name.ToLowerInvariant() + ".xml");
+		}
+
+		/// <summary>
+		/// The user's calendar of that name, loaded on first use; a new one is empty.
+		/// </summary>
+		public Calendaring.CalendarData GetCalendarEventList(string name)
+		{
+			string file = ItemFile("calendar", name);
+			lock (calendars)
+			{
+				Calendaring.CalendarData data;
+				if (!calendars.TryGetValue(file, out data))
+				{
+					data = DataManager.LoadXml(file, typeof(Calendaring.CalendarData)) as Calendaring.CalendarData;
+					if (data == null)
+					{
+						data = new Calendaring.CalendarData();
+						data.Name = file == ItemFile("calendar", "") ? "" : name;
+					}
+					data.FilePath = file;
+					calendars[file] = data;
+				}
+				return data;
+			}
+		}
+
+		/// <summary>
+		/// The user's task list of that name, loaded on first use; a new one is empty.
+		/// </summary>
+		public TaskData GetTaskList(string name)
+		{
+			string file = ItemFile("tasks", name);
+			lock (taskLists)
+			{
+				TaskData data;
+				if (!taskLists.TryGetValue(file, out data))
+				{
+					data = DataManager.LoadXml(file, typeof(TaskData)) as TaskData;
+					if (data == null)
+					{
+						data = new TaskData();
+						data.Name = file == ItemFile("tasks", "") ? "" : name;
+					}
+					data.FilePath = file;
+					taskLists[file] = data;
+				}
+				return data;
+			}
+		}
+
+		/// <summary>
+		/// The user's RSS feeds (RSSData.xml of the user's folder), loaded on first use.
+		/// </summary>
+		public RSSData GetRSSFeedList()
+		{
+			lock (this)
+			{
+				if (rssData == null)
+				{
+					rssData = new RSSData();
+					rssData.RSSPath = MailboxPath;
+					rssData.Load();
+				}
+				return rssData;
+			}
+		}
 	}
 }

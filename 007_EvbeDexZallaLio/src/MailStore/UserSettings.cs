@@ -30,7 +30,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool enableSounds = true;
 		public List<string> eventGroups = new List<string>();
 		public string forwardAs = "normal";
-		public string headerDisplay = "BASIC";
+		public HeaderDisplayOptions headerDisplay = HeaderDisplayOptions.Basic;
 		public bool isEnabled = true;
 		public bool lockPassword;
 		public int maxMessagesSentPerHour = 1000;
@@ -58,7 +58,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool scrollMenu = true;
 		public bool seenWelcome = false;
 		public string signature = "";
-		public string sortBy = "";
+		public MessageSortingOptions sortBy = MessageSortingOptions.InternalDate;
 		public bool sortDescending = true;
 		public bool spamCheckOverrideActive = false;
 		public string startupPage = "today";
@@ -133,7 +133,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public string WindowsDomainOU = "";
 		public bool enablePopRetrieval;
 		public string forwardingAddress = "";
-		public DeleteOptionType deleteOption = DeleteOptionType.Default;
+		public DeleteOptions deleteOption = DeleteOptions.Default;
 		public string spamForwardOption = "none";
 	}
 }
