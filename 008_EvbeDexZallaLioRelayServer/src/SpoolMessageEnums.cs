@@ -37,7 +37,17 @@ SpamCheckProcessing,
 LocalDelivery,
 RemoteDelivery,
 RemoteDeliveryProcessing,
-Failed
+Failed,
+None,
+SendReceipt,
+Processing,
+Relaying,
+ProcessingSuccessful,
+ProcessingFailed,
+RelayFailed,
+Undelivered,
+Retry,
+Complete
 }
 public enum MessageQueueProcessState
 {

@@ -301,7 +301,7 @@ namespace EvbeDex.ZallaLio.Remoting
             ArrayList autoCleanSettingsList = new ArrayList();
             foreach (EvbeDex.ZallaLio.MailStore.AutoCleanSetting d in user.Settings.autoCleanUserSettings)
             {
-                if (d.Type == AutoCleanType.Mailbox)
+                if (d.Type == MailStore.AutoCleanType.Size)
                     autoCleanSettingsList.Add(new AutoCleanSetting(d.Guid, d.FolderName, d.Enabled, d.ProcessThresholdMB, d.ProcessGoalMB));
                 else
                     autoCleanSettingsList.Add(new AutoCleanSetting(d.Guid, d.FolderName, d.Enabled, d.ThresholdDays));
