@@ -24,7 +24,7 @@ namespace EvbeDex.ZallaLio.Remoting
 		private static List<Domain> domainsList = null;
 		private static string domainName = "";
 		private static string userName = "";
-		private static GlobalUserUpdateType userUpdateType = GlobalUserUpdateType.settingsOnly;
+		private static GlobalUserUpdateType userUpdateType = GlobalUserUpdateType.UserSettings;
 		
 		/// <summary>
 		/// Gets the status of the currently running global update
@@ -119,7 +119,7 @@ namespace EvbeDex.ZallaLio.Remoting
 					userName = Parser.StripUserName(email);
 					// A single-address request always uses settingsOnly, so it never changes a
 					// domain's new-user defaults.
-					userUpdateType = GlobalUserUpdateType.settingsOnly;
+					userUpdateType = GlobalUserUpdateType.UserSettings;
 					globalSettingsUpdateThread = new Thread(new ThreadStart(UpdateUserSettings));
 					globalSettingsUpdateThread.Start();
 				}
@@ -200,13 +200,13 @@ namespace EvbeDex.ZallaLio.Remoting
 			// defaultsOnly or settingsAndDefaults.
 			bool updateDomain = false;
 			if(domain != null)
-				if(userUpdateType == GlobalUserUpdateType.defaultsOnly || userUpdateType == GlobalUserUpdateType.settingsAndDefaults)
+				if(userUpdateType == GlobalUserUpdateType.UserDefaults || userUpdateType == GlobalUserUpdateType.Both)
 					updateDomain = true;
 
 			// The user's own settings are changed only in settingsOnly or settingsAndDefaults
 			// mode. In defaultsOnly mode the user is read and loaded but not saved.
 			bool updateUser = false;
-			if(userUpdateType == GlobalUserUpdateType.settingsOnly || userUpdateType == GlobalUserUpdateType.settingsAndDefaults)
+			if(userUpdateType == GlobalUserUpdateType.UserSettings || userUpdateType == GlobalUserUpdateType.Both)
 				updateUser = true;
 
 			// Each item is applied to the defaults and to the user in the same pass. Saving
@@ -236,28 +236,28 @@ namespace EvbeDex.ZallaLio.Remoting
 			// ignored on this path.
 			switch(updateItem.userField)
 			{
-				case GlobalUserUpdateFieldType.autoPopupReminders:
+				case GlobalUserUpdateFieldType.AutoPopupReminders:
 					user.Settings.autoPopupReminders = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.autoSaveDraftTime:
+				case GlobalUserUpdateFieldType.AutoSaveDraftTime:
 					user.Settings.autoSaveDraftTime = updateItem.intValue;
 					break;
-				case GlobalUserUpdateFieldType.blockImages:
+				case GlobalUserUpdateFieldType.BlockImages:
 					user.Settings.blockImages = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.composeFont:
+				case GlobalUserUpdateFieldType.ComposeFont:
 					user.Settings.composeFont = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.composeFontSize:
+				case GlobalUserUpdateFieldType.ComposeFontSize:
 					user.Settings.composeFontSize = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.composeMethod:
+				case GlobalUserUpdateFieldType.ComposeMethod:
 					user.Settings.composeMethod = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.deleteMailOnForward:
+				case GlobalUserUpdateFieldType.DeleteMailOnForward:
 					user.Settings.deleteMailOnForward = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.deleteOption:
+				case GlobalUserUpdateFieldType.DeleteOption:
 					// Matching is case-insensitive. A string that matches none of these cases
 					// leaves the user's delete option unchanged. A null strValue throws here.
 					switch(updateItem.strValue.ToLowerInvariant())
@@ -278,31 +278,31 @@ namespace EvbeDex.ZallaLio.Remoting
 							break;
 					}
 					break;
-				case GlobalUserUpdateFieldType.dictionaryLanguage:
+				case GlobalUserUpdateFieldType.DictionaryLanguage:
 					user.Settings.dictionaryLanguage = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.disableGreylisting:
+				case GlobalUserUpdateFieldType.DisableGreylisting:
 					user.Settings.disableGreylisting = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.disableReminders:
+				case GlobalUserUpdateFieldType.DisableReminders:
 					user.Settings.disableReminders = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.embedReplies:
+				case GlobalUserUpdateFieldType.EmbedReplies:
 					user.Settings.embedReplies = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.enableDomainKeySigning:
+				case GlobalUserUpdateFieldType.EnableDomainKeySigning:
 					user.Settings.enableDomainKeySigning = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.enableSounds:
+				case GlobalUserUpdateFieldType.EnableSounds:
 					user.Settings.enableSounds = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.forwardAs:
+				case GlobalUserUpdateFieldType.ForwardAs:
 					user.Settings.forwardAs = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.forwardList:
+				case GlobalUserUpdateFieldType.ForwardingAddress:
 					user.ForwardList = updateItem.strValue.Split(',');
 					break;
-				case GlobalUserUpdateFieldType.headerDisplay:
+				case GlobalUserUpdateFieldType.HeaderDisplay:
 					// Only "basic" and "full" are recognised, in any case. Any other text leaves
 					// the user's setting as it was.
 					switch(updateItem.strValue.ToLowerInvariant())
@@ -315,86 +315,86 @@ namespace EvbeDex.ZallaLio.Remoting
 							break;
 					}
 					break;
-				case GlobalUserUpdateFieldType.hiddenFromLDAP:
+				case GlobalUserUpdateFieldType.HideFromLdap:
 					user.HiddenFromLDAP = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.lockPassword:
+				case GlobalUserUpdateFieldType.LockPassword:
 					user.LockPassword = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.mailboxSize:
+				case GlobalUserUpdateFieldType.MailboxSize:
 					// This is assigned on the user object itself, not on user.Settings.
 					user.maxMailboxSize = updateItem.intValue;
 					break;
                 // The four per-hour sending limits below are handled only for existing users.
                 // UpdateDomainUserDefaults has no case for them, so these fields never change
                 // new-user defaults.
-                case GlobalUserUpdateFieldType.maxMessagesSentPerHourEnabled:
+                case GlobalUserUpdateFieldType.MaxMessagesSentPerHourEnabled:
                     user.Settings.maxMessagesSentPerHourEnabled = updateItem.boolValue;
                     break;
-                case GlobalUserUpdateFieldType.maxMessagesSentPerHour:
+                case GlobalUserUpdateFieldType.MaxMessagesSentPerHour:
                     user.Settings.maxMessagesSentPerHour = updateItem.intValue;
                     break;
-                case GlobalUserUpdateFieldType.maxSmtpOutBandwidthPerHourEnabled:
+                case GlobalUserUpdateFieldType.MaxSmtpOutBandwidthPerHourEnabled:
                     user.Settings.maxSmtpOutBandwidthPerHourEnabled = updateItem.boolValue;
                     break;
-                case GlobalUserUpdateFieldType.maxSmtpOutBandwidthPerHour:
+                case GlobalUserUpdateFieldType.MaxSmtpOutBandwidthPerHour:
                     user.Settings.maxSmtpOutBandwidthPerHour = updateItem.intValue;
                     break;
-				case GlobalUserUpdateFieldType.messageRefreshRate:
+				case GlobalUserUpdateFieldType.MessageRefreshRateInSeconds:
 					user.Settings.messageRefreshRateInSeconds = updateItem.intValue;
 					break;
-				case GlobalUserUpdateFieldType.messagesPerPage:
+				case GlobalUserUpdateFieldType.MessagesPerPage:
 					user.Settings.messagesPerPage = updateItem.intValue;
 					break;
-				case GlobalUserUpdateFieldType.openMessageInWindow:
+				case GlobalUserUpdateFieldType.OpenMessageInWindow:
 					user.Settings.openMessageInWindow = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.popupCalendars:
+				case GlobalUserUpdateFieldType.PopupCalendars:
 					user.Settings.popupCalendars = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.popupContacts:
+				case GlobalUserUpdateFieldType.PopupContacts:
 					user.Settings.popupContacts = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.popupNotes:
+				case GlobalUserUpdateFieldType.PopupNotes:
 					user.Settings.popupNotes = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.popupTasks:
+				case GlobalUserUpdateFieldType.PopupTasks:
 					user.Settings.popupTasks = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.plusAddressingEnabled:
+				case GlobalUserUpdateFieldType.PlusAddressingEnable:
 					user.Settings.plusAddressingEnabled = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.plusAddressingFolder:
+				case GlobalUserUpdateFieldType.PlusAddressingFolder:
 					user.Settings.plusAddressingFolder = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.popupNewMessage:
+				case GlobalUserUpdateFieldType.PopupNewMessage:
 					user.Settings.popupNewMessage = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.closeMessage:
+				case GlobalUserUpdateFieldType.CloseMessage:
 					user.Settings.closeMessage = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.previewAutoPreview:
+				case GlobalUserUpdateFieldType.PreviewAutoPreview:
 					user.Settings.previewAutoPreview = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.previewOnRight:
+				case GlobalUserUpdateFieldType.PreviewOnRight:
 					user.Settings.previewOnRight = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.previewUsePreview:
+				case GlobalUserUpdateFieldType.PreviewUsePreview:
 					user.Settings.previewUsePreview = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.replyMessageIndicator:
+				case GlobalUserUpdateFieldType.ReplyMessageIndicator:
 					user.Settings.replyMessageIndicator = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.requestReceipts:
+				case GlobalUserUpdateFieldType.RequestReceipts:
 					user.Settings.requestReceipts = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.saveCopyAsSent:
+				case GlobalUserUpdateFieldType.SaveCopyAsSent:
 					user.Settings.saveCopyAsSent = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.scrollMenu:
+				case GlobalUserUpdateFieldType.ScrollMenu:
 					user.Settings.scrollMenu = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.sortBy:
+				case GlobalUserUpdateFieldType.SortBy:
 					// Accepted sort keys are date, from, internaldate, size and subject, in any
 					// case. "date" maps to the sent date and "internaldate" to the delivered date.
 					// Anything else leaves the sort order unchanged.
@@ -417,30 +417,30 @@ namespace EvbeDex.ZallaLio.Remoting
 							break;
 					}
 					break;
-				case GlobalUserUpdateFieldType.sortDescending:
+				case GlobalUserUpdateFieldType.SortDescending:
 					user.Settings.sortDescending = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.startupPage:
+				case GlobalUserUpdateFieldType.StartupPage:
 					user.Settings.startupPage = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.syncPanels:
+				case GlobalUserUpdateFieldType.SyncPanels:
 					user.Settings.syncPanels = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.textEncoding:
+				case GlobalUserUpdateFieldType.TextEncoding:
 					// textEncoding and timeZoneIndex are stored as the raw integers supplied, with
 					// no range check.
 					user.Settings.textEncoding = updateItem.intValue;
 					break;
-				case GlobalUserUpdateFieldType.timeZoneIndex:
+				case GlobalUserUpdateFieldType.TimeZoneIndex:
 					user.Settings.timeZoneIndex = updateItem.intValue;
 					break;
-				case GlobalUserUpdateFieldType.upcomingEventsDuration:
+				case GlobalUserUpdateFieldType.UpcomingEventsDuration:
 					user.Settings.upcomingEventsDuration = updateItem.intValue;
 					break;
-				case GlobalUserUpdateFieldType.enablePopRetrieval:
+				case GlobalUserUpdateFieldType.UserEnablePopRetrieval:
 					user.enablePopRetrieval = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.viewMessagesAs:
+				case GlobalUserUpdateFieldType.ViewMessagesAs:
 					user.Settings.viewMessagesAs = updateItem.strValue;
 					break;
 			}
@@ -456,151 +456,151 @@ namespace EvbeDex.ZallaLio.Remoting
 			// parsing or filtering the user path applies.
 			switch(updateItem.userField)
 			{
-				case GlobalUserUpdateFieldType.autoPopupReminders:
+				case GlobalUserUpdateFieldType.AutoPopupReminders:
 					domain.settings.NewUserDefaultSettings.autoPopupReminders = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.autoSaveDraftTime:
+				case GlobalUserUpdateFieldType.AutoSaveDraftTime:
 					domain.settings.NewUserDefaultSettings.autoSaveDraftTime = updateItem.intValue;
 					break;
-				case GlobalUserUpdateFieldType.blockImages:
+				case GlobalUserUpdateFieldType.BlockImages:
 					domain.settings.NewUserDefaultSettings.blockImages = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.composeFont:
+				case GlobalUserUpdateFieldType.ComposeFont:
 					domain.settings.NewUserDefaultSettings.composeFont = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.composeFontSize:
+				case GlobalUserUpdateFieldType.ComposeFontSize:
 					domain.settings.NewUserDefaultSettings.composeFontSize = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.composeMethod:
+				case GlobalUserUpdateFieldType.ComposeMethod:
 					domain.settings.NewUserDefaultSettings.composeMethod = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.deleteMailOnForward:
+				case GlobalUserUpdateFieldType.DeleteMailOnForward:
 					domain.settings.NewUserDefaultSettings.deleteMailOnForward = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.deleteOption:
+				case GlobalUserUpdateFieldType.DeleteOption:
 					// The text is assigned unchanged, so a value that the user path would ignore
 					// is still stored as the new-user default.
 					domain.settings.NewUserDefaultSettings.DeletedMessageAction = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.dictionaryLanguage:
+				case GlobalUserUpdateFieldType.DictionaryLanguage:
 					domain.settings.NewUserDefaultSettings.dictionaryLanguage = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.disableGreylisting:
+				case GlobalUserUpdateFieldType.DisableGreylisting:
 					domain.settings.NewUserDefaultSettings.disableGreylisting = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.disableReminders:
+				case GlobalUserUpdateFieldType.DisableReminders:
 					domain.settings.NewUserDefaultSettings.disableReminders = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.embedReplies:
+				case GlobalUserUpdateFieldType.EmbedReplies:
 					domain.settings.NewUserDefaultSettings.embedReplies = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.enableDomainKeySigning:
+				case GlobalUserUpdateFieldType.EnableDomainKeySigning:
 					domain.settings.NewUserDefaultSettings.enableDomainKeySigning = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.enableSounds:
+				case GlobalUserUpdateFieldType.EnableSounds:
 					domain.settings.NewUserDefaultSettings.enableSounds = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.forwardAs:
+				case GlobalUserUpdateFieldType.ForwardAs:
 					domain.settings.NewUserDefaultSettings.forwardAs = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.forwardList:
+				case GlobalUserUpdateFieldType.ForwardingAddress:
 					// The forwarding text is kept as one string here, while the user path splits
 					// it on commas.
 					domain.settings.NewUserDefaultSettings.forwardingAddress = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.headerDisplay:
+				case GlobalUserUpdateFieldType.HeaderDisplay:
 					domain.settings.NewUserDefaultSettings.headerDisplay = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.hiddenFromLDAP:
+				case GlobalUserUpdateFieldType.HideFromLdap:
 					domain.settings.NewUserDefaultSettings.HideFromLdap = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.lockPassword:
+				case GlobalUserUpdateFieldType.LockPassword:
 					domain.settings.NewUserDefaultSettings.lockPassword = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.mailboxSize:
+				case GlobalUserUpdateFieldType.MailboxSize:
 					// mailboxSize is written to MailboxSize on the defaults but to maxMailboxSize
 					// on the user.
 					domain.settings.NewUserDefaultSettings.MailboxSize = updateItem.intValue;
 					break;
-				case GlobalUserUpdateFieldType.messageRefreshRate:
+				case GlobalUserUpdateFieldType.MessageRefreshRateInSeconds:
 					domain.settings.NewUserDefaultSettings.messageRefreshRateInSeconds = updateItem.intValue;
 					break;
-				case GlobalUserUpdateFieldType.messagesPerPage:
+				case GlobalUserUpdateFieldType.MessagesPerPage:
 					domain.settings.NewUserDefaultSettings.messagesPerPage = updateItem.intValue;
 					break;
-				case GlobalUserUpdateFieldType.openMessageInWindow:
+				case GlobalUserUpdateFieldType.OpenMessageInWindow:
 					domain.settings.NewUserDefaultSettings.openMessageInWindow = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.popupCalendars:
+				case GlobalUserUpdateFieldType.PopupCalendars:
 					domain.settings.NewUserDefaultSettings.popupCalendars = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.popupContacts:
+				case GlobalUserUpdateFieldType.PopupContacts:
 					domain.settings.NewUserDefaultSettings.popupContacts = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.popupNotes:
+				case GlobalUserUpdateFieldType.PopupNotes:
 					domain.settings.NewUserDefaultSettings.popupNotes = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.popupTasks:
+				case GlobalUserUpdateFieldType.PopupTasks:
 					domain.settings.NewUserDefaultSettings.popupTasks = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.plusAddressingEnabled:
+				case GlobalUserUpdateFieldType.PlusAddressingEnable:
 					domain.settings.NewUserDefaultSettings.plusAddressingEnabled = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.plusAddressingFolder:
+				case GlobalUserUpdateFieldType.PlusAddressingFolder:
 					domain.settings.NewUserDefaultSettings.plusAddressingFolder = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.popupNewMessage:
+				case GlobalUserUpdateFieldType.PopupNewMessage:
 					domain.settings.NewUserDefaultSettings.popupNewMessage = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.closeMessage:
+				case GlobalUserUpdateFieldType.CloseMessage:
 					domain.settings.NewUserDefaultSettings.closeMessage = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.previewAutoPreview:
+				case GlobalUserUpdateFieldType.PreviewAutoPreview:
 					domain.settings.NewUserDefaultSettings.previewAutoPreview = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.previewOnRight:
+				case GlobalUserUpdateFieldType.PreviewOnRight:
 					domain.settings.NewUserDefaultSettings.previewOnRight = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.previewUsePreview:
+				case GlobalUserUpdateFieldType.PreviewUsePreview:
 					domain.settings.NewUserDefaultSettings.previewUsePreview = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.replyMessageIndicator:
+				case GlobalUserUpdateFieldType.ReplyMessageIndicator:
 					domain.settings.NewUserDefaultSettings.replyMessageIndicator = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.requestReceipts:
+				case GlobalUserUpdateFieldType.RequestReceipts:
 					domain.settings.NewUserDefaultSettings.requestReceipts = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.saveCopyAsSent:
+				case GlobalUserUpdateFieldType.SaveCopyAsSent:
 					domain.settings.NewUserDefaultSettings.saveCopyAsSent = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.scrollMenu:
+				case GlobalUserUpdateFieldType.ScrollMenu:
 					domain.settings.NewUserDefaultSettings.scrollMenu = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.sortBy:
+				case GlobalUserUpdateFieldType.SortBy:
 					domain.settings.NewUserDefaultSettings.sortBy = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.sortDescending:
+				case GlobalUserUpdateFieldType.SortDescending:
 					domain.settings.NewUserDefaultSettings.sortDescending = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.startupPage:
+				case GlobalUserUpdateFieldType.StartupPage:
 					domain.settings.NewUserDefaultSettings.startupPage = updateItem.strValue;
 					break;
-				case GlobalUserUpdateFieldType.syncPanels:
+				case GlobalUserUpdateFieldType.SyncPanels:
 					domain.settings.NewUserDefaultSettings.syncPanels = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.textEncoding:
+				case GlobalUserUpdateFieldType.TextEncoding:
 					domain.settings.NewUserDefaultSettings.textEncoding = updateItem.intValue;
 					break;
-				case GlobalUserUpdateFieldType.timeZoneIndex:
+				case GlobalUserUpdateFieldType.TimeZoneIndex:
 					domain.settings.NewUserDefaultSettings.timeZoneIndex = updateItem.intValue;
 					break;
-				case GlobalUserUpdateFieldType.upcomingEventsDuration:
+				case GlobalUserUpdateFieldType.UpcomingEventsDuration:
 					domain.settings.NewUserDefaultSettings.upcomingEventsDuration = updateItem.intValue;
 					break;
-				case GlobalUserUpdateFieldType.enablePopRetrieval:
+				case GlobalUserUpdateFieldType.UserEnablePopRetrieval:
 					domain.settings.NewUserDefaultSettings.enablePopRetrieval = updateItem.boolValue;
 					break;
-				case GlobalUserUpdateFieldType.viewMessagesAs:
+				case GlobalUserUpdateFieldType.ViewMessagesAs:
 					domain.settings.NewUserDefaultSettings.viewMessagesAs = updateItem.strValue;
 					break;
 			}
@@ -633,106 +633,106 @@ namespace EvbeDex.ZallaLio.Remoting
 							// ignored on this path.
 							switch(updateItem.field)
 							{
-								case GlobalUpdateFieldType.ldapPort:
+								case GlobalUpdateFieldType.LDAPPort:
 									domain.settings.ldapPort = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.imapPort:
+								case GlobalUpdateFieldType.ImapPort:
 									domain.settings.imapPort = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.isSmtpAuthRequired:
+								case GlobalUpdateFieldType.IsSmtpAuthenticationRequired:
 									domain.settings.isSmtpAuthRequired = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.listCommandAddress:
+								case GlobalUpdateFieldType.ListCommandAddress:
 									domain.settings.listCommandAddress = updateItem.strValue;
 									break;
-								case GlobalUpdateFieldType.maxAliases:
+								case GlobalUpdateFieldType.MaxAliases:
 									domain.settings.maxAliases = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.maxDomainAliases:
+								case GlobalUpdateFieldType.MaxDomainAliases:
 									domain.settings.maxDomainAliases = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.maxLists:
+								case GlobalUpdateFieldType.MaxLists:
 									domain.settings.maxLists = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.maxMailboxSize:
+								case GlobalUpdateFieldType.MaxMailboxSize:
 									domain.settings.maxMailboxSize = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.maxMessageSize:
+								case GlobalUpdateFieldType.MaxMessageSize:
 									domain.settings.maxMessageSize = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.maxRecipients:
+								case GlobalUpdateFieldType.MaxRecipients:
 									domain.settings.maxRecipients = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.maxSize:
+								case GlobalUpdateFieldType.MaxSize:
 									domain.settings.maxSize = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.maxUsers:
+								case GlobalUpdateFieldType.MaxUsers:
 									domain.settings.maxUsers = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.maxPopRetrievalAccounts:
+								case GlobalUpdateFieldType.MaxPopRetrievalAccounts:
 									domain.settings.maxPopRetrievalAccounts = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.maxMessagesPerHour:
+								case GlobalUpdateFieldType.MaxMessagesSentPerHour:
 									domain.settings.maxMessagesPerHour = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.maxMessagesPerHourEnabled:
+								case GlobalUpdateFieldType.MaxMessagesSentPerHourEnabled:
 									domain.settings.maxMessagesPerHourEnabled = updateItem.boolValue;
 									break;
-                                case GlobalUpdateFieldType.maxSmtpOutBandwidthPerHour:
+                                case GlobalUpdateFieldType.MaxSmtpOutBandwidthPerHour:
                                     domain.settings.maxSmtpOutBandwidthPerHour = updateItem.intValue;
                                     break;
-                                case GlobalUpdateFieldType.maxSmtpOutBandwidthPerHourEnabled:
+                                case GlobalUpdateFieldType.MaxSmtpOutBandwidthPerHourEnabled:
                                     domain.settings.maxSmtpOutBandwidthPerHourEnabled = updateItem.boolValue;
                                     break;
-                                case GlobalUpdateFieldType.maxBouncesReceivedPerHour:
+                                case GlobalUpdateFieldType.MaxBouncesReceivedPerHour:
 									domain.settings.maxBouncesReceivedPerHour = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.maxBouncesReceivedPerHourEnabled:
+								case GlobalUpdateFieldType.MaxBouncesReceivedPerHourEnabled:
 									domain.settings.maxBouncesReceivedPerHourEnabled = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.popPort:
+								case GlobalUpdateFieldType.PopPort:
 									domain.settings.popPort = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.allowUnlimitedAutoResponders:
+								case GlobalUpdateFieldType.RestrictAutoResponses:
 									domain.settings.allowUnlimitedAutoResponders = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.serverIP:
+								case GlobalUpdateFieldType.ServerIP:
 									domain.settings.serverIP = updateItem.strValue;
 									break;
-								case GlobalUpdateFieldType.showContentFilteringMenu:
+								case GlobalUpdateFieldType.ShowContentFilteringMenu:
 									domain.settings.showContentFilteringMenu = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.showDomainAliasMenu:
+								case GlobalUpdateFieldType.ShowDomainAliasMenu:
 									domain.settings.showDomainAliasMenu = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.showListMenu:
+								case GlobalUpdateFieldType.ShowListMenu:
 									domain.settings.showListMenu = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.showSpamMenu:
+								case GlobalUpdateFieldType.ShowSpamMenu:
 									domain.settings.showSpamMenu = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.enablePopRetrieval:
+								case GlobalUpdateFieldType.EnablePopRetrieval:
 									domain.settings.enablePopRetrieval = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.showUserReports:
+								case GlobalUpdateFieldType.ShowUserReports:
 									domain.settings.showUserReports = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.showDomainReports:
+								case GlobalUpdateFieldType.ShowDomainReports:
 									domain.settings.showDomainReports = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.smtpPort:
+								case GlobalUpdateFieldType.SmtpPort:
 									domain.settings.smtpPort = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.altSmtpPortEnabled:
+								case GlobalUpdateFieldType.AlternateSmtpPortEnabled:
 									domain.settings.altSmtpPortEnabled = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.altSmtpPort:
+								case GlobalUpdateFieldType.AlternateSmtpPort:
 									domain.settings.altSmtpPort = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.ldapDisallowOptOut:
+								case GlobalUpdateFieldType.LDAPDisallowOptOut:
 									domain.settings.ldapDisallowOptOut = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.spamForwardOption:
+								case GlobalUpdateFieldType.SpamForwardOption:
 									// Spam levels map as none, then low to forward, medium to
 									// forwardMaybe and high to forwardNot. Any other text, unlike
 									// the user-setting parsers, resets the option to none instead
@@ -740,151 +740,151 @@ namespace EvbeDex.ZallaLio.Remoting
 									switch(updateItem.strValue.ToLowerInvariant())
 									{
 										case "none":
-											domain.settings.spamForwardOption = RelayForwardSpamType.none;
+											domain.settings.spamForwardOption = MailStore.RelayForwardSpamType.none;
 											break;
 										case "low":
-											domain.settings.spamForwardOption = RelayForwardSpamType.forward;
+											domain.settings.spamForwardOption = MailStore.RelayForwardSpamType.forward;
 											break;
 										case "medium":
-											domain.settings.spamForwardOption = RelayForwardSpamType.forwardMaybe;
+											domain.settings.spamForwardOption = MailStore.RelayForwardSpamType.forwardMaybe;
 											break;
 										case "high":
-											domain.settings.spamForwardOption = RelayForwardSpamType.forwardNot;
+											domain.settings.spamForwardOption = MailStore.RelayForwardSpamType.forwardNot;
 											break;
 										default:
-											domain.settings.spamForwardOption = RelayForwardSpamType.none;
+											domain.settings.spamForwardOption = MailStore.RelayForwardSpamType.none;
 											break;
 									}
 									break;
-								case GlobalUpdateFieldType.spamRelayOption:
+								case GlobalUpdateFieldType.SpamRelayOption:
 									// This uses the same level mapping as spamForwardOption,
 									// including the reset to none for unrecognised text.
 									switch(updateItem.strValue.ToLowerInvariant())
 									{
 										case "none":
-											domain.settings.spamRelayOption = RelayForwardSpamType.none;
+											domain.settings.spamRelayOption = MailStore.RelayForwardSpamType.none;
 											break;
 										case "low":
-											domain.settings.spamRelayOption = RelayForwardSpamType.forward;
+											domain.settings.spamRelayOption = MailStore.RelayForwardSpamType.forward;
 											break;
 										case "medium":
-											domain.settings.spamRelayOption = RelayForwardSpamType.forwardMaybe;
+											domain.settings.spamRelayOption = MailStore.RelayForwardSpamType.forwardMaybe;
 											break;
 										case "high":
-											domain.settings.spamRelayOption = RelayForwardSpamType.forwardNot;
+											domain.settings.spamRelayOption = MailStore.RelayForwardSpamType.forwardNot;
 											break;
 										default:
-											domain.settings.spamRelayOption = RelayForwardSpamType.none;
+											domain.settings.spamRelayOption = MailStore.RelayForwardSpamType.none;
 											break;
 									}
 									break;
-								case GlobalUpdateFieldType.messagePriority:
+								case GlobalUpdateFieldType.MessagePriority:
 									domain.settings.messagePriority = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.messagePriorityEnabled:
+								case GlobalUpdateFieldType.MessagePriorityEnabled:
 									domain.settings.messagePriorityEnabled = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.messagePriority_AutoResponderPriority:
+								case GlobalUpdateFieldType.AutoResponderPriority:
 									domain.settings.messagePriority_AutoResponderPriority = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.messagePriority_AutoResponderPriorityEnabled:
+								case GlobalUpdateFieldType.AutoResponderPriorityEnabled:
 									domain.settings.messagePriority_AutoResponderPriorityEnabled = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.messagePriority_BouncePriority:
+								case GlobalUpdateFieldType.BouncePriority:
 									domain.settings.messagePriority_BouncePriority = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.messagePriority_BouncePriorityEnabled:
+								case GlobalUpdateFieldType.BouncePriorityEnabled:
 									domain.settings.messagePriority_BouncePriorityEnabled = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.messagePriority_EmailReportPriority:
+								case GlobalUpdateFieldType.EmailReportPriority:
 									domain.settings.messagePriority_EmailReportPriority = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.messagePriority_EmailReportPriorityEnabled:
+								case GlobalUpdateFieldType.EmailReportPriorityEnabled:
 									domain.settings.messagePriority_EmailReportPriorityEnabled = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.messagePriority_EventEmailPriority:
+								case GlobalUpdateFieldType.EventEmailPriority:
 									domain.settings.messagePriority_EventEmailPriority = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.messagePriority_EventEmailPriorityEnabled:
+								case GlobalUpdateFieldType.EventEmailPriorityEnabled:
 									domain.settings.messagePriority_EventEmailPriorityEnabled = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.messagePriority_FirstRetryPriority:
+								case GlobalUpdateFieldType.FirstRetryPriority:
 									domain.settings.messagePriority_FirstRetryPriority = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.messagePriority_FirstRetryPriorityEnabled:
+								case GlobalUpdateFieldType.FirstRetryPriorityEnabled:
 									domain.settings.messagePriority_FirstRetryPriorityEnabled = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.messagePriority_SecondRetryPriority:
+								case GlobalUpdateFieldType.SecondRetryPriority:
 									domain.settings.messagePriority_SecondRetryPriority = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.messagePriority_SecondRetryPriorityEnabled:
+								case GlobalUpdateFieldType.SecondRetryPriorityEnabled:
 									domain.settings.messagePriority_SecondRetryPriorityEnabled = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.messagePriority_MailingListPriority:
+								case GlobalUpdateFieldType.MailingListPriority:
 									domain.settings.messagePriority_MailingListPriority = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.messagePriority_MailingListPriorityEnabled:
+								case GlobalUpdateFieldType.MailingListPriorityEnabled:
 									domain.settings.messagePriority_MailingListPriorityEnabled = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.messagePriority_SizeThreshold:
+								case GlobalUpdateFieldType.PrioritySizeThreshold:
 									domain.settings.messagePriority_SizeThreshold = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.messagePriority_SizeThresholdPriority:
+								case GlobalUpdateFieldType.SizeThresholdPriority:
 									domain.settings.messagePriority_SizeThresholdPriority = updateItem.intValue;
 									break;
-								case GlobalUpdateFieldType.messagePriority_SizeThresholdEnabled:
+								case GlobalUpdateFieldType.SizeThresholdEnabled:
 									domain.settings.messagePriority_SizeThresholdEnabled = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.bypassGreyListing:
+								case GlobalUpdateFieldType.BypassGreylisting:
 									domain.settings.bypassGreyListing = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.bypassForwardBlackList:
+								case GlobalUpdateFieldType.BypassForwardBlacklist:
 									domain.settings.bypassForwardBlackList = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.enableEmailReports:
+								case GlobalUpdateFieldType.EnableEmailReports:
 									domain.settings.enableEmailReports = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.sharedCalendars:
+								case GlobalUpdateFieldType.EnableSharedCalendars:
 									domain.settings.sharedCalendars = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.sharedFolders:
+								case GlobalUpdateFieldType.EnableSharedFolders:
 									domain.settings.sharedFolders = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.sharedTasks:
+								case GlobalUpdateFieldType.EnableSharedTasks:
 									domain.settings.sharedTasks = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.sharedContacts:
+								case GlobalUpdateFieldType.EnableSharedContacts:
 									domain.settings.sharedContacts = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.sharedNotes:
+								case GlobalUpdateFieldType.EnableSharedNotes:
 									domain.settings.sharedNotes = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.sharedGlobalAddressList:
+								case GlobalUpdateFieldType.EnableSharedGAL:
 									domain.settings.sharedGlobalAddressList = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.enableDomainKeySigning:
+								case GlobalUpdateFieldType.EnableDomainKeys:
 									domain.settings.enableDomainKeySigning = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.showCalendar:
+								case GlobalUpdateFieldType.ShowCalendar:
 									domain.settings.showCalendar = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.showContacts:
+								case GlobalUpdateFieldType.ShowContacts:
 									domain.settings.showContacts = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.showNotes:
+								case GlobalUpdateFieldType.ShowNotes:
 									domain.settings.showNotes = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.showSyncML:
+								case GlobalUpdateFieldType.SyncML:
 									// The showSyncML request sets the domain setting named syncML.
 									domain.settings.syncML = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.showTasks:
+								case GlobalUpdateFieldType.ShowTasks:
 									domain.settings.showTasks = updateItem.boolValue;
 									break;
-								case GlobalUpdateFieldType.showCatchAllMenu:
+								case GlobalUpdateFieldType.CaRestrictionLevel:
 									// The boolean becomes a restriction level: true gives
 									// catchAllsEnabled and false gives autoCatchAllsDisable.
-									domain.settings.caRestrictionLevel = updateItem.boolValue ? CatchAllRestrictionLevel.catchAllsEnabled : CatchAllRestrictionLevel.autoCatchAllsDisable;
+									domain.settings.caRestrictionLevel = updateItem.boolValue ? MailStore.CatchAllRestrictionLevel.catchAllsEnabled : MailStore.CatchAllRestrictionLevel.autoCatchAllsDisable;
 									break;
 							}
 							// Settings are saved after every single item, not once per domain. A
@@ -919,7 +919,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			GlobalUpdateField field = new GlobalUpdateField();
 			// Types are reported as plain strings such as "int", "boolean" and "string". The value
 			// a caller must fill is intValue, boolValue or strValue to match.
-			field.name = GlobalUpdateFieldType.imapPort.ToString();
+			field.name = GlobalUpdateFieldType.ImapPort.ToString();
 			field.type = "int";
 			field.description = "Port used to access Imap4";
 			// Defaults are descriptive text only. Nothing here applies them to any domain.
@@ -927,14 +927,14 @@ namespace EvbeDex.ZallaLio.Remoting
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.isSmtpAuthRequired.ToString();
+			field.name = GlobalUpdateFieldType.IsSmtpAuthenticationRequired.ToString();
 			field.type = "boolean";
 			field.description = "Require smtp authentication to relay mail";
 			field.defaultValue = "false";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.listCommandAddress.ToString();
+			field.name = GlobalUpdateFieldType.ListCommandAddress.ToString();
 			field.type = "string";
 			field.description = "Address at which mailing list commands are received";
 			// This default is shown as given and is not interpreted here.
@@ -942,7 +942,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.maxAliases.ToString();
+			field.name = GlobalUpdateFieldType.MaxAliases.ToString();
 			field.type = "int";
 			field.description = "Maximum number of aliases allowed";
 			// Int32.MaxValue is reported as the text "2147483647".
@@ -950,14 +950,14 @@ namespace EvbeDex.ZallaLio.Remoting
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.maxDomainAliases.ToString();
+			field.name = GlobalUpdateFieldType.MaxDomainAliases.ToString();
 			field.type = "int";
 			field.description = "Maximum number of domain aliases allowed";
 			field.defaultValue = "10";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.maxLists.ToString();
+			field.name = GlobalUpdateFieldType.MaxLists.ToString();
 			field.type = "int";
 			field.description = "Maximum number of lists allowed";
 			// The catalogue default for lists is 0.
@@ -965,70 +965,70 @@ namespace EvbeDex.ZallaLio.Remoting
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.maxMailboxSize.ToString();
+			field.name = GlobalUpdateFieldType.MaxMailboxSize.ToString();
 			field.type = "int";
 			field.description = "Maximum size of a mailbox in kilobytes";
 			field.defaultValue = Int32.MaxValue.ToString();
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.maxMessageSize.ToString();
+			field.name = GlobalUpdateFieldType.MaxMessageSize.ToString();
 			field.type = "int";
 			field.description = "Maximum allowed outgoing message size in kilobytes";
 			field.defaultValue = Int32.MaxValue.ToString();
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.maxRecipients.ToString();
+			field.name = GlobalUpdateFieldType.MaxRecipients.ToString();
 			field.type = "int";
 			field.description = "Maximum number of recipients for one message";
 			field.defaultValue = "100";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.maxSize.ToString();
+			field.name = GlobalUpdateFieldType.MaxSize.ToString();
 			field.type = "int";
 			field.description = "Maximum domain size in kilobytes";
 			field.defaultValue = Int32.MaxValue.ToString();
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.maxUsers.ToString();
+			field.name = GlobalUpdateFieldType.MaxUsers.ToString();
 			field.type = "int";
 			field.description = "Maximum number of users a domain can have";
 			field.defaultValue = Int32.MaxValue.ToString();
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.maxPopRetrievalAccounts.ToString();
+			field.name = GlobalUpdateFieldType.MaxPopRetrievalAccounts.ToString();
 			field.type = "int";
 			field.description = "Maximum number of pop retrieval accounts a domain can have";
 			field.defaultValue = Int32.MaxValue.ToString();
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.popPort.ToString();
+			field.name = GlobalUpdateFieldType.PopPort.ToString();
 			field.type = "int";
 			field.defaultValue = "110";
 			field.description = "Port used to access Pop";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.ldapPort.ToString();
+			field.name = GlobalUpdateFieldType.LDAPPort.ToString();
 			field.type = "int";
 			field.defaultValue = "389";
 			field.description = "Port used to access LDAP";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.ldapDisallowOptOut.ToString();
+			field.name = GlobalUpdateFieldType.LDAPDisallowOptOut.ToString();
 			field.type = "boolean";
 			field.description = "Do not allow users to opt out from being listed in LDAP databases.";
 			field.defaultValue = "true";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.spamForwardOption.ToString();
+			field.name = GlobalUpdateFieldType.SpamForwardOption.ToString();
 			// Although listed as a string, only none, low, medium and high are recognised when
 			// applied. Any other text is stored as none.
 			field.type = "string";
@@ -1037,126 +1037,126 @@ namespace EvbeDex.ZallaLio.Remoting
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.spamRelayOption.ToString();
+			field.name = GlobalUpdateFieldType.SpamRelayOption.ToString();
 			field.type = "string";
 			field.description = "Prevents auto-responses to spam depicted senders.";
 			field.defaultValue = "none";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority.ToString();
+			field.name = GlobalUpdateFieldType.MessagePriority.ToString();
 			field.type = "int";
 			field.description = "Priority level of messages sent by the domain";
 			field.defaultValue = "5";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriorityEnabled.ToString();
+			field.name = GlobalUpdateFieldType.MessagePriorityEnabled.ToString();
 			field.type = "boolean";
 			field.description = "Enables priority level for the domain";
 			field.defaultValue = "false";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority_AutoResponderPriority.ToString();
+			field.name = GlobalUpdateFieldType.AutoResponderPriority.ToString();
 			field.type = "int";
 			field.description = "Priority level of auto-responder messages sent by the domain";
 			field.defaultValue = "5";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority_AutoResponderPriorityEnabled.ToString();
+			field.name = GlobalUpdateFieldType.AutoResponderPriorityEnabled.ToString();
 			field.type = "boolean";
 			field.description = "Enables auto-responder message priority level for the domain";
 			field.defaultValue = "false";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority_BouncePriority.ToString();
+			field.name = GlobalUpdateFieldType.BouncePriority.ToString();
 			field.type = "int";
 			field.description = "Priority level of bounce messages on behalf of the domain";
 			field.defaultValue = "5";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority_BouncePriorityEnabled.ToString();
+			field.name = GlobalUpdateFieldType.BouncePriorityEnabled.ToString();
 			field.type = "boolean";
 			field.description = "Enables bounce message priority level for the domain";
 			field.defaultValue = "false";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority_EmailReportPriority.ToString();
+			field.name = GlobalUpdateFieldType.EmailReportPriority.ToString();
 			field.type = "int";
 			field.description = "Priority level of email report messages sent by the domain";
 			field.defaultValue = "5";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority_EmailReportPriorityEnabled.ToString();
+			field.name = GlobalUpdateFieldType.EmailReportPriorityEnabled.ToString();
 			field.type = "boolean";
 			field.description = "Enables email report priority level for the domain";
 			field.defaultValue = "false";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority_EventEmailPriority.ToString();
+			field.name = GlobalUpdateFieldType.EventEmailPriority.ToString();
 			field.type = "int";
 			field.description = "Priority level of event generated email messages sent by the domain";
 			field.defaultValue = "5";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority_EventEmailPriorityEnabled.ToString();
+			field.name = GlobalUpdateFieldType.EventEmailPriorityEnabled.ToString();
 			field.type = "boolean";
 			field.description = "Enables event generated message priority level for the domain";
 			field.defaultValue = "false";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority_FirstRetryPriority.ToString();
+			field.name = GlobalUpdateFieldType.FirstRetryPriority.ToString();
 			field.type = "int";
 			field.description = "Priority level of messages sent by the domain on their second or later delivery attempt";
 			field.defaultValue = "5";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority_FirstRetryPriorityEnabled.ToString();
+			field.name = GlobalUpdateFieldType.FirstRetryPriorityEnabled.ToString();
 			field.type = "boolean";
 			field.description = "Enables priority level for the domain for message on their second or later delivery attempt";
 			field.defaultValue = "false";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority_SecondRetryPriority.ToString();
+			field.name = GlobalUpdateFieldType.SecondRetryPriority.ToString();
 			field.type = "int";
 			field.description = "Priority level of messages sent by the domain on their third or later delivery attempt";
 			field.defaultValue = "5";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority_SecondRetryPriorityEnabled.ToString();
+			field.name = GlobalUpdateFieldType.SecondRetryPriorityEnabled.ToString();
 			field.type = "boolean";
 			field.description = "Enables priority level for the domain for message on their third or later delivery attempt";
 			field.defaultValue = "false";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority_MailingListPriority.ToString();
+			field.name = GlobalUpdateFieldType.MailingListPriority.ToString();
 			field.type = "int";
 			field.description = "Priority level of mailing list messages sent by the domain";
 			field.defaultValue = "5";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority_MailingListPriorityEnabled.ToString();
+			field.name = GlobalUpdateFieldType.MailingListPriorityEnabled.ToString();
 			field.type = "boolean";
 			field.description = "Enables mailing list message priority level for the domain";
 			field.defaultValue = "false";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority_SizeThreshold.ToString();
+			field.name = GlobalUpdateFieldType.PrioritySizeThreshold.ToString();
 			field.type = "int";
 			field.description = "Priority size threshold of message sent by a domain";
 			// This default is the same 5 used for the priority levels, but here it is the
@@ -1165,21 +1165,21 @@ namespace EvbeDex.ZallaLio.Remoting
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority_SizeThresholdPriority.ToString();
+			field.name = GlobalUpdateFieldType.SizeThresholdPriority.ToString();
 			field.type = "int";
 			field.description = "Priority level of messages sent by the domain over the size threshold";
 			field.defaultValue = "5";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.messagePriority_SizeThresholdEnabled.ToString();
+			field.name = GlobalUpdateFieldType.SizeThresholdEnabled.ToString();
 			field.type = "boolean";
 			field.description = "Enables priority level on message over the size threshold for the domain";
 			field.defaultValue = "false";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.serverIP.ToString();
+			field.name = GlobalUpdateFieldType.ServerIP.ToString();
 			field.type = "string";
 			field.description = "IP Address the domain is bound to";
 			// This is the literal text "none", and it is assigned to serverIP as-is if a caller
@@ -1188,91 +1188,91 @@ namespace EvbeDex.ZallaLio.Remoting
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.showContentFilteringMenu.ToString();
+			field.name = GlobalUpdateFieldType.ShowContentFilteringMenu.ToString();
 			field.type = "boolean";
 			field.description = "Grant access to content filtering";
 			field.defaultValue = "true";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.showDomainAliasMenu.ToString();
+			field.name = GlobalUpdateFieldType.ShowDomainAliasMenu.ToString();
 			field.type = "boolean";
 			field.description = "Grant access to domain aliases";
 			field.defaultValue = "false";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.showListMenu.ToString();
+			field.name = GlobalUpdateFieldType.ShowListMenu.ToString();
 			field.type = "boolean";
 			field.description = "Grant access to mailing lists";
 			field.defaultValue = "false";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.showSpamMenu.ToString();
+			field.name = GlobalUpdateFieldType.ShowSpamMenu.ToString();
 			field.type = "boolean";
 			field.description = "Grant access to spam filtering";
 			field.defaultValue = "true";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.enablePopRetrieval.ToString();
+			field.name = GlobalUpdateFieldType.EnablePopRetrieval.ToString();
 			field.type = "boolean";
 			field.description = "Grant access to pop retrieval";
 			field.defaultValue = "true";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.showUserReports.ToString();
+			field.name = GlobalUpdateFieldType.ShowUserReports.ToString();
 			field.type = "boolean";
 			field.description = "Grant access to user level statistics";
 			field.defaultValue = "true";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.showDomainReports.ToString();
+			field.name = GlobalUpdateFieldType.ShowDomainReports.ToString();
 			field.type = "boolean";
 			field.description = "Grant access to domain level statistics";
 			field.defaultValue = "true";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-            field.name = GlobalUpdateFieldType.enableEmailReports.ToString();
+            field.name = GlobalUpdateFieldType.EnableEmailReports.ToString();
 			field.type = "boolean";
 			field.description = "Allow reports to be scheduled or manually sent via email";
 			field.defaultValue = "true";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.showCalendar.ToString();
+			field.name = GlobalUpdateFieldType.ShowCalendar.ToString();
 			field.type = "boolean";
 			field.description = "Grant access to calendar";
 			field.defaultValue = "true";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.showContacts.ToString();
+			field.name = GlobalUpdateFieldType.ShowContacts.ToString();
 			field.type = "boolean";
 			field.description = "Grant access to contacts";
 			field.defaultValue = "true";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.showNotes.ToString();
+			field.name = GlobalUpdateFieldType.ShowNotes.ToString();
 			field.type = "boolean";
 			field.description = "Grant access to notes";
 			field.defaultValue = "true";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.showSyncML.ToString();
+			field.name = GlobalUpdateFieldType.SyncML.ToString();
 			field.type = "boolean";
 			field.description = "Grant access to SyncML";
 			field.defaultValue = "true";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.showTasks.ToString();
+			field.name = GlobalUpdateFieldType.ShowTasks.ToString();
 			field.type = "boolean";
 			field.description = "Grant access to tasks";
 			field.defaultValue = "true";
@@ -1281,84 +1281,84 @@ namespace EvbeDex.ZallaLio.Remoting
 			field = new GlobalUpdateField();
 			// When applied, true and false become catch-all restriction levels rather than a
 			// stored boolean.
-			field.name = GlobalUpdateFieldType.showCatchAllMenu.ToString();
+			field.name = GlobalUpdateFieldType.CaRestrictionLevel.ToString();
 			field.type = "boolean";
 			field.description = "Grant access to catch-alls";
 			field.defaultValue = "false";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.smtpPort.ToString();
+			field.name = GlobalUpdateFieldType.SmtpPort.ToString();
 			field.type = "int";
 			field.description = "Port used to access Smtp";
 			field.defaultValue = "25";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.altSmtpPortEnabled.ToString();
+			field.name = GlobalUpdateFieldType.AlternateSmtpPortEnabled.ToString();
 			field.type = "bool";
 			field.description = "Enable an optional second port used to access Smtp";
 			field.defaultValue = "false";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.altSmtpPort.ToString();
+			field.name = GlobalUpdateFieldType.AlternateSmtpPort.ToString();
 			field.type = "int";
 			field.description = "An optional second port used to access Smtp";
 			field.defaultValue = "8025";
 			updateFields.Add(field);
 
 			field = new GlobalUpdateField();
-			field.name = GlobalUpdateFieldType.bypassGreyListing.ToString();
+			field.name = GlobalUpdateFieldType.BypassGreylisting.ToString();
 			field.type = "boolean";
 			field.description = "Bypass Greylisting";
 			field.defaultValue = "false";
 			updateFields.Add(field);
 
             field = new GlobalUpdateField();
-            field.name = GlobalUpdateFieldType.bypassForwardBlackList.ToString();
+            field.name = GlobalUpdateFieldType.BypassForwardBlacklist.ToString();
             field.type = "boolean";
             field.description = "Bypass forward blacklist";
             field.defaultValue = "false";
             updateFields.Add(field);
 
             field = new GlobalUpdateField();
-            field.name = GlobalUpdateFieldType.sharedCalendars.ToString();
+            field.name = GlobalUpdateFieldType.EnableSharedCalendars.ToString();
             field.type = "boolean";
             field.description = "Grant access to shared calendars (Enterprise Edition only)";
             field.defaultValue = "false";
             updateFields.Add(field);
 
             field = new GlobalUpdateField();
-            field.name = GlobalUpdateFieldType.sharedFolders.ToString();
+            field.name = GlobalUpdateFieldType.EnableSharedFolders.ToString();
             field.type = "boolean";
             field.description = "Grant access to shared folders (Enterprise Edition only)";
             field.defaultValue = "false";
             updateFields.Add(field);
 
             field = new GlobalUpdateField();
-            field.name = GlobalUpdateFieldType.sharedTasks.ToString();
+            field.name = GlobalUpdateFieldType.EnableSharedTasks.ToString();
             field.type = "boolean";
             field.description = "Grant access to shared tasks (Enterprise Edition only)";
             field.defaultValue = "false";
             updateFields.Add(field);
 
             field = new GlobalUpdateField();
-            field.name = GlobalUpdateFieldType.sharedContacts.ToString();
+            field.name = GlobalUpdateFieldType.EnableSharedContacts.ToString();
             field.type = "boolean";
             field.description = "Grant access to shared contacts (Enterprise Edition only)";
             field.defaultValue = "false";
             updateFields.Add(field);
 
             field = new GlobalUpdateField();
-            field.name = GlobalUpdateFieldType.sharedNotes.ToString();
+            field.name = GlobalUpdateFieldType.EnableSharedNotes.ToString();
             field.type = "boolean";
             field.description = "Grant access to shared notes (Enterprise Edition only)";
             field.defaultValue = "false";
             updateFields.Add(field);
 
             field = new GlobalUpdateField();
-            field.name = GlobalUpdateFieldType.sharedGlobalAddressList.ToString();
+            field.name = GlobalUpdateFieldType.EnableSharedGAL.ToString();
             field.type = "boolean";
             field.description = "Grant access to global address list (Enterprise Edition only)";
             field.defaultValue = "false";
