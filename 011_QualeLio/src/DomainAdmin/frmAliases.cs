@@ -90,7 +90,7 @@ namespace QualeLio.DomainAdmin
 			{
 				// When the domain settings cannot be read, the exception is swallowed and the
 				// catch-all button stays hidden.
-				iscatchAllAllowed = (UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain).caRestrictionLevel != CatchAllRestrictionLevel.OnlyOneSelfService);
+				iscatchAllAllowed = (UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain).caRestrictionLevel != CatchAllRestrictionLevel.Disabled);
 			} 
 			catch
 			{
@@ -201,7 +201,7 @@ namespace QualeLio.DomainAdmin
 			bool canCreateCatchAllForDomain = false;
 			try
 			{
-				canCreateCatchAllForDomain = (UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain).caRestrictionLevel != CatchAllRestrictionLevel.OnlyOneSelfService);
+				canCreateCatchAllForDomain = (UserCache.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain).caRestrictionLevel != CatchAllRestrictionLevel.Disabled);
 			}
 			catch
 			{

@@ -263,7 +263,7 @@ namespace QualeLio.SystemAdmin
                 EnableTasks.Text = CreateSettingString(PageString("EnableTasks"), globalSettings.defaultShowTasks);
                 // The label shows Yes only for FailAllClients; every other restriction level shows
                 // No.
-                CatchAllRestriction.Text = CreateSettingString(PageString("EnableCatchAlls"), globalSettings.defaultCaRestrictionLevel == CatchAllRestrictionLevel.FailAllClients);
+                CatchAllRestriction.Text = CreateSettingString(PageString("EnableCatchAlls"), globalSettings.defaultCaRestrictionLevel == CatchAllRestrictionLevel.Enabled);
                 // The format text is built here by appending ": {0}" to a global string, unlike
                 // the other labels whose page strings already hold the placeholder.
                 EnableSyncML.Text = CreateSettingString(GlobalString("@EnableSyncML") + ": {0}", globalSettings.defaultSyncML);
@@ -312,151 +312,151 @@ namespace QualeLio.SystemAdmin
 				ArrayList updates = new ArrayList();
 
 				if (SMTPPort.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultSmtpPort, globalSettings.defaultSmtpPort));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.SmtpPort, globalSettings.defaultSmtpPort));
 				if (SMTPAltPortEnabled.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultAltSmtpPortEnabled, globalSettings.defaultAltSmtpPortEnabled));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.AlternateSmtpPortEnabled, globalSettings.defaultAltSmtpPortEnabled));
 				if (SMTPAltPort.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultAltSmtpPort, globalSettings.defaultAltSmtpPort));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.AlternateSmtpPort, globalSettings.defaultAltSmtpPort));
 				if (POPPort.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultPopPort, globalSettings.defaultPopPort));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.PopPort, globalSettings.defaultPopPort));
 				if (IMAPPort.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultImapPort, globalSettings.defaultImapPort));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.ImapPort, globalSettings.defaultImapPort));
 				if (LDAPPort.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultLDAPPort, globalSettings.LDAP_Port));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.LDAPPort, globalSettings.LDAP_Port));
 				if (SMTPAuthentication.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultSmtpAuthenticationRequired, globalSettings.defaultSmtpAuthenticationRequired));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.IsSmtpAuthenticationRequired, globalSettings.defaultSmtpAuthenticationRequired));
 				// This box sends defaultAllowUnlimitedAutoResponders as stored, while its label at
 				// load shows the negated value under the "RestrictAutoResponders" text.
 				if (chkRestrictAutoResponses.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultAllowUnlimitedAutoResponders, globalSettings.defaultAllowUnlimitedAutoResponders));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.RestrictAutoResponses, globalSettings.defaultAllowUnlimitedAutoResponders));
 				if (BypassGreyListing.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultBypassGreyListing, globalSettings.defaultBypassGreyListing));				
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.BypassGreylisting, globalSettings.defaultBypassGreyListing));				
 				if (BypassForwardBlacklist.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultBypassForwardBlackList, globalSettings.defaultBypassForwardBlackList));				
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.BypassForwardBlacklist, globalSettings.defaultBypassForwardBlackList));				
 				// This box sends LDAP_DisallowOptOut as stored, while its label at load shows the
 				// negated value under the "LDAPOptOut" text.
 				if (LDAPOptOut.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultLDAPDisallowOptOut, globalSettings.LDAP_DisallowOptOut));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.LDAPDisallowOptOut, globalSettings.LDAP_DisallowOptOut));
 				// Both spam options are sent as their ToString() text rather than as the enum
 				// value.
 				if (SpamForwardOption.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultSpamForwardOption, globalSettings.defaultSpamForwardOption.ToString()));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.SpamForwardOption, globalSettings.defaultSpamForwardOption.ToString()));
 				if (SpamRelayOption.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultSpamRelayOption, globalSettings.defaultSpamRelayOption.ToString()));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.SpamRelayOption, globalSettings.defaultSpamRelayOption.ToString()));
 				if (chkMessagePriority.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority, globalSettings.defaultMessagePriority));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MessagePriority, globalSettings.defaultMessagePriority));
 				if (chkMessagePriorityEnabled.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriorityEnabled, globalSettings.defaultMessagePriorityEnabled));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MessagePriorityEnabled, globalSettings.defaultMessagePriorityEnabled));
 				if (chkAutoResponderPriority.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority_AutoResponderPriority, globalSettings.defaultMessagePriority_AutoResponderPriority));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.AutoResponderPriority, globalSettings.defaultMessagePriority_AutoResponderPriority));
 				if (chkAutoResponderPriorityEnabled.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority_AutoResponderPriorityEnabled, globalSettings.defaultMessagePriority_AutoResponderPriorityEnabled));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.AutoResponderPriorityEnabled, globalSettings.defaultMessagePriority_AutoResponderPriorityEnabled));
 				if (chkBouncePriority.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority_BouncePriority, globalSettings.defaultMessagePriority_BouncePriority));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.BouncePriority, globalSettings.defaultMessagePriority_BouncePriority));
 				if (chkBouncePriorityEnabled.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority_BouncePriorityEnabled, globalSettings.defaultMessagePriority_BouncePriorityEnabled));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.BouncePriorityEnabled, globalSettings.defaultMessagePriority_BouncePriorityEnabled));
 				if (chkEmailReportPriority.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority_EmailReportPriority, globalSettings.defaultMessagePriority_EmailReportPriority));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.EmailReportPriority, globalSettings.defaultMessagePriority_EmailReportPriority));
 				if (chkEmailReportPriorityEnabled.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority_EmailReportPriorityEnabled, globalSettings.defaultMessagePriority_EmailReportPriorityEnabled));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.EmailReportPriorityEnabled, globalSettings.defaultMessagePriority_EmailReportPriorityEnabled));
 				if (chkEventEmailPriority.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority_EventEmailPriority, globalSettings.defaultMessagePriority_EventEmailPriority));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.EventEmailPriority, globalSettings.defaultMessagePriority_EventEmailPriority));
 				if (chkEventEmailPriorityEnabled.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority_EventEmailPriorityEnabled, globalSettings.defaultMessagePriority_EventEmailPriorityEnabled));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.EventEmailPriorityEnabled, globalSettings.defaultMessagePriority_EventEmailPriorityEnabled));
 				if (chkFirstRetryPriority.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority_FirstRetryPriority, globalSettings.defaultMessagePriority_FirstRetryPriority));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.FirstRetryPriority, globalSettings.defaultMessagePriority_FirstRetryPriority));
 				if (chkFirstRetryPriorityEnabled.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority_FirstRetryPriorityEnabled, globalSettings.defaultMessagePriority_FirstRetryPriorityEnabled));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.FirstRetryPriorityEnabled, globalSettings.defaultMessagePriority_FirstRetryPriorityEnabled));
 				if (chkSecondRetryPriority.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority_SecondRetryPriority, globalSettings.defaultMessagePriority_SecondRetryPriority));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.SecondRetryPriority, globalSettings.defaultMessagePriority_SecondRetryPriority));
 				if (chkSecondRetryPriorityEnabled.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority_SecondRetryPriorityEnabled, globalSettings.defaultMessagePriority_SecondRetryPriorityEnabled));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.SecondRetryPriorityEnabled, globalSettings.defaultMessagePriority_SecondRetryPriorityEnabled));
 				if (chkMailingListPriority.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority_MailingListPriority, globalSettings.defaultMessagePriority_MailingListPriority));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MailingListPriority, globalSettings.defaultMessagePriority_MailingListPriority));
 				if (chkMailingListPriorityEnabled.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority_MailingListPriorityEnabled, globalSettings.defaultMessagePriority_MailingListPriorityEnabled));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MailingListPriorityEnabled, globalSettings.defaultMessagePriority_MailingListPriorityEnabled));
 				if (chkSizeThreshold.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority_SizeThreshold, globalSettings.defaultMessagePriority_SizeThreshold));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.PrioritySizeThreshold, globalSettings.defaultMessagePriority_SizeThreshold));
 				if (chkSizeThresholdPriority.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority_SizeThresholdPriority, globalSettings.defaultMessagePriority_SizeThresholdPriority));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.SizeThresholdPriority, globalSettings.defaultMessagePriority_SizeThresholdPriority));
 				if (chkSizeThresholdPriorityEnabled.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMessagePriority_SizeThresholdEnabled, globalSettings.defaultMessagePriority_SizeThresholdEnabled));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.SizeThresholdEnabled, globalSettings.defaultMessagePriority_SizeThresholdEnabled));
 				if (EnableDomainAliases.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultShowDomainAliasMenu, globalSettings.defaultShowDomainAliasMenu));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.ShowDomainAliasMenu, globalSettings.defaultShowDomainAliasMenu));
 				if (EnableMailingLists.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultShowListMenu, globalSettings.defaultShowListMenu));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.ShowListMenu, globalSettings.defaultShowListMenu));
 				if (EnableDomainSpamOptions.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultShowSpamMenu, globalSettings.defaultShowSpamMenu));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.ShowSpamMenu, globalSettings.defaultShowSpamMenu));
 				if (EnableDomainContentFiltering.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultShowContentFilteringMenu, globalSettings.defaultShowContentFilteringMenu));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.ShowContentFilteringMenu, globalSettings.defaultShowContentFilteringMenu));
 				if (EnablePopRetrieval.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultEnablePopRetrieval, globalSettings.defaultEnablePopRetrieval));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.EnablePopRetrieval, globalSettings.defaultEnablePopRetrieval));
 				if (EnableUserReports.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultShowUserReports, globalSettings.defaultShowUserReports));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.ShowUserReports, globalSettings.defaultShowUserReports));
 				if (EnableDomainReports.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultShowDomainReports, globalSettings.defaultShowDomainReports));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.ShowDomainReports, globalSettings.defaultShowDomainReports));
 				if (EnableEmailReports.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultEnableEmailReports, globalSettings.defaultEnableEmailReports));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.EnableEmailReports, globalSettings.defaultEnableEmailReports));
 				if (EnableDomainKeys.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultEnableDomainKeys, globalSettings.defaultEnableDomainKeys));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.EnableDomainKeys, globalSettings.defaultEnableDomainKeys));
 				if (EnableCalendar.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultShowCalendar, globalSettings.defaultShowCalendar));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.ShowCalendar, globalSettings.defaultShowCalendar));
 				if (EnableContacts.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultShowContacts, globalSettings.defaultShowContacts));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.ShowContacts, globalSettings.defaultShowContacts));
 				if (EnableNotes.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultShowNotes, globalSettings.defaultShowNotes));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.ShowNotes, globalSettings.defaultShowNotes));
 				if (EnableSyncML.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultEnableSyncML, globalSettings.defaultSyncML));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.SyncML, globalSettings.defaultSyncML));
 				if (EnableTasks.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultShowTasks, globalSettings.defaultShowTasks));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.ShowTasks, globalSettings.defaultShowTasks));
 				// The catch-all policy is sent as a bool: true only when the level is
 				// FailAllClients, matching what the label shows. Any other level is sent as false.
 				if (CatchAllRestriction.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultCARestrictionPolicy, globalSettings.defaultCaRestrictionLevel == CatchAllRestrictionLevel.FailAllClients));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.CaRestrictionLevel, globalSettings.defaultCaRestrictionLevel == CatchAllRestrictionLevel.Enabled));
 				// The raw defaultMaxDomainSize is sent, while the label divides it by 1024 for
 				// display.
 				if (MaxDomainSize.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMaxDomainSize, globalSettings.defaultMaxDomainSize));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MaxSize, globalSettings.defaultMaxDomainSize));
 				// MaxDomainAliases maps to the DefaultAvailDomainAliasFeatures field type, not a
 				// field named for max aliases.
 				if (MaxDomainAliases.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultAvailDomainAliasFeatures, globalSettings.defaultMaxDomainAliases));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MaxDomainAliases, globalSettings.defaultMaxDomainAliases));
 				if (MaxUsers.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMaxDomainUsers, globalSettings.defaultMaxDomainUsers));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MaxUsers, globalSettings.defaultMaxDomainUsers));
 				if (MaxAliases.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMaxAliases, globalSettings.defaultMaxAliases));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MaxAliases, globalSettings.defaultMaxAliases));
 				if (MaxLists.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMaxLists, globalSettings.defaultMaxLists));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MaxLists, globalSettings.defaultMaxLists));
 				if (MaxPopRetrievalAccounts.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMaxPopRetrievalAccounts, globalSettings.defaultMaxPopRetrievalAccounts));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MaxPopRetrievalAccounts, globalSettings.defaultMaxPopRetrievalAccounts));
 				if (MaxMessageSize.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMaxMessageSize, globalSettings.defaultMaxMessageSize));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MaxMessageSize, globalSettings.defaultMaxMessageSize));
 				if (MaxRecipients.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMaxRecipients, globalSettings.defaultMaxRecipients));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MaxRecipients, globalSettings.defaultMaxRecipients));
 				if (chkMaxMessagesPerHour.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMaxMessagesPerHour, globalSettings.defaultMaxMessagesPerHour));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MaxMessagesSentPerHour, globalSettings.defaultMaxMessagesPerHour));
 				if (chkMaxMessagesPerHourEnabled.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMaxMessagesPerHourEnabled, globalSettings.defaultMaxMessagesPerHourEnabled));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MaxMessagesSentPerHourEnabled, globalSettings.defaultMaxMessagesPerHourEnabled));
 				if (chkMaxSmtpOutBandwidthPerHour.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMaxSmtpOutBandwidthPerHour, globalSettings.defaultMaxSmtpOutBandwidthPerHour));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MaxSmtpOutBandwidthPerHour, globalSettings.defaultMaxSmtpOutBandwidthPerHour));
 				if (chkMaxSmtpOutBandwidthPerHourEnabled.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMaxSmtpOutBandwidthPerHourEnabled, globalSettings.defaultMaxSmtpOutBandwidthPerHourEnabled));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MaxSmtpOutBandwidthPerHourEnabled, globalSettings.defaultMaxSmtpOutBandwidthPerHourEnabled));
 				if (chkMaxBouncesReceivedPerHour.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMaxBouncesReceivedPerHour, globalSettings.defaultMaxBouncesReceivedPerHour));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MaxBouncesReceivedPerHour, globalSettings.defaultMaxBouncesReceivedPerHour));
 				if (chkMaxBouncesReceivedPerHourEnabled.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultMaxBouncesReceivedPerHourEnabled, globalSettings.defaultMaxBouncesReceivedPerHourEnabled));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.MaxBouncesReceivedPerHourEnabled, globalSettings.defaultMaxBouncesReceivedPerHourEnabled));
 				if (SharedCalendars.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultSharedCal, globalSettings.defaultSharedCal));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.EnableSharedCalendars, globalSettings.defaultSharedCal));
 				if (SharedFolders.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultSharedFolder, globalSettings.defaultSharedFolder));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.EnableSharedFolders, globalSettings.defaultSharedFolder));
 				if (SharedTasks.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultSharedTasks, globalSettings.defaultSharedTasks));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.EnableSharedTasks, globalSettings.defaultSharedTasks));
 				if (SharedNotes.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultSharedNotes, globalSettings.defaultSharedNotes));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.EnableSharedNotes, globalSettings.defaultSharedNotes));
 				if (SharedContacts.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultSharedContact, globalSettings.defaultSharedContact));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.EnableSharedContacts, globalSettings.defaultSharedContact));
 				if (SharedGAL.Checked)
-					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.DefaultSharedGAL, globalSettings.defaultSharedGAL));
+					updates.Add(new EvbeDex.ZallaLio.Remoting.GlobalUpdate(GlobalUpdateFieldType.EnableSharedGAL, globalSettings.defaultSharedGAL));
                 
 				// The ArrayList is copied into a typed GlobalUpdate array because the remote call
 				// takes that type. With nothing ticked the array is empty and the call is still
