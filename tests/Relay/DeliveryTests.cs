@@ -32,10 +32,8 @@ namespace Tests.Relay
 					mailman.AddUser(Domain, "bob", "pw2", "", new SecurityFlags(), false, 0, "");
 				}
 			}
-			// Delivery settings of the tests: a short virus-scan wait and a few queue threads.
+			// Delivery settings of the tests: a short virus-scan wait.
 			mailman.settings.relayInterval = 100;
-			mailman.settings.maxSpamThreads = 2;
-			mailman.settings.maxRelayThreads = 2;
 			return mailman;
 		}
 

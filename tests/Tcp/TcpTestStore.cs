@@ -23,12 +23,6 @@ namespace Tests.Tcp
 					string folder = Path.Combine(Path.GetTempPath(), "tcptest-" + Guid.NewGuid().ToString("N"));
 					DataManager.mailRootPath = folder;
 					mailman = Mailman.Get();
-					// A fresh store leaves these at 0: a client would be dropped on its first bad
-					// command, and IMAP would time out at once.
-					mailman.settings.popMaxBadCommands = 5;
-					mailman.settings.imapMaxBadCommands = 5;
-					mailman.settings.smtpMaxBadCommands = 5;
-					mailman.settings.imapCommandIdleTimeoutInMinutes = 30;
 					mailman.AddDomain(Domain, Path.Combine(folder, "Domains", Domain));
 					mailman.AddUser(Domain, "alice", "pw1", "Alice Smith", new SecurityFlags(), false, 0, "");
 					mailman.AddUser(Domain, "bob", "pw2", "", new SecurityFlags(), false, 0, "");

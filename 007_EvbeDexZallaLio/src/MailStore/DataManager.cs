@@ -54,8 +54,14 @@ namespace EvbeDex.ZallaLio.MailStore
 				Directory.CreateDirectory(dir);
 			string temp = path + ".temp";
 			System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(data.GetType());
+			// line breaks inside values are written as character references, so that text such
+			// as iCalendar data reads back with its CRLFs
+			System.Xml.XmlWriterSettings xmlSettings = new System.Xml.XmlWriterSettings();
+			xmlSettings.Indent = true;
+			xmlSettings.NewLineHandling = System.Xml.NewLineHandling.Entitize;
 			using (StreamWriter writer = new StreamWriter(temp, false, System.Text.Encoding.UTF8))
-				ser.Serialize(writer, data);
+			using (System.Xml.XmlWriter xmlWriter = System.Xml.XmlWriter.Create(writer, xmlSettings))
+				ser.Serialize(xmlWriter, data);
 			CommitTempFile(temp, path + ".bak", path);
 		}
 

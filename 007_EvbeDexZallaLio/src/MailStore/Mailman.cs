@@ -661,7 +661,8 @@ namespace EvbeDex.ZallaLio.MailStore
 		}
 
 		/// <summary>
-		/// True when the address names a user, alias or list of a local domain.
+		/// True when the address names a user, alias or list of a local domain, or its list
+		/// command address.
 		/// </summary>
 		public bool Exists(string address)
 		{
@@ -670,7 +671,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			Domain domain;
 			if (!GetDomain(DomainPart(address.Trim()), out domain))
 				return false;
-			return domain.Exists(UserPart(address.Trim()));
+			return domain.Exists(UserPart(address.Trim())) || IsCommandAddress(address);
 		}
 
 		public bool AddUser(string domainName, string userName, string password, string fullName, SecurityFlags security, bool lockPassword, int maxMailboxSize, string description)

@@ -173,13 +173,13 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool greyList_Smarthost = true;
 		public bool greyList_UserOverrideEnabled;
 		public string hostName = "";
-		public int imapCommandIdleTimeoutInMinutes;
+		public int imapCommandIdleTimeoutInMinutes = 30;
 		public int imapConnections = 1000;
 		public string imapHelloMessage = "";
 		public bool imapIdle;
 		public int imapIdleConnections = 500;
 		public int imapLogLevel = 1000;
-		public int imapMaxBadCommands;
+		public int imapMaxBadCommands = 5;
 		public List<string> ipHostnameMaps = new List<string>();
 		public bool isBeta = false;
 		public string licenseKey = "";
@@ -190,9 +190,9 @@ namespace EvbeDex.ZallaLio.MailStore
 		public int maxMessageSizeInMB = 30;
 		public int maxPopRetrievalThreads = 10;
 		public int maxPopThreads;
-		public int maxRelayThreads;
+		public int maxRelayThreads = 30;
 		public int maxSmtpThreads;
-		public int maxSpamThreads;
+		public int maxSpamThreads = 30;
 		public int maxUsers = 10;
 		public int messageCacheTimeout = 5;
 		public int messageIDLogLevel = 1000;
@@ -207,7 +207,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public int popCommandIdleTimeoutInMinutes;
 		public string popHelloMessage = "";
 		public int popLogLevel = 1000;
-		public int popMaxBadCommands;
+		public int popMaxBadCommands = 5;
 		public string popRetrievalDownloadPath = "";
 		public int popRetrievalInterval = 10;
 		public int popRetrievalLogLevel = 1000;
@@ -232,7 +232,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool smtpEnableVrfy;
 		public string smtpHelloMessage = "";
 		public int smtpLogLevel = 1000;
-		public int smtpMaxBadCommands;
+		public int smtpMaxBadCommands = 5;
 		public int smtpMaxHopCount = 20;
 		public bool smtpNoAuthLogin;
 		public int smtpSessionTimeout = 15;
