@@ -29,7 +29,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			}
 			else if (GetList(address, out list))
 			{
-				key = address.Trim();
+				key = list.name + "@" + GetDomainNameFromAlias(DomainPart(address.Trim()));
 				directory = list.directory;
 			}
 			else
