@@ -513,6 +513,7 @@ namespace EvbeDex.ZallaLio.MailStore
 					// ahead.
 					reader.BaseStream.Seek(0,SeekOrigin.Begin);
 					reader.DiscardBufferedData();
+					if (reader.Peek() == 0xFEFF) reader.Read();
 					
 					line = reader.ReadLine();
 					while (line != null)
@@ -739,6 +740,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
 					reader.BaseStream.Seek(0,SeekOrigin.Begin);
 					reader.DiscardBufferedData();
+					if (reader.Peek() == 0xFEFF) reader.Read();
 					
 					line = reader.ReadLine();
 					while (line != null)
