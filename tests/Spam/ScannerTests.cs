@@ -106,6 +106,13 @@ namespace Tests.Spam
 				stream.CheckStream();
 				Assert.False(stream.result.errored);
 				Assert.True(stream.result.virus);
+
+				// With clamd down the scan reports an error, not a virus: delivery goes on.
+				clamd.Stop();
+				ClamDClient down = new ClamDClient(infected);
+				down.CheckScan();
+				Assert.True(down.result.errored);
+				Assert.False(down.result.virus);
 			}
 			finally
 			{

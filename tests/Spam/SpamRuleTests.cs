@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Net.Sockets;
 using EvbeDex.DNS;
 using EvbeDex.ZallaLio.MailStore;
 using EvbeDex.ZallaLio.MailStore.Spam1;
 using Tests.Relay;
+using TcpServerLib.Pooled;
 using Tests.Tcp;
 using Xunit;
 
@@ -48,39 +50,57 @@ namespace Tests.Spam
 		}
 
 		[Fact]
-		public void GreyListRefusesANewTripletThenPassesItAfterTheDelay()
+		public void SmtpGreylistsANewTripletThenTakesItsRetryAfterTheDelay()
 		{
-			string before = DataManager.mailRootPath;
-			DataManager.mailRootPath = Path.Combine(Path.GetTempPath(), "grey-" + Guid.NewGuid().ToString("N"));
+			Mailman mailman = TcpTestStore.Get();
+			mailman.settings.greyList_Enabled = true;
+			int port = TcpServerTests.FreePort();
+			PooledSMTPServer server = new PooledSMTPServer(PopServerTests.Settings("smtp"));
+			server.AddEndPoint(new IPEndPoint(IPAddress.Loopback, port));
+			server.Start();
+			string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".dat");
 			try
 			{
-				Mailman mailman = new Mailman();
-				TimeSpan left;
-				Assert.True(mailman.greyListManager.IsBlocked("192.0.2.9", "a@sender.test", "bob@tcp.test", out left));
-				Assert.InRange(left.TotalMinutes, mailman.settings.greyList_BlockPeriodInMinutes - 1, mailman.settings.greyList_BlockPeriodInMinutes + 1);
-				Assert.True(mailman.greyListManager.IsBlocked("192.0.2.9", "a@sender.test", "bob@tcp.test", out left));
-
-				// Saved at shutdown; the entry's creation time is moved back past the block period,
-				// as if the sender retried that much later.
-				mailman.greyListManager.Write(DataManager.GreyListFilePath);
-				using (FileStream file = File.Open(DataManager.GreyListFilePath, FileMode.Open))
+				using (LineClient client = new LineClient(port))
 				{
-					BinaryReader reader = new BinaryReader(file);
-					file.Position = 32;
-					DateTime created = DateTime.FromBinary(reader.ReadInt64());
-					file.Position = 32;
-					new BinaryWriter(file).Write(created.AddMinutes(-mailman.settings.greyList_BlockPeriodInMinutes - 1).ToBinary());
-				}
+					client.ReadLine();
+					client.Send("EHLO client.remote.test");
+					client.ReadUntil("250 ");
+					Assert.StartsWith("250", client.Send("MAIL FROM:<grey@remote.test>"));
+					string refusal = client.Send("RCPT TO:<carol@" + TcpTestStore.Domain + ">");
+					Assert.StartsWith("451", refusal);
+					Assert.Contains(" " + mailman.settings.greyList_BlockPeriodInMinutes * 60 + " seconds", refusal);
 
-				Mailman restarted = new Mailman();
-				Assert.False(restarted.greyListManager.IsBlocked("192.0.2.9", "a@sender.test", "bob@tcp.test", out left));
-				restarted.greyListManager.MessageAccepted("192.0.2.9", "a@sender.test", "bob@tcp.test");
-				Assert.True(restarted.greyListManager.IsBlocked("192.0.2.9", "other@sender.test", "bob@tcp.test", out left));
+					// The list saved and loaded again, every entry made as long ago as the block period
+					// and a minute: the sender's retry after the delay.
+					mailman.greyListManager.Write(saved);
+					using (FileStream file = File.Open(saved, FileMode.Open))
+					{
+						BinaryReader reader = new BinaryReader(file);
+						BinaryWriter writer = new BinaryWriter(file);
+						file.Position = 8;
+						int count = reader.ReadInt32();
+						for (int i = 0; i < count; i++)
+						{
+							file.Position = 12 + i * 32 + 20;
+							DateTime created = DateTime.FromBinary(reader.ReadInt64());
+							file.Position -= 8;
+							writer.Write(created.AddMinutes(-mailman.settings.greyList_BlockPeriodInMinutes - 1).ToBinary());
+						}
+					}
+					mailman.greyListManager.Load(saved);
+					Assert.StartsWith("250", client.Send("RCPT TO:<carol@" + TcpTestStore.Domain + ">"));
+					// Another recipient is another triplet.
+					Assert.StartsWith("451", client.Send("RCPT TO:<dave@" + TcpTestStore.Domain + ">"));
+					client.Send("QUIT");
+				}
 			}
 			finally
 			{
-				Directory.Delete(DataManager.mailRootPath, true);
-				DataManager.mailRootPath = before;
+				mailman.settings.greyList_Enabled = false;
+				server.Stop();
+				server.KillSessions();
+				File.Delete(saved);
 			}
 		}
 	}
