@@ -10,7 +10,7 @@ namespace Tests.Tcp
 {
 	public class LdapServerTests
 	{
-		static byte[] Tlv(byte tag, params byte[][] parts)
+		internal static byte[] Tlv(byte tag, params byte[][] parts)
 		{
 			MemoryStream content = new MemoryStream();
 			foreach (byte[] part in parts)
@@ -23,18 +23,18 @@ namespace Tests.Tcp
 			return element.ToArray();
 		}
 
-		static byte[] Str(string text, byte tag = 0x04)
+		internal static byte[] Str(string text, byte tag = 0x04)
 		{
 			return Tlv(tag, System.Text.Encoding.UTF8.GetBytes(text));
 		}
 
-		static byte[] Int(byte value, byte tag = 0x02)
+		internal static byte[] Int(byte value, byte tag = 0x02)
 		{
 			return Tlv(tag, new byte[] { value });
 		}
 
 		// Reads LDAP messages until one of the application given comes.
-		static List<ClientMessage> ReadUntil(NetworkStream stream, LdapApplication last)
+		internal static List<ClientMessage> ReadUntil(NetworkStream stream, LdapApplication last)
 		{
 			MemoryStream received = new MemoryStream();
 			byte[] buffer = new byte[4096];
@@ -60,7 +60,7 @@ namespace Tests.Tcp
 			}
 		}
 
-		static int ResultCode(ClientMessage message)
+		internal static int ResultCode(ClientMessage message)
 		{
 			return new Integer(message.Content, message.LdapDataIndex, true).Value;
 		}

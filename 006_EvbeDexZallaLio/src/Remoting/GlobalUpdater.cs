@@ -509,7 +509,7 @@ namespace EvbeDex.ZallaLio.Remoting
 					domain.settings.NewUserDefaultSettings.forwardingAddress = updateItem.strValue;
 					break;
 				case GlobalUserUpdateFieldType.HeaderDisplay:
-					domain.settings.NewUserDefaultSettings.headerDisplay = updateItem.strValue;
+					domain.settings.NewUserDefaultSettings.headerDisplay = (HeaderDisplayOptions)Enum.Parse(typeof(HeaderDisplayOptions), updateItem.strValue, true);
 					break;
 				case GlobalUserUpdateFieldType.HideFromLdap:
 					domain.settings.NewUserDefaultSettings.HideFromLdap = updateItem.boolValue;
@@ -577,7 +577,7 @@ namespace EvbeDex.ZallaLio.Remoting
 					domain.settings.NewUserDefaultSettings.scrollMenu = updateItem.boolValue;
 					break;
 				case GlobalUserUpdateFieldType.SortBy:
-					domain.settings.NewUserDefaultSettings.sortBy = updateItem.strValue;
+					domain.settings.NewUserDefaultSettings.sortBy = (MessageSortingOptions)Enum.Parse(typeof(MessageSortingOptions), updateItem.strValue, true);
 					break;
 				case GlobalUserUpdateFieldType.SortDescending:
 					domain.settings.NewUserDefaultSettings.sortDescending = updateItem.boolValue;

@@ -503,7 +503,7 @@ namespace EvbeDex.ZallaLio.Remoting
             bool addLdap = false;
             if (dom.settings.serverIP != origIP)
             {
-                addSmtp = addAltSmtp = addImap = addPop = true;
+                addSmtp = addAltSmtp = addImap = addPop = addLdap = true;
             }
             else
             {

@@ -599,7 +599,7 @@ namespace EvbeDex.ZallaLio.Remoting
             if (!d.GetUser(owner.userName, ref u))
                 return new ShareUser[0];
 
-            TaskData tasks = u.GetTaskList("");
+            MailStore.TaskData tasks = u.GetTaskList("");
 
             ArrayList shareUserList = new ArrayList();
             ShareUser su;

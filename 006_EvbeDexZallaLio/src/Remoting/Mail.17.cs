@@ -272,7 +272,7 @@ namespace EvbeDex.ZallaLio.Remoting
 
         private MailStore.Sharing.Share[] GetCalendarShares(MailStore.Domain domain, MailStore.User owner, MailStore.Sharing.ShareConnector conn)
         {
-            CalendarData cal = owner.GetCalendarEventList(string.Empty);
+            MailStore.Calendaring.CalendarData cal = owner.GetCalendarEventList(string.Empty);
             return cal.Shares;
         }
 

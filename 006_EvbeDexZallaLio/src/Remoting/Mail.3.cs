@@ -41,7 +41,7 @@ namespace EvbeDex.ZallaLio.Remoting
             DefaultUserSettings.messagesPerPage = newUserDefaults.messagesPerPage;
             DefaultUserSettings.upcomingEventsDuration = newUserDefaults.upcomingEventsDuration;
             DefaultUserSettings.messageRefreshRateInSeconds = newUserDefaults.messageRefreshRateInSeconds;
-            DefaultUserSettings.sortBy = newUserDefaults.sortBy;
+            DefaultUserSettings.sortBy = (MessageSortingOptions)Enum.Parse(typeof(MessageSortingOptions), newUserDefaults.sortBy, true);
             DefaultUserSettings.sortDescending = newUserDefaults.sortDescending;
             DefaultUserSettings.viewMessagesAs = newUserDefaults.viewMessagesAs;
             DefaultUserSettings.disableReminders = newUserDefaults.disableReminders;
@@ -61,7 +61,7 @@ namespace EvbeDex.ZallaLio.Remoting
             DefaultUserSettings.enableDomainKeySigning = newUserDefaults.enableDomainKeySigning;
             DefaultUserSettings.forwardAs = newUserDefaults.forwardAs;
             DefaultUserSettings.autoSaveDraftTime = newUserDefaults.autoSaveDraftTime;
-            DefaultUserSettings.headerDisplay = newUserDefaults.headerDisplay;
+            DefaultUserSettings.headerDisplay = (HeaderDisplayOptions)Enum.Parse(typeof(HeaderDisplayOptions), newUserDefaults.headerDisplay, true);
             DefaultUserSettings.replyMessageIndicator = newUserDefaults.replyMessageIndicator;
             DefaultUserSettings.embedReplies = newUserDefaults.embedReplies;
             DefaultUserSettings.plusAddressingEnabled = newUserDefaults.plusAddressingEnabled;
@@ -378,7 +378,7 @@ namespace EvbeDex.ZallaLio.Remoting
             DefaultUserSettings.messagesPerPage = domain.settings.NewUserDefaultSettings.messagesPerPage;
             DefaultUserSettings.upcomingEventsDuration = domain.settings.NewUserDefaultSettings.upcomingEventsDuration;
             DefaultUserSettings.messageRefreshRateInSeconds = domain.settings.NewUserDefaultSettings.messageRefreshRateInSeconds;
-            DefaultUserSettings.sortBy = domain.settings.NewUserDefaultSettings.sortBy;
+            DefaultUserSettings.sortBy = domain.settings.NewUserDefaultSettings.sortBy.ToString();
             DefaultUserSettings.sortDescending = domain.settings.NewUserDefaultSettings.sortDescending;
             DefaultUserSettings.viewMessagesAs = domain.settings.NewUserDefaultSettings.viewMessagesAs;
             DefaultUserSettings.disableReminders = domain.settings.NewUserDefaultSettings.disableReminders;
@@ -399,7 +399,7 @@ namespace EvbeDex.ZallaLio.Remoting
             DefaultUserSettings.embedReplies = domain.settings.NewUserDefaultSettings.embedReplies;
             DefaultUserSettings.forwardAs = domain.settings.NewUserDefaultSettings.forwardAs;
             DefaultUserSettings.autoSaveDraftTime = domain.settings.NewUserDefaultSettings.autoSaveDraftTime;
-            DefaultUserSettings.headerDisplay = domain.settings.NewUserDefaultSettings.headerDisplay;
+            DefaultUserSettings.headerDisplay = domain.settings.NewUserDefaultSettings.headerDisplay.ToString();
             DefaultUserSettings.plusAddressingEnabled = domain.settings.NewUserDefaultSettings.plusAddressingEnabled;
             DefaultUserSettings.plusAddressingFolder = domain.settings.NewUserDefaultSettings.plusAddressingFolder;
             DefaultUserSettings.maxMessagesSentPerHourEnabled = domain.settings.NewUserDefaultSettings.maxMessagesSentPerHourEnabled;

@@ -18,11 +18,11 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		public string DefaultOutboundDeliveryBinding = "";
 		public bool EnforceSMTPAuth;
-		public int LDAP_CommandIdleTimeout;
+		public int LDAP_CommandIdleTimeout = 10;
 		public bool LDAP_DisallowOptOut = true;
 		public int LDAP_LogLevel = 1000;
 		public int LDAP_Port = 389;
-		public int LDAP_SessionIdleTimeout;
+		public int LDAP_SessionIdleTimeout = 60;
 		public int LogLevel = 1000;
 		public int MaxBadConsecutiveRecipients = 20;
 		public ArrayList OutboundDeliveryBindings = new ArrayList();
@@ -173,13 +173,13 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool greyList_Smarthost = true;
 		public bool greyList_UserOverrideEnabled;
 		public string hostName = "";
-		public int imapCommandIdleTimeoutInMinutes;
+		public int imapCommandIdleTimeoutInMinutes = 30;
 		public int imapConnections = 1000;
 		public string imapHelloMessage = "";
 		public bool imapIdle;
 		public int imapIdleConnections = 500;
 		public int imapLogLevel = 1000;
-		public int imapMaxBadCommands;
+		public int imapMaxBadCommands = 5;
 		public List<string> ipHostnameMaps = new List<string>();
 		public bool isBeta = false;
 		public string licenseKey = "";
@@ -189,10 +189,10 @@ namespace EvbeDex.ZallaLio.MailStore
 		public int mailboxCacheTimeout = 10;
 		public int maxMessageSizeInMB = 30;
 		public int maxPopRetrievalThreads = 10;
-		public int maxPopThreads;
-		public int maxRelayThreads;
-		public int maxSmtpThreads;
-		public int maxSpamThreads;
+		public int maxPopThreads = 10;
+		public int maxRelayThreads = 30;
+		public int maxSmtpThreads = 10;
+		public int maxSpamThreads = 30;
 		public int maxUsers = 10;
 		public int messageCacheTimeout = 5;
 		public int messageIDLogLevel = 1000;
@@ -204,10 +204,10 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool passNotUsername = true;
 		public bool passNumber;
 		public bool passSymbol;
-		public int popCommandIdleTimeoutInMinutes;
+		public int popCommandIdleTimeoutInMinutes = 2;
 		public string popHelloMessage = "";
 		public int popLogLevel = 1000;
-		public int popMaxBadCommands;
+		public int popMaxBadCommands = 5;
 		public string popRetrievalDownloadPath = "";
 		public int popRetrievalInterval = 10;
 		public int popRetrievalLogLevel = 1000;
@@ -227,12 +227,12 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool skipIntraDomainSpamFiltering = false;
 		public bool skipSmtpWhiteListedIPSpamCheck = false;
 		public bool smtpAuthBypassRelay = true;
-		public int smtpCommandIdleTimeout;
+		public int smtpCommandIdleTimeout = 80;
 		public bool smtpEnableExpn;
 		public bool smtpEnableVrfy;
 		public string smtpHelloMessage = "";
 		public int smtpLogLevel = 1000;
-		public int smtpMaxBadCommands;
+		public int smtpMaxBadCommands = 5;
 		public int smtpMaxHopCount = 20;
 		public bool smtpNoAuthLogin;
 		public int smtpSessionTimeout = 15;
@@ -750,6 +750,8 @@ namespace EvbeDex.ZallaLio.MailStore
 				logPath = Path.Combine(DataManager.mailRootPath, "Logs");
 			if (string.IsNullOrEmpty(spoolPath))
 				spoolPath = Path.Combine(DataManager.mailRootPath, "Spool");
+			if (!Directory.Exists(spoolPath))
+				Directory.CreateDirectory(spoolPath);
 			if (string.IsNullOrEmpty(rootMailPath))
 				rootMailPath = Path.Combine(DataManager.mailRootPath, "Domains");
 			if (string.IsNullOrEmpty(popRetrievalDownloadPath))

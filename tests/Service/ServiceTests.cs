@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using EvbeDex.Common;
+using EvbeDex.ZallaLio.Remoting;
+using Tests.Relay;
+using Tests.Tcp;
+using Xunit;
+
+namespace Tests.Service
+{
+	/// <summary>
+	/// The mail service as README starts it (mono EvbeDex.ZallaLio.exe, ZALLALIO_DATA on a fresh folder),
+	/// remoting on TCP 17001. The system administrator (admin/admin on a fresh folder) adds the domain
+	/// svc.test on 127.0.0.1 with free SMTP, POP3, IMAP and LDAP ports, its user ann, and a gateway to
+	/// a mail host on 127.0.0.1 for outside domains. The end of its standard input stops it.
+	/// </summary>
+	public class ServiceFixture : IDisposable
+	{
+		public const string Domain = "svc.test";
+		public int Smtp = TcpServerTests.FreePort(), Pop = TcpServerTests.FreePort(), Imap = TcpServerTests.FreePort(), Ldap = TcpServerTests.FreePort();
+		public List<string> HostLog = new List<string>();
+		public StringBuilder HostData = new StringBuilder();
+		public UserData Admin;
+		private Process service;
+		private TcpListener mailHost;
+		private string folder = Path.Combine(Path.GetTempPath(), "svc-" + Guid.NewGuid().ToString("N"));
+
+		public ServiceFixture()
+		{
+			string root = AppDomain.CurrentDomain.BaseDirectory;
+			while (!File.Exists(Path.Combine(root, "ZallaLio.sln")))
+				root = Path.GetDirectoryName(root.TrimEnd('/'));
+			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(root, "006_EvbeDexZallaLio/bin/EvbeDex.ZallaLio.exe") + "\"");
+			psi.UseShellExecute = false;
+			psi.RedirectStandardInput = true;
+			psi.EnvironmentVariables["ZALLALIO_DATA"] = folder;
+			psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+			service = Process.Start(psi);
+
+			for (int i = 0; Admin == null; i++)
+			{
+				try { Admin = Login("admin", "admin"); }
+				catch (Exception) { if (i > 120) throw; Thread.Sleep(500); }
+			}
+			RemoteMail.AddDomain(Admin.sessionStr, new DomainData(Domain, Path.Combine(folder, "Domains", Domain)));
+			DomainSettingsData settings = RemoteMail.GetDomainSettings(Admin.sessionStr, Domain);
+			settings.serverIP = "127.0.0.1";
+			settings.smtpPort = Smtp;
+			settings.popPort = Pop;
+			settings.imapPort = Imap;
+			settings.LDAP_Port = Ldap;
+			RemoteMail.SetDomainSettings(Admin.sessionStr, Domain, settings);
+			RemoteMail.AddUser(Admin.sessionStr, Domain, new UserData(new SecurityFlagsData(), "Ann Lee", "ann", Domain, "pw1"));
+
+			Gateway gateway = new Gateway();
+			gateway.guid = Guid.NewGuid().ToString();
+			gateway.address = "127.0.0.1:" + SmtpClientTests.StartMailHost(HostLog, HostData, out mailHost);
+			RemoteMail.AddGateway(Admin.sessionStr, gateway);
+		}
+
+		/// <summary>
+		/// A remoting login as the web does it: name and password sent encoded with the session key.
+		/// </summary>
+		public static UserData Login(string name, string password)
+		{
+			string sessionStr = RemoteMail.InitializeSession();
+			string key = "";
+			foreach (byte b in Convert.FromBase64String(sessionStr))
+				key += (char)b;
+			CryptographyHelper crypto = new CryptographyHelper(CryptographyHelper.HelperModes.SymmetricalReEncoding);
+			Random keyRand = new Random(key.GetHashCode());
+			crypto.SetKey(ref keyRand);
+			byte[] n = crypto.Encode(StringConverter.StringToBytes(name));
+			crypto = new CryptographyHelper(CryptographyHelper.HelperModes.SymmetricalReEncoding);
+			keyRand = new Random(key.GetHashCode());
+			crypto.SetKey(ref keyRand);
+			UserData user = RemoteMail.Login(sessionStr, n, crypto.Encode(StringConverter.StringToBytes(password)));
+			return user == UserData.Empty ? null : user;
+		}
+
+		public void Dispose()
+		{
+			mailHost.Stop();
+			service.StandardInput.Close();
+			if (!service.WaitForExit(30000))
+				service.Kill();
+			try { Directory.Delete(folder, true); } catch { }
+		}
+	}
+
+	public class ServiceTests : IClassFixture<ServiceFixture>
+	{
+		private ServiceFixture service;
+
+		public ServiceTests(ServiceFixture service)
+		{
+			this.service = service;
+		}
+
+		private void SendMessage(string from, string to, string subject, bool authenticate)
+		{
+			using (LineClient client = new LineClient(service.Smtp))
+			{
+				Assert.StartsWith("220 ", client.ReadLine());
+				Assert.StartsWith("250", client.Send("EHLO client.test") + client.ReadUntil("250 "));
+				if (authenticate)
+				{
+					Assert.StartsWith("334", client.Send("AUTH LOGIN"));
+					Assert.StartsWith("334", client.Send(Convert.ToBase64String(Encoding.ASCII.GetBytes("ann@" + ServiceFixture.Domain))));
+					Assert.StartsWith("235", client.Send(Convert.ToBase64String(Encoding.ASCII.GetBytes("pw1"))));
+				}
+				Assert.StartsWith("250", client.Send("MAIL FROM:<" + from + ">"));
+				Assert.StartsWith("250", client.Send("RCPT TO:<" + to + ">"));
+				Assert.StartsWith("354", client.Send("DATA"));
+				client.Write("From: " + from + "\r\nTo: " + to + "\r\nSubject: " + subject + "\r\n\r\nhello\r\n.\r\n");
+				Assert.StartsWith("250", client.ReadLine());
+				client.Send("QUIT");
+			}
+		}
+
+		/// <summary>
+		/// Waits until the user's Inbox, read over POP3, holds the subject; gives its text.
+		/// </summary>
+		private string WaitForPop3(string subject)
+		{
+			for (int i = 0; i < 60; i++)
+			{
+				using (LineClient client = new LineClient(service.Pop))
+				{
+					client.ReadLine();
+					client.Send("USER ann@" + ServiceFixture.Domain);
+					Assert.StartsWith("+OK", client.Send("PASS pw1"));
+					int count = int.Parse(client.Send("STAT").Split(' ')[1]);
+					for (int n = 1; n <= count; n++)
+					{
+						client.Send("RETR " + n);
+						string text = client.ReadUntil(".");
+						if (text.Contains("Subject: " + subject))
+							return text;
+					}
+					client.Send("QUIT");
+				}
+				Thread.Sleep(500);
+			}
+			return "";
+		}
+
+		[Fact]
+		public void SmtpMessageForALocalUserIsDeliveredAndReadOverPop3AndImap()
+		{
+			string subject = "local " + Guid.NewGuid().ToString("N");
+			SendMessage("someone@remote.test", "ann@" + ServiceFixture.Domain, subject, false);
+			Assert.Contains("hello", WaitForPop3(subject));
+
+			using (LineClient client = new LineClient(service.Imap))
+			{
+				client.ReadLine();
+				Assert.StartsWith("a1 OK", client.Send("a1 LOGIN ann@" + ServiceFixture.Domain + " pw1"));
+				Assert.Contains("a2 OK", client.Send("a2 SELECT INBOX") + client.ReadUntil("a2 "));
+				string search = client.Send("a3 SEARCH SUBJECT \"" + subject + "\"");
+				client.ReadUntil("a3 ");
+				string uid = search.Split(' ')[2].Trim();
+				Assert.Contains("Subject: " + subject, client.Send("a4 FETCH " + uid + " BODY[HEADER]") + client.ReadUntil("a4 "));
+				client.Send("a5 LOGOUT");
+			}
+		}
+
+		[Fact]
+		public void AuthenticatedMessageForAnOutsideDomainIsHandedToItsMailHost()
+		{
+			string subject = "relay " + Guid.NewGuid().ToString("N");
+			SendMessage("ann@" + ServiceFixture.Domain, "carol@remote.test", subject, true);
+			for (int i = 0; i < 60 && !service.HostData.ToString().Contains(subject); i++)
+				Thread.Sleep(500);
+			Assert.Contains("Subject: " + subject, service.HostData.ToString());
+			Assert.Contains("RCPT TO:<carol@remote.test>", service.HostLog);
+		}
+
+		[Fact]
+		public void LdapBindsTheUserAndFindsHerInTheAddressBook()
+		{
+			using (TcpClient client = new TcpClient("127.0.0.1", service.Ldap))
+			{
+				NetworkStream stream = client.GetStream();
+				byte[] bind = LdapServerTests.Tlv(0x30, LdapServerTests.Int(1), LdapServerTests.Tlv(0x60, LdapServerTests.Int(3), LdapServerTests.Str("ann@" + ServiceFixture.Domain), LdapServerTests.Str("pw1", 0x80)));
+				stream.Write(bind, 0, bind.Length);
+				Assert.Equal(0, LdapServerTests.ResultCode(LdapServerTests.ReadUntil(stream, TcpServerLib.LDAP.LdapApplication.BindResponse)[0]));
+				byte[] search = LdapServerTests.Tlv(0x30, LdapServerTests.Int(2), LdapServerTests.Tlv(0x63, LdapServerTests.Str("dc=" + ServiceFixture.Domain), LdapServerTests.Int(2, 0x0A), LdapServerTests.Int(0, 0x0A), LdapServerTests.Int(0), LdapServerTests.Int(0), LdapServerTests.Int(0, 0x01),
+					LdapServerTests.Tlv(0xA4, LdapServerTests.Str("cn"), LdapServerTests.Tlv(0x30, LdapServerTests.Str("an", 0x80))), LdapServerTests.Tlv(0x30, LdapServerTests.Str("mail"))));
+				stream.Write(search, 0, search.Length);
+				var found = LdapServerTests.ReadUntil(stream, TcpServerLib.LDAP.LdapApplication.SearchResultDone);
+				Assert.Contains("ann@" + ServiceFixture.Domain, Encoding.UTF8.GetString(found[0].Content));
+			}
+		}
+
+		[Fact]
+		public void RemoteMailUserLogsInListsFoldersAndReadsTheMessage()
+		{
+			string subject = "remoting " + Guid.NewGuid().ToString("N");
+			SendMessage("someone@remote.test", "ann@" + ServiceFixture.Domain, subject, false);
+			WaitForPop3(subject);
+
+			UserData ann = ServiceFixture.Login("ann@" + ServiceFixture.Domain, "pw1");
+			Assert.NotNull(ann);
+			Assert.Null(ServiceFixture.Login("ann@" + ServiceFixture.Domain, "wrong"));
+			Assert.Contains(RemoteMail.ListFolders(ann.sessionStr, "ann@" + ServiceFixture.Domain, true), f => f.Name.ToLowerInvariant() == "inbox");
+			MessageListing listing = RemoteMail.GetMessageList(ann.sessionStr, "ann@" + ServiceFixture.Domain, "Inbox");
+			MessageInfo info = Array.Find(listing.MessageInfoList, m => m.Subject == subject);
+			Assert.NotNull(info);
+			MessageData message = RemoteMail.GetMessage(ann.sessionStr, "ann@" + ServiceFixture.Domain, "Inbox", info.Uid);
+			Assert.Equal(subject, message.subject);
+		}
+
+		/// <summary>
+		/// The domain and user the administrator added (the fixture) are listed; a fresh, unlicensed
+		/// install keeps to one domain, so a second is refused.
+		/// </summary>
+		[Fact]
+		public void SystemAdministratorSeesTheAddedDomainAndUserAndNoSecondDomainUnlicensed()
+		{
+			Assert.Contains(RemoteMail.ListDomains(service.Admin.sessionStr), d => d.name == ServiceFixture.Domain);
+			Assert.Contains(RemoteMail.ListUsers(service.Admin.sessionStr, ServiceFixture.Domain), u => u.userName == "ann");
+			Assert.ThrowsAny<Exception>(() => RemoteMail.AddDomain(service.Admin.sessionStr, new DomainData("second.test", Path.Combine(Path.GetTempPath(), "second.test"))));
+		}
+	}
+}
