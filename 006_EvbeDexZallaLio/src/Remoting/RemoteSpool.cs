@@ -118,7 +118,7 @@ namespace EvbeDex.ZallaLio.Remoting
                     switch (filter)
                     {
                         case "waiting" :
-                            if (message.DeliveryStatus != DeliveryStatus.Retry || message.IsProcessing || message.RemoteRecipients.Count == 0)
+                            if (message.DeliveryStatus != DeliveryStatus.RemoteDelivery || message.IsProcessing || message.RemoteRecipients.Count == 0)
                                 continue;
                             break;
                     }
@@ -184,6 +184,27 @@ namespace EvbeDex.ZallaLio.Remoting
                     return SpoolMessageStatus.Waiting;
                 case DeliveryStatus.Complete:
                     return SpoolMessageStatus.Complete;
+                // The delivery stages the spool passes through
+                case DeliveryStatus.Writing:
+                    return SpoolMessageStatus.Writing;
+                case DeliveryStatus.Delay:
+                    return SpoolMessageStatus.Delay;
+                case DeliveryStatus.SpoolExecutable:
+                    return SpoolMessageStatus.SpoolExecutable;
+                case DeliveryStatus.Preprocess:
+                case DeliveryStatus.ClamD:
+                case DeliveryStatus.AVExecutable:
+                case DeliveryStatus.SpamCheck:
+                case DeliveryStatus.SpamCheckProcessing:
+                    return SpoolMessageStatus.SpamCheck;
+                case DeliveryStatus.LocalDelivery:
+                    return SpoolMessageStatus.LocalDelivery;
+                case DeliveryStatus.RemoteDelivery:
+                    return SpoolMessageStatus.Waiting;
+                case DeliveryStatus.RemoteDeliveryProcessing:
+                    return SpoolMessageStatus.RemoteDelivery;
+                case DeliveryStatus.Failed:
+                    return SpoolMessageStatus.Failed;
                 default:
                     return SpoolMessageStatus.Normal;
             }
