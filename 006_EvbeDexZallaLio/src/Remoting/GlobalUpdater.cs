@@ -509,7 +509,7 @@ namespace EvbeDex.ZallaLio.Remoting
 					domain.settings.NewUserDefaultSettings.forwardingAddress = updateItem.strValue;
 					break;
 				case GlobalUserUpdateFieldType.HeaderDisplay:
-					domain.settings.NewUserDefaultSettings.headerDisplay = updateItem.strValue;
+					Enum.TryParse(updateItem.strValue, true, out domain.settings.NewUserDefaultSettings.headerDisplay);
 					break;
 				case GlobalUserUpdateFieldType.HideFromLdap:
 					domain.settings.NewUserDefaultSettings.HideFromLdap = updateItem.boolValue;
@@ -577,7 +577,7 @@ namespace EvbeDex.ZallaLio.Remoting
 					domain.settings.NewUserDefaultSettings.scrollMenu = updateItem.boolValue;
 					break;
 				case GlobalUserUpdateFieldType.SortBy:
-					domain.settings.NewUserDefaultSettings.sortBy = updateItem.strValue;
+					Enum.TryParse(updateItem.strValue, true, out domain.settings.NewUserDefaultSettings.sortBy);
 					break;
 				case GlobalUserUpdateFieldType.SortDescending:
 					domain.settings.NewUserDefaultSettings.sortDescending = updateItem.boolValue;
