@@ -1,0 +1,21 @@
+<%@ Page Language="C#" Inherits="QualeLio.DomainAdmin.frmAliases" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+<evb:ButtonBarIcon ID="AddAliasImageButton" runat="server" />
+<evb:ButtonBarIcon ID="SetCatchAllImageButton" runat="server" />
+<evb:ButtonBarEditIcon ID="btnEdit" runat="server" />
+<evb:ButtonBarDeleteIcon ID="btnDelete" runat="server" />
+<evb:ButtonBarIcon ID="btnShowHideSearchBar" runat="server" />
+<evb:ButtonBarIcon ID="btnBack" runat="server" />
+<evb:GlobalizedLabel ID="lblSearch" runat="server" />
+<asp:TextBox ID="txtSearchString" runat="server" />
+<asp:DropDownList ID="ddSearchType" runat="server" />
+<evb:ButtonBarIcon ID="btnGo" runat="server" />
+<evb:ButtonBarIcon ID="btnClear" runat="server" />
+<evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
+<asp:UpdatePanel ID="UpdatePanel1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
+<hyper:HyperGrid ID="HyperGrid1" runat="server" OnRegenerateGrid="HyperGrid1_RegenerateGrid" />
+<asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
+<hyper:HyperPager ID="HyperPager1" runat="server" />
+<asp:UpdatePanel ID="UpdatePanel3" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
+<asp:Label ID="CounterLabel" runat="server" />
+</asp:Content>
