@@ -18,11 +18,11 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		public string DefaultOutboundDeliveryBinding = "";
 		public bool EnforceSMTPAuth;
-		public int LDAP_CommandIdleTimeout;
+		public int LDAP_CommandIdleTimeout = 10;
 		public bool LDAP_DisallowOptOut = true;
 		public int LDAP_LogLevel = 1000;
 		public int LDAP_Port = 389;
-		public int LDAP_SessionIdleTimeout;
+		public int LDAP_SessionIdleTimeout = 60;
 		public int LogLevel = 1000;
 		public int MaxBadConsecutiveRecipients = 20;
 		public ArrayList OutboundDeliveryBindings = new ArrayList();
@@ -189,9 +189,9 @@ namespace EvbeDex.ZallaLio.MailStore
 		public int mailboxCacheTimeout = 10;
 		public int maxMessageSizeInMB = 30;
 		public int maxPopRetrievalThreads = 10;
-		public int maxPopThreads;
+		public int maxPopThreads = 10;
 		public int maxRelayThreads = 30;
-		public int maxSmtpThreads;
+		public int maxSmtpThreads = 10;
 		public int maxSpamThreads = 30;
 		public int maxUsers = 10;
 		public int messageCacheTimeout = 5;
@@ -204,7 +204,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool passNotUsername = true;
 		public bool passNumber;
 		public bool passSymbol;
-		public int popCommandIdleTimeoutInMinutes;
+		public int popCommandIdleTimeoutInMinutes = 2;
 		public string popHelloMessage = "";
 		public int popLogLevel = 1000;
 		public int popMaxBadCommands = 5;
@@ -227,7 +227,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public bool skipIntraDomainSpamFiltering = false;
 		public bool skipSmtpWhiteListedIPSpamCheck = false;
 		public bool smtpAuthBypassRelay = true;
-		public int smtpCommandIdleTimeout;
+		public int smtpCommandIdleTimeout = 80;
 		public bool smtpEnableExpn;
 		public bool smtpEnableVrfy;
 		public string smtpHelloMessage = "";
@@ -750,6 +750,8 @@ namespace EvbeDex.ZallaLio.MailStore
 				logPath = Path.Combine(DataManager.mailRootPath, "Logs");
 			if (string.IsNullOrEmpty(spoolPath))
 				spoolPath = Path.Combine(DataManager.mailRootPath, "Spool");
+			if (!Directory.Exists(spoolPath))
+				Directory.CreateDirectory(spoolPath);
 			if (string.IsNullOrEmpty(rootMailPath))
 				rootMailPath = Path.Combine(DataManager.mailRootPath, "Domains");
 			if (string.IsNullOrEmpty(popRetrievalDownloadPath))
