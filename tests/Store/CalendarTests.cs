@@ -59,5 +59,24 @@ namespace Tests.Store
 			Assert.Equal(SharingPermission.Read, share.Permission);
 			Assert.Equal("t1", Assert.IsType<TaskEventData>(Assert.Single(reloaded.GetTaskList("").Events)).UID);
 		}
+
+		[Fact]
+		public void SyncMLDeviceWithItsIdMappingsIsReloadedAndDeleted()
+		{
+			string folder = Path.Combine(dataFolder, "user");
+			SyncMLDevice device = new SyncMLDevice(folder, "phone1");
+			device.CalSyncAnchor = "42";
+			device.ZallaLioToDeviceMap["ev1"] = "d1";
+			device.DeviceToZallaLioMap["d1"] = "ev1";
+			device.ZallaLioGuidType["ev1"] = EvbeDex.ZallaLio.Remoting.GuidType.Calendar;
+			device.Save();
+
+			SyncMLDevice back = new SyncMLDevice(folder, "phone1");
+			Assert.Equal("42", back.CalSyncAnchor);
+			Assert.Equal("ev1", back.DeviceToZallaLioMap["d1"]);
+			Assert.Equal(EvbeDex.ZallaLio.Remoting.GuidType.Calendar, back.ZallaLioGuidType["ev1"]);
+			SyncMLDevice.Delete(folder, "phone1");
+			Assert.Empty(SyncMLDevice.GetAllDevices(folder));
+		}
 	}
 }
