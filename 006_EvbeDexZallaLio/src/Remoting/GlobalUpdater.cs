@@ -308,10 +308,10 @@ namespace EvbeDex.ZallaLio.Remoting
 					switch(updateItem.strValue.ToLowerInvariant())
 					{
 						case "basic":
-							user.Settings.headerDisplay = HeaderDisplayOptions.basic;
+							user.Settings.headerDisplay = HeaderDisplayOptions.Basic;
 							break;
 						case "full":
-							user.Settings.headerDisplay = HeaderDisplayOptions.full;
+							user.Settings.headerDisplay = HeaderDisplayOptions.Full;
 							break;
 					}
 					break;
@@ -401,19 +401,19 @@ namespace EvbeDex.ZallaLio.Remoting
 					switch(updateItem.strValue.ToLowerInvariant())
 					{
 						case "date":
-							user.Settings.sortBy = MessageSortingOptions.sentDate;
+							user.Settings.sortBy = MessageSortingOptions.Date;
 							break;
 						case "from":
-							user.Settings.sortBy = MessageSortingOptions.from;
+							user.Settings.sortBy = MessageSortingOptions.From;
 							break;
 						case "internaldate":
-							user.Settings.sortBy = MessageSortingOptions.deliveredDate;
+							user.Settings.sortBy = MessageSortingOptions.InternalDate;
 							break;
 						case "size":
-							user.Settings.sortBy = MessageSortingOptions.size;
+							user.Settings.sortBy = MessageSortingOptions.Size;
 							break;
 						case "subject":
-							user.Settings.sortBy = MessageSortingOptions.subject;
+							user.Settings.sortBy = MessageSortingOptions.Subject;
 							break;
 					}
 					break;

@@ -8,8 +8,6 @@ namespace EvbeDex.ZallaLio.MailStore
 	public enum HeaderDisplayOptions
 	{
 		Basic,
-		Full,
-		basic = Basic,
-		full = Full
+		Full
 	}
 }

@@ -12,11 +12,6 @@ namespace EvbeDex.ZallaLio.MailStore
 		Date,
 		From,
 		Size,
-		Subject,
-		deliveredDate = InternalDate,
-		sentDate = Date,
-		from = From,
-		size = Size,
-		subject = Subject
+		Subject
 	}
 }
