@@ -9,6 +9,7 @@ namespace Tests.Store
 {
 	public class CalendarTests : IDisposable
 	{
+		private string before = DataManager.mailRootPath;
 		private string dataFolder = Path.Combine(Path.GetTempPath(), "calendar-" + Guid.NewGuid().ToString("N"));
 
 		public CalendarTests()
@@ -18,6 +19,7 @@ namespace Tests.Store
 
 		public void Dispose()
 		{
+			DataManager.mailRootPath = before;
 			if (Directory.Exists(dataFolder))
 				Directory.Delete(dataFolder, true);
 		}

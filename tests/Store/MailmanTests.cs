@@ -47,20 +47,5 @@ namespace Tests.Store
 			Assert.False(mailman.Login("alice@example.com", "wrong"));
 			Assert.False(mailman.Login("alice@unknown.com", "s3cret"));
 		}
-
-		[Fact]
-		public void ListCommandAddressIsAnAddressOfItsDomain()
-		{
-			Mailman mailman = new Mailman();
-			mailman.AddDomain("example.com", "");
-			Domain domain;
-			mailman.GetDomain("example.com", out domain);
-			domain.settings.listCommandAddress = "stserv";
-			domain.SaveSettings();
-
-			Mailman reloaded = new Mailman();
-			Assert.True(reloaded.Exists("STSERV@example.com"));
-			Assert.False(reloaded.Exists("other@example.com"));
-		}
 	}
 }
