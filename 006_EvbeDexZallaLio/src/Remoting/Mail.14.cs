@@ -300,11 +300,11 @@ namespace EvbeDex.ZallaLio.Remoting
                 case DomainStatType.TotalSMTPConnections:
                 case DomainStatType.TotalSMTPTLSConnections:
                     {
-                        return false;
+                        return true;
                     }
                 default:
                     {
-                        return true;
+                        return false;
                     }
             }
         }
@@ -354,33 +354,33 @@ namespace EvbeDex.ZallaLio.Remoting
                 case UserStatType.TotalSMTPConnections:
                 case UserStatType.TotalSMTPTLSConnections:
                     {
-                        return false;
+                        return true;
                     }
                 default:
                     {
-                        return true;
+                        return false;
                     }
             }
         }
 
         private DomainStatType ConvertStatType(EvbeDex.ZallaLio.MailStore.Stats.DomainStatType srcType)
         {
-            return (DomainStatType)srcType;
+            return StatTypeNames.Convert<DomainStatType>(srcType);
         }
 
         private EvbeDex.ZallaLio.MailStore.Stats.DomainStatType ConvertStatType(DomainStatType srcType)
         {
-            return (EvbeDex.ZallaLio.MailStore.Stats.DomainStatType)srcType;
+            return StatTypeNames.Convert<EvbeDex.ZallaLio.MailStore.Stats.DomainStatType>(srcType);
         }
 
         private UserStatType ConvertStatType(EvbeDex.ZallaLio.MailStore.Stats.UserStatType srcType)
         {
-            return (UserStatType)srcType;
+            return StatTypeNames.Convert<UserStatType>(srcType);
         }
 
         private EvbeDex.ZallaLio.MailStore.Stats.UserStatType ConvertStatType(UserStatType srcType)
         {
-            return (EvbeDex.ZallaLio.MailStore.Stats.UserStatType)srcType;
+            return StatTypeNames.Convert<EvbeDex.ZallaLio.MailStore.Stats.UserStatType>(srcType);
         }
         #endregion
 

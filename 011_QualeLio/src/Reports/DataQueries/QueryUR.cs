@@ -187,7 +187,7 @@ namespace QualeLio.Reports.DataQueries
             if (e.ImpUserEmail.Trim() == "") e.ImpUserEmail = Global.CurrentUser.EmailAddress;
             // While impersonating, the request is made with the admin's credentials; otherwise
             // with the user's own.
-            return RemoteWrapper.GetStatsForUser(Global.IsImpersonating ? Global.CurrentAdmin : (SPObjectBase)Global.CurrentUser, e.ImpUserEmail, request);
+            return RemoteWrapper.GetStatsForUser(Global.IsImpersonating ? Global.CurrentAdmin : (UserData)Global.CurrentUser, e.ImpUserEmail, request);
         }
 
         private static DataTable GetDataTableForUser(ReportConsoleEventArgs e, UserStatType[] types)
