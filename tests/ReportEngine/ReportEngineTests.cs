@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Tests.ReportEngine
 {
+	[Collection("Report engine")]
 	public class ReportEngineTests
 	{
 		/// <summary>

@@ -1,13 +1,19 @@
 using System;
 using System.Collections.Generic;
 using EvbeDex.ReportEngine;
-using EvbeDex.ReportEngine.Mail;
 using EvbeDex.ZallaLio.MailStore;
-using EvbeDex.ZallaLio.MailStore.Stats;
 using EvbeDex.ZallaLio.RelayServer;
 
 namespace EvbeDex.ZallaLio.Remoting.EmailReports
 {
+    using EmailReportBuilder = EvbeDex.ReportEngine.Mail.EmailReportBuilder;
+    using EmailReportSettings = EvbeDex.ReportEngine.Mail.EmailReportSettings;
+    using EmailReport = EvbeDex.ZallaLio.MailStore.Stats.EmailReport;
+    using EmailReportCollection = EvbeDex.ZallaLio.MailStore.Stats.EmailReportCollection;
+    using CustomReport = EvbeDex.ZallaLio.MailStore.Stats.CustomReport;
+    using CustomReportCollection = EvbeDex.ZallaLio.MailStore.Stats.CustomReportCollection;
+    using CustomReportItem = EvbeDex.ZallaLio.MailStore.Stats.CustomReportItem;
+
     /// <summary>
     /// Renders an email report and hands the message to the spool. The email report names a custom
     /// report of its owner (the system administrator's when the owner address is empty); each item
