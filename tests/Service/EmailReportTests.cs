@@ -87,7 +87,7 @@ namespace Tests.Service
 			// The message is in the spool, or already delivered if a delivery runs in this process.
 			string text = null;
 			for (int i = 0; i < 50 && text == null; i++, Thread.Sleep(100))
-				foreach (string file in Directory.GetFiles(DataManager.mailRootPath, "*.eml", SearchOption.AllDirectories))
+				foreach (string file in Directory.GetFiles(Path.GetDirectoryName(mailman.settings.spoolPath.TrimEnd(Path.DirectorySeparatorChar)), "*.eml", SearchOption.AllDirectories))
 					if (File.ReadAllText(file).Contains(emailReport.subject))
 						text = File.ReadAllText(file);
 			Assert.NotNull(text);
@@ -103,7 +103,7 @@ namespace Tests.Service
 		public void SummaryByDomainGivesTheDomainsCounts()
 		{
 			Mailman mailman = TcpTestStore.Get();
-			mailman.AddDomain("stats.test", Path.Combine(DataManager.mailRootPath, "Domains", "stats.test"));
+			mailman.AddDomain("stats.test", Path.Combine(Path.GetDirectoryName(mailman.settings.spoolPath.TrimEnd(Path.DirectorySeparatorChar)), "Domains", "stats.test"));
 			mailman.AddDomainStat("stats.test", DomainStatType.MessagesIn, 4);
 			mailman.AddDomainStat("stats.test", DomainStatType.Connections, 6);
 			DataTable table = new DataTable();
