@@ -11,6 +11,7 @@ namespace EvbeDex.ZallaLio.Remoting
         POPBeforeSMTPRestricted,
         Plain,
         SMTPAuth,
-        SMTPAuthentication
+        SMTPAuthentication,
+        WindowsDomain = MicrosoftActiveDirectory
     }
 }

@@ -17,7 +17,11 @@ namespace EvbeDex.ZallaLio.Remoting
 			/// <summary>
 			/// Compares by comparing the ContactData.Username.
 			/// </summary>
-			Username
+			Username,
+			/// <summary>
+			/// Compares by comparing the ContactData.DisplayAs, A to Z.
+			/// </summary>
+			DisplayNameAscending
 		}
 		#endregion
 	
@@ -69,6 +73,9 @@ namespace EvbeDex.ZallaLio.Remoting
 					// Names are lowered with invariant rules and then compared ordinally, so case
 					// is ignored and the order does not depend on culture; a null Username throws.
 					compare = string.CompareOrdinal(user1.Username.ToLowerInvariant(), user2.Username.ToLowerInvariant());
+					break;
+				case SortBy.DisplayNameAscending:
+					compare = string.Compare(user1.DisplayAs, user2.DisplayAs, StringComparison.OrdinalIgnoreCase);
 					break;
 			}
 			return compare;

@@ -11,7 +11,7 @@ namespace EvbeDex.ZallaLio.Remoting
 	/// <summary>
 	/// Information needed for the Ip Access management
 	/// </summary>
-	public enum IPAccessDataType { WhiteList, BlackList, AllowMatch, DenyMatch }
+	public enum IPAccessDataType { WhiteList, BlackList, AllowMatch, DenyMatch, Whitelist = WhiteList, Blacklist = BlackList }
 
 	/// <summary>
 	/// Remoting contract between the administration front end and the mail server; every argument

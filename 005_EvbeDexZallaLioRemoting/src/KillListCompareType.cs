@@ -3,5 +3,5 @@ namespace EvbeDex.ZallaLio.Remoting
 	/// <summary>
 	/// How a kill-list entry is matched against an address: prefix, suffix or whole value.
 	/// </summary>
-	public enum KillListCompareType{BeginsWith, EndsWith, Equals}
+	public enum KillListCompareType{BeginsWith, EndsWith, Equals, WildCard}
 }

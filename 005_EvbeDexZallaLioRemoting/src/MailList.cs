@@ -29,7 +29,8 @@ namespace EvbeDex.ZallaLio.Remoting {
 		ModeratorOnly,
 		AnyoneCanSend,
 		OnlyListCanSend,
-		OnlySubscribersCanSend
+		OnlySubscribersCanSend,
+		ModeratorWithApproval
 	}
 
 	public enum MailListDigestSendType {

@@ -246,7 +246,13 @@ namespace EvbeDex.ZallaLio.Remoting
         /// </summary>
         TrendMicro,
         McAfee,
-        NAV
+        NAV,
+
+        /// <summary>
+        /// A command-line scanner run on each message
+        /// </summary>
+        Executable,
+        Disabled
     }
 
 
@@ -375,9 +381,17 @@ namespace EvbeDex.ZallaLio.Remoting
         GreyList,
         EmailHarvest,
         Frontier,
-        IMAP,
+        IMAP = Imap,
         Ldap,
         MailServer,
-        POP3
+        POP3 = Pop,
+        SMTP = Smtp,
+        IMAP4 = Imap,
+
+        /// <summary>
+        /// The grey list's IP access list (addresses whose recipients are not greylisted)
+        /// </summary>
+        GreylistDisableRcptTo = GreyList,
+        PGRY = GreyList
     }
 }

@@ -58,6 +58,8 @@ namespace QualeLio {
         private static Object FileSettingsLocker = new Object();
 
         public static int UsersInWebMail = 0;
+        /// <summary>The items of the maker's product-update feed (each titled with a version); empty until that feed is read.</summary>
+        public static EvbeDex.Common.RSS.RSSItem[] RssItems = new EvbeDex.Common.RSS.RSSItem[0];
         protected static string _SystemDnsName = String.Empty;
 
         #endregion

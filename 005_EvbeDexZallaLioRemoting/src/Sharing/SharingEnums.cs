@@ -54,7 +54,15 @@ namespace EvbeDex.ZallaLio.Remoting.Sharing
         /// Checks if the share has read/write rights
         /// </summary>
         Full = 0x00000008,
-        ReadWrite = 0x00000006
+        ReadWrite = 0x00000006,
+
+        /// <summary>
+        /// Full rights, deleting included
+        /// </summary>
+        Delete = Full,
+        Edit = 0x00000010,
+        Survey = 0x00000020,
+        Write = 0x00000040
     }
 
     /// <summary>
@@ -98,6 +106,9 @@ namespace EvbeDex.ZallaLio.Remoting.Sharing
         MailFolder,
         Mailbox,
         Task,
-        Unknown
+        Unknown,
+        Note = Notes,
+        Mail = MailFolder,
+        Settings
     }
 }

@@ -349,7 +349,7 @@ namespace QualeLio.DomainAdmin
 						this.UserStatsTable.Visible = data.Rows.Count > 0;
 						this.imgUserChart.Visible = data.Rows.Count > 0;
 						if (imgUserChart.Visible)
-							Chart.MakeChart(ChartTypes.Bar, false, data, "rank", sortString.Split(','), prettyGridName.Split(','), imgUserChart, template);
+							Chart.MakeChart(ChartTypes.VerticalBar, false, data, "rank", sortString.Split(','), prettyGridName.Split(','), imgUserChart, template);
 						break;
 					#endregion
 					#region HoverGridAlias
@@ -357,7 +357,7 @@ namespace QualeLio.DomainAdmin
 						this.AliasStatsTable.Visible = data.Rows.Count > 0;
 						this.imgAliasChart.Visible = data.Rows.Count > 0;
 						if (imgAliasChart.Visible)
-							Chart.MakeChart(ChartTypes.Bar, false, data, "rank", sortString.Split(','), prettyGridName.Split(','), imgAliasChart, template);
+							Chart.MakeChart(ChartTypes.VerticalBar, false, data, "rank", sortString.Split(','), prettyGridName.Split(','), imgAliasChart, template);
 						break;
 					#endregion
 					#region HoverGridOutgoing
@@ -366,7 +366,7 @@ namespace QualeLio.DomainAdmin
 						this.OtherStatsTable.Visible = data.Rows.Count > 0;
 						this.imgOtherChart.Visible = data.Rows.Count > 0;
 						if (imgOtherChart.Visible)
-							Chart.MakeChart(ChartTypes.Bar, false, data, "rank", sortString.Split(','), prettyGridName.Split(','), imgOtherChart, template);
+							Chart.MakeChart(ChartTypes.VerticalBar, false, data, "rank", sortString.Split(','), prettyGridName.Split(','), imgOtherChart, template);
 						break;
 					#endregion
 				}

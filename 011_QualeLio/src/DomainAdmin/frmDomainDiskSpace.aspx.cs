@@ -150,7 +150,7 @@ namespace QualeLio.DomainAdmin
 
 						string legend = GlobalString("@SpaceUsed");
 
-						QualeLio.HelperClasses.ChartRendering.Chart.MakeChart(QualeLio.HelperClasses.ChartRendering.ChartTypes.Bar, false, data, "rank", sortString.Split(','), legend.Split(','), imgUserChart, template);
+						QualeLio.HelperClasses.ChartRendering.Chart.MakeChart(QualeLio.HelperClasses.ChartRendering.ChartTypes.VerticalBar, false, data, "rank", sortString.Split(','), legend.Split(','), imgUserChart, template);
 						imgUserChart.Visible = true;
 						break;
 					}

@@ -106,7 +106,7 @@ namespace QualeLio.DomainAdmin
                 
                 wucUserSettings.SetFormForExistingUserByAdministrator(userData, userMailSettings, userForwardList, (Global.CurrentAdmin != null));
 
-                bool isEdittingDomainUser = (Global.CurrentAdmin != null && userData.securityFlags.AuthType == AuthenticationType.Smartermail);
+                bool isEdittingDomainUser = (Global.CurrentAdmin != null && userData.securityFlags.AuthType == default(AuthenticationType));
 
                 btnShowPassword.Visible = isEdittingDomainUser;
                 wucUserSettings.ShowCurrentPasswordRow = isEdittingDomainUser;
@@ -139,7 +139,7 @@ namespace QualeLio.DomainAdmin
             this.UserSettings = userMailSettings;
             this.UserForwardList = userForwardList;
             DomainSettingsData domSettings = RemoteWrapper.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain);
-            if (this.UserData.securityFlags.AuthType != AuthenticationType.Smartermail)
+            if (this.UserData.securityFlags.AuthType != default(AuthenticationType))
             {
                 if (domSettings.ActiveDirectoryIntegration == false)
                 {

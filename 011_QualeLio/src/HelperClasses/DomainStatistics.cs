@@ -1,3 +1,5 @@
+using EvbeDex.ZallaLio.Remoting;
+
 namespace QualeLio.HelperClasses
 {
 	/// <summary>
@@ -6,6 +8,6 @@ namespace QualeLio.HelperClasses
 	public class DomainStatistics
 	{
 		public string Name = "";
-		public DomainStatisticsData StatData = new DomainStatisticsData();
+		public StatisticData StatData = new StatisticData();
 	}
 }

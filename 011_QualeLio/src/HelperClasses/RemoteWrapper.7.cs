@@ -85,6 +85,66 @@ namespace QualeLio.HelperClasses
 			return result;
 		}
 		
+		/// <summary>
+		/// The domain's users over the range: a UserStatistics (address, traffic, messages and disk use) for
+		/// each user account.
+		/// </summary>
+		public static ArrayList DomainStatSearchByUser(UserData usr, string domainName, DateTime startDate, DateTime endDate)
+		{
+			return DomainStatSearch(usr, domainName, startDate, endDate, StatAccountType.User, StatAccountType.LegacyUser);
+		}
+
+		/// <summary>
+		/// As DomainStatSearchByUser, for the domain's aliases.
+		/// </summary>
+		public static ArrayList DomainStatSearchByAlias(UserData usr, string domainName, DateTime startDate, DateTime endDate)
+		{
+			return DomainStatSearch(usr, domainName, startDate, endDate, StatAccountType.Alias);
+		}
+
+		/// <summary>
+		/// As DomainStatSearchByUser, for the domain's other addresses (lists and the rest).
+		/// </summary>
+		public static ArrayList DomainStatSearchByOther(UserData usr, string domainName, DateTime startDate, DateTime endDate)
+		{
+			return DomainStatSearch(usr, domainName, startDate, endDate, StatAccountType.List, StatAccountType.Unknown, StatAccountType.UnknownType);
+		}
+
+		private static ArrayList DomainStatSearch(UserData usr, string domainName, DateTime startDate, DateTime endDate, params StatAccountType[] accountTypes)
+		{
+			UserStatRequest request = new UserStatRequest();
+			request.startDate = startDate;
+			request.endDate = endDate;
+			request.types = new UserStatType[] { UserStatType.MessageDataReceived, UserStatType.MessageDataSent, UserStatType.MessagesIn, UserStatType.MessagesOut };
+			UserStatResult[] results = GetStatsByUser(usr, domainName, request);
+
+			Hashtable sizes = new Hashtable(StringComparer.OrdinalIgnoreCase);
+			foreach (DiskSpaceUsage usage in GetDiskSpaceByUser(usr, domainName))
+				sizes[usage.name] = usage.diskSpace;
+
+			ArrayList list = new ArrayList();
+			foreach (UserStatResult result in results)
+			{
+				if (Array.IndexOf(accountTypes, result.accountType) < 0)
+					continue;
+				StatisticData data = new StatisticData();
+				foreach (UserStatResultItem item in result.results)
+				{
+					switch (item.type)
+					{
+						case UserStatType.MessageDataReceived: data.BytesReceived = item.total; break;
+						case UserStatType.MessageDataSent: data.BytesSent = item.total; break;
+						case UserStatType.MessagesIn: data.MessagesReceived = item.total; break;
+						case UserStatType.MessagesOut: data.MessagesSent = item.total; break;
+					}
+				}
+				if (sizes.ContainsKey(result.userName))
+					data.Size = (long)sizes[result.userName];
+				list.Add(new UserStatistics(result.userName + "@" + domainName, data));
+			}
+			return list;
+		}
+
 		public static DiskSpaceUsage[] GetDiskSpaceByUser(UserData usr, string domainName)
 		{
 			DiskSpaceUsage[] result = new DiskSpaceUsage[0];

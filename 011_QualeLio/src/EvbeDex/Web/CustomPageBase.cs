@@ -23,6 +23,15 @@ namespace EvbeDex.Web
 		/// <summary>Message of a failed action, shown at the top of the page.</summary>
 		public string ResultFailure { get; set; }
 
+		/// <summary>Whether the page's output is sent as written, without the optimizing of its markup.</summary>
+		public bool DontOptimize { get; set; }
+
+		/// <summary>The part of the skin the page is drawn with ("Standard", "Plain" ...).</summary>
+		public string SkinPart { get; set; }
+
+		/// <summary>Whether the page is shown inside the system administrator's master page.</summary>
+		public bool AdminPage { get; set; }
+
 		/// <summary>Adds markup (a meta tag, a base element ...) to the page's head.</summary>
 		public void AddHeadItem(string html)
 		{

@@ -1,0 +1,9 @@
+<%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmWhiteList" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<asp:Content ContentPlaceHolderID="MPH" runat="server">
+<evb:ButtonBarIcon ID="AddWhiteIPImageButton" runat="server" />
+<evb:ButtonBarEditIcon ID="btnEdit" runat="server" />
+<evb:ButtonBarDeleteIcon ID="btnDelete" runat="server" />
+<evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
+<asp:UpdatePanel ID="UpdatePanel1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
+<hyper:HyperGrid ID="HyperGrid1" runat="server" />
+</asp:Content>
