@@ -344,6 +344,10 @@ namespace EvbeDex.ZallaLio.Remoting
 		void					AddContactToDomainAddressBook(string session, string email, ContactData contact);
 
 		SystemAdminQuickStats	GetSystemAdminQuickStats(string sessionStr);
+		/// <summary>
+		/// The service's system notifications raised since the last call (each is handed out once).
+		/// </summary>
+		ServerNotificationData[]	GetNotifications(string sessionStr);
 		void					FlushDNS(string sessionStr);
 		
 		//GlobalSettings

@@ -4044,6 +4044,15 @@ namespace EvbeDex.ZallaLio.Remoting
             ThrowErrorIfNotConnected();
             return mail.TestDomainKeyDns(sessionStr, domainName, selector, publicPemKey);
         }
+        /// <summary>
+        /// The service's system notifications raised since the last call.
+        /// </summary>
+        public static ServerNotificationData[] GetNotifications(string sessionStr)
+        {
+            ThrowErrorIfNotConnected();
+            return mail.GetNotifications(sessionStr);
+        }
+
         #endregion
         #endregion
         #endregion

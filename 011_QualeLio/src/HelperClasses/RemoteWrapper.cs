@@ -124,6 +124,35 @@ namespace QualeLio.HelperClasses
         }
 
 
+        /// <summary>
+        /// The service's system notifications raised since the last call, with one re-login on a timed out session.
+        /// </summary>
+        static public NotificationsData[] GetNotifications(UserData usr)
+        {
+            ServerNotificationData[] notes;
+            try
+            {
+                notes = RemoteMail.GetNotifications(usr.sessionStr);
+            }
+            catch (SessionTimeOutException)
+            {
+                usr = RemoteWrapper.Login(usr.EmailAddress, usr.password);
+                notes = RemoteMail.GetNotifications(usr.sessionStr);
+            }
+
+            NotificationsData[] result = new NotificationsData[notes.Length];
+            for (int i = 0; i < notes.Length; i++)
+            {
+                result[i] = new NotificationsData();
+                result[i].ID = notes[i].ID;
+                result[i].Title = notes[i].Title;
+                result[i].Body = notes[i].Body;
+                result[i].HelpLink = notes[i].HelpLink;
+                result[i].Level = (Notification.WarningLevel)notes[i].Level;
+            }
+            return result;
+        }
+
         static public SystemAdminQuickStats GetSystemAdminQuickStats(UserData usr)
         {
             try

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="QualeLio.UserControls.PanelBarTemplates.LicenseNotification" %>
+<asp:Literal ID="litLicense" runat="server" />
