@@ -382,7 +382,7 @@ namespace EvbeDex.ZallaLio.Remoting
         EmailHarvest,
         Frontier,
         IMAP = Imap,
-        Ldap,
+        Ldap = 10,
         MailServer,
         POP3 = Pop,
         SMTP = Smtp,

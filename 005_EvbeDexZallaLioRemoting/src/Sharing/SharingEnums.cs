@@ -107,8 +107,8 @@ namespace EvbeDex.ZallaLio.Remoting.Sharing
         Mailbox,
         Task,
         Unknown,
+        Settings,
         Note = Notes,
-        Mail = MailFolder,
-        Settings
+        Mail = MailFolder
     }
 }
