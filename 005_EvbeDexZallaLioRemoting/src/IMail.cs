@@ -11,7 +11,7 @@ namespace EvbeDex.ZallaLio.Remoting
 	/// <summary>
 	/// Information needed for the Ip Access management
 	/// </summary>
-	public enum IPAccessDataType { WhiteList, BlackList, AllowMatch, DenyMatch }
+	public enum IPAccessDataType { WhiteList, BlackList, AllowMatch, DenyMatch, Whitelist = WhiteList, Blacklist = BlackList }
 
 	/// <summary>
 	/// Remoting contract between the administration front end and the mail server; every argument
@@ -344,6 +344,10 @@ namespace EvbeDex.ZallaLio.Remoting
 		void					AddContactToDomainAddressBook(string session, string email, ContactData contact);
 
 		SystemAdminQuickStats	GetSystemAdminQuickStats(string sessionStr);
+		/// <summary>
+		/// The service's system notifications raised since the last call (each is handed out once).
+		/// </summary>
+		ServerNotificationData[]	GetNotifications(string sessionStr);
 		void					FlushDNS(string sessionStr);
 		
 		//GlobalSettings
