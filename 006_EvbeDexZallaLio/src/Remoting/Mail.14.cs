@@ -386,7 +386,7 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public DiskSpaceUsage[] DiskUsageByDomain(string sessionStr)
         {
-            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            if (sessionStr != EmailReports.RemoteWrapper.passStr && !RemoteSecurity.IsSessionValid(sessionStr))
                 throw new SessionTimeOutException();
 
             List<DiskSpaceUsage> stats = new List<DiskSpaceUsage>();
