@@ -1,0 +1,59 @@
+using System;
+using System.Threading;
+using EvbeDex.ZallaLio.MailStore;
+using EvbeDex.ZallaLio.Remoting;
+using Tests.Tcp;
+using Xunit;
+
+namespace Tests.Service
+{
+	/// <summary>
+	/// The global update jobs through the store the service shares (Mailman.Get()): each job runs
+	/// on its own thread and writes the domain's files, which a fresh read of the domain folder sees.
+	/// </summary>
+	public class GlobalUpdaterTests
+	{
+		/// <summary>
+		/// Asks for the job until a fresh read of the domain shows its result (a request made while
+		/// an earlier job still runs is dropped).
+		/// </summary>
+		private static Domain UpdateUntil(Action update, Func<Domain, bool> done)
+		{
+			Domain live = null;
+			Assert.True(TcpTestStore.Get().GetDomain(TcpTestStore.Domain, out live));
+			for (int i = 0; i < 100; i++)
+			{
+				update();
+				Thread.Sleep(100);
+				Domain reloaded = new Domain(live.name, live.Path);
+				reloaded.Load();
+				if (done(reloaded))
+					return reloaded;
+			}
+			return null;
+		}
+
+		[Fact]
+		public void AllDomainSettingsAreChangedAndSaved()
+		{
+			GlobalUpdate[] items = { new GlobalUpdate(GlobalUpdateFieldType.ShowNotes, false) };
+			Domain reloaded = UpdateUntil(delegate { GlobalUpdater.UpdateAllDomainSettings(items); }, delegate(Domain d) { return !d.settings.showNotes; });
+			Assert.NotNull(reloaded);
+		}
+
+		[Fact]
+		public void AUserSettingIsChangedAndSaved()
+		{
+			GlobalUpdate[] items = { new GlobalUpdate(GlobalUserUpdateFieldType.ComposeFont, "Verdana") };
+			Domain reloaded = UpdateUntil(delegate { GlobalUpdater.UpdateUserSettings(items, "dave@" + TcpTestStore.Domain); }, delegate(Domain d)
+			{
+				User dave = null;
+				return d.GetUser("dave", ref dave) && dave.Settings.composeFont == "Verdana";
+			});
+			Assert.NotNull(reloaded);
+			User carol = null;
+			Assert.True(reloaded.GetUser("carol", ref carol));
+			Assert.NotEqual("Verdana", carol.Settings.composeFont);
+		}
+	}
+}
