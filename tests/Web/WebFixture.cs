@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Specialized;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Tests.Service;
+using Tests.Tcp;
+
+namespace Tests.Web
+{
+	/// <summary>
+	/// Both programs as README starts them: the mail service (ServiceFixture: domain svc.test, user ann/pw1,
+	/// system administrator admin/admin) and the web host on the web root, on a free 127.0.0.1 port.
+	/// </summary>
+	public class WebFixture : IDisposable
+	{
+		public ServiceFixture Service = new ServiceFixture();
+		public string Url;
+		private Process host;
+
+		public WebFixture()
+		{
+			string root = AppDomain.CurrentDomain.BaseDirectory;
+			while (!File.Exists(Path.Combine(root, "ZallaLio.sln")))
+				root = Path.GetDirectoryName(root.TrimEnd('/'));
+			int port = TcpServerTests.FreePort();
+			Url = "http://127.0.0.1:" + port + "/";
+			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(root, "011_QualeLio/src/bin/QualeLio.Host.exe") + "\" " + port);
+			psi.UseShellExecute = false;
+			psi.RedirectStandardOutput = true;
+			psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+			host = Process.Start(psi);
+			for (int i = 0; ; i++)
+			{
+				try { new Browser(this).Get("Login.aspx"); break; }
+				catch (WebException) { if (i > 120) throw; Thread.Sleep(1000); }
+			}
+		}
+
+		public void Dispose()
+		{
+			host.Kill();
+			host.WaitForExit();
+			Service.Dispose();
+		}
+	}
+
+	/// <summary>
+	/// One visitor of the web interface: keeps its cookies and the last page, and posts WebForms post backs
+	/// with the page's hidden fields (view state, event validation).
+	/// </summary>
+	public class Browser
+	{
+		public string Page, Address;
+		private WebFixture web;
+		private CookieContainer cookies = new CookieContainer();
+
+		public Browser(WebFixture web) { this.web = web; }
+
+		public string Get(string path) { return Send(path, null); }
+
+		/// <summary>
+		/// Posts the last page back to its own address: its hidden fields, then the given fields; eventTarget
+		/// names the control whose post back event runs (empty for a plain button named in fields).
+		/// </summary>
+		public string PostBack(string eventTarget, NameValueCollection fields)
+		{
+			NameValueCollection form = new NameValueCollection();
+			foreach (Match m in Regex.Matches(Page, "<input[^>]*type=\"hidden\"[^>]*name=\"([^\"]*)\"[^>]*value=\"([^\"]*)\"", RegexOptions.IgnoreCase))
+				form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+			form["__EVENTTARGET"] = eventTarget;
+			form.Add(fields);
+			return Send(Address, form);
+		}
+
+		public string Send(string path, NameValueCollection form)
+		{
+			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(path.StartsWith("http") ? path : web.Url + path);
+			request.CookieContainer = cookies;
+			request.Timeout = 120000;
+			if (form != null)
+			{
+				StringBuilder body = new StringBuilder();
+				foreach (string key in form)
+					body.Append(body.Length == 0 ? "" : "&").Append(Uri.EscapeDataString(key)).Append('=').Append(Uri.EscapeDataString(form[key] ?? ""));
+				byte[] data = Encoding.UTF8.GetBytes(body.ToString());
+				request.Method = "POST";
+				request.ContentType = "application/x-www-form-urlencoded";
+				using (Stream s = request.GetRequestStream())
+					s.Write(data, 0, data.Length);
+			}
+			using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+			using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+			{
+				Address = response.ResponseUri.ToString();
+				return Page = reader.ReadToEnd();
+			}
+		}
+	}
+}
