@@ -35,6 +35,10 @@ namespace Tests.Service
 			string root = AppDomain.CurrentDomain.BaseDirectory;
 			while (!File.Exists(Path.Combine(root, "ZallaLio.sln")))
 				root = Path.GetDirectoryName(root.TrimEnd('/'));
+			// Remoting's port is fixed: another service already on it would answer in this one's place.
+			System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 17001);
+			probe.Start();
+			probe.Stop();
 			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(root, "006_EvbeDexZallaLio/bin/EvbeDex.ZallaLio.exe") + "\"");
 			psi.UseShellExecute = false;
 			psi.RedirectStandardInput = true;
@@ -56,6 +60,11 @@ namespace Tests.Service
 			settings.LDAP_Port = Ldap;
 			RemoteMail.SetDomainSettings(Admin.sessionStr, Domain, settings);
 			RemoteMail.AddUser(Admin.sessionStr, Domain, new UserData(new SecurityFlagsData(), "Ann Lee", "ann", Domain, "pw1"));
+
+			// Delivery waits the relay interval (15 s fresh) before a new message's checks.
+			GlobalMailSettingsData global = RemoteMail.GetGlobalMailSettings(Admin.sessionStr);
+			global.relayInterval = 1000;
+			RemoteMail.SetGlobalMailSettings(Admin.sessionStr, global);
 
 			Gateway gateway = new Gateway();
 			gateway.guid = Guid.NewGuid().ToString();
