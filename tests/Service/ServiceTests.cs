@@ -227,13 +227,14 @@ namespace Tests.Service
 
 		/// <summary>
 		/// The domain and user the administrator added (the fixture) are listed; a fresh, unlicensed
-		/// install keeps to one domain, so a second is refused.
+		/// install keeps to one domain, so a second is refused. The servers the settings ask for run.
 		/// </summary>
 		[Fact]
 		public void SystemAdministratorSeesTheAddedDomainAndUserAndNoSecondDomainUnlicensed()
 		{
 			Assert.Contains(RemoteMail.ListDomains(service.Admin.sessionStr), d => d.name == ServiceFixture.Domain);
 			Assert.Contains(RemoteMail.ListUsers(service.Admin.sessionStr, ServiceFixture.Domain), u => u.userName == "ann");
+			Assert.True(RemoteServers.IsSMTPRunning && RemoteServers.IsPOPRunning && RemoteServers.IsIMAPRunning && RemoteServers.IsSpoolRunning);
 			Assert.ThrowsAny<Exception>(() => RemoteMail.AddDomain(service.Admin.sessionStr, new DomainData("second.test", Path.Combine(Path.GetTempPath(), "second.test"))));
 		}
 	}
