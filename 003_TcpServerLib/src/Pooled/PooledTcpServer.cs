@@ -30,6 +30,7 @@ namespace TcpServerLib.Pooled
 		private List<SmarterTcpListener> listeners = new List<SmarterTcpListener>();
 		private Dictionary<SmarterTcpListener, SSLSetting> listenerSsl = new Dictionary<SmarterTcpListener, SSLSetting>();
 		private List<Thread> threads = new List<Thread>();
+		private object idleLock = new object();
 		private volatile bool isRunning;
 		private long connectionsSinceStart;
 		private long blackListedConnectionCount;
@@ -152,7 +153,10 @@ namespace TcpServerLib.Pooled
 			threads.Clear();
 			StartThread(new ThreadStart(AcceptLoop), settings.name + " accept");
 			for (int i = 0; i < Math.Max(1, settings.processingThreads); i++)
-				StartThread(new ThreadStart(ProcessLoop), settings.name + " processing " + i);
+			{
+				int index = i;
+				StartThread(delegate { ProcessLoop(index); }, settings.name + " processing " + i);
+			}
 		}
 
 		private void StartThread(ThreadStart start, string name)
@@ -293,7 +297,11 @@ namespace TcpServerLib.Pooled
 			}
 		}
 
-		private void ProcessLoop()
+		/// <summary>
+		/// Thread 0 looks for client data every 10 ms; the others wait until a thread that found data
+		/// wakes one of them (or five seconds have passed), so an idle pool of many threads costs little.
+		/// </summary>
+		private void ProcessLoop(int index)
 		{
 			while (isRunning)
 			{
@@ -311,8 +319,13 @@ namespace TcpServerLib.Pooled
 						Interlocked.Exchange(ref item.busy, 0);
 					}
 				}
-				if (!worked)
+				if (worked)
+					continue;
+				if (index == 0)
 					Thread.Sleep(10);
+				else
+					lock (idleLock)
+						Monitor.Wait(idleLock, 5000);
 			}
 		}
 
@@ -330,6 +343,9 @@ namespace TcpServerLib.Pooled
 				if (session.DataAvailable)
 				{
 					worked = true;
+					// Another thread looks for more data while this one serves.
+					lock (idleLock)
+						Monitor.Pulse(idleLock);
 					byte[] data = session.ReadAvailable();
 					if (data.Length == 0)
 						end = true;
