@@ -44,8 +44,21 @@ namespace Tests.Service
 			psi.RedirectStandardInput = true;
 			psi.EnvironmentVariables["ZALLALIO_DATA"] = folder;
 			psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+			int hostPort = SmtpClientTests.StartMailHost(HostLog, HostData, out mailHost);
 			service = Process.Start(psi);
+			try
+			{
+				Prepare(hostPort);
+			}
+			catch
+			{
+				Dispose();
+				throw;
+			}
+		}
 
+		private void Prepare(int hostPort)
+		{
 			for (int i = 0; Admin == null; i++)
 			{
 				try { Admin = Login("admin", "admin"); }
@@ -68,7 +81,7 @@ namespace Tests.Service
 
 			Gateway gateway = new Gateway();
 			gateway.guid = Guid.NewGuid().ToString();
-			gateway.address = "127.0.0.1:" + SmtpClientTests.StartMailHost(HostLog, HostData, out mailHost);
+			gateway.address = "127.0.0.1:" + hostPort;
 			RemoteMail.AddGateway(Admin.sessionStr, gateway);
 		}
 
