@@ -35,13 +35,30 @@ namespace Tests.Service
 			string root = AppDomain.CurrentDomain.BaseDirectory;
 			while (!File.Exists(Path.Combine(root, "ZallaLio.sln")))
 				root = Path.GetDirectoryName(root.TrimEnd('/'));
+			// Remoting's port is fixed: another service already on it would answer in this one's place.
+			System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 17001);
+			probe.Start();
+			probe.Stop();
 			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(root, "006_EvbeDexZallaLio/bin/EvbeDex.ZallaLio.exe") + "\"");
 			psi.UseShellExecute = false;
 			psi.RedirectStandardInput = true;
 			psi.EnvironmentVariables["ZALLALIO_DATA"] = folder;
 			psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+			int hostPort = SmtpClientTests.StartMailHost(HostLog, HostData, out mailHost);
 			service = Process.Start(psi);
+			try
+			{
+				Prepare(hostPort);
+			}
+			catch
+			{
+				Dispose();
+				throw;
+			}
+		}
 
+		private void Prepare(int hostPort)
+		{
 			for (int i = 0; Admin == null; i++)
 			{
 				try { Admin = Login("admin", "admin"); }
@@ -57,9 +74,14 @@ namespace Tests.Service
 			RemoteMail.SetDomainSettings(Admin.sessionStr, Domain, settings);
 			RemoteMail.AddUser(Admin.sessionStr, Domain, new UserData(new SecurityFlagsData(), "Ann Lee", "ann", Domain, "pw1"));
 
+			// Delivery waits the relay interval (15 s fresh) before a new message's checks.
+			GlobalMailSettingsData global = RemoteMail.GetGlobalMailSettings(Admin.sessionStr);
+			global.relayInterval = 1000;
+			RemoteMail.SetGlobalMailSettings(Admin.sessionStr, global);
+
 			Gateway gateway = new Gateway();
 			gateway.guid = Guid.NewGuid().ToString();
-			gateway.address = "127.0.0.1:" + SmtpClientTests.StartMailHost(HostLog, HostData, out mailHost);
+			gateway.address = "127.0.0.1:" + hostPort;
 			RemoteMail.AddGateway(Admin.sessionStr, gateway);
 		}
 
@@ -218,13 +240,14 @@ namespace Tests.Service
 
 		/// <summary>
 		/// The domain and user the administrator added (the fixture) are listed; a fresh, unlicensed
-		/// install keeps to one domain, so a second is refused.
+		/// install keeps to one domain, so a second is refused. The servers the settings ask for run.
 		/// </summary>
 		[Fact]
 		public void SystemAdministratorSeesTheAddedDomainAndUserAndNoSecondDomainUnlicensed()
 		{
 			Assert.Contains(RemoteMail.ListDomains(service.Admin.sessionStr), d => d.name == ServiceFixture.Domain);
 			Assert.Contains(RemoteMail.ListUsers(service.Admin.sessionStr, ServiceFixture.Domain), u => u.userName == "ann");
+			Assert.True(RemoteServers.IsSMTPRunning && RemoteServers.IsPOPRunning && RemoteServers.IsIMAPRunning && RemoteServers.IsSpoolRunning);
 			Assert.ThrowsAny<Exception>(() => RemoteMail.AddDomain(service.Admin.sessionStr, new DomainData("second.test", Path.Combine(Path.GetTempPath(), "second.test"))));
 		}
 	}
