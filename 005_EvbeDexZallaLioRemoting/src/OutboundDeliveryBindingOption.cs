@@ -7,7 +7,12 @@ namespace EvbeDex.ZallaLio.Remoting
 	{
 		PrimaryIP,
 		SpecifiedIP,
-		DomainsIP
+		DomainsIP,
+		/// <summary>
+		/// The store's names of the same choices (the service converts by name).
+		/// </summary>
+		singleBinding = SpecifiedIP,
+		byDomain = DomainsIP
 	}
 
 }

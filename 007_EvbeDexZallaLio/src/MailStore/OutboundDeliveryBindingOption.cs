@@ -8,6 +8,15 @@ namespace EvbeDex.ZallaLio.MailStore
 	public enum OutboundDeliveryBindingOption
 	{
 		singleBinding,
-		byDomain
+		byDomain,
+		/// <summary>
+		/// The server's primary address (delivery binds to no address of its own choosing).
+		/// </summary>
+		PrimaryIP,
+		/// <summary>
+		/// The contract's names of the two choices above (the service converts by name).
+		/// </summary>
+		SpecifiedIP = singleBinding,
+		DomainsIP = byDomain
 	}
 }
