@@ -7,12 +7,7 @@ namespace EvbeDex.ZallaLio.Remoting
 	{
 		PrimaryIP,
 		SpecifiedIP,
-		DomainsIP,
-		/// <summary>
-		/// The store's names of the same choices (the service converts by name).
-		/// </summary>
-		singleBinding = SpecifiedIP,
-		byDomain = DomainsIP
+		DomainsIP
 	}
 
 }
