@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="QualeLio.Login" MasterPageFile="~/MasterPages/Horizon/Login.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Login" MasterPageFile="~/MasterPages/Horizon/Login.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <table>
 	<tr id="trTheError" runat="server"><td colspan="2"><asp:Label ID="TheError" runat="server" CssClass="Error" /></td></tr>

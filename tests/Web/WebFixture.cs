@@ -92,7 +92,15 @@ namespace Tests.Web
 				using (Stream s = request.GetRequestStream())
 					s.Write(data, 0, data.Length);
 			}
-			using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+			HttpWebResponse response;
+			try { response = (HttpWebResponse)request.GetResponse(); }
+			catch (WebException e) when (e.Response != null)
+			{
+				// the error page names what failed
+				string text = new StreamReader(e.Response.GetResponseStream()).ReadToEnd();
+				throw new WebException(path + ": " + WebUtility.HtmlDecode(Regex.Replace(text.Substring(Math.Max(0, text.IndexOf("<div id=\"main\">"))), "<[^>]*>", "")), e);
+			}
+			using (response)
 			using (StreamReader reader = new StreamReader(response.GetResponseStream()))
 			{
 				Address = response.ResponseUri.ToString();

@@ -124,7 +124,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public List<EvbeDex.Events.PopupAlertItem> popupAlerts = new List<EvbeDex.Events.PopupAlertItem>();
 		public List<EvbeDex.Events.AlertProfile> alertProfiles = new List<EvbeDex.Events.AlertProfile>();
 		public AuthenticationType AuthType = AuthenticationType.SMTPAuth;
-		public string DeletedMessageAction = "";
+		public string DeletedMessageAction = "Default";
 		public bool HideFromLdap = false;
 		public int MailboxSize = 100;
 		public int PreviewLines = 0;

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="QualeLio.Main.frmAddRss" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.frmAddRss" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <evb:ButtonBarIcon ID="SaveNewFeed" OnClick="SaveNewFeed_Click" runat="server" />
 <evb:ButtonBarIcon ID="CancelTextImageButton" runat="server" />

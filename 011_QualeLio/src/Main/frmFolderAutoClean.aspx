@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="QualeLio.Main.frmFolderAutoClean" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.frmFolderAutoClean" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <evb:ButtonBarIcon ID="SaveButton" runat="server" />
 <span id="GridButtons" runat="server"></span>

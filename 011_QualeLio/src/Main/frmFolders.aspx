@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="QualeLio.Main.frmFolders" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.frmFolders" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <uc:SkinTextImageButton ID="AddImageButton" runat="server" />
 <uc:SkinTextImageButton ID="PropogateImageButton" runat="server" />

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="QualeLio.Main.frmUploadContacts" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.frmUploadContacts" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <%@ Register TagPrefix="ascx" TagName="FileUploader" Src="~/UserControls/FileUploader.ascx" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <evb:ButtonBarIcon ID="btnOK" runat="server" />

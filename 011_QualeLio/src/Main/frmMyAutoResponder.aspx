@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="QualeLio.Main.frmMyAutoResponder" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.frmMyAutoResponder" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" />
 <asp:UpdatePanel ID="Update2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>

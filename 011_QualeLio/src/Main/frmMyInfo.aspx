@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="QualeLio.Main.frmMyInfo" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.frmMyInfo" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <%@ Register TagPrefix="ascx" TagName="ContactInfo" Src="~/UserControls/ContactInfo.ascx" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <evb:ButtonBarIcon ID="btnSave" runat="server" />

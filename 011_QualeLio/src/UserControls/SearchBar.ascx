@@ -1,2 +1,2 @@
-<%@ Control Language="C#" Inherits="QualeLio.UserControls.SearchBar" %>
+<%@ Control AutoEventWireup="false" Language="C#" Inherits="QualeLio.UserControls.SearchBar" %>
 

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="QualeLio.Main.Calendar.frmEvents" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.Calendar.frmEvents" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <evb:ButtonBarIcon ID="btnAddEvent" runat="server" />
 <evb:ButtonBarEditIcon ID="btnEdit" runat="server" />

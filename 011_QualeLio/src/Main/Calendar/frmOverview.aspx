@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="QualeLio.Main.Calendar.frmOverview" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.Calendar.frmOverview" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <asp:Literal ID="ShareLiteral" runat="server" />
 <rad:RadMenu ID="rightClickMenu" runat="server" />

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="QualeLio.Main.Sharing.frmMappedFolder" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.Sharing.frmMappedFolder" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <evb:ButtonBarIcon ID="btnConnect" runat="server" />
 <evb:ButtonBarIcon ID="btnCancel" runat="server" />

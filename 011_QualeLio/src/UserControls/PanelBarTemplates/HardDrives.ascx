@@ -1,2 +1,2 @@
-<%@ Control Language="C#" Inherits="QualeLio.UserControls.PanelBarTemplates.HardDrives" %>
+<%@ Control AutoEventWireup="false" Language="C#" Inherits="QualeLio.UserControls.PanelBarTemplates.HardDrives" %>
 <asp:Literal ID="litReport" runat="server" />

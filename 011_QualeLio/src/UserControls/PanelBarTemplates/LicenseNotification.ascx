@@ -1,2 +1,2 @@
-<%@ Control Language="C#" Inherits="QualeLio.UserControls.PanelBarTemplates.LicenseNotification" %>
+<%@ Control AutoEventWireup="false" Language="C#" Inherits="QualeLio.UserControls.PanelBarTemplates.LicenseNotification" %>
 <asp:Literal ID="litLicense" runat="server" />

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="QualeLio.UserControls.Popups.frmAddFolder" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.UserControls.Popups.frmAddFolder" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <evb:ButtonBarIcon ID="CancelButton" runat="server" />
 <evb:ButtonBarIcon ID="SaveButton" runat="server" />

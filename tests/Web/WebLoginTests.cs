@@ -1,0 +1,48 @@
+using System.Collections.Specialized;
+using EvbeDex.ZallaLio.Remoting;
+using Tests.Service;
+using Xunit;
+
+namespace Tests.Web
+{
+	public class WebLoginTests : IClassFixture<WebFixture>
+	{
+		private WebFixture web;
+
+		public WebLoginTests(WebFixture web) { this.web = web; }
+
+		private static string LogIn(Browser browser, string name, string password)
+		{
+			browser.Get("Login.aspx");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtUserName"] = name;
+			form["ctl00$MPH$txtPassword"] = password;
+			return browser.PostBack("ctl00$MPH$LoginImageButton", form);
+		}
+
+		/// <summary>
+		/// The user, the domain administrator and the system administrator each log in over HTTP and land on
+		/// their start page (the welcome wizard, then Default.aspx with their navigation); a wrong password is
+		/// refused with the page's message; Logout ends the session (their pages lead back to the login).
+		/// </summary>
+		[Fact]
+		public void UserDomainAdminAndSystemAdminLogInAndOut()
+		{
+			// passwords of the length the default password rules ask (a shorter one leads to the change wizard)
+			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Eve Ray", "eve", ServiceFixture.Domain, "secret1"));
+			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(false, true), "Dan Boss", "dan", ServiceFixture.Domain, "secret2"));
+			Browser browser = new Browser(web);
+
+			Assert.Contains(EvbeDex.Common.ResourceManager.GetGlobalResourceString("Login_ErrorUsernameNotFound"), LogIn(browser, "eve@" + ServiceFixture.Domain, "wrong"));
+
+			foreach (string[] login in new string[][] { new string[] { "eve@" + ServiceFixture.Domain, "secret1", "Main/frmWelcome.aspx", "/Main/frmMessages.aspx" }, new string[] { "dan@" + ServiceFixture.Domain, "secret2", "Main/frmWelcome.aspx", "/Main/frmMessages.aspx" }, new string[] { "admin", "admin", "SystemAdmin/frmWelcome.aspx", "/SystemAdmin/frmDomains.aspx" } })
+			{
+				LogIn(browser, login[0], login[1]);
+				Assert.Contains(login[2], browser.Address);
+				Assert.Contains(login[3], browser.Get("Default.aspx"));
+				Assert.Contains("txtUserName", browser.Get("Logout.aspx"));
+				Assert.Contains("txtUserName", browser.Get(login[2]));
+			}
+		}
+	}
+}
