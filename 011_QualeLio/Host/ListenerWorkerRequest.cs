@@ -71,6 +71,8 @@ namespace QualeLio.Host
 			return headers.ToArray();
 		}
 
+		// HttpListener frames an unbuffered response itself; ASP.NET on Mono adds its own chunk framing unless the gateway is CGI
+		public override string GetServerVariable(string name) { return name == "GATEWAY_INTERFACE" ? "CGI/1.1" : base.GetServerVariable(name); }
 		public override byte[] GetPreloadedEntityBody() { return body; }
 		public override int GetPreloadedEntityBodyLength() { return body.Length; }
 		public override bool IsEntireEntityBodyIsPreloaded() { return true; }

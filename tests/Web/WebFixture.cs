@@ -81,6 +81,7 @@ namespace Tests.Web
 			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(path.StartsWith("http") ? path : web.Url + path);
 			request.CookieContainer = cookies;
 			request.Timeout = 120000;
+			request.UserAgent = "Mozilla/5.0 (Tests)";
 			if (form != null)
 			{
 				StringBuilder body = new StringBuilder();

@@ -126,7 +126,7 @@ namespace QualeLio.Main
 		{
 			get
 			{
-				return new System.Web.UI.SessionPageStatePersister(this);
+				return new System.Web.UI.HiddenFieldPageStatePersister(this);
 			}
 		}
 

@@ -46,4 +46,5 @@
 <asp:Label ID="DescriptionLabel" runat="server" />
 <span id="AlreadyAcceptedArea" runat="server"></span>
 <asp:Label ID="AcceptedLabel" runat="server" />
+<%= FooterContent %>
 </asp:Content>

@@ -1,6 +1,6 @@
 <%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.frmMessagesX" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<rad:RadMenu ID="MoveMenu" runat="server" />
+<rad:RadMenu ID="MoveMenu" runat="server"><Items><rad:RadMenuItem Text="@CopyToFolder" /><rad:RadMenuItem Text="@MoveToFolder" /></Items></rad:RadMenu>
 <uc:SkinTextImageButton ID="btnShowHideSearchBar" runat="server" />
 <asp:Literal ID="UsageGraphLiteral" runat="server" />
 <uc:SkinTextImageButton ID="RefreshImageButton" runat="server" />
