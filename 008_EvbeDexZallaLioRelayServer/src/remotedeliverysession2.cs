@@ -773,7 +773,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 
 			switch (mailman.settings.outboundDeliveryBinding)
 			{
-				case OutboundDeliveryBindingOption.byDomain://use it
+				case OutboundDeliveryBindingOption.DomainsIP://use it
 					try
 					{
 						//try domain brute force on the returnpath
@@ -800,7 +800,7 @@ namespace EvbeDex.ZallaLio.RelayServer
 					break;
 
 
-				case OutboundDeliveryBindingOption.singleBinding:
+				case OutboundDeliveryBindingOption.SpecifiedIP:
 					return mailman.settings.DefaultOutboundDeliveryBinding.Trim();
 				default://primary ip
 					return "";

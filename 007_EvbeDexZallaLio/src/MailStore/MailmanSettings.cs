@@ -653,7 +653,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		public RelayForwardSpamType spamForwardOption = RelayForwardSpamType.Default;
 		public RelayForwardSpamType spamRelayOption = RelayForwardSpamType.Default;
 		public DoubleBounceOption doubleBounceOption = DoubleBounceOption.Drop;
-		public OutboundDeliveryBindingOption outboundDeliveryBinding = OutboundDeliveryBindingOption.singleBinding;
+		public OutboundDeliveryBindingOption outboundDeliveryBinding = OutboundDeliveryBindingOption.PrimaryIP;
 		public RelayOption relayOption = RelayOption.only_with_authentication;
 		public VirusActionOption virusAction = VirusActionOption.None;
 		public VirusScannerType virusScanner = VirusScannerType.none;
