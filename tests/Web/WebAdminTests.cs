@@ -49,5 +49,55 @@ namespace Tests.Web
 			UserData bob = RemoteMail.GetUser(web.Service.Admin.sessionStr, "bob@" + ServiceFixture.Domain);
 			Assert.Equal("bob", bob.userName);
 		}
+
+		/// <summary>
+		/// An activation asked for through svcProductInfo goes to the licence server's stand-in, which refuses the key;
+		/// the program stays unlicensed: the service holds no activation string and the licence is not activated.
+		/// </summary>
+		[Fact]
+		public void ActivationRefusedProgramStaysUnlicensed()
+		{
+			string auth = "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword>";
+			Assert.Contains("<Result>true</Result>", Soap("svcProductInfo", "SetLicenseKey", auth + "<Key>A1B2C3-D4E5F6-A1B2C3-D4E5F6-A1B2C3-D4E5F6</Key>"));
+			string reply = Soap("svcProductInfo", "ActivateLicenseKey", auth + "<AccountEmailAddress>admin@example.com</AccountEmailAddress><AccountPassword>pw</AccountPassword>");
+			Assert.True(reply.Contains("<ResultCode>13</ResultCode>"), reply);
+
+			LicenseData licence = RemoteServers.GetLicenseInfo();
+			Assert.Equal("", licence.activationString);
+			Assert.False(new EvbeDex.Licensing.License(licence.activationString).IsActivated);
+		}
+
+		/// <summary>
+		/// A SyncML device signs in as ann (basic credentials in the header) and asks for a slow sync of her contacts
+		/// (./card): Sync/Default.aspx answers with the sign-in accepted (212), the alert taken and her stored contact sent.
+		/// </summary>
+		[Fact]
+		public void SyncMLRequestForContactsAnswered()
+		{
+			UserData ann = ServiceFixture.Login("ann@" + ServiceFixture.Domain, "pw1");
+			ContactData contact = new ContactData();
+			contact.DisplayAs = "Carl Stone";
+			contact.FirstName = "Carl";
+			contact.LastName = "Stone";
+			contact.email = "carl@example.com";
+			RemoteMail.AddContactToAddressBook(ann.sessionStr, "ann@" + ServiceFixture.Domain, contact);
+
+			string cred = Convert.ToBase64String(Encoding.UTF8.GetBytes("ann@" + ServiceFixture.Domain + ":pw1"));
+			string request = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><SyncML xmlns=\"SYNCML:SYNCML1.1\"><SyncHdr><VerDTD>1.1</VerDTD><VerProto>SyncML/1.1</VerProto>"
+				+ "<SessionID>1</SessionID><MsgID>1</MsgID><Target><LocURI>" + web.Url + "Sync/Default.aspx</LocURI></Target><Source><LocURI>IMEI:0001</LocURI></Source>"
+				+ "<Cred><Meta><Format xmlns=\"syncml:metinf\">b64</Format><Type xmlns=\"syncml:metinf\">syncml:auth-basic</Type></Meta><Data>" + cred + "</Data></Cred></SyncHdr>"
+				+ "<SyncBody><Alert><CmdID>1</CmdID><Data>201</Data><Item><Target><LocURI>./card</LocURI></Target><Source><LocURI>./contacts</LocURI></Source>"
+				+ "<Meta><Anchor xmlns=\"syncml:metinf\"><Last>0</Last><Next>1</Next></Anchor></Meta></Item></Alert>"
+				+ "<Sync><CmdID>2</CmdID><Target><LocURI>./card</LocURI></Target><Source><LocURI>./contacts</LocURI></Source></Sync><Final/></SyncBody></SyncML>";
+			WebClient client = new WebClient();
+			client.Headers["Content-Type"] = "application/vnd.syncml+xml";
+			string reply = Encoding.UTF8.GetString(client.UploadData(web.Url + "Sync/Default.aspx", Encoding.UTF8.GetBytes(request)));
+
+			Assert.True(reply.Contains("<Cmd>SyncHdr</Cmd>") && reply.Contains("<Data>212</Data>"), reply);
+			Assert.Contains("<Cmd>Alert</Cmd>", reply);
+			// her contact goes out as an Add of its vCard (base64), under the contact's id
+			Assert.Contains("<Add>", reply);
+			Assert.Contains("<LocURI>" + contact.guid + "</LocURI>", reply);
+		}
 	}
 }
