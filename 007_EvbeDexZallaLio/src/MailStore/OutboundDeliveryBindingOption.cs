@@ -3,7 +3,9 @@ using System;
 namespace EvbeDex.ZallaLio.MailStore
 {
 	/// <summary>
-	/// Which local address outgoing delivery binds to; the names are the contract's, which Mail converts by name.
+	/// Which local address outgoing delivery binds to: the primary IP, the one specified
+	/// (DefaultOutboundDeliveryBinding) or the sending domain's. The names are the remoting
+	/// contract's, which the settings calls convert by name.
 	/// </summary>
 	public enum OutboundDeliveryBindingOption
 	{
