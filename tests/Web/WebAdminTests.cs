@@ -17,7 +17,10 @@ namespace Tests.Web
 
 		public WebAdminTests(WebFixture web) { this.web = web; }
 
-		private string Soap(string service, string method, string parameters)
+		/// <summary>
+		/// A SOAP call to one of the web services through the host; a fault's text is the answer.
+		/// </summary>
+		public static string Soap(WebFixture web, string service, string method, string parameters)
 		{
 			WebClient client = new WebClient();
 			client.Headers["Content-Type"] = "text/xml; charset=utf-8";
@@ -41,10 +44,10 @@ namespace Tests.Web
 		public void SoapAddUserAndDomainList()
 		{
 			string auth = "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword>";
-			string reply = Soap("svcUserAdmin", "AddUser", auth + "<NewUsername>bob</NewUsername><NewPassword>Pw-2bob</NewPassword><DomainName>"
+			string reply = Soap(web, "svcUserAdmin", "AddUser", auth + "<NewUsername>bob</NewUsername><NewPassword>Pw-2bob</NewPassword><DomainName>"
 				+ ServiceFixture.Domain + "</DomainName><FirstName>Bob</FirstName><LastName>Gray</LastName><IsDomainAdmin>false</IsDomainAdmin>");
 			Assert.True(reply.Contains("<Result>true</Result>"), reply);
-			Assert.Contains("<string>" + ServiceFixture.Domain + "</string>", Soap("svcDomainAdmin", "GetAllDomains", auth));
+			Assert.Contains("<string>" + ServiceFixture.Domain + "</string>", Soap(web, "svcDomainAdmin", "GetAllDomains", auth));
 
 			UserData bob = RemoteMail.GetUser(web.Service.Admin.sessionStr, "bob@" + ServiceFixture.Domain);
 			Assert.Equal("bob", bob.userName);
@@ -58,8 +61,8 @@ namespace Tests.Web
 		public void ActivationRefusedProgramStaysUnlicensed()
 		{
 			string auth = "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword>";
-			Assert.Contains("<Result>true</Result>", Soap("svcProductInfo", "SetLicenseKey", auth + "<Key>A1B2C3-D4E5F6-A1B2C3-D4E5F6-A1B2C3-D4E5F6</Key>"));
-			string reply = Soap("svcProductInfo", "ActivateLicenseKey", auth + "<AccountEmailAddress>admin@example.com</AccountEmailAddress><AccountPassword>pw</AccountPassword>");
+			Assert.Contains("<Result>true</Result>", Soap(web, "svcProductInfo", "SetLicenseKey", auth + "<Key>A1B2C3-D4E5F6-A1B2C3-D4E5F6-A1B2C3-D4E5F6</Key>"));
+			string reply = Soap(web, "svcProductInfo", "ActivateLicenseKey", auth + "<AccountEmailAddress>admin@example.com</AccountEmailAddress><AccountPassword>pw</AccountPassword>");
 			Assert.True(reply.Contains("<ResultCode>13</ResultCode>"), reply);
 
 			LicenseData licence = RemoteServers.GetLicenseInfo();
