@@ -1,5 +1,10 @@
 using System;
 using System.Collections.Specialized;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Threading;
+using EvbeDex.ZallaLio.Remoting;
+using Tests.Tcp;
 using Tests.Service;
 using Xunit;
 
@@ -15,15 +20,37 @@ namespace Tests.Web
 		public WebDomainAdminTests(WebFixture web) { this.web = web; }
 
 		/// <summary>
-		/// Runs a request; an error page's text becomes the failure message.
+		/// The values a browser sends of the page's text boxes and checked boxes.
 		/// </summary>
-		private static string Call(Func<string> request)
+		private static NameValueCollection Fields(string page)
 		{
-			try { return request(); }
-			catch (System.Net.WebException e) when (e.Response != null)
+			NameValueCollection form = new NameValueCollection();
+			foreach (Match m in Regex.Matches(page, "<input[^>]*>"))
 			{
-				using (System.IO.StreamReader reader = new System.IO.StreamReader(e.Response.GetResponseStream()))
-					throw new Exception(e.Message + "\n" + reader.ReadToEnd());
+				string type = Regex.Match(m.Value, "type=\"([^\"]*)\"").Groups[1].Value, name = Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value;
+				if (type == "text" || (type == "checkbox" && m.Value.Contains("checked")))
+					form[name] = WebUtility.HtmlDecode(Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value);
+			}
+			foreach (Match m in Regex.Matches(page, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
+			{
+				Match option = Regex.Match(m.Groups[2].Value, "<option[^>]*selected[^>]*value=\"([^\"]*)\"");
+				form[m.Groups[1].Value] = WebUtility.HtmlDecode((option.Success ? option : Regex.Match(m.Groups[2].Value, "<option[^>]*value=\"([^\"]*)\"")).Groups[1].Value);
+			}
+			return form;
+		}
+
+		private void Send(string from, string to, string subject)
+		{
+			using (LineClient client = new LineClient(web.Service.Smtp))
+			{
+				client.ReadLine();
+				client.Send("HELO client.test");
+				Assert.StartsWith("250", client.Send("MAIL FROM:<" + from + ">"));
+				Assert.StartsWith("250", client.Send("RCPT TO:<" + to + ">"));
+				Assert.StartsWith("354", client.Send("DATA"));
+				client.Write("From: " + from + "\r\nTo: " + to + "\r\nSubject: " + subject + "\r\n\r\nhello\r\n.\r\n");
+				Assert.StartsWith("250", client.ReadLine());
+				client.Send("QUIT");
 			}
 		}
 
@@ -34,31 +61,71 @@ namespace Tests.Web
 			NameValueCollection form = new NameValueCollection();
 			form["ctl00$MPH$txtUserName"] = name;
 			form["ctl00$MPH$txtPassword"] = password;
-			Call(() => browser.PostBack("ctl00$MPH$LoginImageButton", form));
+			browser.PostBack("ctl00$MPH$LoginImageButton", form);
 			return browser;
 		}
 
 		/// <summary>
-		/// The system administrator adds the domain web.test with its administrator (svcDomainAdmin: no page of the
-		/// program adds one; an unlicensed install holds one domain, so svc.test goes first); that administrator signs in on the login page and adds a user on the domain pages.
+		/// The system administrator adds the domain web.test with its administrator through svcDomainAdmin (no page
+		/// of the program adds one; an unlicensed install holds one domain, so svc.test goes first); that administrator
+		/// signs in on the login page and, on the domain pages, adds a user, an alias to him and a list with him as
+		/// subscriber; mail to the alias and to the list reaches him.
 		/// </summary>
 		[Fact]
-		public void DomainAdministratorAddsUserOverHttp()
+		public void DomainAdministratorAddsUserAliasAndListOverHttp()
 		{
-			// an unlicensed install holds one domain: svc.test makes room
 			string auth = "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword>";
 			Assert.Contains("<Result>true</Result>", WebAdminTests.Soap(web, "svcDomainAdmin", "DeleteDomain", auth + "<DomainName>" + ServiceFixture.Domain + "</DomainName><DeleteFiles>true</DeleteFiles>"));
 			string reply = WebAdminTests.Soap(web, "svcDomainAdmin", "AddDomain", auth + "<DomainName>web.test</DomainName>"
 				+ "<Path>" + System.IO.Path.Combine(System.IO.Path.GetTempPath(), "web-" + Guid.NewGuid().ToString("N")) + "</Path><PrimaryDomainAdminUserName>boss</PrimaryDomainAdminUserName>"
 				+ "<PrimaryDomainAdminPassword>Boss-pw1</PrimaryDomainAdminPassword><PrimaryDomainAdminFirstName>Bo</PrimaryDomainAdminFirstName><PrimaryDomainAdminLastName>Ss</PrimaryDomainAdminLastName>"
-				+ "<IP>127.0.0.1</IP><ImapPort>" + Tcp.TcpServerTests.FreePort() + "</ImapPort><PopPort>" + Tcp.TcpServerTests.FreePort() + "</PopPort><SmtpPort>" + web.Service.Smtp + "</SmtpPort>"
+				+ "<IP>127.0.0.1</IP><ImapPort>" + TcpServerTests.FreePort() + "</ImapPort><PopPort>" + TcpServerTests.FreePort() + "</PopPort><SmtpPort>" + web.Service.Smtp + "</SmtpPort>"
 				+ "<MaxAliases>10</MaxAliases><MaxDomainSizeInMB>100</MaxDomainSizeInMB><MaxDomainUsers>10</MaxDomainUsers><MaxMailboxSizeInMB>10</MaxMailboxSizeInMB><MaxMessageSize>1000</MaxMessageSize>"
 				+ "<MaxRecipients>10</MaxRecipients><MaxDomainAliases>10</MaxDomainAliases><MaxLists>10</MaxLists><ShowDomainAliasMenu>true</ShowDomainAliasMenu><ShowContentFilteringMenu>true</ShowContentFilteringMenu>"
 				+ "<ShowSpamMenu>true</ShowSpamMenu><ShowStatsMenu>true</ShowStatsMenu><RequireSmtpAuthentication>false</RequireSmtpAuthentication><ShowListMenu>true</ShowListMenu><ListCommandAddress>stserv</ListCommandAddress>");
 			Assert.True(reply.Contains("<Result>true</Result>"), reply);
 
 			Browser boss = LogIn(web, "boss@web.test", "Boss-pw1");
-			Assert.True(false, boss.Address + "\n" + boss.Page);
+			boss.Get("DomainAdmin/frmUser.aspx");
+			NameValueCollection form = Fields(boss.Page);
+			form["ctl00$MPH$wucUserSettings$txtUserName"] = "carl";
+			form["ctl00$MPH$wucUserSettings$txtFullName"] = "Carl Stone";
+			form["ctl00$MPH$wucUserSettings$txtPassword"] = form["ctl00$MPH$wucUserSettings$txtConfirmPassword"] = "Carl-pw1";
+			form["ctl00$MPH$wucUserSettings$txtMaxMailboxSize"] = "10";
+			boss.PostBack("ctl00$MPH$btnSave", form);
+			Assert.True(boss.Address.Contains("frmUsers.aspx"), boss.Page);
+			Assert.Contains("carl", boss.Page);
+
+			boss.Get("DomainAdmin/frmUserAlias.aspx");
+			form = Fields(boss.Page);
+			form["ctl00$MPH$txtName"] = "team";
+			form["ctl00$MPH$txtEmails"] = "carl@web.test";
+			boss.PostBack("ctl00$MPH$SaveTextImageButton", form);
+			Assert.True(boss.Address.Contains("frmAliases.aspx"), boss.Page);
+
+			boss.Get("DomainAdmin/frmListSettings.aspx");
+			form = Fields(boss.Page);
+			form["ctl00$MPH$txtListName"] = "news";
+			form["ctl00$MPH$lstListAdmin"] = "boss@web.test";
+			form["ctl00$MPH$txtMaxMessageSize"] = form["ctl00$MPH$txtMaxRecipientsPerMessage"] = "0";
+			boss.PostBack("ctl00$MPH$SaveTextImageButton", form);
+			Assert.True(boss.Address.Contains("frmLists.aspx"), boss.Page);
+			boss.Get("DomainAdmin/frmListSubscribers.aspx?filetype=listsubscribers&listname=news@web.test");
+			boss.PostBack("ctl00$MPH$AddImageButton", Fields(boss.Page));
+			form = Fields(boss.Page);
+			form["ctl00$MPH$EntriesToAdd"] = "carl@web.test";
+			boss.PostBack("ctl00$MPH$AddOkImageButton", form);
+			Assert.True(boss.Page.Contains("carl@web.test"), boss.Page);
+
+			// mail to the alias and to the list reaches carl
+			Send("someone@remote.test", "team@web.test", "to the alias");
+			Send("carl@web.test", "news@web.test", "to the list");
+			UserData carl = ServiceFixture.Login("carl@web.test", "Carl-pw1");
+			for (int i = 0; i < 60 && RemoteMail.GetMessageList(carl.sessionStr, "carl@web.test", "Inbox").MessageInfoList.Length < 2; i++)
+				Thread.Sleep(500);
+			MessageInfo[] inbox = RemoteMail.GetMessageList(carl.sessionStr, "carl@web.test", "Inbox").MessageInfoList;
+			Assert.Contains(inbox, m => m.Subject == "to the alias");
+			Assert.Contains(inbox, m => m.Subject.Contains("to the list"));
 		}
 	}
 }

@@ -89,7 +89,8 @@ namespace EvbeDex.ZallaLio.Remoting
                     return MailStore.ListFileType.BannedHosts;
 
                 default:
-                    throw new Exception(string.Format("Unsupported file type: {0}.", fileType.ToString()));
+                    // the list's text files (header, footer, digest parts, responses) carry the same names in the store
+                    return (MailStore.ListFileType)Enum.Parse(typeof(MailStore.ListFileType), fileType.ToString());
             }
         }
 

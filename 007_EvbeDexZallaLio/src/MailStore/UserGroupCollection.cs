@@ -60,13 +60,12 @@ namespace EvbeDex.ZallaLio.MailStore
 			return GetCustomUserGroup(guid);
 		}
 
+		/// <summary>
+		/// The custom groups the user is a member of (the groups a user page can add him to or take him out of).
+		/// </summary>
 		public UserGroup[] GetUserGroupsContainingUser(string userName, bool isDomainAdmin)
 		{
 			List<UserGroup> groups = new List<UserGroup>();
-			if (everyoneGroup.Contains(userName, isDomainAdmin))
-				groups.Add(everyoneGroup);
-			if (adminGroup.Contains(userName, isDomainAdmin))
-				groups.Add(adminGroup);
 			foreach (CustomUserGroup group in CustomUserGroups)
 				if (group.Contains(userName, isDomainAdmin))
 					groups.Add(group);

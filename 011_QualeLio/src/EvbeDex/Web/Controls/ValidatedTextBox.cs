@@ -7,8 +7,8 @@ using System.Web.UI.WebControls;
 namespace EvbeDex.Web.Controls
 {
 	/// <summary>
-	/// A text box that checks its own text: not empty (unless AllowEmpty), at least MinTextLength
-	/// long, none of InvalidChars, each of RequiredChars (when CheckRequiredChars), an email
+	/// A text box that checks its own text: empty text passes unless MinTextLength asks for some; at
+	/// least MinTextLength long, none of InvalidChars, each of RequiredChars (when CheckRequiredChars), an email
 	/// address (CheckIsEmail), an IP address (CheckIsIPAddress) or a whole number (CheckIsInteger).
 	/// </summary>
 	public class ValidatedTextBox : TextBox
@@ -17,7 +17,6 @@ namespace EvbeDex.Web.Controls
 
 		/// <summary>Name of the field in the message listing refused fields.</summary>
 		public string Description { get; set; }
-		public bool AllowEmpty { get; set; }
 		public int MinTextLength { get; set; }
 		public char[] InvalidChars { get; set; }
 		public char[] RequiredChars { get; set; }
@@ -31,7 +30,7 @@ namespace EvbeDex.Web.Controls
 		{
 			string text = (Text ?? "").Trim();
 			if (text.Length == 0)
-				return AllowEmpty;
+				return MinTextLength <= 0;
 			if (text.Length < MinTextLength)
 				return false;
 			if (InvalidChars != null && text.IndexOfAny(InvalidChars) >= 0)
