@@ -81,6 +81,7 @@ namespace Tests.Web
 			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(path.StartsWith("http") ? path : web.Url + path);
 			request.CookieContainer = cookies;
 			request.Timeout = 120000;
+			request.UserAgent = "Mozilla/5.0 (Tests)";
 			if (form != null)
 			{
 				StringBuilder body = new StringBuilder();
@@ -92,7 +93,15 @@ namespace Tests.Web
 				using (Stream s = request.GetRequestStream())
 					s.Write(data, 0, data.Length);
 			}
-			using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+			HttpWebResponse response;
+			try { response = (HttpWebResponse)request.GetResponse(); }
+			catch (WebException e) when (e.Response != null)
+			{
+				// the error page names what failed
+				string text = new StreamReader(e.Response.GetResponseStream()).ReadToEnd();
+				throw new WebException(path + ": " + WebUtility.HtmlDecode(Regex.Replace(text.Substring(Math.Max(0, text.IndexOf("<div id=\"main\">"))), "<[^>]*>", "")), e);
+			}
+			using (response)
 			using (StreamReader reader = new StreamReader(response.GetResponseStream()))
 			{
 				Address = response.ResponseUri.ToString();
