@@ -26,12 +26,14 @@ namespace Tests.Relay
 			{
 				mailman.AddList(TcpTestStore.Domain, "club", "alice@" + TcpTestStore.Domain, "Club");
 				domain.GetList("club", ref list);
+				// no reply goes out to the outside sender
+				list.settings.sendSubscribeEmail = false;
 			}
 			mailman.UpdateListCommandAddressHash(domain.name, "stserv", domain.settings.listCommandAddress);
 			domain.settings.listCommandAddress = "stserv";
 			mailman.settings.relayInterval = 100;
 			DeliveryManager2.Get().Start();
-			string sender = "s" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@remote.test";
+			string sender = "s" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@listsender.test";
 
 			int port = TcpServerTests.FreePort();
 			PooledSMTPServer server = new PooledSMTPServer(PopServerTests.Settings("smtp"));
@@ -42,7 +44,7 @@ namespace Tests.Relay
 				using (LineClient client = new LineClient(port))
 				{
 					client.ReadLine();
-					client.Send("EHLO client.remote.test");
+					client.Send("EHLO client.listsender.test");
 					client.ReadUntil("250 ");
 					Assert.StartsWith("250", client.Send("MAIL FROM:<" + sender + ">"));
 					Assert.StartsWith("250", client.Send("RCPT TO:<stserv@" + TcpTestStore.Domain + ">"));
