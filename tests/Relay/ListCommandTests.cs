@@ -27,6 +27,8 @@ namespace Tests.Relay
 				mailman.AddList(TcpTestStore.Domain, "club", "alice@" + TcpTestStore.Domain, "Club");
 				domain.GetList("club", ref list);
 			}
+			// No welcome mail: its remote delivery to the sender's domain would hold up the relay tests' queue.
+			list.settings.sendSubscribeEmail = false;
 			mailman.UpdateListCommandAddressHash(domain.name, "stserv", domain.settings.listCommandAddress);
 			domain.settings.listCommandAddress = "stserv";
 			mailman.settings.relayInterval = 100;
