@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="QualeLio.Main.frmReadMail" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.frmReadMail" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <uc:SkinTextImageButton ID="ReplyImageButton" runat="server" />
 <uc:SkinTextImageButton ID="ReplyAllImageButton" runat="server" />
@@ -6,7 +6,7 @@
 <uc:SkinTextImageButton ID="SpamImageButton" runat="server" />
 <uc:SkinTextImageButton ID="DeleteImageButton" runat="server" />
 <uc:SkinTextImageButton ID="PrintImageButton" runat="server" />
-<rad:RadMenu ID="MoveMenu" OnItemClick="MoveMenu_ItemClick" runat="server" />
+<rad:RadMenu ID="MoveMenu" OnItemClick="MoveMenu_ItemClick" runat="server"><Items><rad:RadMenuItem ID="MoveTo" runat="server" Text="@MoveToFolder" /></Items></rad:RadMenu>
 <uc:SkinTextImageButton ID="BackImageButton" runat="server" />
 <asp:Literal ID="BodyPlainTextLiteral" runat="server" />
 </asp:Content>

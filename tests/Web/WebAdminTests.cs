@@ -1,0 +1,106 @@
+using System;
+using System.Net;
+using System.Text;
+using EvbeDex.ZallaLio.Remoting;
+using Tests.Service;
+using Xunit;
+
+namespace Tests.Web
+{
+	/// <summary>
+	/// The administration side of the web interface over HTTP, with the mail service and the web host started
+	/// as README says (WebFixture).
+	/// </summary>
+	public class WebAdminTests : IClassFixture<WebFixture>
+	{
+		private WebFixture web;
+
+		public WebAdminTests(WebFixture web) { this.web = web; }
+
+		/// <summary>
+		/// A SOAP call to one of the web services through the host; a fault's text is the answer.
+		/// </summary>
+		public static string Soap(WebFixture web, string service, string method, string parameters)
+		{
+			WebClient client = new WebClient();
+			client.Headers["Content-Type"] = "text/xml; charset=utf-8";
+			client.Headers["SOAPAction"] = "\"http://tempuri.org/" + method + "\"";
+			string envelope = "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>"
+				+ "<" + method + " xmlns=\"http://tempuri.org/\">" + parameters + "</" + method + "></soap:Body></soap:Envelope>";
+			try { return Encoding.UTF8.GetString(client.UploadData(web.Url + "Services/" + service + ".asmx", Encoding.UTF8.GetBytes(envelope))); }
+			catch (WebException e) when (e.Response != null)
+			{
+				// A SOAP fault comes with status 500: its text is the answer.
+				using (System.IO.StreamReader reader = new System.IO.StreamReader(e.Response.GetResponseStream()))
+					return reader.ReadToEnd();
+			}
+		}
+
+		/// <summary>
+		/// The system administrator adds a user through svcUserAdmin and lists the domains through svcDomainAdmin,
+		/// both as SOAP calls over HTTP; the user then exists in the mail service.
+		/// </summary>
+		[Fact]
+		public void SoapAddUserAndDomainList()
+		{
+			string auth = "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword>";
+			string reply = Soap(web, "svcUserAdmin", "AddUser", auth + "<NewUsername>bob</NewUsername><NewPassword>Pw-2bob</NewPassword><DomainName>"
+				+ ServiceFixture.Domain + "</DomainName><FirstName>Bob</FirstName><LastName>Gray</LastName><IsDomainAdmin>false</IsDomainAdmin>");
+			Assert.True(reply.Contains("<Result>true</Result>"), reply);
+			Assert.Contains("<string>" + ServiceFixture.Domain + "</string>", Soap(web, "svcDomainAdmin", "GetAllDomains", auth));
+
+			UserData bob = RemoteMail.GetUser(web.Service.Admin.sessionStr, "bob@" + ServiceFixture.Domain);
+			Assert.Equal("bob", bob.userName);
+		}
+
+		/// <summary>
+		/// An activation asked for through svcProductInfo goes to the licence server's stand-in, which refuses the key;
+		/// the program stays unlicensed: the service holds no activation string and the licence is not activated.
+		/// </summary>
+		[Fact]
+		public void ActivationRefusedProgramStaysUnlicensed()
+		{
+			string auth = "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword>";
+			Assert.Contains("<Result>true</Result>", Soap(web, "svcProductInfo", "SetLicenseKey", auth + "<Key>A1B2C3-D4E5F6-A1B2C3-D4E5F6-A1B2C3-D4E5F6</Key>"));
+			string reply = Soap(web, "svcProductInfo", "ActivateLicenseKey", auth + "<AccountEmailAddress>admin@example.com</AccountEmailAddress><AccountPassword>pw</AccountPassword>");
+			Assert.True(reply.Contains("<ResultCode>13</ResultCode>"), reply);
+
+			LicenseData licence = RemoteServers.GetLicenseInfo();
+			Assert.Equal("", licence.activationString);
+			Assert.False(new EvbeDex.Licensing.License(licence.activationString).IsActivated);
+		}
+
+		/// <summary>
+		/// A SyncML device signs in as ann (basic credentials in the header) and asks for a slow sync of her contacts
+		/// (./card): Sync/Default.aspx answers with the sign-in accepted (212), the alert taken and her stored contact sent.
+		/// </summary>
+		[Fact]
+		public void SyncMLRequestForContactsAnswered()
+		{
+			UserData ann = ServiceFixture.Login("ann@" + ServiceFixture.Domain, "pw1");
+			ContactData contact = new ContactData();
+			contact.DisplayAs = "Carl Stone";
+			contact.FirstName = "Carl";
+			contact.LastName = "Stone";
+			contact.email = "carl@example.com";
+			RemoteMail.AddContactToAddressBook(ann.sessionStr, "ann@" + ServiceFixture.Domain, contact);
+
+			string cred = Convert.ToBase64String(Encoding.UTF8.GetBytes("ann@" + ServiceFixture.Domain + ":pw1"));
+			string request = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><SyncML xmlns=\"SYNCML:SYNCML1.1\"><SyncHdr><VerDTD>1.1</VerDTD><VerProto>SyncML/1.1</VerProto>"
+				+ "<SessionID>1</SessionID><MsgID>1</MsgID><Target><LocURI>" + web.Url + "Sync/Default.aspx</LocURI></Target><Source><LocURI>IMEI:0001</LocURI></Source>"
+				+ "<Cred><Meta><Format xmlns=\"syncml:metinf\">b64</Format><Type xmlns=\"syncml:metinf\">syncml:auth-basic</Type></Meta><Data>" + cred + "</Data></Cred></SyncHdr>"
+				+ "<SyncBody><Alert><CmdID>1</CmdID><Data>201</Data><Item><Target><LocURI>./card</LocURI></Target><Source><LocURI>./contacts</LocURI></Source>"
+				+ "<Meta><Anchor xmlns=\"syncml:metinf\"><Last>0</Last><Next>1</Next></Anchor></Meta></Item></Alert>"
+				+ "<Sync><CmdID>2</CmdID><Target><LocURI>./card</LocURI></Target><Source><LocURI>./contacts</LocURI></Source></Sync><Final/></SyncBody></SyncML>";
+			WebClient client = new WebClient();
+			client.Headers["Content-Type"] = "application/vnd.syncml+xml";
+			string reply = Encoding.UTF8.GetString(client.UploadData(web.Url + "Sync/Default.aspx", Encoding.UTF8.GetBytes(request)));
+
+			Assert.True(reply.Contains("<Cmd>SyncHdr</Cmd>") && reply.Contains("<Data>212</Data>"), reply);
+			Assert.Contains("<Cmd>Alert</Cmd>", reply);
+			// her contact goes out as an Add of its vCard (base64), under the contact's id
+			Assert.Contains("<Add>", reply);
+			Assert.Contains("<LocURI>" + contact.guid + "</LocURI>", reply);
+		}
+	}
+}
