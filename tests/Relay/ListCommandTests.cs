@@ -29,8 +29,6 @@ namespace Tests.Relay
 				// no reply goes out to the outside sender
 				list.settings.sendSubscribeEmail = false;
 			}
-			// No welcome mail: its remote delivery to the sender's domain would hold up the relay tests' queue.
-			list.settings.sendSubscribeEmail = false;
 			mailman.UpdateListCommandAddressHash(domain.name, "stserv", domain.settings.listCommandAddress);
 			domain.settings.listCommandAddress = "stserv";
 			mailman.settings.relayInterval = 100;
