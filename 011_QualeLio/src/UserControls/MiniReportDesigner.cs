@@ -206,7 +206,7 @@ namespace QualeLio.UserControls
 
 					// Generate our chart, we are reusing the same chart on all of our instances
 					// Basically...if the user changes skin, we will have to generate a new chart
-					object oURL = QualeLio.HelperClasses.UserCache.cache["chartURLDriveSpace" + drive.letter + "_" + Global.SelectedSkin];
+					object oURL = QualeLio.HelperClasses.UserCache.cache["chartURLDriveSpace" + drive.letter + "_" + Page.Theme];
 					string chartURL = "";
 
 					// Already in the cache, so we will use it!
@@ -238,7 +238,7 @@ namespace QualeLio.UserControls
 						// Generate the chart
 						chartURL = ChartHelper.GeneratePieChart(ChartHelper.PieChartTemplate.Standard, new Size(75, 75), dt, "rank", "percent", 0, new ChartHelper.SetCustomChartProperties(this.SetSideBarCharts), "jpg");
 						
-						QualeLio.HelperClasses.UserCache.cache.Insert("chartURLDriveSpace" + drive.letter + "_" + Global.SelectedSkin, chartURL, null, DateTime.Now.AddMinutes(30), System.Web.Caching.Cache.NoSlidingExpiration);
+						QualeLio.HelperClasses.UserCache.cache.Insert("chartURLDriveSpace" + drive.letter + "_" + Page.Theme, chartURL, null, DateTime.Now.AddMinutes(30), System.Web.Caching.Cache.NoSlidingExpiration);
 					}
 
 					// Show percentage
