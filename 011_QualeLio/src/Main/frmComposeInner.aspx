@@ -1,4 +1,5 @@
 <%@ Page Language="C#" Inherits="QualeLio.Main.frmComposeInner" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Register TagPrefix="ascx" TagName="AttachmentsIframe" Src="~/UserControls/PanelBarTemplates/AttachmentsIframe.ascx" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <evb:ButtonBarIcon ID="SendImagebutton" runat="server" />
 <evb:ButtonBarIcon ID="SaveImagebutton" runat="server" />
@@ -12,7 +13,7 @@
 </rad:RadTabStrip>
 <rad:RadMultiPage ID="MP1" runat="server">
 	<rad:PageView ID="BlankTab" runat="server"></rad:PageView>
-	<rad:PageView ID="AttachTab" runat="server"></rad:PageView>
+	<rad:PageView ID="AttachTab" runat="server"><ascx:AttachmentsIframe ID="AttachmentsIFrame" runat="server" /></rad:PageView>
 	<rad:PageView ID="ComposeTab" runat="server"></rad:PageView>
 	<rad:PageView ID="OptionsTab" runat="server"></rad:PageView>
 </rad:RadMultiPage>

@@ -2,7 +2,16 @@
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <uc:SkinTextImageButton ID="AddImageButton" runat="server" />
 <uc:SkinTextImageButton ID="PropogateImageButton" runat="server" />
-<evb:HoverGrid ID="HoverGridResults" runat="server" />
+<evb:HoverGrid ID="HoverGridResults" runat="server" AutoGenerateColumns="false"><Columns>
+<asp:BoundColumn DataField="name" />
+<asp:BoundColumn DataField="image" />
+<asp:BoundColumn DataField="Folder" SortExpression="Folder" />
+<asp:BoundColumn DataField="ItemCount" SortExpression="ItemCount" />
+<asp:BoundColumn DataField="Size" SortExpression="Size" />
+<asp:BoundColumn DataField="RenameLink" />
+<asp:BoundColumn DataField="SharingLink" />
+<asp:BoundColumn DataField="DeleteLink" />
+</Columns></evb:HoverGrid>
 <asp:Label ID="NavigationLabel" runat="server" />
 <asp:Label ID="CounterLabel" runat="server" />
 </asp:Content>

@@ -1,6 +1,16 @@
 <%@ Page Language="C#" Inherits="QualeLio.Main.frmMessagesX" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<rad:RadMenu ID="MoveMenu" runat="server" />
+<rad:RadMenu ID="MoveMenu" runat="server"><Items>
+<rad:RadMenuItem ID="RadMenuItem1" />
+<rad:RadMenuItem ID="RadMenuItem2" />
+<rad:RadMenuItem ID="RadMenuItem3" />
+<rad:RadMenuItem ID="RadMenuItem4" />
+<rad:RadMenuItem ID="RadMenuItem5" />
+<rad:RadMenuItem ID="RadMenuItem6" />
+<rad:RadMenuItem ID="RadMenuItem7" />
+<rad:RadMenuItem ID="RadMenuItem8" />
+<rad:RadMenuItem ID="RadMenuItem9" />
+</Items></rad:RadMenu>
 <uc:SkinTextImageButton ID="btnShowHideSearchBar" runat="server" />
 <asp:Literal ID="UsageGraphLiteral" runat="server" />
 <uc:SkinTextImageButton ID="RefreshImageButton" runat="server" />
