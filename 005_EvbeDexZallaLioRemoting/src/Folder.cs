@@ -7,7 +7,7 @@ namespace EvbeDex.ZallaLio.Remoting
 	/// A mail folder of a user's mailbox with its counts, as the folder lists show it.
 	/// </summary>
 	[Serializable]
-	public class Folder : IRename, IDelete, IShare
+	public class Folder : IRename, IDelete, IShare, IComparable
 	{
 		/// <summary>
 		/// A folder with no name, standing for a mailbox that could not be read.
@@ -130,6 +130,14 @@ namespace EvbeDex.ZallaLio.Remoting
 		public override string ToString()
 		{
 			return Path;
+		}
+
+		/// <summary>
+		/// Folder lists are sorted by path, letter case aside.
+		/// </summary>
+		public int CompareTo(object obj)
+		{
+			return string.Compare(Path, ((Folder)obj).Path, StringComparison.OrdinalIgnoreCase);
 		}
 	}
 }

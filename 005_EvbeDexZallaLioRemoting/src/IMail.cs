@@ -9,9 +9,9 @@ using System.Collections.Generic;
 namespace EvbeDex.ZallaLio.Remoting
 {
 	/// <summary>
-	/// Information needed for the Ip Access management
+	/// Information needed for the Ip Access management; the service names an allowed entry AllowMatch (white list) and a denied one DenyMatch (black list)
 	/// </summary>
-	public enum IPAccessDataType { WhiteList, BlackList, AllowMatch, DenyMatch, Whitelist = WhiteList, Blacklist = BlackList }
+	public enum IPAccessDataType { WhiteList, BlackList, Whitelist = WhiteList, Blacklist = BlackList, AllowMatch = WhiteList, DenyMatch = BlackList }
 
 	/// <summary>
 	/// Remoting contract between the administration front end and the mail server; every argument

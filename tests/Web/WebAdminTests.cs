@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Specialized;
 using System.Net;
 using System.Text;
 using EvbeDex.ZallaLio.Remoting;
 using Tests.Service;
+using Tests.Tcp;
 using Xunit;
 
 namespace Tests.Web
@@ -101,6 +103,73 @@ namespace Tests.Web
 			// her contact goes out as an Add of its vCard (base64), under the contact's id
 			Assert.Contains("<Add>", reply);
 			Assert.Contains("<LocURI>" + contact.guid + "</LocURI>", reply);
+		}
+
+		/// <summary>
+		/// The system administrator, signed in over HTTP, sees on the spool page a message waiting for its outside
+		/// host (the gateway's host does not answer), lowers the largest message size on the protocol settings page
+		/// and black-lists 127.0.0.1 for SMTP: the SMTP server then refuses a larger message and then the address.
+		/// </summary>
+		[Fact]
+		public void SystemAdministratorSettingsReachSmtpAndSpoolListsWaitingMessage()
+		{
+			Gateway gateway = RemoteMail.GetGatewayList(web.Service.Admin.sessionStr)[0];
+			gateway.address = "127.0.0.1:" + TcpServerTests.FreePort();
+			RemoteMail.UpdateGateway(web.Service.Admin.sessionStr, gateway);
+			using (LineClient client = new LineClient(web.Service.Smtp))
+			{
+				client.ReadLine();
+				client.Send("EHLO client.test");
+				client.ReadUntil("250 ");
+				Assert.StartsWith("334", client.Send("AUTH LOGIN"));
+				Assert.StartsWith("334", client.Send(Convert.ToBase64String(Encoding.ASCII.GetBytes("ann@" + ServiceFixture.Domain))));
+				Assert.StartsWith("235", client.Send(Convert.ToBase64String(Encoding.ASCII.GetBytes("pw1"))));
+				Assert.StartsWith("250", client.Send("MAIL FROM:<ann@" + ServiceFixture.Domain + ">"));
+				Assert.StartsWith("250", client.Send("RCPT TO:<waiting@remote.test>"));
+				Assert.StartsWith("354", client.Send("DATA"));
+				client.Write("Subject: waiting\r\n\r\nhello\r\n.\r\n");
+				Assert.StartsWith("250", client.ReadLine());
+			}
+
+			Browser admin = new Browser(web);
+			admin.Get("Login.aspx");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtUserName"] = "admin";
+			form["ctl00$MPH$txtPassword"] = "admin";
+			admin.PostBack("ctl00$MPH$LoginImageButton", form);
+			// a row of the spool grid: ann's message, not yet delivered to its one recipient, waiting
+			string row = "<tr class=\"GridRow\"[^\n]*<td>ann@" + ServiceFixture.Domain + "</td><td>[^<]*</td><td>0 / 1</td>[^\n]*Waiting";
+			for (int i = 0; i < 30 && !System.Text.RegularExpressions.Regex.IsMatch(admin.Get("SystemAdmin/frmSpool.aspx"), row); i++)
+				System.Threading.Thread.Sleep(500);
+			Assert.Matches(row, admin.Page);
+
+			admin.Get("SystemAdmin/frmProtocolSettings.aspx");
+			form = WebDomainAdminTests.Fields(admin.Page);
+			form["ctl00$MPH$txtMaxIncomingMessageSizeInMB"] = "1";
+			admin.PostBack("ctl00$MPH$SaveTextImageButton", form);
+			Assert.DoesNotContain("TipTextFailure", admin.Page);
+			using (LineClient client = new LineClient(web.Service.Smtp))
+			{
+				client.ReadLine();
+				client.Send("EHLO client.test");
+				client.ReadUntil("250 ");
+				Assert.StartsWith("552", client.Send("MAIL FROM:<someone@remote.test> SIZE=2000000"));
+			}
+
+			admin.Get("SystemAdmin/frmBlacklistAdd.aspx?add=blacklist");
+			form = WebDomainAdminTests.Fields(admin.Page);
+			form["ctl00$MPH$AddIPAddress"] = "127.0.0.1";
+			form["ctl00$MPH$AddSMTPBox"] = "on";
+			admin.PostBack("ctl00$MPH$SaveTextImageButton", form);
+			Assert.True(admin.Address.Contains("frmBlacklist.aspx") && admin.Page.Contains("127.0.0.1"), admin.Page);
+			using (LineClient client = new LineClient(web.Service.Smtp))
+			{
+				client.ReadLine();
+				string reply;
+				try { reply = client.Send("EHLO client.test"); }
+				catch (System.IO.IOException) { reply = null; }
+				Assert.Null(reply);
+			}
 		}
 	}
 }

@@ -22,7 +22,7 @@ namespace Tests.Web
 		/// <summary>
 		/// The values a browser sends of the page's text boxes and checked boxes.
 		/// </summary>
-		private static NameValueCollection Fields(string page)
+		public static NameValueCollection Fields(string page)
 		{
 			NameValueCollection form = new NameValueCollection();
 			foreach (Match m in Regex.Matches(page, "<input[^>]*>"))

@@ -55,6 +55,7 @@ namespace Tests.Web
 	public class Browser
 	{
 		public string Page, Address;
+		public bool FollowRedirects = true;
 		private WebFixture web;
 		private CookieContainer cookies = new CookieContainer();
 
@@ -82,6 +83,7 @@ namespace Tests.Web
 			request.CookieContainer = cookies;
 			request.Timeout = 120000;
 			request.UserAgent = "Mozilla/5.0 (Tests)";
+			request.AllowAutoRedirect = FollowRedirects;
 			if (form != null)
 			{
 				StringBuilder body = new StringBuilder();

@@ -85,5 +85,86 @@ namespace Tests.Web
 			Assert.Contains("filename=figures.txt", attachment);
 			Assert.Equal("q1 42", browser.Get("Main/" + attachment).Trim());
 		}
+
+		/// <summary>
+		/// A message composed and sent on the compose page reaches another local user's mailbox (read over
+		/// POP3) from the sender's address.
+		/// </summary>
+		[Fact]
+		public void ComposedMessageReachesAnotherLocalUser()
+		{
+			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Joe Oak", "joe", ServiceFixture.Domain, "secret2"));
+			Browser browser = LogIn();
+			browser.Get("Main/frmComposeInner.aspx");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtTo"] = "joe@" + ServiceFixture.Domain;
+			form["ctl00$MPH$txtSubject"] = "Lunch on Friday";
+			form["ctl00$MPH$PlainTextBox1"] = "Shall we meet at noon?";
+			browser.PostBack("ctl00$MPH$SendImagebutton", form);
+
+			string text = "";
+			for (int i = 0; i < 60 && !text.Contains("Subject: Lunch on Friday"); i++, Thread.Sleep(500))
+				using (LineClient pop = new LineClient(web.Service.Pop))
+				{
+					pop.ReadLine();
+					pop.Send("USER joe@" + ServiceFixture.Domain);
+					Assert.StartsWith("+OK", pop.Send("PASS secret2"));
+					if (pop.Send("STAT").StartsWith("+OK 1"))
+						text = pop.Send("RETR 1") + pop.ReadUntil(".");
+					pop.Send("QUIT");
+				}
+			Assert.Contains("From: " + Ivy, text.Replace("\"Ivy Moss\" <", "").Replace(">", ""));
+			Assert.Contains("Shall we meet at noon?", text);
+		}
+
+		/// <summary>
+		/// A folder added on the folder page is in the folder list; renamed, the list has the new name only.
+		/// </summary>
+		[Fact]
+		public void FolderIsAddedAndRenamed()
+		{
+			Browser browser = LogIn();
+			browser.Get("Main/frmFolder.aspx");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtFolderName"] = "Projects";
+			browser.PostBack("ctl00$MPH$SaveTextImageButton", form);
+			Assert.Contains("Projects", browser.Get("Main/frmFolders.aspx"));
+
+			browser.Get("Main/frmFolderRename.aspx?folder=Projects");
+			form["ctl00$MPH$txtFolderName"] = "Archive 2026";
+			browser.PostBack("ctl00$MPH$SaveTextImageButton", form);
+			string folders = browser.Get("Main/frmFolders.aspx");
+			Assert.Contains("Archive 2026", folders);
+			Assert.DoesNotContain("Projects", folders);
+		}
+
+		/// <summary>
+		/// A contact, a task and a note saved on their pages are in the user's address book, task list and notes.
+		/// </summary>
+		[Fact]
+		public void ContactTaskAndNoteAreSaved()
+		{
+			Browser browser = LogIn();
+			browser.Get("Main/frmContact.aspx");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$wucContactInfo$txtDisplayAs"] = "Rosa Fern";
+			form["ctl00$MPH$wucContactInfo$txtEmail"] = "rosa@outside.test";
+			browser.FollowRedirects = false; // the save leads to the contact list page, which this version lacks
+			browser.PostBack("ctl00$MPH$btnSave", form);
+			browser.FollowRedirects = true;
+			Assert.Contains("rosa@outside.test", browser.Get("Main/frmPopupContactsListInner.aspx"));
+
+			browser.Get("Main/frmTask.aspx");
+			form = new NameValueCollection();
+			form["ctl00$MPH$SubjectBox"] = "File the quarterly figures";
+			browser.PostBack("ctl00$MPH$SaveTextImageButton", form);
+			Assert.Contains("File the quarterly figures", browser.Get("Main/frmTasks.aspx"));
+
+			browser.Get("Main/frmNote.aspx");
+			form = new NameValueCollection();
+			form["ctl00$MPH$txtNote"] = "Call Rosa about the figures";
+			browser.PostBack("ctl00$MPH$btnSave", form);
+			Assert.Contains("Call Rosa about the figures", browser.Get("Main/frmNotes.aspx"));
+		}
 	}
 }

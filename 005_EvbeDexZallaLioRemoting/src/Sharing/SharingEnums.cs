@@ -104,11 +104,12 @@ namespace EvbeDex.ZallaLio.Remoting.Sharing
         Contact,
         DocumentFolder,
         MailFolder,
-        Mailbox,
         Task,
         Unknown,
         Settings,
         Note = Notes,
-        Mail = MailFolder
+        Mail = MailFolder,
+        // the service names a user's mail folder share Mailbox, the web interface Folder
+        Mailbox = Folder
     }
 }

@@ -5,10 +5,13 @@
 <evb:ButtonBarIcon ID="GenerateImageButton" runat="server" />
 <evb:ButtonBarIcon ID="TestDnsButton" runat="server" />
 <asp:UpdatePanel ID="Update2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
-<rad:RadTabStrip ID="TabStrip" runat="server" />
-<rad:Tab ID="Tab1" runat="server" />
-<rad:Tab ID="Tab2" runat="server" />
-<rad:Tab ID="Tab3" runat="server" />
+<rad:RadTabStrip ID="TabStrip" runat="server">
+	<Tabs>
+		<rad:Tab ID="Tab1" />
+		<rad:Tab ID="Tab2" />
+		<rad:Tab ID="Tab3" />
+	</Tabs>
+</rad:RadTabStrip>
 <asp:UpdatePanel ID="UpdatePanel1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 <rad:RadMultiPage ID="MP1" runat="server" />
 <rad:PageView ID="OptionsTab" runat="server" />

@@ -7,7 +7,7 @@
 <rad:RadMenuItem ID="menuDigestSub" runat="server" />
 <rad:RadMenuItem ID="menuWhitelisted" runat="server" />
 <rad:RadMenuItem ID="menuBlacklisted" runat="server" />
-<evb:ButtonBarIcon ID="DigestSettingsIcon" runat="server" />
+<evb:ButtonBarIcon ID="DigestSettingsIcon" runat="server" OnClick="DigestSettingsIcon_Click" />
 <evb:ButtonBarIcon ID="CancelTextImageButton" runat="server" />
 <rad:RadTabStrip ID="TabStrip" runat="server" />
 <rad:Tab ID="Tab1" runat="server" />
@@ -34,11 +34,11 @@
 <evb:ValidatedTextBox ID="txtSubjectPrefix" runat="server" />
 <asp:CheckBox ID="chkEnableSubjectPrefix" runat="server" />
 <evb:GlobalizedLabel ID="Globalizedlabel8" runat="server" />
-<evb:ValidatedTextBox ID="txtMaxMessageSize" runat="server" />
+<evb:ValidatedTextBox ID="txtMaxMessageSize" runat="server" CheckIsInteger="true" />
 <evb:GlobalizedLabel ID="Globalizedlabel11" runat="server" />
 <evb:GlobalizedLabel ID="Globalizedlabel2" runat="server" />
 <evb:GlobalizedLabel ID="Globalizedlabel9" runat="server" />
-<evb:ValidatedTextBox ID="txtMaxRecipientsPerMessage" runat="server" />
+<evb:ValidatedTextBox ID="txtMaxRecipientsPerMessage" runat="server" CheckIsInteger="true" />
 <asp:CheckBox ID="chkDisableList" runat="server" />
 <evb:GlobalizedLabel ID="Globalizedlabel3" runat="server" />
 <evb:ValidatedTextBox ID="txtDescription" runat="server" />

@@ -12,7 +12,7 @@
 <div id="btnUpload" runat="server"></div>
 <evb:ButtonBarIcon ID="AttachOKImageButton" runat="server" />
 <div id="cnlView" runat="server"></div>
-<evb:ButtonBarIcon ID="CancelTextImageButton" runat="server" />
+<evb:ButtonBarIcon ID="CancelTextImageButton" runat="server" OnClick="CancelTextImageButton_Click" />
 <div id="cnlAdd" runat="server"></div>
 <evb:ButtonBarIcon ID="AddCancelImageButton" runat="server" />
 <div id="cnlUpload" runat="server"></div>

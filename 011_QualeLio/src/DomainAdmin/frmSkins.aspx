@@ -4,5 +4,5 @@
 <asp:CheckBox ID="chkEnableUserOverride" runat="server" />
 <evb:GlobalizedLabel ID="Globalizedlabel8" runat="server" />
 <asp:DropDownList ID="lstSkins" runat="server" />
-<uc:SkinTextImageButton ID="SaveTextImageButton" runat="server" />
+<uc:SkinTextImageButton ID="SaveTextImageButton" runat="server" OnClick="SaveTextImageButton_Click" />
 </asp:Content>

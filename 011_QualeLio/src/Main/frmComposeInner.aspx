@@ -1,4 +1,5 @@
 <%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.frmComposeInner" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Register TagPrefix="ascx" TagName="AttachmentsIframe" Src="~/UserControls/PanelBarTemplates/AttachmentsIframe.ascx" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <evb:ButtonBarIcon ID="SendImagebutton" runat="server" />
 <evb:ButtonBarIcon ID="SaveImagebutton" runat="server" />
@@ -24,9 +25,10 @@
 <rad:RadComboBox ID="txtBCC" runat="server" />
 <evb:GlobalizedLabel ID="Globalizedlabel4" runat="server" />
 <asp:TextBox ID="txtSubject" runat="server" />
-<asp:TextBox ID="PlainTextBox1" runat="server" />
+<asp:TextBox ID="PlainTextBox1" runat="server" TextMode="MultiLine" />
 <rad:RadEditor ID="RadText" runat="server" />
 <asp:ListBox ID="lstRealAttachments" runat="server" />
+<ascx:AttachmentsIframe ID="AttachmentsIFrame" runat="server" />
 <span id="keepaliveIFrame" runat="server"></span>
 <asp:UpdatePanel ID="UP1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 <asp:Timer ID="tmrAutoSave" runat="server" />

@@ -3,11 +3,11 @@
 <evb:ButtonBarIcon ID="btnSave" runat="server" />
 <evb:ButtonBarIcon ID="btnCancel" runat="server" />
 <evb:GlobalizedLabel ID="Globalizedlabel7" runat="server" />
-<evb:ValidatedTextBox ID="AddIPAddress" runat="server" />
+<evb:ValidatedTextBox ID="AddIPAddress" runat="server" CheckIsIPAddress="true" />
 <evb:GlobalizedLabel ID="Globalizedlabel8" runat="server" />
 <evb:GlobalizedLabel ID="Globalizedlabel9" runat="server" />
-<evb:ValidatedTextBox ID="AddIPRangeStart" runat="server" />
-<evb:ValidatedTextBox ID="AddIPRangeStop" runat="server" />
+<evb:ValidatedTextBox ID="AddIPRangeStart" runat="server" CheckIsIPAddress="true" />
+<evb:ValidatedTextBox ID="AddIPRangeStop" runat="server" CheckIsIPAddress="true" />
 <evb:GlobalizedLabel ID="Globalizedlabel1" runat="server" />
 <asp:TextBox ID="txtDescription" runat="server" />
 </asp:Content>

@@ -10,15 +10,15 @@
 <asp:CheckBox ID="AddPOPBox" runat="server" />
 <asp:CheckBox ID="AddIMAPBox" runat="server" />
 <asp:TextBox ID="txtDescription" runat="server" />
-<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" />
+<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" OnClick="SaveTextImageButton_Click" />
 <evb:ButtonBarIcon ID="CancelTextImageButton" runat="server" />
 <evb:ButtonBarIcon ID="btnPopupSave" runat="server" />
 <evb:GlobalizedLabel ID="Globalizedlabel7" runat="server" />
-<evb:ValidatedTextBox ID="AddIPAddress" runat="server" />
+<evb:ValidatedTextBox ID="AddIPAddress" runat="server" CheckIsIPAddress="true" />
 <evb:GlobalizedLabel ID="Globalizedlabel8" runat="server" />
 <evb:GlobalizedLabel ID="Globalizedlabel9" runat="server" />
-<evb:ValidatedTextBox ID="AddIPRangeStart" runat="server" />
-<evb:ValidatedTextBox ID="AddIPRangeStop" runat="server" />
+<evb:ValidatedTextBox ID="AddIPRangeStart" runat="server" CheckIsIPAddress="true" />
+<evb:ValidatedTextBox ID="AddIPRangeStop" runat="server" CheckIsIPAddress="true" />
 <evb:GlobalizedCheckbox ID="AddGreyListBox" runat="server" />
 <evb:GlobalizedLabel ID="Globalizedlabel1" runat="server" />
 </asp:Content>

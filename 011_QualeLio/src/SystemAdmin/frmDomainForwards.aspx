@@ -5,7 +5,7 @@
 <evb:ButtonBarEditIcon ID="btnEdit" runat="server" />
 <evb:ButtonBarDeleteIcon ID="btnDelete" runat="server" />
 <div id="divAdd" runat="server"></div>
-<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" />
+<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" OnClick="SaveTextImageButton_Click" />
 <div id="divAdd2" runat="server"></div>
 <evb:ButtonBarIcon ID="CancelTextImageButton" runat="server" />
 <evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />

@@ -1,6 +1,6 @@
 <%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmFolderAutoCleanAdd" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" />
+<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" OnClick="SaveTextImageButton_Click" />
 <evb:ButtonBarIcon ID="CancelTextImageButton" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 <evb:GlobalizedLabel ID="Globalizedlabel16" runat="server" />

@@ -1,11 +1,11 @@
 <%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmIntrusionDetection" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <div id="divView" runat="server"></div>
-<evb:ButtonBarIcon ID="btnAddAbuseDetectionItem" runat="server" />
+<evb:ButtonBarIcon ID="btnAddAbuseDetectionItem" runat="server" OnClick="btnAddAbuseDetectionItem_Click" />
 <evb:ButtonBarEditIcon ID="btnEdit" runat="server" />
 <evb:ButtonBarDeleteIcon ID="btnDelete" runat="server" />
 <div id="divAdd" runat="server"></div>
-<evb:ButtonBarIcon ID="btnSave" runat="server" />
+<evb:ButtonBarIcon ID="btnSave" runat="server" OnClick="btnSave_Click" />
 <evb:ButtonBarIcon ID="btnCancel" runat="server" />
 <evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>

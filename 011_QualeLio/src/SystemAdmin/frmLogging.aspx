@@ -1,6 +1,6 @@
 <%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmLogging" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" />
+<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" OnClick="SaveTextImageButton_Click" />
 <rad:RadTabStrip ID="TabStrip" runat="server" />
 <rad:Tab ID="Tab1" runat="server" />
 <rad:Tab ID="Tab2" runat="server" />

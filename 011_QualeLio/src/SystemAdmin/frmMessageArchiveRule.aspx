@@ -1,6 +1,6 @@
 <%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmMessageArchiveRule" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" />
+<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" OnClick="SaveTextImageButton_Click" />
 <evb:ButtonBarIcon ID="CancelTextImageButton" runat="server" />
 <evb:GlobalizedLabel ID="Globalizedlabel14" runat="server" />
 <asp:DropDownList ID="ddDomain" runat="server" />

@@ -11,7 +11,7 @@
 <evb:ButtonBarIcon ID="btnClear" runat="server" />
 <evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
-<hyper:HyperGrid ID="HyperGrid1" runat="server" />
+<hyper:HyperGrid ID="HyperGrid1" runat="server" OnRegenerateGrid="HyperGrid1_RegenerateGrid" />
 <asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 <hyper:HyperPager ID="HyperPager1" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel3" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>

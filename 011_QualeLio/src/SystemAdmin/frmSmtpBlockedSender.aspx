@@ -1,7 +1,7 @@
 <%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmSmtpBlockedSender" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:ButtonBarIcon ID="SaveIcon" runat="server" />
-<evb:ButtonBarIcon ID="CancelIcon" runat="server" />
+<evb:ButtonBarIcon ID="SaveIcon" runat="server" OnClick="SaveIcon_Click" />
+<evb:ButtonBarIcon ID="CancelIcon" runat="server" OnClick="CancelIcon_Click" />
 <evb:GlobalizedLabel ID="GlobalizedLabel6" runat="server" />
 <evb:HyperTextBox ID="txtDomainName" runat="server" />
 <evb:GlobalizedLabel ID="Globalizedlabel1" runat="server" />

@@ -1,9 +1,9 @@
 <%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmSmtpBlockedSenders" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:ButtonBarIcon ID="AddIcon" runat="server" />
-<evb:ButtonBarEditIcon ID="EditIcon" runat="server" />
-<evb:ButtonBarDeleteIcon ID="DeleteIcon" runat="server" />
+<evb:ButtonBarIcon ID="AddIcon" runat="server" OnClick="AddIcon_Click" />
+<evb:ButtonBarEditIcon ID="EditIcon" runat="server" OnClick="EditIcon_Click" />
+<evb:ButtonBarDeleteIcon ID="DeleteIcon" runat="server" OnClick="DeleteIcon_Click" />
 <evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
 <asp:UpdatePanel ID="UP1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
-<hyper:HyperGrid ID="HyperGrid1" runat="server" />
+<hyper:HyperGrid ID="HyperGrid1" runat="server" OnRegenerateGrid="HyperGrid1_RegenerateGrid" />
 </asp:Content>

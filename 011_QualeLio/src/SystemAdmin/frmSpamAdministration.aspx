@@ -1,7 +1,7 @@
 <%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmSpamAdministration" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" />
-<evb:ButtonBarIcon ID="AddRBLListButton" runat="server" />
+<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" OnClick="SaveTextImageButton_Click" />
+<evb:ButtonBarIcon ID="AddRBLListButton" runat="server" OnClick="AddRBLListButton_Click" />
 <evb:ButtonBarEditIcon ID="btnEdit" runat="server" />
 <evb:ButtonBarDeleteIcon ID="btnDelete" runat="server" />
 <evb:ButtonBarIcon ID="btnAddGateway" runat="server" />

@@ -17,7 +17,7 @@
 <rad:RadMenuItem ID="RadMenuItem2" runat="server" />
 <rad:RadMenuItem ID="RadMenuItem1" runat="server" />
 <evb:ButtonBarDeleteIcon ID="btnDelete" runat="server" />
-<evb:ButtonBarIcon ID="btnRefresh" runat="server" />
+<evb:ButtonBarIcon ID="btnRefresh" runat="server" OnClick="btnRefresh_Click" />
 <evb:GlobalizedLabel ID="lblSearch" runat="server" />
 <asp:TextBox ID="txtSearch" runat="server" />
 <asp:DropDownList ID="ddSearchType" runat="server" />

@@ -1,12 +1,15 @@
 <%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmVirusAdministration" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" />
+<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" OnClick="SaveTextImageButton_Click" />
 <asp:UpdatePanel ID="UpdatePanel1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
-<rad:RadTabStrip ID="TabStrip" runat="server" />
-<rad:Tab ID="Tab1" runat="server" />
-<rad:Tab ID="Tab2" runat="server" />
-<rad:Tab ID="Tab3" runat="server" />
-<rad:Tab ID="Tab4" runat="server" />
+<rad:RadTabStrip ID="TabStrip" runat="server">
+	<Tabs>
+		<rad:Tab ID="Tab1" />
+		<rad:Tab ID="Tab2" />
+		<rad:Tab ID="Tab3" />
+		<rad:Tab ID="Tab4" />
+	</Tabs>
+</rad:RadTabStrip>
 <asp:UpdatePanel ID="UpdatePanel2" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 <rad:RadMultiPage ID="MP1" runat="server" />
 <rad:PageView ID="OptionsTab" runat="server" />
@@ -27,7 +30,7 @@
 <evb:GlobalizedLabel ID="Globalizedlabel15" runat="server" />
 <asp:Literal ID="litLastUpdate" runat="server" />
 <asp:Literal ID="litUpdate" runat="server" />
-<uc:SkinTextImageButton ID="btnUpdate" runat="server" />
+<uc:SkinTextImageButton ID="btnUpdate" runat="server" OnClick="btnUpdate_Click" />
 <rad:PageView ID="ServiceTab" runat="server" />
 <evb:GlobalizedLabel ID="Globalizedlabel2" runat="server" />
 <asp:TextBox ID="txtPath" runat="server" />

@@ -7,8 +7,8 @@ using System.Web.UI.WebControls;
 namespace EvbeDex.Web.Controls
 {
 	/// <summary>
-	/// A text box that checks its own text: empty text passes unless MinTextLength asks for some; at
-	/// least MinTextLength long, none of InvalidChars, each of RequiredChars (when CheckRequiredChars), an email
+	/// A text box that checks its own text: empty text passes unless MinTextLength or a format check
+	/// asks for some; at least MinTextLength long, none of InvalidChars, each of RequiredChars (when CheckRequiredChars), an email
 	/// address (CheckIsEmail), an IP address (CheckIsIPAddress) or a whole number (CheckIsInteger).
 	/// </summary>
 	public class ValidatedTextBox : TextBox
@@ -17,8 +17,9 @@ namespace EvbeDex.Web.Controls
 
 		/// <summary>Name of the field in the message listing refused fields.</summary>
 		public string Description { get; set; }
-		public int MinTextLength { get; set; }
-		public char[] InvalidChars { get; set; }
+		// kept in view state: pages set them on the first load only
+		public int MinTextLength { get { return (int)(ViewState["MinTextLength"] ?? 0); } set { ViewState["MinTextLength"] = value; } }
+		public char[] InvalidChars { get { string c = (string)ViewState["InvalidChars"]; return c == null ? null : c.ToCharArray(); } set { ViewState["InvalidChars"] = value == null ? null : new string(value); } }
 		public char[] RequiredChars { get; set; }
 		public bool CheckRequiredChars { get; set; }
 		public bool CheckIsEmail { get; set; }
@@ -30,7 +31,7 @@ namespace EvbeDex.Web.Controls
 		{
 			string text = (Text ?? "").Trim();
 			if (text.Length == 0)
-				return MinTextLength <= 0;
+				return MinTextLength <= 0 && !CheckIsEmail && !CheckIsIPAddress && !CheckIsInteger;
 			if (text.Length < MinTextLength)
 				return false;
 			if (InvalidChars != null && text.IndexOfAny(InvalidChars) >= 0)
