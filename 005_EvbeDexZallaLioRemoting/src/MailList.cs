@@ -27,10 +27,13 @@ namespace EvbeDex.ZallaLio.Remoting {
 		Anyone,
 		SubscribersOnly,
 		ModeratorOnly,
-		AnyoneCanSend,
-		OnlyListCanSend,
-		OnlySubscribersCanSend,
-		ModeratorWithApproval
+		/// <summary>
+		/// The service's names of the web's Anyone and SubscribersOnly are the same options.
+		/// </summary>
+		AnyoneCanSend = Anyone,
+		OnlyListCanSend = 4,
+		OnlySubscribersCanSend = SubscribersOnly,
+		ModeratorWithApproval = 6
 	}
 
 	public enum MailListDigestSendType {
