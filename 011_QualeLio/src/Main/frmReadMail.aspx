@@ -6,7 +6,7 @@
 <uc:SkinTextImageButton ID="SpamImageButton" runat="server" />
 <uc:SkinTextImageButton ID="DeleteImageButton" runat="server" />
 <uc:SkinTextImageButton ID="PrintImageButton" runat="server" />
-<rad:RadMenu ID="MoveMenu" OnItemClick="MoveMenu_ItemClick" runat="server" />
+<rad:RadMenu ID="MoveMenu" OnItemClick="MoveMenu_ItemClick" runat="server"><Items><rad:RadMenuItem ID="MoveTo" /></Items></rad:RadMenu>
 <uc:SkinTextImageButton ID="BackImageButton" runat="server" />
 <asp:Literal ID="BodyPlainTextLiteral" runat="server" />
 </asp:Content>
