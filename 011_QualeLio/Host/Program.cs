@@ -16,6 +16,8 @@ namespace QualeLio.Host
 		{
 			int port = args.Length > 0 ? int.Parse(args[0]) : 8080;
 			string root = args.Length > 1 ? Path.GetFullPath(args[1]) : Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".."));
+			// the web root's folder for temporary attachment files, which an installation provides
+			Directory.CreateDirectory(Path.Combine(root, "MailProcessing"));
 			ListenerHost host = (ListenerHost)ApplicationHost.CreateApplicationHost(typeof(ListenerHost), "/", root);
 			string prefix = "http://127.0.0.1:" + port + "/";
 			host.Start(prefix);

@@ -166,5 +166,27 @@ namespace Tests.Web
 			browser.PostBack("ctl00$MPH$btnSave", form);
 			Assert.Contains("Call Rosa about the figures", browser.Get("Main/frmNotes.aspx"));
 		}
+
+		/// <summary>
+		/// An auto-responder saved on its page is kept: the page shown again has it switched on with its
+		/// subject and text.
+		/// </summary>
+		[Fact]
+		public void AutoResponderIsSaved()
+		{
+			Browser browser = LogIn();
+			browser.Get("Main/frmMyAutoResponder.aspx");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$chkEnabled"] = "on";
+			form["ctl00$MPH$txtSubject"] = "Away until Monday";
+			form["ctl00$MPH$drpOptions"] = "html";
+			form["ctl00$MPH$RadAutoResponse"] = "I am out of the office.";
+			Assert.Contains(EvbeDex.Common.ResourceManager.GetGlobalResourceString("@SettingsSaved"), browser.PostBack("ctl00$MPH$SaveTextImageButton", form));
+
+			string page = browser.Get("Main/frmMyAutoResponder.aspx");
+			Assert.Contains("value=\"Away until Monday\"", page);
+			Assert.Contains("I am out of the office.", page);
+			Assert.Matches("name=\"ctl00\\$MPH\\$chkEnabled\" checked=\"checked\"", page);
+		}
 	}
 }

@@ -3,11 +3,11 @@
 <uc:SkinTextImageButton ID="AddImageButton" runat="server" />
 <uc:SkinTextImageButton ID="PropogateImageButton" runat="server" />
 <evb:HoverGrid ID="HoverGridResults" runat="server" AutoGenerateColumns="false"><Columns>
-<asp:BoundColumn DataField="name" />
+<asp:BoundColumn DataField="name" Visible="false" />
 <asp:BoundColumn DataField="image" />
-<asp:BoundColumn DataField="Folder" SortExpression="Folder" />
-<asp:BoundColumn DataField="ItemCount" SortExpression="ItemCount" />
-<asp:BoundColumn DataField="Size" SortExpression="Size" />
+<asp:BoundColumn DataField="Folder" />
+<asp:BoundColumn DataField="ItemCount" />
+<asp:BoundColumn DataField="Size" />
 <asp:BoundColumn DataField="RenameLink" />
 <asp:BoundColumn DataField="SharingLink" />
 <asp:BoundColumn DataField="DeleteLink" />

@@ -1,7 +1,7 @@
 <%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.frmPopupContactsListInner" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:HoverGrid ID="HoverGridResults" runat="server" AutoGenerateColumns="false" AllowSorting="true"><Columns>
-<asp:TemplateColumn><ItemTemplate><asp:CheckBox ID="chkSelect" runat="server" /></ItemTemplate></asp:TemplateColumn>
+<evb:HoverGrid ID="HoverGridResults" runat="server" AutoGenerateColumns="false"><Columns>
+<asp:BoundColumn DataField="email" DataFormatString="&lt;input type=&quot;checkbox&quot; name=&quot;chk&quot; value=&quot;{0}&quot; /&gt;" />
 <asp:BoundColumn DataField="fullName" SortExpression="fullName" />
 <asp:BoundColumn DataField="email" SortExpression="email" />
 </Columns></evb:HoverGrid>
