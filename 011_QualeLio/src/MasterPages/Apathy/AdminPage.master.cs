@@ -26,7 +26,7 @@ namespace QualeLio.MasterPages.Apathy
         protected HtmlForm form;
         protected RadMenu RM;
         protected Spacer Spacer1;
-        protected SmarterMailVersion SMV;
+        protected EvbeDex.Web.Controls.ProductNameAndVersion SMV;
         protected Spacer Spacer2;
         protected Spacer Spacer3;
         protected Spacer Spacer6;

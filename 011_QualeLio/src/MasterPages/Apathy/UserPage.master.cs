@@ -25,7 +25,7 @@ namespace QualeLio.MasterPages.Apathy
         protected HtmlForm form;
         protected RadMenu RM;
         protected QualeLio.UserControls.Spacer Spacer1;
-        protected QualeLio.UserControls.SmarterMailVersion SMV;
+        protected EvbeDex.Web.Controls.ProductNameAndVersion SMV;
         protected QualeLio.UserControls.Spacer Spacer2;
         protected QualeLio.UserControls.Spacer Spacer3;
         protected QualeLio.UserControls.Spacer Spacer6;
