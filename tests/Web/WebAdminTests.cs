@@ -2,6 +2,7 @@ using System;
 using System.Collections.Specialized;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using EvbeDex.ZallaLio.Remoting;
 using Tests.Service;
 using Tests.Tcp;
@@ -170,6 +171,59 @@ namespace Tests.Web
 				catch (System.IO.IOException) { reply = null; }
 				Assert.Null(reply);
 			}
+		}
+			/// <summary>
+		/// Two messages sent by SMTP to ann are counted on the server statistics report that the system
+		/// administrator's report menu opens: in the messages grid the since-start row (read live) and, once the
+		/// service's six-second statistics frame has passed, the last-5-minutes row (delivered, local) grow by two.
+		/// </summary>
+		[Fact]
+		public void ServerStatisticsReportCountsMessagesSent()
+		{
+			Browser admin = new Browser(web);
+			admin.Get("Login.aspx");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtUserName"] = "admin";
+			form["ctl00$MPH$txtPassword"] = "admin";
+			admin.PostBack("ctl00$MPH$LoginImageButton", form);
+			string before = MessageCounts(admin.Get("SystemAdmin/Reports/frmServerStatistics.aspx"));
+			for (int n = 0; n < 2; n++)
+				using (LineClient client = new LineClient(web.Service.Smtp))
+				{
+					client.ReadLine();
+					client.Send("EHLO client.test");
+					client.ReadUntil("250 ");
+					Assert.StartsWith("250", client.Send("MAIL FROM:<someone@remote.test>"));
+					Assert.StartsWith("250", client.Send("RCPT TO:<ann@" + ServiceFixture.Domain + ">"));
+					Assert.StartsWith("354", client.Send("DATA"));
+					client.Write("Subject: counted\r\n\r\nhello\r\n.\r\n");
+					Assert.StartsWith("250", client.ReadLine());
+				}
+			// counts before: last 5 minutes delivered|local, since start delivered|local; each grows by two
+			int[] b = Array.ConvertAll(before.Split('|'), int.Parse);
+			string expected = (b[0] + 2) + "|" + (b[1] + 2) + "|" + (b[2] + 2) + "|" + (b[3] + 2);
+			string after = before;
+			for (int i = 0; i < 60 && after != expected; i++, System.Threading.Thread.Sleep(500))
+				after = MessageCounts(admin.Get("SystemAdmin/Reports/frmServerStatistics.aspx"));
+			Assert.Equal(expected, after);
+		}
+
+		/// <summary>
+		/// From the report's messages grid: delivered and local counts of the last-5-minutes row and of the
+		/// since-start row, as "d5|l5|d|l".
+		/// </summary>
+		private static string MessageCounts(string page)
+		{
+			string grid = page.Substring(page.IndexOf("HoverGridMessages"));
+			grid = grid.Substring(0, grid.IndexOf("</table>"));
+			MatchCollection rows = Regex.Matches(grid, "<tr[^>]*>(.*?)</tr>", RegexOptions.Singleline);
+			string counts = "";
+			foreach (Match row in new Match[] { rows[1], rows[rows.Count - 1] })
+			{
+				MatchCollection cells = Regex.Matches(row.Groups[1].Value, "<td[^>]*>(.*?)</td>", RegexOptions.Singleline);
+				counts += (counts == "" ? "" : "|") + cells[1].Groups[1].Value.Replace(",", "") + "|" + cells[2].Groups[1].Value.Replace(",", "");
+			}
+			return counts;
 		}
 	}
 }
