@@ -187,6 +187,10 @@ namespace Tests.Web
 			form["ctl00$MPH$txtPassword"] = "admin";
 			admin.PostBack("ctl00$MPH$LoginImageButton", form);
 			string before = MessageCounts(admin.Get("SystemAdmin/Reports/frmServerStatistics.aspx"));
+			// its threads chart is served to the page's reader
+			string chart = WebUtility.HtmlDecode(Regex.Match(admin.Page, "ThreadsChart\" src=\"/([^\"]*)\"").Groups[1].Value);
+			Assert.StartsWith("TempResourceHandler.ashx?file=", chart);
+			admin.Get(chart);
 			for (int n = 0; n < 2; n++)
 				using (LineClient client = new LineClient(web.Service.Smtp))
 				{
