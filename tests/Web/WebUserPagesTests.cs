@@ -38,13 +38,13 @@ namespace Tests.Web
 			return browser;
 		}
 
-		private void SendBySmtp(string to, string message)
+		private void SendBySmtp(string to, string message, string from = "sam@outside.test")
 		{
 			using (LineClient client = new LineClient(web.Service.Smtp))
 			{
 				Assert.StartsWith("220 ", client.ReadLine());
 				Assert.StartsWith("250", client.Send("EHLO client.test") + client.ReadUntil("250 "));
-				Assert.StartsWith("250", client.Send("MAIL FROM:<sam@outside.test>"));
+				Assert.StartsWith("250", client.Send("MAIL FROM:<" + from + ">"));
 				Assert.StartsWith("250", client.Send("RCPT TO:<" + to + ">"));
 				Assert.StartsWith("354", client.Send("DATA"));
 				client.Write(message + "\r\n.\r\n");
@@ -169,7 +169,7 @@ namespace Tests.Web
 
 		/// <summary>
 		/// An auto-responder saved on its page is kept: the page shown again has it switched on with its
-		/// subject and text.
+		/// subject and text; a message from another local user by SMTP brings that user the auto-reply.
 		/// </summary>
 		[Fact]
 		public void AutoResponderIsSaved()
@@ -187,6 +187,23 @@ namespace Tests.Web
 			Assert.Contains("value=\"Away until Monday\"", page);
 			Assert.Contains("I am out of the office.", page);
 			Assert.Matches("name=\"ctl00\\$MPH\\$chkEnabled\" checked=\"checked\"", page);
+
+			string kim = "kim@" + ServiceFixture.Domain;
+			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Kim Ash", "kim", ServiceFixture.Domain, "secret3"));
+			SendBySmtp(Ivy, "From: " + kim + "\r\nTo: " + Ivy + "\r\nSubject: Meeting\r\n\r\nAre you in on Friday?", kim);
+			string text = "";
+			for (int i = 0; i < 60 && !text.Contains("Away until Monday"); i++, Thread.Sleep(500))
+				using (LineClient pop = new LineClient(web.Service.Pop))
+				{
+					pop.ReadLine();
+					pop.Send("USER " + kim);
+					Assert.StartsWith("+OK", pop.Send("PASS secret3"));
+					if (pop.Send("STAT").StartsWith("+OK 1"))
+						text = pop.Send("RETR 1") + pop.ReadUntil(".");
+					pop.Send("QUIT");
+				}
+			Assert.Contains("Subject: Away until Monday", text);
+			Assert.Contains("I am out of the office.", text);
 		}
 	}
 }

@@ -10,6 +10,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		All,
 		Internal,
 		allowLimited,
-		allowUnlimited
+		// no restriction: the service's converter names it All, delivery allowUnlimited
+		allowUnlimited = All
 	}
 }
