@@ -469,6 +469,7 @@ if (!filter.ApplyLogicalNot)
 return headerAndBodyText;
 }
 return !headerAndBodyText;
+case ContentFilterFieldType2.WordsInSubject:
 case ContentFilterFieldType2.SubjectText:
 bool subjectText = CheckHeaderFieldText(filter.searchArguments, "subject", header, filter.wildCard);
 if (!filter.ApplyLogicalNot)

@@ -205,5 +205,30 @@ namespace Tests.Web
 			Assert.Contains("Subject: Away until Monday", text);
 			Assert.Contains("I am out of the office.", text);
 		}
+
+		/// <summary>
+		/// A content filter made on the filter wizard (subject contains a word, move to a folder) is applied
+		/// by delivery: a message by SMTP with that word is in the folder, not in the Inbox.
+		/// </summary>
+		[Fact]
+		public void ContentFilterIsAppliedByDelivery()
+		{
+			Browser browser = LogIn();
+			browser.Get("Main/frmContentFilters.aspx?add=true");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$RadTV$check"] = "1:0"; // subject
+			browser.PostBack("ctl00$MPH$NextImageButton", form);
+			form = new NameValueCollection();
+			form["ctl00$MPH$txtWordsInSubject"] = "invoice";
+			browser.PostBack("ctl00$MPH$NextImageButton", form);
+			form = new NameValueCollection();
+			form["ctl00$MPH$txtRuleName"] = "Invoices";
+			form["ctl00$MPH$txtMoveToFolder"] = "Receipts";
+			Assert.Contains("Invoices", browser.PostBack("ctl00$MPH$SaveTextImageButton", form)); // the filter list
+
+			SendBySmtp(Ivy, "From: sam@outside.test\r\nTo: " + Ivy + "\r\nSubject: Your invoice for March\r\n\r\nAmount due: 12.");
+			WaitFor(browser, "Main/frmMessages.aspx?folder=Receipts", "Your invoice for March");
+			Assert.DoesNotContain("Your invoice for March", browser.Get("Main/frmMessages.aspx?folder=Inbox"));
+		}
 	}
 }
