@@ -29,12 +29,12 @@ return mailman;
 }
 }
 /// <summary>
-/// In All mode the first failing filter returns false and an empty group returns true; in any other
+/// In All (or And) mode the first failing filter returns false and an empty group returns true; in any other
 /// mode the first passing filter returns true and an empty group returns false.
 /// </summary>
 public static bool CheckGroup(ContentFilterGroup group, SpoolMessage spoolMessage, LocalRecipient recipient)
 {
-bool all = group.matchType == ContentFilterGroupMatchType.All;
+bool all = group.matchType == ContentFilterGroupMatchType.All || group.matchType == ContentFilterGroupMatchType.And;
 foreach (ContentFilter2 filter in group.filters)
 {
 if (CheckFilter(filter, spoolMessage, recipient))
@@ -69,6 +69,7 @@ spamLine = "x-smartermail-spam: " + spoolMessage.SpamHeaderValue.Trim().ToLowerI
 }
 switch (filter.field)
 {
+case ContentFilterFieldType2.AttExtension:
 case ContentFilterFieldType2.HasAttachmentExtension:
 AttachmentAnalyzer attachmentAnalyzer = new AttachmentAnalyzer(spoolMessage);
 // The extension list is read later by Check, so setting the wildcard flag after this call still
@@ -80,6 +81,7 @@ if (!filter.ApplyLogicalNot)
 return attachmentAnalyzer.Check();
 }
 return !attachmentAnalyzer.Check();
+case ContentFilterFieldType2.AttFilename:
 case ContentFilterFieldType2.HasAttachmentFilename:
 attachmentAnalyzer = new AttachmentAnalyzer(spoolMessage);
 attachmentAnalyzer.HasFilename(filter.searchArguments);
@@ -89,11 +91,13 @@ if (!filter.ApplyLogicalNot)
 return attachmentAnalyzer.Check();
 }
 return !attachmentAnalyzer.Check();
+case ContentFilterFieldType2.AttHas:
 case ContentFilterFieldType2.HasAttachment:
 attachmentAnalyzer = new AttachmentAnalyzer(spoolMessage);
 attachmentAnalyzer.HasAttachment();
 // ApplyLogicalNot is not applied to this rule.
 return attachmentAnalyzer.Check();
+case ContentFilterFieldType2.AttSize:
 case ContentFilterFieldType2.HasAttachmentSize:
 int size;
 try
@@ -242,6 +246,7 @@ return match;
 }
 
 return false;
+case ContentFilterFieldType2.MessageSizeOver:
 case ContentFilterFieldType2.MessageSizeGreaterThan:
 // Needs exactly one argument; the size is compared in the message's own size units, strictly
 // greater.
@@ -258,6 +263,7 @@ catch
 break;
 }
 return (spoolMessage.Message.Size > size);
+case ContentFilterFieldType2.MessageSizeUnder:
 case ContentFilterFieldType2.MessageSizeLessThan:
 if (filter.searchArguments.Length != 1)
 {
@@ -324,6 +330,7 @@ return (GetPriority(header) == "low");
 case ContentFilterFieldType2.PriorityNormal:
 
 return (GetPriority(header) == "normal");
+case ContentFilterFieldType2.SendingServerIP:
 case ContentFilterFieldType2.SendersIP:
 foreach (string searchArgument in filter.searchArguments)
 {
@@ -351,6 +358,7 @@ return true;
 }
 
 return false;
+case ContentFilterFieldType2.SpamWeight:
 case ContentFilterFieldType2.SpamRating:
 bool isProbablyTooLarge = false;
 string ruleMatchDescription;
@@ -440,6 +448,7 @@ return true;
 }
 }
 return false;
+case ContentFilterFieldType2.WordsInBody:
 case ContentFilterFieldType2.BodyText:
 bool bodyText = spoolMessage.Message.ContainsText(filter.searchArguments, filter.wildCard);
 if (!filter.ApplyLogicalNot)
@@ -447,6 +456,7 @@ if (!filter.ApplyLogicalNot)
 return bodyText;
 }
 return !bodyText;
+case ContentFilterFieldType2.WordsInFrom:
 case ContentFilterFieldType2.FromEmailText:
 bool fromEmailText = CheckHeaderFieldText(filter.searchArguments, "from", header, filter.wildCard);
 if (!filter.ApplyLogicalNot)
@@ -454,6 +464,7 @@ if (!filter.ApplyLogicalNot)
 return fromEmailText;
 }
 return !fromEmailText;
+case ContentFilterFieldType2.WordsInHeaders:
 case ContentFilterFieldType2.HeaderText:
 bool headerText = CheckHeaderText(filter.searchArguments, header, spamLine, filter.wildCard);
 if (!filter.ApplyLogicalNot)
@@ -461,6 +472,7 @@ if (!filter.ApplyLogicalNot)
 return headerText;
 }
 return !headerText;
+case ContentFilterFieldType2.WordsInMessage:
 case ContentFilterFieldType2.HeaderAndBodyText:
 // Header is searched first and the body is only scanned when the header has no match.
 bool headerAndBodyText = CheckHeaderText(filter.searchArguments, header, spamLine, filter.wildCard) || spoolMessage.Message.ContainsText(filter.searchArguments, filter.wildCard);
@@ -477,6 +489,7 @@ if (!filter.ApplyLogicalNot)
 return subjectText;
 }
 return !subjectText;
+case ContentFilterFieldType2.WordsInSubjectOrBody:
 case ContentFilterFieldType2.SubjectAndBodyText:
 bool subjectAndBodyText = CheckHeaderFieldText(filter.searchArguments, "subject", header, filter.wildCard) || spoolMessage.Message.ContainsText(filter.searchArguments, filter.wildCard);
 if (!filter.ApplyLogicalNot)
@@ -484,6 +497,7 @@ if (!filter.ApplyLogicalNot)
 return subjectAndBodyText;
 }
 return !subjectAndBodyText;
+case ContentFilterFieldType2.WordsInTo:
 case ContentFilterFieldType2.ToText:
 bool toText = CheckHeaderFieldText(filter.searchArguments, "to", header, filter.wildCard);
 if (!filter.ApplyLogicalNot)
