@@ -67,21 +67,9 @@ namespace EvbeDex.ZallaLio
             List<ServerStatManagerFileReadItem> result = new List<ServerStatManagerFileReadItem>();
             foreach (ServerStatType type in types)
             {
-                List<int> values = new List<int>();
-                DateTime day = startDate.Date;
-                while (day <= endDate.Date)
-                {
-                    DateTime monthEnd = new DateTime(day.Year, day.Month, 1).AddMonths(1).AddDays(-1);
-                    DateTime last = monthEnd < endDate.Date ? monthEnd : endDate.Date;
-                    int count = (last.Day - day.Day + 1) * SlotsPerDay;
-                    StatisticFile file = GetStatFile(day.Year, day.Month, false);
-                    int[] read = file == null ? new int[0] : file.ReadStats((int)type, (day.Day - 1) * SlotsPerDay, count);
-                    values.AddRange(read.Length == count ? read : new int[count]);
-                    day = last.AddDays(1);
-                }
                 ServerStatManagerFileReadItem item = new ServerStatManagerFileReadItem();
                 item.type = type;
-                item.results = values.ToArray();
+                item.results = StatisticFile.ReadDays((year, month) => GetStatFile(year, month, false), (int)type, startDate, endDate, SlotsPerDay);
                 result.Add(item);
             }
             return result.ToArray();

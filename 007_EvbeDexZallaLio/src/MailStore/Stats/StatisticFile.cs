@@ -220,6 +220,27 @@ namespace EvbeDex.ZallaLio.MailStore.Stats
             }
         }
 
+        /// <summary>
+        /// The values of one block from the start of startDate's day to the end of endDate's day, read
+        /// month by month from the files getFile gives for a year and month; a missing file reads as zeros.
+        /// </summary>
+        public static int[] ReadDays(Func<int, int, StatisticFile> getFile, int blockIndex, DateTime startDate, DateTime endDate, int slotsPerDay)
+        {
+            List<int> values = new List<int>();
+            DateTime day = startDate.Date;
+            while (day <= endDate.Date)
+            {
+                DateTime monthEnd = new DateTime(day.Year, day.Month, 1).AddMonths(1).AddDays(-1);
+                DateTime last = monthEnd < endDate.Date ? monthEnd : endDate.Date;
+                int count = (last.Day - day.Day + 1) * slotsPerDay;
+                StatisticFile file = getFile(day.Year, day.Month);
+                int[] read = file == null ? new int[0] : file.ReadStats(blockIndex, (day.Day - 1) * slotsPerDay, count);
+                values.AddRange(read.Length == count ? read : new int[count]);
+                day = last.AddDays(1);
+            }
+            return values.ToArray();
+        }
+
         public int[] ReadStats(StatisticFileReadItem readItem)
         {
             return ReadStats(readItem.blockIndex, readItem.readBlockOffset, readItem.readCount);
