@@ -139,10 +139,11 @@ namespace Tests.Web
 		}
 
 		/// <summary>
-		/// A contact, a task and a note saved on their pages are in the user's address book, task list and notes.
+		/// A contact, a task, a calendar event and a note saved on their pages are in the user's address book, task list,
+		/// calendar and notes.
 		/// </summary>
 		[Fact]
-		public void ContactTaskAndNoteAreSaved()
+		public void ContactTaskEventAndNoteAreSaved()
 		{
 			Browser browser = LogIn();
 			browser.Get("Main/frmContact.aspx");
@@ -159,6 +160,13 @@ namespace Tests.Web
 			form["ctl00$MPH$SubjectBox"] = "File the quarterly figures";
 			browser.PostBack("ctl00$MPH$SaveTextImageButton", form);
 			Assert.Contains("File the quarterly figures", browser.Get("Main/frmTasks.aspx"));
+
+			browser.Get("Main/Calendar/frmEvent.aspx?nc=true&returnTo=frmEvents");
+			form = new NameValueCollection();
+			form["ctl00$MPH$SubjectBox"] = "Figures review";
+			form["ctl00$MPH$LocationBox"] = "Room 4";
+			browser.PostBack("ctl00$MPH$SaveTextImageButton", form);
+			Assert.Contains("Figures review", browser.Get("Main/Calendar/frmEvents.aspx"));
 
 			browser.Get("Main/frmNote.aspx");
 			form = new NameValueCollection();
