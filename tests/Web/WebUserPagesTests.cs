@@ -150,10 +150,7 @@ namespace Tests.Web
 			NameValueCollection form = new NameValueCollection();
 			form["ctl00$MPH$wucContactInfo$txtDisplayAs"] = "Rosa Fern";
 			form["ctl00$MPH$wucContactInfo$txtEmail"] = "rosa@outside.test";
-			browser.FollowRedirects = false; // the save leads to the contact list page, which this version lacks
-			browser.PostBack("ctl00$MPH$btnSave", form);
-			browser.FollowRedirects = true;
-			Assert.Contains("rosa@outside.test", browser.Get("Main/frmPopupContactsListInner.aspx"));
+			Assert.Contains("rosa@outside.test", browser.PostBack("ctl00$MPH$btnSave", form));
 
 			browser.Get("Main/frmTask.aspx");
 			form = new NameValueCollection();
@@ -177,7 +174,7 @@ namespace Tests.Web
 
 		/// <summary>
 		/// An auto-responder saved on its page is kept: the page shown again has it switched on with its
-		/// subject and text; a message from another local user by SMTP brings that user the auto-reply.
+		/// subject, text and once-a-day limit; a message from another local user by SMTP brings that user the auto-reply.
 		/// </summary>
 		[Fact]
 		public void AutoResponderIsSaved()
@@ -187,6 +184,7 @@ namespace Tests.Web
 			NameValueCollection form = new NameValueCollection();
 			form["ctl00$MPH$chkEnabled"] = "on";
 			form["ctl00$MPH$txtSubject"] = "Away until Monday";
+			form["ctl00$MPH$chkLimit"] = "on";
 			form["ctl00$MPH$drpOptions"] = "html";
 			form["ctl00$MPH$RadAutoResponse"] = "I am out of the office.";
 			Assert.Contains(EvbeDex.Common.ResourceManager.GetGlobalResourceString("@SettingsSaved"), browser.PostBack("ctl00$MPH$SaveTextImageButton", form));
@@ -195,6 +193,7 @@ namespace Tests.Web
 			Assert.Contains("value=\"Away until Monday\"", page);
 			Assert.Contains("I am out of the office.", page);
 			Assert.Matches("name=\"ctl00\\$MPH\\$chkEnabled\" checked=\"checked\"", page);
+			Assert.Matches("name=\"ctl00\\$MPH\\$chkLimit\" checked=\"checked\"", page);
 
 			string kim = "kim@" + ServiceFixture.Domain;
 			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Kim Ash", "kim", ServiceFixture.Domain, "secret3"));

@@ -133,6 +133,8 @@ namespace EvbeDex.ZallaLio.Remoting
                     return MailStore.AutoResponseRestrictionOptions.All;
                 case AutoResponseRestrictionType.Internal:
                     return MailStore.AutoResponseRestrictionOptions.Internal;
+                case AutoResponseRestrictionType.OncePerDayPerSender:
+                    return MailStore.AutoResponseRestrictionOptions.allowLimited;
                 default:
                     return MailStore.AutoResponseRestrictionOptions.All;
             }
@@ -146,6 +148,8 @@ namespace EvbeDex.ZallaLio.Remoting
                     return AutoResponseRestrictionType.All;
                 case MailStore.AutoResponseRestrictionOptions.Internal:
                     return AutoResponseRestrictionType.Internal;
+                case MailStore.AutoResponseRestrictionOptions.allowLimited:
+                    return AutoResponseRestrictionType.OncePerDayPerSender;
                 default:
                     return AutoResponseRestrictionType.All;
             }
