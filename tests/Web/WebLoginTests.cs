@@ -44,5 +44,31 @@ namespace Tests.Web
 				Assert.Contains("txtUserName", browser.Get(login[2]));
 			}
 		}
+
+		/// <summary>
+		/// A user whose password is shorter than the default password rules ask is sent from the login to the
+		/// change wizard, which refuses a new password that still breaks the rules and takes one that meets them;
+		/// the user goes on to the start page and logs in with the new password.
+		/// </summary>
+		[Fact]
+		public void WeakPasswordIsChangedOnTheWizard()
+		{
+			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Fay Low", "fay", ServiceFixture.Domain, "abc"));
+			Browser browser = new Browser(web);
+			LogIn(browser, "fay@" + ServiceFixture.Domain, "abc");
+			Assert.Contains("Main/frmChangePasswordWizard.aspx", browser.Address);
+
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtPassword"] = form["ctl00$MPH$txtConfirmPassword"] = "ab";
+			browser.PostBack("ctl00$MPH$btnSave", form);
+			Assert.Contains("Main/frmChangePasswordWizard.aspx", browser.Address);
+			form["ctl00$MPH$txtPassword"] = form["ctl00$MPH$txtConfirmPassword"] = "longer7";
+			browser.PostBack("ctl00$MPH$btnSave", form);
+			Assert.Contains("Main/frmWelcome.aspx", browser.Address);
+
+			browser.Get("Logout.aspx");
+			LogIn(browser, "fay@" + ServiceFixture.Domain, "longer7");
+			Assert.Contains("Main/frmWelcome.aspx", browser.Address);
+		}
 	}
 }

@@ -140,7 +140,7 @@ namespace Tests.Web
 
 		/// <summary>
 		/// A contact, a task, a calendar event and a note saved on their pages are in the user's address book, task list,
-		/// calendar and notes.
+		/// calendar and notes; the global address list shows the domain's users.
 		/// </summary>
 		[Fact]
 		public void ContactTaskEventAndNoteAreSaved()
@@ -151,6 +151,7 @@ namespace Tests.Web
 			form["ctl00$MPH$wucContactInfo$txtDisplayAs"] = "Rosa Fern";
 			form["ctl00$MPH$wucContactInfo$txtEmail"] = "rosa@outside.test";
 			Assert.Contains("rosa@outside.test", browser.PostBack("ctl00$MPH$btnSave", form));
+			Assert.Contains("Ivy Moss", browser.Get("Main/frmGAL.aspx"));
 
 			browser.Get("Main/frmTask.aspx");
 			form = new NameValueCollection();
