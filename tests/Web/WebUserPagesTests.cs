@@ -76,6 +76,7 @@ namespace Tests.Web
 			Browser browser = LogIn();
 			string list = WaitFor(browser, "Main/frmMessages.aspx?folder=Inbox", "Quarterly figures");
 			Assert.Contains("Paperclip", list);
+			browser.Get("Main/frmEmptyPreview.aspx?noitems"); // the list's empty preview pane
 			string uid = Regex.Match(list, "name=\"chk\" value=\"([0-9]+)\"").Groups[1].Value;
 			string message = browser.Get("Main/frmReadMail.aspx?folder=Inbox&messageid=" + uid + "&sortType=Date&sortAscending=False");
 			Assert.Contains("frmReadMail_Body.aspx?folder=Inbox", message);
@@ -165,6 +166,8 @@ namespace Tests.Web
 			form["ctl00$MPH$LocationBox"] = "Room 4";
 			browser.PostBack("ctl00$MPH$SaveTextImageButton", form);
 			Assert.Contains("Figures review", browser.Get("Main/Calendar/frmEvents.aspx"));
+			string availability = Regex.Match(browser.Get("Main/frmPopupAvailability.aspx"), "MailProcessing/[0-9a-f]+\\.png").Value;
+			Assert.Contains("IHDR", browser.Get(availability)); // the user's busy times, drawn as an image the page shows
 
 			browser.Get("Main/frmNote.aspx");
 			form = new NameValueCollection();

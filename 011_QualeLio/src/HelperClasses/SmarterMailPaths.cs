@@ -19,7 +19,7 @@ namespace QualeLio.HelperClasses
 			get
 			{
 				if (_MailProcessingPath == "")
-					_MailProcessingPath = WebPath.PhysicalAppPath + "MailProcessing\\";
+					_MailProcessingPath = WebPath.PhysicalAppPath + "MailProcessing" + System.IO.Path.DirectorySeparatorChar;
 				return _MailProcessingPath;
 			}
 		}

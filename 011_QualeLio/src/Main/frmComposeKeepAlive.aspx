@@ -1,4 +1,2 @@
-<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.frmComposeKeepAlive" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
-<asp:Content ContentPlaceHolderID="MPH" runat="server">
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.frmComposeKeepAlive" %>
 <asp:Label ID="lblContent" runat="server" />
-</asp:Content>
