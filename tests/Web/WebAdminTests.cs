@@ -57,6 +57,35 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// svcGlobalUpdate's UpdateAllDomainSettings switches the domains' catch-alls off and on again: SMTP then
+		/// refuses, and again takes, a message to an unknown user of a domain whose catch-all is an alias.
+		/// </summary>
+		[Fact]
+		public void GlobalUpdateSwitchesCatchAllsOffAndOn()
+		{
+			RemoteMail.AddAlias(web.Service.Admin.sessionStr, ServiceFixture.Domain, new AliasData("everyone", new string[] { "ann@" + ServiceFixture.Domain }, false));
+			DomainSettingsData settings = RemoteMail.GetDomainSettings(web.Service.Admin.sessionStr, ServiceFixture.Domain);
+			settings.catchAll = "everyone";
+			RemoteMail.SetDomainSettings(web.Service.Admin.sessionStr, ServiceFixture.Domain, settings);
+			foreach (string on in new string[] { "false", "true" })
+			{
+				Assert.Contains("<Result>true</Result>", Soap(web, "svcGlobalUpdate", "UpdateAllDomainSettings", "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword>"
+					+ "<fields><DomainSettingFieldStruct><name>CaRestrictionLevel</name><val>" + on + "</val></DomainSettingFieldStruct></fields>"));
+				string reply = "";
+				for (int i = 0; i < 40 && !reply.StartsWith(on == "true" ? "250" : "550"); i++, System.Threading.Thread.Sleep(250))
+					using (LineClient client = new LineClient(web.Service.Smtp))
+					{
+						client.ReadLine();
+						client.Send("HELO client.test");
+						client.Send("MAIL FROM:<someone@remote.test>");
+						reply = client.Send("RCPT TO:<nobody@" + ServiceFixture.Domain + ">");
+						client.Send("QUIT");
+					}
+				Assert.StartsWith(on == "true" ? "250" : "550", reply);
+			}
+		}
+
+		/// <summary>
 		/// An activation asked for through svcProductInfo goes to the licence server's stand-in, which refuses the key;
 		/// the program stays unlicensed: the service holds no activation string and the licence is not activated.
 		/// </summary>

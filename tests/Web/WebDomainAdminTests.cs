@@ -69,7 +69,7 @@ namespace Tests.Web
 		/// The system administrator adds the domain web.test with its administrator through svcDomainAdmin (no page
 		/// of the program adds one; an unlicensed install holds one domain, so svc.test goes first); that administrator
 		/// signs in on the login page and, on the domain pages, adds a user, an alias to him and a list with him as
-		/// subscriber; mail to the alias and to the list reaches him.
+		/// subscriber, and makes the alias the catch-all; mail to the alias, to the list and to an unknown user reaches him.
 		/// </summary>
 		[Fact]
 		public void DomainAdministratorAddsUserAliasAndListOverHttp()
@@ -117,15 +117,22 @@ namespace Tests.Web
 			boss.PostBack("ctl00$MPH$AddOkImageButton", form);
 			Assert.True(boss.Page.Contains("carl@web.test"), boss.Page);
 
-			// mail to the alias and to the list reaches carl
+			boss.Get("DomainAdmin/frmEmailAliasCatchAll.aspx");
+			form = Fields(boss.Page);
+			form["ctl00$MPH$CatchAllDropDown"] = "team";
+			boss.PostBack("ctl00$MPH$SaveTextImageButton", form);
+
+			// mail to the alias, to the list and to an unknown user (through the catch-all alias) reaches carl
 			Send("someone@remote.test", "team@web.test", "to the alias");
 			Send("carl@web.test", "news@web.test", "to the list");
+			Send("someone@remote.test", "nobody@web.test", "to the catch-all");
 			UserData carl = ServiceFixture.Login("carl@web.test", "Carl-pw1");
-			for (int i = 0; i < 60 && RemoteMail.GetMessageList(carl.sessionStr, "carl@web.test", "Inbox").MessageInfoList.Length < 2; i++)
+			for (int i = 0; i < 60 && RemoteMail.GetMessageList(carl.sessionStr, "carl@web.test", "Inbox").MessageInfoList.Length < 3; i++)
 				Thread.Sleep(500);
 			MessageInfo[] inbox = RemoteMail.GetMessageList(carl.sessionStr, "carl@web.test", "Inbox").MessageInfoList;
 			Assert.Contains(inbox, m => m.Subject == "to the alias");
 			Assert.Contains(inbox, m => m.Subject.Contains("to the list"));
+			Assert.Contains(inbox, m => m.Subject == "to the catch-all");
 		}
 	}
 }

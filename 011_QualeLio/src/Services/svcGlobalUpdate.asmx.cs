@@ -175,8 +175,8 @@ namespace QualeLio.Services
                         break;
                     case "LISTCOMMANDADDRESS":
                         destField.field = GlobalUpdateFieldType.ListCommandAddress;
-                        // Only this string field is trimmed; ServerIP, SpamForwardOption,
-                        // SpamRelayOption and CaRestrictionLevel are passed on as given.
+                        // Only this string field is trimmed; ServerIP, SpamForwardOption and
+                        // SpamRelayOption are passed on as given.
                         destField.strValue = srcField.val.Trim();
                         break;
                     case "MAXALIASES":
@@ -289,7 +289,7 @@ namespace QualeLio.Services
                         break;
                     case "CARESTRICTIONLEVEL":
                         destField.field = GlobalUpdateFieldType.CaRestrictionLevel;
-                        destField.strValue = srcField.val;
+                        destField.boolValue = Convert.ToBoolean(srcField.val);
                         break;
                     default:
                         return false;
