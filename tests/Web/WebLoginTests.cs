@@ -23,7 +23,8 @@ namespace Tests.Web
 		/// <summary>
 		/// The user, the domain administrator and the system administrator each log in over HTTP and land on
 		/// their start page (the welcome wizard, then Default.aspx with their navigation); a wrong password is
-		/// refused with the page's message; Logout ends the session (their pages lead back to the login).
+		/// refused with the page's message; a system administrator's page sends the others to the error page; Logout
+		/// ends the session (their pages lead back to the login).
 		/// </summary>
 		[Fact]
 		public void UserDomainAdminAndSystemAdminLogInAndOut()
@@ -40,6 +41,11 @@ namespace Tests.Web
 				LogIn(browser, login[0], login[1]);
 				Assert.Contains(login[2], browser.Address);
 				Assert.Contains(login[3], browser.Get("Default.aspx"));
+				if (login[0] != "admin") // a user's way into a system administrator's page ends on the error page
+				{
+					browser.Get("SystemAdmin/frmGeneralSettings.aspx");
+					Assert.Contains("frmError.aspx?permerror=true", browser.Address);
+				}
 				Assert.Contains("txtUserName", browser.Get("Logout.aspx"));
 				Assert.Contains("txtUserName", browser.Get(login[2]));
 			}
