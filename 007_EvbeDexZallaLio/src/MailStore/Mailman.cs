@@ -85,6 +85,12 @@ namespace EvbeDex.ZallaLio.MailStore
 			popRetrievalUserCache = PopRetrievalUserCache.LoadFromFile(PopRetrievalCachePath);
 			PriorityOverrides.Load();
 			eventManager = new EvbeDex.Events.EventManager(Path.Combine(DataManager.mailRootPath, "eventHooks.xml"));
+			// The actions a hook may run, by the names the alert action page saves
+			eventManager.RegisterAction("email", EventActions.EmailAction);
+			eventManager.RegisterAction("alert", EventActions.AlertAction);
+			eventManager.RegisterAction("alertuser", EventActions.AlertUserAction);
+			eventManager.RegisterAction("trustedsender", EventActions.TrustedSenderAction);
+			eventManager.RegisterAction("commandline", EventActions.CommandLineAction);
 			GreyListManager.blockPeriodInMinutes = settings.greyList_BlockPeriodInMinutes;
 			GreyListManager.passedMessageExpirationInMinutes = settings.greyList_PassedMessageExpirationInMinutes;
 			GreyListManager.recordExpirationInDays = settings.greyList_RecordExpirationInDays;

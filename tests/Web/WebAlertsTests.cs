@@ -1,0 +1,92 @@
+using System.Collections.Specialized;
+using System.Threading;
+using EvbeDex.ZallaLio.Remoting;
+using Tests.Service;
+using Tests.Tcp;
+using Xunit;
+
+namespace Tests.Web
+{
+	/// <summary>
+	/// The alert pages through the web host with the mail service running: user rita (password secret3) of
+	/// the fixture's domain, logged in over HTTP.
+	/// </summary>
+	public class WebAlertsTests : IClassFixture<WebFixture>
+	{
+		private const string Rita = "rita@" + ServiceFixture.Domain;
+		private const string Tom = "tom@" + ServiceFixture.Domain;
+		private WebFixture web;
+
+		public WebAlertsTests(WebFixture web)
+		{
+			this.web = web;
+			foreach (string name in new string[] { "rita", "tom" })
+				if (ServiceFixture.Login(name + "@" + ServiceFixture.Domain, "secret3") == null)
+					RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), name, name, ServiceFixture.Domain, "secret3"));
+		}
+
+		private Browser LogIn()
+		{
+			Browser browser = new Browser(web);
+			browser.Get("Login.aspx");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtUserName"] = Rita;
+			form["ctl00$MPH$txtPassword"] = "secret3";
+			browser.PostBack("ctl00$MPH$LoginImageButton", form);
+			return browser;
+		}
+
+		/// <summary>
+		/// An alert on a received message, made on the alert page with an email action added on the action page,
+		/// is on the alert list; a message to the user arriving by SMTP makes the service send the alert's email
+		/// (read over POP3).
+		/// </summary>
+		[Fact]
+		public void AlertWithEmailActionIsListedAndRunsOnArrivingMessage()
+		{
+			Browser browser = LogIn();
+			browser.Get("Main/Alerts/frmAlert.aspx?level=user");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtHookName"] = "Mail watch";
+			form["ctl00$MPH$ddEventCategory"] = "@EventCategory_Messages";
+			form["ctl00$MPH$ddEventType"] = "30000";
+			browser.PostBack("ctl00$MPH$btnAdd", form);
+			Assert.Contains("frmAlertAction.aspx?level=user&eventGuid=", browser.Address);
+
+			form = new NameValueCollection();
+			form["ctl00$MPH$ddActionType"] = "email";
+			form["ctl00$MPH$input_emailfrom"] = Rita;
+			form["ctl00$MPH$input_emailto"] = Tom;
+			form["ctl00$MPH$input_emailsubject"] = "Rita has mail";
+			form["ctl00$MPH$input_emailbody"] = "A message arrived.";
+			browser.PostBack("ctl00$MPH$btnSave", form);
+			Assert.Contains("frmAlert.aspx?level=user&edit=", browser.Address);
+			Assert.Contains("emailto=" + Tom, browser.Page.Replace("EventAction_", ""));
+			Assert.Contains("Mail watch", browser.Get("Main/Alerts/frmAlerts.aspx?level=user"));
+
+			using (LineClient client = new LineClient(web.Service.Smtp))
+			{
+				client.ReadLine();
+				client.Send("HELO client.test");
+				client.Send("MAIL FROM:<sam@outside.test>");
+				Assert.StartsWith("250", client.Send("RCPT TO:<" + Rita + ">"));
+				Assert.StartsWith("354", client.Send("DATA"));
+				client.Write("Subject: Hello\r\n\r\nHi Rita\r\n.\r\n");
+				Assert.StartsWith("250", client.ReadLine());
+				client.Send("QUIT");
+			}
+			string text = "";
+			for (int i = 0; i < 60 && !text.Contains("Subject: Rita has mail"); i++, Thread.Sleep(500))
+				using (LineClient pop = new LineClient(web.Service.Pop))
+				{
+					pop.ReadLine();
+					pop.Send("USER " + Tom);
+					Assert.StartsWith("+OK", pop.Send("PASS secret3"));
+					if (pop.Send("STAT").StartsWith("+OK 1"))
+						text = pop.Send("RETR 1") + pop.ReadUntil(".");
+					pop.Send("QUIT");
+				}
+			Assert.Contains("A message arrived.", text);
+		}
+	}
+}
