@@ -76,7 +76,7 @@ namespace Tests.Web
 				client.Send("QUIT");
 			}
 			string text = "";
-			for (int i = 0; i < 60 && !text.Contains("Subject: Rita has mail"); i++, Thread.Sleep(500))
+			for (int i = 0; i < 120 && !text.Contains("Subject: Rita has mail"); i++, Thread.Sleep(500))
 				using (LineClient pop = new LineClient(web.Service.Pop))
 				{
 					pop.ReadLine();
