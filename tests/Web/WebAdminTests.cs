@@ -137,8 +137,9 @@ namespace Tests.Web
 
 		/// <summary>
 		/// The system administrator, signed in over HTTP, sees on the spool page a message waiting for its outside
-		/// host (the gateway's host does not answer), lowers the largest message size on the protocol settings page
-		/// and black-lists 127.0.0.1 for SMTP: the SMTP server then refuses a larger message and then the address.
+		/// host (the gateway's host does not answer) and opens its preview, lowers the largest message size on the
+		/// protocol settings page and black-lists 127.0.0.1 for SMTP: the SMTP server then refuses a larger message
+		/// and then the address.
 		/// </summary>
 		[Fact]
 		public void SystemAdministratorSettingsReachSmtpAndSpoolListsWaitingMessage()
@@ -172,6 +173,9 @@ namespace Tests.Web
 			for (int i = 0; i < 30 && !System.Text.RegularExpressions.Regex.IsMatch(admin.Get("SystemAdmin/frmSpool.aspx"), row); i++)
 				System.Threading.Thread.Sleep(500);
 			Assert.Matches(row, admin.Page);
+			// the row opens the spooled message's preview
+			string preview = WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Match(admin.Page, "OpenMessage\\(&#39;/([^&]*&amp;[^&]*)&#39;").Groups[1].Value);
+			Assert.Contains("hello", admin.Get(preview));
 
 			admin.Get("SystemAdmin/frmProtocolSettings.aspx");
 			form = WebDomainAdminTests.Fields(admin.Page);
