@@ -209,7 +209,8 @@ namespace Tests.Web
 		/// Two messages sent by SMTP to ann are counted on the server statistics report that the system
 		/// administrator's report menu opens: in the messages grid the since-start row (read live) and, once the
 		/// service's six-second statistics frame has passed, the last-5-minutes row (delivered, local) grow by two.
-		/// The message traffic report, exported from its page's export popup, downloads as CSV.
+		/// The system dashboard renders its tables; the message traffic report, exported from its page's export popup,
+		/// downloads as CSV.
 		/// </summary>
 		[Fact]
 		public void ServerStatisticsReportCountsMessagesSent()
@@ -244,6 +245,9 @@ namespace Tests.Web
 			for (int i = 0; i < 60 && after != expected; i++, System.Threading.Thread.Sleep(500))
 				after = MessageCounts(admin.Get("SystemAdmin/Reports/frmServerStatistics.aspx"));
 			Assert.Equal(expected, after);
+
+			// the system dashboard shows its spam, greylisting and virus tables
+			Assert.Contains("Greylisting", admin.Get("SystemAdmin/frmDashboardSystem.aspx"));
 
 			// the message traffic report, exported on its popup, downloads as CSV
 			admin.Get("Reports/frmViewReport.aspx?reportID=4E2C0A8B6D9F4C1E3A5B7D9F1C3E5A7B");
