@@ -241,5 +241,26 @@ namespace Tests.Web
 			WaitFor(browser, "Main/frmMessages.aspx?folder=Receipts", "Your invoice for March");
 			Assert.DoesNotContain("Your invoice for March", browser.Get("Main/frmMessages.aspx?folder=Inbox"));
 		}
+
+		/// <summary>
+		/// A calendar another user shares with the user is on the shared resources page; mapped from there on the
+		/// mapped folder page, it is among the user's mapped resources.
+		/// </summary>
+		[Fact]
+		public void SharedCalendarIsMapped()
+		{
+			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Lea Park", "lea", ServiceFixture.Domain, "secret4"));
+			UserData lea = ServiceFixture.Login("lea@" + ServiceFixture.Domain, "secret4");
+			RemoteMail.ShareItem(lea, EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.Calendar, "", new EvbeDex.ZallaLio.Remoting.Sharing.ShareUser[] { new EvbeDex.ZallaLio.Remoting.Sharing.ShareUser(ServiceFixture.Login(Ivy, "secret1"), EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.Read) });
+
+			Browser browser = LogIn();
+			string share = WebUtility.HtmlDecode(Regex.Match(browser.Get("Main/Sharing/frmMyShares.aspx"), "href=\"(frmMappedFolder.aspx\\?owner=lea[^\"]*)\"").Groups[1].Value);
+			browser.Get("Main/Sharing/" + share);
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtFolderFriendlyName"] = "Lea's days";
+			browser.PostBack("ctl00$MPH$btnConnect", form);
+			Assert.Contains("frmMyShares.aspx", browser.Address);
+			Assert.Contains("Lea&#39;s days", browser.Get("Main/Sharing/frmMappedFolders.aspx"));
+		}
 	}
 }
