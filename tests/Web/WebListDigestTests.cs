@@ -1,0 +1,52 @@
+using System.Collections.Specialized;
+using EvbeDex.ZallaLio.Remoting;
+using Tests.Service;
+using Xunit;
+
+namespace Tests.Web
+{
+	/// <summary>
+	/// A list's digest settings page over HTTP with both programs started (WebFixture).
+	/// </summary>
+	public class WebListDigestTests : IClassFixture<WebFixture>
+	{
+		private WebFixture web;
+
+		public WebListDigestTests(WebFixture web) { this.web = web; }
+
+		private static Browser LogIn(WebFixture web, string name, string password)
+		{
+			Browser browser = new Browser(web);
+			browser.Get("Login.aspx");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtUserName"] = name;
+			form["ctl00$MPH$txtPassword"] = password;
+			browser.PostBack("ctl00$MPH$LoginImageButton", form);
+			return browser;
+		}
+
+		/// <summary>
+		/// The domain's administrator boss is added through svcUserAdmin, the list news through svcMailListAdmin;
+		/// boss saves the digest subject on the digest page, which returns to the list's settings, and the list's
+		/// digest settings read back over remoting hold it.
+		/// </summary>
+		[Fact]
+		public void DomainAdministratorSetsDigestSubjectOverHttp()
+		{
+			string domain = ServiceFixture.Domain, auth = "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword>";
+			Assert.Contains("<Result>true</Result>", WebAdminTests.Soap(web, "svcUserAdmin", "AddUser", auth + "<NewUsername>boss</NewUsername><NewPassword>Pw-2boss</NewPassword><DomainName>"
+				+ domain + "</DomainName><FirstName>A</FirstName><LastName>B</LastName><IsDomainAdmin>true</IsDomainAdmin>"));
+			string list = "<DomainName>" + domain + "</DomainName><ListName>news</ListName>";
+			Assert.Contains("<Result>true</Result>", WebAdminTests.Soap(web, "svcMailListAdmin", "AddList", auth + list + "<Moderator>boss</Moderator><Description>News</Description>"));
+
+			Browser boss = LogIn(web, "boss@" + domain, "Pw-2boss");
+			boss.Get("DomainAdmin/frmListDigestSettings.aspx?listname=news");
+			NameValueCollection form = WebDomainAdminTests.Fields(boss.Page);
+			form["ctl00$MPH$txtSubject"] = "News digest";
+			boss.PostBack("ctl00$MPH$SaveTextImageButton", form);
+			Assert.True(boss.Address.Contains("frmListSettings.aspx?listname=news"), boss.Page);
+			UserData admin = ServiceFixture.Login("boss@" + domain, "Pw-2boss");
+			Assert.Equal("News digest", RemoteMail.GetMailListDigestSettings(admin.sessionStr, "news@" + domain).subject);
+		}
+	}
+}
