@@ -40,8 +40,8 @@ namespace Tests.Web
 
 			Assert.True(admin.Address.Contains("frmSpamAdministration.aspx"), admin.Address);
 			Assert.Contains("-7-43", admin.Page);
-			// the grid's cell holds the row's checkbox (encoded by the grid)
-			Assert.Contains("name=\"chk_b_" + SpfGuid + "\" id=\"chk_b_" + SpfGuid + "\" checked=\"checked\"", System.Net.WebUtility.HtmlDecode(admin.Page));
+			// the grid's cell holds the row's checkbox
+			Assert.Contains("name=\"chk_b_" + SpfGuid + "\" id=\"chk_b_" + SpfGuid + "\" checked=\"checked\"", admin.Page);
 			SPF_SettingsData spf = RemoteMail.GetGlobalSpamSettings(web.Service.Admin.sessionStr).spfSettings;
 			Assert.Equal(43, spf.wtFail);
 			Assert.True(spf.smtpEnabled);

@@ -260,7 +260,7 @@ namespace Tests.Web
 			form["ctl00$MPH$txtFolderFriendlyName"] = "Lea's days";
 			browser.PostBack("ctl00$MPH$btnConnect", form);
 			Assert.Contains("frmMyShares.aspx", browser.Address);
-			Assert.Contains("Lea&#39;s days", browser.Get("Main/Sharing/frmMappedFolders.aspx"));
+			Assert.Contains("Lea's days", browser.Get("Main/Sharing/frmMappedFolders.aspx"));
 		}
 	}
 }

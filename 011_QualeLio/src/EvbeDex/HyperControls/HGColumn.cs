@@ -55,13 +55,16 @@ namespace EvbeDex.HyperControls
 			return FormatText(Convert.ToString(GetValue(row, DataField)));
 		}
 
-		/// <summary>The cell's HTML for a text, with DashOnEmpty and InsertWBRs applied.</summary>
+		/// <summary>
+		/// The cell's HTML for a text, with DashOnEmpty and InsertWBRs applied. The pages put HTML in their rows (check
+		/// boxes, links, icons) and encode the text that needs it, so a cell's value is its HTML.
+		/// </summary>
 		protected string FormatText(string text)
 		{
 			if (string.IsNullOrEmpty(text))
 				return DashOnEmpty ? "-" : "";
 			if (!InsertWBRs)
-				return HttpUtility.HtmlEncode(text);
+				return text;
 			System.Text.StringBuilder html = new System.Text.StringBuilder();
 			for (int i = 0; i < text.Length; i += 4)
 				html.Append(HttpUtility.HtmlEncode(text.Substring(i, Math.Min(4, text.Length - i)))).Append("<wbr>");
