@@ -28,10 +28,11 @@ namespace Tests.Web
 		/// <summary>
 		/// The domain's administrator boss is added through svcUserAdmin, the list news through svcMailListAdmin;
 		/// boss saves the digest subject on the digest page, which returns to the list's settings, and the list's
-		/// digest settings read back over remoting hold it.
+		/// digest settings read back over remoting hold it. With digests on and anyone allowed to post (as the pages
+		/// save it), an outside post goes to the digest, which Send now on the page sends to the digest subscriber.
 		/// </summary>
 		[Fact]
-		public void DomainAdministratorSetsDigestSubjectOverHttp()
+		public void DomainAdministratorSetsDigestSubjectAndSendsDigestOverHttp()
 		{
 			string domain = ServiceFixture.Domain, auth = "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword>";
 			Assert.Contains("<Result>true</Result>", WebAdminTests.Soap(web, "svcUserAdmin", "AddUser", auth + "<NewUsername>boss</NewUsername><NewPassword>Pw-2boss</NewPassword><DomainName>"
@@ -47,6 +48,36 @@ namespace Tests.Web
 			Assert.True(boss.Address.Contains("frmListSettings.aspx?listname=news"), boss.Page);
 			UserData admin = ServiceFixture.Login("boss@" + domain, "Pw-2boss");
 			Assert.Equal("News digest", RemoteMail.GetMailListDigestSettings(admin.sessionStr, "news@" + domain).subject);
+
+			MailListBaseSettings main = RemoteMail.GetMailListMainSettings(admin.sessionStr, "news@" + domain);
+			main.enableDigest = true;
+			main.postingPermissions = MailListPostOptions.Anyone;
+			RemoteMail.SetMailListMainSettings(admin.sessionStr, "news@" + domain, main);
+			RemoteMail.AddMailListDigestSubscribers(admin.sessionStr, "news@" + domain, new string[] { "ann@" + domain });
+			using (Tests.Tcp.LineClient client = new Tests.Tcp.LineClient(web.Service.Smtp))
+			{
+				client.ReadLine();
+				client.Send("HELO client.test");
+				client.Send("MAIL FROM:<someone@remote.test>");
+				Assert.StartsWith("250", client.Send("RCPT TO:<news@" + domain + ">"));
+				client.Send("DATA");
+				client.Write("Subject: digest me\r\n\r\nhello digest\r\n.\r\n");
+				Assert.StartsWith("250", client.ReadLine());
+			}
+			// Send now on the page sends the waiting digest to the digest subscriber
+			UserData ann = ServiceFixture.Login("ann@" + domain, "pw1");
+			string text = "";
+			for (int i = 0; i < 60 && !text.Contains("News digest"); i++, System.Threading.Thread.Sleep(500))
+			{
+				if (i % 10 == 0)
+				{
+					boss.Get("DomainAdmin/frmListDigestSettings.aspx?listname=news");
+					boss.PostBack("ctl00$MPH$SendNowImageButton", WebDomainAdminTests.Fields(boss.Page));
+				}
+				foreach (MessageInfo m in RemoteMail.GetMessageList(ann.sessionStr, "ann@" + domain, "Inbox").MessageInfoList)
+					text += m.Subject + "\n";
+			}
+			Assert.Contains("News digest", text);
 		}
 	}
 }

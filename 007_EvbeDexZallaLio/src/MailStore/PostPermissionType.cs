@@ -10,8 +10,10 @@ namespace EvbeDex.ZallaLio.MailStore
 		Moderator,
 		Subscribers,
 		Anyone,
-		AnyoneCanSend,
-		OnlySubscribersCanSend,
-		OnlyListCanSend
+		// the names the service's converter gives the pages' choices: the same options as Anyone and Subscribers,
+		// which the list checks
+		AnyoneCanSend = Anyone,
+		OnlySubscribersCanSend = Subscribers,
+		OnlyListCanSend = 3
 	}
 }
