@@ -162,12 +162,7 @@ namespace Tests.Web
 				Assert.StartsWith("250", client.ReadLine());
 			}
 
-			Browser admin = new Browser(web);
-			admin.Get("Login.aspx");
-			NameValueCollection form = new NameValueCollection();
-			form["ctl00$MPH$txtUserName"] = "admin";
-			form["ctl00$MPH$txtPassword"] = "admin";
-			admin.PostBack("ctl00$MPH$LoginImageButton", form);
+			Browser admin = new Browser(web).LogIn("admin", "admin");
 			// a row of the spool grid: ann's message, not yet delivered to its one recipient, waiting
 			string row = "<tr class=\"GridRow\"[^\n]*<td>ann@" + ServiceFixture.Domain + "</td><td>[^<]*</td><td>0 / 1</td>[^\n]*Waiting";
 			for (int i = 0; i < 30 && !System.Text.RegularExpressions.Regex.IsMatch(admin.Get("SystemAdmin/frmSpool.aspx"), row); i++)
@@ -178,7 +173,7 @@ namespace Tests.Web
 			Assert.Contains("hello", admin.Get(preview));
 
 			admin.Get("SystemAdmin/frmProtocolSettings.aspx");
-			form = WebDomainAdminTests.Fields(admin.Page);
+			NameValueCollection form = WebDomainAdminTests.Fields(admin.Page);
 			form["ctl00$MPH$txtMaxIncomingMessageSizeInMB"] = "1";
 			admin.PostBack("ctl00$MPH$SaveTextImageButton", form);
 			Assert.DoesNotContain("TipTextFailure", admin.Page);
@@ -215,12 +210,7 @@ namespace Tests.Web
 		[Fact]
 		public void ServerStatisticsReportCountsMessagesSent()
 		{
-			Browser admin = new Browser(web);
-			admin.Get("Login.aspx");
-			NameValueCollection form = new NameValueCollection();
-			form["ctl00$MPH$txtUserName"] = "admin";
-			form["ctl00$MPH$txtPassword"] = "admin";
-			admin.PostBack("ctl00$MPH$LoginImageButton", form);
+			Browser admin = new Browser(web).LogIn("admin", "admin");
 			string before = MessageCounts(admin.Get("SystemAdmin/Reports/frmServerStatistics.aspx"));
 			// its threads chart is served to the page's reader
 			string chart = WebUtility.HtmlDecode(Regex.Match(admin.Page, "ThreadsChart\" src=\"/([^\"]*)\"").Groups[1].Value);
@@ -252,7 +242,7 @@ namespace Tests.Web
 			// the message traffic report, exported on its popup, downloads as CSV
 			admin.Get("Reports/frmViewReport.aspx?reportID=4E2C0A8B6D9F4C1E3A5B7D9F1C3E5A7B");
 			admin.Get("UserControls/Popups/frmExportReport.aspx?reportType=reportitem&reportID=4E2C0A8B6D9F4C1E3A5B7D9F1C3E5A7B");
-			form = new NameValueCollection();
+			NameValueCollection form = new NameValueCollection();
 			form["ExportList"] = "CSV";
 			Assert.StartsWith("Message Traffic", admin.PostBack("ExportReportButton", form));
 			Assert.Contains("Daily,MessagesReceived,MessagesSent", admin.Page);

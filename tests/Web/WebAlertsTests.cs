@@ -27,13 +27,7 @@ namespace Tests.Web
 
 		private Browser LogIn()
 		{
-			Browser browser = new Browser(web);
-			browser.Get("Login.aspx");
-			NameValueCollection form = new NameValueCollection();
-			form["ctl00$MPH$txtUserName"] = Rita;
-			form["ctl00$MPH$txtPassword"] = "secret3";
-			browser.PostBack("ctl00$MPH$LoginImageButton", form);
-			return browser;
+			return new Browser(web).LogIn(Rita, "secret3");
 		}
 
 		/// <summary>

@@ -17,16 +17,6 @@ namespace Tests.Web
 
 		public WebArchiveRuleTests(WebFixture web) { this.web = web; }
 
-		private static Browser LogIn(WebFixture web, string name, string password)
-		{
-			Browser browser = new Browser(web);
-			browser.Get("Login.aspx");
-			NameValueCollection form = new NameValueCollection();
-			form["ctl00$MPH$txtUserName"] = name;
-			form["ctl00$MPH$txtPassword"] = password;
-			browser.PostBack("ctl00$MPH$LoginImageButton", form);
-			return browser;
-		}
 
 		/// <summary>
 		/// The system administrator adds an incoming archive rule for the domain on frmMessageArchiveRule and lands
@@ -37,7 +27,7 @@ namespace Tests.Web
 		public void RuleAddedIsListedArchivesIncomingMailAndIsDeleted()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "archive-" + Guid.NewGuid().ToString("N"));
-			Browser admin = LogIn(web, "admin", "admin");
+			Browser admin = new Browser(web).LogIn("admin", "admin");
 			admin.Get("SystemAdmin/frmMessageArchiveRule.aspx");
 			NameValueCollection form = WebDomainAdminTests.Fields(admin.Page);
 			form["ctl00$MPH$ddDomain"] = ServiceFixture.Domain;

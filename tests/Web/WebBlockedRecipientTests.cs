@@ -14,16 +14,6 @@ namespace Tests.Web
 
 		public WebBlockedRecipientTests(WebFixture web) { this.web = web; }
 
-		private Browser LogIn(string name, string password)
-		{
-			Browser browser = new Browser(web);
-			browser.Get("Login.aspx");
-			NameValueCollection form = new NameValueCollection();
-			form["ctl00$MPH$txtUserName"] = name;
-			form["ctl00$MPH$txtPassword"] = password;
-			browser.PostBack("ctl00$MPH$LoginImageButton", form);
-			return browser;
-		}
 
 		/// <summary>
 		/// The system administrator adds blocked.test on the entry page; the list page shows it, and the service
@@ -32,7 +22,7 @@ namespace Tests.Web
 		[Fact]
 		public void AddedEntryIsListedAndForwardingToItRefused()
 		{
-			Browser admin = LogIn("admin", "admin");
+			Browser admin = new Browser(web).LogIn("admin", "admin");
 			admin.Get("SystemAdmin/frmSmtpBlockedRecipient.aspx");
 			NameValueCollection form = new NameValueCollection();
 			form["ctl00$MPH$txtDomainName"] = "Blocked.test";

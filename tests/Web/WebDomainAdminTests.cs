@@ -54,16 +54,6 @@ namespace Tests.Web
 			}
 		}
 
-		private static Browser LogIn(WebFixture web, string name, string password)
-		{
-			Browser browser = new Browser(web);
-			browser.Get("Login.aspx");
-			NameValueCollection form = new NameValueCollection();
-			form["ctl00$MPH$txtUserName"] = name;
-			form["ctl00$MPH$txtPassword"] = password;
-			browser.PostBack("ctl00$MPH$LoginImageButton", form);
-			return browser;
-		}
 
 		/// <summary>
 		/// The system administrator adds the domain web.test with its administrator through svcDomainAdmin (no page
@@ -85,7 +75,7 @@ namespace Tests.Web
 				+ "<ShowSpamMenu>true</ShowSpamMenu><ShowStatsMenu>true</ShowStatsMenu><RequireSmtpAuthentication>false</RequireSmtpAuthentication><ShowListMenu>true</ShowListMenu><ListCommandAddress>stserv</ListCommandAddress>");
 			Assert.True(reply.Contains("<Result>true</Result>"), reply);
 
-			Browser boss = LogIn(web, "boss@web.test", "Boss-pw1");
+			Browser boss = new Browser(web).LogIn("boss@web.test", "Boss-pw1");
 			boss.Get("DomainAdmin/frmUser.aspx");
 			NameValueCollection form = Fields(boss.Page);
 			form["ctl00$MPH$wucUserSettings$txtUserName"] = "carl";

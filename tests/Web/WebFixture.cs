@@ -63,6 +63,17 @@ namespace Tests.Web
 
 		public string Get(string path) { return Send(path, null); }
 
+		/// <summary>Signs in on the login page as the given user; the page it leads to is this browser's Page.</summary>
+		public Browser LogIn(string name, string password)
+		{
+			Get("Login.aspx");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtUserName"] = name;
+			form["ctl00$MPH$txtPassword"] = password;
+			PostBack("ctl00$MPH$LoginImageButton", form);
+			return this;
+		}
+
 		/// <summary>
 		/// Posts the last page back to its own address: its hidden fields, then the given fields; eventTarget
 		/// names the control whose post back event runs (empty for a plain button named in fields).

@@ -14,16 +14,6 @@ namespace Tests.Web
 
 		public WebListDigestTests(WebFixture web) { this.web = web; }
 
-		private static Browser LogIn(WebFixture web, string name, string password)
-		{
-			Browser browser = new Browser(web);
-			browser.Get("Login.aspx");
-			NameValueCollection form = new NameValueCollection();
-			form["ctl00$MPH$txtUserName"] = name;
-			form["ctl00$MPH$txtPassword"] = password;
-			browser.PostBack("ctl00$MPH$LoginImageButton", form);
-			return browser;
-		}
 
 		/// <summary>
 		/// The domain's administrator boss is added through svcUserAdmin, the list news through svcMailListAdmin;
@@ -40,7 +30,7 @@ namespace Tests.Web
 			string list = "<DomainName>" + domain + "</DomainName><ListName>news</ListName>";
 			Assert.Contains("<Result>true</Result>", WebAdminTests.Soap(web, "svcMailListAdmin", "AddList", auth + list + "<Moderator>boss</Moderator><Description>News</Description>"));
 
-			Browser boss = LogIn(web, "boss@" + domain, "Pw-2boss");
+			Browser boss = new Browser(web).LogIn("boss@" + domain, "Pw-2boss");
 			boss.Get("DomainAdmin/frmListDigestSettings.aspx?listname=news");
 			NameValueCollection form = WebDomainAdminTests.Fields(boss.Page);
 			form["ctl00$MPH$txtSubject"] = "News digest";

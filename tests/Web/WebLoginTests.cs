@@ -11,14 +11,6 @@ namespace Tests.Web
 
 		public WebLoginTests(WebFixture web) { this.web = web; }
 
-		private static string LogIn(Browser browser, string name, string password)
-		{
-			browser.Get("Login.aspx");
-			NameValueCollection form = new NameValueCollection();
-			form["ctl00$MPH$txtUserName"] = name;
-			form["ctl00$MPH$txtPassword"] = password;
-			return browser.PostBack("ctl00$MPH$LoginImageButton", form);
-		}
 
 		/// <summary>
 		/// The user, the domain administrator and the system administrator each log in over HTTP and land on
@@ -34,11 +26,11 @@ namespace Tests.Web
 			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(false, true), "Dan Boss", "dan", ServiceFixture.Domain, "secret2"));
 			Browser browser = new Browser(web);
 
-			Assert.Contains(EvbeDex.Common.ResourceManager.GetGlobalResourceString("Login_ErrorUsernameNotFound"), LogIn(browser, "eve@" + ServiceFixture.Domain, "wrong"));
+			Assert.Contains(EvbeDex.Common.ResourceManager.GetGlobalResourceString("Login_ErrorUsernameNotFound"), browser.LogIn("eve@" + ServiceFixture.Domain, "wrong").Page);
 
 			foreach (string[] login in new string[][] { new string[] { "eve@" + ServiceFixture.Domain, "secret1", "Main/frmWelcome.aspx", "/Main/frmMessages.aspx" }, new string[] { "dan@" + ServiceFixture.Domain, "secret2", "Main/frmWelcome.aspx", "/Main/frmMessages.aspx" }, new string[] { "admin", "admin", "SystemAdmin/frmWelcome.aspx", "/SystemAdmin/frmDomains.aspx" } })
 			{
-				LogIn(browser, login[0], login[1]);
+				browser.LogIn(login[0], login[1]);
 				Assert.Contains(login[2], browser.Address);
 				Assert.Contains(login[3], browser.Get("Default.aspx"));
 				if (login[0] != "admin") // a user's way into a system administrator's page ends on the error page
@@ -61,7 +53,7 @@ namespace Tests.Web
 		{
 			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Fay Low", "fay", ServiceFixture.Domain, "abc"));
 			Browser browser = new Browser(web);
-			LogIn(browser, "fay@" + ServiceFixture.Domain, "abc");
+			browser.LogIn("fay@" + ServiceFixture.Domain, "abc");
 			Assert.Contains("Main/frmChangePasswordWizard.aspx", browser.Address);
 
 			NameValueCollection form = new NameValueCollection();
@@ -73,7 +65,7 @@ namespace Tests.Web
 			Assert.Contains("Main/frmWelcome.aspx", browser.Address);
 
 			browser.Get("Logout.aspx");
-			LogIn(browser, "fay@" + ServiceFixture.Domain, "longer7");
+			browser.LogIn("fay@" + ServiceFixture.Domain, "longer7");
 			Assert.Contains("Main/frmWelcome.aspx", browser.Address);
 		}
 	}

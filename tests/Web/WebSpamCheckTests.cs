@@ -23,16 +23,11 @@ namespace Tests.Web
 		[Fact]
 		public void SpfWeightsAndBlockingSavedAndShown()
 		{
-			Browser admin = new Browser(web);
-			admin.Get("Login.aspx");
-			NameValueCollection form = new NameValueCollection();
-			form["ctl00$MPH$txtUserName"] = "admin";
-			form["ctl00$MPH$txtPassword"] = "admin";
-			admin.PostBack("ctl00$MPH$LoginImageButton", form);
+			Browser admin = new Browser(web).LogIn("admin", "admin");
 			Assert.Contains("frmSpamLists.aspx?edit=" + SpfGuid + "&amp;ret=spamadmin", admin.Get("SystemAdmin/frmSpamAdministration.aspx"));
 
 			admin.Get("SystemAdmin/frmSpamLists.aspx?edit=" + SpfGuid + "&ret=spamadmin");
-			form = WebDomainAdminTests.Fields(admin.Page);
+			NameValueCollection form = WebDomainAdminTests.Fields(admin.Page);
 			form["wt_wtPass"] = "-7";
 			form["wt_wtFail"] = "43";
 			form["ctl00$MPH$chkBlocking"] = "on";

@@ -29,13 +29,7 @@ namespace Tests.Web
 
 		private Browser LogIn()
 		{
-			Browser browser = new Browser(web);
-			browser.Get("Login.aspx");
-			NameValueCollection form = new NameValueCollection();
-			form["ctl00$MPH$txtUserName"] = Ivy;
-			form["ctl00$MPH$txtPassword"] = "secret1";
-			browser.PostBack("ctl00$MPH$LoginImageButton", form);
-			return browser;
+			return new Browser(web).LogIn(Ivy, "secret1");
 		}
 
 		private void SendBySmtp(string to, string message, string from = "sam@outside.test")
