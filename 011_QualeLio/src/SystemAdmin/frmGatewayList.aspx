@@ -1,7 +1,7 @@
-<%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmGatewayList" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.SystemAdmin.frmGatewayList" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:ButtonBarIcon ID="AddGatewayImageButton" runat="server" />
-<evb:ButtonBarEditIcon ID="btnEdit" runat="server" />
+<evb:ButtonBarIcon ID="AddGatewayImageButton" runat="server" ResourceIDGlobal="@Add" ImageFile="Add.png" NavigateURL="frmGateway.aspx" />
+<evb:ButtonBarEditIcon ID="btnEdit" runat="server" NavigateTarget="doubleclick" />
 <evb:ButtonBarDeleteIcon ID="btnDelete" runat="server" />
 <evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
