@@ -1,14 +1,12 @@
-<%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmMessagePriority" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.SystemAdmin.frmMessagePriority" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:ButtonBarIcon ID="btnAdd" runat="server" />
-<evb:ButtonBarEditIcon ID="btnEdit" runat="server" />
+<evb:ButtonBarIcon ID="btnAdd" runat="server" ResourceIDGlobal="@Add" ImageFile="Add.png" NavigateURL="frmMessagePriorityOverride.aspx" />
+<evb:ButtonBarEditIcon ID="btnEdit" runat="server" NavigateTarget="doubleclick" />
 <evb:ButtonBarDeleteIcon ID="btnDelete" runat="server" />
-<evb:ButtonBarIcon ID="btnSearch" runat="server" />
-<evb:GlobalizedLabel ID="lblSearch" runat="server" />
-<asp:TextBox ID="txtSearchString" runat="server" />
-<asp:DropDownList ID="ddSearchType" runat="server" />
-<evb:ButtonBarIcon ID="btnGo" runat="server" />
-<evb:ButtonBarIcon ID="btnClear" runat="server" />
+<evb:ButtonBarIcon ID="btnSearch" runat="server" ResourceIDGlobal="@Search" ImageFile="Search.png" Visible="false" />
+<table>
+	<tr><td><evb:GlobalizedLabel ID="lblSearch" runat="server" ResourceIDGlobal="@Search" /></td><td><asp:TextBox ID="txtSearchString" runat="server" /> <asp:DropDownList ID="ddSearchType" runat="server" /> <evb:ButtonBarIcon ID="btnGo" runat="server" ResourceIDGlobal="@Go" ImageFile="Search.png" /> <evb:ButtonBarIcon ID="btnClear" runat="server" ResourceIDGlobal="@Clear" ImageFile="Clear.png" /></td></tr>
+</table>
 <evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 <hyper:HyperGrid ID="HyperGrid1" runat="server" OnRegenerateGrid="HyperGrid1_RegenerateGrid" />
