@@ -47,5 +47,26 @@ namespace Tests.Store
 			Assert.False(mailman.Login("alice@example.com", "wrong"));
 			Assert.False(mailman.Login("alice@unknown.com", "s3cret"));
 		}
+
+		/// <summary>
+		/// A fresh folder is the free edition, activated with its limits (one domain, ten users, which
+		/// the remoting API enforces); a paid functionality with an activation no licence server signed
+		/// is neither activated nor Enterprise.
+		/// </summary>
+		[Fact]
+		public void FreeEditionIsActivatedAndAPaidOneOnlyWithASignedActivation()
+		{
+			Mailman mailman = new Mailman();
+			Assert.True(mailman.IsActivated);
+			Assert.False(mailman.IsEnterprise);
+			Assert.Equal(1, mailman.settings.maxDomains);
+			Assert.Equal(10, mailman.settings.maxUsers);
+
+			mailman.settings.functionality = 2;
+			mailman.settings.licenseKey = "K1";
+			mailman.settings.Activation = "made-up activation";
+			Assert.False(mailman.IsActivated);
+			Assert.False(mailman.IsEnterprise);
+		}
 	}
 }

@@ -213,11 +213,19 @@ namespace EvbeDex.ZallaLio.MailStore
 
 		/// <summary>
 		/// The free edition (functionality 0) runs without a key; a paid functionality needs its
-		/// licence key and activation, which Deactivate clears.
+		/// licence key and an activation the licence server signed for that key (License.IsActivated,
+		/// read as the web's Licensing.ProductLicense reads it), which Deactivate clears.
 		/// </summary>
 		public bool IsActivated
 		{
-			get { return settings.functionality == 0 || (settings.licenseKey != "" && settings.Activation != ""); }
+			get
+			{
+				if (settings.functionality == 0)
+					return true;
+				EvbeDex.Licensing.License license = new EvbeDex.Licensing.License(settings.Activation);
+				license.LicenseKey = settings.licenseKey;
+				return settings.licenseKey != "" && license.IsActivated;
+			}
 		}
 
 		public bool IsEnterprise { get { return IsActivated && settings.functionality == 2; } }
