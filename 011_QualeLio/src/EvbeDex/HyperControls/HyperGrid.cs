@@ -137,6 +137,7 @@ namespace EvbeDex.HyperControls
 					RenderRow(html, row, index++);
 				}
 			ViewState["Html"] = html.ToString();
+			columns.Bound = true;
 		}
 
 		private void RenderHeader(StringBuilder html)

@@ -5,11 +5,14 @@ using System.Web.SessionState;
 namespace EvbeDex.Web
 {
 	/// <summary>
-	/// A section of the interface (its name starts with the user type: "UserMail", "AdminSettings" ...)
+	/// A section of the interface (its name starts with the user type: "UserEmail", "AdminSettings" ...)
 	/// and the navigation entries Global.LoadNavigation reads from App_Data/Navigation: each entry
-	/// names a script (a sidebar template .ascx or a page), the section (frame) it belongs to, what
-	/// it requires and its language resource. A section's sidebar shows its entries' templates in
-	/// file order. The current section is kept in the session.
+	/// names a script, the section (frame) it belongs to, what it requires and its language resource.
+	/// A script that is the section's tree file (&lt;section&gt;.xml) makes the section: the header
+	/// offers it, in file order, titled by the resource, to those who meet its requirements; a script
+	/// that is a sidebar template (.ascx) is shown in the section's sidebar, in file order (a section
+	/// without templates shows SectionNavigator, the tree of its file). The current section is kept
+	/// in the session.
 	/// </summary>
 	public class NavigationSection
 	{
@@ -53,11 +56,22 @@ namespace EvbeDex.Web
 		public static NavigationSection GetSection(string name)
 		{
 			string type = name.StartsWith("Admin", StringComparison.OrdinalIgnoreCase) ? "Admin" : "User";
-			NavigationSection section = new NavigationSection(name, null, type, "", "@Section_" + name);
+			NavigationSection declared = GetSections(null).Find(s => string.Equals(s.SectionName, name, StringComparison.OrdinalIgnoreCase));
+			NavigationSection section = new NavigationSection(declared != null ? declared.SectionName : name, null, type, declared != null ? declared.Requirements : "", declared != null ? declared.LanguageEntry : "@Section_" + name);
 			foreach (NavigationSection entry in Navigation.Values)
 				if (!entry.IsSplitter && string.Equals(entry.SectionName, name, StringComparison.OrdinalIgnoreCase) && entry.Script.EndsWith(".ascx", StringComparison.OrdinalIgnoreCase))
 					section.PanelBarTemplates.Add(entry.Script);
 			return section;
+		}
+
+		/// <summary>The sections of a user type ("User" or "Admin", null for all): the entries naming a section's tree file, in file order.</summary>
+		public static List<NavigationSection> GetSections(string type)
+		{
+			List<NavigationSection> sections = new List<NavigationSection>();
+			foreach (NavigationSection entry in Navigation.Values)
+				if (!entry.IsSplitter && (type == null || entry.Type == type) && string.Equals(entry.Script, entry.SectionName + ".xml", StringComparison.OrdinalIgnoreCase))
+					sections.Add(entry);
+			return sections;
 		}
 
 		/// <summary>The first section of the current user type.</summary>

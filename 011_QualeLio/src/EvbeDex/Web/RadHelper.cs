@@ -10,7 +10,8 @@ namespace EvbeDex.Web
 	/// <summary>
 	/// Sets up the RadControls of a page the same way everywhere: the skin of the page's theme,
 	/// localized tab texts, the sidebar's panel templates, the tree of the current page and the
-	/// sizes and toggles saved in cookies.
+	/// sizes and toggles saved in cookies. Tabs, menu, panel bar and tree items
+	/// written with a resource ID as their text show that resource's text.
 	/// </summary>
 	public static class RadHelper
 	{
@@ -31,17 +32,7 @@ namespace EvbeDex.Web
 			if (multiPage != null)
 				tabStrip.MultiPageID = multiPage.ID;
 			foreach (Tab tab in tabStrip.Tabs)
-			{
-				string text = tab.Text;
-				if (text == null || text.Length < 2)
-					continue;
-				if (text[0] == '@')
-					tab.Text = Localizer.Global(text);
-				else if (text[0] == '$')
-					tab.Text = Localizer.PageString(page, text.Substring(1));
-				else if (text[0] == '#')
-					tab.Text = Localizer.Global(text.Substring(1));
-			}
+				tab.Text = Localize(tab.Text, page);
 			if (tabStrip.SelectedIndex < 0 && tabStrip.Tabs.Count > 0)
 			{
 				tabStrip.SelectedIndex = 0;
@@ -50,10 +41,53 @@ namespace EvbeDex.Web
 			}
 		}
 
+		/// <summary>The text of a resource ID ('@' global, '$' page, '#' common resource); any other text as it is.</summary>
+		public static string Localize(string text, Control page)
+		{
+			if (text == null || text.Length < 2)
+				return text;
+			if (text[0] == '@')
+				return Localizer.Global(text);
+			if (text[0] == '$')
+				return Localizer.PageString(page, text.Substring(1));
+			if (text[0] == '#')
+				return Localizer.Global(text.Substring(1));
+			return text;
+		}
+
+		/// <summary>Localizes the menu's items and the skin.</summary>
 		public static void Setup(RadMenu menu, Control page)
 		{
 			menu.Skin = "Menu";
 			menu.SkinsPath = SkinsPath(page);
+			Localize(menu.Items, page);
+		}
+
+		private static void Localize(RadMenuItemCollection items, Control page)
+		{
+			foreach (RadMenuItem item in items)
+			{
+				item.Text = Localize(item.Text, page);
+				Localize(item.Items, page);
+			}
+		}
+
+		private static void Localize(RadPanelItemCollection items, Control page)
+		{
+			foreach (RadPanelItem item in items)
+			{
+				item.Text = Localize(item.Text, page);
+				Localize(item.Items, page);
+			}
+		}
+
+		private static void Localize(RadTreeNodeCollection nodes, Control page)
+		{
+			foreach (RadTreeNode node in nodes)
+			{
+				node.Text = Localize(node.Text, page);
+				Localize(node.Nodes, page);
+			}
 		}
 
 		public static void Setup(RadComboBox comboBox, Control page)
@@ -66,12 +100,14 @@ namespace EvbeDex.Web
 		{
 			panelBar.Skin = "PanelBar";
 			panelBar.SkinsPath = SkinsPath(page);
+			Localize(panelBar.Items, page);
 		}
 
 		public static void Setup(RadTreeView tree, Control page)
 		{
 			tree.Skin = "TreeView";
 			tree.SkinsPath = SkinsPath(page);
+			Localize(tree.Nodes, page);
 		}
 
 		public static void Setup(RadSplitter splitter, Control page)
