@@ -6,7 +6,7 @@ namespace EvbeDex.ZallaLio.MailStore
 	/// A person's contact details: a user's own information or an address book entry.
 	/// </summary>
 	[Serializable]
-	public class ContactInfo
+	public class ContactInfo : IComparable
 	{
 		public string ID = Guid.NewGuid().ToString().ToUpperInvariant();
 		public string Username = "";
@@ -41,5 +41,12 @@ namespace EvbeDex.ZallaLio.MailStore
 		public string[] Categories = new string[0];
 		public bool HideFromLdap;
 		public DateTime LastModifiedUTC = DateTime.UtcNow;
+
+		/// <summary>Orders contacts by the name they show (display name, else full name), as the address book lists them.</summary>
+		public int CompareTo(object obj)
+		{
+			ContactInfo other = obj as ContactInfo;
+			return other == null ? 1 : string.Compare(Name.DisplayAs.Length > 0 ? Name.DisplayAs : Name.FullName, other.Name.DisplayAs.Length > 0 ? other.Name.DisplayAs : other.Name.FullName, StringComparison.CurrentCultureIgnoreCase);
+		}
 	}
 }

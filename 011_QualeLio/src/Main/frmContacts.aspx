@@ -1,6 +1,13 @@
 <%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.frmContacts" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:ButtonBarIcon ID="btnAddContact" runat="server" />
-<evb:ButtonBarIcon ID="btnImportVcard" runat="server" />
-<asp:Table ID="tblContacts" runat="server" />
+<div>
+	<evb:ButtonBarIcon ID="btnAddContact" runat="server" ResourceIDGlobal="@AddContact" ImageFile="Add.png" />
+	<evb:ButtonBarIcon ID="btnImportVcard" runat="server" ResourceIDGlobal="@ImportVcards" ImageFile="Import.png" />
+</div>
+<asp:Table ID="tblContacts" runat="server">
+	<asp:TableHeaderRow>
+		<asp:TableHeaderCell><evb:GlobalizedLabel runat="server" ResourceIDGlobal="@Name" /></asp:TableHeaderCell>
+		<asp:TableHeaderCell><evb:GlobalizedLabel runat="server" ResourceIDGlobal="@Email" /></asp:TableHeaderCell>
+	</asp:TableHeaderRow>
+</asp:Table>
 </asp:Content>
