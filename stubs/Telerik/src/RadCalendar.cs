@@ -115,8 +115,11 @@ namespace Telerik.WebControls
 					cell.CssClass = (day.Month != month.Month ? "OtherMonth " : "") + (info.IsSelected ? "Selected " : "") + (info.IsToday ? "Today" : "");
 					if (DayRender != null)
 						DayRender(this, new DayRenderEventArgs(cell, info));
-					if (Page != null)
+					// the day's link holds the day's text when DayRender wrote one (a cell with controls shows no text), unless that text has links of its own
+					if (Page != null && cell.Text.Length == 0)
 						cell.Controls.AddAt(0, new LiteralControl("<a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, "day:" + day.ToString("yyyy-MM-dd")) + "\">" + day.Day + "</a>"));
+					else if (Page != null && cell.Text.IndexOf("<a ", StringComparison.OrdinalIgnoreCase) < 0)
+						cell.Text = "<a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, "day:" + day.ToString("yyyy-MM-dd")) + "\">" + cell.Text + "</a>";
 					cell.RenderControl(writer);
 				}
 				writer.RenderEndTag();
