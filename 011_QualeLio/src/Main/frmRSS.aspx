@@ -12,3 +12,9 @@
 <asp:UpdatePanel ID="UpdatePanel3" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 <asp:Label ID="CounterLabel" runat="server" />
 </asp:Content>
+<asp:Content ContentPlaceHolderID="Scripts" runat="server">
+<script type="text/javascript">
+// an item's double click (and Read) opens the article it links to
+function NavToLink(url) { window.open(url, '_blank'); }
+</script>
+</asp:Content>

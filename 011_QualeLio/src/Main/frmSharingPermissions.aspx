@@ -3,7 +3,7 @@
 <div>
 	<evb:ButtonBarIcon ID="btnAddUser" runat="server" ResourceIDGlobal="@AddUser" ImageFile="AddUser.png" />
 	<evb:ButtonBarIcon ID="btnAddGroup" runat="server" ResourceIDGlobal="@AddGroup" ImageFile="AddGroup.png" />
-	<evb:ButtonBarEditIcon ID="EditIcon" OnClick="EditIcon_Click" runat="server" ClientSideScriptOnClick="var c=document.getElementsByName('ctl00$MPH$HyperGrid1$check');for(var i=0;c[i];i++)if(c[i].checked){DoubleClick(c[i].parentNode.parentNode.getElementsByTagName('a')[0].href);break;}" />
+	<evb:ButtonBarEditIcon ID="EditIcon" OnClick="EditIcon_Click" runat="server" ClientSideScriptOnClick="var c=document.getElementsByName('ctl00$MPH$HyperGrid1$check');for(var i=0;c[i];i++)if(c[i].checked){location.href=c[i].parentNode.parentNode.getElementsByTagName('a')[0].href;break;}" />
 	<evb:ButtonBarDeleteIcon ID="DeleteIcon" OnClick="DeleteIcon_Click" runat="server" />
 	<evb:ButtonBarIcon ID="btnBack" runat="server" ResourceIDGlobal="@Back" ImageFile="Back.png" NavigateURL="frmMySharedResources.aspx" />
 </div>

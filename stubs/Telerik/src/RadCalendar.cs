@@ -88,6 +88,8 @@ namespace Telerik.WebControls
 				if (ShowRowHeaders)
 				{
 					writer.RenderBeginTag(HtmlTextWriterTag.Th);
+					if (EnableViewSelector)
+						RenderLink(writer, "view:" + month.ToString("yyyy-MM-dd"), "&gt;&gt;");	// selects the whole month
 					writer.RenderEndTag();
 				}
 				for (int i = 0; i < 7; i++)
@@ -148,6 +150,11 @@ namespace Telerik.WebControls
 					if (DefaultViewChanged != null)
 						DefaultViewChanged(this, new DefaultViewChangedEventArgs(date));
 					return;
+				case "view":
+					selectedDates.Clear();
+					for (DateTime d = date; d.Month == date.Month; d = d.AddDays(1))
+						selectedDates.Add(new RadDate(d));
+					break;
 				case "week":
 					selectedDates.Clear();
 					for (int i = 0; i < 7; i++)

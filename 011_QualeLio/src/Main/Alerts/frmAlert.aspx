@@ -29,7 +29,7 @@
 	<rad:PageView ID="ActionsTab" runat="server">
 		<span id="GridButtons" runat="server">
 			<evb:ButtonBarIcon ID="btnAdd" runat="server" ResourceIDGlobal="@AddAction" ImageFile="Add.png" />
-			<evb:ButtonBarEditIcon ID="btnEdit" runat="server" ClientSideScriptOnClick="var c=document.getElementsByName('ctl00$MPH$HyperGrid1$check');for(var i=0;c[i];i++)if(c[i].checked){DoubleClick(c[i].parentNode.parentNode.getElementsByTagName('a')[0].href);break;}" />
+			<evb:ButtonBarEditIcon ID="btnEdit" runat="server" ClientSideScriptOnClick="var c=document.getElementsByName('ctl00$MPH$HyperGrid1$check');for(var i=0;c[i];i++)if(c[i].checked){location.href=c[i].parentNode.parentNode.getElementsByTagName('a')[0].href;break;}" />
 			<evb:ButtonBarDeleteIcon ID="btnDelete" runat="server" />
 		</span>
 		<evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />

@@ -39,7 +39,7 @@
 		<td valign="top">
 			<table id="tblDate" runat="server">
 				<tr id="tblDateMonth" runat="server"><td></td></tr>
-				<tr id="RowCal" runat="server"><td><rad:RadCalendar ID="Calendar2" OnSelectionChanged="Calendar2_SelectionChanged" OnDefaultViewChanged="Calendar2_DefaultViewChanged" OnDayRender="Calendar2_DayRender" runat="server" /></td></tr>
+				<tr id="RowCal" runat="server"><td><rad:RadCalendar ID="Calendar2" ShowRowHeaders="true" EnableViewSelector="true" OnSelectionChanged="Calendar2_SelectionChanged" OnDefaultViewChanged="Calendar2_DefaultViewChanged" OnDayRender="Calendar2_DayRender" runat="server" /></td></tr>
 				<tr id="tblDateYear" runat="server"><td></td></tr>
 			</table>
 			<table id="RowCalTable2" runat="server">
@@ -57,4 +57,12 @@
 		</td>
 	</tr>
 </table>
+</asp:Content>
+<asp:Content ContentPlaceHolderID="Scripts" runat="server">
+<script type="text/javascript">
+// the functions the code's new-event button and event links call: an event opens in a popup (the user's default), which calls UpdateGrid here once it saved
+function OpenNewMessage(url, width, height) { window.open(url, '_blank', 'width=' + width + ',height=' + height + ',resizable=yes,scrollbars=yes'); }
+function OpenUniqueNewMessage(url, width, height, name) { window.open(url, 'event' + String(name).replace(/\W/g, ''), 'width=' + width + ',height=' + height + ',resizable=yes,scrollbars=yes'); }
+function UpdateGrid() { window.location.href = window.location.href; }
+</script>
 </asp:Content>

@@ -2,7 +2,7 @@
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <div>
 	<evb:ButtonBarIcon ID="btnAttach" runat="server" ResourceIDGlobal="@MapResource" ImageFile="Add.png" />
-	<evb:ButtonBarEditIcon ID="EditIcon" OnClick="EditIcon_Click" runat="server" ClientSideScriptOnClick="var c=document.getElementsByName('ctl00$MPH$HyperGrid1$check');for(var i=0;c[i];i++)if(c[i].checked){DoubleClick(c[i].parentNode.parentNode.getElementsByTagName('a')[0].href);break;}" />
+	<evb:ButtonBarEditIcon ID="EditIcon" OnClick="EditIcon_Click" runat="server" ClientSideScriptOnClick="var c=document.getElementsByName('ctl00$MPH$HyperGrid1$check');for(var i=0;c[i];i++)if(c[i].checked){location.href=c[i].parentNode.parentNode.getElementsByTagName('a')[0].href;break;}" />
 	<evb:ButtonBarDeleteIcon ID="DeleteIcon" OnClick="DeleteIcon_Click" runat="server" />
 </div>
 <evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
