@@ -9,13 +9,14 @@
 	<evb:ButtonBarIcon ID="btnDelete" runat="server" ResourceIDGlobal="@Delete" ImageFile="Delete.png" />
 	<evb:ButtonBarIcon ID="btnCancel" runat="server" ResourceIDGlobal="@Cancel" ImageFile="Cancel.png" />
 </div>
-<rad:RadTabStrip ID="TabStrip" runat="server">
+<%-- the contact control shows all its fields on one page: it has no page views for these tabs to switch --%>
+<rad:RadTabStrip ID="TabStrip" runat="server" Visible="false">
 	<Tabs>
-		<rad:Tab ID="Tab1" Text="@General" Selected="true" />
-		<rad:Tab ID="Tab2" Text="@Home" />
-		<rad:Tab ID="Tab3" Text="@Business" />
-		<rad:Tab ID="Tab5" Text="@Notes" />
-		<rad:Tab ID="Tab4" Text="@Categories" />
+		<rad:Tab ID="Tab1" Text="@General" />
+		<rad:Tab ID="Tab2" Text="@Personal" />
+		<rad:Tab ID="Tab3" Text="@Home" />
+		<rad:Tab ID="Tab5" Text="@Business" />
+		<rad:Tab ID="Tab4" Text="@Notes" />
 	</Tabs>
 </rad:RadTabStrip>
 <ascx:ContactInfo ID="wucContactInfo" runat="server" />
