@@ -355,8 +355,6 @@ namespace QualeLio.Main
             try
             {
                 ContactData contactData;
-                if (wucContactInfo.ContactData.DisplayAs.Trim().Length == 0 && wucContactInfo.ContactData.fullName.Length == 0)
-                    throw new UserInputException(PageString("NeedName"));
 
                 // Get variables passed via querystring
                 string objId = Request.QueryString["guid"] != null ? Request.QueryString["guid"] : "";

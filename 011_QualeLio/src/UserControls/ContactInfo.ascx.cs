@@ -106,8 +106,8 @@ namespace QualeLio.UserControls
 		}
 
 		/// <summary>
-		/// The contact in the form. Reading it throws a UserInputException when ValidateEmailAddress is on
-		/// and the address is not one.
+		/// The contact in the form. Reading it throws a UserInputException when it has no name (display,
+		/// first or last), or when ValidateEmailAddress is on and the address is not one.
 		/// </summary>
 		public ContactData ContactData
 		{
@@ -116,6 +116,8 @@ namespace QualeLio.UserControls
 				string email = txtEmail.Text.Trim();
 				if (ValidateEmailAddress && email.Length > 0 && !EvbeDex.Common.Parser.VerifyEmail(email))
 					throw new UserInputException(ResourceManager.GetGlobalResourceString("@InvalidEmailAddress"));
+				if ((txtDisplayAs.Text + txtFirstName.Text + txtLastName.Text).Trim().Length == 0)
+					throw new UserInputException(ResourceManager.GetGlobalResourceString("@NeedName"));
 				ContactData c = new ContactData();
 				if (ViewState["guid"] != null)
 					c.guid = (string)ViewState["guid"];
