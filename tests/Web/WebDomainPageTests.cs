@@ -1,0 +1,63 @@
+using System.Collections.Specialized;
+using EvbeDex.ZallaLio.Remoting;
+using Tests.Service;
+using Tests.Tcp;
+using Xunit;
+
+namespace Tests.Web
+{
+	/// <summary>
+	/// The system administrator's domain page (SystemAdmin/frmDomain) through the web host with the mail service running.
+	/// </summary>
+	public class WebDomainPageTests : IClassFixture<WebFixture>
+	{
+		private WebFixture web;
+
+		public WebDomainPageTests(WebFixture web) { this.web = web; }
+
+		private static NameValueCollection Ports(int smtp)
+		{
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtIP"] = "127.0.0.1";
+			form["ctl00$MPH$txtSmtpPort"] = smtp.ToString();
+			form["ctl00$MPH$txtPopPort"] = TcpServerTests.FreePort().ToString();
+			form["ctl00$MPH$txtImapPort"] = TcpServerTests.FreePort().ToString();
+			form["ctl00$MPH$txtLdapPort"] = TcpServerTests.FreePort().ToString();
+			return form;
+		}
+
+		/// <summary>
+		/// With no domain (svc.test goes first: an unlicensed install holds one), the system administrator opens the page
+		/// from frmDomains' add button and adds new.test with its administrator, who then signs in; a second domain is
+		/// refused with the page's message; the domain's new SMTP port saved on the page is one the service listens on.
+		/// </summary>
+		[Fact]
+		public void SystemAdministratorAddsAndEditsDomain()
+		{
+			RemoteMail.DeleteDomain(web.Service.Admin.sessionStr, ServiceFixture.Domain, true);
+			Browser admin = new Browser(web).LogIn("admin", "admin");
+			Assert.Contains("window.location.href = &#39;frmDomain.aspx&#39;", admin.Get("SystemAdmin/frmDomains.aspx"));
+			admin.Get("SystemAdmin/frmDomain.aspx");
+			NameValueCollection form = Ports(TcpServerTests.FreePort());
+			form["ctl00$MPH$txtDomainName"] = "new.test";
+			form["ctl00$MPH$txtAdminUserName"] = "boss";
+			form["ctl00$MPH$txtAdminPassword"] = "Boss-pw1";
+			admin.PostBack("ctl00$MPH$SaveButton", form);
+			Assert.True(admin.Address.Contains("frmDomains.aspx") && admin.Page.Contains("new.test"), admin.Page);
+			Browser boss = new Browser(web).LogIn("boss@new.test", "Boss-pw1");
+			Assert.DoesNotContain("Login.aspx", boss.Address);
+
+			admin.Get("SystemAdmin/frmDomain.aspx");
+			form["ctl00$MPH$txtDomainName"] = "second.test";
+			admin.PostBack("ctl00$MPH$SaveButton", form);
+			Assert.True(admin.Address.Contains("frmDomain.aspx") && admin.Page.Contains("NoMoreDomains"), admin.Page);
+
+			int smtp = TcpServerTests.FreePort();
+			admin.Get("SystemAdmin/frmDomain.aspx?domain=new.test");
+			admin.PostBack("ctl00$MPH$SaveButton", Ports(smtp));
+			Assert.True(admin.Address.Contains("frmDomains.aspx"), admin.Page);
+			using (LineClient client = new LineClient(smtp))
+				Assert.StartsWith("220 ", client.ReadLine());
+		}
+	}
+}
