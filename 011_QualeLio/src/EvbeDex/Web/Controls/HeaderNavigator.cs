@@ -33,7 +33,9 @@ namespace EvbeDex.Web.Controls
 			string name = Page.Request.QueryString["section"];
 			if (name == null || Page.IsPostBack || Page.Session == null || Page.Session["RedirectURL"] != null)
 				return;
-			foreach (NavigationSection section in NavigationSection.GetSections(null))
+			// the sections the header offers (the user's while the system administrator acts as a user)
+			string type = string.IsNullOrEmpty(Page.Request.QueryString["Impersonating"]) ? Type : "User";
+			foreach (NavigationSection section in NavigationSection.GetSections(type))
 				if (string.Equals(section.SectionName, name, StringComparison.OrdinalIgnoreCase))
 				{
 					// the root master page puts the application's path before it while impersonating
