@@ -1,4 +1,4 @@
 <%@ Page Language="C#" Inherits="QualeLio.Main.frmEmptyPreview" MasterPageFile="~/MasterPages/Horizon/InnerPreview.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:GlobalizedLabel ID="GlobalizedLabel1" runat="server" />
+<p><evb:GlobalizedLabel ID="GlobalizedLabel1" runat="server" ResourceIDGlobal="@NoItemSelected" /></p>
 </asp:Content>

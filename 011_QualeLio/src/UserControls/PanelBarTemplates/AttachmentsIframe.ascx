@@ -1,2 +1,2 @@
 <%@ Control Language="C#" Inherits="QualeLio.UserControls.PanelBarTemplates.AttachmentsIframe" %>
-<span id="UploadIFrame" runat="server"></span>
+<iframe id="UploadIFrame" runat="server" frameborder="0" width="100%" height="300"></iframe>
