@@ -1,12 +1,18 @@
 <%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.frmFolderRename" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:ButtonBarIcon ID="CancelButton" runat="server" />
-<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" />
+<evb:ButtonBarIcon ID="SaveTextImageButton" runat="server" ResourceIDGlobal="@Save" ImageFile="Save.png" />
+<evb:ButtonBarIcon ID="CancelButton" runat="server" ResourceIDGlobal="@Cancel" ImageFile="Cancel.png" NavigateURL="frmFolders.aspx" />
+<p><evb:GlobalizedLabel ID="Globalizedlabel5" runat="server" ResourceIDPage="Explanation" /></p>
+<p><evb:GlobalizedLabel ID="lblRenameSharedWarning" runat="server" ResourceIDPage="RenameSharedWarning" /></p>
+<table>
+	<tr><td><evb:GlobalizedLabel ID="Globalizedlabel2" runat="server" ResourceIDGlobal="@CurrentName" /></td><td><asp:Label ID="lblOldFolderName" runat="server" /></td></tr>
+	<tr><td><evb:GlobalizedLabel ID="Globalizedlabel1" runat="server" ResourceIDGlobal="@NewName" /></td><td><evb:HyperTextBox ID="txtFolderName" runat="server" /></td></tr>
+</table>
+<script type="text/javascript">
+// after saving, the script the code writes (the folder list frame's ChangeFoldersIfNeccesary, ReloadLeftBar, ClosePopup) leads back to the folder list
+function ClosePopup() { location.href = 'frmFolders.aspx'; }
+function ReloadLeftBar() { location.href = 'frmFolders.aspx'; }
+if (!parent.ChangeFoldersIfNeccesary) parent.ChangeFoldersIfNeccesary = function (oldFolder, url) { };
+</script>
 <asp:Label ID="InjectScript" runat="server" />
-<evb:GlobalizedLabel ID="Globalizedlabel5" runat="server" />
-<evb:GlobalizedLabel ID="lblRenameSharedWarning" runat="server" />
-<evb:GlobalizedLabel ID="Globalizedlabel2" runat="server" />
-<asp:Label ID="lblOldFolderName" runat="server" />
-<evb:GlobalizedLabel ID="Globalizedlabel1" runat="server" />
-<evb:HyperTextBox ID="txtFolderName" runat="server" />
 </asp:Content>
