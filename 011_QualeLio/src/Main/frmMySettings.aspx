@@ -1,17 +1,18 @@
 <%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.Main.frmMySettings" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <%@ Register TagPrefix="ascx" TagName="UserSettings" Src="~/UserControls/UserSettings.ascx" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:ButtonBarIcon ID="btnSave" runat="server" />
-<evb:ButtonBarIcon ID="btnShowPassword" runat="server" />
-<rad:RadTabStrip ID="TabStrip" runat="server">
+<evb:ButtonBarIcon ID="btnSave" runat="server" ResourceIDGlobal="@Save" ImageFile="Save.png" />
+<evb:ButtonBarIcon ID="btnShowPassword" runat="server" ResourceIDGlobal="@ShowPassword" ImageFile="Icons/Password.png" />
+<%-- the settings control shows all its fields on one page: it has no page views for these tabs to switch --%>
+<rad:RadTabStrip ID="TabStrip" runat="server" Visible="false">
 	<Tabs>
-		<rad:Tab ID="Tab1" />
-		<rad:Tab ID="Tab3" />
-		<rad:Tab ID="Tab4" />
-		<rad:Tab ID="Tab2" />
-		<rad:Tab ID="Tab5" />
-		<rad:Tab ID="Tab6" />
-		<rad:Tab ID="Tab7" />
+		<rad:Tab ID="Tab1" Text="@Account" />
+		<rad:Tab ID="Tab3" Text="@Forwarding" />
+		<rad:Tab ID="Tab4" Text="@Compose" />
+		<rad:Tab ID="Tab2" Text="@Options" />
+		<rad:Tab ID="Tab5" Text="@Signature" />
+		<rad:Tab ID="Tab6" Text="@Advanced" />
+		<rad:Tab ID="Tab7" Text="@Sharing" />
 	</Tabs>
 </rad:RadTabStrip>
 <ascx:UserSettings ID="wucUserSettings" runat="server" />

@@ -51,6 +51,7 @@ namespace QualeLio.UserControls
 		{
 			ViewState["user"] = user;
 			ViewState["settings"] = settings;
+			if (IsPostBack) return;	// a post back keeps what the form holds (the pages set the form on every load)
 			txtUserName.Text = user.userName;
 			txtUserName.Enabled = false;
 			lblDomain.Text = "@" + user.domain;
@@ -66,7 +67,7 @@ namespace QualeLio.UserControls
 		public void SetFormForNewUser(EvbeDex.ZallaLio.Remoting.UserSettings defaults)
 		{
 			ViewState["defaults"] = defaults;
-			chkLdapOptOut.Checked = defaults.HideFromLdap;
+			if (!IsPostBack) chkLdapOptOut.Checked = defaults.HideFromLdap;
 			Show(defaults);
 		}
 
@@ -74,7 +75,7 @@ namespace QualeLio.UserControls
 		{
 			ViewState["defaults"] = defaults;
 			trUserRows.Visible = false;
-			chkLdapOptOut.Checked = defaults.HideFromLdap;
+			if (!IsPostBack) chkLdapOptOut.Checked = defaults.HideFromLdap;
 			Show(defaults);
 		}
 
@@ -121,7 +122,7 @@ namespace QualeLio.UserControls
 			Read(settings);
 			if (settings.UserContactInfo != null)
 				settings.UserContactInfo.HideFromLdap = chkLdapOptOut.Checked;
-			string[] addresses = txtForwardList.Text.Split(new char[] { '\r', '\n', ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
+			string[] addresses = txtForwardList.Text.Split(new char[] { '\r', '\n', ',', ';', '\t', ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			for (int i = 0; i < addresses.Length; i++)
 			{
 				addresses[i] = addresses[i].Trim();
@@ -153,7 +154,7 @@ namespace QualeLio.UserControls
 			{
 				FieldInfo f = source.GetType().GetField(c.ID);
 				c.Visible = f != null;
-				if (f == null)
+				if (f == null || IsPostBack)
 					continue;
 				if (c is CheckBox)
 					((CheckBox)c).Checked = (bool)f.GetValue(source);
