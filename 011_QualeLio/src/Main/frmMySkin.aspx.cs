@@ -67,7 +67,7 @@ namespace QualeLio.Main
 			{
 				// Only the last folder name is kept as the skin name. Example: a path ending in
 				// "Skins\Blue" gives "Blue".
-				lastSlash = dirName.LastIndexOf("\\");
+				lastSlash = dirName.LastIndexOfAny(new char[] { '\\', '/' });
 				sdirName = dirName.Substring(lastSlash + 1);
 
 				lstSkins.Items.Add(new ListItem(sdirName, sdirName));
