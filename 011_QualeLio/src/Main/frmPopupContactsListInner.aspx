@@ -6,4 +6,8 @@
 <asp:BoundColumn DataField="email" SortExpression="email" />
 </Columns></evb:HoverGrid>
 <asp:LinkButton ID="btnSubmit" runat="server" />
+<script type="text/javascript">
+// the heading's check box checks or clears every row
+function SetChecked(on) { var boxes = document.getElementsByName('chk'); for (var i = 0; i < boxes.length; i++) boxes[i].checked = on; }
+</script>
 </asp:Content>

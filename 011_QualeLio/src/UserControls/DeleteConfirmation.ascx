@@ -6,6 +6,6 @@
 	<asp:Literal ID="ConfirmPurgeAll" runat="server" />
 	<div id="Button" runat="server">
 		<evb:ButtonBarIcon ID="SaveButton" runat="server" ResourceIDGlobal="@OK" />
-		<evb:ButtonBarIcon ID="CancelButton" runat="server" ResourceIDGlobal="@Cancel" />
+		<evb:ButtonBarIcon ID="CancelButton" runat="server" ResourceIDGlobal="@Cancel" ClientSideScriptOnClick="document.getElementById('DeleteConfirmation').style.display = 'none';" />
 	</div>
 </div>
