@@ -24,7 +24,7 @@
 <rad:RadGrid ID="Grid" runat="server" OnItemCreated="Grid_ItemCreated" OnItemDataBound="Grid_ItemDataBound" OnItemCommand="Grid_ItemCommand" OnPageIndexChanged="Grid_PageIndexChanged" OnSortCommand="Grid_SortCommand" OnDataBound="Grid_DataBound">
 	<MasterTableView>
 		<Columns>
-			<rad:GridBoundColumn UniqueName="chk" DataField="id" DataFormatString="&lt;input type=&quot;checkbox&quot; name=&quot;chk&quot; value=&quot;{0}&quot; /&gt;" HtmlEncode="false" />
+			<rad:GridBoundColumn UniqueName="chk" DataField="id" DataFormatString="&lt;input type=&quot;checkbox&quot; name=&quot;chk&quot; value=&quot;{0}&quot; onclick=&quot;cb(event);&quot; /&gt;" HtmlEncode="false" />
 			<rad:GridBoundColumn UniqueName="blank" DataField="NewIcon" HtmlEncode="false" />
 			<rad:GridBoundColumn UniqueName="Attachment" DataField="Attachment" HtmlEncode="false" />
 			<rad:GridBoundColumn UniqueName="HasBeenRead" DataField="HasBeenRead" Display="false" />
@@ -65,7 +65,8 @@ function Selected() {
 }
 function MoveMenu(folder) { PostCommand('Move "' + folder + '" ' + Selected()); }
 function DM(item) { PostCommand('Delete ' + item); }
-function cb(e) { }
+// the row's cells cancel clicks (the code's onclick: return false); the check boxes and delete links keep theirs
+function cb(e) { if (e.stopPropagation) e.stopPropagation(); e.cancelBubble = true; }
 function ToggleSearch() { var bar = document.getElementById('<%= trSearchBar.ClientID %>'); bar.style.display = bar.style.display == 'none' ? '' : 'none'; }
 function Search() {
 	PostCommand('Search ' + document.getElementById('<%= chkNewOnly.ClientID %>').checked + ' ' + document.getElementById('<%= ddCrit.ClientID %>').value + ' '

@@ -345,7 +345,8 @@ namespace QualeLio.Main
 
 		private void frmMessagesX_Load(object sender, System.EventArgs e)
 		{
-			HelperClasses.RadMenuHelper.BuildMenu(MoveMenu, this);
+			if (!IsPostBack)	// the items keep their links in view state; translated again, the move links got the application path before "javascript:"
+				HelperClasses.RadMenuHelper.BuildMenu(MoveMenu, this);
 
 			LoadingImage.ImageUrl = EvbeDex.Web.WebPath.VirtualAppPath + "App_Themes/" + this.Page.Theme + "/Images/Misc/LoadingIndicator.gif";
 
