@@ -88,6 +88,8 @@ namespace Telerik.WebControls
 				if (ShowRowHeaders)
 				{
 					writer.RenderBeginTag(HtmlTextWriterTag.Th);
+					if (EnableViewSelector)
+						RenderLink(writer, "view:" + month.ToString("yyyy-MM-dd"), "&gt;&gt;");	// selects the whole month
 					writer.RenderEndTag();
 				}
 				for (int i = 0; i < 7; i++)
@@ -115,8 +117,11 @@ namespace Telerik.WebControls
 					cell.CssClass = (day.Month != month.Month ? "OtherMonth " : "") + (info.IsSelected ? "Selected " : "") + (info.IsToday ? "Today" : "");
 					if (DayRender != null)
 						DayRender(this, new DayRenderEventArgs(cell, info));
-					if (Page != null)
+					// the day's link holds the day's text when DayRender wrote one (a cell with controls shows no text), unless that text has links of its own
+					if (Page != null && cell.Text.Length == 0)
 						cell.Controls.AddAt(0, new LiteralControl("<a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, "day:" + day.ToString("yyyy-MM-dd")) + "\">" + day.Day + "</a>"));
+					else if (Page != null && cell.Text.IndexOf("<a ", StringComparison.OrdinalIgnoreCase) < 0)
+						cell.Text = "<a href=\"" + Page.ClientScript.GetPostBackClientHyperlink(this, "day:" + day.ToString("yyyy-MM-dd")) + "\">" + cell.Text + "</a>";
 					cell.RenderControl(writer);
 				}
 				writer.RenderEndTag();
@@ -145,6 +150,11 @@ namespace Telerik.WebControls
 					if (DefaultViewChanged != null)
 						DefaultViewChanged(this, new DefaultViewChangedEventArgs(date));
 					return;
+				case "view":
+					selectedDates.Clear();
+					for (DateTime d = date; d.Month == date.Month; d = d.AddDays(1))
+						selectedDates.Add(new RadDate(d));
+					break;
 				case "week":
 					selectedDates.Clear();
 					for (int i = 0; i < 7; i++)
