@@ -152,7 +152,7 @@ namespace QualeLio.UserControls
 		{
 			foreach (WebControl c in Options)
 			{
-				FieldInfo f = source.GetType().GetField(c.ID);
+				FieldInfo f = Field(source, c.ID);
 				c.Visible = f != null;
 				if (f == null || IsPostBack)
 					continue;
@@ -168,7 +168,7 @@ namespace QualeLio.UserControls
 		{
 			foreach (WebControl c in Options)
 			{
-				FieldInfo f = target.GetType().GetField(c.ID);
+				FieldInfo f = Field(target, c.ID);
 				if (f == null || !c.Visible)
 					continue;
 				try
@@ -180,6 +180,18 @@ namespace QualeLio.UserControls
 					throw new UserInputException(ResourceManager.GetGlobalResourceString("@InvalidNumber") + " " + c.ID);
 				}
 			}
+		}
+
+		/// <summary>The field an option stands for; the system's defaults name theirs "default..." (as UserSettingsHelper reads them)</summary>
+		private static FieldInfo Field(object o, string id)
+		{
+			if (!(o is GlobalMailSettingsData))
+				return o.GetType().GetField(id);
+			if (id == "plusAddressingEnabled")
+				id = "plusAddressingEnable";
+			else if (id == "enablePopRetrieval")
+				id = "userEnablePopRetrieval";
+			return o.GetType().GetField("default" + char.ToUpperInvariant(id[0]) + id.Substring(1));
 		}
 
 		/// <summary>Copies the fields two objects share, by name and type</summary>
