@@ -76,14 +76,15 @@ namespace Tests.Web
 
 		/// <summary>
 		/// Posts the last page back to its own address: its hidden fields, then the given fields; eventTarget
-		/// names the control whose post back event runs (empty for a plain button named in fields).
+		/// names the control whose post back event runs (empty for a plain button named in fields), with its argument.
 		/// </summary>
-		public string PostBack(string eventTarget, NameValueCollection fields)
+		public string PostBack(string eventTarget, NameValueCollection fields, string eventArgument = "")
 		{
 			NameValueCollection form = new NameValueCollection();
 			foreach (Match m in Regex.Matches(Page, "<input[^>]*type=\"hidden\"[^>]*name=\"([^\"]*)\"[^>]*value=\"([^\"]*)\"", RegexOptions.IgnoreCase))
 				form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
 			form["__EVENTTARGET"] = eventTarget;
+			form["__EVENTARGUMENT"] = eventArgument;
 			form.Add(fields);
 			return Send(Address, form);
 		}

@@ -134,6 +134,28 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// A checked message moved from the Inbox's list into a folder of the user's own mailbox is in that folder
+		/// and deleted from the Inbox (struck through there, as the user's delete option marks it).
+		/// </summary>
+		[Fact]
+		public void MessageIsMovedFromTheListIntoAFolder()
+		{
+			SendBySmtp(Ivy, "From: sam@outside.test\r\nTo: " + Ivy + "\r\nSubject: File me away\r\n\r\nhello");
+			Browser browser = LogIn();
+			browser.Get("Main/frmFolder.aspx");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtFolderName"] = "Kept";
+			browser.PostBack("ctl00$MPH$SaveTextImageButton", form);
+			string list = WaitFor(browser, "Main/frmMessages.aspx?folder=Inbox", "File me away");
+			// the row's delete link, after its subject, names the message as the list's commands take it
+			string item = Regex.Match(list.Substring(list.IndexOf("File me away")), "DM\\('([^']*)'\\)").Groups[1].Value;
+			list = browser.PostBack("ctl00$MPH$RefreshImageButton", new NameValueCollection(), "Move \"Kept\" " + item + "|");
+			list = list.Substring(0, list.IndexOf("File me away"));
+			Assert.Contains("line-through", list.Substring(list.LastIndexOf("<tr")));
+			Assert.Contains("File me away", browser.Get("Main/frmMessages.aspx?folder=Kept"));
+		}
+
+		/// <summary>
 		/// A contact, a task, a calendar event and a note saved on their pages are in the user's address book, task list,
 		/// calendar and notes; the global address list shows the domain's users.
 		/// </summary>

@@ -1161,7 +1161,7 @@ namespace QualeLio.Main
 					ShareAccess access = ShareAccess.Full;
 					if (Session["Access"] != null)
 						access = (ShareAccess)Session["Access"];
-					if (access != ShareAccess.Full)
+					if (access == ShareAccess.Full)
 					{
 						HelperClasses.RemoteWrapper.DeleteMessages(Global.CurrentUser, tul.owner,
 							tul.folder, tul.selected, true);
