@@ -826,6 +826,15 @@ namespace QualeLio.HelperClasses
 		}
 		#endregion
 		
+		/// <summary>
+		/// A writer without indentation: Mono's multi-line text box writes the indentation of its tag
+		/// into the box's text, which the browser then posts back (a tab before every text area's value).
+		/// </summary>
+		protected override HtmlTextWriter CreateHtmlTextWriter(TextWriter tw)
+		{
+			return new HtmlTextWriter(tw, "");
+		}
+
         #region no cache
         /// <summary>
 		/// Includes some HTML header settings that prevent page caching
