@@ -73,6 +73,7 @@ namespace QualeLio.DomainAdmin
 			string username = QualeLio.HelperClasses.UrlHelper.GetQuerystringValue("username", string.Empty, true);
 
             wucUserSettings.ShowLdapOptOutCheckbox = true;
+            if (IsPostBack) return; // the form keeps what was typed; the user it shows is in view state
            
 			if (AddingNewUser) //If we're adding a new user
 			{
@@ -106,7 +107,7 @@ namespace QualeLio.DomainAdmin
                 
                 wucUserSettings.SetFormForExistingUserByAdministrator(userData, userMailSettings, userForwardList, (Global.CurrentAdmin != null));
 
-                bool isEdittingDomainUser = (Global.CurrentAdmin != null && userData.securityFlags.AuthType == default(AuthenticationType));
+                bool isEdittingDomainUser = (Global.CurrentAdmin != null && userData.securityFlags.AuthType != AuthenticationType.MicrosoftActiveDirectory);
 
                 btnShowPassword.Visible = isEdittingDomainUser;
                 wucUserSettings.ShowCurrentPasswordRow = isEdittingDomainUser;
@@ -139,7 +140,7 @@ namespace QualeLio.DomainAdmin
             this.UserSettings = userMailSettings;
             this.UserForwardList = userForwardList;
             DomainSettingsData domSettings = RemoteWrapper.GetDomainSettings(Global.CurrentUser, Global.CurrentUser.domain);
-            if (this.UserData.securityFlags.AuthType != default(AuthenticationType))
+            if (this.UserData.securityFlags.AuthType == AuthenticationType.MicrosoftActiveDirectory)
             {
                 if (domSettings.ActiveDirectoryIntegration == false)
                 {
