@@ -1,8 +1,10 @@
 <%@ Page Language="C#" Inherits="QualeLio.DomainAdmin.frmSkins" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<table id="tblSkinning" runat="server"><tr><td></td></tr></table>
-<asp:CheckBox ID="chkEnableUserOverride" runat="server" />
-<evb:GlobalizedLabel ID="Globalizedlabel8" runat="server" />
-<asp:DropDownList ID="lstSkins" runat="server" />
-<uc:SkinTextImageButton ID="SaveTextImageButton" runat="server" OnClick="SaveTextImageButton_Click" />
+<div>
+	<uc:SkinTextImageButton ID="SaveTextImageButton" runat="server" ResourceIDGlobal="@Save" ImageFile="Save.png" OnClick="SaveTextImageButton_Click" />
+</div>
+<table id="tblSkinning" runat="server">
+	<tr><td><evb:GlobalizedLabel ID="Globalizedlabel8" runat="server" ResourceIDGlobal="@Skin" /></td><td><asp:DropDownList ID="lstSkins" runat="server" /></td></tr>
+	<tr><td></td><td><asp:CheckBox ID="chkEnableUserOverride" runat="server" /></td></tr>
+</table>
 </asp:Content>
