@@ -5,16 +5,16 @@
 	<evb:ButtonBarIcon ID="btnSave" runat="server" ResourceIDGlobal="@Save" ImageFile="Save.png" />
 	<evb:ButtonBarIcon ID="btnBack" runat="server" ResourceIDGlobal="@Back" ImageFile="Back.png" Visible="false" />
 </div>
-<rad:RadTabStrip ID="TabStrip" runat="server">
+<rad:RadTabStrip ID="TabStrip" runat="server" Visible="false">
 	<Tabs>
-		<rad:Tab ID="Tab1" runat="server" Text="@User" Selected="true" />
-		<rad:Tab ID="Tab3" runat="server" Text="@Webmail" Visible="false" />
-		<rad:Tab ID="Tab4" runat="server" Text="@Compose" Visible="false" />
-		<rad:Tab ID="Tab2" runat="server" Text="@Forwarding" Visible="false" />
-		<rad:Tab ID="Tab5" runat="server" Text="@Throttling" Visible="false" />
-		<rad:Tab ID="Tab9" runat="server" Text="@Sync" Enabled="false" />
-		<rad:Tab ID="Tab6" runat="server" Text="@PlusAddressing" Visible="false" />
-		<rad:Tab ID="Tab7" runat="server" Text="@UserGroups" Visible="false" />
+		<rad:Tab ID="Tab1" runat="server" Text="@User" />
+		<rad:Tab ID="Tab3" runat="server" Text="@Webmail" />
+		<rad:Tab ID="Tab4" runat="server" Text="@Compose" />
+		<rad:Tab ID="Tab2" runat="server" Text="@Forwarding" />
+		<rad:Tab ID="Tab5" runat="server" Text="@Throttling" />
+		<rad:Tab ID="Tab9" runat="server" Text="@Sync" />
+		<rad:Tab ID="Tab6" runat="server" Text="@PlusAddressing" />
+		<rad:Tab ID="Tab7" runat="server" Text="@UserGroups" />
 	</Tabs>
 </rad:RadTabStrip>
 <ascx:UserSettings ID="wucUserSettings" runat="server" />
