@@ -39,8 +39,7 @@ namespace QualeLio.DomainAdmin
 			// defaults before the save handler reads it.
 			UserSettings settings = RemoteWrapper.GetNewUserDefaultSettings(Global.CurrentUser, Global.CurrentUser.domain);
             wucUserSettings.ShowLdapOptOutCheckbox = false;
-            if (!IsPostBack) // on a post back the form keeps what was typed
-                wucUserSettings.SetFormForSettingNewUserDefaults(settings);
+            wucUserSettings.SetFormForSettingNewUserDefaults(settings);
 
             // Fill form if it is not a post back
             if (!IsPostBack)

@@ -73,7 +73,6 @@ namespace QualeLio.DomainAdmin
 			string username = QualeLio.HelperClasses.UrlHelper.GetQuerystringValue("username", string.Empty, true);
 
             wucUserSettings.ShowLdapOptOutCheckbox = true;
-            if (IsPostBack) return; // the form keeps what was typed; the user it shows is in view state
            
 			if (AddingNewUser) //If we're adding a new user
 			{

@@ -120,8 +120,13 @@ namespace QualeLio.UserControls
 				user.maxMailboxSize = size;
 			}
 			Read(settings);
+			// the mail settings, saved after the user, carry the name and mailbox size too (as UpdateUser reads them)
+			settings.maxSize = user.maxMailboxSize;
 			if (settings.UserContactInfo != null)
+			{
+				settings.UserContactInfo.DisplayAs = user.fullName;
 				settings.UserContactInfo.HideFromLdap = chkLdapOptOut.Checked;
+			}
 			string[] addresses = txtForwardList.Text.Split(new char[] { '\r', '\n', ',', ';', '\t', ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			for (int i = 0; i < addresses.Length; i++)
 			{
