@@ -51,9 +51,8 @@ namespace QualeLio.DomainAdmin {
 			string dirName;
 
 			foreach (string dir in skins){
-				// Takes the folder name after the last backslash, so this relies on Windows path
-				// separators.
-				ind = dir.LastIndexOf("\\");
+				// Takes the folder name after the last path separator.
+				ind = dir.LastIndexOfAny(new char[] { '\\', '/' });
 				dirName = dir.Substring(ind + 1);
 
                 lstSkins.Items.Add(new ListItem(dirName, dirName));
