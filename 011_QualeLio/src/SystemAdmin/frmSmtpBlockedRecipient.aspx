@@ -1,6 +1,8 @@
 <%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmSmtpBlockedRecipient" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:ButtonBarIcon ID="SaveIcon" runat="server" OnClick="SaveIcon_Click" />
-<evb:ButtonBarIcon ID="CancelIcon" runat="server" OnClick="CancelIcon_Click" />
-<evb:HyperTextBox ID="txtDomainName" runat="server" />
+<evb:ButtonBarIcon ID="SaveIcon" runat="server" ResourceIDGlobal="@Save" ImageFile="Save.png" OnClick="SaveIcon_Click" />
+<evb:ButtonBarIcon ID="CancelIcon" runat="server" ResourceIDGlobal="@Cancel" ImageFile="Cancel.png" OnClick="CancelIcon_Click" />
+<table>
+	<tr><td><evb:GlobalizedLabel runat="server" ResourceIDGlobal="@DomainName" /></td><td><evb:HyperTextBox ID="txtDomainName" runat="server" /></td></tr>
+</table>
 </asp:Content>

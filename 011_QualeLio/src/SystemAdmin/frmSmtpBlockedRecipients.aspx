@@ -1,6 +1,6 @@
 <%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmSmtpBlockedRecipients" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<evb:ButtonBarIcon ID="AddIcon" runat="server" OnClick="AddIcon_Click" />
+<evb:ButtonBarIcon ID="AddIcon" runat="server" ResourceIDGlobal="@Add" ImageFile="Add.png" OnClick="AddIcon_Click" />
 <evb:ButtonBarEditIcon ID="EditIcon" runat="server" OnClick="EditIcon_Click" />
 <evb:ButtonBarDeleteIcon ID="DeleteIcon" runat="server" OnClick="DeleteIcon_Click" />
 <evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
