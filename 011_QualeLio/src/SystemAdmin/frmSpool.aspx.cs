@@ -385,6 +385,17 @@ namespace QualeLio.SystemAdmin
 			Refresh();
 		}
 
+		/// <summary>
+		/// Opens the first checked message's preview (btnView) or its recipients on frmSpoolDetails
+		/// (btnRecipients), with the query of the message's preview link.
+		/// </summary>
+		protected void btnView_Click(object sender, System.EventArgs e)
+		{
+			foreach (DataRow row in StoredData.Rows)
+				if (HyperGrid1.CheckedRows.Contains((string)row["filename"]) && ((string)row["url"]).Length > 0)
+					Response.Redirect(sender == btnView ? (string)row["url"] : "frmSpoolDetails.aspx" + ((string)row["url"]).Substring(((string)row["url"]).IndexOf('?')));
+		}
+
 		private void Refresh()
 		{
 			// short.Parse works for every list length offered, the largest being 5000.
