@@ -1,13 +1,13 @@
 <%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.Reports.frmServerStatistics" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
-<uc:SkinTextImageButton ID="GetReportButton" runat="server" />
+<uc:SkinTextImageButton ID="GetReportButton" runat="server" ResourceIDGlobal="@Refresh" />
 <table id="Table2" runat="server">
-	<tr><td><evb:GlobalizedLabel ID="Globalizedlabel1" runat="server" /></td></tr>
-	<tr><td><evb:GlobalizedLabel ID="Globalizedlabel5" runat="server" /></td><td><asp:Label ID="lblStartTime" runat="server" /></td></tr>
-	<tr><td><evb:GlobalizedLabel ID="Globalizedlabel6" runat="server" /></td><td><asp:Label ID="lblUpTime" runat="server" /></td></tr>
+	<tr><td colspan="2"><evb:GlobalizedLabel ID="Globalizedlabel1" runat="server" ResourceIDGlobal="@Service" /></td></tr>
+	<tr><td><evb:GlobalizedLabel ID="Globalizedlabel5" runat="server" ResourceIDGlobal="@StartTime" /></td><td><asp:Label ID="lblStartTime" runat="server" /></td></tr>
+	<tr><td><evb:GlobalizedLabel ID="Globalizedlabel6" runat="server" ResourceIDGlobal="@Uptime" /></td><td><asp:Label ID="lblUpTime" runat="server" /></td></tr>
 </table>
 <table id="Table1" runat="server">
-	<tr><td><evb:GlobalizedLabel ID="Globalizedlabel4" runat="server" /></td></tr>
+	<tr><td><evb:GlobalizedLabel ID="Globalizedlabel4" runat="server" ResourceIDGlobal="@Threads" /></td></tr>
 	<tr><td><asp:Image ID="ThreadsChart" runat="server" /></td></tr>
 	<tr><td>
 		<evb:HoverGrid ID="HoverGridThreads" runat="server" AutoGenerateColumns="false">
@@ -22,7 +22,7 @@
 			</Columns>
 		</evb:HoverGrid>
 	</td></tr>
-	<tr><td><evb:GlobalizedLabel ID="Globalizedlabel3" runat="server" /></td></tr>
+	<tr><td><evb:GlobalizedLabel ID="Globalizedlabel3" runat="server" ResourceIDGlobal="@Messages" /></td></tr>
 	<tr><td>
 		<evb:HoverGrid ID="HoverGridMessages" runat="server" AutoGenerateColumns="false">
 			<Columns>
@@ -35,7 +35,7 @@
 	</td></tr>
 </table>
 <table id="tblVirusStats" runat="server">
-	<tr><td><evb:GlobalizedLabel ID="Globalizedlabel2" runat="server" /></td></tr>
+	<tr><td><evb:GlobalizedLabel ID="Globalizedlabel2" runat="server" ResourceIDGlobal="@Viruses" /></td></tr>
 	<tr><td>
 		<evb:HoverGrid ID="HoverGridVirus" runat="server" AutoGenerateColumns="false">
 			<Columns>
