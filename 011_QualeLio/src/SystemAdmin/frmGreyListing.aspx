@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmGreyListing" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.SystemAdmin.frmGreyListing" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <evb:ButtonBarIcon ID="btnSave" runat="server" ResourceIDGlobal="@Save" ImageFile="Save.png" />
 <table id="tblDefaultGroupNoteTitle" runat="server">

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.Reports.frmConnections" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.SystemAdmin.Reports.frmConnections" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <evb:ButtonBarIcon ID="btnBlacklist" runat="server" ResourceIDGlobal="@Blacklist" ImageFile="Blacklist.png" NavigateURL="../frmBlackListAdd.aspx?add=blacklist" />
 <evb:ButtonBarIcon ID="GetReportButton" runat="server" ResourceIDGlobal="@Refresh" ImageFile="Refresh.png" />

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.Reports.frmDomainAliasReport" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.SystemAdmin.Reports.frmDomainAliasReport" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <uc:SkinTextImageButton ID="GetReportButton" runat="server" ResourceIDGlobal="@Refresh" />
 <evb:HoverGrid ID="HoverGridResults" runat="server" AutoGenerateColumns="false"><Columns>

@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.Reports.frmDomainStatistics" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.SystemAdmin.Reports.frmDomainStatistics" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <uc:SkinTextImageButton ID="GetReportButton" runat="server" ResourceIDGlobal="@GetReport" />
 <table>

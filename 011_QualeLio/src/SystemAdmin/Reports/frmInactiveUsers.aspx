@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.Reports.frmInactiveUsers" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
+<%@ Page AutoEventWireup="false" Language="C#" Inherits="QualeLio.SystemAdmin.Reports.frmInactiveUsers" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <evb:ButtonBarDeleteIcon ID="btnDelete" runat="server" />
 <table>
