@@ -2,7 +2,7 @@
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <div id="divView" runat="server">
 	<evb:ButtonBarIcon ID="AddServerButton" runat="server" ResourceIDGlobal="@Add" ImageFile="Add.png" NavigateURL="frmDomainForwards.aspx?add=true" />
-	<evb:ButtonBarEditIcon ID="btnEdit" runat="server" />
+	<evb:ButtonBarEditIcon ID="btnEdit" runat="server" NavigateTarget="doubleclick" />
 	<evb:ButtonBarDeleteIcon ID="btnDelete" runat="server" />
 </div>
 <div id="divAdd" runat="server">

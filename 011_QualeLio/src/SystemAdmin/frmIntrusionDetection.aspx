@@ -2,7 +2,7 @@
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <div id="divView" runat="server">
 	<evb:ButtonBarIcon ID="btnAddAbuseDetectionItem" runat="server" ResourceIDGlobal="@Add" ImageFile="Add.png" OnClick="btnAddAbuseDetectionItem_Click" />
-	<evb:ButtonBarEditIcon ID="btnEdit" runat="server" />
+	<evb:ButtonBarEditIcon ID="btnEdit" runat="server" NavigateTarget="doubleclick" />
 	<evb:ButtonBarDeleteIcon ID="btnDelete" runat="server" />
 </div>
 <div id="divAdd" runat="server">

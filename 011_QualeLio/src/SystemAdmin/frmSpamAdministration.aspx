@@ -13,7 +13,7 @@
 <rad:RadMultiPage ID="MP1" runat="server">
 	<rad:PageView ID="SpamChecksTab" runat="server">
 		<evb:ButtonBarIcon ID="AddRBLListButton" runat="server" ResourceIDGlobal="@AddRBLList" ImageFile="Add.png" OnClick="AddRBLListButton_Click" />
-		<evb:ButtonBarEditIcon ID="btnEdit" runat="server" />
+		<evb:ButtonBarEditIcon ID="btnEdit" runat="server" NavigateTarget="doubleclick" />
 		<evb:ButtonBarDeleteIcon ID="btnDelete" runat="server" />
 		<asp:UpdatePanel ID="UpdatePanel1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 		<hyper:HyperGrid ID="HyperGrid1" runat="server" />
@@ -66,7 +66,7 @@
 	</rad:PageView>
 	<rad:PageView ID="GatewaysTab" runat="server">
 		<evb:ButtonBarIcon ID="btnAddGateway" runat="server" ResourceIDGlobal="@AddGateway" ImageFile="Add.png" NavigateURL="frmAddGatewayIP.aspx" />
-		<evb:ButtonBarEditIcon ID="btnEditGateway" runat="server" />
+		<evb:ButtonBarEditIcon ID="btnEditGateway" runat="server" NavigateTarget="doubleclick" />
 		<evb:ButtonBarDeleteIcon ID="btnDeleteGateway" runat="server" />
 		<asp:UpdatePanel ID="UpdatePanel3" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
 		<hyper:HyperGrid ID="HyperGrid2" runat="server" />

@@ -1,7 +1,7 @@
 <%@ Page Language="C#" Inherits="QualeLio.SystemAdmin.frmWhiteList" MasterPageFile="~/MasterPages/Horizon/Inner.master" %>
 <asp:Content ContentPlaceHolderID="MPH" runat="server">
 <evb:ButtonBarIcon ID="AddWhiteIPImageButton" runat="server" ResourceIDGlobal="@Add" ImageFile="Add.png" NavigateURL="frmBlackListAdd.aspx?add=whitelist" />
-<evb:ButtonBarEditIcon ID="btnEdit" runat="server" />
+<evb:ButtonBarEditIcon ID="btnEdit" runat="server" NavigateTarget="doubleclick" />
 <evb:ButtonBarDeleteIcon ID="btnDelete" runat="server" />
 <evb:HyperContextMenu ID="HyperContextMenu1" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel1" runat="server"><ContentTemplate></ContentTemplate></asp:UpdatePanel>
