@@ -120,8 +120,13 @@ namespace QualeLio.UserControls
 				user.maxMailboxSize = size;
 			}
 			Read(settings);
+			// the mail settings, saved after the user, carry the name and mailbox size too (as UpdateUser reads them)
+			settings.maxSize = user.maxMailboxSize;
 			if (settings.UserContactInfo != null)
+			{
+				settings.UserContactInfo.DisplayAs = user.fullName;
 				settings.UserContactInfo.HideFromLdap = chkLdapOptOut.Checked;
+			}
 			string[] addresses = txtForwardList.Text.Split(new char[] { '\r', '\n', ',', ';', '\t', ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			for (int i = 0; i < addresses.Length; i++)
 			{
@@ -152,7 +157,7 @@ namespace QualeLio.UserControls
 		{
 			foreach (WebControl c in Options)
 			{
-				FieldInfo f = source.GetType().GetField(c.ID);
+				FieldInfo f = Field(source, c.ID);
 				c.Visible = f != null;
 				if (f == null || IsPostBack)
 					continue;
@@ -168,7 +173,7 @@ namespace QualeLio.UserControls
 		{
 			foreach (WebControl c in Options)
 			{
-				FieldInfo f = target.GetType().GetField(c.ID);
+				FieldInfo f = Field(target, c.ID);
 				if (f == null || !c.Visible)
 					continue;
 				try
@@ -180,6 +185,18 @@ namespace QualeLio.UserControls
 					throw new UserInputException(ResourceManager.GetGlobalResourceString("@InvalidNumber") + " " + c.ID);
 				}
 			}
+		}
+
+		/// <summary>The field an option stands for; the system's defaults name theirs "default..." (as UserSettingsHelper reads them)</summary>
+		private static FieldInfo Field(object o, string id)
+		{
+			if (!(o is GlobalMailSettingsData))
+				return o.GetType().GetField(id);
+			if (id == "plusAddressingEnabled")
+				id = "plusAddressingEnable";
+			else if (id == "enablePopRetrieval")
+				id = "userEnablePopRetrieval";
+			return o.GetType().GetField("default" + char.ToUpperInvariant(id[0]) + id.Substring(1));
 		}
 
 		/// <summary>Copies the fields two objects share, by name and type</summary>
