@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -131,6 +132,42 @@ namespace Tests.Web
 			string folders = browser.Get("Main/frmFolders.aspx");
 			Assert.Contains("Archive 2026", folders);
 			Assert.DoesNotContain("Projects", folders);
+		}
+
+		/// <summary>
+		/// After the welcome wizard a new user (tia) lands on Default.aspx showing the Today page, which lists an unread
+		/// message that came in by SMTP, an event of today and a task due today, each saved on its page.
+		/// </summary>
+		[Fact]
+		public void TodayPageShowsUnreadMessageTodaysEventAndTaskDue()
+		{
+			string tia = "tia@" + ServiceFixture.Domain;
+			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Tia Elm", "tia", ServiceFixture.Domain, "secret1"));
+			SendBySmtp(tia, "From: sam@outside.test\r\nTo: " + tia + "\r\nSubject: Quarterly figures\r\n\r\nThey are ready.");
+
+			Browser browser = new Browser(web).LogIn(tia, "secret1"); // the welcome wizard
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$ddTimeZone"] = Regex.Match(browser.Page, "<option selected=\"selected\" value=\"([^\"]*)\"").Groups[1].Value;
+			Assert.Contains("src=\"/Main/frmToday.aspx\"", browser.PostBack("ctl00$MPH$SaveTextImageButton", form));
+
+			// the user's hour now, in the user's time zone: a new event starts at the next full hour
+			browser.Get("Main/Calendar/frmEvent.aspx?nc=true&returnTo=frmEvents");
+			DateTime hour = DateTime.ParseExact(Regex.Match(browser.Page, "name=\"ctl00\\$MPH\\$StartDatePicker\"[^>]*value=\"([^\"]*)\"").Groups[1].Value, "yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture).AddHours(-1);
+			form = new NameValueCollection();
+			form["ctl00$MPH$SubjectBox"] = "Figures review";
+			form["ctl00$MPH$StartDatePicker"] = hour.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
+			form["ctl00$MPH$EndDatePicker"] = hour.AddMinutes(30).ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
+			browser.PostBack("ctl00$MPH$SaveTextImageButton", form);
+
+			browser.Get("Main/frmTask.aspx");
+			form = new NameValueCollection();
+			form["ctl00$MPH$SubjectBox"] = "File the quarterly figures";
+			form["ctl00$MPH$EndDatePicker"] = hour.AddMinutes(30).ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
+			browser.PostBack("ctl00$MPH$SaveTextImageButton", form);
+
+			string page = WaitFor(browser, "Main/frmToday.aspx", "Quarterly figures");
+			Assert.Contains("Figures review", page);
+			Assert.Contains("File the quarterly figures", page);
 		}
 
 		/// <summary>

@@ -9,10 +9,9 @@
 	<tr><td><evb:GlobalizedLabel ID="Globalizedlabel1" runat="server" ResourceIDGlobal="@NewName" /></td><td><evb:HyperTextBox ID="txtFolderName" runat="server" /></td></tr>
 </table>
 <script type="text/javascript">
-// after saving, the script the code writes (the folder list frame's ChangeFoldersIfNeccesary, ReloadLeftBar, ClosePopup) leads back to the folder list
+// after saving, the script the code writes (the frame page's ChangeFoldersIfNeccesary, ReloadLeftBar, ClosePopup) leads back to the folder list
 function ClosePopup() { location.href = 'frmFolders.aspx'; }
 function ReloadLeftBar() { location.href = 'frmFolders.aspx'; }
-if (!parent.ChangeFoldersIfNeccesary) parent.ChangeFoldersIfNeccesary = function (oldFolder, url) { };
 </script>
 <asp:Label ID="InjectScript" runat="server" />
 </asp:Content>

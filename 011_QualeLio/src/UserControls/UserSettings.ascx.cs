@@ -127,7 +127,7 @@ namespace QualeLio.UserControls
 				settings.UserContactInfo.DisplayAs = user.fullName;
 				settings.UserContactInfo.HideFromLdap = chkLdapOptOut.Checked;
 			}
-			string[] addresses = txtForwardList.Text.Split(new char[] { '\r', '\n', ',', ';', '\t', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			string[] addresses = txtForwardList.Text.Split(new char[] { '\r', '\n', ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
 			for (int i = 0; i < addresses.Length; i++)
 			{
 				addresses[i] = addresses[i].Trim();

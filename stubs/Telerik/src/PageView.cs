@@ -16,14 +16,5 @@ namespace Telerik.WebControls
 		}
 
 		protected override HtmlTextWriterTag TagKey { get { return HtmlTextWriterTag.Div; } }
-
-		/// <summary>The fields unindented: Mono writes a text area's closing tag after the indent, which then joins its text.</summary>
-		protected override void RenderContents(HtmlTextWriter writer)
-		{
-			int indent = writer.Indent;
-			writer.Indent = 0;
-			base.RenderContents(writer);
-			writer.Indent = indent;
-		}
 	}
 }
