@@ -31,9 +31,9 @@ namespace Tests.Web
 		}
 
 		/// <summary>
-		/// An alert on a received message, made on the alert page with an email action added on the action page,
-		/// is on the alert list; a message to the user arriving by SMTP makes the service send the alert's email
-		/// (read over POP3).
+		/// An alert on a received message whose subject contains ALERTME, made on the alert page with an email action
+		/// added (from the actions tab) on the action page, keeps its condition and is on the alert list; a message
+		/// with ALERTME in its subject arriving by SMTP makes the service send the alert's email (read over POP3).
 		/// </summary>
 		[Fact]
 		public void AlertWithEmailActionIsListedAndRunsOnArrivingMessage()
@@ -44,6 +44,14 @@ namespace Tests.Web
 			form["ctl00$MPH$txtHookName"] = "Mail watch";
 			form["ctl00$MPH$ddEventCategory"] = "@EventCategory_Messages";
 			form["ctl00$MPH$ddEventType"] = "30000";
+			form["ctl00$MPH$enabled_subject"] = "on";
+			form["ctl00$MPH$conditiontype_subject"] = "Contains";
+			form["ctl00$MPH$condition_subject"] = "ALERTME";
+			// the actions tab as its link does it: a post back, or a switch in the page that posts the tab chosen
+			if (browser.Page.Contains("__doPostBack('ctl00$MPH$TabStrip','1')"))
+				browser.PostBack("ctl00$MPH$TabStrip", form, "1");
+			form["ctl00$MPH$TabStrip"] = "1";
+			Assert.Contains("name=\"ctl00$MPH$condition_subject\"", browser.Page);
 			browser.PostBack("ctl00$MPH$btnAdd", form);
 			Assert.Contains("frmAlertAction.aspx?level=user&eventGuid=", browser.Address);
 
@@ -56,6 +64,8 @@ namespace Tests.Web
 			browser.PostBack("ctl00$MPH$btnSave", form);
 			Assert.Contains("frmAlert.aspx?level=user&edit=", browser.Address);
 			Assert.Contains("emailto=" + Tom, browser.Page.Replace("EventAction_", ""));
+			Assert.Contains("name=\"ctl00$MPH$enabled_subject\" checked=\"checked\"", browser.Page);
+			Assert.Contains("value=\"ALERTME\"", browser.Page);
 			Assert.Contains("Mail watch", browser.Get("Main/Alerts/frmAlerts.aspx?level=user"));
 
 			using (LineClient client = new LineClient(web.Service.Smtp))
@@ -65,7 +75,7 @@ namespace Tests.Web
 				client.Send("MAIL FROM:<sam@outside.test>");
 				Assert.StartsWith("250", client.Send("RCPT TO:<" + Rita + ">"));
 				Assert.StartsWith("354", client.Send("DATA"));
-				client.Write("Subject: Hello\r\n\r\nHi Rita\r\n.\r\n");
+				client.Write("Subject: Hello ALERTME\r\n\r\nHi Rita\r\n.\r\n");
 				Assert.StartsWith("250", client.ReadLine());
 				client.Send("QUIT");
 			}

@@ -70,7 +70,7 @@ namespace Telerik.WebControls
 				RenderBeforeItem(writer, item, itemPath);
 				string href = item.NavigateUrl;
 				if (string.IsNullOrEmpty(href) && item.PostBack && item.Enabled && Page != null)
-					href = Page.ClientScript.GetPostBackClientHyperlink(this, itemPath);
+					href = ClickHref(item, itemPath);
 				if (!string.IsNullOrEmpty(href) && item.Enabled)
 					writer.AddAttribute(HtmlTextWriterAttribute.Href, href);
 				if (!string.IsNullOrEmpty(item.Target))
@@ -92,6 +92,12 @@ namespace Telerik.WebControls
 				writer.RenderEndTag();
 			}
 			writer.RenderEndTag();
+		}
+
+		/// <summary>The link of an item without a URL of its own: a post back naming the item's path.</summary>
+		internal virtual string ClickHref(NavigationItem item, string path)
+		{
+			return Page.ClientScript.GetPostBackClientHyperlink(this, path);
 		}
 
 		/// <summary>Writes what stands before an item's link (a check box, an expand link).</summary>
