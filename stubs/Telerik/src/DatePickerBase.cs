@@ -72,7 +72,13 @@ namespace Telerik.WebControls
 					parsed = old.Value.Date + parsed.TimeOfDay;
 				SelectedDate = parsed < MinDate ? MinDate : parsed > MaxDate ? MaxDate : parsed;
 			}
-			return old != SelectedDate;
+			return Shown(old) != Shown(SelectedDate);
+		}
+
+		/// <summary>The date as the field shows it.</summary>
+		private string Shown(DateTime? date)
+		{
+			return date.HasValue ? date.Value.ToString(Format, CultureInfo.InvariantCulture) : "";
 		}
 
 		void IPostBackDataHandler.RaisePostDataChangedEvent()
