@@ -165,6 +165,8 @@ namespace QualeLio.HelperClasses
             {
                 Requires = ( string ) RTN.Attributes[ "Requires" ];
                 RTN.Visible = HasPermissions( Requires );
+                if ( RTN.Attributes[ "ClientSideCommand" ] != null )
+                    RTN.NavigateUrl = "javascript:" + RTN.Attributes[ "ClientSideCommand" ].Replace( "%VPath%", WebPath.VirtualAppPathNS );
                 // Children are checked even under hidden nodes; each node has its own Requires
                 // list.
                 if ( RTN.Nodes.Count > 0 ) AdjustTree( RTN.Nodes, thePage );
