@@ -31,11 +31,10 @@
 </asp:Content>
 <asp:Content ContentPlaceHolderID="Scripts" runat="server">
 <script type="text/javascript">
-// the functions the code's buttons, grid and search box call: an item opens in a popup (the user's default), which calls UpdateGrid here once it saved
+// the functions the code's buttons and grid call (Scripts/Common.js has the search box's EnterHandler): an item opens in a popup (the user's default), which calls UpdateGrid here once it saved
 function OpenNewMessage(url, width, height) { window.open(url, '_blank', 'width=' + width + ',height=' + height + ',resizable=yes,scrollbars=yes'); }
 function UpdateGrid() { window.location.href = window.location.href; }
 function DoubleClick(url) { if (/[?&]inpopup=true/i.test(url)) OpenNewMessage(url, 600, 500); else window.location.href = url; }
-function EnterHandler(e, action) { if ((e.which || e.keyCode) != 13) return true; action(); return false; }
 // a row's link to an item meant for a popup opens as one
 document.getElementById('<%= HyperGrid1.ClientID %>').onclick = function (e) {
 	var a = e.target.closest ? e.target.closest('a[href]') : null;
