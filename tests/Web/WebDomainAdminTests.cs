@@ -58,8 +58,9 @@ namespace Tests.Web
 		/// <summary>
 		/// The system administrator adds the domain web.test with its administrator through svcDomainAdmin (no page
 		/// of the program adds one; an unlicensed install holds one domain, so svc.test goes first); that administrator
-		/// signs in on the login page and, on the domain pages, adds a user, an alias to him and a list with him as
-		/// subscriber, and makes the alias the catch-all; mail to the alias, to the list and to an unknown user reaches him.
+		/// signs in on the login page and, on the domain pages, adds a user (no mailbox size typed), an alias to him and a
+		/// list with him as subscriber, and makes the alias the catch-all; mail to the alias, to the list and to an unknown
+		/// user reaches him.
 		/// </summary>
 		[Fact]
 		public void DomainAdministratorAddsUserAliasAndListOverHttp()
@@ -81,7 +82,6 @@ namespace Tests.Web
 			form["ctl00$MPH$wucUserSettings$txtUserName"] = "carl";
 			form["ctl00$MPH$wucUserSettings$txtFullName"] = "Carl Stone";
 			form["ctl00$MPH$wucUserSettings$txtPassword"] = form["ctl00$MPH$wucUserSettings$txtConfirmPassword"] = "Carl-pw1";
-			form["ctl00$MPH$wucUserSettings$txtMaxMailboxSize"] = "10";
 			boss.PostBack("ctl00$MPH$btnSave", form);
 			Assert.True(boss.Address.Contains("frmUsers.aspx"), boss.Page);
 			Assert.Contains("carl", boss.Page);

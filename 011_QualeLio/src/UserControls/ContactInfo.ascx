@@ -1,6 +1,6 @@
 <%@ Control Language="C#" Inherits="QualeLio.UserControls.ContactInfo" %>
+<asp:Label ID="lblPrimaryEmail" runat="server" />
 <table>
-	<tr><td></td><td><asp:Label ID="lblPrimaryEmail" runat="server" /></td></tr>
 	<tr><td><evb:GlobalizedLabel ID="lblDisplayAs" runat="server" ResourceIDGlobal="@DisplayAs" /></td><td><asp:TextBox ID="txtDisplayAs" runat="server" /></td></tr>
 	<tr><td><evb:GlobalizedLabel ID="lblTitle" runat="server" ResourceIDGlobal="@Title" /></td><td><asp:TextBox ID="txtTitle" runat="server" /></td></tr>
 	<tr><td><evb:GlobalizedLabel ID="lblFirstName" runat="server" ResourceIDGlobal="@FirstName" /></td><td><asp:TextBox ID="txtFirstName" runat="server" /></td></tr>
@@ -32,6 +32,6 @@
 	<tr><td><evb:GlobalizedLabel ID="lblBusZip" runat="server" ResourceIDGlobal="@BusZip" /></td><td><asp:TextBox ID="txtBusZip" runat="server" /></td></tr>
 	<tr><td><evb:GlobalizedLabel ID="lblBusCountry" runat="server" ResourceIDGlobal="@BusCountry" /></td><td><asp:TextBox ID="txtBusCountry" runat="server" /></td></tr>
 	<tr><td><evb:GlobalizedLabel ID="lblNotes" runat="server" ResourceIDGlobal="@Notes" /></td><td><asp:TextBox ID="txtNotes" runat="server" TextMode="MultiLine" /></td></tr>
-	<tr id="CategoriesRow" runat="server"><td><evb:GlobalizedLabel ID="lblCategories" runat="server" ResourceIDGlobal="@Categories" /></td><td><asp:CheckBoxList ID="CategoryList" runat="server" /></td></tr>
+	<tr id="CategoriesRow" runat="server"><td></td><td><asp:CheckBoxList ID="CategoryList" runat="server" /></td></tr>
 	<tr id="GroupsRow" runat="server" visible="false"><td><evb:GlobalizedLabel ID="lblGroups" runat="server" ResourceIDGlobal="@Groups" /></td><td><asp:CheckBoxList ID="GroupList" runat="server" /></td></tr>
 </table>

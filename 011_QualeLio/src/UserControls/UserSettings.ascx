@@ -11,14 +11,14 @@
 		<tr><td></td><td><evb:GlobalizedCheckbox ID="chkDeleteOnForward" runat="server" ResourceIDGlobal="@DeleteOnForward" /></td></tr>
 	</table></td></tr>
 	<tr id="trLdapOptOut" runat="server"><td></td><td><evb:GlobalizedCheckbox ID="chkLdapOptOut" runat="server" ResourceIDGlobal="@HideFromLdap" /></td></tr>
-	<tr><td><evb:GlobalizedLabel ID="lblReplyTo" runat="server" ResourceIDGlobal="@ReplyToAddress" /></td><td><asp:TextBox ID="replyToAddress" runat="server" /></td></tr>
-	<tr><td><evb:GlobalizedLabel ID="lblSignature" runat="server" ResourceIDGlobal="@Signature" /></td><td><asp:TextBox ID="signature" runat="server" TextMode="MultiLine" /></td></tr>
-	<tr><td><evb:GlobalizedLabel ID="lblMessagesPerPage" runat="server" ResourceIDGlobal="@MessagesPerPage" /></td><td><asp:TextBox ID="messagesPerPage" runat="server" /></td></tr>
-	<tr><td><evb:GlobalizedLabel ID="lblTimeZone" runat="server" ResourceIDGlobal="@TimeZoneIndex" /></td><td><asp:TextBox ID="timeZoneIndex" runat="server" /></td></tr>
-	<tr><td></td><td><evb:GlobalizedCheckbox ID="requestReceipts" runat="server" ResourceIDGlobal="@RequestReceipts" /></td></tr>
-	<tr><td></td><td><evb:GlobalizedCheckbox ID="blockImages" runat="server" ResourceIDGlobal="@BlockImages" /></td></tr>
-	<tr><td></td><td><evb:GlobalizedCheckbox ID="plusAddressingEnabled" runat="server" ResourceIDGlobal="@PlusAddressing" /></td></tr>
-	<tr><td></td><td><evb:GlobalizedCheckbox ID="disableGreylisting" runat="server" ResourceIDGlobal="@DisableGreylisting" /></td></tr>
-	<tr><td></td><td><evb:GlobalizedCheckbox ID="saveCopyAsSent" runat="server" ResourceIDGlobal="@SaveSentItems" /></td></tr>
-	<tr><td></td><td><evb:GlobalizedCheckbox ID="enablePopRetrieval" runat="server" ResourceIDGlobal="@EnablePopRetrieval" /></td></tr>
+	<tr runat="server"><td><evb:GlobalizedLabel ID="lblReplyTo" runat="server" ResourceIDGlobal="@ReplyToAddress" /></td><td><asp:TextBox ID="replyToAddress" runat="server" /></td></tr>
+	<tr runat="server"><td><evb:GlobalizedLabel ID="lblSignature" runat="server" ResourceIDGlobal="@Signature" /></td><td><asp:TextBox ID="signature" runat="server" TextMode="MultiLine" /></td></tr>
+	<tr runat="server"><td><evb:GlobalizedLabel ID="lblMessagesPerPage" runat="server" ResourceIDGlobal="@MessagesPerPage" /></td><td><asp:TextBox ID="messagesPerPage" runat="server" /></td></tr>
+	<tr runat="server"><td><evb:GlobalizedLabel ID="lblTimeZone" runat="server" ResourceIDGlobal="@TimeZoneIndex" /></td><td><asp:TextBox ID="timeZoneIndex" runat="server" /></td></tr>
+	<tr runat="server"><td></td><td><evb:GlobalizedCheckbox ID="requestReceipts" runat="server" ResourceIDGlobal="@RequestReceipts" /></td></tr>
+	<tr runat="server"><td></td><td><evb:GlobalizedCheckbox ID="blockImages" runat="server" ResourceIDGlobal="@BlockImages" /></td></tr>
+	<tr runat="server"><td></td><td><evb:GlobalizedCheckbox ID="plusAddressingEnabled" runat="server" ResourceIDGlobal="@PlusAddressing" /></td></tr>
+	<tr runat="server"><td></td><td><evb:GlobalizedCheckbox ID="disableGreylisting" runat="server" ResourceIDGlobal="@DisableGreylisting" /></td></tr>
+	<tr runat="server"><td></td><td><evb:GlobalizedCheckbox ID="saveCopyAsSent" runat="server" ResourceIDGlobal="@SaveSentItems" /></td></tr>
+	<tr runat="server"><td></td><td><evb:GlobalizedCheckbox ID="enablePopRetrieval" runat="server" ResourceIDGlobal="@EnablePopRetrieval" /></td></tr>
 </table>

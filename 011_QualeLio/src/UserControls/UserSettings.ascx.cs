@@ -67,7 +67,11 @@ namespace QualeLio.UserControls
 		public void SetFormForNewUser(EvbeDex.ZallaLio.Remoting.UserSettings defaults)
 		{
 			ViewState["defaults"] = defaults;
-			if (!IsPostBack) chkLdapOptOut.Checked = defaults.HideFromLdap;
+			if (!IsPostBack)
+			{
+				chkLdapOptOut.Checked = defaults.HideFromLdap;
+				txtMaxMailboxSize.Text = defaults.MailboxSize.ToString();
+			}
 			Show(defaults);
 		}
 
@@ -152,13 +156,13 @@ namespace QualeLio.UserControls
 			Read(settings);
 		}
 
-		/// <summary>Shows the options the object has (by field name); hides the others</summary>
+		/// <summary>Shows the options the object has (by field name); hides the others with their rows</summary>
 		private void Show(object source)
 		{
 			foreach (WebControl c in Options)
 			{
 				FieldInfo f = Field(source, c.ID);
-				c.Visible = f != null;
+				c.Parent.Parent.Visible = f != null;
 				if (f == null || IsPostBack)
 					continue;
 				if (c is CheckBox)
