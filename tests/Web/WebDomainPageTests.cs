@@ -15,9 +15,8 @@ namespace Tests.Web
 
 		public WebDomainPageTests(WebFixture web) { this.web = web; }
 
-		private static NameValueCollection Ports(int smtp)
+		private static NameValueCollection Ports(int smtp, NameValueCollection form)
 		{
-			NameValueCollection form = new NameValueCollection();
 			form["ctl00$MPH$txtIP"] = "127.0.0.1";
 			form["ctl00$MPH$txtSmtpPort"] = smtp.ToString();
 			form["ctl00$MPH$txtPopPort"] = TcpServerTests.FreePort().ToString();
@@ -29,7 +28,8 @@ namespace Tests.Web
 		/// <summary>
 		/// With no domain (svc.test goes first: an unlicensed install holds one), the system administrator opens the page
 		/// from frmDomains' add button and adds new.test with its administrator, who then signs in; a second domain is
-		/// refused with the page's message; the domain's new SMTP port saved on the page is one the service listens on.
+		/// refused with the page's message; the domain's new SMTP port saved on the page is one the service listens on, and
+		/// the list menu and the most users saved with it are the domain's.
 		/// </summary>
 		[Fact]
 		public void SystemAdministratorAddsAndEditsDomain()
@@ -38,7 +38,7 @@ namespace Tests.Web
 			Browser admin = new Browser(web).LogIn("admin", "admin");
 			Assert.Contains("window.location.href = &#39;frmDomain.aspx&#39;", admin.Get("SystemAdmin/frmDomains.aspx"));
 			admin.Get("SystemAdmin/frmDomain.aspx");
-			NameValueCollection form = Ports(TcpServerTests.FreePort());
+			NameValueCollection form = Ports(TcpServerTests.FreePort(), new NameValueCollection());
 			form["ctl00$MPH$txtDomainName"] = "new.test";
 			form["ctl00$MPH$txtAdminUserName"] = "boss";
 			form["ctl00$MPH$txtAdminPassword"] = "Boss-pw1";
@@ -54,8 +54,13 @@ namespace Tests.Web
 
 			int smtp = TcpServerTests.FreePort();
 			admin.Get("SystemAdmin/frmDomain.aspx?domain=new.test");
-			admin.PostBack("ctl00$MPH$SaveButton", Ports(smtp));
+			form = Ports(smtp, WebDomainAdminTests.Fields(admin.Page));
+			form["ctl00$MPH$chkShowListMenu"] = "on";
+			form["ctl00$MPH$txtMaxUsers"] = "7";
+			admin.PostBack("ctl00$MPH$SaveButton", form);
 			Assert.True(admin.Address.Contains("frmDomains.aspx"), admin.Page);
+			DomainSettingsData ds = RemoteMail.GetDomainSettings(web.Service.Admin.sessionStr, "new.test");
+			Assert.True(ds.showListMenu && ds.maxUsers == 7);
 			using (LineClient client = new LineClient(smtp))
 				Assert.StartsWith("220 ", client.ReadLine());
 		}

@@ -12,7 +12,7 @@ namespace QualeLio.SystemAdmin {
 
     /// <summary>
     /// Adds a domain (name, folder, IP and ports, and its primary administrator), or with "domain" edits that
-    /// domain's IP and ports; frmDomains' add button and its rows' edit links lead here, and the page returns there
+    /// domain's IP, ports, features and limits; frmDomains' add button and its rows' edit links lead here, and the page returns there
     /// after saving. A domain is added as svcDomainAdmin.AddDomain adds one: the domain, the system's new user
     /// defaults, the primary administrator with them, then the domain's settings with the IP and ports given; an
     /// administrator that cannot be added takes the domain away again.
@@ -35,6 +35,28 @@ namespace QualeLio.SystemAdmin {
         protected HtmlTableRow trAdminPassword;
         protected TextBox txtAdminUserName;
         protected TextBox txtAdminPassword;
+        protected HtmlTable tblSettings;
+        protected CheckBox chkShowListMenu;
+        protected CheckBox chkShowDomainAliasMenu;
+        protected CheckBox chkShowContentFilteringMenu;
+        protected CheckBox chkShowSpamMenu;
+        protected CheckBox chkShowUserReports;
+        protected CheckBox chkShowDomainReports;
+        protected CheckBox chkEnablePopRetrieval;
+        protected CheckBox chkEnableDomainKeySigning;
+        protected CheckBox chkSharedCalendars;
+        protected CheckBox chkSharedContacts;
+        protected CheckBox chkSharedFolders;
+        protected CheckBox chkSharedNotes;
+        protected CheckBox chkSharedTasks;
+        protected CheckBox chkSharedGlobalAddressList;
+        protected CheckBox chkActiveDirectoryIntegration;
+        protected TextBox txtMaxUsers;
+        protected TextBox txtMaxAliases;
+        protected TextBox txtMaxLists;
+        protected TextBox txtMaxDomainSize;
+        protected TextBox txtMaxMessageSize;
+        protected TextBox txtMaxRecipients;
 
         /// <summary>The domain edited; empty when adding one.</summary>
         private string DomainName {
@@ -45,7 +67,7 @@ namespace QualeLio.SystemAdmin {
             this.Title = GlobalString("@Domains");
             bool adding = DomainName == "";
             txtDomainName.Visible = txtPath.Visible = trAdminUserName.Visible = trAdminPassword.Visible = adding;
-            lblDomainName.Visible = lblPath.Visible = RenameButton.Visible = !adding;
+            lblDomainName.Visible = lblPath.Visible = RenameButton.Visible = tblSettings.Visible = !adding;
             RenameButton.NavigateURL = "frmRenameDomain.aspx?domain=" + Server.UrlEncode(DomainName) + "&ReturnPath=" + Server.UrlEncode(WebPath.VirtualAppPath + "SystemAdmin/frmDomain.aspx");
 
             if (IsPostBack)
@@ -63,6 +85,28 @@ namespace QualeLio.SystemAdmin {
                 lblPath.Text = Server.HtmlEncode(domain.path);
                 txtIP.Text = ds.serverIP;
                 ShowPorts(ds.smtpPort, ds.altSmtpPortEnabled ? ds.altSmtpPort : 0, ds.popPort, ds.imapPort, ds.LDAP_Port);
+                chkShowListMenu.Checked = ds.showListMenu;
+                chkShowDomainAliasMenu.Checked = ds.showDomainAliasMenu;
+                chkShowContentFilteringMenu.Checked = ds.showContentFilteringMenu;
+                chkShowSpamMenu.Checked = ds.showSpamMenu;
+                chkShowUserReports.Checked = ds.showUserReports;
+                chkShowDomainReports.Checked = ds.showDomainReports;
+                chkEnablePopRetrieval.Checked = ds.enablePopRetrieval;
+                chkEnableDomainKeySigning.Checked = ds.enableDomainKeySigning;
+                chkSharedCalendars.Checked = ds.sharedCalendars;
+                chkSharedContacts.Checked = ds.sharedContacts;
+                chkSharedFolders.Checked = ds.sharedFolders;
+                chkSharedNotes.Checked = ds.sharedNotes;
+                chkSharedTasks.Checked = ds.sharedTasks;
+                chkSharedGlobalAddressList.Checked = ds.sharedGlobalAddressList;
+                chkActiveDirectoryIntegration.Checked = ds.ActiveDirectoryIntegration;
+                // the domain's size is kept in KB and shown in MB, as svcDomainAdmin.AddDomain takes it
+                txtMaxUsers.Text = ds.maxUsers.ToString();
+                txtMaxAliases.Text = ds.maxAliases.ToString();
+                txtMaxLists.Text = ds.maxLists.ToString();
+                txtMaxDomainSize.Text = (ds.maxSize / 1024).ToString();
+                txtMaxMessageSize.Text = ds.maxMessageSize.ToString();
+                txtMaxRecipients.Text = ds.maxRecipients.ToString();
             }
         }
 
@@ -86,6 +130,40 @@ namespace QualeLio.SystemAdmin {
             return false;
         }
 
+        /// <summary>Reads a limit field (0 for none) into limit. False (and the page's message) for anything but a number of 0 or more.</summary>
+        private bool ReadLimit(TextBox field, out int limit) {
+            if (int.TryParse(field.Text.Trim(), out limit) && limit >= 0)
+                return true;
+            this.ResultFailure = PageString("ErrorBadLimit");
+            return false;
+        }
+
+        /// <summary>Sets the domain's features and limits from the page; false (and the page's message) for a limit that is not one.</summary>
+        private bool ReadSettings(DomainSettingsData ds) {
+            int size;
+            if (!ReadLimit(txtMaxUsers, out ds.maxUsers) || !ReadLimit(txtMaxAliases, out ds.maxAliases) || !ReadLimit(txtMaxLists, out ds.maxLists)
+                || !ReadLimit(txtMaxDomainSize, out size) || !ReadLimit(txtMaxMessageSize, out ds.maxMessageSize) || !ReadLimit(txtMaxRecipients, out ds.maxRecipients))
+                return false;
+            // MB to KB; a size too large for KB is the largest, as svcDomainAdmin.AddDomain sets it
+            ds.maxSize = size > int.MaxValue / 1024 ? int.MaxValue : size * 1024;
+            ds.showListMenu = chkShowListMenu.Checked;
+            ds.showDomainAliasMenu = chkShowDomainAliasMenu.Checked;
+            ds.showContentFilteringMenu = chkShowContentFilteringMenu.Checked;
+            ds.showSpamMenu = chkShowSpamMenu.Checked;
+            ds.showUserReports = chkShowUserReports.Checked;
+            ds.showDomainReports = chkShowDomainReports.Checked;
+            ds.enablePopRetrieval = chkEnablePopRetrieval.Checked;
+            ds.enableDomainKeySigning = chkEnableDomainKeySigning.Checked;
+            ds.sharedCalendars = chkSharedCalendars.Checked;
+            ds.sharedContacts = chkSharedContacts.Checked;
+            ds.sharedFolders = chkSharedFolders.Checked;
+            ds.sharedNotes = chkSharedNotes.Checked;
+            ds.sharedTasks = chkSharedTasks.Checked;
+            ds.sharedGlobalAddressList = chkSharedGlobalAddressList.Checked;
+            ds.ActiveDirectoryIntegration = chkActiveDirectoryIntegration.Checked;
+            return true;
+        }
+
         protected void SaveButton_Click(object sender, EventArgs e) {
             IPAddress address;
             if (!IPAddress.TryParse(txtIP.Text.Trim(), out address)) {
@@ -105,8 +183,11 @@ namespace QualeLio.SystemAdmin {
                 if (ds == null)
                     return;
             }
-            else
+            else {
                 ds = RemoteWrapper.GetDomainSettings(Global.CurrentUser, domainName);
+                if (!ReadSettings(ds))
+                    return;
+            }
 
             // the service listens on the IP and ports it is given
             ds.serverIP = address.ToString();
