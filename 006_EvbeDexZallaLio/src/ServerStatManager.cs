@@ -35,8 +35,9 @@ namespace EvbeDex.ZallaLio
         }
 
         /// <summary>
-        /// Writes every value of the frame into its type's block at the given slot. A counter still at
-        /// its starting -1 writes 0; an averaged stat writes its average.
+        /// Writes every value of the frame into its type's block at the given slot. A counter starts at
+        /// -1 and is only added to, so it writes one more than it holds (0 when untouched); an averaged
+        /// stat writes its average.
         /// </summary>
         public void WriteStats(ServerStatsFrame frame, int year, int month, int slot)
         {
@@ -48,7 +49,7 @@ namespace EvbeDex.ZallaLio
                 if (field == null)
                     continue;
                 object value = field.GetValue(frame);
-                long v = value is AveragedStat ? ((AveragedStat)value).AveragedValue : Convert.ToInt64(value);
+                long v = value is AveragedStat ? ((AveragedStat)value).AveragedValue : Convert.ToInt64(value) + 1;
                 if (v < 0)
                     v = 0;
                 items.Add(new StatisticFileWriteItem((int)type, slot, (int)Math.Min(v, int.MaxValue)));
@@ -57,8 +58,8 @@ namespace EvbeDex.ZallaLio
         }
 
         /// <summary>
-        /// The ten-minute values of each type from the start of startDate's day to the end of endDate's
-        /// day; months without a file read as zeros.
+        /// The ten-minute values of each type from startDate's slot to endDate's slot; months without a
+        /// file read as zeros.
         /// </summary>
         public ServerStatManagerFileReadItem[] ReadStats(ServerStatType[] types, DateTime startDate, DateTime endDate)
         {

@@ -34,9 +34,9 @@ namespace Tests.Store
 
 			Domain domain;
 			Assert.True(new Mailman().GetDomain("example.com", out domain));
-			DateTime today = DateTime.UtcNow;
-			UserStatManagerFileReadItem[] user = domain.GetUserStatItem("alice").StatManager.ReadStats(new UserStatType[] { UserStatType.SmtpConnections }, today, today);
-			DomainStatManagerFileReadItem[] dom = domain.StatManager.ReadStats(new DomainStatType[] { DomainStatType.SmtpConnections }, today, today);
+			DateTime today = DateTime.UtcNow.Date, end = today.AddDays(1).AddMinutes(-1);
+			UserStatManagerFileReadItem[] user = domain.GetUserStatItem("alice").StatManager.ReadStats(new UserStatType[] { UserStatType.SmtpConnections }, today, end);
+			DomainStatManagerFileReadItem[] dom = domain.StatManager.ReadStats(new DomainStatType[] { DomainStatType.SmtpConnections }, today, end);
 
 			Assert.Equal(144, user[0].results.Length);
 			Assert.Equal(5, Sum(user[0].results));

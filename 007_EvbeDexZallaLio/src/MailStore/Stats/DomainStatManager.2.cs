@@ -45,8 +45,8 @@ namespace EvbeDex.ZallaLio.MailStore.Stats
         }
 
         /// <summary>
-        /// The ten-minute values of each type from the start of startDate's day to the end of endDate's
-        /// day; months without a file read as zeros.
+        /// The ten-minute values of each type from startDate's slot to endDate's slot; months without a
+        /// file read as zeros.
         /// </summary>
         public DomainStatManagerFileReadItem[] ReadStats(DomainStatType[] types, DateTime startDate, DateTime endDate)
         {

@@ -221,24 +221,30 @@ namespace EvbeDex.ZallaLio.MailStore.Stats
         }
 
         /// <summary>
-        /// The values of one block from the start of startDate's day to the end of endDate's day, read
-        /// month by month from the files getFile gives for a year and month; a missing file reads as zeros.
+        /// The values of one block from startDate's slot to endDate's slot (both included), read month by
+        /// month from the files getFile gives for a year and month; a missing file reads as zeros. The
+        /// first value is startDate's, as the grouping by step and time zone takes it.
         /// </summary>
         public static int[] ReadDays(Func<int, int, StatisticFile> getFile, int blockIndex, DateTime startDate, DateTime endDate, int slotsPerDay)
         {
             List<int> values = new List<int>();
-            DateTime day = startDate.Date;
-            while (day <= endDate.Date)
+            DateTime day = startDate;
+            while (day <= endDate)
             {
-                DateTime monthEnd = new DateTime(day.Year, day.Month, 1).AddMonths(1).AddDays(-1);
-                DateTime last = monthEnd < endDate.Date ? monthEnd : endDate.Date;
-                int count = (last.Day - day.Day + 1) * slotsPerDay;
+                DateTime nextMonth = new DateTime(day.Year, day.Month, 1).AddMonths(1);
+                int first = SlotOf(day, slotsPerDay);
+                int count = (nextMonth <= endDate ? DateTime.DaysInMonth(day.Year, day.Month) * slotsPerDay : SlotOf(endDate, slotsPerDay) + 1) - first;
                 StatisticFile file = getFile(day.Year, day.Month);
-                int[] read = file == null ? new int[0] : file.ReadStats(blockIndex, (day.Day - 1) * slotsPerDay, count);
+                int[] read = file == null ? new int[0] : file.ReadStats(blockIndex, first, count);
                 values.AddRange(read.Length == count ? read : new int[count]);
-                day = last.AddDays(1);
+                day = nextMonth;
             }
             return values.ToArray();
+        }
+
+        private static int SlotOf(DateTime time, int slotsPerDay)
+        {
+            return (time.Day - 1) * slotsPerDay + (int)time.TimeOfDay.TotalMinutes * slotsPerDay / 1440;
         }
 
         public int[] ReadStats(StatisticFileReadItem readItem)
