@@ -215,6 +215,7 @@ namespace EvbeDex.ZallaLio.Remoting
         SMTPOutgoingMessages = MessagesOut,
         SMTPRejected = SmtpIn_BlockedConnections,
         SMTPSessions = SmtpIn_NewConnections,
-        VirusesDetected = VirusCount
+        VirusesDetected = VirusCount,
+        BandwidthIn = MessageDataReceived
     }
 }

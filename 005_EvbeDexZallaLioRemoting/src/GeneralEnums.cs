@@ -516,6 +516,7 @@ namespace EvbeDex.ZallaLio.Remoting
         ThrottledConnectionCount = ThrottledConnections_BouncesReceived,
         ThrottledSendCount = ThrottledMessages_MessagesSent,
         VoilationConnectionCount = ThrottleViolations_BouncesReceived,
-        VoilationSendCount = ThrottleViolations_MessagesSent
+        VoilationSendCount = ThrottleViolations_MessagesSent,
+        BandwidthIn = MessageDataReceived
     }
 }
