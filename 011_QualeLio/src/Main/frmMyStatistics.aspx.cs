@@ -93,6 +93,20 @@ namespace QualeLio.Main
             if (!VerifyDates())
                 return;
 
+            // the user's totals from the start of the first day to the end of the last
+            UserStatRequest request = new UserStatRequest();
+            request.startDate = DateTime.Parse(calStartDate.DateValue);
+            request.endDate = DateTime.Parse(calEndDate.DateValue).AddDays(1).AddMilliseconds(-1);
+            request.types = new UserStatType[] { UserStatType.MessagesIn, UserStatType.MessagesOut };
+            foreach (UserStatResultItem item in RemoteWrapper.GetTotalStatsForUser(Global.CurrentUser, Global.CurrentUser.EmailAddress, request).results)
+            {
+                if (item.type == UserStatType.MessagesIn)
+                    MessagesReceivedLabel.Text = item.total.ToString();
+                else if (item.type == UserStatType.MessagesOut)
+                    MessagesSentLabel.Text = item.total.ToString();
+            }
+            SpaceUsedLabel.Text = Utility.GetStatsString(RemoteWrapper.GetDiskSpaceForUser(Global.CurrentUser, Global.CurrentUser.EmailAddress).diskSpace, GlobalString("@KB"));
+
             Folder[] folders = RemoteWrapper.ListFoldersRecursively(Global.CurrentUser, Global.CurrentUser.EmailAddress);
             foreach (Folder folder in folders)
             {
