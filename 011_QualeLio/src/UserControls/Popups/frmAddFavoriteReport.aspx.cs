@@ -230,9 +230,8 @@ namespace QualeLio.UserControls.Popups {
 			rpt.sortBy = drpSortBy.SelectedValue;
 			rpt.sortOrder = (ReportUpdater.DetermineDBSortOrder(drpSortOrder.SelectedValue)) ? 1 : 0;
 			rpt.defaultDateRange = drpDateRange.SelectedValue;
-			// int.Parse throws if the rows list is empty, which happens when the report has no
-			// MaxRows option.
-			rpt.rowsToShow = int.Parse(drpRows.SelectedValue);
+			// A hidden rows list (a report without the MaxRows option) is stored as 0.
+			rpt.rowsToShow = (drpRows.Visible) ? int.Parse(drpRows.SelectedValue) : 0;
 			// A hidden group-by list is stored as an empty string rather than its selected value.
 			rpt.groupBy = (drpGroupBy.Visible) ? drpGroupBy.SelectedValue : "";
 
