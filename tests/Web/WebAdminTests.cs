@@ -204,13 +204,16 @@ namespace Tests.Web
 		/// Two messages sent by SMTP to ann are counted on the server statistics report that the system
 		/// administrator's report menu opens: in the messages grid the since-start row (read live) and, once the
 		/// service's six-second statistics frame has passed, the last-5-minutes row (delivered, local) grow by two.
-		/// The system dashboard renders its tables; the message traffic report, exported from its page's export popup,
-		/// downloads as CSV.
+		/// The system dashboard renders its tables; once the minute's frame is in the stat file, the message traffic
+		/// report, exported from its page's export popup as CSV, counts them today, and the domain statistics count
+		/// them with their bytes for svc.test.
 		/// </summary>
 		[Fact]
 		public void ServerStatisticsReportCountsMessagesSent()
 		{
 			Browser admin = new Browser(web).LogIn("admin", "admin");
+			int trafficBefore = ReceivedToday(admin);
+			long domainBefore = long.Parse(DomainStatistics(admin)[4]);
 			string before = MessageCounts(admin.Get("SystemAdmin/Reports/frmServerStatistics.aspx"));
 			// its threads chart is served to the page's reader
 			string chart = WebUtility.HtmlDecode(Regex.Match(admin.Page, "ThreadsChart\" src=\"/([^\"]*)\"").Groups[1].Value);
@@ -239,13 +242,48 @@ namespace Tests.Web
 			// the system dashboard shows its spam, greylisting and virus tables
 			Assert.Contains("Greylisting", admin.Get("SystemAdmin/frmDashboardSystem.aspx"));
 
-			// the message traffic report, exported on its popup, downloads as CSV
+			// the message traffic report counts them today once the minute's frame is written; the domain statistics
+			// count them and their bytes
+			int traffic = trafficBefore;
+			for (int i = 0; i < 50 && traffic < trafficBefore + 2; i++, System.Threading.Thread.Sleep(2000))
+				traffic = ReceivedToday(admin);
+			Assert.True(traffic >= trafficBefore + 2, trafficBefore + " -> " + traffic);
+			string[] domain = DomainStatistics(admin);
+			Assert.True(long.Parse(domain[4]) >= domainBefore + 2, domainBefore + " -> " + domain[4]);
+			Assert.NotEqual("0 KB", domain[2]);
+		}
+
+		/// <summary>
+		/// The message traffic report (the last 7 days), exported as CSV on its page's export popup: the messages
+		/// received on its last day, today.
+		/// </summary>
+		private static int ReceivedToday(Browser admin)
+		{
 			admin.Get("Reports/frmViewReport.aspx?reportID=4E2C0A8B6D9F4C1E3A5B7D9F1C3E5A7B");
 			admin.Get("UserControls/Popups/frmExportReport.aspx?reportType=reportitem&reportID=4E2C0A8B6D9F4C1E3A5B7D9F1C3E5A7B");
 			NameValueCollection form = new NameValueCollection();
 			form["ExportList"] = "CSV";
 			Assert.StartsWith("Message Traffic", admin.PostBack("ExportReportButton", form));
 			Assert.Contains("Daily,MessagesReceived,MessagesSent", admin.Page);
+			string[] lines = admin.Page.Replace("\r", "").Split('\n');
+			return int.Parse(lines[Array.FindIndex(lines, l => l.StartsWith("Total")) - 1].Split(',')[1]);
+		}
+
+		/// <summary>
+		/// The cells of svc.test's row on the domain statistics page after GetReport (the last week to today): rank,
+		/// domain, bytes received, bytes sent, messages received, messages sent, space used.
+		/// </summary>
+		private static string[] DomainStatistics(Browser admin)
+		{
+			admin.Get("SystemAdmin/Reports/frmDomainStatistics.aspx");
+			admin.PostBack("ctl00$MPH$GetReportButton", WebDomainAdminTests.Fields(admin.Page));
+			Match row = Regex.Match(admin.Page, "<tr[^>]*>((?:(?!</tr>).)*>" + ServiceFixture.Domain + "<.*?)</tr>", RegexOptions.Singleline);
+			Assert.True(row.Success, admin.Page);
+			MatchCollection cells = Regex.Matches(row.Groups[1].Value, "<td[^>]*>(.*?)</td>", RegexOptions.Singleline);
+			string[] text = new string[cells.Count];
+			for (int i = 0; i < cells.Count; i++)
+				text[i] = Regex.Replace(cells[i].Groups[1].Value, "<[^>]*>", "").Trim();
+			return text;
 		}
 
 		/// <summary>
