@@ -243,12 +243,14 @@ namespace Tests.Web
 			Assert.Contains("Greylisting", admin.Get("SystemAdmin/frmDashboardSystem.aspx"));
 
 			// the message traffic report counts them today once the minute's frame is written; the domain statistics
-			// count them and their bytes
+			// count them and their bytes once they are delivered
 			int traffic = trafficBefore;
 			for (int i = 0; i < 50 && traffic < trafficBefore + 2; i++, System.Threading.Thread.Sleep(2000))
 				traffic = ReceivedToday(admin);
 			Assert.True(traffic >= trafficBefore + 2, trafficBefore + " -> " + traffic);
 			string[] domain = DomainStatistics(admin);
+			for (int i = 0; i < 30 && long.Parse(domain[4]) < domainBefore + 2; i++, System.Threading.Thread.Sleep(1000))
+				domain = DomainStatistics(admin);
 			Assert.True(long.Parse(domain[4]) >= domainBefore + 2, domainBefore + " -> " + domain[4]);
 			Assert.NotEqual("0 KB", domain[2]);
 		}

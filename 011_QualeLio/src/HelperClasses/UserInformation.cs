@@ -107,7 +107,7 @@ namespace QualeLio.HelperClasses
 						return new TimeSpan(0, timeZone.UTCBias + timeZone.UTCBiasStandard, 0).Negate();
 				}
 
-				return System.DateTime.Now.Subtract( System.DateTime.UtcNow);
+				return System.TimeZone.CurrentTimeZone.GetUtcOffset( System.DateTime.Now);
 			}
 			catch
 			{
