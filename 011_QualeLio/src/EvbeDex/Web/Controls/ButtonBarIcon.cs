@@ -8,7 +8,8 @@ namespace EvbeDex.Web.Controls
 {
 	/// <summary>
 	/// A button of a page's button bar: an icon of the skin with a text. It runs ClientSideScriptOnClick
-	/// when set, else opens NavigateURL (in NavigateTarget), else posts back and raises Click.
+	/// when set, else with NavigateTarget "doubleclick" opens the first checked row of the page's grid as a
+	/// double click would, else opens NavigateURL (in NavigateTarget), else posts back and raises Click.
 	/// </summary>
 	[DefaultEvent("Click")]
 	public class ButtonBarIcon : WebControl, IPostBackEventHandler
@@ -72,6 +73,10 @@ namespace EvbeDex.Web.Controls
 		{
 			if (!string.IsNullOrEmpty(ClientSideScriptOnClick))
 				return ClientSideScriptOnClick;
+			// "doubleclick": as a double click on the first checked row of the nearest HyperGrid
+			if (NavigateTarget == "doubleclick")
+				return "var e=document.getElementById('" + ClientID + "'),g=null;while(e&&!(g=e.querySelector&&e.querySelector('table.HyperGrid')))e=e.parentNode;"
+					+ "var c=g&&g.querySelector('tr[ondblclick] input[name$=\"$check\"]:checked');if(c)c.closest('tr').ondblclick();void 0;";
 			if (!string.IsNullOrEmpty(NavigateURL))
 			{
 				string url = HttpUtility.JavaScriptStringEncode(ResolveClientUrl(NavigateURL));
