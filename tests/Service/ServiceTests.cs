@@ -239,6 +239,22 @@ namespace Tests.Service
 		}
 
 		/// <summary>
+		/// A folder auto-clean rule by size (Junk E-Mail, 50 MB down to 20 MB) that the system administrator saves
+		/// reads back as a size rule with its figures.
+		/// </summary>
+		[Fact]
+		public void GlobalAutoCleanRuleBySizeReadsBackAsSize()
+		{
+			GlobalMailSettingsData global = RemoteMail.GetGlobalMailSettings(service.Admin.sessionStr);
+			global.autoCleanGlobalSettings = new AutoCleanSetting[] { new AutoCleanSetting(Guid.NewGuid().ToString(), "Junk E-Mail", true, 50, 20) };
+			RemoteMail.SetGlobalMailSettings(service.Admin.sessionStr, global);
+			AutoCleanSetting rule = RemoteMail.GetGlobalMailSettings(service.Admin.sessionStr).autoCleanGlobalSettings[0];
+			Assert.Equal(AutoCleanType.Size, rule.Type);
+			Assert.Equal(50, rule.ProcessThresholdMB);
+			Assert.Equal(20, rule.ProcessGoalMB);
+		}
+
+		/// <summary>
 		/// The domain and user the administrator added (the fixture) are listed; a fresh, unlicensed
 		/// install keeps to one domain, so a second is refused. The servers the settings ask for run.
 		/// </summary>

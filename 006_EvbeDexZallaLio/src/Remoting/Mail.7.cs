@@ -369,7 +369,7 @@ namespace EvbeDex.ZallaLio.Remoting {
             ArrayList tempList = new ArrayList();
             foreach (MailStore.AutoCleanSetting setting in mailman.settings.autoCleanGlobalSettings)
             {
-                if (setting.Type == MailStore.AutoCleanType.ProcessBySize)
+                if (setting.Type == MailStore.AutoCleanType.Size)
                     tempList.Add(new AutoCleanSetting(setting.Guid, setting.FolderName, setting.Enabled, setting.ProcessThresholdMB, setting.ProcessGoalMB));
                 else
                     tempList.Add(new AutoCleanSetting(setting.Guid, setting.FolderName, setting.Enabled, setting.ThresholdDays));

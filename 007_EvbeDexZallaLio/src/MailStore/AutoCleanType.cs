@@ -9,7 +9,6 @@ namespace EvbeDex.ZallaLio.MailStore
 	public enum AutoCleanType
 	{
 		Size,
-		Date,
-		ProcessBySize
+		Date
 	}
 }
