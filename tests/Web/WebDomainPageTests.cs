@@ -1,4 +1,5 @@
 using System.Collections.Specialized;
+using System.IO;
 using EvbeDex.ZallaLio.Remoting;
 using Tests.Service;
 using Tests.Tcp;
@@ -30,6 +31,8 @@ namespace Tests.Web
 		/// With no domain (svc.test goes first: an unlicensed install holds one), the system administrator opens the page
 		/// from frmDomains' add button and adds new.test with its administrator, who then signs in; a second domain is
 		/// refused with the page's message; the domain's new SMTP port saved on the page is one the service listens on.
+		/// The domain's folder is the data folder's Domains/new.test; renamed to renamed.test, Domains/renamed.test, where
+		/// its administrator still signs in.
 		/// </summary>
 		[Fact]
 		public void SystemAdministratorAddsAndEditsDomain()
@@ -46,6 +49,8 @@ namespace Tests.Web
 			Assert.True(admin.Address.Contains("frmDomains.aspx") && admin.Page.Contains("new.test"), admin.Page);
 			Browser boss = new Browser(web).LogIn("boss@new.test", "Boss-pw1");
 			Assert.DoesNotContain("Login.aspx", boss.Address);
+			string domains = Path.Combine(Path.GetDirectoryName(RemoteMail.GetGlobalMailSettings(web.Service.Admin.sessionStr).spoolPath.TrimEnd('/')), "Domains");
+			Assert.True(File.Exists(Path.Combine(domains, "new.test", "users.xml")), domains);
 
 			admin.Get("SystemAdmin/frmDomain.aspx");
 			form["ctl00$MPH$txtDomainName"] = "second.test";
@@ -58,6 +63,11 @@ namespace Tests.Web
 			Assert.True(admin.Address.Contains("frmDomains.aspx"), admin.Page);
 			using (LineClient client = new LineClient(smtp))
 				Assert.StartsWith("220 ", client.ReadLine());
+
+			admin.Get("SystemAdmin/frmRenameDomain.aspx?domain=new.test");
+			admin.PostBack("ctl00$MPH$SaveTextImageButton", new NameValueCollection { { "ctl00$MPH$txtNewDomainName", "renamed.test" } });
+			Assert.True(File.Exists(Path.Combine(domains, "renamed.test", "users.xml")) && !Directory.Exists(Path.Combine(domains, "new.test")), domains);
+			Assert.DoesNotContain("Login.aspx", new Browser(web).LogIn("boss@renamed.test", "Boss-pw1").Address);
 		}
 	}
 }

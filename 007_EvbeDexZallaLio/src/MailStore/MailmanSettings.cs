@@ -742,7 +742,8 @@ namespace EvbeDex.ZallaLio.MailStore
 		}
 
 		/// <summary>
-		/// Fills the paths left empty with folders of the data folder.
+		/// Fills the paths left empty with folders of the data folder; the domains' root (rootMailPath, which holds
+		/// Domains) is the data folder itself.
 		/// </summary>
 		public void SetDefaultPaths()
 		{
@@ -753,7 +754,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			if (!Directory.Exists(spoolPath))
 				Directory.CreateDirectory(spoolPath);
 			if (string.IsNullOrEmpty(rootMailPath))
-				rootMailPath = Path.Combine(DataManager.mailRootPath, "Domains");
+				rootMailPath = DataManager.mailRootPath;
 			if (string.IsNullOrEmpty(popRetrievalDownloadPath))
 				popRetrievalDownloadPath = Path.Combine(DataManager.mailRootPath, "PopRetrieval");
 			if (string.IsNullOrEmpty(archivePath))

@@ -147,10 +147,9 @@ namespace QualeLio.SystemAdmin {
                 return null;
             }
 
-            GlobalMailSettingsData gms = RemoteWrapper.GetGlobalMailSettings(Global.CurrentUser);
             string path = txtPath.Text.Trim();
             if (path == "")
-                path = Path.Combine(gms.rootMailPath, domainName);
+                path = RemoteWrapper.GetDefaultDomainPath(Global.CurrentUser, domainName);
             string conflictName, conflictPath;
             if (Utility.IsProtectedFolder(path) || Utility.IsFolderInUse(Global.CurrentUser, path, domainName, out conflictName, out conflictPath)) {
                 this.ResultFailure = PageString("ErrorBadPath");
