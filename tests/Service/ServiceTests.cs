@@ -239,11 +239,11 @@ namespace Tests.Service
 		}
 
 		/// <summary>
-		/// A folder auto-clean rule by size (Junk E-Mail, 50 MB down to 20 MB) that the system administrator saves
-		/// reads back as a size rule with its figures.
+		/// A folder auto-clean rule by size (Junk E-Mail, 50 MB down to 20 MB) that the system administrator saves,
+		/// or a user for his own folders, reads back as a size rule with its figures.
 		/// </summary>
 		[Fact]
-		public void GlobalAutoCleanRuleBySizeReadsBackAsSize()
+		public void AutoCleanRuleBySizeReadsBackAsSize()
 		{
 			GlobalMailSettingsData global = RemoteMail.GetGlobalMailSettings(service.Admin.sessionStr);
 			global.autoCleanGlobalSettings = new AutoCleanSetting[] { new AutoCleanSetting(Guid.NewGuid().ToString(), "Junk E-Mail", true, 50, 20) };
@@ -252,6 +252,14 @@ namespace Tests.Service
 			Assert.Equal(AutoCleanType.Size, rule.Type);
 			Assert.Equal(50, rule.ProcessThresholdMB);
 			Assert.Equal(20, rule.ProcessGoalMB);
+
+			string ann = "ann@" + ServiceFixture.Domain;
+			UserMailSettingsData mine = RemoteMail.GetUsersMailSettings(service.Admin.sessionStr, ann);
+			mine.autoCleanUserSettings = global.autoCleanGlobalSettings;
+			RemoteMail.SetUsersMailSettings(service.Admin.sessionStr, ann, mine);
+			rule = RemoteMail.GetUsersMailSettings(service.Admin.sessionStr, ann).autoCleanUserSettings[0];
+			Assert.Equal(AutoCleanType.Size, rule.Type);
+			Assert.Equal(50, rule.ProcessThresholdMB);
 		}
 
 		/// <summary>

@@ -25,7 +25,7 @@ namespace EvbeDex.ZallaLio.Remoting
             ArrayList autoCleanSettings = new ArrayList();
             foreach (AutoCleanSetting autoclean in settings.autoCleanUserSettings)
             {
-                if (autoclean.Type == AutoCleanType.FolderSize)
+                if (autoclean.Type == AutoCleanType.Size)
                 {
                     autoCleanSettings.Add(new EvbeDex.ZallaLio.MailStore.AutoCleanSetting(autoclean.Guid, autoclean.FolderName, autoclean.Enabled, autoclean.ProcessThresholdMB, autoclean.ProcessGoalMB));
                 }
