@@ -100,10 +100,10 @@ namespace QualeLio.SystemAdmin {
                 chkSharedTasks.Checked = ds.sharedTasks;
                 chkSharedGlobalAddressList.Checked = ds.sharedGlobalAddressList;
                 chkActiveDirectoryIntegration.Checked = ds.ActiveDirectoryIntegration;
-                // the domain's size is kept in KB and shown in MB, as svcDomainAdmin.AddDomain takes it
                 txtMaxUsers.Text = ds.maxUsers.ToString();
                 txtMaxAliases.Text = ds.maxAliases.ToString();
                 txtMaxLists.Text = ds.maxLists.ToString();
+                // the domain's size is kept in KB and shown in MB, as svcDomainAdmin.AddDomain takes it
                 txtMaxDomainSize.Text = (ds.maxSize / 1024).ToString();
                 txtMaxMessageSize.Text = ds.maxMessageSize.ToString();
                 txtMaxRecipients.Text = ds.maxRecipients.ToString();
