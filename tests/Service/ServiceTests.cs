@@ -263,6 +263,36 @@ namespace Tests.Service
 		}
 
 		/// <summary>
+		/// Intrusion detection rules of each type, denial of service on IMAP and on POP, read back with the type
+		/// and service they were saved with.
+		/// </summary>
+		[Fact]
+		public void IntrusionDetectionRulesReadBackWithTheirTypeAndService()
+		{
+			TemporaryIPBlockingData[] rules = new TemporaryIPBlockingData[4];
+			IntrusionDetectionType[] types = { IntrusionDetectionType.DenialOfService, IntrusionDetectionType.DenialOfService, IntrusionDetectionType.EmailHarvesting, IntrusionDetectionType.InternalSpammer };
+			ServerType[] services = { ServerType.Imap, ServerType.Pop, ServerType.Smtp, ServerType.Smtp };
+			for (int i = 0; i < rules.Length; i++)
+			{
+				rules[i] = new TemporaryIPBlockingData();
+				rules[i].type = types[i];
+				rules[i].service = services[i];
+				rules[i].tempBlockWatchPeriod = rules[i].tempBlockConnectionThreshold = rules[i].tempBlockPeriod = 1000;
+				rules[i].notifyEmail = "ann@" + ServiceFixture.Domain;
+			}
+			RemoteMail.SetTemporaryIPBlockingList(service.Admin.sessionStr, rules);
+			TemporaryIPBlockingData[] saved = RemoteMail.GetTemporaryIPBlockingList(service.Admin.sessionStr);
+			RemoteMail.SetTemporaryIPBlockingList(service.Admin.sessionStr, new TemporaryIPBlockingData[0]);
+			Assert.Equal(4, saved.Length);
+			foreach (TemporaryIPBlockingData rule in rules)
+			{
+				TemporaryIPBlockingData back = Array.Find(saved, r => r.guid == rule.guid);
+				Assert.Equal(rule.type, back.type);
+				Assert.Equal(rule.service, back.service);
+			}
+		}
+
+		/// <summary>
 		/// The domain and user the administrator added (the fixture) are listed; a fresh, unlicensed
 		/// install keeps to one domain, so a second is refused. The servers the settings ask for run.
 		/// </summary>

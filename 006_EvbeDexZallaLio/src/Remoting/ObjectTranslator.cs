@@ -159,6 +159,18 @@ namespace EvbeDex.ZallaLio.Remoting {
 				// There is no default case, so a type not listed keeps whatever value a new
 				// TemporaryIPBlocking starts with.
 				switch(item.type) {
+					case IntrusionDetectionType.DenialOfService:
+					case IntrusionDetectionType.Timeout:
+						blocking.type = EvbeDex.ZallaLio.MailStore.IntrusionDetectionType.Timeout;
+						break;
+					case IntrusionDetectionType.EmailHarvesting:
+					case IntrusionDetectionType.EmailHarvest:
+						blocking.type = EvbeDex.ZallaLio.MailStore.IntrusionDetectionType.EmailHarvest;
+						break;
+					case IntrusionDetectionType.InternalSpammer:
+					case IntrusionDetectionType.Spam:
+						blocking.type = EvbeDex.ZallaLio.MailStore.IntrusionDetectionType.Spam;
+						break;
 					case IntrusionDetectionType.SmartBlocker:
 						blocking.type = EvbeDex.ZallaLio.MailStore.IntrusionDetectionType.SmartBlocker;
 						break;
@@ -176,13 +188,20 @@ namespace EvbeDex.ZallaLio.Remoting {
 						blocking.service = EvbeDex.ZallaLio.MailStore.ServerType.Frontier;
 						break;
 					case ServerType.IMAP:
-						blocking.service = EvbeDex.ZallaLio.MailStore.ServerType.IMAP;
+						blocking.service = EvbeDex.ZallaLio.MailStore.ServerType.Imap;
 						break;
 					case ServerType.MailServer:
 						blocking.service = EvbeDex.ZallaLio.MailStore.ServerType.MailServer;
 						break;
 					case ServerType.POP3:
-						blocking.service = EvbeDex.ZallaLio.MailStore.ServerType.POP3;
+						blocking.service = EvbeDex.ZallaLio.MailStore.ServerType.Pop;
+						break;
+					case ServerType.Smtp:
+						blocking.service = EvbeDex.ZallaLio.MailStore.ServerType.Smtp;
+						break;
+					case ServerType.LDAP:
+					case ServerType.Ldap:
+						blocking.service = EvbeDex.ZallaLio.MailStore.ServerType.Ldap;
 						break;
 				}
 				blocking.tempBlockWatchPeriod = item.tempBlockWatchPeriod;
@@ -214,6 +233,15 @@ namespace EvbeDex.ZallaLio.Remoting {
 				// Unlisted values leave the new object's initial value in place, as in the reverse
 				// mapping.
 				switch(item.type) {
+					case EvbeDex.ZallaLio.MailStore.IntrusionDetectionType.Timeout:
+						blocking.type = IntrusionDetectionType.DenialOfService;
+						break;
+					case EvbeDex.ZallaLio.MailStore.IntrusionDetectionType.EmailHarvest:
+						blocking.type = IntrusionDetectionType.EmailHarvesting;
+						break;
+					case EvbeDex.ZallaLio.MailStore.IntrusionDetectionType.Spam:
+						blocking.type = IntrusionDetectionType.InternalSpammer;
+						break;
 					case EvbeDex.ZallaLio.MailStore.IntrusionDetectionType.SmartBlocker:
 						blocking.type = IntrusionDetectionType.SmartBlocker;
 						break;
@@ -229,12 +257,20 @@ namespace EvbeDex.ZallaLio.Remoting {
 						blocking.service = ServerType.Frontier;
 						break;
 					case EvbeDex.ZallaLio.MailStore.ServerType.IMAP:
+					case EvbeDex.ZallaLio.MailStore.ServerType.Imap:
 						blocking.service = ServerType.IMAP;
+						break;
+					case EvbeDex.ZallaLio.MailStore.ServerType.Smtp:
+						blocking.service = ServerType.Smtp;
+						break;
+					case EvbeDex.ZallaLio.MailStore.ServerType.Ldap:
+						blocking.service = ServerType.LDAP;
 						break;
 					case EvbeDex.ZallaLio.MailStore.ServerType.MailServer:
 						blocking.service = ServerType.MailServer;
 						break;
 					case EvbeDex.ZallaLio.MailStore.ServerType.POP3:
+					case EvbeDex.ZallaLio.MailStore.ServerType.Pop:
 						blocking.service = ServerType.POP3;
 						break;
 				}

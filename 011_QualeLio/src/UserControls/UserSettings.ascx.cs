@@ -172,7 +172,7 @@ namespace QualeLio.UserControls
 			}
 		}
 
-		/// <summary>Sets the fields of the object from the options shown</summary>
+		/// <summary>Sets the fields of the object from the options shown; throws an InvalidInputException on a bad number</summary>
 		private void Read(object target)
 		{
 			foreach (WebControl c in Options)
@@ -186,7 +186,7 @@ namespace QualeLio.UserControls
 				}
 				catch (FormatException)
 				{
-					throw new UserInputException(ResourceManager.GetGlobalResourceString("@InvalidNumber") + " " + c.ID);
+					throw new InvalidInputException(ResourceManager.GetGlobalResourceString("@InvalidNumber") + " " + c.ID);
 				}
 			}
 		}
