@@ -194,7 +194,7 @@ namespace Tests.Web
 
 		/// <summary>
 		/// A contact, a task, a calendar event and a note saved on their pages are in the user's address book, task list,
-		/// calendar and notes; the global address list shows the domain's users.
+		/// calendar and notes (a contact without DisplayAs listed by its first and last name); the global address list shows the domain's users.
 		/// </summary>
 		[Fact]
 		public void ContactTaskEventAndNoteAreSaved()
@@ -205,6 +205,12 @@ namespace Tests.Web
 			form["ctl00$MPH$wucContactInfo$txtDisplayAs"] = "Rosa Fern";
 			form["ctl00$MPH$wucContactInfo$txtEmail"] = "rosa@outside.test";
 			Assert.Contains("rosa@outside.test", browser.PostBack("ctl00$MPH$btnSave", form));
+			browser.Get("Main/frmContact.aspx");
+			form = new NameValueCollection();
+			form["ctl00$MPH$wucContactInfo$txtFirstName"] = "Carol";
+			form["ctl00$MPH$wucContactInfo$txtLastName"] = "Nguyen";
+			form["ctl00$MPH$wucContactInfo$txtEmail"] = "carol@outside.test";
+			Assert.Contains(">Carol Nguyen</a>", browser.PostBack("ctl00$MPH$btnSave", form)); // named by its name's parts, without DisplayAs
 			Assert.Contains("Ivy Moss", browser.Get("Main/frmGAL.aspx"));
 
 			browser.Get("Main/frmTask.aspx");

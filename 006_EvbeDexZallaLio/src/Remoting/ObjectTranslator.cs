@@ -48,6 +48,7 @@ namespace EvbeDex.ZallaLio.Remoting {
 			cd.FirstName = ci.Name.FirstName;
 			cd.LastName = ci.Name.LastName;
 			cd.MiddleName = ci.Name.MiddleName;
+			cd.fullName = ci.Name.FullName;
 			cd.DisplayAs = ci.Name.DisplayAs;
 			cd.Title = ci.Name.Title;
 			cd.Suffix = ci.Name.Suffix;
@@ -96,8 +97,6 @@ namespace EvbeDex.ZallaLio.Remoting {
 			ci.CompanyDepartment = cd.CompanyDepartment;
 			ci.CompanyOffice = cd.CompanyOffice;
 			ci.CompanyUrl = cd.CompanyUrl;
-			// fullName is read here although ToContactData never sets it, so a round trip carries
-			// whatever the ContactData already held.
 			ci.Name.FullName = cd.fullName;
 			ci.Name.FirstName = cd.FirstName;
 			ci.Name.LastName = cd.LastName;
