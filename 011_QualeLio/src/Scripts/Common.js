@@ -13,3 +13,9 @@ function EnterHandler(e, action) { if ((e.which || e.keyCode) != 13) return true
 function CheckCondition(list, span) { var v = document.getElementById(list).value; document.getElementById(span).style.display = v == 'Between' || v == 'Outside' ? '' : 'none'; }
 // The page's title, as the calendar shows its range.
 function ChangeInnerTitle(title) { document.title = title; }
+// Ctrl+Shift+S (the pages with a search row hook it to the document's key downs) shows the search row and puts
+// the cursor in its search box (txtSearchString in the SPH placeholder).
+function DetectSearch(e) { e = e || window.event; if (!e.ctrlKey || !e.shiftKey || (e.which || e.keyCode) != 83) return true; document.getElementById('ctl00_SearchRow').style.display = ''; document.getElementById('ctl00_SPH_txtSearchString').focus(); return false; }
+// The calendar's Add to Outlook (Main/Calendar/frmOverview): the popup that adds the calendar of that type, name,
+// owner and friendly name.
+function OpenPopup(type, name, owner, calname) { GenericPopup('../frmPopupAddToOutlook.aspx?type=' + encodeURIComponent(type) + '&name=' + encodeURIComponent(name) + '&shareowner=' + encodeURIComponent(owner) + '&calname=' + encodeURIComponent(calname), 'AddToOutlook', 'width=450,height=250,resizable=no,scrollbars=no,status=no,toolbar=no'); }

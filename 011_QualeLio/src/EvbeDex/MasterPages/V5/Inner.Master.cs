@@ -164,9 +164,10 @@ namespace EvbeDex.MasterPages.V5
 
             if (SPH.HasControls())
             {
-                // Hooks the search key handler only when the page has search controls. It assumes
-                // DetectSearch is defined by the common scripts.
-                ScriptManager.RegisterStartupScript(Page, this.GetType(), "CtrlShiftS", "document.onkeypress = DetectSearch;", true);
+                // Hooks the search key handler only when the page has search controls. DetectSearch
+                // is defined by the common scripts; it hooks key downs, as browsers send no key press
+                // for a key held with Ctrl.
+                ScriptManager.RegisterStartupScript(Page, this.GetType(), "CtrlShiftS", "document.onkeydown = DetectSearch;", true);
             }
             base.OnPreRender(e);
         }

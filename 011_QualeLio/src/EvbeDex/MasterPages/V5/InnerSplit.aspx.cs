@@ -135,9 +135,9 @@ namespace EvbeDex.MasterPages.V5
                 ShareInfo.Visible = false;
 
             // The keyboard search hook is only registered when the search placeholder has content
-            // to act on.
+            // to act on (on key downs: browsers send no key press for a key held with Ctrl).
             if(SPH.HasControls())
-                ScriptManager.RegisterStartupScript(this.Page, this.GetType(), "CtrlShiftS", "document.onkeypress = DetectSearch;", true);
+                ScriptManager.RegisterStartupScript(this.Page, this.GetType(), "CtrlShiftS", "document.onkeydown = DetectSearch;", true);
 
             base.OnPreRender(e);
         }
