@@ -206,7 +206,7 @@ namespace Tests.Web
 		/// service's six-second statistics frame has passed, the last-5-minutes row (delivered, local) grow by two.
 		/// The system dashboard renders its tables; once the minute's frame is in the stat file, the message traffic
 		/// report, exported from its page's export popup as CSV, counts them today, and the domain statistics count
-		/// them with their bytes for svc.test.
+		/// them with their bytes for svc.test; its space used grows after a later delivery.
 		/// </summary>
 		[Fact]
 		public void ServerStatisticsReportCountsMessagesSent()
@@ -220,17 +220,7 @@ namespace Tests.Web
 			Assert.StartsWith("TempResourceHandler.ashx?file=", chart);
 			admin.Get(chart);
 			for (int n = 0; n < 2; n++)
-				using (LineClient client = new LineClient(web.Service.Smtp))
-				{
-					client.ReadLine();
-					client.Send("EHLO client.test");
-					client.ReadUntil("250 ");
-					Assert.StartsWith("250", client.Send("MAIL FROM:<someone@remote.test>"));
-					Assert.StartsWith("250", client.Send("RCPT TO:<ann@" + ServiceFixture.Domain + ">"));
-					Assert.StartsWith("354", client.Send("DATA"));
-					client.Write("Subject: counted\r\n\r\nhello\r\n.\r\n");
-					Assert.StartsWith("250", client.ReadLine());
-				}
+				Deliver("hello\r\n");
 			// counts before: last 5 minutes delivered|local, since start delivered|local; each grows by two
 			int[] b = Array.ConvertAll(before.Split('|'), int.Parse);
 			string expected = (b[0] + 2) + "|" + (b[1] + 2) + "|" + (b[2] + 2) + "|" + (b[3] + 2);
@@ -253,6 +243,36 @@ namespace Tests.Web
 				domain = DomainStatistics(admin);
 			Assert.True(long.Parse(domain[4]) >= domainBefore + 2, domainBefore + " -> " + domain[4]);
 			Assert.NotEqual("0 KB", domain[2]);
+
+			// a later delivery of 8 KB grows the domain's space used
+			string space = domain[6];
+			Deliver(new StringBuilder().Insert(0, new string('x', 78) + "\r\n", 100).ToString());
+			for (int i = 0; i < 30 && KB(domain[6]) < KB(space) + 7; i++, System.Threading.Thread.Sleep(1000))
+				domain = DomainStatistics(admin);
+			Assert.True(KB(domain[6]) >= KB(space) + 7, space + " -> " + domain[6]);
+		}
+
+		private static long KB(string text)
+		{
+			return long.Parse(text.Split(' ')[0].Replace(",", ""));
+		}
+
+		/// <summary>
+		/// Sends a message with that body to ann of the test domain over SMTP.
+		/// </summary>
+		private void Deliver(string body)
+		{
+			using (LineClient client = new LineClient(web.Service.Smtp))
+			{
+				client.ReadLine();
+				client.Send("EHLO client.test");
+				client.ReadUntil("250 ");
+				Assert.StartsWith("250", client.Send("MAIL FROM:<someone@remote.test>"));
+				Assert.StartsWith("250", client.Send("RCPT TO:<ann@" + ServiceFixture.Domain + ">"));
+				Assert.StartsWith("354", client.Send("DATA"));
+				client.Write("Subject: counted\r\n\r\n" + body + ".\r\n");
+				Assert.StartsWith("250", client.ReadLine());
+			}
 		}
 
 		/// <summary>

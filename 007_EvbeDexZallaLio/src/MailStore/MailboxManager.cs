@@ -32,6 +32,11 @@ namespace EvbeDex.ZallaLio.MailStore
 		public event SessionPingDelegate sessionPingEvent;
 
 		/// <summary>
+		/// Raised with the account's address and the bytes of all its folders when a folder's size changes.
+		/// </summary>
+		public event MailboxSizeUpdateDelegate sizeUpdateEvent;
+
+		/// <summary>
 		/// Opens the folders found under rootDirectory/Mail, creating the Inbox when missing.
 		/// </summary>
 		public MailboxManager(string address, string rootDirectory)
@@ -103,7 +108,10 @@ namespace EvbeDex.ZallaLio.MailStore
 				{
 					mailbox = Mailbox.Get(FolderPath(existing), existing);
 					if (mailbox != null)
+					{
 						mailboxes[existing] = mailbox;
+						mailbox.sizeUpdateEvent += MailboxSizeUpdated;
+					}
 				}
 				return mailbox;
 			}
@@ -131,6 +139,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
 			lock (mailboxes)
 				mailboxes[name] = mailbox;
+			mailbox.sizeUpdateEvent += MailboxSizeUpdated;
 			lock (mailboxNames)
 				mailboxNames.Add(new MailboxInfo(name));
 			return true;
@@ -163,6 +172,7 @@ namespace EvbeDex.ZallaLio.MailStore
 				mailboxes.Remove(existing);
 			RemoveName(existing);
 			Unsubscribe(existing, ref rejectionInfo);
+			MailboxSizeUpdated(existing, 0);
 			return true;
 		}
 
@@ -413,6 +423,13 @@ namespace EvbeDex.ZallaLio.MailStore
 		}
 
 		#region helpers
+
+		private void MailboxSizeUpdated(string name, long size)
+		{
+			MailboxSizeUpdateDelegate update = sizeUpdateEvent;
+			if (update != null)
+				update(address, Size);
+		}
 
 		private List<Mailbox> OpenMailboxes()
 		{

@@ -40,6 +40,8 @@ namespace EvbeDex.ZallaLio.MailStore
 				if (!mailboxManagers.TryGetValue(key, out manager))
 				{
 					manager = new MailboxManager(key, directory);
+					if (user != null)
+						manager.sizeUpdateEvent += user.domain.UpdateMailboxManagerSize;
 					mailboxManagers[key] = manager;
 				}
 			}
