@@ -232,10 +232,10 @@ namespace Tests.Web
 			// the system dashboard shows its spam, greylisting and virus tables
 			Assert.Contains("Greylisting", admin.Get("SystemAdmin/frmDashboardSystem.aspx"));
 
-			// the message traffic report counts them today once the minute's frame is written; the domain statistics
-			// count them and their bytes once they are delivered
+			// the message traffic report counts them today once the minute's frame is written (the minute after the one
+			// that counts them: up to two minutes); the domain statistics count them and their bytes once they are delivered
 			int traffic = trafficBefore;
-			for (int i = 0; i < 50 && traffic < trafficBefore + 2; i++, System.Threading.Thread.Sleep(2000))
+			for (int i = 0; i < 80 && traffic < trafficBefore + 2; i++, System.Threading.Thread.Sleep(2000))
 				traffic = ReceivedToday(admin);
 			Assert.True(traffic >= trafficBefore + 2, trafficBefore + " -> " + traffic);
 			string[] domain = DomainStatistics(admin);
