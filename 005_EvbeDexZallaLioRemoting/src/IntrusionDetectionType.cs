@@ -7,11 +7,8 @@ namespace EvbeDex.ZallaLio.Remoting {
   	DenialOfService,
   	EmailHarvesting,
   	InternalSpammer,
-  	EmailHarvest,
   	SMTP,
   	SmartBlocker,
-  	Spam,
-  	Timeout,
   	Web
   }
 }

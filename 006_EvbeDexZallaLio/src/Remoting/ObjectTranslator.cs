@@ -159,15 +159,12 @@ namespace EvbeDex.ZallaLio.Remoting {
 				// TemporaryIPBlocking starts with.
 				switch(item.type) {
 					case IntrusionDetectionType.DenialOfService:
-					case IntrusionDetectionType.Timeout:
 						blocking.type = EvbeDex.ZallaLio.MailStore.IntrusionDetectionType.Timeout;
 						break;
 					case IntrusionDetectionType.EmailHarvesting:
-					case IntrusionDetectionType.EmailHarvest:
 						blocking.type = EvbeDex.ZallaLio.MailStore.IntrusionDetectionType.EmailHarvest;
 						break;
 					case IntrusionDetectionType.InternalSpammer:
-					case IntrusionDetectionType.Spam:
 						blocking.type = EvbeDex.ZallaLio.MailStore.IntrusionDetectionType.Spam;
 						break;
 					case IntrusionDetectionType.SmartBlocker:

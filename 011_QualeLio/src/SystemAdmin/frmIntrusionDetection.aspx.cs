@@ -302,9 +302,12 @@ namespace QualeLio.SystemAdmin
             lblIdenticalMessages.Text = PageString("IdenticalMessages");
             ddAbuseDetectionTypes.Items.Clear();
             // Option values are the enum's integer values. The client script and btnSave_Click
-            // both rely on that when they compare or convert the selected value.
+            // both rely on that when they compare or convert the selected value. Only the kinds
+            // the page names (and the service keeps) are offered.
             foreach (IntrusionDetectionType values in Enum.GetValues(typeof(IntrusionDetectionType)))
             {
+                if (GetDetectionTypeName(values).Length == 0)
+                    continue;
                 ddAbuseDetectionTypes.Items.Add(new ListItem(PageString(values.ToString()), ((int)values).ToString()));
             }
 
