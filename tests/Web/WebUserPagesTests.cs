@@ -5,6 +5,7 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using EvbeDex.Common;
 using EvbeDex.ZallaLio.Remoting;
 using Tests.Service;
 using Tests.Tcp;
@@ -80,6 +81,19 @@ namespace Tests.Web
 			string attachment = WebUtility.HtmlDecode(Regex.Match(body, "frmReadMail_Attachment.aspx[^\"']*").Value);
 			Assert.Contains("filename=figures.txt", attachment);
 			Assert.Equal("q1 42", browser.Get("Main/" + attachment).Trim());
+		}
+
+		/// <summary>
+		/// After a delivery the Email section's tree names the Inbox in the element that the pages update ("fl" and
+		/// the hash of its path), bold with its unread count.
+		/// </summary>
+		[Fact]
+		public void EmailTreeNamesTheInboxWithItsUnreadCount()
+		{
+			string uma = "uma@" + ServiceFixture.Domain;
+			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Uma Ash", "uma", ServiceFixture.Domain, "secret1"));
+			SendBySmtp(uma, "From: sam@outside.test\r\nTo: " + uma + "\r\nSubject: Hello\r\n\r\nhi");
+			WaitFor(new Browser(web).LogIn(uma, "secret1"), "Default.aspx", "<span id=\"fl" + TextHelper.HashString("inbox") + "\" style=\"font-weight: bold\">Inbox <span class=\"Unread\">(1)</span></span>");
 		}
 
 		/// <summary>

@@ -195,6 +195,27 @@ namespace QualeLio.HelperClasses
 
             if (RTNC.FindNodeByValue("SysActivation") != null)
                 FillTreeItem_SysActivation(RTNC);
+
+            if (RTNC.FindNodeByValue("MailFolders") != null)
+                FillTreeItem_MailFolders(RTNC.FindNodeByValue("MailFolders").Nodes, RemoteWrapper.ListFoldersRecursively(Global.CurrentUser, Global.CurrentUser.EmailAddress));
+        }
+
+        /// <summary>
+        /// Fill in the user's folders, each named in the element whose unread count the pages' scripts
+        /// (ChangeFolderList, FolderCountHelper) update: bold with the count while it has unread messages
+        /// </summary>
+        /// <param name="nodes"></param>
+        /// <param name="folders"></param>
+        private static void FillTreeItem_MailFolders(RadTreeNodeCollection nodes, Folder[] folders)
+        {
+            foreach (Folder folder in folders)
+            {
+                string key = folder.Path.ToLowerInvariant();
+                string count = folder.UnRead == 0 ? "" : " <span class=\"" + (key == "junk e-mail" ? "UnreadJunk" : "Unread") + "\">(" + folder.UnRead + ")</span>";
+                RadTreeNode rtn = new RadTreeNode(string.Format("<span id=\"fl{0}\" style=\"font-weight: {1}\">{2}{3}</span>", TextHelper.HashString(key), count == "" ? "normal" : "bold", folder.TranslatedName, count), folder.Path, "Main/frmMessages.aspx?folder=" + HttpUtility.UrlEncode(folder.Path));
+                nodes.Add(rtn);
+                FillTreeItem_MailFolders(rtn.Nodes, folder.SubFolders);
+            }
         }
 
         /// <summary>

@@ -62,6 +62,8 @@ namespace QualeLio.Main
 				{
 					// Load the folders
 					LoadFolders(RemoteWrapper.ListFolders(Global.CurrentUser, Global.CurrentUser.EmailAddress), false);
+					// the next check writes every folder again, so one the sidebar lacks (just added) has the section listed again
+					FolderCountHelper.InvalidateFolderCounts(Session);
 				}
                 catch (Exception ex)
 				{

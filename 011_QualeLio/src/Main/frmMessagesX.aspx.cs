@@ -651,18 +651,18 @@ namespace QualeLio.Main
 					{{
 						tempUnread = '';
 						if (shared==false)
-							document.getElementById('{1}').style.fontWeight='normal';
-						document.getElementById('PageTitle').innerHTML = '{5}';
+							top.document.getElementById('{1}').style.fontWeight='normal';
+						document.getElementById('ctl00_CustomPageTitle1').innerHTML = '{5}';
 						document.title = '{5}';
 					}}
 					else
 					{{
-						document.getElementById('PageTitle').innerHTML = '{5} (' + totalUnread.toString() + ')';
+						document.getElementById('ctl00_CustomPageTitle1').innerHTML = '{5} (' + totalUnread.toString() + ')';
 						document.title = '{5} (' + totalUnread.toString() + ')';
 					}}
 
 					if (shared==false)
-						document.getElementById('{1}').innerHTML = '{2}' + tempUnread;
+						top.document.getElementById('{1}').innerHTML = '{2}' + tempUnread;
 				}}
 				</script>",
 				fi.UnreadCount, dbfolder, TextHelper.EscapeString(tf), CSSclass,
@@ -1622,7 +1622,7 @@ namespace QualeLio.Main
 					+ "').innerHTML = '" + MessageCounterLabel.Text + "';" +
 					"</script>");
 				LiteralControl pageTitleJS = new LiteralControl("<script type='text/javascript'>" +
-					"document.getElementById('" + "PageTitle"
+					"document.getElementById('" + "ctl00_CustomPageTitle1"
 					+ "').innerHTML = '" + TextHelper.EscapeString(Title) + "';" +
 					"</script>");
 				LiteralControl pageTitleJS2 = new LiteralControl("<script type='text/javascript'>" +
@@ -1633,8 +1633,8 @@ namespace QualeLio.Main
 				if (ownerEmailAddress.ToLowerInvariant() == Global.CurrentUser.EmailAddress.ToLowerInvariant())
 				{
 					js = new LiteralControl("<script type='text/javascript'>" +
-						"document.getElementById('" + dbfolder
-						+ "').innerHTML = '" + normalFolder + "'; document.getElementById('" + dbfolder
+						"top.document.getElementById('" + dbfolder
+						+ "').innerHTML = '" + normalFolder + "'; top.document.getElementById('" + dbfolder
 						+ "').style.fontWeight = '" + normalOrBold + "'; totalUnread = " + fi.UnreadCount + "; </script>");
 				}
 				else

@@ -19,3 +19,7 @@ function DetectSearch(e) { e = e || window.event; if (!e.ctrlKey || !e.shiftKey 
 // The calendar's Add to Outlook (Main/Calendar/frmOverview): the popup that adds the calendar of that type, name,
 // owner and friendly name.
 function OpenPopup(type, name, owner, calname) { GenericPopup('../frmPopupAddToOutlook.aspx?type=' + encodeURIComponent(type) + '&name=' + encodeURIComponent(name) + '&shareowner=' + encodeURIComponent(owner) + '&calname=' + encodeURIComponent(calname), 'AddToOutlook', 'width=450,height=250,resizable=no,scrollbars=no,status=no,toolbar=no'); }
+// A folder's (or feed's) entry in the main page's sidebar (id "fl"/"rss" + hash) shows the html, normal or bold; one
+// the sidebar lacks (a folder added since) has the main page list the section again; a page outside it sets nothing.
+function ChangeFolderList(id, html) { var e = top.document.getElementById(id); if (e) { e.innerHTML = html; e.style.fontWeight = 'normal'; } else if (top.UpdateSection) top.UpdateSection('reload'); }
+function ChangeFolderListBold(id, html) { var e = top.document.getElementById(id); if (e) { e.innerHTML = html; e.style.fontWeight = 'bold'; } else if (top.UpdateSection) top.UpdateSection('reload'); }

@@ -85,7 +85,11 @@ namespace Telerik.WebControls
 					writer.RenderBeginTag(HtmlTextWriterTag.Img);
 					writer.RenderEndTag();
 				}
-				writer.WriteEncodedText(item.Text ?? "");
+				// a tree node's text is HTML, as Telerik's tree renders it (the mail folders' unread counts)
+				if (item is RadTreeNode)
+					writer.Write(item.Text);
+				else
+					writer.WriteEncodedText(item.Text ?? "");
 				writer.RenderEndTag();
 				RenderAfterItem(writer, item);
 				RenderItems(writer, item, itemPath);
