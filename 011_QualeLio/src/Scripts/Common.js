@@ -19,3 +19,5 @@ function DetectSearch(e) { e = e || window.event; if (!e.ctrlKey || !e.shiftKey 
 // The calendar's Add to Outlook (Main/Calendar/frmOverview): the popup that adds the calendar of that type, name,
 // owner and friendly name.
 function OpenPopup(type, name, owner, calname) { GenericPopup('../frmPopupAddToOutlook.aspx?type=' + encodeURIComponent(type) + '&name=' + encodeURIComponent(name) + '&shareowner=' + encodeURIComponent(owner) + '&calname=' + encodeURIComponent(calname), 'AddToOutlook', 'width=450,height=250,resizable=no,scrollbars=no,status=no,toolbar=no'); }
+function ChangeFolderList(id, html) { var e = top.document.getElementById(id); if (e) { e.innerHTML = html; e.style.fontWeight = 'normal'; } }
+function ChangeFolderListBold(id, html) { var e = top.document.getElementById(id); if (e) { e.innerHTML = html; e.style.fontWeight = 'bold'; } }
