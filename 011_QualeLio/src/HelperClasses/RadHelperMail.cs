@@ -195,6 +195,9 @@ namespace QualeLio.HelperClasses
 
             if (RTNC.FindNodeByValue("SysActivation") != null)
                 FillTreeItem_SysActivation(RTNC);
+
+            if (RTNC.FindNodeByValue("RSSFeeds") != null)
+                FillTreeItem_RSSFeeds(RTNC);
         }
 
         /// <summary>
@@ -325,6 +328,24 @@ namespace QualeLio.HelperClasses
                 orderedItems.Add(theItem);
             }
             return orderedItems;
+        }
+
+        /// <summary>
+        /// Fill in the RSS feeds area with the user's feeds, each name in the element RSSCountHelper updates
+        /// </summary>
+        /// <param name="RadTVRSS"></param>
+        private static void FillTreeItem_RSSFeeds(RadTreeView RadTVRSS)
+        {
+            RadTreeNode m_rssFeeds = RadTVRSS.FindNodeByValue("RSSFeeds");
+            RSSData feeds = RemoteWrapper.GetRSSFeeds(Global.CurrentUser, Global.CurrentUser.domain, Global.CurrentUser.userName);
+            foreach (RSSFeedData feed in feeds.Feeds)
+            {
+                int count = RSSCountHelper.GetCount(HttpContext.Current.Session, feed.Name);
+                string text = "<span id=\"rss" + TextHelper.HashString(feed.Name.ToLowerInvariant()) + "\"" + (count == 0 ? ">" : " style=\"font-weight:bold\">") + HttpUtility.HtmlEncode(feed.Name) + (count == 0 ? "" : " <span class=\"Unread\">(" + count + ")</span>") + "</span>";
+                RadTreeNode rtn = new RadTreeNode(text, feed.UID, string.Format("{0}/Main/frmRSS.aspx?id={1}", WebPath.VirtualAppPathNS, HttpUtility.UrlEncode(feed.UID)));
+                rtn.ImageUrl = "RSS.gif";
+                m_rssFeeds.Nodes.Add(rtn);
+            }
         }
         #endregion //Populate Saved Nodes
         #endregion //Public Methods

@@ -85,7 +85,11 @@ namespace Telerik.WebControls
 					writer.RenderBeginTag(HtmlTextWriterTag.Img);
 					writer.RenderEndTag();
 				}
-				writer.WriteEncodedText(item.Text ?? "");
+				// a tree node's text is HTML, as in Telerik's tree view (the sidebar's feeds hold elements the pages update)
+				if (this is RadTreeView)
+					writer.Write(item.Text ?? "");
+				else
+					writer.WriteEncodedText(item.Text ?? "");
 				writer.RenderEndTag();
 				RenderAfterItem(writer, item);
 				RenderItems(writer, item, itemPath);
