@@ -85,7 +85,7 @@ namespace Telerik.WebControls
 					writer.RenderBeginTag(HtmlTextWriterTag.Img);
 					writer.RenderEndTag();
 				}
-				// a tree node's text is HTML, as Telerik's tree renders it (the mail folders' unread counts)
+				// a tree node's text is HTML, as Telerik's tree renders it (the folders' and feeds' unread counts)
 				if (item is RadTreeNode)
 					writer.Write(item.Text);
 				else
