@@ -1435,6 +1435,7 @@ namespace QualeLio.Services
             cd.DisplayAs = ci.displayName;
             cd.email = ci.email;
             cd.FirstName = ci.firstName;
+            cd.fullName = ci.fullName;
             cd.homeCity = ci.homeCity;
             cd.homeCountry = ci.homeCountry;
             cd.PersonalFax = ci.homeFax;
