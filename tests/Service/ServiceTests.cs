@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -236,6 +237,33 @@ namespace Tests.Service
 			Assert.NotNull(info);
 			MessageData message = RemoteMail.GetMessage(ann.sessionStr, "ann@" + ServiceFixture.Domain, "Inbox", info.Uid);
 			Assert.Equal(subject, message.subject);
+		}
+
+		/// <summary>
+		/// The user import's directory read, as the web's ImportUsers page calls it, against the Active Directory
+		/// stand-in (stubs/ActiveDirectory, Debian's slapd) started on a free port with two users added by ldapadd.
+		/// </summary>
+		[Fact]
+		public void ActiveDirectoryUsersAreListedFromTheDirectoryStandIn()
+		{
+			int port = TcpServerTests.FreePort();
+			string folder = Path.Combine(Path.GetTempPath(), "ad-" + Guid.NewGuid().ToString("N")), ldif = folder + ".ldif";
+			File.WriteAllText(ldif, "dn: cn=Carl Jones,cn=Users,dc=example,dc=test\nobjectClass: user\nobjectCategory: person\nsAMAccountName: carl\ncn: Carl Jones\nsn: Jones\ndisplayName: Carl Jones\n\n"
+				+ "dn: cn=Dana Smith,cn=Users,dc=example,dc=test\nobjectClass: user\nobjectCategory: person\nsAMAccountName: dana\ncn: Dana Smith\nsn: Smith\ndisplayName: Dana Smith\n");
+			Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../stubs/ActiveDirectory/start"), "example.test " + port + " " + folder + " secret").WaitForExit();
+			try
+			{
+				Process.Start("ldapadd", "-x -H ldap://127.0.0.1:" + port + " -D cn=admin,dc=example,dc=test -w secret -f " + ldif).WaitForExit();
+				ContactData[] users = RemoteMail.GetActiveDirectoryUsers("LDAP://127.0.0.1:" + port + "/CN=Users,DC=example,DC=test", false);
+				Assert.Equal(new string[] { "carl Carl Jones", "dana Dana Smith" }, Array.ConvertAll(users, u => u.Username + " " + u.DisplayAs).OrderBy(s => s));
+			}
+			finally
+			{
+				if (File.Exists(Path.Combine(folder, "slapd.pid")))
+					Process.Start("kill", File.ReadAllText(Path.Combine(folder, "slapd.pid")).Trim()).WaitForExit();
+				File.Delete(ldif);
+				try { Directory.Delete(folder, true); } catch { }
+			}
 		}
 
 		/// <summary>
