@@ -58,7 +58,7 @@ namespace QualeLio.Main
             data.type = type;
             data.userName = Global.CurrentUser.EmailAddress; // Current user
             CryptographyHelper chelper = new CryptographyHelper(0);
-            chelper.SetKey(data.userName + "<KEY_SUFFIX>");
+            chelper.SetKey(data.userName + "KEY_SUFFIX_PLACEHOLDER");
             data.password = chelper.EncodeToBase64(Global.CurrentUser.password);
             data.shareOwner = owner;
             data.lastAccessed = DateTime.Now;
