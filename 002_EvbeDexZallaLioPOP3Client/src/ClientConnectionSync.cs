@@ -105,12 +105,17 @@ namespace EvbeDex.ZallaLio.POP3Client
                 {
                     sslStream = new SslStream(new NetworkStream(socket));
                     // SslStream with no validation callback rejects certificates that do not
-                    // validate for hostName, and the exception is swallowed below.
+                    // validate for hostName, and Connect then returns false.
                     sslStream.AuthenticateAsClient(hostName);
                 }
             }
             catch(Exception)
             {
+                if (useSSL && socket != null)
+                {
+                    socket.Close();
+                    return false;
+                }
             }
 
             if (socket == null)
@@ -118,8 +123,8 @@ namespace EvbeDex.ZallaLio.POP3Client
                 return false;
             }
 
-            // The result does not include the SSL handshake outcome. A socket can be connected
-            // while sslStream was never authenticated.
+            // In SSL mode a failed handshake closes the socket, so a connected result means
+            // sslStream was authenticated.
             return socket.Connected;
         }
 
@@ -221,13 +226,23 @@ namespace EvbeDex.ZallaLio.POP3Client
             while (true)
             {
                 // In SSL mode Available counts encrypted bytes waiting on the socket, not
-                // decrypted data.
-                if (socket.Available > 0)
+                // decrypted data, so the SSL path reads with the stream's own timeout.
+                if (useSSL || socket.Available > 0)
                 {
                     if (useSSL)
                     {
                         buffer = new byte[8192];
-                        bytesRead = sslStream.Read(buffer, 0, 8192);
+                        sslStream.ReadTimeout = commandTimeOut;
+                        try
+                        {
+                            bytesRead = sslStream.Read(buffer, 0, 8192);
+                        }
+                        catch (IOException)
+                        {
+                            break;
+                        }
+                        if (bytesRead <= 0)
+                            break;
                     }
                     else
                     {
