@@ -146,6 +146,7 @@ namespace EvbeDex.ZallaLio.POP3Client
 			try
 			{
 				success = false;
+				messageCountRetrieved = false;
 				ok = Connect();
 				
 				if (!ok)
@@ -186,8 +187,17 @@ namespace EvbeDex.ZallaLio.POP3Client
 				
 				LogException(ex);
 
-				if ( clientConnection.IsConnected)
-					Quit();
+				if (clientConnection != null && clientConnection.IsConnected)
+				{
+					try
+					{
+						Quit();
+					}
+					catch (Exception quitEx)
+					{
+						LogException(quitEx);
+					}
+				}
 			}
 			finally
 			{
@@ -381,6 +391,7 @@ namespace EvbeDex.ZallaLio.POP3Client
 			
 			//Download each message that hasn't been downloaded previously
 			List<UidlEntry> uidlList = new List<UidlEntry>();
+			List<UidlEntry> failedEntries = new List<UidlEntry>();
 			if (GetUidlList(uidlList))
 			{
 				foreach (UidlEntry entry in uidlList)
@@ -389,10 +400,13 @@ namespace EvbeDex.ZallaLio.POP3Client
 					// whatever their current index.
 					if (!currentUidls.ContainsKey(entry.uid))
 					{
-						RetrieveMessage(entry.index);
+						if (!RetrieveMessage(entry.index))
+							failedEntries.Add(entry);
 						newMessage = true;
 					}
 				}
+				foreach (UidlEntry entry in failedEntries)
+					uidlList.Remove(entry);
 			}
 			else
 			{
@@ -618,6 +632,7 @@ namespace EvbeDex.ZallaLio.POP3Client
 									}
 									bytesReceived = j;
 									inData = true;
+									dataState = PopDataState.LineStart;
 									break; //anything left in the buffer is the beginning of the message
 								}
 								else if (text[0] == '-' && text.Length >= 4) 
