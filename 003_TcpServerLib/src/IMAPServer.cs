@@ -20,8 +20,8 @@ namespace TcpServerLib
 		public IMAPServer(TcpServerSettings tcpSettings)
 			: base(tcpSettings)
 		{
-			// Any failure here is swallowed, leaving mailman and Log unset; AcceptSocket then lets
-			// everyone in.
+			// Any failure here is swallowed, leaving mailman and Log unset; AcceptSocket then refuses
+			// every connection.
 			try
 			{
 				mailman = Mailman.Get();
@@ -78,8 +78,10 @@ namespace TcpServerLib
 		/// <returns>True if allowed in the system, false if the user is blocked and not allowed in the system</returns>
 		override protected bool AcceptSocket(Socket socket)
 		{
-			// If the constructor failed to get the mailman, every connection is accepted without a
-			// block list check.
+			// If the constructor failed to get the mailman, the block list cannot be checked and
+			// every connection is refused.
+			if (mailman == null)
+				return false;
 			if (mailman != null)
 			{
                 string remoteip = "";
