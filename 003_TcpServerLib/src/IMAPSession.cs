@@ -876,7 +876,8 @@ namespace TcpServerLib {
         private void SELECT(string tag, string argsText) {
             ArrayList tempArr = new ArrayList(7);
             selectedMailbox = null;
-            serverState = IMAP.ServerStateType.Authenticated;
+            if (serverState == IMAP.ServerStateType.Selected)
+                serverState = IMAP.ServerStateType.Authenticated;
 
             string mailboxName, rejectionInfo;
             IMAP.MailboxInfo mailboxInfo;
@@ -929,7 +930,8 @@ namespace TcpServerLib {
         private void EXAMINE(string tag, string argsText) {
             ArrayList tempArr = new ArrayList(7);
             selectedMailbox = null;
-            serverState = IMAP.ServerStateType.Authenticated;
+            if (serverState == IMAP.ServerStateType.Selected)
+                serverState = IMAP.ServerStateType.Authenticated;
 
             string mailboxName, rejectionInfo;
             IMAP.MailboxInfo mailboxInfo;
@@ -1338,12 +1340,15 @@ namespace TcpServerLib {
                     return;
                 }
 
+                bool prevMailboxReadMode = isMailboxReadOnly;
                 appendMailbox = GetMailbox(mailboxName);
+                bool appendReadOnly = isMailboxReadOnly;
+                isMailboxReadOnly = prevMailboxReadMode;
 
                 if (appendMailbox == null) {
                     SendData(string.Format("{0} NO [TRYCREATE] APPEND mailbox does not exist\r\n", tag));
                     return;
-                } else if (isMailboxReadOnly) {
+                } else if (appendReadOnly) {
                     BadCommand(string.Format("{0} BAD APPEND mailbox is readonly\r\n", tag));
                     return;
                 }
@@ -1958,7 +1963,10 @@ namespace TcpServerLib {
                         return IMAP.CommandReplyType.BAD;
                     }
 
-                    StoreMessageFlags(commandArgs[1], commandArgs[2], commandArgs[3], true, out responseArr, out rejectionInfo);
+                    IMAP.CommandReplyType storeResult = StoreMessageFlags(commandArgs[1], commandArgs[2], commandArgs[3], true, out responseArr, out rejectionInfo);
+                    if (storeResult != IMAP.CommandReplyType.OK) {
+                        return storeResult;
+                    }
                     break;
 
                 case "COPY":
@@ -2364,7 +2372,9 @@ namespace TcpServerLib {
             string itemName;
             bool firstParam = true;
 
+            bool prevMailboxReadMode = isMailboxReadOnly;
             Mailbox mailbox = GetMailbox(mailboxName);
+            isMailboxReadOnly = prevMailboxReadMode;
 
             if (mailboxName.IndexOf(" ") != -1) {
                 mailboxName = string.Format("{{{0}}}\r\n{1}", mailboxName.Length, mailboxName);
@@ -2612,6 +2622,8 @@ namespace TcpServerLib {
 
             isMailboxReadOnly = readOnly;
             selectedMailbox = GetMailbox(mailbox);
+            if (readOnly)
+                isMailboxReadOnly = true;
 
             if (selectedMailbox == null) {
                 rejectionInfo = "mailbox does not exist";
