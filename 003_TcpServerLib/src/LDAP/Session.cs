@@ -120,11 +120,56 @@ namespace TcpServerLib.LDAP
 
 		private byte[] ReadFromSocket()
 		{
-			// Reads only what is already buffered, so a request split across reads reaches the
-			// queue in pieces.
+			// Reads what is already buffered, then keeps receiving until every request begun in
+			// the data is complete, so a request split across reads reaches the queue whole. A
+			// rest that does not arrive within the command timeout is given up.
 			byte[] data = new byte[clientSocket.Available];
-			clientSocket.Receive(data);
+			int received = clientSocket.Receive(data);
+			int mark = Environment.TickCount;
+			while (MissingBytes(data, received) > 0 && Environment.TickCount < mark + _settings.msCommandTimeout)
+			{
+				int available = clientSocket.Available;
+				if (available == 0)
+				{
+					Thread.Sleep(10);
+					continue;
+				}
+				Array.Resize(ref data, received + available);
+				received += clientSocket.Receive(data, received, available, SocketFlags.None);
+				mark = Environment.TickCount;
+			}
+			if (received < data.Length)
+				Array.Resize(ref data, received);
 			return data;
+		}
+
+		// Returns how many more bytes are needed to complete the last BER element in the data.
+		private static int MissingBytes(byte[] data, int count)
+		{
+			int offset = 0;
+			while (offset < count)
+			{
+				if (count - offset < 2)
+					return 2 - (count - offset);
+				int lengthByte = data[offset + 1];
+				int headerLength = 2;
+				long contentLength = lengthByte;
+				if ((lengthByte & 0x80) != 0)
+				{
+					int lengthBytes = lengthByte & 0x7F;
+					headerLength += lengthBytes;
+					if (count - offset < headerLength)
+						return headerLength - (count - offset);
+					contentLength = 0;
+					for (int i = 0; i < lengthBytes; i++)
+						contentLength = (contentLength << 8) | data[offset + 2 + i];
+				}
+				long end = offset + headerLength + contentLength;
+				if (end > count)
+					return (int)(end - count);
+				offset = (int)end;
+			}
+			return 0;
 		}
 
 		private void LogError(Exception ex, EvbeDex.ZallaLio.MailStore.LogLevels level)
