@@ -229,7 +229,7 @@ namespace TcpServerLib
 						lastCommandTime = Environment.TickCount;
                         // QUIT ends the loop here after ProcessCommand has already expunged
                         // deleted messages and replied.
-                        if (readCommand.ToUpperInvariant().StartsWith("QUIT"))
+                        if (quit || readCommand.ToUpperInvariant().StartsWith("QUIT"))
                             break;
 					}
 					#endregion
@@ -239,7 +239,7 @@ namespace TcpServerLib
 						#region Check for timeout... if timed out...
 						// TickCount wraps about every 24.9 days to a negative value, so this
 						// comparison can misjudge around the wrap.
-						if (Environment.TickCount > (lastCommandTime + commandIdleTimeOut))
+						if (commandIdleTimeOut > 0 && Environment.TickCount > (lastCommandTime + commandIdleTimeOut))
 						{
 							//Command timedout.  close up...
 							SendData(sessionTimeoutStr);
@@ -288,6 +288,12 @@ namespace TcpServerLib
 				clientSocket.Close();
 				if (mailboxManager != null)
 				{
+					try
+					{
+						mailboxManager.sessionPingEvent -= new SessionPingDelegate(MailboxPingHandler);
+					}
+					catch
+					{ }
 					mailboxManager.Save();
 					mailboxManager.FreeMemory();
 					mailboxManager.ReleaseAccess(sessionID);
@@ -819,6 +825,14 @@ namespace TcpServerLib
 			
 			int messageNr;
 			MailMessage mailMessage=null;
+
+			if (!isAuthenticated)
+			{
+				BadCommand("-ERR You must authenticate first.\r\n");
+				if (log != null)
+					log.Add("[" + connectedIP + "][" + sessionID + "] list failed.  Not authenticated.", LogLevels.Debug);
+				return;
+			}
 
 			if (args.Length > 1)
 			{
@@ -1628,7 +1642,7 @@ namespace TcpServerLib
 				// "c", then "a@d" with folder "b+c"; underscores in the folder become spaces.
 				for (int i = pts.Length - 1; i > 0; i--)
 				{
-					userName = string.Join("+", pts, 0, i) + "@" + domain;
+					userName = string.Join("+", pts, 0, i) + "@" + Parser.StripDomain(origUserName);
 					folder = string.Join("+", pts, i, pts.Length - i).Replace("_", " ");
 
 					if (mailman.GetUser(userName, ref user))
