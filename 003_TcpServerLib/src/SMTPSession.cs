@@ -845,6 +845,7 @@ namespace TcpServerLib
 				Thread worker = new Thread(threadDelegate);
 				worker.Name = senderEmailAddress;
 				worker.Start();
+				worker.Join();
 			}
 			else
 			{
@@ -889,7 +890,14 @@ namespace TcpServerLib
 			{
 				spamCheckResults = new SpamCheckResult[0];
 			}
-			MAILAsyncEnd(sender, spamCheckResults);
+			try
+			{
+				MAILAsyncEnd(sender, spamCheckResults);
+			}
+			catch (Exception e)
+			{
+				LogException(e);
+			}
 		}
 
 		/// <summary>
@@ -1633,6 +1641,9 @@ namespace TcpServerLib
 					this.asyncDataState = SmtpDataState.LineStart;
 					this.asyncTotalBytesReceived = 0;
 					this.asyncSessionFailed = false;
+					this.hopCount = 0;
+					this.asyncProcessingHeader = true;
+					this.asyncLinePartIndex = 0;
 
 					string receivedFrom = String.Format("Return-Path: <{0}>\r\n", reversePath);
 					{
@@ -2660,7 +2671,7 @@ namespace TcpServerLib
 					{
 						// No data.
 						// Is connection idle?
-						if (Environment.TickCount > countTimeInLastTransfer + commandIdleTimeOut)
+						if (commandIdleTimeOut > 0 && Environment.TickCount > countTimeInLastTransfer + commandIdleTimeOut)
 						{
 							errorText = "421 Command timeout. closing transmission channel.";
 							ReportTermination();
