@@ -134,7 +134,7 @@ namespace EvbeDex.ZallaLio.DomainKeys
 
                 if (he.build(ca.domainkeySignature))
                 {
-                    if (!ca.sendingDomain.ToLowerInvariant().EndsWith(he.domain_name.ToLowerInvariant()))
+                    if (ca.sendingDomain.ToLowerInvariant() != he.domain_name.ToLowerInvariant() && !ca.sendingDomain.ToLowerInvariant().EndsWith("." + he.domain_name.ToLowerInvariant()))
                     {
                         Logger.LogEvent(Logger.DomainKeysLogFile, "Error: Sender domain does not match domain found in domainKeys header: " + ca.sendingDomain + " <> " + he.domain_name);
                         p_checkStatus = DomainKey_Status.badformat;
