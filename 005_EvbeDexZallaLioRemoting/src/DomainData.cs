@@ -41,8 +41,8 @@ namespace EvbeDex.ZallaLio.Remoting {
         }
 
         public override bool Equals(object obj) {
-            // A non-DomainData argument throws InvalidCastException from this cast.
-            DomainData testObj = (DomainData)obj;
+            // Any object that is not a DomainData, and null, returns false.
+            DomainData testObj = obj as DomainData;
             if (testObj == (DomainData)null) {
                 return false;
             }
@@ -64,13 +64,13 @@ namespace EvbeDex.ZallaLio.Remoting {
         }
 
         /// <summary>
-        /// A null lhs with a non-null rhs throws NullReferenceException.
+        /// A null on one side with a non-null other side returns false.
         /// </summary>
         public static bool operator ==(DomainData lhs, DomainData rhs) {
             if (System.Object.ReferenceEquals(rhs, lhs)) {
                 return true;
             }
-            if ((System.Object)rhs == null) {
+            if ((System.Object)rhs == null || (System.Object)lhs == null) {
                 return false;
             }
             if (lhs.name == rhs.name) {
