@@ -54,9 +54,8 @@ namespace EvbeDex.ZallaLio.Remoting {
         /// </summary>
         public override bool Equals(object obj) {
             #region Comparison logic
-            // A non-MessageData argument makes this direct cast throw InvalidCastException instead
-            // of returning false.
-            MessageData testObj = (MessageData)obj;
+            // Any object that is not a MessageData, and null, returns false.
+            MessageData testObj = obj as MessageData;
             // This uses the overloaded ==, which treats a null right-hand side as not equal.
             if (testObj == (MessageData)null) {
                 return false;
@@ -84,14 +83,13 @@ namespace EvbeDex.ZallaLio.Remoting {
         }
 
         /// <summary>
-        /// A null rhs returns false, but a null lhs with a non-null rhs throws
-        /// NullReferenceException.
+        /// A null on only one side returns false.
         /// </summary>
         public static bool operator ==(MessageData lhs, MessageData rhs) {
             if (System.Object.ReferenceEquals(rhs, lhs)) {
                 return true;
             }
-            if ((System.Object)rhs == null) {
+            if ((System.Object)rhs == null || (System.Object)lhs == null) {
                 return false;
             }
             if (lhs.header == rhs.header &&
@@ -218,8 +216,8 @@ namespace EvbeDex.ZallaLio.Remoting {
                 return sbHTML.ToString();
             }
             else {
-                // The plain text is not HTML-encoded; only CRLF line breaks are turned into <br>.
-                return sbText.ToString().Replace("\r\n", "<br>");
+                // The plain text is HTML-encoded, then CRLF line breaks are turned into <br>.
+                return System.Net.WebUtility.HtmlEncode(sbText.ToString()).Replace("\r\n", "<br>");
             }
         }
 
