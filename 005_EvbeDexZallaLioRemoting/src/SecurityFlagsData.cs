@@ -31,8 +31,8 @@ namespace EvbeDex.ZallaLio.Remoting {
         }
 
         public override bool Equals(object obj) {
-            // A non-SecurityFlagsData argument throws InvalidCastException from this cast.
-            SecurityFlagsData testObj = (SecurityFlagsData)obj;
+            // Any object that is not a SecurityFlagsData, and null, returns false.
+            SecurityFlagsData testObj = obj as SecurityFlagsData;
             if (testObj == (SecurityFlagsData)null) {
                 return false;
             }
@@ -47,13 +47,13 @@ namespace EvbeDex.ZallaLio.Remoting {
             return key.GetHashCode();
         }
         /// <summary>
-        /// A null lhs with a non-null rhs throws NullReferenceException.
+        /// A null operand compared with a non-null one is not equal.
         /// </summary>
         public static bool operator ==(SecurityFlagsData lhs, SecurityFlagsData rhs) {
             if (System.Object.ReferenceEquals(rhs, lhs)) {
                 return true;
             }
-            if ((System.Object)rhs == null) {
+            if ((System.Object)rhs == null || (System.Object)lhs == null) {
                 return false;
             }
             if (lhs.isDomainAdmin == rhs.isDomainAdmin &&
