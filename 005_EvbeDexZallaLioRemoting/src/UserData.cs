@@ -95,9 +95,8 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			// A direct cast throws InvalidCastException for any object that is not a UserData;
-			// only null returns false.
-			UserData userObj = (UserData) obj;
+			// Any object that is not a UserData, and null, returns false.
+			UserData userObj = obj as UserData;
 			if (userObj == null) return false;
 			// Equals compares only user name, domain and password, while operator == also compares
 			// admin flags, full name and animations, so the two can disagree.
