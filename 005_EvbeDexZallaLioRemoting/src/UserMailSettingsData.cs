@@ -149,8 +149,8 @@ namespace EvbeDex.ZallaLio.Remoting {
         /// still share a hash.
         /// </summary>
         public override bool Equals(object obj) {
-            // A non-UserMailSettingsData argument throws InvalidCastException from this cast.
-            UserMailSettingsData testObj = (UserMailSettingsData)obj;
+            // Any object that is not a UserMailSettingsData, and null, returns false.
+            UserMailSettingsData testObj = obj as UserMailSettingsData;
             if (testObj == (UserMailSettingsData)null) {
                 return false;
             }
@@ -187,13 +187,13 @@ namespace EvbeDex.ZallaLio.Remoting {
             return key.GetHashCode();
         }
         /// <summary>
-        /// A null lhs with a non-null rhs throws NullReferenceException.
+        /// A null on only one side gives false.
         /// </summary>
         public static bool operator ==(UserMailSettingsData lhs, UserMailSettingsData rhs) {
             if (System.Object.ReferenceEquals(rhs, lhs)) {
                 return true;
             }
-            if ((System.Object)rhs == null) {
+            if ((System.Object)rhs == null || (System.Object)lhs == null) {
                 return false;
             }
             if (lhs.replyMessageIndicator == rhs.replyMessageIndicator &&
