@@ -203,6 +203,10 @@ namespace EvbeDex.ZallaLio
 				if(debugLog != null)
 					debugLog.Add(string.Format("[{0}] Finished archiving messages.  Deleting messages from archive directory.", DateTime.Now.ToShortTimeString()), LogLevels.Debug);
 
+				zipOutput.Finish();
+				zipOutput.Close();
+				zipOutput = null;
+
 				// Delete all the eml files
 				DeleteArchivedEmailFiles(emailFiles);
 
