@@ -244,7 +244,7 @@ namespace EvbeDex.ZallaLio
                     // Moves back to day 1 of the month. AddDays(1 - Day) on the 1st adds 0.
                     cStart = cStart.AddDays(1 - cStart.Day);
                     stepTime = StatisticData2Step.Hour8;
-                    cEnd = cStart.AddMonths(1).AddDays(-1);
+                    cEnd = cStart.AddMonths(1);
                     break;
                 case ReportingTimeSpan.Week:
                     // Weeks are aligned to start on Sunday.
