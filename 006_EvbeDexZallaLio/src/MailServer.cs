@@ -585,6 +585,8 @@ namespace EvbeDex.ZallaLio
 			// in sslSettingsHash.
 			foreach( MailStore.SSLSetting settings in mailman.settings.sslSettings.settings )
 			{
+				try
+				{
 				if( settings.SMTP > 0 )
 				{
 					AddSmtpEndPoint( new IPEndPoint( IPAddress.Parse( settings.IP ), settings.SMTP ), settings );
@@ -598,6 +600,10 @@ namespace EvbeDex.ZallaLio
 				if( settings.IMAP > 0 )
 				{
 					AddImapEndPoint( new IPEndPoint( IPAddress.Parse( settings.IP ), settings.IMAP ), settings );
+				}
+				}
+				catch
+				{
 				}
 			}
 		}
@@ -1956,7 +1962,7 @@ namespace EvbeDex.ZallaLio
         private static void UpdateSixSecondStats()
         {
             ServerStatData temp = new ServerStatData();
-            long deliveryCount = deliveryServer.DeliveryCount;
+            long deliveryCount = deliveryServer != null ? deliveryServer.DeliveryCount : lastDeliveryCount_SixSeconds;
             // Deltas are per interval, taken from running totals with stored baselines. Example:
             // total 1500 after a previous 1480 records 20 deliveries for these six seconds.
             temp.deliveryCount = (int)(deliveryCount - lastDeliveryCount_SixSeconds);
