@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 
 using EvbeDex.ZallaLio.Remoting;
 
@@ -143,6 +144,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 			DomainStatDataResult stats = GetStatisticResultForDomain(e, types);
 			List<double> LowSpamPerc, MedSpamPerc, HighSpamPerc, TotalSpamPerc;
 			int totalIncCounts = 0;
+			int incIndex = -1;
 			LowSpamPerc = new List<double>();
 			MedSpamPerc = new List<double>();
 			HighSpamPerc = new List<double>();
@@ -153,11 +155,12 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 				for (int i = 0; i < stats.results[x].values.Length; i++)
 				{
 					// Order matters: InboundMessages must come before the spam types in the
-					// request. totalIncCounts holds whatever inbound value was read last when a
+					// request. totalIncCounts holds the inbound value of the same bucket when a
 					// spam series is reached; if the spam series came first, the divisor would
 					// still be 0 and every rate would be 0.
 					if (stats.results[x].type == DomainStatType.InboundMessages)
-						totalIncCounts = stats.results[x].values[i];
+						incIndex = x;
+					totalIncCounts = incIndex >= 0 && i < stats.results[incIndex].values.Length ? stats.results[incIndex].values[i] : 0;
 					if (stats.results[x].type == DomainStatType.SpamLowMessages)
 						LowSpamPerc.Add(totalIncCounts != 0 ? (double)stats.results[x].values[i] / totalIncCounts : 0);
 					if (stats.results[x].type == DomainStatType.SpamMediumMessages)
@@ -191,6 +194,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 			DomainStatDataResult stats = GetStatisticResultForDomain(e, types);
 			List<double> BlockedMessagesPerc;
 			int totalIncCounts = 0;
+			int outIndex = -1;
 			BlockedMessagesPerc = new List<double>();
 			
 			for (int x = 0; x < stats.results.Length; x++)
@@ -201,7 +205,8 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 					// before OutboundIPBlockedMessages, or the divisor is still 0 and every rate
 					// is 0.
 					if (stats.results[x].type == DomainStatType.OutboundMessages)
-						totalIncCounts = stats.results[x].values[i];
+						outIndex = x;
+					totalIncCounts = outIndex >= 0 && i < stats.results[outIndex].values.Length ? stats.results[outIndex].values[i] : 0;
 					if (stats.results[x].type == DomainStatType.OutboundIPBlockedMessages)
 						BlockedMessagesPerc.Add(totalIncCounts != 0 ? (double)stats.results[x].values[i] / totalIncCounts : 0);
 				}
@@ -269,6 +274,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 			{
 				// Adjust the DataTable
 				int cnt = e.DataTbl.Columns.Count;
+				bool emptyTable = e.DataTbl.Rows.Count == 0;
                 
 				// A pre-filled table keeps the time label in column 0, so only the remaining
 				// columns hold data. An empty table has no label column, so every column counts.
@@ -279,7 +285,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 				// data columns. On a mismatch the table is returned unchanged and shows no values.
 				for (int resultIndex = 0; resultIndex < stats.results.Length && stats.results.Length == cnt; resultIndex++)
 				{
-					if (e.DataTbl.Rows.Count > 0)
+					if (!emptyTable)
 					{
 						AdjustRows(e, stats, resultIndex);
 					}
@@ -387,30 +393,30 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 						if (dialogTime.ToLowerInvariant().Contains("q1"))
 						{
 							// These literals are month/day/year, so DateTime.Parse reads them
-							// under the current culture's date order.
-							start1 = DateTime.Parse("1/1/" + year.Trim());
-							end1 = DateTime.Parse("3/31/" + year.Trim());
+							// with the invariant culture's date order.
+							start1 = DateTime.Parse("1/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							end1 = DateTime.Parse("3/31/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (dialogTime.ToLowerInvariant().Contains("q2"))
 						{
-							start1 = DateTime.Parse("4/1/" + year.Trim());
-							end1 = DateTime.Parse("6/30/" + year.Trim());
+							start1 = DateTime.Parse("4/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							end1 = DateTime.Parse("6/30/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (dialogTime.ToLowerInvariant().Contains("q3"))
 						{
-							start1 = DateTime.Parse("7/1/" + year.Trim());
-							end1 = DateTime.Parse("9/30/" + year.Trim());
+							start1 = DateTime.Parse("7/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							end1 = DateTime.Parse("9/30/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (dialogTime.ToLowerInvariant().Contains("q4"))
 						{
-							start1 = DateTime.Parse("10/1/" + year.Trim());
-							end1 = DateTime.Parse("12/31/" + year.Trim());
+							start1 = DateTime.Parse("10/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							end1 = DateTime.Parse("12/31/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 
-						// Both bounds are strict, so a bucket dated exactly at start1 or end1 is
-						// written as "0".
-						if (stats.resultDates[i] > start1 &&
-							stats.resultDates[i] < end1)
+						// Both bounds are inclusive, so a bucket dated exactly at start1 or end1
+						// keeps its value.
+						if (stats.resultDates[i] >= start1 &&
+							stats.resultDates[i] <= end1)
 						{
 							e.DataTbl.Rows[i][j + dataTableColumnIndex] = stats.results[j].values[i];
 						}
@@ -512,7 +518,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 
 		private static void AdjustRows(ReportConsoleEventArgs e, DomainStatDataResult stats, List<double> usedData, string colName)
 		{
-			for (int i = 0; i < e.DataTbl.Rows.Count; i++)
+			for (int i = 0; i < e.DataTbl.Rows.Count && i < usedData.Count && i < stats.resultDates.Length; i++)
 			{
 				string dialogTime = e.DataTbl.Rows[i][0].ToString();
 				DateTime dialogDate = new DateTime();
@@ -577,27 +583,27 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 						string year = dialogTime.Substring(dialogTime.IndexOf('Q') + 2, dialogTime.Length - (dialogTime.IndexOf('Q') + 2));
 						if (dialogTime.ToLowerInvariant().Contains("q1"))
 						{
-							start1 = DateTime.Parse("1/1/" + year.Trim());
-							end1 = DateTime.Parse("3/31/" + year.Trim());
+							start1 = DateTime.Parse("1/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							end1 = DateTime.Parse("3/31/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (dialogTime.ToLowerInvariant().Contains("q2"))
 						{
-							start1 = DateTime.Parse("4/1/" + year.Trim());
-							end1 = DateTime.Parse("6/30/" + year.Trim());
+							start1 = DateTime.Parse("4/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							end1 = DateTime.Parse("6/30/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (dialogTime.ToLowerInvariant().Contains("q3"))
 						{
-							start1 = DateTime.Parse("7/1/" + year.Trim());
-							end1 = DateTime.Parse("9/30/" + year.Trim());
+							start1 = DateTime.Parse("7/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							end1 = DateTime.Parse("9/30/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (dialogTime.ToLowerInvariant().Contains("q4"))
 						{
-							start1 = DateTime.Parse("10/1/" + year.Trim());
-							end1 = DateTime.Parse("12/31/" + year.Trim());
+							start1 = DateTime.Parse("10/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							end1 = DateTime.Parse("12/31/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 
-						if (stats.resultDates[i] > start1 &&
-							stats.resultDates[i] < end1)
+						if (stats.resultDates[i] >= start1 &&
+							stats.resultDates[i] <= end1)
 						{
 							e.DataTbl.Rows[i][colName] = usedData[i];
 						}
