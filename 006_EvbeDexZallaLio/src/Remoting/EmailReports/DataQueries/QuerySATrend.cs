@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 
 namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 {
@@ -231,7 +232,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 			List<double> highSpam = new List<double>();
 			List<double> overallSpam = new List<double>();
 
-			int receivedMessages = 0;
+			List<int> receivedMessages = new List<int>();
 			// Each ratio is a fraction, not a number out of 100. For example, 25 high-score
 			// messages against 200 received gives 0.125. The zero check stops a division by zero,
 			// which would give NaN or infinity in a double.
@@ -240,13 +241,13 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 				for (int i=0; i< results.results[j].values.Length; i++)
 				{
 					if (results.results[j].type == StatisticData2Type.MessagesReceived)
-						receivedMessages = results.results[j].values[i];
+						receivedMessages.Add(results.results[j].values[i]);
 					if (results.results[j].type == StatisticData2Type.IncLowSpamScores)
-						lowSpam.Add((receivedMessages == 0 ? 0 : (double)results.results[j].values[i]/receivedMessages));
+						lowSpam.Add((i >= receivedMessages.Count || receivedMessages[i] == 0 ? 0 : (double)results.results[j].values[i]/receivedMessages[i]));
 					if (results.results[j].type == StatisticData2Type.IncModSpamScores)
-						medSpam.Add((receivedMessages == 0 ? 0 : (double)results.results[j].values[i]/receivedMessages));
+						medSpam.Add((i >= receivedMessages.Count || receivedMessages[i] == 0 ? 0 : (double)results.results[j].values[i]/receivedMessages[i]));
 					if (results.results[j].type == StatisticData2Type.IncHighSpamScores)
-						highSpam.Add((receivedMessages == 0 ? 0 : (double)results.results[j].values[i]/receivedMessages));
+						highSpam.Add((i >= receivedMessages.Count || receivedMessages[i] == 0 ? 0 : (double)results.results[j].values[i]/receivedMessages[i]));
 
 				}
 			}
@@ -279,17 +280,17 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 
 			List<double> blockedPerc = new List<double>();
 
-			int sentMessages = 0;
+			List<int> sentMessages = new List<int>();
 			for (int j=0; j<results.results.Length; j++)
 			{
 				for (int i=0; i< results.results[j].values.Length; i++)
 				{
 					if (results.results[j].type == StatisticData2Type.MessagesSent)
-						sentMessages = results.results[j].values[i];
+						sentMessages.Add(results.results[j].values[i]);
 					// A zero in sentMessages gives a ratio of 0 instead of dividing by zero. For
 					// example, 5 blocked out of 50 sent gives 0.1.
 					if (results.results[j].type == StatisticData2Type.OutMessagesBlocked)
-						blockedPerc.Add((sentMessages == 0 ? 0 : (double)results.results[j].values[i]/sentMessages));
+						blockedPerc.Add((i >= sentMessages.Count || sentMessages[i] == 0 ? 0 : (double)results.results[j].values[i]/sentMessages[i]));
 				}
 			}
 			Dictionary <string, List<double>> calcResults = new Dictionary<string, List<double>>();
@@ -377,7 +378,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 				// column count skips the whole fill instead of writing into the wrong columns.
 				for (int j=0; j<stats.results.Length && stats.results.Length == tblResultCount; j++)
 				{
-					if (e.DataTbl.Rows.Count > 0)
+					if (tblResultCount < e.DataTbl.Columns.Count)
 						AdjustRows(e, stats, j);
 					else
 					{
@@ -474,31 +475,29 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 						string year = dttitle.Substring(dttitle.IndexOf('Q') + 2, dttitle.Length - (dttitle.IndexOf('Q') + 2));
 						if (dttitle.ToLowerInvariant().Contains("q1"))
 						{
-							// These month/day strings are parsed with the current culture. They
-							// read as intended only where the month comes first.
-							minDate = DateTime.Parse("1/1/" + year.Trim());
-							maxDate = DateTime.Parse("3/31/" + year.Trim());
+							// These month/day strings are parsed with the invariant culture,
+							// which reads the month first.
+							minDate = DateTime.Parse("1/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							maxDate = DateTime.Parse("3/31/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (dttitle.ToLowerInvariant().Contains("q2"))
 						{
-							minDate = DateTime.Parse("4/1/" + year.Trim());
-							maxDate = DateTime.Parse("6/30/" + year.Trim());
+							minDate = DateTime.Parse("4/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							maxDate = DateTime.Parse("6/30/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (dttitle.ToLowerInvariant().Contains("q3"))
 						{
-							minDate = DateTime.Parse("7/1/" + year.Trim());
-							maxDate = DateTime.Parse("9/30/" + year.Trim());
+							minDate = DateTime.Parse("7/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							maxDate = DateTime.Parse("9/30/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (dttitle.ToLowerInvariant().Contains("q4"))
 						{
-							minDate = DateTime.Parse("10/1/" + year.Trim());
-							maxDate = DateTime.Parse("12/31/" + year.Trim());
+							minDate = DateTime.Parse("10/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							maxDate = DateTime.Parse("12/31/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
-						// The comparison is strict on both ends. A date of exactly 1/1 at
-						// midnight, or any time on 3/31 past midnight against a midnight maximum,
-						// behaves differently from the days in between. Dates at the boundaries
-						// fall to "0".
-						if (stats.resultDates[i] > minDate && stats.resultDates[i] < maxDate)
+						// The range runs from midnight on the first day of the quarter through
+						// the whole of its last day. Dates outside it fall to "0".
+						if (stats.resultDates[i] >= minDate && stats.resultDates[i] < maxDate.AddDays(1))
 						{
 							e.DataTbl.Rows[i][j + startIndex] = stats.results[j].values[i];
 						}
@@ -677,25 +676,25 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 						if (dttitle.ToLowerInvariant().Contains("q1"))
 						{
 
-							minDate = DateTime.Parse("1/1/" + year.Trim());
-							maxDate = DateTime.Parse("3/31/" + year.Trim());
+							minDate = DateTime.Parse("1/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							maxDate = DateTime.Parse("3/31/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (dttitle.ToLowerInvariant().Contains("q2"))
 						{
-							minDate = DateTime.Parse("4/1/" + year.Trim());
-							maxDate = DateTime.Parse("6/30/" + year.Trim());
+							minDate = DateTime.Parse("4/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							maxDate = DateTime.Parse("6/30/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (dttitle.ToLowerInvariant().Contains("q3"))
 						{
-							minDate = DateTime.Parse("7/1/" + year.Trim());
-							maxDate = DateTime.Parse("9/30/" + year.Trim());
+							minDate = DateTime.Parse("7/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							maxDate = DateTime.Parse("9/30/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
 						else if (dttitle.ToLowerInvariant().Contains("q4"))
 						{
-							minDate = DateTime.Parse("10/1/" + year.Trim());
-							maxDate = DateTime.Parse("12/31/" + year.Trim());
+							minDate = DateTime.Parse("10/1/" + year.Trim(), CultureInfo.InvariantCulture);
+							maxDate = DateTime.Parse("12/31/" + year.Trim(), CultureInfo.InvariantCulture);
 						}
-						if (stats.resultDates[i] > minDate && stats.resultDates[i] < maxDate)
+						if (stats.resultDates[i] >= minDate && stats.resultDates[i] < maxDate.AddDays(1))
 						{
 							e.DataTbl.Rows[i][colName] = usedData[i];
 						}
