@@ -5,6 +5,7 @@ using EvbeDex.ZallaLio.Remoting;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 
 namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
@@ -191,7 +192,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
                 // The loop runs only when the number of results equals the number of data columns.
                 // On a mismatch, the table comes back unchanged.
                 for(int i=0; i<res.results.Length && res.results.Length == colCount; i++) {
-                    if(e.DataTbl.Rows.Count > 0) {
+                    if(colCount < e.DataTbl.Columns.Count) {
                         AdjustRows(e, res, i);
                     } else {
                         // With no rows yet, each value adds a new row. Only column i is set on
@@ -268,21 +269,21 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 					// The year is taken from two characters past the 'Q' to the end of the string.
 					string year = refDate.Substring(refDate.IndexOf('Q') + 2, refDate.Length - (refDate.IndexOf('Q') + 2));
 					if (refDate.ToLowerInvariant().Contains("q1")) {
-						startDate = DateTime.Parse("1/1/" + year.Trim());
-						endDate = DateTime.Parse("3/31/" + year.Trim());
+						startDate = DateTime.Parse("1/1/" + year.Trim(), CultureInfo.InvariantCulture);
+						endDate = DateTime.Parse("3/31/" + year.Trim(), CultureInfo.InvariantCulture);
 					} else if (refDate.ToLowerInvariant().Contains("q2")) {
-						startDate = DateTime.Parse("4/1/" + year.Trim());
-						endDate = DateTime.Parse("6/30/" + year.Trim());
+						startDate = DateTime.Parse("4/1/" + year.Trim(), CultureInfo.InvariantCulture);
+						endDate = DateTime.Parse("6/30/" + year.Trim(), CultureInfo.InvariantCulture);
 					} else if (refDate.ToLowerInvariant().Contains("q3")) {
-						startDate = DateTime.Parse("7/1/" + year.Trim());
-						endDate = DateTime.Parse("9/30/" + year.Trim());
+						startDate = DateTime.Parse("7/1/" + year.Trim(), CultureInfo.InvariantCulture);
+						endDate = DateTime.Parse("9/30/" + year.Trim(), CultureInfo.InvariantCulture);
 					} else if (refDate.ToLowerInvariant().Contains("q4")) {
-						startDate = DateTime.Parse("10/1/" + year.Trim());
-						endDate = DateTime.Parse("12/31/" + year.Trim());
+						startDate = DateTime.Parse("10/1/" + year.Trim(), CultureInfo.InvariantCulture);
+						endDate = DateTime.Parse("12/31/" + year.Trim(), CultureInfo.InvariantCulture);
 					}
-					// Both comparisons are strict, so a date that falls exactly on the quarter's
-					// first or last day at midnight writes "0".
-					if (stats.resultDates[j] > startDate && stats.resultDates[j] < endDate)
+					// The range runs from midnight on the quarter's first day through the end of
+					// its last day.
+					if (stats.resultDates[j] >= startDate && stats.resultDates[j] < endDate.AddDays(1))
 						e.DataTbl.Rows[j][i + otherColIndex] = stats.results[i].values[j];
 					else
 						e.DataTbl.Rows[j][i + otherColIndex] = "0";
@@ -405,25 +406,25 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 					string year = refDate.Substring(refDate.IndexOf('Q') + 2, refDate.Length - (refDate.IndexOf('Q') + 2));
 					if (refDate.ToLowerInvariant().Contains("q1"))
 					{
-						startDate = DateTime.Parse("1/1/" + year.Trim());
-						endDate = DateTime.Parse("3/31/" + year.Trim());
+						startDate = DateTime.Parse("1/1/" + year.Trim(), CultureInfo.InvariantCulture);
+						endDate = DateTime.Parse("3/31/" + year.Trim(), CultureInfo.InvariantCulture);
 					}
 					else if (refDate.ToLowerInvariant().Contains("q2"))
 					{
-						startDate = DateTime.Parse("4/1/" + year.Trim());
-						endDate = DateTime.Parse("6/30/" + year.Trim());
+						startDate = DateTime.Parse("4/1/" + year.Trim(), CultureInfo.InvariantCulture);
+						endDate = DateTime.Parse("6/30/" + year.Trim(), CultureInfo.InvariantCulture);
 					}
 					else if (refDate.ToLowerInvariant().Contains("q3"))
 					{
-						startDate = DateTime.Parse("7/1/" + year.Trim());
-						endDate = DateTime.Parse("9/30/" + year.Trim());
+						startDate = DateTime.Parse("7/1/" + year.Trim(), CultureInfo.InvariantCulture);
+						endDate = DateTime.Parse("9/30/" + year.Trim(), CultureInfo.InvariantCulture);
 					}
 					else if (refDate.ToLowerInvariant().Contains("q4"))
 					{
-						startDate = DateTime.Parse("10/1/" + year.Trim());
-						endDate = DateTime.Parse("12/31/" + year.Trim());
+						startDate = DateTime.Parse("10/1/" + year.Trim(), CultureInfo.InvariantCulture);
+						endDate = DateTime.Parse("12/31/" + year.Trim(), CultureInfo.InvariantCulture);
 					}
-					if (stats.resultDates[j] > startDate && stats.resultDates[j] < endDate)
+					if (stats.resultDates[j] >= startDate && stats.resultDates[j] < endDate.AddDays(1))
 						e.DataTbl.Rows[j][colName] = usedData[j];
 					else
 						e.DataTbl.Rows[j][colName] = "0";
