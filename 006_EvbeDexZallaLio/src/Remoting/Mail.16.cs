@@ -385,7 +385,7 @@ namespace EvbeDex.ZallaLio.Remoting
             foreach (ShareUser shareuser in shareusers)
             {
                 if (item != SharingItem.Calendar && shareuser.Access == ShareAccess.Read)
-                    return false;
+                    continue;
 
                 return true;
             }
