@@ -35,6 +35,10 @@ namespace EvbeDex.ZallaLio.Remoting
             // If loading the folder fails, GetSharedMailbox returns null. A missing mailbox
             // manager throws instead.
             EvbeDex.ZallaLio.MailStore.Mailbox sharedMailbox = this.GetSharedMailbox(domain, user2, connector.ItemID);
+            if (sharedMailbox == null)
+            {
+                return false;
+            }
             foreach (EvbeDex.ZallaLio.MailStore.Sharing.Share share in sharedMailbox.Shares)
             {
                 if (this.IsUserAllowedAccessToShare(user, share, EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.MailFolder, domain))
