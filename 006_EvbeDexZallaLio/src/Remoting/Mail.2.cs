@@ -62,6 +62,8 @@ namespace EvbeDex.ZallaLio.Remoting
 		#region Reporting
 		public LastLoginUser[] GetLastLoginTimes(string sessionStr, System.DateTime start)
 		{
+			if(!RemoteSecurity.IsSessionValid(sessionStr))
+				throw new SessionTimeOutException();
 			EvbeDex.ZallaLio.MailStore.LastLoginUser[] llu = mailman.LastLoginTimes.Report(start);
 			LastLoginUser[] remllu = new LastLoginUser[llu.Length];
 			int count = 0;
@@ -451,9 +453,11 @@ namespace EvbeDex.ZallaLio.Remoting
 				rssData.UID = feed.UID;
 				rssData.Data = feed.Data;
 				rssData.Name = feed.Name;
+				rssData.Folder = feed.Folder;
 				rssData.LastRefreshed = feed.LastRefreshed;
 				data.Feeds.Add(rssData);
 			}
+			data.Folders = myData.Folders;
 			data.UpdateTime = myData.UpdateTime;
 			return data;
 		}
@@ -771,9 +775,8 @@ namespace EvbeDex.ZallaLio.Remoting
 
 		public void ReloadDomain(string sessionStr, string name)
 		{
-			if(sessionStr != "mailconversion")
-				if(!RemoteSecurity.IsSessionValid(sessionStr))
-					throw new SessionTimeOutException();
+			if(!RemoteSecurity.IsSessionValid(sessionStr))
+				throw new SessionTimeOutException();
 
 			mailman.ReloadDomain(name);
 		}
@@ -782,7 +785,7 @@ namespace EvbeDex.ZallaLio.Remoting
 		{
 			EvbeDex.ZallaLio.MailStore.Domain domain = null;
 
-			if(sessionStr != "mailconversion")
+			if(!RemoteSecurity.IsSessionValid(sessionStr))
 				throw new SessionTimeOutException();
 
 			mailman.LoadDomain(name);
