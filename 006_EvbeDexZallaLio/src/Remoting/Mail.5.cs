@@ -425,7 +425,7 @@ namespace EvbeDex.ZallaLio.Remoting
 				try
 				{
 					mailman.RequestMailbox(emailAddress, sessionStr, false, out mman);
-					if (oUser.maxMailboxSize == 0 || oUser.maxMailboxSize > (mman.Size / 1024 / 1024))
+					if (mman != null && (oUser.maxMailboxSize == 0 || oUser.maxMailboxSize > (mman.Size / 1024 / 1024)))
 					{
 						mailbox = mman.GetMailbox("Sent Items");
 						if (mailbox == null)
