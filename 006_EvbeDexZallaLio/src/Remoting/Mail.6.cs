@@ -139,6 +139,9 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public List<PopupAlertItem> GetUsersPopupAlerts(string sessionStr, string emailAddress)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             User user = null;
             string[] tmpAddr;
 
@@ -159,6 +162,9 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public void SetUsersPopupAlerts(string sessionStr, string emailAddress, List<PopupAlertItem> alertPopups)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             User user = null;
             string[] tmpAddr;
 
@@ -182,6 +188,9 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public List<PopupAlertItem> GetDomainsPopupAlerts(string sessionStr, string domain)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             Domain d;
             if (!mailman.GetDomain(domain, out d))
                 return new List<PopupAlertItem>();
@@ -194,6 +203,9 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public void SetDomainsPopupAlerts(string sessionStr, string domain, List<PopupAlertItem> alertPopups)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             Domain d;
             if (!mailman.GetDomain(domain, out d))
                 return;
@@ -208,6 +220,9 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public List<PopupAlertItem> GetSystemPopupAlerts(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             mailman.settings.popupAlertTimeUTC = DateTime.MaxValue;
             mailman.settings.Save();
 
@@ -216,6 +231,9 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public void SetSystemPopupAlerts(string sessionStr, List<PopupAlertItem> alertPopups)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             mailman.settings.popupAlerts = new List<PopupAlertItem>(alertPopups);
             mailman.settings.popupAlertTimeUTC = DateTime.MaxValue;
             mailman.settings.Save();
