@@ -345,6 +345,7 @@ namespace EvbeDex.ZallaLio.Remoting
             List<MailMessage> messageList = new List<MailMessage>(sourceMb.MessageArr);
 
             // copy messages to dest
+            bool copyFailed = false;
             int i;
             for (i = 0; i < messageList.Count; i++)
             {
@@ -355,7 +356,7 @@ namespace EvbeDex.ZallaLio.Remoting
                         destMb.AddMessageCopy(msg);
                 }
                 catch
-                { }
+                { copyFailed = true; }
             }
 
             // clear deleted flag on dest
@@ -373,6 +374,9 @@ namespace EvbeDex.ZallaLio.Remoting
                 { }
             }
             destMb.SaveState(true);
+
+            if (copyFailed)
+                throw new Exception("Failed to copy messages to 'Deleted Items' folder");
 
             // expunge old folder
             sourceMb.Expunge();
@@ -722,6 +726,7 @@ namespace EvbeDex.ZallaLio.Remoting
 
 		public byte[] GetLogFile(string session, DateTime day, string type)
 		{
+			ValidateSession(session);
 			try
 			{
 				string path = mailman.settings.logPath;
@@ -740,7 +745,7 @@ namespace EvbeDex.ZallaLio.Remoting
 					gos.SetLevel(9);
 					gos.PutNextEntry(new ZipEntry(Path.GetFileName(path)));
 					byte[] buf;
-					using (BinaryReader br = new BinaryReader(new FileStream(path, FileMode.Open)))
+					using (BinaryReader br = new BinaryReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
 					{
 						do
 						{
@@ -768,6 +773,7 @@ namespace EvbeDex.ZallaLio.Remoting
 
 		public string SearchLogFile(string session, DateTime day, string type, string searchstring, bool related)
 		{
+			ValidateSession(session);
 			string path = mailman.settings.logPath;
 			string file = string.Format("{0:yyyy.MM.dd}-{1}.log", day, type);
 			string logFolder = path;
