@@ -82,6 +82,7 @@ namespace EvbeDex.ZallaLio {
             smtpThreads = 0;
             popThreads = 0;
             imapThreads = 0;
+            ldapThreads = 0;
             deliveryThreads = 0;
             popRetrievalThreads = 0;
             spoolCount = 0;
