@@ -24,16 +24,16 @@ namespace EvbeDex.ZallaLio.MailStore
         /// </summary>
         public static void Save(string xmlFilePath, DomainForwarding sf)
         {
-            // The file is deleted outside the lock, before the new one is written. A concurrent
-            // Load can find it missing, and a failed write leaves no file.
-            if (File.Exists(xmlFilePath)) File.Delete(xmlFilePath);
+            // The new content is written to a temporary file under the lock, which then takes the
+            // place of the existing file.
+            string tmpFilePath = xmlFilePath + ".tmp";
 
             XmlTextWriter writer = null;
             try
             {
                 lock (sfLockObj)
                 {
-                    writer = new XmlTextWriter(xmlFilePath, Encoding.UTF8);
+                    writer = new XmlTextWriter(tmpFilePath, Encoding.UTF8);
                     writer.Formatting = Formatting.Indented;
                     writer.WriteStartDocument();
 
@@ -49,6 +49,9 @@ namespace EvbeDex.ZallaLio.MailStore
                     writer.WriteEndDocument();
                     writer.Flush();
                     writer.Close();
+
+                    if (File.Exists(xmlFilePath)) File.Replace(tmpFilePath, xmlFilePath, null);
+                    else File.Move(tmpFilePath, xmlFilePath);
                 }
             }
             finally
