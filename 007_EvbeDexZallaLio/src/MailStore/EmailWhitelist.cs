@@ -36,11 +36,11 @@ namespace EvbeDex.ZallaLio.MailStore
         public void AddAddress(string address)
         {
             // The array is copied and replaced without taking the lock, so a call running
-            // alongside SetList or another AddAddress can lose entries. The address is stored as
-            // given, not trimmed or lower-cased like the entries from SetList.
+            // alongside SetList or another AddAddress can lose entries. The address is stored
+            // trimmed and lower-cased like the entries from SetList.
             string[] newList = new string[emailAddresses.Length + 1];
             Array.Copy(emailAddresses, newList, emailAddresses.Length);
-            newList[emailAddresses.Length] = address;
+            newList[emailAddresses.Length] = address.Trim().ToLowerInvariant();
             emailAddresses = newList;
         }
 
