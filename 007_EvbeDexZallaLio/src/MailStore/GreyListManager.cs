@@ -130,7 +130,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			lock (greyListDictLockObj)
 			{
-				string tempFilePath = Path.GetFileNameWithoutExtension(filePath) + ".tmp";
+				string tempFilePath = Path.ChangeExtension(filePath, ".tmp");
 
 				List<GreyListEntry> validEntries = new List<GreyListEntry>();
 				foreach (GreyListEntry entry in greyListDict.Values)
