@@ -836,6 +836,10 @@ namespace EvbeDex.ZallaLio.MailStore
 				catch
 				{
 				}
+				finally
+				{
+					reader.Close();
+				}
 				// Every KillList or PostList element adds to the same array, since Save writes one
 				// element per address. The arrays are replaced, not merged with earlier contents.
 				killList = (string[])killArray.ToArray(typeof(string));
