@@ -620,6 +620,9 @@ namespace EvbeDex.ZallaLio.MailStore
             if (endIndex < 0)
                 endIndex = Messages.Count - 1;
 
+            if (Criteria.Count == 0 && (sequenceSearch || uidSearch))
+                Criteria.Add(new AllKey());
+
             int MatchCount = 0;
             MailMessage msg = null;
             for (i = 0; i < Messages.Count; i++)
