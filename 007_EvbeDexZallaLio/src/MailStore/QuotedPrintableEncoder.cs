@@ -54,6 +54,7 @@ namespace EvbeDex.ZallaLio.MailStore
                         }
                         sb.Append("=0A");
                         len += 3;
+                        i--;
                     }
                     check = false;
                 }
