@@ -76,21 +76,24 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
 		{
 			entry = null;
 			CachedLookup c;
-			if (LookupCache.TryGetValue(lookup, out c))
+			lock (lookupLockObject)
 			{
-				TimeSpan age = DateTime.UtcNow.Subtract(c.firstHit);
-				// An expired entry is reported as a miss but stays cached until a sweep removes it
-				// or AddHostEntry replaces it.
-				if (age.TotalMinutes > 10)
+				if (LookupCache.TryGetValue(lookup, out c))
 				{
-					// cache expired
-					return false;
-				}
-				else
-				{
-					c.hits++;
-					entry = c.result;
-					return true;
+					TimeSpan age = DateTime.UtcNow.Subtract(c.firstHit);
+					// An expired entry is reported as a miss but stays cached until a sweep removes it
+					// or AddHostEntry replaces it.
+					if (age.TotalMinutes > 10)
+					{
+						// cache expired
+						return false;
+					}
+					else
+					{
+						c.hits++;
+						entry = c.result;
+						return true;
+					}
 				}
 			}
 			return false;
