@@ -272,7 +272,7 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
 
                     sock.Connect(endPoint);
 
-                    sock.Send(System.Text.Encoding.ASCII.GetBytes("STREAM"));
+                    sock.Send(System.Text.Encoding.ASCII.GetBytes("STREAM\n"));
 
                     while (true)
                     {
@@ -321,7 +321,7 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
                                 sock1.Shutdown(SocketShutdown.Send);
                             }
                         }
-                        catch { }
+                        catch { throw; }
                         finally { if (sock1 != null) { sock1.Close(); } }
                     }
 
