@@ -453,7 +453,7 @@ namespace EvbeDex.ZallaLio.MailStore.Spam1
                     return mailman.settings.spfSettings.wtNoRecord;
                 case "TEMPERROR":
                     return mailman.settings.spfSettings.wtTempError;
-                case "_PERMERROR":
+                case "PERMERROR":
                     return mailman.settings.spfSettings.wtPermError;
                 default:
                     return 0;
