@@ -313,6 +313,14 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			DateTime date = DateTime.Now;
 			string filePath = this.GetFilePath(date);
+			lock (this.statLockObj)
+			{
+				// Create the month's file first so positions come from its header
+				if (!File.Exists(filePath) && !this.CreateNewStatFile(filePath))
+				{
+					throw new Exception("Failed to create stat file '" + filePath + "'");
+				}
+			}
 			int statPositionBytes = this.GetFilePosition(date.Day, date.Hour, StatisticDataType.BytesReceived);
 			int statPositionMessages = this.GetFilePosition(date.Day, date.Hour, StatisticDataType.MessagesReceived);
 
@@ -366,6 +374,14 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			DateTime date = DateTime.Now;
 			string filePath = this.GetFilePath(date);
+			lock (this.statLockObj)
+			{
+				// Create the month's file first so positions come from its header
+				if (!File.Exists(filePath) && !this.CreateNewStatFile(filePath))
+				{
+					throw new Exception("Failed to create stat file '" + filePath + "'");
+				}
+			}
 			int statPositionBytes = this.GetFilePosition(date.Day, date.Hour, StatisticDataType.BytesSent);
 			int statPositionMessages = this.GetFilePosition(date.Day, date.Hour, StatisticDataType.MessagesSent);
 
@@ -428,7 +444,8 @@ namespace EvbeDex.ZallaLio.MailStore
 				return ret;
 
 			// Try to read in all the statistics
-			int pos = this.GetFilePosition(date.Day, date.Hour, StatisticDataType.BytesReceived);
+			StatHeader header = this.LoadHeader(filePath);
+			int pos = this.GetFilePosition(header, date.Day, date.Hour, StatisticDataType.BytesReceived);
 			// Zero or -1 means the type has no block. A real block can never start at 0 because
 			// the header comes first.
 			if (pos > 0)
@@ -436,19 +453,19 @@ namespace EvbeDex.ZallaLio.MailStore
 				ret.bytesReceived = this.Read(pos, filePath);
 			}
 
-			pos = this.GetFilePosition(date.Day, date.Hour, StatisticDataType.BytesSent);
+			pos = this.GetFilePosition(header, date.Day, date.Hour, StatisticDataType.BytesSent);
 			if (pos > 0)
 			{
 				ret.bytesSent = this.Read(pos, filePath);
 			}
 
-			pos = this.GetFilePosition(date.Day, date.Hour, StatisticDataType.MessagesReceived);
+			pos = this.GetFilePosition(header, date.Day, date.Hour, StatisticDataType.MessagesReceived);
 			if (pos > 0)
 			{
 				ret.messagesReceived = this.Read(pos, filePath);
 			}
 
-			pos = this.GetFilePosition(date.Day, date.Hour, StatisticDataType.MessagesSent);
+			pos = this.GetFilePosition(header, date.Day, date.Hour, StatisticDataType.MessagesSent);
 			if (pos > 0)
 			{
 				ret.messagesSent = this.Read(pos, filePath);
@@ -513,6 +530,37 @@ namespace EvbeDex.ZallaLio.MailStore
 		private bool CreateNewStatFile(string filePath)
 		{
 			return this.CreateNewStatFile(filePath, new StatisticDataType[0]);
+		}
+
+		private StatHeader LoadHeader(string filePath)
+		{
+			StatHeader header = new StatHeader();
+			FileStream fs = null;
+			BinaryReader binReader = null;
+			try
+			{
+				fs = File.OpenRead(filePath);
+				binReader = new BinaryReader(fs);
+				header.Load(binReader);
+			}
+			finally
+			{
+				if(binReader != null)
+					binReader.Close();
+				else if(fs != null)
+					fs.Close();
+			}
+			return header;
+		}
+
+		private int GetFilePosition(StatHeader header, int day, int hour, StatisticDataType statData)
+		{
+			int initPosition = header.GetBlockStart(statData);
+			if (initPosition == -1)
+			{
+				return -1;
+			}
+			return initPosition + (day - 1) * 24 * sizeof(Int64) + hour * sizeof(Int64);
 		}
 		
 		private bool CreateNewStatFile(string filePath, StatisticDataType[] typeArr)
