@@ -229,7 +229,7 @@ namespace EvbeDex.ZallaLio.MailStore
 		{
 			xmlWriter.WriteStartElement("EmailReportList");
 
-			foreach (EmailReport report in reportList)
+			foreach (EmailReport report in Reports)
 				report.SaveToXml(xmlWriter);
 
 			xmlWriter.WriteEndElement(); // Email Report List
