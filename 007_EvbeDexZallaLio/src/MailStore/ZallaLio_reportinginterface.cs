@@ -939,8 +939,11 @@ namespace EvbeDex.ZallaLio.MailStore
 			// load.
 			xmlWriter.WriteStartElement("ReportList");
 
-			foreach (ReportingReport report in reportList)
-				report.SaveToXml(xmlWriter);
+			lock (reportListLockObj)
+			{
+				foreach (ReportingReport report in reportList)
+					report.SaveToXml(xmlWriter);
+			}
 
 			xmlWriter.WriteEndElement(); // ReportList
 		}
