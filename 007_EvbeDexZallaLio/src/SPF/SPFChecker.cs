@@ -217,6 +217,7 @@ namespace EvbeDex.ZallaLio.SPF
                         callCount = this.callCount
                     };
                     redirectChecker.DoCheck();
+                    this.callCount = redirectChecker.callCount;
                     this.result = redirectChecker.result;
                     if (this.result == SPFCheckResultType.None)
                     {
@@ -273,6 +274,7 @@ namespace EvbeDex.ZallaLio.SPF
                     callCount = this.callCount
                 };
                 includeChecker.DoCheck();
+                this.callCount = includeChecker.callCount;
                 type = includeChecker.result;
                 switch (type)
                 {
