@@ -156,7 +156,7 @@ namespace EvbeDex.ZallaLio.SPF
       {
         if (HHH == "HHH")
           HHH = GenerateHash();
-        return String.Format("{0}={1}={2}={3}={4}@{5}", SRSVersion, HHH, TimeStamp.Generate(), OriginalSenderServer, OriginalSenderUser, SendingServer);
+        return String.Format("{0}={1}={2}={3}={4}@{5}", SRSVersion, HHH, TT, OriginalSenderServer, OriginalSenderUser, SendingServer);
       }
 
       public Parts GetParts()
@@ -252,7 +252,7 @@ namespace EvbeDex.ZallaLio.SPF
         // copied from old SRS0
         newSRS1.bForwardingDomain = oldSRS0.SendingServer;
         newSRS1.bHHH = oldSRS0.HHH;
-        newSRS1.bTT = TimeStamp.Generate();
+        newSRS1.bTT = oldSRS0.TT;
         newSRS1.OriginalSenderServer = oldSRS0.OriginalSenderServer;
         newSRS1.OriginalSenderUser = oldSRS0.OriginalSenderUser;
         // new value
@@ -296,7 +296,7 @@ namespace EvbeDex.ZallaLio.SPF
 
       if (s1.Parse(email))
       {
-        if (!s1.ValidateHash())
+        if (!s1.ValidateHash() || !TimeStamp.Validate(s1.bTT))
         {
           throw (new System.Exception("BOUNCE FAILED VALIDATION on " + thisDomainName));
         }
@@ -309,7 +309,7 @@ namespace EvbeDex.ZallaLio.SPF
       }
       else if (s0.Parse(email))
       {
-        if (!s0.ValidateHash())
+        if (!s0.ValidateHash() || !TimeStamp.Validate(s0.TT))
         {
           throw (new System.Exception("BOUNCE FAILED VALIDATION on " + thisDomainName));
         }
