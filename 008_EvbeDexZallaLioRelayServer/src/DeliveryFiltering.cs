@@ -279,8 +279,8 @@ break;
 }
 return (spoolMessage.Message.Size < size);
 case ContentFilterFieldType2.ToOrCC:
-// Only To is read here despite the name; the second flag would add Cc.
-string[] toAndCCRecipients = GetRecipients(header, false, false);
+// To and Cc are both read; the second flag adds Cc.
+string[] toAndCCRecipients = GetRecipients(header, true, false);
 string[] toAndCCUserAddresses = GetUserAddresses(recipient);
 foreach (string toAndCCRecipient in toAndCCRecipients)
 {
