@@ -2201,7 +2201,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                                 plainTextPart.ContentSubtypeParameters.Add("charset", plainTextEncodedResult.encoding.BodyName);
 
                                 plainTextPart.Headers["Content-Transfer-Encoding"] = new Abderaware.Net.Mime.Header("Content-Transfer-Encoding",
-                                                                                                                    plainTextEncodedResult.transferEncoding == EvbeDex.Common.Text.EncodedResult.TransferEncodings.base64 ?
+                                                                                                                    plainTextEncodedResult.transferEncoding == EvbeDex.Common.Text.EncodedResult.TransferEncodings.QuotedPrintable ?
                                                                                                                     "quoted-printable" :
                                                                                                                     "7bit");
 
@@ -2214,7 +2214,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                                 htmlPart.ContentSubtypeParameters.Add("charset", htmlEncodedResult.encoding.BodyName);
 
                                 htmlPart.Headers["Content-Transfer-Encoding"] = new Abderaware.Net.Mime.Header("Content-Transfer-Encoding",
-                                                                                                                htmlEncodedResult.transferEncoding == EvbeDex.Common.Text.EncodedResult.TransferEncodings.base64 ?
+                                                                                                                htmlEncodedResult.transferEncoding == EvbeDex.Common.Text.EncodedResult.TransferEncodings.QuotedPrintable ?
                                                                                                                 "quoted-printable" :
                                                                                                                 "7bit");
 
@@ -2228,7 +2228,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                                 mimeMessage.ContentSubtypeParameters.Add("charset", plainTextEncodedResult.encoding.BodyName);
 
                                 mimeMessage.Headers["Content-Transfer-Encoding"] = new Abderaware.Net.Mime.Header("Content-Transfer-Encoding",
-                                                                                                                  plainTextEncodedResult.transferEncoding == EvbeDex.Common.Text.EncodedResult.TransferEncodings.base64 ?
+                                                                                                                  plainTextEncodedResult.transferEncoding == EvbeDex.Common.Text.EncodedResult.TransferEncodings.QuotedPrintable ?
                                                                                                                   "quoted-printable" :
                                                                                                                   "7bit");
                             }
@@ -3224,7 +3224,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                 // create file if it doesn't exist
                 if (!File.Exists(Path.Combine(clamRoot, @"log\freshclam.log")))
                 {
-                    File.Create(Path.Combine(clamRoot, @"log\freshclam.log"));
+                    File.Create(Path.Combine(clamRoot, @"log\freshclam.log")).Close();
                 }
                 else // locked file - take ownership and recreate the file - thus making user have full control
                 {
@@ -3236,7 +3236,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                         if (fs.GetAccessRules(false, true, typeof(NTAccount)).Count == 0)
                         {
                             File.Delete(Path.Combine(clamRoot, @"log\freshclam.log"));
-                            File.Create(Path.Combine(clamRoot, @"log\freshclam.log"));
+                            File.Create(Path.Combine(clamRoot, @"log\freshclam.log")).Close();
                         }
                     }
                 }
@@ -3260,7 +3260,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                     // create file if it doesn't exist
                     if (!File.Exists(Path.Combine(clamRoot, @"log\clamd.log")))
                     {
-                        File.Create(Path.Combine(clamRoot, @"log\clamd.log"));
+                        File.Create(Path.Combine(clamRoot, @"log\clamd.log")).Close();
                     }
                     else // locked file - take ownership and recreate the file, thus making users have full control
                     {
@@ -3270,7 +3270,7 @@ namespace EvbeDex.ZallaLio.RelayServer
                             if (fs.GetAccessRules(false, true, typeof(NTAccount)).Count == 0)
                             {
                                 File.Delete(Path.Combine(clamRoot, @"log\clamd.log"));
-                                File.Create(Path.Combine(clamRoot, @"log\clamd.log"));
+                                File.Create(Path.Combine(clamRoot, @"log\clamd.log")).Close();
                             }
                         }
                     }
