@@ -216,6 +216,9 @@ namespace EvbeDex.ZallaLio.RelayServer
                try { File.Delete(filePathAndName); }
                catch { }
 
+               foreach (MailMessage m in mbox.MessageArr)
+                  m.Flags.isDeleted = false;
+
                if (log != null) {
                   log.Add(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.CriticalError);
                }
@@ -251,6 +254,9 @@ namespace EvbeDex.ZallaLio.RelayServer
             }
             catch (Exception ex)
             {
+               foreach (MailMessage m in digestMessageList)
+                  m.Flags.isDeleted = false;
+
                if (log != null) {
                   log.Add(string.Format("{0}\r\n{1}", ex.Message, ex.StackTrace), LogLevels.CriticalError);
                }
