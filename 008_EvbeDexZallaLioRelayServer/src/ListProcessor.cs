@@ -780,7 +780,7 @@ public class ListProcessor
             }
             catch { }
 
-            textPart = message.ExtractPart(part);
+            string textPart = message.ExtractPart(part);
             if (encoding.ToLowerInvariant() == "quoted-printable")
             {
                 textPart = TextEncodingConverter.DecodeString(textPart.Replace("=\r\n", string.Empty),
