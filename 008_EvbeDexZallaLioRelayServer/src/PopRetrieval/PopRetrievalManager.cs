@@ -172,8 +172,10 @@ namespace EvbeDex.ZallaLio.RelayServer.PopRetrieval
 							Thread.Sleep(100);
 						}
 
-						// Still reached after the wait loop breaks on stop, so one more user may
-						// be processed after Stop.
+						// Once stopped, no further users are processed in this pass.
+						if (!isRunning)
+							break;
+
 						ProcessPopUser(popUser, popRetrievalDownloadPath);
 					}
 
