@@ -163,9 +163,13 @@ namespace EvbeDex.ZallaLio.RelayServer
                     r = (RemoteRecipient)recipsToDeliverPerSession[i];
 					if(r.customHeader != null)
 					{
-						// customHeaderText is only ever set, never cleared, so later recipients
-						// without a header still get the last header that was set.
+						// customHeaderText is set for each recipient and cleared for recipients
+						// without a header.
 						smtpSend.customHeaderText = r.customHeader.ToString();
+					}
+					else
+					{
+						smtpSend.customHeaderText = null;
 					}
 					
                     // A recipient routed here by its custom header keeps whatever targetServer it
