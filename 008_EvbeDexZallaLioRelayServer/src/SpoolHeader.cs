@@ -455,6 +455,10 @@ namespace EvbeDex.ZallaLio.RelayServer
 			if (recipients == null)
 			{
 				Load();
+				if (recipients == null)
+				{
+					recipients = new ArrayList();
+				}
 			}
 
 			if (isForward)
@@ -489,6 +493,10 @@ namespace EvbeDex.ZallaLio.RelayServer
 			if (recipients == null)
 			{
 				Load();
+				if (recipients == null)
+				{
+					recipients = new ArrayList();
+				}
 			}
 
 			// Only the first case-insensitive match is removed.
