@@ -1195,9 +1195,9 @@ namespace EvbeDex.ZallaLio.RelayServer
 						mailman.AddUserStat(returnPath, UserStatType.MessagesOut, remoteRecipientCount);
 						mailman.AddUserStat(returnPath, UserStatType.InternetBandwidthOut, remoteIntMailOut);
 
-						// Throttle watchers are fed only for a sender that is not local, using the
+						// Throttle watchers are fed only for a local sender, using the
 						// domain of that return path.
-						if (!mailman.IsLocalAddress(returnPath))
+						if (mailman.IsLocalAddress(returnPath))
 						{
 							Domain d = null;
 							mailman.GetDomain(returnDomain, out d);
