@@ -698,6 +698,8 @@ namespace EvbeDex.ZallaLio.RelayServer
 
 								if (rr.customHeader != null)
 									messageSender.CustomHeaderText = rr.customHeader.ToString();
+								else
+									messageSender.CustomHeaderText = null;
 
 								deliveryAddress = spoolMessage.HeaderFile.ReturnPath;
 								if (rr.irs.isForward && rr.irs.fwdDomain.Length > 0)
@@ -756,7 +758,8 @@ namespace EvbeDex.ZallaLio.RelayServer
 			{
 				// This runs even if an exception escaped above, so the caller is always told the
 				// outcome for the spooled message.
-				this.remoteDeliveryResultsHandler(new RemoteDeliveryResultsEventArgs(spoolMessage, resultList));
+				if (this.remoteDeliveryResultsHandler != null)
+					this.remoteDeliveryResultsHandler(new RemoteDeliveryResultsEventArgs(spoolMessage, resultList));
 			}
 		}
 
