@@ -57,8 +57,9 @@ public class DataItemHandler
                     {
                         DataItem di = new DataItem();
                         // Moving through the attributes leaves the reader on the last attribute,
-                        // and LoadDataContents then reads on from that point up to the next
-                        // "DataItem" node.
+                        // and LoadDataContents then reads on from that point up to the closing
+                        // "DataItem" node. A self-closing element has no contents to read.
+                        bool hasContents = !itemReader.IsEmptyElement;
                         while (itemReader.MoveToNextAttribute()) //this is added so the GUID and Friendly name attributes are set on each header element.  DO NOT REMOVE
                         {
                             if (itemReader.Name == "guid")
@@ -66,7 +67,8 @@ public class DataItemHandler
                             else if(itemReader.Name == "friendlyName")
                                 di.FriendlyName = itemReader.Value;
                         }
-                        LoadDataContents(itemReader, di);
+                        if (hasContents)
+                            LoadDataContents(itemReader, di);
                         // Items are appended in file order, so a GetValues element can only copy
                         // from items that appear earlier in the file.
                         dataItems.Add(di);
@@ -199,8 +201,8 @@ public class DataItemHandler
                 }
             }
 
-            // This is reset for each node, so a title only replaces the generated title when a
-            // "column" attribute came before it on the same Value element.
+            // This is reset for each node, so a title only stands in for the generated title of a
+            // "column" attribute on the same Value element.
             int titleLocationChanger = -1; //For column type tags, if the title tag exists, it replaces whats generated from the datasource
 
             //Set all Column information to the start type if searching default
@@ -211,10 +213,13 @@ public class DataItemHandler
                     if (xmlRead.Name == "column")
                     {
                         di.Column.Add(xmlRead.Value);
-                        di.Title.Add("~ReportColTitle_" + xmlRead.Value);
                         // This records where the generated "~ReportColTitle_" placeholder sits, so
-                        // a later title attribute can replace it.
-                        titleLocationChanger = di.Title.Count - 1;
+                        // a later title attribute can replace it. A title read earlier is kept.
+                        if (titleLocationChanger == -1)
+                        {
+                            di.Title.Add("~ReportColTitle_" + xmlRead.Value);
+                            titleLocationChanger = di.Title.Count - 1;
+                        }
                     }
                     //Set the Column Type associated with the reports
                     else if (xmlRead.Name == "coltype")
@@ -243,6 +248,7 @@ public class DataItemHandler
                         }
 
                         di.Title.Add(xmlRead.Value);
+                        titleLocationChanger = di.Title.Count - 1;
 
                     }
                     //Set if nulls are written as '-' by default
