@@ -86,7 +86,7 @@ namespace EvbeDex.ReportEngine.Charts
             // turn off the legend
             if (!showLegend)
             {
-                // With the legend cleared, the non-legend branch below still reads Legends[0].
+                // With the legend cleared, the non-legend branch below attaches the chart to no legend.
                 ncc.Legends.Clear();
             }
 
@@ -147,7 +147,8 @@ namespace EvbeDex.ReportEngine.Charts
                 nchartSeries.Legend.Mode = Nevron.Chart.SeriesLegendMode.DataPointsOnLegend;
                 nchartSeries.Legend.Format = ChartLabelFormat;
 
-                ChartN.DisplayOnLegend = ncc.Legends[0];
+                if (ncc.Legends.Count > 0)
+                    ChartN.DisplayOnLegend = ncc.Legends[0];
 
                 int zeroValues = 0;
 
