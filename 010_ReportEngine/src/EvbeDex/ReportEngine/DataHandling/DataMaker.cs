@@ -82,10 +82,11 @@ namespace EvbeDex.ReportEngine.DataHandling
                         // its own date column and rows instead. "default" and "none" add nothing.
                         if (!ReservedColumns(rTable.Data.Column[i], dt))
                         {
-                            var column = dt.Columns.Add(rTable.Data.Column[i], newColumnType);
+                            var column = new DataColumn(rTable.Data.Column[i], newColumnType);
                             if (defaultValue != null) {
                                 column.DefaultValue = defaultValue;
                             }
+                            dt.Columns.Add(column);
                         }
                     }
                 }
@@ -126,10 +127,11 @@ namespace EvbeDex.ReportEngine.DataHandling
 
                         if (!ReservedColumns(rChart.YDataItem.Column[i], dt))
                         {
-                            var column = dt.Columns.Add(rChart.YDataItem.Column[i], newColumnType);
+                            var column = new DataColumn(rChart.YDataItem.Column[i], newColumnType);
                             if (defaultValue != null) {
                                 column.DefaultValue = defaultValue;
                             }
+                            dt.Columns.Add(column);
                         }
                     }
                 }
