@@ -91,9 +91,9 @@ namespace QualeLio.DomainAdmin
             bool changedSkin = false;
             if (lstDomainSkins.SelectedItem != null)
             {
-                if (domainSettings.defaultSkin != lstDomainSkins.SelectedItem.Text || domainSettings.allowSkinSettingForUsers != chkEnableUserOverride.Checked)
+                if (domainSettings.defaultSkin != lstDomainSkins.SelectedItem.Value || domainSettings.allowSkinSettingForUsers != chkEnableUserOverride.Checked)
                 {
-                    domainSettings.defaultSkin = lstDomainSkins.SelectedItem.Text;
+                    domainSettings.defaultSkin = lstDomainSkins.SelectedItem.Value;
                     domainSettings.allowSkinSettingForUsers = chkEnableUserOverride.Checked;
                     Session["Theme"] = null;
                     changedSkin = true;
