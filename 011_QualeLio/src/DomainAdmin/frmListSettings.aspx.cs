@@ -658,9 +658,9 @@ namespace QualeLio.DomainAdmin
 
 		protected string ItemName
 		{
-            // The text must contain "@", and the part before it is returned. For example,
-            // "news@domain" gives "news".
-            get { return txtListName.Text.Substring(0, txtListName.Text.IndexOf("@")); }
+            // The part before any "@" is returned, or the whole text when there is none. For
+            // example, "news@domain" gives "news".
+            get { return txtListName.Text.Split('@')[0]; }
 		}
 
 		private void ActionsMenu_ItemClick(object sender, RadMenuEventArgs e)
