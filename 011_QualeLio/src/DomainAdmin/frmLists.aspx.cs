@@ -175,8 +175,7 @@ namespace QualeLio.DomainAdmin
 				else
 					string.Format("frmLists.aspx?deletelist={0}", HttpUtility.UrlEncode(mailList.name + "@" + Global.CurrentUser.domain));
 				// Each list makes two remote calls to count subscribers, so loading n lists takes
-				// 2n calls. ConvertListToLong always appends the domain, even when the name
-				// already holds '@'.
+				// 2n calls. ConvertListToLong appends the domain only when the name has no '@'.
 				Temprow["numSubscribers"] = RemoteWrapper.GetMailListSubscribers(Global.CurrentUser, ConvertListToLong(mailList.name), ListTypes.ListSubscribers).Length;
 				Temprow["numDigestSubs"] = RemoteWrapper.GetMailListSubscribers(Global.CurrentUser, ConvertListToLong(mailList.name), ListTypes.DigestSubscribers).Length;
 
@@ -260,6 +259,8 @@ namespace QualeLio.DomainAdmin
 
 		private string ConvertListToLong(string listName)
 		{
+			if (listName.IndexOf('@') != -1)
+				return listName;
 			return listName + "@" + Global.CurrentUser.domain;
 		}
 	
@@ -273,11 +274,12 @@ namespace QualeLio.DomainAdmin
 		}
 
 		/// <summary>
-		/// Takes a key that is already URL-encoded. Encoding it again turns '%' into "%25"; only
+		/// Takes a key that is already URL-encoded; it is decoded before being encoded again, and
 		/// "%40" is turned back into '@' afterwards.
 		/// </summary>
 		private void DeleteList(string delList)
 		{
+			delList = HttpUtility.UrlDecode(delList);
 			//check if the name of the list has domain name included.
 			if (delList.IndexOf('@') != -1)
 			{
