@@ -167,30 +167,6 @@ namespace QualeLio.DomainAdmin
 
             }
 
-            GALCache cache = RemoteWrapper.GetGAL(Global.CurrentUser, Global.CurrentUser.domain);
-            bool hasMatch = true;
-            // only modify an existing user
-            foreach (GALUser u in cache.RawUserList)
-            {
-                if (u.email == this.UserData.EmailAddress)
-                {
-                    u.FullName = this.UserSettings.UserContactInfo.fullName;
-                    u.DisplayAs = this.UserSettings.UserContactInfo.DisplayAs;
-                    u.HideFromLdap = this.UserSettings.UserContactInfo.HideFromLdap;
-                    u.guid = this.UserSettings.UserContactInfo.guid;
-                    hasMatch = false;
-                }
-            }
-            if (hasMatch)
-            {
-                GALUser miss = new GALUser(this.UserSettings.UserContactInfo.DisplayAs, this.UserData.EmailAddress);
-                miss.guid = this.UserSettings.UserContactInfo.guid;
-                miss.FullName = this.UserSettings.UserContactInfo.fullName;
-                miss.HideFromLdap = this.UserSettings.UserContactInfo.HideFromLdap;
-                cache.RawUserList.Add(miss);
-            }
-            RemoteWrapper.SetGAL(Global.CurrentUser, this.UserData.domain, cache);
-
             this.SaveUserSettings(this.UserData, this.UserSettings, this.UserForwardList);
         }
 
@@ -269,6 +245,30 @@ namespace QualeLio.DomainAdmin
                     return;
                 }
             }
+
+            GALCache cache = RemoteWrapper.GetGAL(Global.CurrentUser, Global.CurrentUser.domain);
+            bool hasMatch = true;
+            // only modify an existing user
+            foreach (GALUser u in cache.RawUserList)
+            {
+                if (u.email == user.EmailAddress)
+                {
+                    u.FullName = settings.UserContactInfo.fullName;
+                    u.DisplayAs = settings.UserContactInfo.DisplayAs;
+                    u.HideFromLdap = settings.UserContactInfo.HideFromLdap;
+                    u.guid = settings.UserContactInfo.guid;
+                    hasMatch = false;
+                }
+            }
+            if (hasMatch)
+            {
+                GALUser miss = new GALUser(settings.UserContactInfo.DisplayAs, user.EmailAddress);
+                miss.guid = settings.UserContactInfo.guid;
+                miss.FullName = settings.UserContactInfo.fullName;
+                miss.HideFromLdap = settings.UserContactInfo.HideFromLdap;
+                cache.RawUserList.Add(miss);
+            }
+            RemoteWrapper.SetGAL(Global.CurrentUser, user.domain, cache);
 
             Response.Redirect(GetReturnPath("frmUsers.aspx"), true);
 		}
