@@ -257,10 +257,11 @@ namespace EvbeDex.MasterPages.V5
                     
                     LicenseData license = RemoteServers.GetLicenseInfo();
 
-                    // The file permissions warning is added on every first load and then saved
-                    // with the other system alerts below.
-                    if (FolderPermissions.CheckFolderPermissions() == false)
-                        alerts.Add(new PopupAlertItem(ResourceManager.GetGlobalResourceString("@FilePermissionsWarning"), ResourceManager.GetGlobalResourceString("@FilePermissionsWarning2"), DateTime.UtcNow));
+                    // The file permissions warning is added when no saved alert already holds it,
+                    // and then saved with the other system alerts below.
+                    string permSubject = ResourceManager.GetGlobalResourceString("@FilePermissionsWarning");
+                    if (FolderPermissions.CheckFolderPermissions() == false && !alerts.Exists(a => a.Subject == permSubject))
+                        alerts.Add(new PopupAlertItem(permSubject, ResourceManager.GetGlobalResourceString("@FilePermissionsWarning2"), DateTime.UtcNow));
                         
                     if (license.isBeta)
                     {
