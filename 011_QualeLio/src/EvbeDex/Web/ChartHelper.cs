@@ -374,7 +374,8 @@ namespace EvbeDex.Web
                     barSeries.GapPercent = 0;
                     barSeries.WidthPercent = 40;
 
-                    barSeries.MultiBarMode = MultiBarMode.Series;
+                    if (template != BarChartTemplate.Stacked && template != BarChartTemplate.SideBySide)
+                        barSeries.MultiBarMode = MultiBarMode.Series;
 
                     // The fill cycles through three colours by itemCount modulo 3: series 1 pale
                     // yellow, series 2 pink, series 3 red, and series 4 pale yellow again.
@@ -469,24 +470,23 @@ namespace EvbeDex.Web
                         }
                         else
                         {
-                            // The ReduceNumbers template reuses the GB, MB and KB designators only
-                            // to pick a divisor. Its axis title reads as thousands, millions or
-                            // billions, yet values are still divided by 1024 powers, so 5,000,000
-                            // plots as about 4.77 "millions".
+                            // The ReduceNumbers template uses its own designators, so values are
+                            // divided by powers of 1000 to match the thousands, millions or
+                            // billions axis title.
                             if (maxToCheck >= 2000000000)
                             {
                                 axisTitle = ResourceManager.GetGlobalResourceString("@Billions");
-                                sizeDesignator = "GB";
+                                sizeDesignator = "Billions";
                             }
                             else if (maxToCheck >= 2000000)
                             {
                                 axisTitle = ResourceManager.GetGlobalResourceString("@Millions");
-                                sizeDesignator = "MB";
+                                sizeDesignator = "Millions";
                             }
                             else if (maxToCheck >= 2000)
                             {
                                 axisTitle = ResourceManager.GetGlobalResourceString("@Thousands");
-                                sizeDesignator = "KB";
+                                sizeDesignator = "Thousands";
                             }
                             else
                             {
@@ -527,6 +527,15 @@ namespace EvbeDex.Web
                                     break;
                                 case "GB":
                                     barSeries.AddDataPoint(new NDataPoint(tempValue / (1024.0 * 1024.0 * 1024.0), row[labelField].ToString()));
+                                    break;
+                                case "Thousands":
+                                    barSeries.AddDataPoint(new NDataPoint(tempValue / 1000.0, row[labelField].ToString()));
+                                    break;
+                                case "Millions":
+                                    barSeries.AddDataPoint(new NDataPoint(tempValue / 1000000.0, row[labelField].ToString()));
+                                    break;
+                                case "Billions":
+                                    barSeries.AddDataPoint(new NDataPoint(tempValue / 1000000000.0, row[labelField].ToString()));
                                     break;
                                 default:
                                     barSeries.AddDataPoint(new NDataPoint(tempValue, row[labelField].ToString()));
@@ -809,13 +818,13 @@ namespace EvbeDex.Web
                             // for Standard, because DateOnX takes its labels from the date scale.
                             if (itemCount == 1 && template == LineChartTemplate.Standard)
                                 chart.Axis(StandardAxis.XBottom).Labels.Add(row[labelField].ToString());
-                            // The X value is turned into text and then parsed with the invariant
-                            // culture. It must therefore be numeric text such as "39448.5", which
-                            // is why a dot is the decimal mark.
+                            // The X value is converted with the invariant culture. Text values
+                            // must therefore be numeric text such as "39448.5", with a dot as the
+                            // decimal mark.
                             if (template == LineChartTemplate.DateOnX)
-                                lineSeries.AddDataPoint(new NDataPoint(Convert.ToDouble(row[singlelinefield], System.Globalization.CultureInfo.InvariantCulture), Convert.ToDouble(row[fieldXColumn].ToString(), System.Globalization.CultureInfo.InvariantCulture)));
+                                lineSeries.AddDataPoint(new NDataPoint(Convert.ToDouble(row[singlelinefield], System.Globalization.CultureInfo.InvariantCulture), Convert.ToDouble(row[fieldXColumn], System.Globalization.CultureInfo.InvariantCulture)));
                             else
-                                lineSeries.AddDataPoint(new NDataPoint(Convert.ToDouble(row[singlelinefield], System.Globalization.CultureInfo.InvariantCulture), Convert.ToDouble(row[fieldXColumn].ToString(), System.Globalization.CultureInfo.InvariantCulture), row[labelField].ToString()));
+                                lineSeries.AddDataPoint(new NDataPoint(Convert.ToDouble(row[singlelinefield], System.Globalization.CultureInfo.InvariantCulture), Convert.ToDouble(row[fieldXColumn], System.Globalization.CultureInfo.InvariantCulture), row[labelField].ToString()));
                         }
                     }
                 }
