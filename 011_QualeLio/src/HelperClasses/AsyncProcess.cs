@@ -99,14 +99,21 @@ namespace QualeLio.HelperClasses
 		}
 		
 		/// <summary>
-		/// CompleteRequest runs only if the work returns; an exception in the worker skips it and
-		/// the page is never signalled.
+		/// CompleteRequest runs whether or not the work throws, so the page is always signalled.
 		/// </summary>
 		private void InternalWorkerThread()
 		{
-			_workerThread(_state);
-
-			CompleteRequest();
+			try
+			{
+				_workerThread(_state);
+			}
+			catch (Exception)
+			{
+			}
+			finally
+			{
+				CompleteRequest();
+			}
 		}
 
 		internal void CompleteRequest()
@@ -145,7 +152,7 @@ namespace QualeLio.HelperClasses
 
 		/// <summary>
 		/// The wait handle is created lazily under the same lock CompleteRequest uses; if
-		/// completion already happened, the new event starts unset.
+		/// completion already happened, the new event starts set.
 		/// </summary>
 		public WaitHandle AsyncWaitHandle
 		{
@@ -156,7 +163,7 @@ namespace QualeLio.HelperClasses
 				lock (this)
 				{
 					if (_callCompleteEvent == null)
-						_callCompleteEvent = new ManualResetEvent(false);
+						_callCompleteEvent = new ManualResetEvent(_isCompleted);
 					return _callCompleteEvent;
 				} // lock
 			}
