@@ -112,7 +112,7 @@ namespace QualeLio.HelperClasses.ChartRendering
 			if (SeriesColors.Length == 0)
 			{
 				// When no colors are supplied, four random colors are used. FillChart indexes this
-				// array once per y column, so more than four columns overflows it.
+				// array once per y column, so the colors repeat when there are more than four columns.
 				SeriesColors = new Color[] { Color.FromArgb(r.Next(255), r.Next(255), r.Next(255)), 
 														   Color.FromArgb(r.Next(255), r.Next(255), r.Next(255)), 
 														   Color.FromArgb(r.Next(255), r.Next(255), r.Next(255)), 
@@ -343,19 +343,19 @@ namespace QualeLio.HelperClasses.ChartRendering
 					if (max >= 2000000000)
 					{
 						mode = ResourceManager.GetGlobalResourceString("@Billions");
-						// The counts reuse the byte-size keys, so FillChart divides by 1024-based
-						// divisors here as well, not by 1000.
-						modeshort = "GB";
+						// The counts use their own keys, so FillChart divides by 1000-based
+						// divisors here, not by 1024.
+						modeshort = "Billions";
 					}
 					else if (max >= 2000000)
 					{
 						mode = ResourceManager.GetGlobalResourceString("@Millions");
-						modeshort = "MB";
+						modeshort = "Millions";
 					}
 					else if (max >= 2000)
 					{
 						mode = ResourceManager.GetGlobalResourceString("@Thousands");
-						modeshort = "KB";
+						modeshort = "Thousands";
 					}
 					else
 					{
@@ -404,7 +404,7 @@ namespace QualeLio.HelperClasses.ChartRendering
 				series.DataLabelStyle.Visible = false;
 
 				// Setting the serie colors if they are set, or if not setting defaults
-				Color serieColor = SeriesColors[colorCounter];
+				Color serieColor = SeriesColors[colorCounter % SeriesColors.Length];
 
 				if (Is3D == false)
 				{
@@ -475,6 +475,18 @@ namespace QualeLio.HelperClasses.ChartRendering
 							break;
 						case "GB":
 							divisor = 1073741824;
+							series.AddDataPoint(new NDataPoint(yValue / divisor, row[yColumn].ToString()));
+							break;
+						case "Thousands":
+							divisor = 1000;
+							series.AddDataPoint(new NDataPoint(yValue / divisor, row[yColumn].ToString()));
+							break;
+						case "Millions":
+							divisor = 1000000;
+							series.AddDataPoint(new NDataPoint(yValue / divisor, row[yColumn].ToString()));
+							break;
+						case "Billions":
+							divisor = 1000000000;
 							series.AddDataPoint(new NDataPoint(yValue / divisor, row[yColumn].ToString()));
 							break;
 						default:
