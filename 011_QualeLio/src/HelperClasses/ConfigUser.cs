@@ -50,9 +50,14 @@ namespace QualeLio.HelperClasses
 		{
 			// searchString is not passed on; every user in the domain is listed.
 			UserData[] users = RemoteMail.ListUsers(domainName, "");
-			// The array cast from UserData[] to ConfigUser[] succeeds only if the elements really
-			// are ConfigUser objects.
-			return (ConfigUser[])(users);
+			// Each UserData is copied into a new ConfigUser.
+			ConfigUser[] ret = new ConfigUser[users.Length];
+			for (int i = 0; i < users.Length; i++)
+			{
+				ret[i] = new ConfigUser(users[i]);
+				ret[i].domain = domainName;
+			}
+			return ret;
 		}
 	}
 }
