@@ -88,11 +88,13 @@ namespace QualeLio.HelperClasses.Contacts
         /// <returns>All ContactData objects whose groupID matches this String</returns>
         public ContactData[] GetContacts(string groupID)
         {
-            // A null ID gives an empty array, but an ID with no matching group passes null on to
-            // GetContacts(group), which then throws on group.ContactIDs.
+            // A null ID or an ID with no matching group gives an empty array.
             if (groupID == null)
                 return new ContactData[0];
-            return GetContacts(GetGroup(groupID));
+            ContactGroupData group = GetGroup(groupID);
+            if (group == null)
+                return new ContactData[0];
+            return GetContacts(group);
         }
 
         /// <summary>
