@@ -35,7 +35,7 @@ namespace QualeLio.HelperClasses.Contacts
                     // No conflicts, add the contact
                     if (SessionData.CurrentGroup != null)
                         SessionData.CurrentGroup.AddContact(contact);
-                    SessionData.AddressBook.AddContact(contact);
+                    addressBook.AddContact(contact);
                     importedList.Add(contact);
                 }
             }
