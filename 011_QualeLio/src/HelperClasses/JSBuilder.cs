@@ -21,7 +21,7 @@ namespace QualeLio.HelperClasses
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.Append("<script language=\"javascript\">");
-			sb.Append("<!-- ");
+			sb.AppendLine("<!-- ");
 			sb.AppendFormat("function {0}", name);
 			sb.Append("(" + string.Join(",", parameters) + ")");
 			sb.Append("{" + content + "}");
