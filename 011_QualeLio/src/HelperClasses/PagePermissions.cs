@@ -80,7 +80,12 @@ namespace QualeLio.HelperClasses
 			// Check direct link case
 			url = url.ToLowerInvariant();
 			string[] roles;
-			if (hash.TryGetValue(url, out roles))
+			bool found;
+			lock (cacheLocker)
+			{
+				found = hash.TryGetValue(url, out roles);
+			}
+			if (found)
 			{
 				return roles;
 			}
