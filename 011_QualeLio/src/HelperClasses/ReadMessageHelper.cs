@@ -219,7 +219,7 @@ namespace QualeLio.HelperClasses
                 return "";
 
             string toolTip = string.Format(GlobalString("@AddContact"), HttpUtility.HtmlEncode(Message.from));
-            string contactLink = string.Format("{2}Main/frmContact.aspx?email={0}&displ={1}&popup=true", TextHelper.EscapeString(email), TextHelper.EscapeString(displayName), WebPath.VirtualAppPath); // href
+            string contactLink = string.Format("{2}Main/frmContact.aspx?email={0}&displ={1}&popup=true", TextHelper.EscapeString(HttpUtility.UrlEncode(email)), TextHelper.EscapeString(HttpUtility.UrlEncode(displayName)), WebPath.VirtualAppPath); // href
             // If the sender is already in the address book, the link opens that contact for
             // editing; otherwise it opens a new contact prefilled with the address and name.
             string guid = Global.GetUserAddressBook().GetUIDFromEmail(email);
