@@ -683,11 +683,11 @@ namespace QualeLio.HelperClasses
 		{
 			try
 			{
-				// A failed write is swallowed without any signal to the caller.
+				// A failed write is passed back to the caller.
 				EvbeDex.ZallaLio.Remoting.RemoteMail.UpdateCalendarLookup(data);
 			}
 			catch
-			{}
+			{ throw; }
 		}
 
 		/// <summary>
@@ -1003,11 +1003,11 @@ namespace QualeLio.HelperClasses
 		{
 			try
 			{
-				// A failed write is silently ignored.
+				// A failed write is passed back to the caller.
 				EvbeDex.ZallaLio.Remoting.RemoteMail.UpdateMainRSSFeeds(data);
 			}
 			catch
-			{}
+			{ throw; }
 		}
 
 		/// <summary>
