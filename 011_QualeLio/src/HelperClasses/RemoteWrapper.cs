@@ -762,7 +762,7 @@ namespace QualeLio.HelperClasses
             catch
             {
                 usr = RemoteWrapper.Login(usr.EmailAddress, usr.password);
-                copiedSuccessfully = true;
+                copiedSuccessfully = false;
             }
 
             if (copiedSuccessfully)
