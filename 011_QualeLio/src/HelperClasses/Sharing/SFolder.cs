@@ -243,12 +243,12 @@ namespace QualeLio.HelperClasses.Sharing
 				foreach (SFolder subfolder in SubFolders)
 				{
 					int index = path.IndexOf(System.IO.Path.DirectorySeparatorChar);
-					// When the path has more segments, the first one is dropped before the lookup
-					// descends into a subfolder.
+					// When the path has more segments, the first one must match the subfolder's name
+					// and is dropped before the lookup descends into that subfolder.
 					if (index > 0)
 					{
-						path = path.Substring(index + 1);
-						sf = subfolder.GetFolder(path);
+						if (String.Compare(subfolder.Name, path.Substring(0, index), true, System.Globalization.CultureInfo.InvariantCulture) == 0)
+							sf = subfolder.GetFolder(path.Substring(index + 1));
 					}
 					else if (String.Compare(subfolder.Name, path, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
 						sf = subfolder;
