@@ -23,7 +23,7 @@ namespace QualeLio.HelperClasses
         public override Stream Open()
         {
             // The theme file is read straight from its mapped disk path.
-            return File.Open(HttpContext.Current.Server.MapPath(VirtualPath), FileMode.Open);
+            return File.Open(HttpContext.Current.Server.MapPath(VirtualPath), FileMode.Open, FileAccess.Read, FileShare.Read);
         }
 
     }
