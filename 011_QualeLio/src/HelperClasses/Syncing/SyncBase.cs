@@ -220,10 +220,13 @@ namespace QualeLio.HelperClasses.Syncing
                                 item = ParseItem(itemData, itemFormat, smGuid);
                                 if (ItemExists(smGuid))
                                 {
-                                    DeleteItem(smGuid);
-                                    AddItem(item);
-                                    UserSession.DeviceSettings.AddMapping(smGuid, itemGuid, SyncType());
-                                    syncStatus += SyncMlXml.GetSyncCmdStatusXml(lastCmdID++, Header.messageID, cmdid, 201, "Add", itemGuid);
+                                    if (DeleteItem(smGuid) && AddItem(item))
+                                    {
+                                        UserSession.DeviceSettings.AddMapping(smGuid, itemGuid, SyncType());
+                                        syncStatus += SyncMlXml.GetSyncCmdStatusXml(lastCmdID++, Header.messageID, cmdid, 201, "Add", itemGuid);
+                                    }
+                                    else
+                                        syncStatus += SyncMlXml.GetSyncCmdStatusXml(lastCmdID++, Header.messageID, cmdid, 500, "Add", itemGuid);
                                 }
                                 else
                                 {
@@ -285,7 +288,10 @@ namespace QualeLio.HelperClasses.Syncing
                                 else
                                 {
                                     if (ItemHasChanged(smGuid) && ConflictFavorsServer())
+                                    {
+                                        statusText = statusText.Replace("<Item><Source><LocURI>" + itemGuid + "</LocURI></Source></Item>", string.Empty);
                                         syncStatus += SyncMlXml.GetSyncCmdStatusXml(lastCmdID++, Header.messageID, cmdid, 419, "Delete", itemGuid);
+                                    }
                                     else
                                     {
                                         DeleteItem(smGuid);
@@ -297,8 +303,11 @@ namespace QualeLio.HelperClasses.Syncing
                         }
                     }
                 }
-                syncStatus = SyncMlXml.GetSyncCmdStatusXml(lastCmdID++, Header.messageID, cmdid, statusCode, "Delete", "");
-                syncStatus = syncStatus.Replace("</Status>", statusText + "</Status>");
+                if (statusText.Length > 0 || syncStatus.Length == 0)
+                {
+                    string deleteStatus = SyncMlXml.GetSyncCmdStatusXml(lastCmdID++, Header.messageID, cmdid, statusCode, "Delete", "");
+                    syncStatus += deleteStatus.Replace("</Status>", statusText + "</Status>");
+                }
             }
             catch (System.Exception ex)
             {
