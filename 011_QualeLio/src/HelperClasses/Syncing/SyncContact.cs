@@ -82,6 +82,7 @@ namespace QualeLio.HelperClasses.Syncing
                 case "x-s4j-sifc":
                 case "text/x-s4j-sifc":
                     XmlTextReader reader = new XmlTextReader(new StringReader(itemData));
+                    reader.DtdProcessing = DtdProcessing.Ignore;
                     // Clearing the resolver stops the parser from fetching external DTDs or
                     // entities named in device-supplied XML.
                     reader.XmlResolver = null;
@@ -109,13 +110,13 @@ namespace QualeLio.HelperClasses.Syncing
         }
 
         /// <summary>
-        /// Both stamps are taken separately with UtcNow, so they can differ by a few ticks. Writing
-        /// the device setting is what moves the next sync window forward.
+        /// Both stamps are set to the time this sync started, so edits made during the sync fall
+        /// into the next window. Writing the device setting is what moves the next sync window forward.
         /// </summary>
         public override void UpdateLastSyncTime()
         {
-            UserSession.LastContactSyncTimeUTC = DateTime.UtcNow;
-            UserSession.DeviceSettings.LastContactSyncTimeUTC = DateTime.UtcNow;
+            UserSession.LastContactSyncTimeUTC = UserSession.CurrentContactSyncTimeUTC;
+            UserSession.DeviceSettings.LastContactSyncTimeUTC = UserSession.CurrentContactSyncTimeUTC;
         }
 
         public override DateTime LastSyncTime()
@@ -209,11 +210,11 @@ namespace QualeLio.HelperClasses.Syncing
         {
             match = null;
 
-            SortedDictionary<Single, ContactData> matchDict = new SortedDictionary<Single, ContactData>();
+            SortedDictionary<double, ContactData> matchDict = new SortedDictionary<double, ContactData>();
 
             // Tie-breaker so contacts with the same ratio get distinct dictionary keys instead of
             // overwriting each other; earlier contacts sort first.
-            Single fakeSort = .0001f;
+            double fakeSort = .000000001;
 
             foreach (ContactData tmpC in cd)
             {
@@ -256,11 +257,11 @@ namespace QualeLio.HelperClasses.Syncing
                 // If no field was counted, possible is 0 and 0 >= 0 passes, so the key becomes NaN
                 // plus the offset and every such contact lands under that one NaN key.
                 if ((same * 2) >= possible) // At least half the fields are the same
-                    matchDict[((float)-same / possible) + fakeSort] = tmpC;
+                    matchDict[((double)-same / possible) + fakeSort] = tmpC;
 
-                // Kept small next to the gap between real ratios; with 10 counted fields adjacent
-                // ratios are 0.1 apart, which stays clear until about a thousand contacts.
-                fakeSort += .0001f;
+                // Kept small next to the gap between real ratios; distinct ratios over at most 11
+                // fields differ by at least 1/110, which stays clear until millions of contacts.
+                fakeSort += .000000001;
             }
 
             match = new ContactData[matchDict.Count];
