@@ -244,10 +244,10 @@ namespace QualeLio.HelperClasses.Syncing
 						return false;
 					}
 
-					if (creds.Split(':').Length == 2)
+					if (creds.Split(new char[] { ':' }, 2).Length == 2)
 					{
-						userName = creds.Split(':')[0];
-						strPwd = creds.Split(':')[1];
+						userName = creds.Split(new char[] { ':' }, 2)[0];
+						strPwd = creds.Split(new char[] { ':' }, 2)[1];
 						pwdEncrypted = System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(strPwd));
 					}
 
