@@ -87,11 +87,12 @@ namespace QualeLio.HelperClasses
 					// are then kept for the life of the process.
 					if (UserTimeHT == null)
 					{
-						UserTimeHT = new Hashtable();
+						Hashtable table = new Hashtable();
 						// load user defaults
 						TimeZoneInfo[] userTimeZoneDefaults = TimeZoneImporter.ImportDefaults();
 						foreach(TimeZoneInfo timeZone in userTimeZoneDefaults)
-							UserTimeHT[timeZone.Index] = timeZone;
+							table[timeZone.Index] = timeZone;
+						UserTimeHT = table;
 					}
 
 					userTimeZone = UserTimeHT[timeZoneIndex];
