@@ -356,6 +356,8 @@ namespace QualeLio.HelperClasses
 			
 			foreach(EvbeDex.ZallaLio.Remoting.DomainData domain in domains)
 			{
+				if (String.Compare(domain.name, currentDomain, true, CultureInfo.InvariantCulture) == 0)
+					continue;
 				string siteNamePath = domain.path.Trim().ToLower(CultureInfo.InvariantCulture);
 				string[] siteNameParts = siteNamePath.Split(dirChar);
 				
