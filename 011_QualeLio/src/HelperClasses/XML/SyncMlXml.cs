@@ -62,7 +62,7 @@ namespace QualeLio.HelperClasses.XML
                 itemData = Convert.ToBase64String(Encoding.UTF8.GetBytes(itemData));
 
             string xml = string.Format("<Add><CmdID>{0}</CmdID><Meta><Format xmlns='syncml:metinf'>{1}</Format><Type xmlns='syncml:metinf'>{2}</Type></Meta><Item><Source><LocURI>{3}</LocURI></Source><Data>{4}</Data></Item></Add>",
-                 lastCmdID, encodeFormat, metaType, itemSourceURI, itemData);
+                 lastCmdID, encodeFormat, metaType, System.Security.SecurityElement.Escape(itemSourceURI), System.Security.SecurityElement.Escape(itemData));
             return xml;
         }
 
@@ -72,7 +72,7 @@ namespace QualeLio.HelperClasses.XML
                 itemData = Convert.ToBase64String(Encoding.UTF8.GetBytes(itemData));
 
             string xml = string.Format("<Replace><CmdID>{0}</CmdID><Meta><Type xmlns='syncml:metinf'>{2}</Type></Meta><Item><Target><LocURI>{5}</LocURI></Target><Meta><Format xmlns='syncml:metinf'>{1}</Format></Meta><Data>{4}</Data></Item></Replace>",
-                 lastCmdID, encodeFormat, metaType, itemSourceURI, itemData, itemTargetURI);
+                 lastCmdID, encodeFormat, metaType, itemSourceURI, System.Security.SecurityElement.Escape(itemData), System.Security.SecurityElement.Escape(itemTargetURI));
             return xml;
         }
 
