@@ -116,13 +116,13 @@ namespace QualeLio
                 {
                     suppressErrorMessage = true;
                     string desiredFolder = HttpUtility.UrlDecode(Request["folder"]) ;
+                    DoLogin(autologinEmail, autologinPass, false);
+                    TheError.Text = "";
                     if (desiredFolder != null)
                     {
                         desiredFolder = desiredFolder.ToLowerInvariant().Trim();
-                        UserData u = login(autologinEmail, autologinPass);
-                        if (u != UserData.Empty)
+                        if (Global.CurrentUser != null && Global.CurrentUser != UserData.Empty)
                         {
-                            Global.CurrentUser = u;
                             if (desiredFolder == "opencomposewindow")
                                 Response.Redirect("main/frmComposeInner.aspx", false);
                             else
@@ -134,9 +134,6 @@ namespace QualeLio
                             }
                         }
                     }
-
-                    DoLogin(autologinEmail, autologinPass, false);
-                    TheError.Text = "";
                 }
 
                 try
