@@ -108,6 +108,11 @@ namespace QualeLio.Main.Alerts
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
+            if (!string.IsNullOrEmpty(this.scriptsToRun))
+            {
+                this.ClientScript.RegisterStartupScript(this.GetType(), "conditionScripts", this.scriptsToRun, true);
+            }
+
             // When coming back from an action, show the actions tab
             if (!this.IsPostBack && !string.IsNullOrEmpty(this.Request.QueryString["fromAction"]))
             {
