@@ -115,7 +115,7 @@ namespace QualeLio.Main.Calendar
 
             if (UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress).popupCalendars)
             {  
-                string clientSideScript = "OpenNewMessage('" + btnAddEvent.NavigateURL + "&inpopup=true', 600, 500);";
+                string clientSideScript = "OpenNewMessage('" + HttpUtility.JavaScriptStringEncode(btnAddEvent.NavigateURL + "&inpopup=true") + "', 600, 500);";
                 btnAddEvent.ClientSideScriptOnClick = clientSideScript;
                 btnAddEvent.NavigateURL = string.Empty;
             }
