@@ -387,7 +387,7 @@ namespace QualeLio.Main.Calendar
                         DateTime startDate = DateTime.Parse(Request.QueryString["sDate"], CultureInfo.InvariantCulture);
                         DateTime endDate = DateTime.Parse(Request.QueryString["eDate"], CultureInfo.InvariantCulture);
 
-                        for (DateTime current = startDate; current != endDate; current = current.AddDays(1))
+                        for (DateTime current = startDate; current < endDate; current = current.AddDays(1))
                             Calendar2.SelectedDates.Add(new Telerik.WebControls.RadDate(current));
                     }
                     catch { }
@@ -472,11 +472,11 @@ namespace QualeLio.Main.Calendar
 
             public string CreateLink(string AltClassName, bool ShowTime)
             {
-                string name = EvbeDex.Common.TextHelper.InsertWBRsIntoHtml(Name, 4);
+                string name = EvbeDex.Common.TextHelper.InsertWBRsIntoHtml(HttpUtility.HtmlEncode(Name), 4);
                 string location = "";
                 if (!string.IsNullOrEmpty(Location))
                 {
-                    location = " <span class=\"CalTextLocation\">(" + Location + ")</span>";
+                    location = " <span class=\"CalTextLocation\">(" + HttpUtility.HtmlEncode(Location) + ")</span>";
                 }
 
                 string linkAttributes = "href=\"{1}\"";
@@ -485,14 +485,14 @@ namespace QualeLio.Main.Calendar
 
                 if (IsAllDayEvent())
                 {
-                    title = Name + " (" + Location + ")";
+                    title = HttpUtility.HtmlEncode(Name + " (" + Location + ")");
                     return string.Format("<div class=\"CalHourlyAllDay\"><a oncontextmenu=\"return ShowRightClick(event, '{6}');\" " + linkAttributes + " title=\"{5}\"><div class=\"CalText{3}\">{2}{0}{4}</div></a></div>", name, Link, icon, AltClassName, location, title, guid);
                 }
                 else
                 {
                     if (EventDateStart.TimeOfDay == EventDateStop.TimeOfDay)
                     {
-                        title = string.Format("[{0:t}] ", EventDateStart) + Name + " (" + Location + ")";
+                        title = HttpUtility.HtmlEncode(string.Format("[{0:t}] ", EventDateStart) + Name + " (" + Location + ")");
                         if (ShowTime)
                             return string.Format("<a oncontextmenu=\"return ShowRightClick(event, '{7}');\" " + linkAttributes + " title=\"{6}\"><div class=\"CalText{4}\">{3}<span class=\"CalTextTime\">{2:t}:</span> {0}{5}</div></a>", name, Link, EventDateStart, icon, AltClassName, location, title, guid);
                         else
@@ -500,7 +500,7 @@ namespace QualeLio.Main.Calendar
                     }
                     else
                     {
-                        title = string.Format("[{0:t} - {1:t}] ", EventDateStart, EventDateStop) + Name + " (" + Location + ")";
+                        title = HttpUtility.HtmlEncode(string.Format("[{0:t} - {1:t}] ", EventDateStart, EventDateStop) + Name + " (" + Location + ")");
                         if (ShowTime)
                             return string.Format("<a oncontextmenu=\"return ShowRightClick(event, '{8}');\" " + linkAttributes + " title=\"{7}\"><div class=\"CalText{5}\">{4}<span class=\"CalTextTime\">{2:t} - {3:t}:</span> {0}{6}</div></a>", name, Link, EventDateStart, EventDateStop, icon, AltClassName, location, title, guid);
                         else
