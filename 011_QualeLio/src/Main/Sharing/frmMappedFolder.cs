@@ -69,6 +69,7 @@ namespace QualeLio.Main.Sharing
             catch (Exception ex)
             {
                 ResultFailure = PageString("Error_NoFolderInfo") + "<br/>" + ex.Message;
+                return;
             }
 
             //populate fields
@@ -131,6 +132,8 @@ namespace QualeLio.Main.Sharing
             }
 
             //add
+            if (m_conn == null)
+                return;
             m_conn.FriendlyName = txtFolderFriendlyName.Text.Trim();
             bool success = false;
             try
