@@ -229,7 +229,7 @@ namespace QualeLio.Main.Sharing
 					s.Length - (s.IndexOf("&id=") + "&id=".Length)
 					);
 
-				DeleteMapping(owner, type, itemID);
+				DeleteMapping(owner, type, HttpUtility.UrlDecode(itemID));
 			}
 
             // The grid is rebuilt from the server after the deletes, so it shows what actually
