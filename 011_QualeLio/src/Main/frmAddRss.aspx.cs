@@ -115,6 +115,18 @@ namespace QualeLio.Main
             }
             RemoteWrapper.UpdateRSSFeeds(QualeLio.Global.CurrentUser, QualeLio.Global.CurrentUser.domain, QualeLio.Global.CurrentUser.userName, rssFeedData);
         }
+        private bool UserHasFeed(string UID)
+        {
+            RSSData rssFeedData = RemoteWrapper.GetRSSFeeds(QualeLio.Global.CurrentUser, QualeLio.Global.CurrentUser.domain, QualeLio.Global.CurrentUser.userName);
+            foreach (RSSFeedData feedData in rssFeedData.Feeds)
+            {
+                if (feedData.UID == UID)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
         private void UpdateMainFeeds(string UID, int value)
         {
             RSSData mainFeeds = RemoteWrapper.GetMainRSSFeeds();
@@ -174,8 +186,11 @@ namespace QualeLio.Main
             {
                 uid = Request.QueryString["edit"];
 
-                RemoveOldFeed(uid);
-                UpdateMainFeeds(uid, -1);
+                if (UserHasFeed(uid))
+                {
+                    RemoveOldFeed(uid);
+                    UpdateMainFeeds(uid, -1);
+                }
             }
             else
             {
@@ -189,6 +204,7 @@ namespace QualeLio.Main
             {
                 if (feed.Data.ToLowerInvariant() == NewFeedURL.Text.ToLowerInvariant())
                 {
+                    uid = feed.UID;
                     UpdateMainFeeds(uid, 1);
                     foundFeed = CreateFeed(NewFeedName.Text, NewFeedURL.Text, uid);
                     break;
@@ -198,6 +214,7 @@ namespace QualeLio.Main
             if (foundFeed == null)
             {
                 foundFeed = CreateFeed(NewFeedName.Text, NewFeedURL.Text, uid);
+                foundFeed.LastRefreshed = "1";
                 mainFeeds.Feeds.Add(foundFeed);
                 RemoteWrapper.UpdateMainRSSFeeds(mainFeeds);
             }
@@ -230,11 +247,13 @@ namespace QualeLio.Main
             if (Request.QueryString["edit"] != null && Request.QueryString["edit"] != "")
             {
                 string uid = Request.QueryString["edit"];
+                bool held = false;
                 RSSData rssFeedData = RemoteWrapper.GetRSSFeeds(QualeLio.Global.CurrentUser, QualeLio.Global.CurrentUser.domain, QualeLio.Global.CurrentUser.userName);
                 foreach (RSSFeedData feedData in rssFeedData.Feeds)
                 {
                     if (feedData.UID == uid)
                     {
+                        held = true;
                         rssFeedData.Feeds.Remove(feedData);
                         break;
                     }
@@ -243,7 +262,7 @@ namespace QualeLio.Main
                 rssFeedData = RemoteWrapper.GetMainRSSFeeds();
                 foreach (RSSFeedData feedData in rssFeedData.Feeds)
                 {
-                    if (feedData.UID == uid)
+                    if (held && feedData.UID == uid)
                     {
                         int i = 0;
                         try
@@ -261,7 +280,7 @@ namespace QualeLio.Main
                             try
                             {
                                 string physical_RSS_Folder_Path = System.IO.Path.Combine(EvbeDex.Web.WebPath.PhysicalAppPath, @"App_Data\RSS");
-                                string path = System.IO.Path.Combine(physical_RSS_Folder_Path, feedData.UID);
+                                string path = System.IO.Path.Combine(physical_RSS_Folder_Path, System.IO.Path.GetFileName(feedData.UID));
                                 System.IO.File.Delete(path + ".rss");
                                 System.IO.File.Delete(path + ".png");
                             }
