@@ -450,7 +450,7 @@ namespace QualeLio.Main
             }
             catch
             {
-                //Ignore
+                throw;
             }
             finally
             {
@@ -677,10 +677,10 @@ namespace QualeLio.Main
                     case "forward":
                         if (UserSettings.forwardAs == "attachment")
                         {
-                            signature.Append("<font size=2 face='Courier New, Arial, Sans-Serif'>Original message attached.</font>");
                             try
                             {
-                                this.AttachOriginalMessage(Global.CurrentUser.EmailAddress, origFolder, uint.Parse(origUid));
+                                this.AttachOriginalMessage(ResourceOwnerEmail, origFolder, uint.Parse(origUid));
+                                signature.Append("<font size=2 face='Courier New, Arial, Sans-Serif'>Original message attached.</font>");
                             }
                             catch (Exception ex)
                             {
@@ -1750,6 +1750,7 @@ namespace QualeLio.Main
         {
             if (!this.VerifyInput())
             {
+                failedToSaveDraft = true;
                 return;
             }
 
@@ -1970,9 +1971,6 @@ namespace QualeLio.Main
                 string toReturn = message.GetMimeText();
 
                 string[] recipients = ParseAddresses(txtTo.Text + ", " + txtCC.Text + ", " + txtBCC.Text);
-                // The previous auto-saved copy is removed before the new draft is stored, so each
-                // compose session keeps at most one auto-saved draft.
-                this.DeleteOldDraft(false);
                 uint msgId = RemoteWrapper.SaveDraftMessage(Global.CurrentUser, Global.CurrentUser.EmailAddress, toReturn);
                 // uint.MaxValue is how the save call reports failure. On failure CurrentMessageID
                 // keeps its old value.
@@ -1980,10 +1978,11 @@ namespace QualeLio.Main
                 {
                     failedToSaveDraft = true;
                 }
-                if (this.UserSettings.autoSaveDraftTime != 0 && msgId != uint.MaxValue)
+                if (msgId != uint.MaxValue)
                 {
-                    // The new id is remembered only while auto-save is enabled, because
-                    // DeleteOldDraft acts on it only in that case.
+                    // The previous saved copy is removed only after the new draft is stored, so
+                    // each compose session keeps at most one saved draft.
+                    this.DeleteOldDraft(false);
                     CurrentMessageID = msgId.ToString();
                 }
 
@@ -1992,6 +1991,7 @@ namespace QualeLio.Main
             }
             catch (Exception ex)
             {
+                failedToSaveDraft = true;
                 Utility.LogError(ex, "Failed to save message");
                 this.ResultFailure = this.PageString("ErrorSavingMessage");
             }
@@ -2004,10 +2004,10 @@ namespace QualeLio.Main
 
             try
             {
-                // Auto-saved drafts are deleted only when auto-save is on and the session still
+                // Saved drafts are deleted only when the session still
                 // maps this compose Guid to the saved message id. When the session entry was never
                 // set, the ToString call throws, and the catch below swallows it.
-                if (this.CurrentMessageID != "" && Session["ComposeMessage" + HiddenGuid.Value].ToString() == this.CurrentMessageID && this.UserSettings.autoSaveDraftTime != 0)
+                if (this.CurrentMessageID != "" && Session["ComposeMessage" + HiddenGuid.Value].ToString() == this.CurrentMessageID)
                 {
                     bool DoNotDelete = (bool?)Session["DoNotDeleteDraft" + this.CurrentMessageID] ?? false;
                     // Cancel passes OnlyDeleteAutoSaved=true, so a draft the user saved by hand is
