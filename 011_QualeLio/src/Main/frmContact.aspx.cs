@@ -21,6 +21,8 @@ namespace QualeLio.Main
         private ShareAccess m_access;
 
         private bool m_shared;
+
+        private bool m_accessDenied;
         #endregion
 
         #region Event Handling
@@ -145,7 +147,7 @@ namespace QualeLio.Main
         {
             if (Request.QueryString["friendlyName"] != null)
             {
-                Title = HttpUtility.HtmlDecode(Request.QueryString["friendlyName"]);
+                Title = HttpUtility.HtmlEncode(HttpUtility.HtmlDecode(Request.QueryString["friendlyName"]));
             }
             else
             {
@@ -165,6 +167,7 @@ namespace QualeLio.Main
                 }
                 catch (Exception ex)
                 {
+                    m_accessDenied = true;
                     ResultFailure = ex.Message;
                     return;
                 }
@@ -400,7 +403,7 @@ namespace QualeLio.Main
                 }
                 else
                 {
-                    if (m_shared && m_access < ShareAccess.Full)
+                    if (m_accessDenied || (m_shared && m_access < ShareAccess.Full))
                         return;
 
                     AddressBook ab = WebHelper.Current.GetUserAddressBook();
