@@ -94,6 +94,8 @@ namespace QualeLio.Main
 			}
 			else if (!IsPostBack)
 				ShowCurrentConflict();
+			else
+				BuildContactCardHtml(SessionData.CurrentConflict.NewContact, ref tblNewContact);
 		}
 		#endregion
 
@@ -126,8 +128,8 @@ namespace QualeLio.Main
 			// that.
 			EvbeDex.ZallaLio.Remoting.ContactData cd = SessionData.CurrentConflict.NewContact;
 
-            // The card table is not persisted in view state, so it is built only on the first
-            // load. Postbacks that redirect never need it.
+            // The card table is not persisted in view state, so it is built here on the first
+            // load and rebuilt by Page_Load on postbacks. Postbacks that redirect never need it.
             BuildContactCardHtml(cd, ref tblNewContact);
 
             // Columns are cleared before being added, so calling this again does not duplicate
