@@ -367,6 +367,7 @@ namespace QualeLio.Main
                     catch
                     {
                         ResultFailure = GlobalString("@FailedToSaveSettings");
+                        return;
                     }
 
                     ResultSuccess = GlobalString("@SettingsSaved");
@@ -382,6 +383,7 @@ namespace QualeLio.Main
                     catch
                     {
                         ResultFailure = GlobalString("@FailedToSaveSettings");
+                        return;
                     }
 
                     ResultSuccess = GlobalString("@SettingsSaved");
@@ -440,7 +442,7 @@ namespace QualeLio.Main
         {
             foreach (string delID in HyperGrid1.CheckedRows)
             {
-                DeleteItem(delID);
+                DeleteItem(delID.Replace("&level=domain", string.Empty));
             }
 
             BuildGrid();
