@@ -50,7 +50,7 @@ namespace QualeLio.Main
 			}
 			else
 			{
-				this.lblOldFolderName.Text = FolderNameTranslater.UnTranslate(folderName);
+				this.lblOldFolderName.Text = HttpUtility.HtmlEncode(FolderNameTranslater.UnTranslate(folderName));
 			}
 
 			if (folderName.ToLowerInvariant() == "junk e-mail" ||
