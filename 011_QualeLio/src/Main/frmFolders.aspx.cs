@@ -106,7 +106,7 @@ namespace QualeLio.Main
 			dr["order"] = counter;
 			dr["name"] = f.Name;
             bool isShared = RemoteWrapper.IsItemShared(Global.CurrentUser, SharingItem.Folder, f.Name);
-			dr["Folder"] = string.Format("<a href='{2}?folder={0}'>{1}</a>", HttpUtility.UrlEncode(f.Name), f.TranslatedName.Replace("\\", " \\ "), UserInformation.UsersMailPage);
+			dr["Folder"] = string.Format("<a href='{2}?folder={0}'>{1}</a>", HttpUtility.UrlEncode(f.Name), HttpUtility.HtmlEncode(f.TranslatedName.Replace("\\", " \\ ")), UserInformation.UsersMailPage);
 			dr["ItemCount"] = f.TotalMessages.ToString("N0");
 			dr["size"] = Math.Ceiling(f.Size / 1024.0).ToString("N0") + " kb";
 
@@ -129,7 +129,7 @@ namespace QualeLio.Main
 			{
                 string deleteUrl = "frmFolders.aspx?deletefolder=" + HttpUtility.UrlEncode(f.Name).Replace("'", "%27");
                 deleteUrl = AppendReturnPath(deleteUrl, PagePathAndQuery);
-                string confirmText = string.Format(PageString("DeleteConfirmation"), f.Name.Replace("\\", "\\\\").Replace("'", "\\'"));
+                string confirmText = string.Format(PageString("DeleteConfirmation"), HttpUtility.HtmlEncode(f.Name.Replace("\\", "\\\\").Replace("'", "\\'")));
                 dr["DeleteLink"] = string.Format("<a href='{0}' onclick=\"javascript: return confirm('{1}');\">{2}</a>", deleteUrl, confirmText, GlobalString("@Delete"));
 			}
 
