@@ -134,7 +134,7 @@ namespace QualeLio.Main
             dr["EditUrl"] = "frmSharingPermissions.aspx?" + edit;
             string strType = edit.Substring(edit.IndexOf("type=") + "type=".Length, edit.IndexOf("&data=") - (edit.IndexOf("type=") + "type=".Length));
             SharingItem type = (SharingItem)Enum.Parse(typeof(SharingItem), strType, true);
-            dr["NumPermissions"] = HelperClasses.RemoteWrapper.GetShareUsers(Global.CurrentUser, type, name).Length;
+            dr["NumPermissions"] = HelperClasses.RemoteWrapper.GetShareUsers(Global.CurrentUser, type, string.Empty).Length;
             dt.Rows.Add(dr);
         }
 
