@@ -105,7 +105,7 @@ namespace QualeLio.Main
 			txtNote.Focus();
 			
 			if (Request.QueryString["friendlyName"] != null)
-				Title = HttpUtility.HtmlDecode(Request.QueryString["friendlyName"]);
+				Title = HttpUtility.HtmlEncode(HttpUtility.HtmlDecode(Request.QueryString["friendlyName"]));
 			else
 				Title = GlobalString("@MyNotes");
 			
@@ -443,11 +443,15 @@ namespace QualeLio.Main
 				qs += string.Format("friendlyName={0}", HttpUtility.UrlEncode(friendlyName));
 			}
 			
+			qs += ReturnQS;
+			if (qs.StartsWith("&"))
+				qs = "?" + qs.Substring(1);
+			
 			string redirect = string.Format("frmNotes.aspx{0}", qs);
 			
 			if (readOnly)
 			{
-				Response.Redirect(redirect + ReturnQS);
+				Response.Redirect(redirect);
 			}
 			
 			if (EditNote != null)
@@ -468,7 +472,7 @@ namespace QualeLio.Main
 			}
 			else
 			{
-				Response.Redirect(redirect + ReturnQS);
+				Response.Redirect(redirect);
 			}
 		}
 		
@@ -487,10 +491,9 @@ namespace QualeLio.Main
 		{
 			get
 			{
-				string category = Request.QueryString["category"] == null ? "" : "&category=" + Request.QueryString["category"];
-				string color = Request.QueryString["color"] == null ? "" : "&color=" + Request.QueryString["color"];
-				string nocategory = Request.QueryString["nocategory"] == null ? "" : "&nocategory=" + Request.QueryString["nocategory"];
-				return category + nocategory + color;
+				string color = Request.QueryString["color"] == null ? "" : "&color=" + HttpUtility.UrlEncode(Request.QueryString["color"]);
+				string nocategory = Request.QueryString["nocategory"] == null ? "" : "&nocategory=" + HttpUtility.UrlEncode(Request.QueryString["nocategory"]);
+				return nocategory + color;
 			}
 		}
 		
