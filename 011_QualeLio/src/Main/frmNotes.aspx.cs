@@ -59,7 +59,7 @@ namespace QualeLio.Main
         {
             if (Request.QueryString["friendlyName"] != null)
             {
-                this.Title = HttpUtility.HtmlDecode(Request.QueryString["friendlyName"]);
+                this.Title = HttpUtility.HtmlEncode(HttpUtility.HtmlDecode(Request.QueryString["friendlyName"]));
             }
             else
             {
@@ -424,7 +424,7 @@ namespace QualeLio.Main
             table.Columns.Add("color");
             table.Columns.Add("text");
             table.Columns.Add("date");
-            table.Columns.Add("realdate");
+            table.Columns.Add("realdate", typeof(DateTime));
             table.Columns.Add("url");
             table.Columns.Add("rowNum");
 
