@@ -83,7 +83,7 @@ namespace QualeLio.Main
                         isPublic = true;
                 }
                 ImageLiteral.Text += string.Format("<tr><td class=\"AvailabilityLabel\">{0}{2}</td><td class=\"AvailabilitySetting\">{1}</td></tr>",
-                    username.Split(new char[] {'@'})[0], GenerateImage(username, ColorScheme.Others), isPublic ? "" : "*");
+                    HttpUtility.HtmlEncode(username.Split(new char[] {'@'})[0]), GenerateImage(username, ColorScheme.Others), isPublic ? "" : "*");
             }
 
             ImageLiteral.Text += string.Format("<tr><td class=\"AvailabilityLabel\">{0}</td><td class=\"AvailabilitySetting\">{1}</td></tr>",
@@ -251,7 +251,7 @@ namespace QualeLio.Main
             }
             SortedList sl = new SortedList();
             ShareAccess access = QualeLio.HelperClasses.Sharing.WebHelper.GetAccessToShareWS(Global.CurrentUser, user, SharingItem.Calendar, CalendarName);
-            if (isPublic || user == Global.CurrentUser.userName || access != ShareAccess.None)
+            if ((isPublic || user == Global.CurrentUser.userName || access != ShareAccess.None) && string.Equals(domain, Global.CurrentUser.domain, StringComparison.OrdinalIgnoreCase))
             {
                 try 
                 {
