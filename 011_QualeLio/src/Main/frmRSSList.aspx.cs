@@ -109,15 +109,20 @@ namespace QualeLio.Main
 		private void DeleteFeed(string UID)
 		{
 			RSSData feeds = RemoteWrapper.GetRSSFeeds(Global.CurrentUser, Global.CurrentUser.domain, Global.CurrentUser.userName);
+			bool removed = false;
 
 			foreach (RSSFeedData item in feeds.Feeds)
 			{
 				if (item.UID == UID)
 				{
 					feeds.Feeds.Remove(item);
+					removed = true;
 					break;
 				}
 			}
+
+			if (!removed)
+				return;
 
 			RemoteWrapper.UpdateRSSFeeds(Global.CurrentUser, Global.CurrentUser.domain, Global.CurrentUser.userName, feeds);
 
@@ -137,7 +142,7 @@ namespace QualeLio.Main
 						{
 							#region Delete Files
 							string rssPath = Path.Combine(WebPath.PhysicalAppPath, "App_Data\\RSS");
-							string fileName = Path.Combine(rssPath, item.UID);
+							string fileName = Path.Combine(rssPath, Path.GetFileName(item.UID));
 							File.Delete(fileName + ".rss");
 							File.Delete(fileName + ".png");
 							#endregion
