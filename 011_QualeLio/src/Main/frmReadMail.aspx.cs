@@ -563,8 +563,8 @@ namespace QualeLio.Main
 			{
                 if (VSFolder.ToLowerInvariant().Trim() == "junk e-mail")
                 {
-                    RemoteWrapper.ReportNotSpam(Global.CurrentUser, Global.CurrentUser.EmailAddress, VSFolder, VSMessageID);
-                    RemoteWrapper.MoveMessage(Global.CurrentUser, Global.CurrentUser.EmailAddress, VSFolder, Global.CurrentUser.EmailAddress, "Inbox", VSMessageID);
+                    RemoteWrapper.ReportNotSpam(Global.CurrentUser, VSEmail, VSFolder, VSMessageID);
+                    RemoteWrapper.MoveMessage(Global.CurrentUser, VSEmail, VSFolder, VSEmail, "Inbox", VSMessageID);
 
 					uint uiNext = VSMessageID;
 					if (VSNextMessageID != uint.MaxValue)
@@ -578,8 +578,8 @@ namespace QualeLio.Main
                 }
                 else
                 {
-                    RemoteWrapper.ReportSpam(Global.CurrentUser, Global.CurrentUser.EmailAddress, VSFolder, VSMessageID);
-                    RemoteWrapper.MoveMessage(Global.CurrentUser, Global.CurrentUser.EmailAddress, VSFolder, Global.CurrentUser.EmailAddress, "Junk E-Mail", VSMessageID);
+                    RemoteWrapper.ReportSpam(Global.CurrentUser, VSEmail, VSFolder, VSMessageID);
+                    RemoteWrapper.MoveMessage(Global.CurrentUser, VSEmail, VSFolder, VSEmail, "Junk E-Mail", VSMessageID);
 
 					uint uiNext = VSMessageID;
 					if (VSNextMessageID != uint.MaxValue)
