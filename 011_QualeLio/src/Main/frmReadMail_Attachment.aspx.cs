@@ -81,7 +81,14 @@ namespace QualeLio.Main
                         // The writer must be closed before SendFile, or buffered lines may be
                         // missing from the download.
                         f.Close();
-                        SendFile(tempFN, "list.txt", ".txt");
+                        try
+                        {
+                            SendFile(tempFN, "list.txt", ".txt");
+                        }
+                        finally
+                        {
+                            File.Delete(tempFN);
+                        }
                     }
                     else
                     {
@@ -102,7 +109,14 @@ namespace QualeLio.Main
                         var fileInfo = GetLocalFilePath(wsPartData, wsFileName, isWinMailDat);
 
                         // The extension is lowercased before the MIME type lookup.
-                        SendFile(fileInfo.TempFileName, fileInfo.ActualFileName, Path.GetExtension(wsFileName).ToLowerInvariant());
+                        try
+                        {
+                            SendFile(fileInfo.TempFileName, fileInfo.ActualFileName, Path.GetExtension(wsFileName).ToLowerInvariant());
+                        }
+                        finally
+                        {
+                            File.Delete(fileInfo.TempFileName);
+                        }
                     }
                 }
             }
@@ -137,6 +151,7 @@ namespace QualeLio.Main
             Response.AddHeader("content-disposition", "attachment; filename=\"" + downloadFileName + "\"");
             Response.Flush();
             Response.WriteFile(fullFileName);
+            Response.Flush();
         }
 
         private TempFileInfo GetLocalFilePath(MessagePartData part, string filename, bool isWinMailDat)
