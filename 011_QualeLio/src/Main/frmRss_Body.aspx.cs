@@ -86,7 +86,7 @@ namespace QualeLio.Main
                         litDesc.Text = HttpUtility.HtmlEncode(loadedRSS.Description);
                         litSub.Text = string.Format("<a href=\"{0}\" target=\"_blank\">{1}</a>", HttpUtility.HtmlAttributeEncode(ArticleLink(url, itm.Link)), HttpUtility.HtmlEncode(itm.Title));
                         litDate.Text = HttpUtility.HtmlEncode(itm.DateString);
-                        litArticle.Text = itm.Description;
+                        litArticle.Text = EvbeDex.Common.Text.HtmlFilter.filter(itm.Description, 16);
                         return;
                     }
                 }
