@@ -223,7 +223,7 @@ namespace QualeLio.Main
                 if (Request.QueryString["wiz"] != null)
                     Response.Redirect("frmMySharedResources.aspx");
                 else
-                    Response.Redirect("frmSharingPermissions.aspx?type=" + m_item.ToString() + "&data=" + m_data);
+                    Response.Redirect("frmSharingPermissions.aspx?type=" + m_item.ToString() + "&data=" + HttpUtility.UrlEncode(m_data));
             }
             catch (Exception e)
             {
