@@ -115,7 +115,7 @@ namespace QualeLio.Main
                         row["Name"] = entry.User.EmailAddress;
                         row["Image"] = "<img src=\"" + SkinPath + "Images/16x16/userGreen.gif\" />";
                         string delUrl = BuildDeleteShareEntryPath(true, entry.User.userName);
-                        string delConfirm = string.Format(PageString("DeleteConfirmation"), entry.User.userName);
+                        string delConfirm = string.Format(PageString("DeleteConfirmation"), EncodeConfirmText(entry.User.userName));
                         row["RemoveLink"] = string.Format("<a href=\"{0}\" onclick=\"javascript: return confirm('{1}');\">{2}</a>", delUrl, delConfirm, GlobalString("@Remove"));
                         row["EditUrl"] = BuildEditShareEntryPath(true, entry.User.userName);
                         row["Permission"] = GlobalString("@Sharing_" + entry.Access.ToString());
@@ -137,7 +137,7 @@ namespace QualeLio.Main
                         row["Name"] = gname;
                         row["Image"] = "<img src=\"" + SkinPath + "Images/16x16/group.gif\" />";
                         string delUrl = BuildDeleteShareEntryPath(false, entry.Group.guid);
-                        string delConfirm = string.Format(PageString("DeleteConfirmation"), gname);
+                        string delConfirm = string.Format(PageString("DeleteConfirmation"), EncodeConfirmText(gname));
                         row["RemoveLink"] = string.Format("<a href=\"{0}\" onclick=\"javascript: return confirm('{1}');\">{2}</a>", delUrl, delConfirm, GlobalString("@Remove"));
                         row["EditUrl"] = BuildEditShareEntryPath(false, entry.Group.guid);
                         row["Permission"] = GlobalString("@Sharing_" + entry.Access.ToString());
@@ -171,6 +171,14 @@ namespace QualeLio.Main
         {
             string redirectUrl = BuildAddShareEntryPath(false);
             Response.Redirect(redirectUrl);
+        }
+
+        private static string EncodeConfirmText(string text)
+        {
+            if (text == null)
+                return string.Empty;
+            string js = text.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n");
+            return HttpUtility.HtmlAttributeEncode(js);
         }
 
         private string BuildAddShareEntryPath(bool isTypeUser)
