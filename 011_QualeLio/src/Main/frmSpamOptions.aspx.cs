@@ -277,7 +277,8 @@ namespace QualeLio.Main
         // If it's not a new load, update with the form values
         foreach (string k in this.Request.Form.Keys)
         {
-          if (k != null)
+          int parsedWeight;
+          if (k != null && (!k.StartsWith("itemweight_") || System.Int32.TryParse(this.Request.Form[k], out parsedWeight)))
           {
             if (k == "itemweight_" + BayesianGuid)
             {
