@@ -346,7 +346,7 @@ namespace QualeLio.Main
 			SubjectBox.Focus();
 
 			if (Request.QueryString["friendlyName"] != null)
-				this.Title = System.Web.HttpUtility.HtmlDecode(Request.QueryString["friendlyName"]);
+				this.Title = System.Web.HttpUtility.HtmlEncode(System.Web.HttpUtility.HtmlDecode(Request.QueryString["friendlyName"]));
 			else
 				this.Title = GlobalString("@MyTasks");
 
