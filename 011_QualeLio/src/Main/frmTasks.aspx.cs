@@ -161,7 +161,7 @@ namespace QualeLio.Main
                     // A blank-space SearchCat means "no category": only tasks whose Categories
                     // string is empty pass; any other search value lets all tasks through to the
                     // next test.
-                    if (!toDoSearchNoSearchCategories || todo.Categories.Length <= 0)
+                    if (!toDoSearchNoSearchCategories || String.IsNullOrEmpty(todo.Categories))
                     {
                         // The category match is skipped for the no-category search and for an
                         // empty category; selectedCategory is already trimmed and lowercased so it
