@@ -232,11 +232,13 @@ namespace QualeLio.Reports.DataQueries
         }
 
         /// <summary>
-        /// Column 0 is always Domain and columns 1 onward take one total per requested type. Rows
-        /// are appended to the table without clearing it first.
+        /// Column 0 is always Domain and columns 1 onward take one total per requested type. Existing
+        /// rows are cleared first so repeated calls do not pile up.
         /// </summary>
         protected static DataTable GetDataTableByDomain(ReportConsoleEventArgs e, DomainStatType[] types)
         {
+            //Clear Data Table
+            e.DataTbl.Rows.Clear();
             DomainStatResult[] statResults = GetStatisticsByDomain(e, types);
 
             int totalColumnCount = e.DataTbl.Columns.Count;
