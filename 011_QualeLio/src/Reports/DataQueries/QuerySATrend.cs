@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using EvbeDex.ZallaLio.Remoting;
 
 namespace QualeLio.Reports.DataQueries
@@ -383,7 +384,7 @@ namespace QualeLio.Reports.DataQueries
                 //Adding data to table.
                 for (int j = 0; j < stats.results.Length && stats.results.Length == numberOfColumns; j++)
                 {
-                    if (e.DataTbl.Rows.Count > 0)
+                    if (numberOfColumns < e.DataTbl.Columns.Count)
                         AdjustRows(e, stats, j);
                     else
                         for (int i = 0; i < stats.results[j].values.Length; i++)
@@ -471,29 +472,29 @@ namespace QualeLio.Reports.DataQueries
                         if (rowDateString.ToLowerInvariant().Contains("q1"))
                         {
                             // The quarter bounds are built as month/day/year strings and parsed
-                            // with the current culture. If the label has no q1 to q4, both bounds
+                            // with the invariant culture. If the label has no q1 to q4, both bounds
                             // stay at DateTime's default value and the row gets "0".
-                            start = DateTime.Parse("1/1/" + year.Trim());
-                            end = DateTime.Parse("3/31/" + year.Trim());
+                            start = DateTime.Parse("1/1/" + year.Trim(), CultureInfo.InvariantCulture);
+                            end = DateTime.Parse("3/31/" + year.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (rowDateString.ToLowerInvariant().Contains("q2"))
                         {
-                            start = DateTime.Parse("4/1/" + year.Trim());
-                            end = DateTime.Parse("6/30/" + year.Trim());
+                            start = DateTime.Parse("4/1/" + year.Trim(), CultureInfo.InvariantCulture);
+                            end = DateTime.Parse("6/30/" + year.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (rowDateString.ToLowerInvariant().Contains("q3"))
                         {
-                            start = DateTime.Parse("7/1/" + year.Trim());
-                            end = DateTime.Parse("9/30/" + year.Trim());
+                            start = DateTime.Parse("7/1/" + year.Trim(), CultureInfo.InvariantCulture);
+                            end = DateTime.Parse("9/30/" + year.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (rowDateString.ToLowerInvariant().Contains("q4"))
                         {
-                            start = DateTime.Parse("10/1/" + year.Trim());
-                            end = DateTime.Parse("12/31/" + year.Trim());
+                            start = DateTime.Parse("10/1/" + year.Trim(), CultureInfo.InvariantCulture);
+                            end = DateTime.Parse("12/31/" + year.Trim(), CultureInfo.InvariantCulture);
                         }
-                        // Both bounds are exclusive, so a date exactly at midnight on the first
-                        // day, or any time after midnight on the last day, maps to "0".
-                        if (stats.resultDates[i] > start && stats.resultDates[i] < end)
+                        // The start bound is inclusive and the whole of the last day is included,
+                        // so any date within the quarter keeps its value.
+                        if (stats.resultDates[i] >= start && stats.resultDates[i] < end.AddDays(1))
                             e.DataTbl.Rows[i][j + increment] = stats.results[j].values[i];
                         else
                             e.DataTbl.Rows[i][j + increment] = "0";
@@ -661,26 +662,26 @@ namespace QualeLio.Reports.DataQueries
                         string year = rowDateString.Substring(rowDateString.IndexOf('Q') + 2, rowDateString.Length - (rowDateString.IndexOf('Q') + 2));
                         if (rowDateString.ToLowerInvariant().Contains("q1"))
                         {
-                            start = DateTime.Parse("1/1/" + year.Trim());
-                            end = DateTime.Parse("3/31/" + year.Trim());
+                            start = DateTime.Parse("1/1/" + year.Trim(), CultureInfo.InvariantCulture);
+                            end = DateTime.Parse("3/31/" + year.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (rowDateString.ToLowerInvariant().Contains("q2"))
                         {
-                            start = DateTime.Parse("4/1/" + year.Trim());
-                            end = DateTime.Parse("6/30/" + year.Trim());
+                            start = DateTime.Parse("4/1/" + year.Trim(), CultureInfo.InvariantCulture);
+                            end = DateTime.Parse("6/30/" + year.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (rowDateString.ToLowerInvariant().Contains("q3"))
                         {
-                            start = DateTime.Parse("7/1/" + year.Trim());
-                            end = DateTime.Parse("9/30/" + year.Trim());
+                            start = DateTime.Parse("7/1/" + year.Trim(), CultureInfo.InvariantCulture);
+                            end = DateTime.Parse("9/30/" + year.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (rowDateString.ToLowerInvariant().Contains("q4"))
                         {
-                            start = DateTime.Parse("10/1/" + year.Trim());
-                            end = DateTime.Parse("12/31/" + year.Trim());
+                            start = DateTime.Parse("10/1/" + year.Trim(), CultureInfo.InvariantCulture);
+                            end = DateTime.Parse("12/31/" + year.Trim(), CultureInfo.InvariantCulture);
                         }
-                        // Both bounds are exclusive, as in the other overload.
-                        if (stats.resultDates[i] > start && stats.resultDates[i] < end)
+                        // The bounds are the same as in the other overload.
+                        if (stats.resultDates[i] >= start && stats.resultDates[i] < end.AddDays(1))
                             e.DataTbl.Rows[i][colName] = usedData[i];
                         else
                             e.DataTbl.Rows[i][colName] = "0";
