@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Web;
 using QualeLio.HelperClasses;
 using EvbeDex.Standards;
@@ -207,7 +208,7 @@ namespace QualeLio.Reports.DataQueries
                 {
                     // Rows that already exist were prebuilt per time period, so values are matched
                     // to them by date.
-                    if (e.DataTbl.Rows.Count > 0)
+                    if (initialCount < e.DataTbl.Columns.Count)
                     {
                         // check dates to make sure we are still populating the correct row.
                         AdjustRows(e, resultData, k);
@@ -307,30 +308,29 @@ namespace QualeLio.Reports.DataQueries
                         // the range test fails and the cell gets "0".
                         if (currGroupVal.ToLowerInvariant().Contains("q1"))
                         {
-                            // The bound strings are month/day/year and only parse correctly under
-                            // a culture that reads that order.
-                            qStartDt = DateTime.Parse("1/1/" + qYearVal.Trim());
-                            qEndDt = DateTime.Parse("3/31/" + qYearVal.Trim());
+                            // The bound strings are month/day/year and are parsed with the invariant culture,
+                            // which reads that order.
+                            qStartDt = DateTime.Parse("1/1/" + qYearVal.Trim(), CultureInfo.InvariantCulture);
+                            qEndDt = DateTime.Parse("3/31/" + qYearVal.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (currGroupVal.ToLowerInvariant().Contains("q2"))
                         {
-                            qStartDt = DateTime.Parse("4/1/" + qYearVal.Trim());
-                            qEndDt = DateTime.Parse("6/30/" + qYearVal.Trim());
+                            qStartDt = DateTime.Parse("4/1/" + qYearVal.Trim(), CultureInfo.InvariantCulture);
+                            qEndDt = DateTime.Parse("6/30/" + qYearVal.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (currGroupVal.ToLowerInvariant().Contains("q3"))
                         {
-                            qStartDt = DateTime.Parse("7/1/" + qYearVal.Trim());
-                            qEndDt = DateTime.Parse("9/30/" + qYearVal.Trim());
+                            qStartDt = DateTime.Parse("7/1/" + qYearVal.Trim(), CultureInfo.InvariantCulture);
+                            qEndDt = DateTime.Parse("9/30/" + qYearVal.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (currGroupVal.ToLowerInvariant().Contains("q4"))
                         {
-                            qStartDt = DateTime.Parse("10/1/" + qYearVal.Trim());
-                            qEndDt = DateTime.Parse("12/31/" + qYearVal.Trim());
+                            qStartDt = DateTime.Parse("10/1/" + qYearVal.Trim(), CultureInfo.InvariantCulture);
+                            qEndDt = DateTime.Parse("12/31/" + qYearVal.Trim(), CultureInfo.InvariantCulture);
                         }
-                        // Both bounds are exclusive and the end bounds fall at midnight, so a
-                        // value dated exactly on the first day of a quarter, or during its last
-                        // day, gets "0".
-                        if (stats.resultDates[secRowCounter] > qStartDt && stats.resultDates[secRowCounter] < qEndDt)
+                        // The range runs from the start of the quarter's first day to the end of
+                        // its last day, so values dated on either of those days are kept.
+                        if (stats.resultDates[secRowCounter] >= qStartDt && stats.resultDates[secRowCounter] < qEndDt.AddDays(1))
                         {
                             e.DataTbl.Rows[secRowCounter][rowCounter + colCounter] = stats.results[rowCounter].values[secRowCounter];
                         }
@@ -480,27 +480,27 @@ namespace QualeLio.Reports.DataQueries
                         string qYearVal = currGroupVal.Substring((currGroupVal.IndexOf('Q') + 2), (currGroupVal.Length - (currGroupVal.IndexOf('Q') + 2)));
                         if (currGroupVal.ToLowerInvariant().Contains("q1"))
                         {
-                            qStartDt = DateTime.Parse("1/1/" + qYearVal.Trim());
-                            qEndDt = DateTime.Parse("3/31/" + qYearVal.Trim());
+                            qStartDt = DateTime.Parse("1/1/" + qYearVal.Trim(), CultureInfo.InvariantCulture);
+                            qEndDt = DateTime.Parse("3/31/" + qYearVal.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (currGroupVal.ToLowerInvariant().Contains("q2"))
                         {
-                            qStartDt = DateTime.Parse("4/1/" + qYearVal.Trim());
-                            qEndDt = DateTime.Parse("6/30/" + qYearVal.Trim());
+                            qStartDt = DateTime.Parse("4/1/" + qYearVal.Trim(), CultureInfo.InvariantCulture);
+                            qEndDt = DateTime.Parse("6/30/" + qYearVal.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (currGroupVal.ToLowerInvariant().Contains("q3"))
                         {
-                            qStartDt = DateTime.Parse("7/1/" + qYearVal.Trim());
-                            qEndDt = DateTime.Parse("9/30/" + qYearVal.Trim());
+                            qStartDt = DateTime.Parse("7/1/" + qYearVal.Trim(), CultureInfo.InvariantCulture);
+                            qEndDt = DateTime.Parse("9/30/" + qYearVal.Trim(), CultureInfo.InvariantCulture);
                         }
                         else if (currGroupVal.ToLowerInvariant().Contains("q4"))
                         {
-                            qStartDt = DateTime.Parse("10/1/" + qYearVal.Trim());
-                            qEndDt = DateTime.Parse("12/31/" + qYearVal.Trim());
+                            qStartDt = DateTime.Parse("10/1/" + qYearVal.Trim(), CultureInfo.InvariantCulture);
+                            qEndDt = DateTime.Parse("12/31/" + qYearVal.Trim(), CultureInfo.InvariantCulture);
                         }
-                        // Same exclusive quarter bounds as the user version: values on a quarter's
-                        // first day or during its last day get "0".
-                        if (stats.resultDates[secRowCounter] > qStartDt && stats.resultDates[secRowCounter] < qEndDt)
+                        // Same quarter bounds as the user version: values on a quarter's first
+                        // day or during its last day are kept.
+                        if (stats.resultDates[secRowCounter] >= qStartDt && stats.resultDates[secRowCounter] < qEndDt.AddDays(1))
                         {
                             e.DataTbl.Rows[secRowCounter][colName] = usedData[secRowCounter];
                         }
