@@ -32,10 +32,9 @@ namespace QualeLio.Reports.DataQueries
             DataRow dr;
             int statLength = grp.DataEvery10Minutes.Length - 1;
 
-            // Walks back from the newest 10-minute sample to seven samples in all. This needs at
-            // least seven entries in DataEvery10Minutes; fewer makes the index negative and
-            // throws.
-            for (int i = statLength; i >= statLength - 6; i--)
+            // Walks back from the newest 10-minute sample to seven samples in all. With fewer
+            // entries in DataEvery10Minutes it stops at the oldest one.
+            for (int i = statLength; i >= statLength - 6 && i >= 0; i--)
             {
                 dr = e.DataTbl.NewRow();
                 dr["Hour"] = lastStat.ToShortTimeString();
@@ -176,10 +175,9 @@ namespace QualeLio.Reports.DataQueries
 
             List<string> timePoint = new List<string>();
             List<string> spamPoint = new List<string>();
-            // Takes indexes 6 down to 0, the first seven entries of DataEvery10Minutes, not the
-            // last seven as the traffic chart does. The length check stops the loop early when
-            // there are fewer than seven entries.
-            for (int i = 6; i >= 0 && i < grp.DataEvery10Minutes.Length; i--)
+            // Takes the last seven entries of DataEvery10Minutes, newest first, as the traffic
+            // chart does. The loop stops at the oldest entry when there are fewer than seven.
+            for (int i = grp.DataEvery10Minutes.Length - 1; i >= 0 && i >= grp.DataEvery10Minutes.Length - 7; i--)
             {
                 timePoint.Add(lastStat.ToShortTimeString());
                 spamPoint.Add(grp.DataEvery10Minutes[i].SpamCount.ToString());
@@ -504,8 +502,7 @@ namespace QualeLio.Reports.DataQueries
             List<QualeLio.HelperClasses.LoggedInUserInfo> userList = Global.GetOnlineUsers();
             foreach (QualeLio.HelperClasses.LoggedInUserInfo item in userList)
             {
-                // Rows are created and filled but never added to DataTbl, so this method returns
-                // the table unchanged.
+                // Each row is created, filled and added to DataTbl.
                 DataRow dr = e.DataTbl.NewRow();
                 dr["Username"] = item.emailAddress;
                 dr["Type"] = "Web";
@@ -514,6 +511,7 @@ namespace QualeLio.Reports.DataQueries
                 dr["StartDate"] = item.sessionStartDate.ToShortDateString() + " " + item.sessionStartDate.ToShortTimeString();
                 TimeSpanMinutesOnly duration = new TimeSpanMinutesOnly(item.Duration);
                 dr["Duration"] = duration.ToString();
+                e.DataTbl.Rows.Add(dr);
             }
 
             EvbeDex.ZallaLio.Remoting.LoggedInUserInfo[] imapUsers = RemoteWrapper.GetImapLoggedInUsers(Global.CurrentUser);
@@ -528,6 +526,7 @@ namespace QualeLio.Reports.DataQueries
                 dr["StartDate"] = item.loginDate.ToString();
                 TimeSpanMinutesOnly duration = new TimeSpanMinutesOnly(item.Duration);
                 dr["Duration"] = duration.ToString();
+                e.DataTbl.Rows.Add(dr);
             }
 
             return e.DataTbl;
