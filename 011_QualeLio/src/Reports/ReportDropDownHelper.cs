@@ -79,7 +79,7 @@ namespace QualeLio.Reports
                                     item.Value = uri;
                                 }
 
-                                if (reader["Expanded"] != null)
+                                if (reader.Name == "Expanded")
                                     levelString += "--";
                             }
 
