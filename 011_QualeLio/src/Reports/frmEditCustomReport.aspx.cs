@@ -115,7 +115,7 @@ namespace QualeLio.Reports
             ShowGridFooter = true;
 
             HyperGrid1.Columns.Clear();
-            HGUrlColumn urlColumn = new HGUrlColumn("ID", WebPath.VirtualAppPath + "Reports/frmEditCustomReportItem.aspx?" + (isUser ? "level=user&" : "") + "edit=true&customItemID={0}&customID=" + Request.QueryString["customID"] + "&PageSrc=" + Request.QueryString["customID"] + "");
+            HGUrlColumn urlColumn = new HGUrlColumn("ID", WebPath.VirtualAppPath + "Reports/frmEditCustomReportItem.aspx?" + (isUser ? "level=user&" : "") + "edit=true&customItemID={0}&customID=" + EncodeQueryValue(Request.QueryString["customID"]) + "&PageSrc=" + EncodeQueryValue(Request.QueryString["customID"]) + "");
             HyperGrid1.Columns.Add(urlColumn);
             HyperGrid1.DoubleClickUrlColumn = urlColumn;
             HyperGrid1.Columns.Add(new HGCheckBoxColumn("ID"));
