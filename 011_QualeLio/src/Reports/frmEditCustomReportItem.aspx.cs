@@ -284,6 +284,11 @@ namespace QualeLio.Reports
                     fr.groupBy = "null";
                 }
 
+                if (drpDateRange.Visible)
+                {
+                    fr.defaultDateRange = drpDateRange.SelectedValue;
+                }
+
                 ReportHelper.UpdateFavoriteReport(fr, isUser);
                 // Query values are URL-encoded and single quotes escaped, because they are placed
                 // inside a single-quoted JavaScript string.
@@ -647,7 +652,7 @@ namespace QualeLio.Reports
                     // The chart's Y data columns fill the value lists in order: the first column
                     // goes to value 1 and the second to value 2. Any further columns are ignored,
                     // and with no columns neither list is changed.
-                    string val1 = rcc.YDataItem.Column[0];
+                    string val1 = rcc.YDataItem.Column.Count > 0 ? rcc.YDataItem.Column[0] : null;
                     string val2;
                     if (rcc.YDataItem.Column.Count >= 2)
                     {
