@@ -625,6 +625,21 @@ namespace QualeLio.Reports
                     }
                 }
             }
+            else if (this.Request.QueryString["domain"] != null && this.Request.QueryString["drillToId"] != null)
+            {
+                if (!Global.CurrentUser.securityFlags.IsSystemAdmin && !Global.IsImpersonating)
+                {
+                    this.Response.Redirect(WebPath.VirtualAppPath + "Main/" + UserInformation.UsersMailPage);
+                }
+            }
+            else if (this.Request.QueryString["user"] != null && this.Request.QueryString["drillToId"] != null)
+            {
+                if (!Global.CurrentUser.securityFlags.IsSystemAdmin && !Global.IsImpersonating
+                    && !(Global.CurrentUser.securityFlags.IsDomainAdmin && string.Equals(this.LastDomainName, Global.CurrentUser.domain, StringComparison.OrdinalIgnoreCase)))
+                {
+                    this.Response.Redirect(WebPath.VirtualAppPath + "Main/" + UserInformation.UsersMailPage);
+                }
+            }
         }
 
         private string DetermineReportLevel(string rptId)
@@ -772,11 +787,11 @@ namespace QualeLio.Reports
                 this.AddFavoritesIcon.Visible = false;
             }
 
-            this.AddFavoritesIcon.ClientSideScriptOnClick = "javascript:AddFavoritePopup('" + reportId + "')";
-            this.PrinterIcon.ClientSideScriptOnClick = "javascript:PrintReport('" + type + "', '" + reportId + "');";
-            this.EmailIcon.ClientSideScriptOnClick = "javascript:EmailReportPopup('" + reportId + "', '" + type + "', '" + domain + "', '" + userEmail + "');";
-            this.ExportIcon.ClientSideScriptOnClick = "javascript:ExportReportPopup('" + reportId + "', '" + type + "', '" + domain + "', '" + userEmail + "');";
-            this.DeleteReportIcon.ClientSideScriptOnClick = "javascript:DeleteReportPopup('" + reportId + "', '" + type + "');";
+            this.AddFavoritesIcon.ClientSideScriptOnClick = "javascript:AddFavoritePopup('" + JsEncode(reportId) + "')";
+            this.PrinterIcon.ClientSideScriptOnClick = "javascript:PrintReport('" + type + "', '" + JsEncode(reportId) + "');";
+            this.EmailIcon.ClientSideScriptOnClick = "javascript:EmailReportPopup('" + JsEncode(reportId) + "', '" + type + "', '" + JsEncode(domain) + "', '" + JsEncode(userEmail) + "');";
+            this.ExportIcon.ClientSideScriptOnClick = "javascript:ExportReportPopup('" + JsEncode(reportId) + "', '" + type + "', '" + JsEncode(domain) + "', '" + JsEncode(userEmail) + "');";
+            this.DeleteReportIcon.ClientSideScriptOnClick = "javascript:DeleteReportPopup('" + JsEncode(reportId) + "', '" + type + "');";
         }
 
         protected void BackIcon_Click(object sender, EventArgs e)
@@ -832,6 +847,16 @@ namespace QualeLio.Reports
             this.DeleteReportIcon.Visible = true;
             this.DeleteReportIcon.Enabled = true;
             
+        }
+
+        private static string JsEncode(string value)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                return "";
+            }
+            return value.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\"", "\\x22").Replace("<", "\\x3c")
+                        .Replace(">", "\\x3e").Replace("&", "\\x26").Replace("\r", "\\r").Replace("\n", "\\n");
         }
         #endregion
 
