@@ -1236,11 +1236,11 @@ namespace QualeLio.Services
                                     returnValues.Add(String.Format("defaultaltsmtpportenabled={0}", gms.defaultAltSmtpPortEnabled.ToString()));
                                     break;
 
-                                // This reports the AllowUnlimitedAutoResponders flag as stored,
-                                // without inverting it, while SetRequestedDomainDefaults inverts
-                                // the value it is given for this name.
+                                // This reports the AllowUnlimitedAutoResponders flag inverted, to
+                                // match SetRequestedDomainDefaults, which inverts the value it is
+                                // given for this name.
                                 case "defaultautoresponderrestriction":
-                                    returnValues.Add(String.Format("defaultautoresponderrestriction={0}", gms.defaultAllowUnlimitedAutoResponders.ToString()));
+                                    returnValues.Add(String.Format("defaultautoresponderrestriction={0}", (!gms.defaultAllowUnlimitedAutoResponders).ToString()));
                                     break;
 
                                 case "defaultbypassforwardblacklist":
@@ -1525,11 +1525,11 @@ namespace QualeLio.Services
                                     returnValues.Add(String.Format("altsmtpportenabled={0}", ds.altSmtpPortEnabled.ToString()));
                                     break;
 
-                                // The stored AllowUnlimitedAutoResponders flag is returned as is,
-                                // while SetRequestedDomainSettings inverts the value given for
-                                // this name.
+                                // The stored AllowUnlimitedAutoResponders flag is returned
+                                // inverted, to match SetRequestedDomainSettings, which inverts the
+                                // value given for this name.
                                 case "autoresponderrestriction":
-                                    returnValues.Add(String.Format("autoresponderrestriction={0}", ds.allowUnlimitedAutoResponders.ToString()));
+                                    returnValues.Add(String.Format("autoresponderrestriction={0}", (!ds.allowUnlimitedAutoResponders).ToString()));
                                     break;
 
                                 case "bypassgreylisting":
