@@ -158,6 +158,9 @@ namespace QualeLio.Services
 
             try
             {
+                if (srcField.val == null)
+                    return false;
+
                 // A null name throws here and lands in the catch below, which returns false.
                 switch (srcField.name.Trim().ToUpperInvariant())
                 {
