@@ -281,9 +281,9 @@ namespace QualeLio.Services
                 catch (Exception)
                 {
                     result.ResultCode = -2;
-                    // dataUser is null for a system admin, so building this message throws if a
-                    // system-admin clear fails.
-                    result.Message = "Failed to dismiss the active reminders for user '" + dataUser.EmailAddress + "'";
+                    // dataUser is null for a system admin, so the message falls back to the auth
+                    // account in that case.
+                    result.Message = "Failed to dismiss the active reminders for user '" + (dataUser != null ? dataUser.EmailAddress : authUser.EmailAddress) + "'";
                     result.Result = false;
                 }
             }
@@ -293,8 +293,7 @@ namespace QualeLio.Services
 
         /// <summary>
         /// Only the first matching alert is removed and saved, and the list is written back only
-        /// when a match is found. An alert with a null Guid also matches, so a null-Guid alert
-        /// earlier in the list is removed instead of the requested one.
+        /// when a match is found. An alert matches only when its Guid equals reminderID.
         /// </summary>
         [WebMethod(Description = "Dismisses a reminder that exists for the specified data username with the provided ID")]
         public GenericResult DismissReminder(string authUsername, string authPassword, string dataUsername, string reminderID, List<InputValue> customVariables)
@@ -344,7 +343,7 @@ namespace QualeLio.Services
                         // invalidate the enumerator. The loop exits right after the save anyway.
                         foreach (PopupAlertItem alert in new List<PopupAlertItem>(alerts))
                         {
-                            if (alert.Guid == reminderID || alert.Guid == null)
+                            if (alert.Guid == reminderID)
                             {
                                 alerts.Remove(alert);
 
@@ -366,7 +365,7 @@ namespace QualeLio.Services
                             {
                                 // A match in the domain list sets bFound, so the user list is left
                                 // untouched even when the same ID also appears there.
-                                if (alert.Guid == reminderID || alert.Guid == null)
+                                if (alert.Guid == reminderID)
                                 {
                                     alerts.Remove(alert);
 
@@ -385,7 +384,7 @@ namespace QualeLio.Services
                             alerts = RemoteWrapper.GetUsersPopupAlerts(authUser, dataUser.EmailAddress);
                             foreach (PopupAlertItem alert in new List<PopupAlertItem>(alerts))
                             {
-                                if (alert.Guid == reminderID || alert.Guid == null)
+                                if (alert.Guid == reminderID)
                                 {
                                     alerts.Remove(alert);
 
@@ -401,7 +400,7 @@ namespace QualeLio.Services
                 catch (Exception)
                 {
                     result.ResultCode = -2;
-                    result.Message = "Failed to dismiss the active reminder for user '" + dataUser.EmailAddress + "'";
+                    result.Message = "Failed to dismiss the active reminder for user '" + (dataUser != null ? dataUser.EmailAddress : authUser.EmailAddress) + "'";
                     result.Result = false;
                 }
             }
@@ -461,7 +460,7 @@ namespace QualeLio.Services
                         alerts = RemoteWrapper.GetSystemPopupAlerts(authUser);
                         foreach (PopupAlertItem alert in alerts)
                         {
-                            if (alert.Guid == reminderID || alert.Guid == null)
+                            if (alert.Guid == reminderID)
                             {
                                 if (snoozeSeconds <= 0)
                                     alert.SnoozeTimeUTC = DateTime.MinValue;
@@ -486,7 +485,7 @@ namespace QualeLio.Services
                             // an item in the copy changes the list that gets saved.
                             foreach (PopupAlertItem alert in new List<PopupAlertItem>(alerts))
                             {
-                                if (alert.Guid == reminderID || alert.Guid == null)
+                                if (alert.Guid == reminderID)
                                 {
                                     if (snoozeSeconds <= 0)
                                         alert.SnoozeTimeUTC = DateTime.MinValue;
@@ -508,7 +507,7 @@ namespace QualeLio.Services
                             alerts = RemoteWrapper.GetUsersPopupAlerts(authUser, dataUser.EmailAddress);
                             foreach (PopupAlertItem alert in new List<PopupAlertItem>(alerts))
                             {
-                                if (alert.Guid == reminderID || alert.Guid == null)
+                                if (alert.Guid == reminderID)
                                 {
                                     if (snoozeSeconds <= 0)
                                         alert.SnoozeTimeUTC = DateTime.MinValue;
@@ -527,7 +526,7 @@ namespace QualeLio.Services
                 catch (Exception)
                 {
                     result.ResultCode = -2;
-                    result.Message = "Failed to snooze the reminder you specified for user '" + dataUser.EmailAddress + "'";
+                    result.Message = "Failed to snooze the reminder you specified for user '" + (dataUser != null ? dataUser.EmailAddress : authUser.EmailAddress) + "'";
                     result.Result = false;
                 }
             }
@@ -599,7 +598,7 @@ namespace QualeLio.Services
                 catch (Exception)
                 {
                     result.ResultCode = -2;
-                    result.Message = "Failed to get the number of active reminders for user '" + dataUser.EmailAddress + "'";
+                    result.Message = "Failed to get the number of active reminders for user '" + (dataUser != null ? dataUser.EmailAddress : authUser.EmailAddress) + "'";
                     result.Result = false;
                 }
             }
@@ -688,7 +687,7 @@ namespace QualeLio.Services
                 catch (Exception)
                 {
                     result.ResultCode = -2;
-                    result.Message = "Failed to get the number of new reminders for user '" + dataUser.EmailAddress + "'";
+                    result.Message = "Failed to get the number of new reminders for user '" + (dataUser != null ? dataUser.EmailAddress : authUser.EmailAddress) + "'";
                     result.Result = false;
                 }
             }
