@@ -922,7 +922,7 @@ namespace QualeLio.Services
                     ContactData cd = ConvertContactItemToData(c);
 
                     Hashtable categoryHash = new Hashtable();
-                    string[] existingCategories = RemoteWrapper.GetUsersCategories(user, ownerUsername);
+                    string[] existingCategories = RemoteWrapper.GetUsersCategories(user, user.EmailAddress);
                     foreach (string s in existingCategories)
                     {
                         categoryHash[s.Trim().ToLowerInvariant()] = s.Trim();
@@ -4196,12 +4196,13 @@ namespace QualeLio.Services
                 {
                     user = RemoteWrapper.Login(username[i], password[i], Context);
 
-                    if (user != UserData.Empty)
+                    if (user != null && user != UserData.Empty)
                     {
                         DomainSettingsData dsd = RemoteWrapper.GetDomainSettings(user, user.domain);
                         if (dsd.publicAvailability)
                         {
                             found = true;
+                            break; //found a way to get in
                         }
                         else
                         {
