@@ -631,21 +631,24 @@ namespace QualeLio.Services
 
             string adminUser, adminPass;
             HelperClasses.RemoteWrapper.GetSysAdminLogin(out adminUser, out adminPass);
+            bool adminLoginChanged = false;
 
             try
             {
                 foreach (string newSetting in newSettings)
                 {
-                    string[] splitSetting = newSetting.Split('=');
+                    string[] splitSetting = newSetting.Split(new char[] { '=' }, 2);
                     string settingValue = splitSetting[1].Trim();
                     switch (splitSetting[0].Trim().ToLowerInvariant())
                     {
                         case "adminpassword":
-                            HelperClasses.RemoteWrapper.SetSysAdminLogin(adminUser, settingValue);
+                            adminPass = settingValue;
+                            adminLoginChanged = true;
                             break;
 
                         case "adminusername":
-                            HelperClasses.RemoteWrapper.SetSysAdminLogin(settingValue, adminPass);
+                            adminUser = settingValue;
+                            adminLoginChanged = true;
                             break;
 
                         case "allowrelay":
@@ -863,6 +866,9 @@ namespace QualeLio.Services
                 //END--foreach
 
                 HelperClasses.RemoteWrapper.SetGlobalMailSettings(userData, settingsData);
+
+                if (adminLoginChanged)
+                    HelperClasses.RemoteWrapper.SetSysAdminLogin(adminUser, adminPass);
             }
             //BEGIN--Exception
             catch (Exception ex)
