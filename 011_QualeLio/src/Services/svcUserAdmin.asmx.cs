@@ -720,7 +720,10 @@ namespace QualeLio.Services
                             UserData thisUserData = HelperClasses.RemoteWrapper.GetUser(userData, EmailAddress);
                             thisUserData.fullName = (NewFirstName + " " + NewLastName).Trim();
                             thisUserData.password = NewPassword;
-                            thisUserData.securityFlags = new SecurityFlagsData(false, IsDomainAdmin);
+                            SecurityFlagsData flags = new SecurityFlagsData(thisUserData.securityFlags.IsSystemAdmin, IsDomainAdmin);
+                            flags.AuthType = thisUserData.securityFlags.AuthType;
+                            flags.AuthenticatingWindowsDomain = thisUserData.securityFlags.AuthenticatingWindowsDomain;
+                            thisUserData.securityFlags = flags;
                             HelperClasses.RemoteWrapper.UpdateUser(userData, thisUserData.EmailAddress, thisUserData);
                         }
                         catch
@@ -801,7 +804,10 @@ namespace QualeLio.Services
                             thisUserData.fullName = (NewFirstName + " " + NewLastName).Trim();
                             thisUserData.password = NewPassword;
                             thisUserData.maxMailboxSize = maxMailboxSize;
-                            thisUserData.securityFlags = new SecurityFlagsData(false, IsDomainAdmin);
+                            SecurityFlagsData flags = new SecurityFlagsData(thisUserData.securityFlags.IsSystemAdmin, IsDomainAdmin);
+                            flags.AuthType = thisUserData.securityFlags.AuthType;
+                            flags.AuthenticatingWindowsDomain = thisUserData.securityFlags.AuthenticatingWindowsDomain;
+                            thisUserData.securityFlags = flags;
                             HelperClasses.RemoteWrapper.UpdateUser(userData, thisUserData.EmailAddress, thisUserData);
                         }
                         catch
@@ -2201,6 +2207,7 @@ namespace QualeLio.Services
             {
                 if (String.Compare(rssUrl, feed.Data, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
                 {
+                    newRssCode = feed.UID;
                     UpdateMainFeeds(newRssCode, 1);
                     newFeed = CreateFeed(userData, EmailAddress, rssName, rssUrl, newRssCode, rssFolder);
                     break;
@@ -2209,6 +2216,7 @@ namespace QualeLio.Services
             if(newFeed == null)
             {
                 newFeed = CreateFeed(userData, EmailAddress, rssName, rssUrl, newRssCode, rssFolder);
+                newFeed.LastRefreshed = "1";
 
                 mainFeeds.Feeds.Add(newFeed);
                 HelperClasses.RemoteWrapper.UpdateMainRSSFeeds(mainFeeds);
@@ -2422,7 +2430,7 @@ namespace QualeLio.Services
                         try
                         {
                             string path = System.IO.Path.Combine(EvbeDex.Web.WebPath.PhysicalAppPath, "App_Data\\RSS");
-                            string filePath = System.IO.Path.Combine(path, feed.UID);
+                            string filePath = System.IO.Path.Combine(path, System.IO.Path.GetFileName(feed.UID));
                             System.IO.File.Delete(filePath + ".rss");
                             System.IO.File.Delete(filePath + ".png");
                         }
