@@ -80,9 +80,9 @@ namespace QualeLio.SystemAdmin.Reports
             {
                 DataRow dr = data.NewRow();
                 string[] values = key.Split(':');
-                dr["ip"] = values[0];
-                dr["port"] = values[1];
-                dr["ssl"] = values[2].EqualsInvariant("true") ? GlobalString("@Yes") : GlobalString("@No");
+                dr["ip"] = string.Join(":", values, 0, values.Length - 2);
+                dr["port"] = values[values.Length - 2];
+                dr["ssl"] = values[values.Length - 1].EqualsInvariant("true") ? GlobalString("@Yes") : GlobalString("@No");
                 dr["count"] = dict[key];
                 data.Rows.Add(dr);
             }
