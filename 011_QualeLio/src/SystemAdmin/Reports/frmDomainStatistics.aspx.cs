@@ -189,6 +189,8 @@ namespace QualeLio.SystemAdmin.Reports
 		private void GenerateDataGrid(bool fromBtn)
 		{
 			string sort = this.SortList.SelectedValue;
+			if (this.SortDescendingCheck.Checked != sort.EndsWith(" desc"))
+				sort = SwitchSortOrder(sort);
 
 			// check user input with dates
 			if (!this.VerifyDates())
