@@ -137,6 +137,14 @@ namespace QualeLio.SystemAdmin.Reports
             // Set after SetupPageLimits so the saved page is applied to the new page count.
             HyperPager1.CurrentPageIndex = PageNum;
 
+            // The whole list is put in the requested order before a page is taken from it.
+            if (SortString.StartsWith("emailaddress", StringComparison.OrdinalIgnoreCase))
+                lastLoginTimes.Sort((a, b) => StringComparer.CurrentCultureIgnoreCase.Compare(a.user, b.user));
+            else
+                lastLoginTimes.Sort((a, b) => a.time.CompareTo(b.time));
+            if (SortString.EndsWith(" desc", StringComparison.OrdinalIgnoreCase))
+                lastLoginTimes.Reverse();
+
             foreach (LastLoginUser u in HyperPager1.GetPageInList(lastLoginTimes))
             {
                 var r = dt.NewRow();
