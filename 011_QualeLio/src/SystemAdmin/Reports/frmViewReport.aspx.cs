@@ -212,9 +212,9 @@ namespace QualeLio.SystemAdmin.Reports {
 					// Moves to the first of the month: 17 March plus (1 - 17) days gives 1 March.
 					sr.startDate = sr.startDate.AddDays(1 + -1 * sr.startDate.Day);
 					sr.step = StatisticData2Step.EightHour;
-					// The end is the last day of the month (1 March to 31 March); the shared step
-					// below then takes one more day off.
-					sr.endDate = sr.startDate.AddMonths(1).AddDays(-1);
+					// The end is the first of the next month; the shared step below takes one
+					// day off, so the range runs to the last day of the month (1 March to 31 March).
+					sr.endDate = sr.startDate.AddMonths(1);
 					break;
 
 				case ReportingTimeSpan.SevenDays:
