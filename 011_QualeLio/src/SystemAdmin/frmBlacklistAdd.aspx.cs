@@ -191,9 +191,10 @@ namespace QualeLio.SystemAdmin
 
                 maintable.Attributes["class"] = "TabStripContent";
 
-                if (!string.IsNullOrEmpty(Request.QueryString["ip"]))
+                if (!IsPostBack && !string.IsNullOrEmpty(Request.QueryString["ip"]))
                     AddIPAddress.Text = Request.QueryString["ip"];
 
+                if (!IsPostBack)
                 switch (Request.QueryString["mode"])
                 {
                     case "POP":
