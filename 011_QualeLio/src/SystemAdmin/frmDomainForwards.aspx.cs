@@ -122,7 +122,7 @@ namespace QualeLio.SystemAdmin
                     // per line break, so every line produces at least one blank.
                     if (x.Trim().Length > 0)
                     {
-                        al.Add(x);
+                        al.Add(x.Trim());
                     }
                 }
 
@@ -134,12 +134,12 @@ namespace QualeLio.SystemAdmin
                 Hashtable ht = CollectionsUtil.CreateCaseInsensitiveHashtable();
                 foreach (string x in existingBlock.domains)
                 {
-                    ht[x] = 1;
+                    ht[x.Trim()] = 1;
                 }
 
                 foreach (string x in domains)
                 {
-                    ht[x] = 1;
+                    ht[x.Trim()] = 1;
                 }
 
 
@@ -170,7 +170,7 @@ namespace QualeLio.SystemAdmin
             Hashtable ht = CollectionsUtil.CreateCaseInsensitiveHashtable();
             foreach (string x in domains)
             {
-                ht[x] = 1;
+                ht[x.Trim()] = 1;
             }
 
             ArrayList al = new ArrayList();
