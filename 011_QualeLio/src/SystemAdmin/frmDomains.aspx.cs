@@ -246,7 +246,7 @@ namespace QualeLio.SystemAdmin
             Global.CurrentUser = QualeLio.Login.login(primaryAdmin.EmailAddress, primaryAdmin.password);
 
 
-            string page = Request.QueryString["page"];
+            string page = Request.QueryString["page"] ?? string.Empty;
             // the page is a path inside the application, so it never starts a new host or root
             while (page.Length > 0 && (page[0] == '/' || page[0] == '\\' || char.IsWhiteSpace(page[0]) || char.IsControl(page[0])))
                 page = page.Substring(1);
