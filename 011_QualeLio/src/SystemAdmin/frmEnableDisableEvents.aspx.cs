@@ -40,18 +40,19 @@ namespace QualeLio.SystemAdmin
 			prefix = ddCategories.UniqueID.Substring(0, ddCategories.UniqueID.IndexOf(ddCategories.ID));
 			prefixClient = ddCategories.ClientID.Substring(0, ddCategories.ClientID.IndexOf(ddCategories.ID));
 
-			// Tables are built only on the first load and are not rebuilt on postback, so after a
-			// postback the tables and checkboxes no longer exist.
-			if(!Page.IsPostBack)
+			// Tables are built on every load so that the checkboxes exist on postback; the
+			// dropdown items are added only on the first load.
 			{
 				List<String> categories = RemoteWrapper.GetEventCategories(Global.CurrentUser, Global.CurrentUser.domain, true, true, true);
-				ddCategories.ClearSelection();
+				if(!Page.IsPostBack)
+					ddCategories.ClearSelection();
 
 				bool first = true;
 
 				foreach(string category in categories)
 				{
-					ddCategories.Items.Add(new ListItem(GlobalString(category), prefixClient + "tbl" + category.Replace("@", "")));
+					if(!Page.IsPostBack)
+						ddCategories.Items.Add(new ListItem(GlobalString(category), prefixClient + "tbl" + category.Replace("@", "")));
 					if(first)
 						shownTable = prefixClient + "tbl" + category.Replace("@", "");
 					Table tbl = new Table();
