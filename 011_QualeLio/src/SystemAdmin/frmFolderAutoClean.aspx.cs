@@ -178,9 +178,10 @@ namespace QualeLio.SystemAdmin
             catch
             {
                 base.ResultFailure = GlobalString("@FailedToSaveSettings");
+                return;
             }
 
-            // This runs after the catch as well, so a failed save still sets the success message.
+            // This runs only when the save succeeded.
             base.ResultSuccess = GlobalString("@SettingsSaved");
 		}
 		#endregion
