@@ -194,6 +194,7 @@ namespace QualeLio.SystemAdmin
         {
             SearchString = txtSearchString.Text.Trim();
             ColumnChoice = lstColumn.SelectedValue;
+            PageNum = 0;
             GenerateGrid();
         }
 
