@@ -104,7 +104,10 @@ namespace QualeLio.SystemAdmin
                     RemoteWrapper.SetSMTPAuthWhiteList(Global.CurrentUser, bypassList.ToArray());
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                this.ResultFailure = ex.Message;
+            }
         }
 
         private void EditIfRequested()
