@@ -467,8 +467,8 @@ namespace QualeLio.SystemAdmin
 				TimeSpan tsTimeInSpool = dtCurrent - msg.creationDate;
 				row["timeinspool"] = tsTimeInSpool;
 				// Total hours are used so queues older than a day keep counting up, so 26.5 hours
-				// shows as 26:30:00; n0 rounds the hours, so 1.75 hours shows as 2:45:00.
-				row["timeinspoolfriendly"] = String.Format("{0:n0}:{1:00}:{2:00}", tsTimeInSpool.TotalHours, tsTimeInSpool.Minutes, tsTimeInSpool.Seconds);
+				// shows as 26:30:00; the hours are truncated, so 1.75 hours shows as 1:45:00.
+				row["timeinspoolfriendly"] = String.Format("{0:n0}:{1:00}:{2:00}", Math.Floor(tsTimeInSpool.TotalHours), tsTimeInSpool.Minutes, tsTimeInSpool.Seconds);
 				row["from"] = msg.from;
 				row["creationdate"] = msg.creationDate;
 				row["deliveryattempts"] = msg.deliveryAttempts;
