@@ -320,16 +320,17 @@ namespace QualeLio.SystemAdmin
             // was never shown.
             sysUsername = txtAdminUsername.Text.Trim();
 
-            // The new password comes from ViewState, which ValidateInput fills when leaving page
+            // The new password comes from the session, which ValidateInput fills when leaving page
             // 1, because the password text box does not keep its value across postbacks. If
-            // ViewState holds nothing or an empty string, the stored password is kept.
-            string newPassword = (string)ViewState["password"];
+            // the session holds nothing or an empty string, the stored password is kept.
+            string newPassword = (string)Session["password"];
             if (newPassword != null && newPassword.Length > 0)
             {
                 sysPassword = newPassword;
             }
 
             HelperClasses.RemoteWrapper.SetSysAdminLogin(sysUsername, sysPassword);
+            Session.Remove("password");
 
         }
 
@@ -363,8 +364,8 @@ namespace QualeLio.SystemAdmin
                         return false;
                     }
 
-                    // Set the password in the view state that will be retrieved while saving
-                    ViewState["password"] = txtAdminPassword.Text;
+                    // Set the password in the session that will be retrieved while saving
+                    Session["password"] = txtAdminPassword.Text;
                     break;
             }
             return true;
