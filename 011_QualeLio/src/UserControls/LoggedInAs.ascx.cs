@@ -83,7 +83,7 @@ namespace QualeLio.UserControls
             if (Global.CurrentAdmin != null)
             {
                 myTodayPageLink = "<a href=\"" + EvbeDex.Web.WebPath.VirtualAppPath + "Main/frmToday.aspx\">" + EvbeDex.Common.ResourceManager.GetGlobalResourceString("@MyTodayPage") + "</a>";
-                string userInfoString = "<b>" + Global.CurrentUser.UserName + "</b>";
+                string userInfoString = "<b>" + HttpUtility.HtmlEncode(Global.CurrentUser.UserName) + "</b>";
                 if (Global.CurrentUser.securityFlags.IsDomainAdmin)
                     userInfoString += "<br />" + EvbeDex.Common.ResourceManager.GetGlobalResourceString("@DomainAdmin");
                 sbs.AddColumn(userInfoString);
