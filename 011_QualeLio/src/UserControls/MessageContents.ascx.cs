@@ -195,7 +195,7 @@ namespace QualeLio.UserControls
             }
             else
             {
-                retVal = HtmlConverter.HtmlToPlainText(retVal);
+                retVal = HttpUtility.HtmlEncode(HtmlConverter.HtmlToPlainText(retVal));
             }
             string strTemp = retVal.Replace("\r\n\r\n\r\n", "\r\n\r\n");
             // Repeats until no run of three line breaks is left. Five consecutive CRLFs collapse
