@@ -222,6 +222,11 @@ namespace QualeLio.UserControls.PanelBarTemplates
 				NoAttachmentsLabel.Visible = true;
 				tblAttachments.Visible = false;
 			}
+			else
+			{
+				NoAttachmentsLabel.Visible = false;
+				tblAttachments.Visible = true;
+			}
 			
 			foreach(AttachmentItem attItem in AttachmentList)
 				WriteAttachment(attItem);
