@@ -40,7 +40,7 @@ namespace QualeLio.UserControls.PanelBarTemplates
                 // builds.
                 AddTreeItem(e.NodeClicked, GlobalString("@NoCategory"), "folder.gif", map.url + "&nocategory=true");
                 foreach (string user in arrCategories)
-                    AddTreeItem(e.NodeClicked, user, "folder.gif", map.url + "&category=" + user);
+                    AddTreeItem(e.NodeClicked, user, "folder.gif", map.url + "&category=" + MakeUrlSafe(user));
 
                 // Nodes made during the callback have not passed through the Page_Load setup, so
                 // their URLs are set up for the frame here.
@@ -138,7 +138,7 @@ namespace QualeLio.UserControls.PanelBarTemplates
 			AddTreeItem(tree2, this.GlobalString("@NoCategory"), "folder.gif", url+"&nocategory=true");
             foreach( string strCategory in arrCategories )
             {
-                AddTreeItem( tree2, strCategory, "folder.gif", url + "&category=" + strCategory );
+                AddTreeItem( tree2, strCategory, "folder.gif", url + "&category=" + MakeUrlSafe(strCategory) );
             }
         }
 
