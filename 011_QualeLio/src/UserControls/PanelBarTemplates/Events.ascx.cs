@@ -252,7 +252,7 @@ namespace QualeLio.UserControls.PanelBarTemplates
                 string disp = group;
                 if (disp.StartsWith("@"))
                     disp = GlobalString(group);
-                RadTreeNode node = new RadTreeNode(disp, group, WebPath.VirtualAppPath + "Main/Alerts/frmAlerts.aspx?level=user&bygroup=" + group);
+                RadTreeNode node = new RadTreeNode(disp, group, WebPath.VirtualAppPath + "Main/Alerts/frmAlerts.aspx?level=user&bygroup=" + HttpUtility.UrlEncode(group));
                 node.ImageUrl = ImagePath("folder.gif");
                 // Attributes used for javascript rename/delete
                 node.Attributes["folder"] = group;
