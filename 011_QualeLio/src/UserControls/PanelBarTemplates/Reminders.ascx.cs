@@ -18,17 +18,17 @@ namespace QualeLio.UserControls.PanelBarTemplates {
 		protected override void OnInit(EventArgs e)
 		{
 			Load += new EventHandler(this.Page_Load);
+			Generate();
 
 			base.OnInit(e);
 		}
 
 		/// <summary>
-		/// Generate runs here, before OnInit and before any control state exists, so the reminder
-		/// list is built from stored data alone on every request.
+		/// Generate runs in OnInit, once Page is set, so the reminder list is built from stored
+		/// data alone on every request.
 		/// </summary>
 		public Reminders()
 		{
-			Generate();
 		}
 		
 		/// <summary>
@@ -42,7 +42,7 @@ namespace QualeLio.UserControls.PanelBarTemplates {
 				CalendarData data = QualeLio.HelperClasses.RemoteWrapper.GetCalendarEvents(Global.CurrentUser, Global.CurrentUser.domain, Global.CurrentUser.userName, "");
 				TaskData taskData = QualeLio.HelperClasses.RemoteWrapper.GetTasks(Global.CurrentUser, Global.CurrentUser.domain, Global.CurrentUser.userName, "");
 
-				if (data.ActiveReminders.Count + taskData.ActiveReminders.Count > 0)
+				if ((data != null ? data.ActiveReminders.Count : 0) + (taskData != null ? taskData.ActiveReminders.Count : 0) > 0)
 				{										
 					return true;
 				}
