@@ -44,9 +44,12 @@ namespace QualeLio.UserControls.PanelBarTemplates
 		/// </summary>
 		private void SearchBar_Load(object sender, System.EventArgs e)
 		{
+			string selected = ddType.SelectedValue;
 			ddType.Items.Clear();
 			ddType.Items.Add(new System.Web.UI.WebControls.ListItem(EvbeDex.Common.ResourceManager.GetGlobalResourceString("@Domain"),"0"));
 			ddType.Items.Add(new System.Web.UI.WebControls.ListItem(EvbeDex.Common.ResourceManager.GetGlobalResourceString("@DomainAlias"),"1"));
+			System.Web.UI.WebControls.ListItem item = ddType.Items.FindByValue(selected);
+			if (item != null) item.Selected = true;
 		}
 		#endregion
 	}
