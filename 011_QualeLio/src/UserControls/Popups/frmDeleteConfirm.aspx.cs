@@ -219,7 +219,7 @@ namespace QualeLio.UserControls.Popups {
             else if (favoriteId != null) {
                 FavoriteReport favorite = ReportHelper.GetFavoriteReport(favoriteId, isUser);
                 
-                lblConfirm.Text = string.Format(GlobalString("@FavoriteDeleteConfirmation"), favorite.name);
+                lblConfirm.Text = string.Format(GlobalString("@FavoriteDeleteConfirmation"), HttpUtility.HtmlEncode(favorite.name));
                 DeleteButton.Visible = true;
                 SaveButton.Visible = false;
             }
@@ -227,7 +227,7 @@ namespace QualeLio.UserControls.Popups {
             {
                 CustomReport favorite = ReportHelper.GetCustomReport(customId, isUser);
 
-                lblConfirm.Text = string.Format(GlobalString("@CustomDeleteConfirmation"), favorite.name);
+                lblConfirm.Text = string.Format(GlobalString("@CustomDeleteConfirmation"), HttpUtility.HtmlEncode(favorite.name));
                 DeleteButton.Visible = true;
                 SaveButton.Visible = false;
             }
