@@ -127,7 +127,12 @@ namespace QualeLio.UserControls.Popups
 
                 ReportHelper.SendEmailMessage(toAddresses, EmailReportBuilder.BuildReportEmail(email), isUser);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                this.Session["sendmail" + HiddenGuid.Value] = null;
+                ResultFailure = ex.Message;
+                return;
+            }
             InjectScript.Text = "<script type=\"text/javascript\">ClosePopup();</script>";
         }
         private string[] ParseAddresses(string emails)
@@ -146,9 +151,12 @@ namespace QualeLio.UserControls.Popups
             Vars.Add("EndDate", ReportUpdater.EndDate);
             Vars.Add("GroupBy", ReportUpdater.GroupBy);
 
-            if (Request.QueryString["domain"] != null)
+            // Another domain or user is reported only for those frmViewReport lets drill to it.
+            bool mayDrill = Global.CurrentUser.securityFlags.IsSystemAdmin || Global.IsImpersonating;
+            if (Request.QueryString["domain"] != null && mayDrill)
                 Vars.Add("ImpDomainName", Request.QueryString["domain"]);
-            if (Request.QueryString["user"] != null)
+            if (Request.QueryString["user"] != null && (mayDrill || Global.CurrentUser.securityFlags.IsDomainAdmin
+                && string.Equals(EvbeDex.Common.Parser.StripDomain(Request.QueryString["user"]), Global.CurrentUser.domain, StringComparison.OrdinalIgnoreCase)))
                 Vars.Add("ImpUserEmail", Request.QueryString["user"]);
 
             switch (Request.QueryString["reportType"].ToString())
