@@ -37,7 +37,7 @@ namespace QualeLio.UserControls.Popups
 
             url = url.Trim(new char[] {' ', '/'}).ToLowerInvariant();
 
-            HelpForThisPage.Text = String.Format("<a target=\"_blank\" href=\"{1}\">{0}</a>", GlobalString("MENU_HelpForThisPage"), String.Format(Utility.GetHelpURL() + "&page={0}", string.IsNullOrEmpty(extraInfo) ? HttpUtility.UrlPathEncode(url) : HttpUtility.UrlEncode(extraInfo)));
+            HelpForThisPage.Text = String.Format("<a target=\"_blank\" href=\"{1}\">{0}</a>", GlobalString("MENU_HelpForThisPage"), String.Format(Utility.GetHelpURL() + "&page={0}", string.IsNullOrEmpty(extraInfo) ? HttpUtility.HtmlAttributeEncode(HttpUtility.UrlPathEncode(url)) : HttpUtility.UrlEncode(extraInfo)));
             HelpContents.Text = String.Format("<a target=\"_blank\" href=\"{1}\">{0}</a>", GlobalString("MENU_HelpTopics"), Utility.GetHelpURL());
             HelpSearch.Text = String.Format("<a target=\"_blank\" href=\"{1}\">{0}</a>", GlobalString("MENU_HelpSearch"), Utility.GetHelpURL() + "&page=search");
 
