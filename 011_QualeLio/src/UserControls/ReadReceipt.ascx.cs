@@ -156,7 +156,7 @@ namespace QualeLio.UserControls
             if (receiptInfo != "" && !Message.isReceiptChecked)
             {
                 divReadReceipt.Visible = true;
-                lblReadReceipt.Text = String.Format(GlobalString("@RequestedReceipt"), receiptInfo);
+                lblReadReceipt.Text = String.Format(GlobalString("@RequestedReceipt"), Server.HtmlEncode(receiptInfo));
                 lnkReadReceiptYes.Text = GlobalString("@Yes");
                 lnkReadReceiptNo.Text = GlobalString("@No");
             }
