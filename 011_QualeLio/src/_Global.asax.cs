@@ -89,7 +89,7 @@ namespace QualeLio {
                                     case "content_lastupdatedutc":
                                         // On a parse failure TryParse sets Content_LastUpdate to
                                         // DateTime.MinValue rather than keeping the old value.
-                                        DateTime.TryParse(r.Value, out Content_LastUpdate);
+                                        DateTime.TryParse(r.Value, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out Content_LastUpdate);
                                         break;
                                     case "content_keywordurl":
                                         Content_KeywordUrl = r.Value;
