@@ -77,7 +77,9 @@ namespace TcpServerLib
 		/// <returns>True if allowed in the system, false if the user is blocked and not allowed in the system</returns>
 		override protected bool AcceptSocket(Socket socket)
 		{
-			// Without a mailman, no block list check happens and all connections are accepted.
+			// Without a mailman the block list cannot be checked, so every connection is refused.
+			if (mailman == null)
+				return false;
 			if (mailman != null)
 			{
                 string remoteip = "";
