@@ -100,6 +100,8 @@ namespace TcpServerLib
 		/// <returns>True if allowed in the system, false if the user is blocked and not allowed in the system</returns>
 		override protected bool AcceptSocket(Socket socket)
 		{
+			if (mailman == null)
+				return false;
 			if (mailman != null)
 			{
                 string remoteip = "";
