@@ -66,6 +66,44 @@ namespace Tests.Relay
 		}
 
 		[Fact]
+		public void MessageLeftOnTheServerThatFailedToDownloadIsFetchedOnTheNextRetrieval()
+		{
+			List<string> log = new List<string>();
+			TcpListener listener;
+			bool serverBusy = true;
+			int port = LocalServers.StartLineServer("+OK POP3 ready", delegate(string line, StreamReader r)
+			{
+				switch (line.Split(' ')[0].ToUpperInvariant())
+				{
+					case "UIDL": return "+OK\r\n1 uid1\r\n.\r\n";
+					case "RETR": return serverBusy ? "-ERR busy\r\n" : "+OK\r\nSubject: one\r\n\r\nfirst\r\n.\r\n";
+					default: return "+OK\r\n";
+				}
+			}, log, out listener);
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			try
+			{
+				POP3ClientAccountSettings settings = new POP3ClientAccountSettings("127.0.0.1", port, "user", "secret");
+				settings.leaveMailOnServer = true;
+				new POP3Client(settings, folder).DoPOPRetrieval();
+
+				serverBusy = false;
+				new POP3Client(settings, folder).DoPOPRetrieval();
+
+				string retrieved = "";
+				foreach (string f in Directory.GetFiles(folder, "*.eml"))
+					retrieved += File.ReadAllText(f);
+				Assert.Contains("first", retrieved);
+			}
+			finally
+			{
+				listener.Stop();
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
 		public void WrongPasswordRetrievesNothing()
 		{
 			List<string> log = new List<string>();
