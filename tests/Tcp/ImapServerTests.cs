@@ -47,5 +47,36 @@ namespace Tests.Tcp
 				server.KillSessions();
 			}
 		}
+
+		[Fact]
+		public void ExaminedMailboxIsReadOnlyAndRefusesAFlagChange()
+		{
+			Mailman mailman = TcpTestStore.Get();
+			string text = "From: a@remote.test\r\nTo: alice@" + TcpTestStore.Domain + "\r\nSubject: examine\r\n\r\nhello\r\n";
+			MailboxManager manager;
+			Assert.True(mailman.GetMailboxManager("alice@" + TcpTestStore.Domain, out manager));
+			Assert.True(manager.AddMessage(ref text, "Inbox", false));
+
+			int port = TcpServerTests.FreePort();
+			PooledIMAPServer server = new PooledIMAPServer(PopServerTests.Settings("imap"));
+			server.AddEndPoint(new IPEndPoint(IPAddress.Loopback, port));
+			server.Start();
+			try
+			{
+				using (LineClient client = new LineClient(port))
+				{
+					Assert.StartsWith("* OK", client.ReadLine());
+					Assert.StartsWith("b1 OK", client.Send("b1 LOGIN alice@" + TcpTestStore.Domain + " pw1"));
+					Assert.Contains("b2 OK [READ-ONLY]", client.Send("b2 EXAMINE INBOX") + client.ReadUntil("b2 "));
+					Assert.StartsWith("b3 BAD", client.Send("b3 STORE 1 +FLAGS (\\Flagged)"));
+					client.Send("b4 LOGOUT");
+				}
+			}
+			finally
+			{
+				server.Stop();
+				server.KillSessions();
+			}
+		}
 	}
 }
