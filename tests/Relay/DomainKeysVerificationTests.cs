@@ -74,6 +74,14 @@ namespace Tests.Relay
 		}
 
 		[Fact]
+		public void SignatureOfADomainDoesNotVerifyASenderDomainThatOnlyEndsInItsName()
+		{
+			bool accepted;
+			MailAnalyzer analyzer = Verify("nofws", delegate(string m) { return "Sender: a@cosigner.test\r\n" + m; }, out accepted);
+			Assert.Equal(DomainKey_Status.badformat, analyzer.checkStatus);
+		}
+
+		[Fact]
 		public void UnsignedMessageFromADomainWithoutRecordsIsANonParticipant()
 		{
 			UdpClient dns;
