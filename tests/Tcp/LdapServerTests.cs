@@ -102,5 +102,34 @@ namespace Tests.Tcp
 				server.KillSessions();
 			}
 		}
+
+		[Fact]
+		public void BindRequestArrivingInTwoPiecesIsAnswered()
+		{
+			TcpTestStore.Get();
+			int port = TcpServerTests.FreePort();
+			LDAPServer server = new LDAPServer(new ServerSettings());
+			server.AddEndPoint(new IPEndPoint(IPAddress.Loopback, port));
+			server.Start();
+			try
+			{
+				using (TcpClient client = new TcpClient("127.0.0.1", port))
+				{
+					client.NoDelay = true;
+					NetworkStream stream = client.GetStream();
+					byte[] bind = Tlv(0x30, Int(1), Tlv(0x60, Int(3), Str("alice@" + TcpTestStore.Domain), Str("pw1", 0x80)));
+					stream.Write(bind, 0, 10);
+					System.Threading.Thread.Sleep(300);
+					stream.Write(bind, 10, bind.Length - 10);
+					List<ClientMessage> bound = ReadUntil(stream, LdapApplication.BindResponse);
+					Assert.Equal(0, ResultCode(bound[0]));
+				}
+			}
+			finally
+			{
+				server.Stop();
+				server.KillSessions();
+			}
+		}
 	}
 }
