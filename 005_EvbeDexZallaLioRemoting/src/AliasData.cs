@@ -45,8 +45,8 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			// A direct cast throws for any non-AliasData argument; only null returns false.
-			AliasData AliasObj = (AliasData) obj;
+			// Any object that is not an AliasData, and null, returns false.
+			AliasData AliasObj = obj as AliasData;
 			if (AliasObj == null) return false;
 			// Identity is the name alone; targets and the greylist flag are ignored.
 			if (AliasObj.name == name)
