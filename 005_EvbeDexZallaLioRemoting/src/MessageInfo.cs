@@ -304,9 +304,8 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// <returns>True if equivalent, False if different</returns>
 		public override bool Equals(object obj)
 		{
-			// The direct cast throws InvalidCastException for a non-MessageInfo argument before
-			// the null check is reached; only a null argument returns false.
-			MessageInfo cmp = (MessageInfo)obj;
+			// Any object that is not a MessageInfo, and null, returns false.
+			MessageInfo cmp = obj as MessageInfo;
 			if(cmp == null)
 				return false;
 
