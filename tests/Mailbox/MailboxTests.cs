@@ -112,6 +112,23 @@ namespace Tests.Mailbox
 		}
 
 		[Fact]
+		public void SearchByASetAloneGivesEveryMessageInIt()
+		{
+			MailboxManager manager = new MailboxManager("user@example.com", root);
+			string[] texts = { "Subject: one\r\n\r\na\r\n", "Subject: two\r\n\r\nb\r\n", "Subject: three\r\n\r\nc\r\n" };
+			for (int i = 0; i < texts.Length; i++)
+				manager.AddMessage(ref texts[i], "Inbox", false);
+			EvbeDex.ZallaLio.MailStore.Mailbox inbox = manager.Inbox;
+
+			ArrayList found = null;
+			string error = "";
+			Assert.True(new MailboxAnalyzer().DoSearch(inbox, new string[] { "2:*" }, -1, -1, ref found, ref error));
+			Assert.Equal(new int[] { 2, 3 }, Positions(found));
+			Assert.True(new MailboxAnalyzer().DoSearch(inbox, new string[] { "UID", inbox.GetMessage(1).Uid + ":" + inbox.GetMessage(2).Uid }, -1, -1, ref found, ref error));
+			Assert.Equal(new int[] { 1, 2 }, Positions(found));
+		}
+
+		[Fact]
 		public void FlagsSurviveReopeningAFolderOfSeveralHundredMessages()
 		{
 			// the index is read back past the 200th record, where a check peeks at the next byte
