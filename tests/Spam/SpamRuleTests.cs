@@ -50,6 +50,36 @@ namespace Tests.Spam
 		}
 
 		[Fact]
+		public void SpfPermErrorCountsWithItsSetWeight()
+		{
+			Mailman mailman = TcpTestStore.Get();
+			Dictionary<string, List<byte[]>> table = new Dictionary<string, List<byte[]>>();
+			// The included domain publishes no policy.
+			table["spf.test/16"] = new List<byte[]> { LocalServers.Txt("v=spf1 include:nopolicy.test -all") };
+			UdpClient dns;
+			DnsManager.DnsServers = new string[] { LocalServers.StartDns(table, out dns) };
+			DnsManager.ClearCache();
+			int weight = mailman.settings.spfSettings.wtPermError;
+			mailman.settings.spfSettings.wtPermError = 7;
+			try
+			{
+				SpamCheckArgs args = new SpamCheckArgs();
+				args.sender = "news@spf.test";
+				args.sendersIp = "192.0.2.7";
+				SpamCheckResult[] result = SpamChecks.RunChecks(new string[] { "_SPF" }, args);
+				Assert.Equal("PermError", result[0].result);
+				Assert.True(SpamChecks.DidSpamCheckFail(result[0]));
+				Assert.Equal(7, SpamChecks.GetGlobalSpamWeight(result));
+			}
+			finally
+			{
+				mailman.settings.spfSettings.wtPermError = weight;
+				dns.Close();
+				DnsManager.DnsServers = null;
+			}
+		}
+
+		[Fact]
 		public void SmtpGreylistsANewTripletThenTakesItsRetryAfterTheDelay()
 		{
 			Mailman mailman = TcpTestStore.Get();
