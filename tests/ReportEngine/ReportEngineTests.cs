@@ -67,5 +67,25 @@ namespace Tests.ReportEngine
 				ReportingEngine.OnQueryData -= OnQueryData;
 			}
 		}
+
+		[Fact]
+		public void DataItemWithoutColumnsLeavesTheNextItemIntact()
+		{
+			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+			File.WriteAllText(file, "<DataItems>\r\n  <DataItem guid=\"A\" friendlyName=\"Empty\" />\r\n" +
+				"  <DataItem guid=\"B\" friendlyName=\"Users\">\r\n    <QueryName value=\"Q\" />\r\n" +
+				"    <Value column=\"User\" coltype=\"string\" />\r\n  </DataItem>\r\n</DataItems>\r\n");
+			try
+			{
+				DataItemHandler handler = new DataItemHandler(file);
+				handler.LoadDataItems();
+
+				Assert.Equal(new[] { "User" }, handler.GetDataItem("B").Column);
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
 	}
 }
