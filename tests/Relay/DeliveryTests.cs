@@ -106,6 +106,36 @@ namespace Tests.Relay
 			}
 		}
 			[Fact]
+		public void AutoReplyWithAccentsIsLabelledQuotedPrintable()
+		{
+			Mailman mailman = Store();
+			if (!mailman.IsMailbox("dora@" + Domain))
+				mailman.AddUser(Domain, "dora", "pw4", "", new SecurityFlags(), false, 0, "");
+			User user = null;
+			Assert.True(mailman.GetUser(Domain, "dora", ref user));
+			string marker = Guid.NewGuid().ToString("N");
+			user.Settings.autoResponder.subject = "Away " + marker;
+			user.Settings.autoResponder.body = "Je suis en vacances, à bientôt.";
+			user.Settings.useAutoResponse = true;
+			DeliveryManager2.Get().Start();
+			SpoolMessage.AddMessageToSpool(new SpoolManager().NextPath, "alice@" + Domain, new string[] { "dora@" + Domain },
+				"From: alice@" + Domain + "\r\nTo: dora@" + Domain + "\r\nSubject: hello\r\n\r\nhi\r\n");
+
+			// The body is quoted-printable (à is =E0), and its header has to say so.
+			Assert.True(InboxHas(mailman, "alice@" + Domain, "Away " + marker));
+			MailboxManager manager;
+			Assert.True(mailman.GetMailboxManager("alice@" + Domain, out manager));
+			string reply = "";
+			foreach (MailMessage message in manager.Inbox.MessageArr)
+			{
+				string text = "";
+				message.GetText(ref text);
+				if (text.Contains("Away " + marker))
+					reply = text;
+			}
+			Assert.Contains("Content-Transfer-Encoding: quoted-printable", reply);
+		}
+			[Fact]
 		public void ListPostReachesEverySubscriber()
 		{
 			Mailman mailman = Store();
