@@ -144,8 +144,8 @@ namespace QualeLio.HelperClasses.Syncing
 
         public override void UpdateLastSyncTime()
         {
-            UserSession.LastCalSyncTimeUTC = DateTime.UtcNow;
-            UserSession.DeviceSettings.LastCalSyncTimeUTC = DateTime.UtcNow;
+            UserSession.LastCalSyncTimeUTC = UserSession.CurrentCalSyncTimeUTC;
+            UserSession.DeviceSettings.LastCalSyncTimeUTC = UserSession.CurrentCalSyncTimeUTC;
         }
     }
 }
