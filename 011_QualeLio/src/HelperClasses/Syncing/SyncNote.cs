@@ -138,8 +138,8 @@ namespace QualeLio.HelperClasses.Syncing
 
         public override void UpdateLastSyncTime()
         {
-            UserSession.LastNoteSyncTimeUTC = DateTime.UtcNow;
-            UserSession.DeviceSettings.LastNoteSyncTimeUTC = DateTime.UtcNow;
+            UserSession.LastNoteSyncTimeUTC = UserSession.CurrentNoteSyncTimeUTC;
+            UserSession.DeviceSettings.LastNoteSyncTimeUTC = UserSession.CurrentNoteSyncTimeUTC;
         }
     }
 }
