@@ -144,8 +144,8 @@ namespace QualeLio.HelperClasses.Syncing
 
         public override void UpdateLastSyncTime()
         {
-            UserSession.LastTaskSyncTimeUTC = DateTime.UtcNow;
-            UserSession.DeviceSettings.LastTaskSyncTimeUTC = DateTime.UtcNow;
+            UserSession.LastTaskSyncTimeUTC = UserSession.CurrentTaskSyncTimeUTC;
+            UserSession.DeviceSettings.LastTaskSyncTimeUTC = UserSession.CurrentTaskSyncTimeUTC;
         }
     }
 }
