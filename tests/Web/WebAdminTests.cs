@@ -136,6 +136,28 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// A SyncML device signs in as a user whose password holds a colon: the basic credentials split at the
+		/// first colon only, so the sign-in is accepted (212).
+		/// </summary>
+		[Fact]
+		public void SyncMLSignInWithColonInPasswordAccepted()
+		{
+			if (ServiceFixture.Login("cole@" + ServiceFixture.Domain, "pw:1") == null)
+				RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Cole Reed", "cole", ServiceFixture.Domain, "pw:1"));
+
+			string cred = Convert.ToBase64String(Encoding.UTF8.GetBytes("cole@" + ServiceFixture.Domain + ":pw:1"));
+			string request = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><SyncML xmlns=\"SYNCML:SYNCML1.1\"><SyncHdr><VerDTD>1.1</VerDTD><VerProto>SyncML/1.1</VerProto>"
+				+ "<SessionID>1</SessionID><MsgID>1</MsgID><Target><LocURI>" + web.Url + "Sync/Default.aspx</LocURI></Target><Source><LocURI>IMEI:0002</LocURI></Source>"
+				+ "<Cred><Meta><Format xmlns=\"syncml:metinf\">b64</Format><Type xmlns=\"syncml:metinf\">syncml:auth-basic</Type></Meta><Data>" + cred + "</Data></Cred></SyncHdr>"
+				+ "<SyncBody><Final/></SyncBody></SyncML>";
+			WebClient client = new WebClient();
+			client.Headers["Content-Type"] = "application/vnd.syncml+xml";
+			string reply = Encoding.UTF8.GetString(client.UploadData(web.Url + "Sync/Default.aspx", Encoding.UTF8.GetBytes(request)));
+
+			Assert.True(reply.Contains("<Cmd>SyncHdr</Cmd>") && reply.Contains("<Data>212</Data>"), reply);
+		}
+
+		/// <summary>
 		/// The system administrator, signed in over HTTP, sees on the spool page a message waiting for its outside
 		/// host (the gateway's host does not answer) and opens its preview, lowers the largest message size on the
 		/// protocol settings page and black-lists 127.0.0.1 for SMTP: the SMTP server then refuses a larger message
