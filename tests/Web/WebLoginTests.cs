@@ -68,5 +68,18 @@ namespace Tests.Web
 			browser.LogIn("fay@" + ServiceFixture.Domain, "longer7");
 			Assert.Contains("Main/frmWelcome.aspx", browser.Address);
 		}
+
+		/// <summary>
+		/// A link to the login page with the user's address, password and a folder logs the user in and opens
+		/// that folder's message list.
+		/// </summary>
+		[Fact]
+		public void LoginLinkWithFolderOpensThatFolder()
+		{
+			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Gil Park", "gil", ServiceFixture.Domain, "secret4"));
+			Browser browser = new Browser(web);
+			browser.Get("Login.aspx?email=gil@" + ServiceFixture.Domain + "&password=secret4&folder=Inbox");
+			Assert.Contains("frmmessages.aspx?folder=inbox", browser.Address.ToLowerInvariant());
+		}
 	}
 }
