@@ -207,6 +207,20 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// A message whose move fails (the target mailbox does not exist) stays where it was, not marked deleted.
+		/// </summary>
+		[Fact]
+		public void MessageWhoseMoveFailsIsKept()
+		{
+			UserData ivy = ServiceFixture.Login(Ivy, "secret1");
+			ivy.password = "secret1";
+			uint uid = RemoteMail.SaveDraftMessage(ivy.sessionStr, Ivy, "From: " + Ivy + "\r\nTo: sam@outside.test\r\nSubject: Keep me\r\n\r\nhello");
+			System.Reflection.Assembly.Load("QualeLio").GetType("QualeLio.HelperClasses.RemoteWrapper").GetMethod("MoveMessage")
+				.Invoke(null, new object[] { ivy, Ivy, "Drafts", "nobody@" + ServiceFixture.Domain, "Inbox", uid });
+			Assert.False(RemoteMail.GetMessageInfo(ivy.sessionStr, Ivy, "Drafts", uid).MessageFlags.IsDeleted);
+		}
+
+		/// <summary>
 		/// A contact, a task, a calendar event and a note saved on their pages are in the user's address book, task list,
 		/// calendar and notes (a contact without DisplayAs listed by its first and last name); the global address list shows the domain's users.
 		/// </summary>
