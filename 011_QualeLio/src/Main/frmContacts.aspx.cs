@@ -28,7 +28,7 @@ namespace QualeLio.Main
 
 		private void Page_Load(object sender, EventArgs e)
 		{
-			Title = Request.QueryString["friendlyName"] != null ? HttpUtility.HtmlDecode(Request.QueryString["friendlyName"]) : GlobalString("@MyContacts");
+			Title = Request.QueryString["friendlyName"] != null ? HttpUtility.HtmlEncode(HttpUtility.HtmlDecode(Request.QueryString["friendlyName"])) : GlobalString("@MyContacts");
 
 			bool shared;
 			ShareAccess access;
