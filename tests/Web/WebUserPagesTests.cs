@@ -349,5 +349,15 @@ namespace Tests.Web
 			Assert.Contains("frmMyShares.aspx", browser.Address);
 			Assert.Contains("Lea's days", browser.Get("Main/Sharing/frmMappedFolders.aspx"));
 		}
+
+		/// <summary>
+		/// The calendar's overview of a range that starts at a time of day shows each day from the start to before
+		/// the end.
+		/// </summary>
+		[Fact]
+		public void CalendarRangeStartingAtATimeOfDayIsShown()
+		{
+			Assert.Contains("January 01, 2024 - January 02, 2024", LogIn().Get("Main/Calendar/frmOverview.aspx?sDate=2024-01-01+08:00&eDate=2024-01-03"));
+		}
 	}
 }
