@@ -351,6 +351,30 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// A feed two users added stays among the shared feeds when the first of them deletes it from the list.
+		/// </summary>
+		[Fact]
+		public void SharedFeedStaysWhileAnotherUserHasIt()
+		{
+			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Noa Hill", "noa", ServiceFixture.Domain, "secret6"));
+			string url = "http://127.0.0.1:1/news.xml";
+			Browser ivy = LogIn();
+			foreach (Browser browser in new Browser[] { ivy, new Browser(web).LogIn("noa@" + ServiceFixture.Domain, "secret6") })
+			{
+				browser.Get("Main/frmAddRss.aspx");
+				NameValueCollection form = new NameValueCollection();
+				form["ctl00$MPH$NewFeedName"] = "News";
+				form["ctl00$MPH$NewFeedURL"] = url;
+				browser.PostBack("ctl00$MPH$SaveNewFeed", form);
+			}
+			ivy.Get("Main/frmRSSList.aspx");
+			NameValueCollection check = new NameValueCollection();
+			check["ctl00$MPH$HyperGrid1$check"] = TextHelper.HashString(url).ToString();
+			ivy.PostBack("ctl00$MPH$btnDelete", check);
+			Assert.Contains(RemoteMail.GetMainRSSFeeds().Feeds.ToArray(), f => ((RSSFeedData)f).Data == url);
+		}
+
+		/// <summary>
 		/// The calendar's overview of a range that starts at a time of day shows each day from the start to before
 		/// the end.
 		/// </summary>
