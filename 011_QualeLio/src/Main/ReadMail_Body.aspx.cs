@@ -561,8 +561,8 @@ namespace QualeLio.Main
                 {
                     if (VSFolder.ToLowerInvariant().Trim() == "junk e-mail")
                     {
-                        RemoteWrapper.ReportNotSpam(QualeLio.Global.CurrentUser, Global.CurrentUser.EmailAddress, VSFolder, VSMessageID);
-                        RemoteWrapper.MoveMessage(QualeLio.Global.CurrentUser, Global.CurrentUser.EmailAddress, VSFolder, Global.CurrentUser.EmailAddress, "Inbox", VSMessageID);
+                        RemoteWrapper.ReportNotSpam(QualeLio.Global.CurrentUser, VSEmail, VSFolder, VSMessageID);
+                        RemoteWrapper.MoveMessage(QualeLio.Global.CurrentUser, VSEmail, VSFolder, VSEmail, "Inbox", VSMessageID);
 
                         uint move = VSMessageID;
                         if (VSNextMessageID != uint.MaxValue)
@@ -589,8 +589,8 @@ namespace QualeLio.Main
                     }
                     else
                     {
-                        RemoteWrapper.ReportSpam(QualeLio.Global.CurrentUser, Global.CurrentUser.EmailAddress, VSFolder, VSMessageID);
-                        RemoteWrapper.MoveMessage(QualeLio.Global.CurrentUser, Global.CurrentUser.EmailAddress, VSFolder, Global.CurrentUser.EmailAddress, "Junk E-Mail", VSMessageID);
+                        RemoteWrapper.ReportSpam(QualeLio.Global.CurrentUser, VSEmail, VSFolder, VSMessageID);
+                        RemoteWrapper.MoveMessage(QualeLio.Global.CurrentUser, VSEmail, VSFolder, VSEmail, "Junk E-Mail", VSMessageID);
 
                         uint move = VSMessageID;
                         if (VSNextMessageID != uint.MaxValue)
