@@ -351,6 +351,20 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// A note saved from the notes list filtered by a colour leads back to that list.
+		/// </summary>
+		[Fact]
+		public void NoteSavedFromAColourFilteredListReturnsToIt()
+		{
+			Browser browser = LogIn();
+			browser.Get("Main/frmNote.aspx?color=Yellow");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtNote"] = "Buy stamps";
+			browser.PostBack("ctl00$MPH$btnSave", form);
+			Assert.Contains("frmNotes.aspx?color=Yellow", browser.Address);
+		}
+
+		/// <summary>
 		/// A feed two users added stays among the shared feeds when the first of them deletes it from the list.
 		/// </summary>
 		[Fact]
