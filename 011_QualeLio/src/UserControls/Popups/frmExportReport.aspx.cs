@@ -68,9 +68,12 @@ namespace QualeLio.UserControls.Popups
                 parameters.Add("EndDate", EvbeDex.ReportEngine.ReportUpdater.EndDate);
                 parameters.Add("GroupBy", EvbeDex.ReportEngine.ReportUpdater.GroupBy);
 
-                if (Request.QueryString["domain"] != null)
+                // Another domain or user is reported only for those frmViewReport lets drill to it.
+                bool mayDrill = Global.CurrentUser.securityFlags.IsSystemAdmin || Global.IsImpersonating;
+                if (Request.QueryString["domain"] != null && mayDrill)
                     parameters.Add("ImpDomainName", Request.QueryString["domain"]);
-                if (Request.QueryString["user"] != null)
+                if (Request.QueryString["user"] != null && (mayDrill || Global.CurrentUser.securityFlags.IsDomainAdmin
+                    && string.Equals(EvbeDex.Common.Parser.StripDomain(Request.QueryString["user"]), Global.CurrentUser.domain, StringComparison.OrdinalIgnoreCase)))
                     parameters.Add("ImpUserEmail", Request.QueryString["user"]);
                 // An unrecognised reportType leaves the list empty, so the export falls through to
                 // the no-items file below.
