@@ -86,6 +86,29 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// svcServerAdmin's SetRequestedSystemSettings renames the system administrator and gives a password holding
+		/// '=' in one call: the new name signs in with the whole new password. admin/admin is put back after.
+		/// </summary>
+		[Fact]
+		public void SystemSettingsChangeAdministratorNameAndPassword()
+		{
+			string reply = Soap(web, "svcServerAdmin", "SetRequestedSystemSettings", "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword>"
+				+ "<newSettings><string>adminusername=root</string><string>adminpassword=Pw=2root</string></newSettings>");
+			try
+			{
+				Assert.Contains("<Result>true</Result>", reply);
+				reply = Soap(web, "svcDomainAdmin", "GetAllDomains", "<AuthUserName>root</AuthUserName><AuthPassword>Pw=2root</AuthPassword>");
+				Assert.True(reply.Contains("<Result>true</Result>"), reply);
+			}
+			finally
+			{
+				foreach (string login in new string[] { "<AuthUserName>root</AuthUserName><AuthPassword>Pw=2root</AuthPassword>", "<AuthUserName>admin</AuthUserName><AuthPassword>Pw</AuthPassword>" })
+					Soap(web, "svcServerAdmin", "SetRequestedSystemSettings", login + "<newSettings><string>adminusername=admin</string><string>adminpassword=admin</string></newSettings>");
+			}
+			Assert.Contains("<Result>true</Result>", Soap(web, "svcDomainAdmin", "GetAllDomains", "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword>"));
+		}
+
+		/// <summary>
 		/// An activation asked for through svcProductInfo goes to the licence server's stand-in, which refuses the key;
 		/// the program stays unlicensed: the service holds no activation string and the licence is not activated.
 		/// </summary>
