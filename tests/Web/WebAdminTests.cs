@@ -109,6 +109,22 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// svcDomainAdmin reads back a domain's autoresponderrestriction as SetRequestedDomainSettings was given it.
+		/// </summary>
+		[Fact]
+		public void DomainSettingsReadAutoResponderRestrictionAsSet()
+		{
+			string auth = "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword><DomainName>" + ServiceFixture.Domain + "</DomainName>";
+			foreach (string restricted in new string[] { "True", "False" })
+			{
+				Assert.Contains("<Result>true</Result>", Soap(web, "svcDomainAdmin", "SetRequestedDomainSettings", auth
+					+ "<newSettings><string>autoresponderrestriction=" + restricted + "</string></newSettings>"));
+				Assert.Contains("<string>autoresponderrestriction=" + restricted + "</string>", Soap(web, "svcDomainAdmin", "GetRequestedDomainSettings", auth
+					+ "<requestedSettings><string>autoresponderrestriction</string></requestedSettings>"));
+			}
+		}
+
+		/// <summary>
 		/// An activation asked for through svcProductInfo goes to the licence server's stand-in, which refuses the key;
 		/// the program stays unlicensed: the service holds no activation string and the licence is not activated.
 		/// </summary>
