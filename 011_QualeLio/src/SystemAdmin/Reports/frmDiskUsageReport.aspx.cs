@@ -124,6 +124,8 @@ namespace QualeLio.SystemAdmin.Reports
         private void GenerateDataGrid(bool fromBtn)
         {
             string sortBy = SortList.SelectedValue;
+            if (SortDescendingCheck.Checked != sortBy.EndsWith(" desc"))
+                sortBy = SwitchSortOrder(sortBy);
 
             //sort tables
             DomainListTable = Utility.SortDataTable(DomainListTable, sortBy);
