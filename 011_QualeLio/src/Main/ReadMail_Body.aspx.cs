@@ -1572,7 +1572,7 @@ namespace QualeLio.Main
 			}
 			else
 			{
-				t = HtmlConverter.HtmlToPlainText(t);
+				t = HttpUtility.HtmlEncode(HtmlConverter.HtmlToPlainText(t));
 			}
 			string tmp = t.Replace("\r\n\r\n\r\n", "\r\n\r\n");
 			while (t.Length != tmp.Length)
