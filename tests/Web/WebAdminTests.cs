@@ -261,6 +261,21 @@ namespace Tests.Web
 				Assert.Null(reply);
 			}
 		}
+		/// <summary>
+		/// A domain's view link on the disk usage report (frmDomains with ImpersonateDomain and no page) signs the
+		/// system administrator in as the domain's administrator and opens the application.
+		/// </summary>
+		[Fact]
+		public void DiskUsageReportViewLinkOpensTheDomain()
+		{
+			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(false, true), "Gil Head", "gil", ServiceFixture.Domain, "secret6"));
+			Browser admin = new Browser(web).LogIn("admin", "admin");
+			admin.Get("SystemAdmin/Reports/frmDiskUsageReport.aspx");
+			Assert.Contains("../frmDomains.aspx?ImpersonateDomain=" + ServiceFixture.Domain, admin.PostBack("ctl00$MPH$GetReportButton", WebDomainAdminTests.Fields(admin.Page)));
+			admin.Get("SystemAdmin/frmDomains.aspx?ImpersonateDomain=" + ServiceFixture.Domain);
+			Assert.Contains("impersonating=true", admin.Address);
+		}
+
 			/// <summary>
 		/// Two messages sent by SMTP to ann are counted on the server statistics report that the system
 		/// administrator's report menu opens: in the messages grid the since-start row (read live) and, once the
