@@ -86,6 +86,45 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// svcServerAdmin's SetRequestedSystemSettings renames the system administrator and gives a password holding
+		/// '=' in one call: the new name signs in with the whole new password. admin/admin is put back after.
+		/// </summary>
+		[Fact]
+		public void SystemSettingsChangeAdministratorNameAndPassword()
+		{
+			string reply = Soap(web, "svcServerAdmin", "SetRequestedSystemSettings", "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword>"
+				+ "<newSettings><string>adminusername=root</string><string>adminpassword=Pw=2root</string></newSettings>");
+			try
+			{
+				Assert.Contains("<Result>true</Result>", reply);
+				reply = Soap(web, "svcDomainAdmin", "GetAllDomains", "<AuthUserName>root</AuthUserName><AuthPassword>Pw=2root</AuthPassword>");
+				Assert.True(reply.Contains("<Result>true</Result>"), reply);
+			}
+			finally
+			{
+				foreach (string login in new string[] { "<AuthUserName>root</AuthUserName><AuthPassword>Pw=2root</AuthPassword>", "<AuthUserName>admin</AuthUserName><AuthPassword>Pw</AuthPassword>" })
+					Soap(web, "svcServerAdmin", "SetRequestedSystemSettings", login + "<newSettings><string>adminusername=admin</string><string>adminpassword=admin</string></newSettings>");
+			}
+			Assert.Contains("<Result>true</Result>", Soap(web, "svcDomainAdmin", "GetAllDomains", "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword>"));
+		}
+
+		/// <summary>
+		/// svcDomainAdmin reads back a domain's autoresponderrestriction as SetRequestedDomainSettings was given it.
+		/// </summary>
+		[Fact]
+		public void DomainSettingsReadAutoResponderRestrictionAsSet()
+		{
+			string auth = "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword><DomainName>" + ServiceFixture.Domain + "</DomainName>";
+			foreach (string restricted in new string[] { "True", "False" })
+			{
+				Assert.Contains("<Result>true</Result>", Soap(web, "svcDomainAdmin", "SetRequestedDomainSettings", auth
+					+ "<newSettings><string>autoresponderrestriction=" + restricted + "</string></newSettings>"));
+				Assert.Contains("<string>autoresponderrestriction=" + restricted + "</string>", Soap(web, "svcDomainAdmin", "GetRequestedDomainSettings", auth
+					+ "<requestedSettings><string>autoresponderrestriction</string></requestedSettings>"));
+			}
+		}
+
+		/// <summary>
 		/// An activation asked for through svcProductInfo goes to the licence server's stand-in, which refuses the key;
 		/// the program stays unlicensed: the service holds no activation string and the licence is not activated.
 		/// </summary>
@@ -133,6 +172,28 @@ namespace Tests.Web
 			// her contact goes out as an Add of its vCard (base64), under the contact's id
 			Assert.Contains("<Add>", reply);
 			Assert.Contains("<LocURI>" + contact.guid + "</LocURI>", reply);
+		}
+
+		/// <summary>
+		/// A SyncML device signs in as a user whose password holds a colon: the basic credentials split at the
+		/// first colon only, so the sign-in is accepted (212).
+		/// </summary>
+		[Fact]
+		public void SyncMLSignInWithColonInPasswordAccepted()
+		{
+			if (ServiceFixture.Login("cole@" + ServiceFixture.Domain, "pw:1") == null)
+				RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Cole Reed", "cole", ServiceFixture.Domain, "pw:1"));
+
+			string cred = Convert.ToBase64String(Encoding.UTF8.GetBytes("cole@" + ServiceFixture.Domain + ":pw:1"));
+			string request = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><SyncML xmlns=\"SYNCML:SYNCML1.1\"><SyncHdr><VerDTD>1.1</VerDTD><VerProto>SyncML/1.1</VerProto>"
+				+ "<SessionID>1</SessionID><MsgID>1</MsgID><Target><LocURI>" + web.Url + "Sync/Default.aspx</LocURI></Target><Source><LocURI>IMEI:0002</LocURI></Source>"
+				+ "<Cred><Meta><Format xmlns=\"syncml:metinf\">b64</Format><Type xmlns=\"syncml:metinf\">syncml:auth-basic</Type></Meta><Data>" + cred + "</Data></Cred></SyncHdr>"
+				+ "<SyncBody><Final/></SyncBody></SyncML>";
+			WebClient client = new WebClient();
+			client.Headers["Content-Type"] = "application/vnd.syncml+xml";
+			string reply = Encoding.UTF8.GetString(client.UploadData(web.Url + "Sync/Default.aspx", Encoding.UTF8.GetBytes(request)));
+
+			Assert.True(reply.Contains("<Cmd>SyncHdr</Cmd>") && reply.Contains("<Data>212</Data>"), reply);
 		}
 
 		/// <summary>
@@ -200,6 +261,21 @@ namespace Tests.Web
 				Assert.Null(reply);
 			}
 		}
+		/// <summary>
+		/// A domain's view link on the disk usage report (frmDomains with ImpersonateDomain and no page) signs the
+		/// system administrator in as the domain's administrator and opens the application.
+		/// </summary>
+		[Fact]
+		public void DiskUsageReportViewLinkOpensTheDomain()
+		{
+			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(false, true), "Gil Head", "gil", ServiceFixture.Domain, "secret6"));
+			Browser admin = new Browser(web).LogIn("admin", "admin");
+			admin.Get("SystemAdmin/Reports/frmDiskUsageReport.aspx");
+			Assert.Contains("../frmDomains.aspx?ImpersonateDomain=" + ServiceFixture.Domain, admin.PostBack("ctl00$MPH$GetReportButton", WebDomainAdminTests.Fields(admin.Page)));
+			admin.Get("SystemAdmin/frmDomains.aspx?ImpersonateDomain=" + ServiceFixture.Domain);
+			Assert.Contains("impersonating=true", admin.Address);
+		}
+
 			/// <summary>
 		/// Two messages sent by SMTP to ann are counted on the server statistics report that the system
 		/// administrator's report menu opens: in the messages grid the since-start row (read live) and, once the

@@ -207,6 +207,20 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// A message whose move fails (the target mailbox does not exist) stays where it was, not marked deleted.
+		/// </summary>
+		[Fact]
+		public void MessageWhoseMoveFailsIsKept()
+		{
+			UserData ivy = ServiceFixture.Login(Ivy, "secret1");
+			ivy.password = "secret1";
+			uint uid = RemoteMail.SaveDraftMessage(ivy.sessionStr, Ivy, "From: " + Ivy + "\r\nTo: sam@outside.test\r\nSubject: Keep me\r\n\r\nhello");
+			System.Reflection.Assembly.Load("QualeLio").GetType("QualeLio.HelperClasses.RemoteWrapper").GetMethod("MoveMessage")
+				.Invoke(null, new object[] { ivy, Ivy, "Drafts", "nobody@" + ServiceFixture.Domain, "Inbox", uid });
+			Assert.False(RemoteMail.GetMessageInfo(ivy.sessionStr, Ivy, "Drafts", uid).MessageFlags.IsDeleted);
+		}
+
+		/// <summary>
 		/// A contact, a task, a calendar event and a note saved on their pages are in the user's address book, task list,
 		/// calendar and notes (a contact without DisplayAs listed by its first and last name); the global address list shows the domain's users.
 		/// </summary>
@@ -334,6 +348,54 @@ namespace Tests.Web
 			browser.PostBack("ctl00$MPH$btnConnect", form);
 			Assert.Contains("frmMyShares.aspx", browser.Address);
 			Assert.Contains("Lea's days", browser.Get("Main/Sharing/frmMappedFolders.aspx"));
+		}
+
+		/// <summary>
+		/// A note saved from the notes list filtered by a colour leads back to that list.
+		/// </summary>
+		[Fact]
+		public void NoteSavedFromAColourFilteredListReturnsToIt()
+		{
+			Browser browser = LogIn();
+			browser.Get("Main/frmNote.aspx?color=Yellow");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtNote"] = "Buy stamps";
+			browser.PostBack("ctl00$MPH$btnSave", form);
+			Assert.Contains("frmNotes.aspx?color=Yellow", browser.Address);
+		}
+
+		/// <summary>
+		/// A feed two users added stays among the shared feeds when the first of them deletes it from the list.
+		/// </summary>
+		[Fact]
+		public void SharedFeedStaysWhileAnotherUserHasIt()
+		{
+			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Noa Hill", "noa", ServiceFixture.Domain, "secret6"));
+			string url = "http://127.0.0.1:1/news.xml";
+			Browser ivy = LogIn();
+			foreach (Browser browser in new Browser[] { ivy, new Browser(web).LogIn("noa@" + ServiceFixture.Domain, "secret6") })
+			{
+				browser.Get("Main/frmAddRss.aspx");
+				NameValueCollection form = new NameValueCollection();
+				form["ctl00$MPH$NewFeedName"] = "News";
+				form["ctl00$MPH$NewFeedURL"] = url;
+				browser.PostBack("ctl00$MPH$SaveNewFeed", form);
+			}
+			ivy.Get("Main/frmRSSList.aspx");
+			NameValueCollection check = new NameValueCollection();
+			check["ctl00$MPH$HyperGrid1$check"] = TextHelper.HashString(url).ToString();
+			ivy.PostBack("ctl00$MPH$btnDelete", check);
+			Assert.Contains(RemoteMail.GetMainRSSFeeds().Feeds.ToArray(), f => ((RSSFeedData)f).Data == url);
+		}
+
+		/// <summary>
+		/// The calendar's overview of a range that starts at a time of day shows each day from the start to before
+		/// the end.
+		/// </summary>
+		[Fact]
+		public void CalendarRangeStartingAtATimeOfDayIsShown()
+		{
+			Assert.Contains("January 01, 2024 - January 02, 2024", LogIn().Get("Main/Calendar/frmOverview.aspx?sDate=2024-01-01+08:00&eDate=2024-01-03"));
 		}
 	}
 }
