@@ -864,9 +864,6 @@ public class ListProcessor
     /// </summary>
     private MimeReader message = null;
 
-    // global variable for use when converting from html to text
-    private static string textPart = "";
-
     /// <summary>
     /// A list.
     /// </summary>
