@@ -186,9 +186,9 @@ namespace QualeLio.UserControls
         private string GetPlainText()
         {
             UserMailSettingsData settings = UserCache.GetUsersMailSettings(Global.CurrentUser, Global.CurrentUser.EmailAddress);
-            bool isHTML;
-            string retVal = Message.GetPlainText(out isHTML, EvbeDex.Common.Text.Encoder.GetEncoder(settings.textEncoding).BodyName);
-            if (isHTML)
+            bool wasOriginallyText;
+            string retVal = Message.GetPlainText(out wasOriginallyText, EvbeDex.Common.Text.Encoder.GetEncoder(settings.textEncoding).BodyName);
+            if (wasOriginallyText)
             {
                 // Text that may contain markup is encoded so it shows literally.
                 retVal = HttpUtility.HtmlEncode(retVal);
