@@ -39,24 +39,24 @@ namespace QualeLio.SystemAdmin
 			StringBuilder sb = new StringBuilder();
 			foreach(Notification note in Notification.GetAll())
 			{
-				string s1 = string.Empty;
-				string s2 = string.Empty;
+				string levelText = string.Empty;
+				string levelClass = string.Empty;
 				switch(note.Level)
 				{
 					case Notification.WarningLevel.Error:
-						s1 = PageString("Error");
-						s2 = "NotificationError";
+						levelText = PageString("Error");
+						levelClass = "NotificationError";
 						break;
 					case Notification.WarningLevel.Information:
-						s1 = PageString("Information");
-						s2 = "NotificationInformation";
+						levelText = PageString("Information");
+						levelClass = "NotificationInformation";
 						break;
 					case Notification.WarningLevel.None:
-						s1 = "";
+						levelText = "";
 						break;
 					case Notification.WarningLevel.Warning:
-						s1 = GlobalString("@Warning");
-						s2 = "NotificationWarning";
+						levelText = GlobalString("@Warning");
+						levelClass = "NotificationWarning";
 						break;
 					default:
 						break;
@@ -71,11 +71,11 @@ namespace QualeLio.SystemAdmin
 				// The format string uses placeholders up to {3}; removeUrl is passed as {4} but is
 				// not referenced there.
 				sb.AppendFormat("<table width=100% cellpadding=4 cellspacing=0 border=0><tr><td class=\"{3}Header\">{0}</td><td class=\"{3}Tag\" align=right>{1}</td></tr><tr><td class=\"{3}Body\" align=justify colspan=2>{2}</td></tr>",
-					note.Title, s1, note.Body, s2, removeUrl);
+					note.Title, levelText, note.Body, levelClass, removeUrl);
 				if(note.HelpLink.Length > 0)
 				{
 					sb.AppendFormat("<tr><td class=\"{2}Body\" colspan=2>" + PageString("MoreInfo") + "</td></tr>",
-						note.HelpLink, (note.HelpLink.ToLowerInvariant().StartsWith("http://") ? "target=\"_blank\"" : ""), s2);
+						note.HelpLink, (note.HelpLink.ToLowerInvariant().StartsWith("http://") ? "target=\"_blank\"" : ""), levelClass);
 				}
 				sb.AppendFormat("<tr><td>" + PageString("Remove") + "</td></tr>", removeUrl);
 				sb.Append("</table>");
