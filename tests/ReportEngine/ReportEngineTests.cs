@@ -39,9 +39,9 @@ namespace Tests.ReportEngine
 		public void ShippedReportSortsRowsAndTotalsTheFooterColumns()
 		{
 			string dir = AppDomain.CurrentDomain.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(dir, "011_QualeLio")))
+			while (!Directory.Exists(Path.Combine(dir, "QualeLio")))
 				dir = Path.GetDirectoryName(dir);
-			ReportingEngine.ConfigDirectory = Path.Combine(dir, "011_QualeLio", "src", "App_Data", "Definitions") + "\\";
+			ReportingEngine.ConfigDirectory = Path.Combine(dir, "QualeLio", "src", "App_Data", "Definitions") + "\\";
 			ReportingEngine.TemporaryDirectory = Path.Combine(Path.GetTempPath(), "reporttest");
 			ReportingEngine.AddColorWheel(ReportingEngine.ConfigDirectory + @"Config\Colors.xml");
 			ReportingEngine.AddDataItems(ReportingEngine.ConfigDirectory + @"Config\DataItems.xml");

@@ -40,7 +40,7 @@ namespace Tests.Service
 			System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 17001);
 			probe.Start();
 			probe.Stop();
-			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(root, "006_EvbeDexZallaLio/bin/EvbeDex.ZallaLio.exe") + "\"");
+			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(root, "EvbeDex.ZallaLio/bin/EvbeDex.ZallaLio.exe") + "\"");
 			psi.UseShellExecute = false;
 			psi.RedirectStandardInput = true;
 			psi.EnvironmentVariables["ZALLALIO_DATA"] = folder;

@@ -28,7 +28,7 @@ namespace Tests.Web
 				root = Path.GetDirectoryName(root.TrimEnd('/'));
 			int port = TcpServerTests.FreePort();
 			Url = "http://127.0.0.1:" + port + "/";
-			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(root, "011_QualeLio/src/bin/QualeLio.Host.exe") + "\" " + port);
+			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(root, "QualeLio/src/bin/QualeLio.Host.exe") + "\" " + port);
 			psi.UseShellExecute = false;
 			psi.RedirectStandardOutput = true;
 			psi.EnvironmentVariables["MONO_IOMAP"] = "all";

@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests.Web
 {
 	/// <summary>
-	/// The web interface as README starts it: its host on the web root (011_QualeLio/src) on a 127.0.0.1 port,
+	/// The web interface as README starts it: its host on the web root (QualeLio/src) on a 127.0.0.1 port,
 	/// spoken to over HTTP.
 	/// </summary>
 	public class WebHostLoginTests
@@ -33,7 +33,7 @@ namespace Tests.Web
 			int port = ((IPEndPoint)free.LocalEndpoint).Port;
 			free.Stop();
 
-			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(root, "011_QualeLio/src/bin/QualeLio.Host.exe") + "\" " + port);
+			ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + Path.Combine(root, "QualeLio/src/bin/QualeLio.Host.exe") + "\" " + port);
 			psi.UseShellExecute = false;
 			psi.RedirectStandardOutput = true;
 			psi.EnvironmentVariables["MONO_IOMAP"] = "all";

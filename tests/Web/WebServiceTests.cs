@@ -18,9 +18,9 @@ namespace Tests.Web
 		public void DomainListRefusesCredentialsTheServiceDoesNotAccept()
 		{
 			string dir = AppDomain.CurrentDomain.BaseDirectory;
-			while (!Directory.Exists(Path.Combine(dir, "011_QualeLio")))
+			while (!Directory.Exists(Path.Combine(dir, "QualeLio")))
 				dir = Path.GetDirectoryName(dir);
-			string root = Path.Combine(dir, "011_QualeLio", "src");
+			string root = Path.Combine(dir, "QualeLio", "src");
 			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 			free.Start();
 			int port = ((IPEndPoint)free.LocalEndpoint).Port;
