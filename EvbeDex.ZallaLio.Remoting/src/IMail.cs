@@ -95,16 +95,16 @@ namespace EvbeDex.ZallaLio.Remoting
 		void				DeleteDomainAlias(string sessionStr, string aliasName);
 
 		// Ldap
-		LDAP_Group[]		LDAP_GetGroups(string domain);
-		LDAP_Group[]		LDAP_GetOtherGroups(string domain);
-		LDAP_Group			LDAP_GetGroup(string groupID);
-		void				LDAP_AddGroup(LDAP_Group group);
-		void				LDAP_DeleteGroup(string groupID);
-		bool				LDAP_DoesGroupExist(string name);
-		bool				LDAP_IsAnonymousAccessEnabled();
-		void				LDAP_SetAnonymousAccess(bool enabled);
-		string[]			LDAP_GetDefaultGroupDomains();
-		void				LDAP_UpdateDefaultGroupDomains(string[] domains);
+		LDAP_Group[]		LDAP_GetGroups(string sessionStr, string domain);
+		LDAP_Group[]		LDAP_GetOtherGroups(string sessionStr, string domain);
+		LDAP_Group			LDAP_GetGroup(string sessionStr, string groupID);
+		void				LDAP_AddGroup(string sessionStr, LDAP_Group group);
+		void				LDAP_DeleteGroup(string sessionStr, string groupID);
+		bool				LDAP_DoesGroupExist(string sessionStr, string name);
+		bool				LDAP_IsAnonymousAccessEnabled(string sessionStr);
+		void				LDAP_SetAnonymousAccess(string sessionStr, bool enabled);
+		string[]			LDAP_GetDefaultGroupDomains(string sessionStr);
+		void				LDAP_UpdateDefaultGroupDomains(string sessionStr, string[] domains);
 
 		// Other
 		ContactData[]		GetActiveDirectoryUsers(string fqdn, bool handleErrors);

@@ -3825,46 +3825,46 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// </summary>
 		/// <param name="domain">The domain that you are requesting the list of groups from.  *specify empty string or null for all groups from all domains*</param>
 		/// <returns></returns>
-		public static LDAP_Group[] LDAP_GetGroups(string domain)
+		public static LDAP_Group[] LDAP_GetGroups(string sessionStr, string domain)
 		{
 			if(!IsConnected) throw(new Exception("Not connected to remote server."));
 
 			// An empty or null domain asks for groups from all domains, according to the parameter
 			// notes. The value is passed through unchanged.
-			return mail.LDAP_GetGroups(domain);
+			return mail.LDAP_GetGroups(sessionStr, domain);
 		}
 
 		/// <summary>
 		/// Use this method to find out if anonymous access is enabled
 		/// </summary>
 		/// <returns>Value indicating if anonymouse access is enabled or not</returns>
-		public static bool LDAP_IsAnonymousAccessEnabled()
+		public static bool LDAP_IsAnonymousAccessEnabled(string sessionStr)
 		{
 			if(!IsConnected) throw(new Exception("Not connected to remote server."));
 
-			return mail.LDAP_IsAnonymousAccessEnabled();
+			return mail.LDAP_IsAnonymousAccessEnabled(sessionStr);
 		}
 
 		/// <summary>
 		/// Use this method to enable/disable anonymous access
 		/// </summary>
 		/// <param name="enabled">Toggle value that allows you to set "anonymous" to enabled/disabled</param>
-		public static void LDAP_SetAnonymousAccess(bool enabled)
+		public static void LDAP_SetAnonymousAccess(string sessionStr, bool enabled)
 		{
 			if(!IsConnected) throw(new Exception("Not connected to remote server."));
 
-			mail.LDAP_SetAnonymousAccess(enabled);
+			mail.LDAP_SetAnonymousAccess(sessionStr, enabled);
 		}
 
 		/// <summary>
 		/// Get a list of default group domains.  By-default all domains are available, or this list.
 		/// </summary>
 		/// <returns></returns>
-		public static string[] LDAP_GetDefaultGroupDomains()
+		public static string[] LDAP_GetDefaultGroupDomains(string sessionStr)
 		{
 			if(!IsConnected) throw(new Exception("Not connected to remote server."));
 
-			return mail.LDAP_GetDefaultGroupDomains();
+			return mail.LDAP_GetDefaultGroupDomains(sessionStr);
 		}
         #endregion
 
@@ -3885,11 +3885,11 @@ namespace EvbeDex.ZallaLio.Remoting
         /// This method is here to allow us to change code for our client-side calls without changing code all over the code, in case we have to change this later.
         /// </summary>
         /// <returns></returns>
-        public static LDAP_Group[] LDAP_GetOtherGroups(string domain)
+        public static LDAP_Group[] LDAP_GetOtherGroups(string sessionStr, string domain)
         {
             if (!IsConnected) throw (new Exception("Not connected to remote server."));
 
-            return mail.LDAP_GetOtherGroups(domain);
+            return mail.LDAP_GetOtherGroups(sessionStr, domain);
         }
 
         /// <summary>
@@ -3897,11 +3897,11 @@ namespace EvbeDex.ZallaLio.Remoting
         /// </summary>
         /// <param name="groupName"></param>
         /// <returns></returns>
-        public static LDAP_Group LDAP_GetGroup(string groupID)
+        public static LDAP_Group LDAP_GetGroup(string sessionStr, string groupID)
         {
             if (!IsConnected) throw (new Exception("Not connected to remote server."));
 
-            return mail.LDAP_GetGroup(groupID);
+            return mail.LDAP_GetGroup(sessionStr, groupID);
         }
 
         /// <summary>
@@ -3909,11 +3909,11 @@ namespace EvbeDex.ZallaLio.Remoting
         /// </summary>
         /// <param name="group"></param>
         /// <returns></returns>
-        public static void LDAP_AddGroup(LDAP_Group group)
+        public static void LDAP_AddGroup(string sessionStr, LDAP_Group group)
         {
             if (!IsConnected) throw (new Exception("Not connected to remote server."));
 
-            mail.LDAP_AddGroup(group);
+            mail.LDAP_AddGroup(sessionStr, group);
         }
 
         /// <summary>
@@ -3921,11 +3921,11 @@ namespace EvbeDex.ZallaLio.Remoting
         /// </summary>
         /// <param name="groupID"></param>
         /// <returns></returns>
-        public static void LDAP_DeleteGroup(string groupID)
+        public static void LDAP_DeleteGroup(string sessionStr, string groupID)
         {
             if (!IsConnected) throw (new Exception("Not connected to remote server."));
 
-            mail.LDAP_DeleteGroup(groupID);
+            mail.LDAP_DeleteGroup(sessionStr, groupID);
         }
 
         /// <summary>
@@ -3933,22 +3933,22 @@ namespace EvbeDex.ZallaLio.Remoting
         /// </summary>
         /// <param name="name"></param>
         /// <returns></returns>
-        public static bool LDAP_DoesGroupExist(string name)
+        public static bool LDAP_DoesGroupExist(string sessionStr, string name)
         {
             if (!IsConnected) throw (new Exception("Not connected to remote server."));
 
-            return mail.LDAP_DoesGroupExist(name);
+            return mail.LDAP_DoesGroupExist(sessionStr, name);
         }
 
         /// <summary>
         /// Applies a default group list.  (Wipes out the old list)
         /// </summary>
         /// <param name="groups"></param>
-        public static void LDAP_UpdateDefaultGroupDomains(string[] domains)
+        public static void LDAP_UpdateDefaultGroupDomains(string sessionStr, string[] domains)
         {
             if (!IsConnected) throw (new Exception("Not connected to remote server."));
 
-            mail.LDAP_UpdateDefaultGroupDomains(domains);
+            mail.LDAP_UpdateDefaultGroupDomains(sessionStr, domains);
         }
         #endregion
 

@@ -13,13 +13,17 @@ namespace EvbeDex.ZallaLio.Remoting
     public partial class Mail : MarshalByRefObject, IMail
     {
         #region LDAP Groups
-        public void LDAP_DeleteGroup(string groupID)
+        public void LDAP_DeleteGroup(string sessionStr, string groupID)
         {
+            if (RemoteSecurity.IsSessionValid(sessionStr) == false)
+                throw new SessionTimeOutException();
             Mailman.Get().LDAP_Config.RemoveGroup(groupID);
         }
 
-        public bool LDAP_DoesGroupExist(string name)
+        public bool LDAP_DoesGroupExist(string sessionStr, string name)
         {
+            if (RemoteSecurity.IsSessionValid(sessionStr) == false)
+                throw new SessionTimeOutException();
             return Mailman.Get().LDAP_Config.Exists(name);
         }
         #endregion

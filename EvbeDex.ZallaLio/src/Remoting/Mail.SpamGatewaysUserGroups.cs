@@ -754,8 +754,12 @@ namespace EvbeDex.ZallaLio.Remoting
     /// </summary>
     /// <param name="domain">The domain</param>
     /// <returns>An array of the LDAP groups that belong to the passed in domain</returns>
-    public LDAP_Group[] LDAP_GetGroups(string domain)
+    public LDAP_Group[] LDAP_GetGroups(string sessionStr, string domain)
     {
+      if (!RemoteSecurity.IsSessionValid(sessionStr))
+      {
+        throw new SessionTimeOutException();
+      }
       // Get the groups
       LdapGroup[] mailGroups = Mailman.Get().LDAP_Config.GetGroups(domain);
 
@@ -778,8 +782,12 @@ namespace EvbeDex.ZallaLio.Remoting
     /// Get the Default groups domains for LDAP
     /// </summary>
     /// <returns></returns>
-    public string[] LDAP_GetDefaultGroupDomains()
+    public string[] LDAP_GetDefaultGroupDomains(string sessionStr)
     {
+      if (!RemoteSecurity.IsSessionValid(sessionStr))
+      {
+        throw new SessionTimeOutException();
+      }
       return Mailman.Get().LDAP_Config.DefaultGroupDomains;
     }
 
@@ -787,8 +795,12 @@ namespace EvbeDex.ZallaLio.Remoting
     /// Updated the Default groups domains for LDAP
     /// </summary>
     /// <param name="domains"></param>
-    public void LDAP_UpdateDefaultGroupDomains(string[] domains)
+    public void LDAP_UpdateDefaultGroupDomains(string sessionStr, string[] domains)
     {
+      if (!RemoteSecurity.IsSessionValid(sessionStr))
+      {
+        throw new SessionTimeOutException();
+      }
       Mailman.Get().LDAP_Config.UpdateDefaultGroupDomains(domains);
     }
 
@@ -796,8 +808,12 @@ namespace EvbeDex.ZallaLio.Remoting
     /// Checks to see if anonymous LDAP connections are allowed
     /// </summary>
     /// <returns></returns>
-    public bool LDAP_IsAnonymousAccessEnabled()
+    public bool LDAP_IsAnonymousAccessEnabled(string sessionStr)
     {
+      if (!RemoteSecurity.IsSessionValid(sessionStr))
+      {
+        throw new SessionTimeOutException();
+      }
       return Mailman.Get().LDAP_Config.AnonymousAccessEnabled;
     }
 
@@ -805,8 +821,12 @@ namespace EvbeDex.ZallaLio.Remoting
     /// Sets whether or not anonymous LDAP connections are allowed
     /// </summary>
     /// <param name="enabled"></param>
-    public void LDAP_SetAnonymousAccess(bool enabled)
+    public void LDAP_SetAnonymousAccess(string sessionStr, bool enabled)
     {
+      if (!RemoteSecurity.IsSessionValid(sessionStr))
+      {
+        throw new SessionTimeOutException();
+      }
       Mailman.Get().LDAP_Config.AnonymousAccessEnabled = enabled;
     }
 
@@ -815,8 +835,12 @@ namespace EvbeDex.ZallaLio.Remoting
     /// </summary>
     /// <param name="domain">The domain</param>
     /// <returns>An array of the LDAP groups that don't belong to the passed in domain</returns>
-    public LDAP_Group[] LDAP_GetOtherGroups(string domain)
+    public LDAP_Group[] LDAP_GetOtherGroups(string sessionStr, string domain)
     {
+      if (!RemoteSecurity.IsSessionValid(sessionStr))
+      {
+        throw new SessionTimeOutException();
+      }
       // Get the groups
       LdapGroup[] mailGroups = Mailman.Get().LDAP_Config.GetOtherGroups(domain);
 
@@ -840,8 +864,12 @@ namespace EvbeDex.ZallaLio.Remoting
     /// </summary>
     /// <param name="groupID">The unique group identifier</param>
     /// <returns>The LDAP group for the passed in unique identifier</returns>
-    public LDAP_Group LDAP_GetGroup(string groupID)
+    public LDAP_Group LDAP_GetGroup(string sessionStr, string groupID)
     {
+      if (!RemoteSecurity.IsSessionValid(sessionStr))
+      {
+        throw new SessionTimeOutException();
+      }
       LdapGroup mailGroup = Mailman.Get().LDAP_Config.GetGroup(groupID);
       if (mailGroup == null)
       {
@@ -860,8 +888,12 @@ namespace EvbeDex.ZallaLio.Remoting
     /// Add a LdapGroup
     /// </summary>
     /// <param name="group">The LdapGroup to add</param>
-    public void LDAP_AddGroup(LDAP_Group group)
+    public void LDAP_AddGroup(string sessionStr, LDAP_Group group)
     {
+      if (!RemoteSecurity.IsSessionValid(sessionStr))
+      {
+        throw new SessionTimeOutException();
+      }
       // Need to convert over the domains
       ArrayList params_domains = new ArrayList();
       if (group.Domains != null)

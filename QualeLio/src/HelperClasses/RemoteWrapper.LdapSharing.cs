@@ -464,20 +464,19 @@ namespace QualeLio.HelperClasses
 		#region LDAP Stuff
 
         /// <summary>
-        /// The remote call takes no session, so the login on timeout only changes the local copy
-        /// and the retry is made the same way as the first call.
+        /// A session timeout is retried once with the session of a new login.
         /// </summary>
         public static LDAP_Group[] LDAP_GetGroups(string domain, UserData userData)
         {
             try
             {
-                return RemoteMail.LDAP_GetGroups(domain);
+                return RemoteMail.LDAP_GetGroups(userData.sessionStr, domain);
             }
             catch (SessionTimeOutException)
             {
                 // Start the session again
                 userData = Login(userData.EmailAddress, userData.password);
-                return RemoteMail.LDAP_GetGroups(domain);
+                return RemoteMail.LDAP_GetGroups(userData.sessionStr, domain);
             }
         }
 
@@ -485,13 +484,13 @@ namespace QualeLio.HelperClasses
         {
             try
             {
-                return RemoteMail.LDAP_IsAnonymousAccessEnabled();
+                return RemoteMail.LDAP_IsAnonymousAccessEnabled(userData.sessionStr);
             }
             catch (SessionTimeOutException)
             {
                 // Start the session again
                 userData = Login(userData.EmailAddress, userData.password);
-                return RemoteMail.LDAP_IsAnonymousAccessEnabled();
+                return RemoteMail.LDAP_IsAnonymousAccessEnabled(userData.sessionStr);
             }
         }
 
@@ -499,13 +498,13 @@ namespace QualeLio.HelperClasses
         {
             try
             {
-                RemoteMail.LDAP_SetAnonymousAccess(enabled);
+                RemoteMail.LDAP_SetAnonymousAccess(userData.sessionStr, enabled);
             }
             catch (SessionTimeOutException)
             {
                 // Start the session again
                 userData = Login(userData.EmailAddress, userData.password);
-                RemoteMail.LDAP_SetAnonymousAccess(enabled);
+                RemoteMail.LDAP_SetAnonymousAccess(userData.sessionStr, enabled);
             }
         }
 
@@ -513,13 +512,13 @@ namespace QualeLio.HelperClasses
         {
             try
             {
-                return RemoteMail.LDAP_GetDefaultGroupDomains();
+                return RemoteMail.LDAP_GetDefaultGroupDomains(userData.sessionStr);
             }
             catch (SessionTimeOutException)
             {
                 // Start the session again
                 userData = Login(userData.EmailAddress, userData.password);
-                return RemoteMail.LDAP_GetDefaultGroupDomains();
+                return RemoteMail.LDAP_GetDefaultGroupDomains(userData.sessionStr);
             }
         }
 
@@ -527,13 +526,13 @@ namespace QualeLio.HelperClasses
         {
             try
             {
-                return RemoteMail.LDAP_GetOtherGroups(domain);
+                return RemoteMail.LDAP_GetOtherGroups(userData.sessionStr, domain);
             }
             catch (SessionTimeOutException)
             {
                 // Start the session again
                 userData = Login(userData.EmailAddress, userData.password);
-                return RemoteMail.LDAP_GetOtherGroups(domain);
+                return RemoteMail.LDAP_GetOtherGroups(userData.sessionStr, domain);
             }
         }
 
@@ -541,13 +540,13 @@ namespace QualeLio.HelperClasses
         {
             try
             {
-                return RemoteMail.LDAP_GetGroup(groupID);
+                return RemoteMail.LDAP_GetGroup(userData.sessionStr, groupID);
             }
             catch (SessionTimeOutException)
             {
                 // Start the session again
                 userData = Login(userData.EmailAddress, userData.password);
-                return RemoteMail.LDAP_GetGroup(groupID);
+                return RemoteMail.LDAP_GetGroup(userData.sessionStr, groupID);
             }
         }
 
@@ -555,13 +554,13 @@ namespace QualeLio.HelperClasses
         {
             try
             {
-                RemoteMail.LDAP_AddGroup(group);
+                RemoteMail.LDAP_AddGroup(userData.sessionStr, group);
             }
             catch (SessionTimeOutException)
             {
                 // Start the session again
                 userData = Login(userData.EmailAddress, userData.password);
-                RemoteMail.LDAP_AddGroup(group);
+                RemoteMail.LDAP_AddGroup(userData.sessionStr, group);
             }
         }
 
@@ -569,13 +568,13 @@ namespace QualeLio.HelperClasses
         {
             try
             {
-                RemoteMail.LDAP_DeleteGroup(groupID);
+                RemoteMail.LDAP_DeleteGroup(userData.sessionStr, groupID);
             }
             catch (SessionTimeOutException)
             {
                 // Start the session again
                 userData = Login(userData.EmailAddress, userData.password);
-                RemoteMail.LDAP_DeleteGroup(groupID);
+                RemoteMail.LDAP_DeleteGroup(userData.sessionStr, groupID);
             }
         }
 
@@ -583,26 +582,26 @@ namespace QualeLio.HelperClasses
         {
             try
             {
-                RemoteMail.LDAP_UpdateDefaultGroupDomains(domains);
+                RemoteMail.LDAP_UpdateDefaultGroupDomains(userData.sessionStr, domains);
             }
             catch (SessionTimeOutException)
             {
                 // Start the session again
                 userData = Login(userData.EmailAddress, userData.password);
-                RemoteMail.LDAP_UpdateDefaultGroupDomains(domains);
+                RemoteMail.LDAP_UpdateDefaultGroupDomains(userData.sessionStr, domains);
             }
         }
         public static bool LDAP_DoesGroupExist(string name, UserData userData)
         {
 			try
 			{
-				return RemoteMail.LDAP_DoesGroupExist(name);
+				return RemoteMail.LDAP_DoesGroupExist(userData.sessionStr, name);
 			}
 			catch (SessionTimeOutException)
 			{
 				// Start the session again
 				userData = Login(userData.EmailAddress, userData.password);
-				return RemoteMail.LDAP_DoesGroupExist(name);
+				return RemoteMail.LDAP_DoesGroupExist(userData.sessionStr, name);
 			}
 		}
 		#endregion
