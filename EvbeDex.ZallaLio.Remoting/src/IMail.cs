@@ -107,7 +107,7 @@ namespace EvbeDex.ZallaLio.Remoting
 		void				LDAP_UpdateDefaultGroupDomains(string sessionStr, string[] domains);
 
 		// Other
-		ContactData[]		GetActiveDirectoryUsers(string fqdn, bool handleErrors);
+		ContactData[]		GetActiveDirectoryUsers(string sessionStr, string fqdn, bool handleErrors);
 
 		// Folder Lists
 		Folder[]			ListFolders(string sessionStr, string emailAddress, bool recursive);

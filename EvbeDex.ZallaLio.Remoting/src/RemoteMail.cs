@@ -3872,11 +3872,11 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Gets the contact data for all the users in the specified active directory
         /// </summary>
-        public static ContactData[] GetActiveDirectoryUsers(string fqdn, bool handleErrors)
+        public static ContactData[] GetActiveDirectoryUsers(string sessionStr, string fqdn, bool handleErrors)
         {
             if (!IsConnected) throw (new Exception("Not connected to remote server."));
 
-            return mail.GetActiveDirectoryUsers(fqdn, handleErrors);
+            return mail.GetActiveDirectoryUsers(sessionStr, fqdn, handleErrors);
         }
         #endregion
 

@@ -254,7 +254,7 @@ namespace Tests.Service
 			try
 			{
 				Process.Start("ldapadd", "-x -H ldap://127.0.0.1:" + port + " -D cn=admin,dc=example,dc=test -w secret -f " + ldif).WaitForExit();
-				ContactData[] users = RemoteMail.GetActiveDirectoryUsers("LDAP://127.0.0.1:" + port + "/CN=Users,DC=example,DC=test", false);
+				ContactData[] users = RemoteMail.GetActiveDirectoryUsers(service.Admin.sessionStr, "LDAP://127.0.0.1:" + port + "/CN=Users,DC=example,DC=test", false);
 				Assert.Equal(new string[] { "carl Carl Jones", "dana Dana Smith" }, Array.ConvertAll(users, u => u.Username + " " + u.DisplayAs).OrderBy(s => s));
 			}
 			finally

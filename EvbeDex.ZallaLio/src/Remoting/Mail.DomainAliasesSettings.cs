@@ -28,8 +28,10 @@ namespace EvbeDex.ZallaLio.Remoting
         }
         #endregion
 
-        public ContactData[] GetActiveDirectoryUsers(string fqdn, bool handleErrors)
+        public ContactData[] GetActiveDirectoryUsers(string sessionStr, string fqdn, bool handleErrors)
         {
+            if (RemoteSecurity.IsSessionValid(sessionStr) == false)
+                throw new SessionTimeOutException();
             UserDirectory dir = new UserDirectory();
             ContactInfo[] conts = dir.GetUsers(fqdn, handleErrors);
             ArrayList arrRet = new ArrayList();

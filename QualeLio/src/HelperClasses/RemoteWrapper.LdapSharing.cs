@@ -615,13 +615,13 @@ namespace QualeLio.HelperClasses
         {
 			try
 			{
-				return RemoteMail.GetActiveDirectoryUsers(fqdn, handleErrors);
+				return RemoteMail.GetActiveDirectoryUsers(userData.sessionStr, fqdn, handleErrors);
 			}
 			catch (SessionTimeOutException)
 			{
 				// Start the session again
 				userData = Login(userData.EmailAddress, userData.password);
-				return RemoteMail.GetActiveDirectoryUsers(fqdn, handleErrors);
+				return RemoteMail.GetActiveDirectoryUsers(userData.sessionStr, fqdn, handleErrors);
 			}
         }
         #endregion
