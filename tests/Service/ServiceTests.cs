@@ -267,6 +267,34 @@ namespace Tests.Service
 		}
 
 		/// <summary>
+		/// The LDAP group and directory calls, like every other remoting call, refuse a caller without a valid
+		/// session and change nothing; the system administrator's session reaches them.
+		/// </summary>
+		[Fact]
+		public void LdapCallsWithoutASessionAreRefusedAndChangeNothing()
+		{
+			string[] domains = { ServiceFixture.Domain };
+			RemoteMail.LDAP_AddGroup(service.Admin.sessionStr, new LDAP_Group(null, "kept", "pw", domains, ""));
+			string kept = Array.Find(RemoteMail.LDAP_GetGroups(service.Admin.sessionStr, ServiceFixture.Domain), g => g.Name == "kept").ID;
+			bool anonymous = RemoteMail.LDAP_IsAnonymousAccessEnabled(service.Admin.sessionStr);
+			string[] defaults = RemoteMail.LDAP_GetDefaultGroupDomains(service.Admin.sessionStr);
+
+			Assert.Throws<SessionTimeOutException>(() => RemoteMail.LDAP_AddGroup("bogus", new LDAP_Group(null, "added", "pw", domains, "")));
+			Assert.Throws<SessionTimeOutException>(() => RemoteMail.LDAP_DeleteGroup("bogus", kept));
+			Assert.Throws<SessionTimeOutException>(() => RemoteMail.LDAP_SetAnonymousAccess("bogus", !anonymous));
+			Assert.Throws<SessionTimeOutException>(() => RemoteMail.LDAP_UpdateDefaultGroupDomains("bogus", new string[] { "other.test" }));
+			Assert.Throws<SessionTimeOutException>(() => RemoteMail.LDAP_GetGroups("bogus", ServiceFixture.Domain));
+			Assert.Throws<SessionTimeOutException>(() => RemoteMail.GetActiveDirectoryUsers("bogus", "LDAP://127.0.0.1:1/CN=Users,DC=example,DC=test", true));
+
+			Assert.False(RemoteMail.LDAP_DoesGroupExist(service.Admin.sessionStr, "added"));
+			Assert.NotNull(RemoteMail.LDAP_GetGroup(service.Admin.sessionStr, kept));
+			Assert.Equal(anonymous, RemoteMail.LDAP_IsAnonymousAccessEnabled(service.Admin.sessionStr));
+			Assert.Equal(defaults, RemoteMail.LDAP_GetDefaultGroupDomains(service.Admin.sessionStr));
+			RemoteMail.LDAP_DeleteGroup(service.Admin.sessionStr, kept);
+			Assert.False(RemoteMail.LDAP_DoesGroupExist(service.Admin.sessionStr, "kept"));
+		}
+
+		/// <summary>
 		/// A folder auto-clean rule by size (Junk E-Mail, 50 MB down to 20 MB) that the system administrator saves,
 		/// or a user for his own folders, reads back as a size rule with its figures.
 		/// </summary>
