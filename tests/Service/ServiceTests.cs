@@ -254,7 +254,7 @@ namespace Tests.Service
 			try
 			{
 				Process.Start("ldapadd", "-x -H ldap://127.0.0.1:" + port + " -D cn=admin,dc=example,dc=test -w secret -f " + ldif).WaitForExit();
-				ContactData[] users = RemoteMail.GetActiveDirectoryUsers("LDAP://127.0.0.1:" + port + "/CN=Users,DC=example,DC=test", false);
+				ContactData[] users = RemoteMail.GetActiveDirectoryUsers(service.Admin.sessionStr, "LDAP://127.0.0.1:" + port + "/CN=Users,DC=example,DC=test", false);
 				Assert.Equal(new string[] { "carl Carl Jones", "dana Dana Smith" }, Array.ConvertAll(users, u => u.Username + " " + u.DisplayAs).OrderBy(s => s));
 			}
 			finally
@@ -264,6 +264,34 @@ namespace Tests.Service
 				File.Delete(ldif);
 				try { Directory.Delete(folder, true); } catch { }
 			}
+		}
+
+		/// <summary>
+		/// The LDAP group and directory calls, like every other remoting call, refuse a caller without a valid
+		/// session and change nothing; the system administrator's session reaches them.
+		/// </summary>
+		[Fact]
+		public void LdapCallsWithoutASessionAreRefusedAndChangeNothing()
+		{
+			string[] domains = { ServiceFixture.Domain };
+			RemoteMail.LDAP_AddGroup(service.Admin.sessionStr, new LDAP_Group(null, "kept", "pw", domains, ""));
+			string kept = Array.Find(RemoteMail.LDAP_GetGroups(service.Admin.sessionStr, ServiceFixture.Domain), g => g.Name == "kept").ID;
+			bool anonymous = RemoteMail.LDAP_IsAnonymousAccessEnabled(service.Admin.sessionStr);
+			string[] defaults = RemoteMail.LDAP_GetDefaultGroupDomains(service.Admin.sessionStr);
+
+			Assert.Throws<SessionTimeOutException>(() => RemoteMail.LDAP_AddGroup("bogus", new LDAP_Group(null, "added", "pw", domains, "")));
+			Assert.Throws<SessionTimeOutException>(() => RemoteMail.LDAP_DeleteGroup("bogus", kept));
+			Assert.Throws<SessionTimeOutException>(() => RemoteMail.LDAP_SetAnonymousAccess("bogus", !anonymous));
+			Assert.Throws<SessionTimeOutException>(() => RemoteMail.LDAP_UpdateDefaultGroupDomains("bogus", new string[] { "other.test" }));
+			Assert.Throws<SessionTimeOutException>(() => RemoteMail.LDAP_GetGroups("bogus", ServiceFixture.Domain));
+			Assert.Throws<SessionTimeOutException>(() => RemoteMail.GetActiveDirectoryUsers("bogus", "LDAP://127.0.0.1:1/CN=Users,DC=example,DC=test", true));
+
+			Assert.False(RemoteMail.LDAP_DoesGroupExist(service.Admin.sessionStr, "added"));
+			Assert.NotNull(RemoteMail.LDAP_GetGroup(service.Admin.sessionStr, kept));
+			Assert.Equal(anonymous, RemoteMail.LDAP_IsAnonymousAccessEnabled(service.Admin.sessionStr));
+			Assert.Equal(defaults, RemoteMail.LDAP_GetDefaultGroupDomains(service.Admin.sessionStr));
+			RemoteMail.LDAP_DeleteGroup(service.Admin.sessionStr, kept);
+			Assert.False(RemoteMail.LDAP_DoesGroupExist(service.Admin.sessionStr, "kept"));
 		}
 
 		/// <summary>
