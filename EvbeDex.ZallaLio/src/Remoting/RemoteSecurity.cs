@@ -53,6 +53,15 @@ namespace EvbeDex.ZallaLio.Remoting
             }
         }
 
+        public static UserData GetSessionUser(string sessionStr)
+        {
+            lock (SecurityKey.lockObj)
+            {
+                SecurityKey sk;
+                return sessions.TryGetValue(sessionStr ?? "", out sk) ? sk.User : null;
+            }
+        }
+
         private static void RemoveTimedOut()
         {
             List<SecurityKey> old = new List<SecurityKey>();

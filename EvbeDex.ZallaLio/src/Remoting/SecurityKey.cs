@@ -23,6 +23,11 @@ namespace EvbeDex.ZallaLio.Remoting
         private DateTime timeOut = System.DateTime.Now.AddMinutes(20);
 
         /// <summary>
+        /// The account that logged in with this key (set by Mail.Login); null until a login succeeds.
+        /// </summary>
+        public UserData User;
+
+        /// <summary>
         /// The unencrypted authentication key.
         /// </summary>
         /// <remarks>
