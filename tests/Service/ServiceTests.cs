@@ -240,6 +240,25 @@ namespace Tests.Service
 		}
 
 		/// <summary>
+		/// A user's session reaches her own notes, not another user's: ann's session asking for a second user's
+		/// notes, or adding one to them, is refused; the system administrator's reads them.
+		/// </summary>
+		[Fact]
+		public void UserSessionReachesHerOwnNotesNotAnotherUsers()
+		{
+			string ann = "ann@" + ServiceFixture.Domain, bob = "bob@" + ServiceFixture.Domain;
+			RemoteMail.AddUser(service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Bob Ray", "bob", ServiceFixture.Domain, "pw2"));
+			UserData annData = ServiceFixture.Login(ann, "pw1");
+			NoteData note = new NoteData();
+			note.text = "ann's note";
+			RemoteMail.AddNote(annData.sessionStr, ann, note);
+			Assert.Contains(RemoteMail.GetNotes(annData.sessionStr, ann), n => n.guid == note.guid);
+			Assert.ThrowsAny<Exception>(() => RemoteMail.GetNotes(annData.sessionStr, bob));
+			Assert.ThrowsAny<Exception>(() => RemoteMail.AddNote(annData.sessionStr, bob, new NoteData()));
+			Assert.Empty(RemoteMail.GetNotes(service.Admin.sessionStr, bob));
+		}
+
+		/// <summary>
 		/// The user import's directory read, as the web's ImportUsers page calls it, against the Active Directory
 		/// stand-in (stubs/ActiveDirectory, Debian's slapd) started on a free port with two users added by ldapadd.
 		/// </summary>

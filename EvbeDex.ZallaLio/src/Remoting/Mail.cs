@@ -128,6 +128,7 @@ namespace EvbeDex.ZallaLio.Remoting
 				{
 					ud = new UserData(new SecurityFlagsData(true, true), "SysAdmin", email, "", pw);
 					ud.sessionStr = sk.SessionStr;
+					sk.User = ud;
 					return ud;
 				}
 			}
@@ -156,6 +157,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			ud.passwordLocked = user.LockPassword;
 			ud.enablePopRetrieval = user.enablePopRetrieval;
 			ud.sessionStr = sk.SessionStr;
+			sk.User = ud;
 			ud.maxMailboxSize = user.maxMailboxSize;
 			ud.enableAnimations = user.EnableAnimations;
 			ud.isListModerator = IsListModerator(parts[1], user.UserName);
@@ -182,6 +184,29 @@ namespace EvbeDex.ZallaLio.Remoting
 					return true;
 
 			return false;
+		}
+
+		/// <summary>
+		/// Throws unless the session's login is the system administrator, the account of the address, an
+		/// administrator of its domain, or a user of that domain whom one of the shares lets in.
+		/// </summary>
+		private void CheckSessionUser(string sessionStr, string email, MailStore.Sharing.Share[] shares)
+		{
+			UserData ud = RemoteSecurity.GetSessionUser(sessionStr);
+			Domain domain = null;
+			User sessionUser = null;
+			if(ud != null && ud.securityFlags.IsSystemAdmin)
+				return;
+			if(ud != null && mailman.GetDomain(Parser.StripDomain(email), out domain) && string.Equals(ud.domain, domain.name, StringComparison.OrdinalIgnoreCase))
+			{
+				if(ud.securityFlags.IsDomainAdmin || string.Equals(ud.userName, Parser.StripUserName(email), StringComparison.OrdinalIgnoreCase))
+					return;
+				if(shares != null && domain.GetUser(ud.userName, ref sessionUser))
+					foreach(MailStore.Sharing.Share share in shares)
+						if(IsUserAllowedAccessToShare(sessionUser, share, Sharing.SharingItem.Notes, domain))
+							return;
+			}
+			throw new Exception(string.Format("This session may not use the account \"{0}\"", email));
 		}
 
 		#endregion Security Calls
@@ -398,6 +423,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, user.GetNotes("default").Shares);
 
 			NoteData[] noteDataArr = new NoteData[0];
 
@@ -416,6 +442,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, user.GetNotes("default").Shares);
 
 			// load the notes
 			NoteCollection noteCollection = user.GetNotes("default");
@@ -434,6 +461,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, user.GetNotes("default").Shares);
 
 			// load the notes
 			NoteCollection noteCollection = user.GetNotes("default");
@@ -452,6 +480,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, user.GetNotes("default").Shares);
 
 			Note noteToChange = ConvertNote(note);
 
@@ -469,6 +498,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, user.GetNotes("default").Shares);
 
 			// load the notes
 			NoteCollection noteCollection = user.GetNotes("default");
@@ -528,6 +558,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			if(!RemoteSecurity.IsSessionValid(sessionStr))
 				throw new SessionTimeOutException();
 
+			CheckSessionUser(sessionStr, email, null);
 			EmailReportProcessor.ManualSendEmailReport(email, id);
 		}
 
@@ -539,6 +570,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, null);
 
 			EmailReport[] emailReportArr = new EmailReport[0];
 
@@ -556,6 +588,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, null);
 
 			MailStore.Stats.EmailReport report = user.EmailReports.GetReport(idReport);
 			if(report == null) throw new Exception(string.Format("The email report with id \"{0}\" does not exist", idReport));
@@ -571,6 +604,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, null);
 
 			MailStore.Stats.EmailReport reportToCreate = ConvertReport(emailReport);
 			user.EmailReports.AddReport(reportToCreate);
@@ -588,6 +622,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, null);
 
 			MailStore.Stats.EmailReport updatedReport = ConvertReport(emailReport);
 
@@ -606,6 +641,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, null);
 
 			user.EmailReports.RemoveReport(idReport);
 			user.SaveReports();
@@ -626,6 +662,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, null);
 
 			FavoriteReport[] favoriteReportArr = new FavoriteReport[0];
 
@@ -643,6 +680,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, null);
 
 			MailStore.Stats.FavoriteReport favoriteReport = user.FavoriteReports.GetReport(idReport);
 			if(favoriteReport == null) throw new Exception(string.Format("The favorite report with id \"{0}\" does not exist", idReport));
@@ -658,6 +696,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, null);
 
 			user.FavoriteReports.AddReport(ConvertFavoriteReport(favoriteReport));
 			user.SaveReports();
@@ -671,6 +710,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, null);
 
 			MailStore.Stats.FavoriteReport updatedReport = ConvertFavoriteReport(favoriteReport);
 
@@ -686,6 +726,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, null);
 
 			user.FavoriteReports.RemoveReport(idReport);
 			user.SaveReports();
@@ -751,6 +792,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, null);
 
 			CustomReport[] customReportArr = new CustomReport[0];
 
@@ -768,6 +810,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, null);
 
 			MailStore.Stats.CustomReport customReport = user.CustomReports.GetReport(idReport);
 			if(customReport == null) throw new Exception(string.Format("The custom report with id \"{0}\" does not exist", idReport));
@@ -783,6 +826,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, null);
 
 			user.CustomReports.AddReport(ConvertCustomReport(customReport));
 			user.SaveReports();
@@ -796,6 +840,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, null);
 
 			MailStore.Stats.CustomReport updatedReport = ConvertCustomReport(customReport);
 
@@ -811,6 +856,7 @@ namespace EvbeDex.ZallaLio.Remoting
 			// load the user using their email address
 			User user = null;
 			if(!mailman.GetUser(email, ref user) || user == null) throw new Exception(string.Format("User \"{0}\" does not exist", email));
+			CheckSessionUser(sessionStr, email, null);
 
 			user.CustomReports.RemoveReport(idReport);
 			user.SaveReports();
