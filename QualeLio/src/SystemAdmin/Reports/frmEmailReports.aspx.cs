@@ -30,7 +30,7 @@ namespace QualeLio.SystemAdmin.Reports
 		}
 
 		/// <summary>
-		/// If a delete command is issued first, the report and all setings
+		/// If a delete command is issued first with the session's delete token, the report and all setings
 		/// associated with the report are deleted.
 		/// </summary>
 		private void frmReports_Load(object sender, EventArgs e)
@@ -42,7 +42,8 @@ namespace QualeLio.SystemAdmin.Reports
 				if (Request.QueryString["del"] != null && Request.QueryString["del"] != "")
 				{
 					string guid = Request.QueryString["del"];
-					RemoteWrapper.RemoveEmailReport(QualeLio.Global.CurrentUser, guid);
+					if (Request.QueryString["tok"] == GetDeleteToken())
+						RemoteWrapper.RemoveEmailReport(QualeLio.Global.CurrentUser, guid);
 					Response.Redirect("frmEmailReports.aspx"); //This refreshes the page without the del request, as it would otherwise resubmit
 					return;
 				}
@@ -69,7 +70,7 @@ namespace QualeLio.SystemAdmin.Reports
 				DataRow dr = dt.NewRow();
 				dr["editURL"] = string.Format("frmEmailReport.aspx?edit={0}", report.id);
 				dr["report"] = report.name;
-				dr["deleteLink"] = string.Format("<a href=\"frmEmailReports.aspx?del={0}\">{1}</a>", report.id, GlobalString("@delete"));
+				dr["deleteLink"] = string.Format("<a href=\"frmEmailReports.aspx?del={0}&amp;tok={2}\">{1}</a>", report.id, GlobalString("@delete"), GetDeleteToken());
 				dr["email"] = report.sendTo;
 				dt.Rows.Add(dr);
 			}
@@ -83,6 +84,17 @@ namespace QualeLio.SystemAdmin.Reports
 				HoverGridResults.CurrentPageIndex = 0;
 				HoverGridResults.DataBind();
 			}
+		}
+
+		private string GetDeleteToken()
+		{
+			string token = Session["frmEmailReportsDeleteToken"] as string;
+			if (string.IsNullOrEmpty(token))
+			{
+				token = Guid.NewGuid().ToString("N");
+				Session["frmEmailReportsDeleteToken"] = token;
+			}
+			return token;
 		}
 
 		/// <summary>
