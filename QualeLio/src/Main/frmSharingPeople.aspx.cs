@@ -84,8 +84,9 @@ namespace QualeLio.Main
                 if (!IsPostBack)
                     SetPermissionsDropdown(ShareAccess.None);
 
-                // Delete mode runs the removal straight from the page load, so a plain GET with
-                // mode=delete removes the share with no confirmation.
+                // Delete mode runs the removal straight from the page load, only when the query
+                // carries the session's delete token that frmSharingPermissions puts in its links;
+                // without it the user is sent back and nothing is removed.
                 switch (m_mode)
                 {
                     case WebHelper.Mode.Add:
@@ -95,6 +96,8 @@ namespace QualeLio.Main
                         SetForm_EditMode();
                         break;
                     case WebHelper.Mode.Delete:
+                        if (Request.QueryString["tok"] != GetDeleteToken())
+                            Response.Redirect(m_ReturnPath, true);
                         DeleteShare();
                         break;
                     default:
@@ -339,6 +342,20 @@ namespace QualeLio.Main
                 return;
             }
             Response.Redirect(GetReturnPath(), true);
+        }
+
+        /// <summary>
+        /// The session's token that a delete link must carry; frmSharingPermissions builds the links.
+        /// </summary>
+        public static string GetDeleteToken()
+        {
+            string token = HttpContext.Current.Session["frmSharingPeopleDeleteToken"] as string;
+            if (string.IsNullOrEmpty(token))
+            {
+                token = Guid.NewGuid().ToString("N");
+                HttpContext.Current.Session["frmSharingPeopleDeleteToken"] = token;
+            }
+            return token;
         }
 
         /// <summary>
