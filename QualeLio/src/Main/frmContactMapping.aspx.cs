@@ -204,9 +204,8 @@ namespace QualeLio.Main
         {
             try
             {
-                // On failure the error is shown and the address book is not loaded into the
-                // session, so a later import would use whatever address book the session already
-                // holds.
+                // On failure the error is shown, the address book is not loaded into the session
+                // and m_access stays None, so btnContinue_Click imports nothing.
                 WebHelper.Current.VerifyAccess(SharingItem.AddressBook, string.Empty, out m_shared, out m_access);
             }
             catch (Exception ex)
@@ -223,6 +222,8 @@ namespace QualeLio.Main
         /// </summary>
 		private void btnContinue_Click(object sender, EventArgs e)
 		{
+            if (m_access == ShareAccess.None)
+                return;
             String value;
 
             //Go through the mapping ni the data object.
