@@ -151,6 +151,8 @@ namespace QualeLio.DomainAdmin
                 lstKeySize.Items.Add(new ListItem("1536", "1536"));
             if (maxKeySize >= 2048)
                 lstKeySize.Items.Add(new ListItem("2048", "2048"));
+            // the largest size offered is selected at first
+            lstKeySize.SelectedIndex = lstKeySize.Items.Count - 1;
         }
 
         private void InitializeCanonicalization()
