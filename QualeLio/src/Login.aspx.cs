@@ -409,6 +409,7 @@ namespace QualeLio
 
                         myCookie.Value = theCookie;
                         myCookie.Expires = System.DateTime.Now.AddYears(10);
+                        myCookie.HttpOnly = true;
                         this.Response.Cookies.Add(myCookie);
                     }
                     else
