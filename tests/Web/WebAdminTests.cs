@@ -276,6 +276,27 @@ namespace Tests.Web
 			Assert.Contains("impersonating=true", admin.Address);
 		}
 
+		/// <summary>
+		/// An email report stays when the system administrator opens a link from elsewhere that names it for deletion
+		/// (no token of the session); the delete link of the email report list removes it.
+		/// </summary>
+		[Fact]
+		public void EmailReportIsDeletedByTheListsLinkOnly()
+		{
+			EmailReport report = new EmailReport();
+			report.id = Guid.NewGuid().ToString();
+			report.name = "Weekly totals";
+			report.sendTo = "ann@" + ServiceFixture.Domain;
+			RemoteMail.AddEmailReport(web.Service.Admin.sessionStr, report);
+			Browser admin = new Browser(web).LogIn("admin", "admin");
+			string link = WebUtility.HtmlDecode(Regex.Match(admin.Get("SystemAdmin/Reports/frmEmailReports.aspx"), "frmEmailReports.aspx\\?del=" + report.id + "[^\"]*").Value);
+
+			admin.Get("SystemAdmin/Reports/frmEmailReports.aspx?del=" + report.id);
+			Assert.Contains(RemoteMail.GetEmailReports(web.Service.Admin.sessionStr), r => r.id == report.id);
+			admin.Get("SystemAdmin/Reports/" + link);
+			Assert.DoesNotContain(RemoteMail.GetEmailReports(web.Service.Admin.sessionStr), r => r.id == report.id);
+		}
+
 			/// <summary>
 		/// Two messages sent by SMTP to ann are counted on the server statistics report that the system
 		/// administrator's report menu opens: in the messages grid the since-start row (read live) and, once the

@@ -58,8 +58,11 @@ namespace Tests.Web
 		public bool FollowRedirects = true;
 		private WebFixture web;
 		private CookieContainer cookies = new CookieContainer();
+		private string[] file;
 
 		public Browser(WebFixture web) { this.web = web; }
+
+		public CookieContainer Cookies { get { return cookies; } }
 
 		public string Get(string path) { return Send(path, null); }
 
@@ -89,6 +92,14 @@ namespace Tests.Web
 			return Send(Address, form);
 		}
 
+		/// <summary>Posts the last page back as PostBack does, with a file in the named file field (multipart/form-data).</summary>
+		public string PostBackFile(string eventTarget, string fileField, string fileName, string content)
+		{
+			file = new string[] { fileField, fileName, content };
+			try { return PostBack(eventTarget, new NameValueCollection()); }
+			finally { file = null; }
+		}
+
 		public string Send(string path, NameValueCollection form)
 		{
 			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(path.StartsWith("http") ? path : web.Url + path);
@@ -99,11 +110,17 @@ namespace Tests.Web
 			if (form != null)
 			{
 				StringBuilder body = new StringBuilder();
+				string boundary = "b" + Guid.NewGuid().ToString("N");
 				foreach (string key in form)
-					body.Append(body.Length == 0 ? "" : "&").Append(Uri.EscapeDataString(key)).Append('=').Append(Uri.EscapeDataString(form[key] ?? ""));
+					if (file == null)
+						body.Append(body.Length == 0 ? "" : "&").Append(Uri.EscapeDataString(key)).Append('=').Append(Uri.EscapeDataString(form[key] ?? ""));
+					else
+						body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + key + "\"\r\n\r\n" + form[key] + "\r\n");
+				if (file != null)
+					body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + file[0] + "\"; filename=\"" + file[1] + "\"\r\nContent-Type: application/octet-stream\r\n\r\n" + file[2] + "\r\n--" + boundary + "--\r\n");
 				byte[] data = Encoding.UTF8.GetBytes(body.ToString());
 				request.Method = "POST";
-				request.ContentType = "application/x-www-form-urlencoded";
+				request.ContentType = file == null ? "application/x-www-form-urlencoded" : "multipart/form-data; boundary=" + boundary;
 				using (Stream s = request.GetRequestStream())
 					s.Write(data, 0, data.Length);
 			}
