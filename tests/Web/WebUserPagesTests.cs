@@ -351,6 +351,53 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// A share of the user's calendar stays when the user opens a link from elsewhere that names it for removal
+		/// (no token of the session); the delete button of the sharing page removes it.
+		/// </summary>
+		[Fact]
+		public void ShareIsRemovedByTheSharingPageOnly()
+		{
+			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Max Fern", "max", ServiceFixture.Domain, "secret5"));
+			UserData ivy = ServiceFixture.Login(Ivy, "secret1");
+			RemoteMail.ShareItem(ivy, EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.Calendar, "", new EvbeDex.ZallaLio.Remoting.Sharing.ShareUser[] { new EvbeDex.ZallaLio.Remoting.Sharing.ShareUser(ServiceFixture.Login("max@" + ServiceFixture.Domain, "secret5"), EvbeDex.ZallaLio.Remoting.Sharing.ShareAccess.Full) });
+
+			Browser browser = LogIn();
+			browser.Get("Main/frmSharingPermissions.aspx?type=Calendar&data=");
+			browser.Get("Main/frmSharingPeople.aspx?mode=delete&people=user&id=max&type=Calendar&data=");
+			Assert.Single(RemoteMail.GetShareUsers(ivy, EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.Calendar, ""));
+			browser.Get("Main/frmSharingPermissions.aspx?type=Calendar&data=");
+			NameValueCollection check = new NameValueCollection();
+			check["ctl00$MPH$HyperGrid1$check"] = "true|max";
+			browser.PostBack("ctl00$MPH$DeleteIcon", check);
+			Assert.Empty(RemoteMail.GetShareUsers(ivy, EvbeDex.ZallaLio.Remoting.Sharing.SharingItem.Calendar, ""));
+		}
+
+		/// <summary>
+		/// The contacts of an uploaded CSV file are not imported when the user presses Continue on the column mapping
+		/// page of an address book not shared with the user (the page says it is unavailable); Continue on the mapping
+		/// page the upload leads to imports them into the user's contacts.
+		/// </summary>
+		[Fact]
+		public void CsvContactsAreImportedOnlyWhereTheUserHasAccess()
+		{
+			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Ola Reed", "ola", ServiceFixture.Domain, "secret7"));
+			Browser browser = new Browser(web).LogIn("ola@" + ServiceFixture.Domain, "secret7");
+			browser.Get("Main/frmImportVcard.aspx");
+			browser.PostBackFile("ctl00$MPH$btnOK", "ctl00$MPH$Uploader$FileInput", "people.csv", "Name,E-mail\r\nRosa Vine,rosa@far.test\r\n");
+			Assert.Contains("frmContactMapping.aspx", browser.Address);
+			string mapping = browser.Address;
+
+			browser.Get("Main/frmContactMapping.aspx?mapped=true&user=ivy");
+			browser.PostBack("ctl00$MPH$btnContinue", WebDomainAdminTests.Fields(browser.Page));
+			Assert.Contains(EvbeDex.Common.ResourceManager.GetGlobalResourceString("@Sharing_ResourceUnavailable"), browser.Page);
+			Assert.DoesNotContain("rosa@far.test", browser.Get("Main/frmContacts.aspx"));
+
+			browser.Get(mapping);
+			browser.PostBack("ctl00$MPH$btnContinue", WebDomainAdminTests.Fields(browser.Page));
+			Assert.Contains("rosa@far.test", browser.Get("Main/frmContacts.aspx"));
+		}
+
+		/// <summary>
 		/// A note saved from the notes list filtered by a colour leads back to that list.
 		/// </summary>
 		[Fact]
