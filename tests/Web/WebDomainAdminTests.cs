@@ -124,5 +124,20 @@ namespace Tests.Web
 			Assert.Contains(inbox, m => m.Subject.Contains("to the list"));
 			Assert.Contains(inbox, m => m.Subject == "to the catch-all");
 		}
+
+		/// <summary>
+		/// The DomainKeys page of a domain administrator selects at first the largest key size the default maximum
+		/// offers (1024 bits), not 512; the smaller sizes stay on offer.
+		/// </summary>
+		[Fact]
+		public void DomainKeysPageSelectsTheLargestKeySizeAtFirst()
+		{
+			string domain = RemoteMail.ListDomains(web.Service.Admin.sessionStr)[0].name;
+			RemoteMail.AddUser(web.Service.Admin.sessionStr, domain, new UserData(new SecurityFlagsData(false, true), "Kim Keys", "kim", domain, "Kim-pw1"));
+			string page = new Browser(web).LogIn("kim@" + domain, "Kim-pw1").Get("DomainAdmin/frmDomainKeys.aspx");
+			string list = Regex.Match(page, "<select[^>]*lstKeySize.*?</select>", RegexOptions.Singleline).Value;
+			Assert.Contains("value=\"512\"", list);
+			Assert.Equal("1024", Regex.Match(list, "<option[^>]*selected[^>]*value=\"([0-9]+)\"").Groups[1].Value);
+		}
 	}
 }
