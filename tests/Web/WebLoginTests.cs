@@ -70,6 +70,30 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// A login with remember-me ticked sets the settings cookie out of the page scripts' reach (HttpOnly); with that
+		/// cookie alone the login page signs the user in again.
+		/// </summary>
+		[Fact]
+		public void RememberMeCookieIsHttpOnlyAndSignsInAgain()
+		{
+			RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Hal Dunn", "hal", ServiceFixture.Domain, "secret5"));
+			Browser browser = new Browser(web);
+			browser.Get("Login.aspx");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtUserName"] = "hal@" + ServiceFixture.Domain;
+			form["ctl00$MPH$txtPassword"] = "secret5";
+			form["ctl00$MPH$chkAutoLogin"] = "on";
+			browser.PostBack("ctl00$MPH$LoginImageButton", form);
+			System.Net.Cookie settings = browser.Cookies.GetCookies(new System.Uri(web.Url))["settings"];
+			Assert.True(settings.HttpOnly);
+
+			Browser again = new Browser(web);
+			again.Cookies.Add(new System.Net.Cookie("settings", settings.Value, "/", "127.0.0.1"));
+			again.Get("Login.aspx");
+			Assert.Contains("Main/frmWelcome.aspx", again.Address);
+		}
+
+		/// <summary>
 		/// A link to the login page with the user's address, password and a folder logs the user in and opens
 		/// that folder's message list.
 		/// </summary>
