@@ -10,6 +10,9 @@ namespace EvbeDex.ZallaLio.Remoting {
         ///<returns>GlobalMailSettingsData object for the given username and password.</returns>
         public GlobalMailSettingsData GetGlobalMailSettings(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             GlobalMailSettingsData returnVal = new GlobalMailSettingsData();
             returnVal.allowSkinSettingForDomains = mailman.settings.allowSkinSettingForDomains;
             returnVal.rootMailPath = mailman.settings.rootMailPath;
