@@ -28,6 +28,9 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public MessageData GetSpoolMessage(string sessionStr, string fileName, string spoolName)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             MessageData messageData = new MessageData();
             new ArrayList();
 
@@ -65,16 +68,25 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public int GetSpoolMessageCount(string sessionStr, bool reload)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             return deliveryManager.GetMessageCount(reload);
         }
 
         public int GetDecludeMessageCount(string sessionStr, bool reload)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             return deliveryManager.GetDecludeMessageCount(reload);
         }
 
         public GatewayStats[] GetGatewaySpoolCounts(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             List<GatewayStats> gatewayStats = new List<GatewayStats>();
             foreach (GatewayWatchItem item in GatewayManager.gatewayWatcher.GatewayWatchItems)
             {
@@ -94,6 +106,9 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public SpoolListData GetSpoolMessages(string sessionStr, int count, string sortStr, string search, string filter)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             SpoolListData spoolListData = new SpoolListData();
             List<SpoolMessageData> smdList = new List<SpoolMessageData>();
 
@@ -212,6 +227,9 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public SpoolMessageRecipient[] ListRecipients(string sessionStr, string fileName, string spoolName)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             ArrayList list = new ArrayList();
 
             SpoolMessage messageSpool = null;
@@ -251,6 +269,9 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public void RemoveMessage(string sessionStr, string fileName, string spoolName)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             foreach (SpoolMessage message in deliveryManager.SpoolMessages)
                 if (message.FileName == fileName)
                     message.Kill = true;
@@ -258,32 +279,50 @@ namespace EvbeDex.ZallaLio.Remoting
 
         public void RemoveAllMessages(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             foreach (SpoolMessage message in deliveryManager.SpoolMessages)
                 deliveryManager.Kill(Path.GetFileName(message.FileName), message.SpoolName);
         }
 
         public void ResetAllMessages(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             deliveryManager.ResetRetries();
         }
 
         public void PushMessageDelivery(string sessionStr, string fileName, string spoolName)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             deliveryManager.PushDelivery(fileName, spoolName);
         }
 
         public void SetMessagePriority(string sessionStr, string fileName, string spoolName, int priority)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             deliveryManager.SetMessagePriority(fileName, spoolName, priority);
         }
 
         public void SendMailListDigest(string sessionStr, string listAddress)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             deliveryManager.SendMailListDigest(listAddress);
         }
 
         public bool IsRunning(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+                throw new SessionTimeOutException();
+
             return deliveryManager.IsRunning;
         }
 
