@@ -463,7 +463,7 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// string together with the address and password as byte arrays.
 		/// </summary>
 		string					InitializeSession();
-		Credential				GetCredentials(); 
+		Credential				GetCredentials(string sessionStr); 
 		/// <summary>
 		/// Name and password cross the wire as byte arrays together with encryptedKey rather than
 		/// as plain strings.

@@ -3674,12 +3674,13 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// <summary>
 		/// Returns the encrpytion flag to clients.
 		/// </summary>
+		/// <param name="sessionStr">The current session string.</param>
 		/// <returns></returns>
-		public static Credential GetCredentials()
+		public static Credential GetCredentials(string sessionStr)
 		{
 			if(!IsConnected) throw(new Exception("Not connected to remote server."));
 
-			return mail.GetCredentials();
+			return mail.GetCredentials(sessionStr);
 		}
 
 		/// <summary>

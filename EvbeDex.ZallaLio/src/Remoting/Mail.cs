@@ -49,9 +49,13 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// <summary>
 		/// Gets the credentials for the remote user.
 		/// </summary>
+		/// <param name="sessionStr">Session string used for authentication</param>
 		/// <returns>Returns the credential object with the encrypted username and password.</returns>
-		public Credential GetCredentials()
+		public Credential GetCredentials(string sessionStr)
 		{
+			if (!RemoteSecurity.IsSessionValid(sessionStr))
+				throw new SessionTimeOutException();
+
 			SecurityKey sk = RemoteSecurity.GetNewKey();
 			byte[] name = Encrypt(sk.Key, mailman.settings.sysAdminUserName);
 			byte[] pass = Encrypt(sk.Key, mailman.settings.sysAdminPassword);

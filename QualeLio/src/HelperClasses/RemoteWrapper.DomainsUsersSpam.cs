@@ -532,9 +532,18 @@ namespace QualeLio.HelperClasses
 
         #region Sys Admin Login Wrappers
 
-        public static bool SetSysAdminLogin(string NewUserName, string NewPassword)
+        public static bool SetSysAdminLogin(UserData usr, string NewUserName, string NewPassword)
         {
-            Credential cred = RemoteMail.GetCredentials();
+            Credential cred;
+            try
+            {
+                cred = RemoteMail.GetCredentials(usr.sessionStr);
+            }
+            catch (SessionTimeOutException)
+            {
+                usr = Login(usr.EmailAddress, usr.password);
+                cred = RemoteMail.GetCredentials(usr.sessionStr);
+            }
             int seed = BytesToString(Convert.FromBase64String(cred.encryptStr)).GetHashCode();
             Random r = new Random(seed);
             EvbeDex.Common.CryptographyHelper encHelper = new EvbeDex.Common.CryptographyHelper(CryptographyType.Passwords);
@@ -546,9 +555,18 @@ namespace QualeLio.HelperClasses
                 encHelper.Encode(StringToBytes(NewPassword))));
         }
 
-        public static void GetSysAdminLogin(out string username, out string password)
+        public static void GetSysAdminLogin(UserData usr, out string username, out string password)
         {
-            Credential cred = RemoteMail.GetCredentials();
+            Credential cred;
+            try
+            {
+                cred = RemoteMail.GetCredentials(usr.sessionStr);
+            }
+            catch (SessionTimeOutException)
+            {
+                usr = Login(usr.EmailAddress, usr.password);
+                cred = RemoteMail.GetCredentials(usr.sessionStr);
+            }
             int seed = BytesToString(Convert.FromBase64String(cred.encryptStr)).GetHashCode();
             Random r = new Random(seed);
             EvbeDex.Common.CryptographyHelper encHelper = new EvbeDex.Common.CryptographyHelper(CryptographyType.Passwords);
@@ -557,9 +575,18 @@ namespace QualeLio.HelperClasses
             password = BytesToString(encHelper.Decode(StringToBytes(cred.password)));
         }
 
-        public static bool SetSysAdminLogin(string CurrentUserName, string CurrentPassword, string NewUserName, string NewPassword)
+        public static bool SetSysAdminLogin(UserData usr, string CurrentUserName, string CurrentPassword, string NewUserName, string NewPassword)
         {
-            Credential cred = RemoteMail.GetCredentials();
+            Credential cred;
+            try
+            {
+                cred = RemoteMail.GetCredentials(usr.sessionStr);
+            }
+            catch (SessionTimeOutException)
+            {
+                usr = Login(usr.EmailAddress, usr.password);
+                cred = RemoteMail.GetCredentials(usr.sessionStr);
+            }
             int seed = BytesToString(Convert.FromBase64String(cred.encryptStr)).GetHashCode();
             Random r = new Random(seed);
             EvbeDex.Common.CryptographyHelper encHelper = new EvbeDex.Common.CryptographyHelper(CryptographyType.Passwords);

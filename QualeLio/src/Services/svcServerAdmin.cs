@@ -341,7 +341,7 @@ namespace QualeLio.Services
             GlobalMailSettingsData settingsData = HelperClasses.RemoteWrapper.GetGlobalMailSettings(userData);
 
             string adminUser, adminPass;
-            HelperClasses.RemoteWrapper.GetSysAdminLogin(out adminUser, out adminPass);
+            HelperClasses.RemoteWrapper.GetSysAdminLogin(userData, out adminUser, out adminPass);
 
             try
             {
@@ -630,7 +630,7 @@ namespace QualeLio.Services
             GlobalMailSettingsData settingsData = HelperClasses.RemoteWrapper.GetGlobalMailSettings(userData);
 
             string adminUser, adminPass;
-            HelperClasses.RemoteWrapper.GetSysAdminLogin(out adminUser, out adminPass);
+            HelperClasses.RemoteWrapper.GetSysAdminLogin(userData, out adminUser, out adminPass);
             bool adminLoginChanged = false;
 
             try
@@ -868,7 +868,7 @@ namespace QualeLio.Services
                 HelperClasses.RemoteWrapper.SetGlobalMailSettings(userData, settingsData);
 
                 if (adminLoginChanged)
-                    HelperClasses.RemoteWrapper.SetSysAdminLogin(adminUser, adminPass);
+                    HelperClasses.RemoteWrapper.SetSysAdminLogin(userData, adminUser, adminPass);
             }
             //BEGIN--Exception
             catch (Exception ex)

@@ -109,7 +109,7 @@ namespace QualeLio.SystemAdmin
 				FillLists();
 
 				string adminName, adminPassword;
-				RemoteWrapper.GetSysAdminLogin(out adminName, out adminPassword);
+				RemoteWrapper.GetSysAdminLogin(Global.CurrentUser, out adminName, out adminPassword);
 				txtAdminUsername.Text = adminName;
 				// The stored password is never sent to the page. Changing it requires retyping the
 				// current one, which is compared on save.
@@ -281,7 +281,7 @@ namespace QualeLio.SystemAdmin
 				RemoteWrapper.SetGlobalMailSettings(Global.CurrentUser, data);
 
 				string adminName, adminOldPassword;
-				RemoteWrapper.GetSysAdminLogin(out adminName, out adminOldPassword);
+				RemoteWrapper.GetSysAdminLogin(Global.CurrentUser, out adminName, out adminOldPassword);
 
 				// Verify old password entered
 				if (txtAdminPassword.Text != adminOldPassword)
@@ -300,7 +300,7 @@ namespace QualeLio.SystemAdmin
 				
 				// Actually save the admin
 				if (adminPasswordSaved)
-					adminPasswordSaved = RemoteWrapper.SetSysAdminLogin(txtAdminUsername.Text, txtNewPassword.Text);
+					adminPasswordSaved = RemoteWrapper.SetSysAdminLogin(Global.CurrentUser, txtAdminUsername.Text, txtNewPassword.Text);
 				
 				// Handle case if admin is unchanged.
 				if (txtAdminPassword.Text.Length == 0 && txtNewPassword.Text.Length == 0 && txtConfirmNewPassword.Text.Length == 0)

@@ -128,7 +128,7 @@ namespace QualeLio.SystemAdmin
 
             //we only need to verify the admin password is set if it is "admin"
             string username, password;
-            HelperClasses.RemoteWrapper.GetSysAdminLogin(out username, out password);
+            HelperClasses.RemoteWrapper.GetSysAdminLogin(Global.CurrentUser, out username, out password);
             // The password fields are labelled optional unless the login is still admin/admin.
             // ValidateInput, however, requires a new password whenever the password alone is
             // "admin".
@@ -177,7 +177,7 @@ namespace QualeLio.SystemAdmin
             chkEnableSpamAssassin.Text = PageString("EnableSpamAssassin");
 
             string sysUsername, sysPassword;
-            HelperClasses.RemoteWrapper.GetSysAdminLogin(out sysUsername, out sysPassword);
+            HelperClasses.RemoteWrapper.GetSysAdminLogin(Global.CurrentUser, out sysUsername, out sysPassword);
 
             //the password is never written to the field; when saving, it is only changed if the user types a value in the password text box
 
@@ -314,7 +314,7 @@ namespace QualeLio.SystemAdmin
             HelperClasses.RemoteWrapper.SetGlobalSpamSettings(Global.CurrentUser, newSpamSettings);
 
             string sysUsername, sysPassword;
-            HelperClasses.RemoteWrapper.GetSysAdminLogin(out sysUsername, out sysPassword);
+            HelperClasses.RemoteWrapper.GetSysAdminLogin(Global.CurrentUser, out sysUsername, out sysPassword);
 
             // The admin username is always taken from the field, even on an upgrade where page 1
             // was never shown.
@@ -329,7 +329,7 @@ namespace QualeLio.SystemAdmin
                 sysPassword = newPassword;
             }
 
-            HelperClasses.RemoteWrapper.SetSysAdminLogin(sysUsername, sysPassword);
+            HelperClasses.RemoteWrapper.SetSysAdminLogin(Global.CurrentUser, sysUsername, sysPassword);
             Session.Remove("password");
 
         }
@@ -346,7 +346,7 @@ namespace QualeLio.SystemAdmin
                     // If they are still using the original password, then make sure
                     // they aren't trying to leave without specifying a new one
                     string sysUsername, sysPassword;
-                    HelperClasses.RemoteWrapper.GetSysAdminLogin(out sysUsername, out sysPassword);
+                    HelperClasses.RemoteWrapper.GetSysAdminLogin(Global.CurrentUser, out sysUsername, out sysPassword);
                     bool useOriginalPassword = (sysPassword == "admin");
                     // The blank check trims the input, but the match check and the stored value
                     // use the text as typed.
