@@ -222,7 +222,7 @@ namespace EvbeDex.ZallaLio.Remoting
 
 		// Calendar Lookup
 		CalendarLookup						GetCalendarLookup();
-		void								UpdateCalendarLookup(CalendarLookup data);
+		void								UpdateCalendarLookup(string sessionStr, CalendarLookup data);
 
 		// RSS
 		RSSData								GetRSSFeeds(string sessionStr, string domainName, string userName);

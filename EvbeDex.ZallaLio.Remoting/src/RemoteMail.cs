@@ -1382,12 +1382,13 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// <summary>
 		/// Sets the list of CalendarLookup feeds
 		/// </summary>
+		/// <param name="sessionStr">The current session string.</param>
 		/// <param name="data">The events to update</param>
-		public static void UpdateCalendarLookup(CalendarLookup data)
+		public static void UpdateCalendarLookup(string sessionStr, CalendarLookup data)
 		{
 			if(!IsConnected) throw( new Exception("Not connected to remote server.") );
 
-			mail.UpdateCalendarLookup( data );
+			mail.UpdateCalendarLookup( sessionStr, data );
 		}
 
 		/// <summary>

@@ -343,8 +343,11 @@ namespace EvbeDex.ZallaLio.Remoting
 			return remCalLookup;
 		}
 
-		public void UpdateCalendarLookup(EvbeDex.ZallaLio.Remoting.CalendarLookup data)
+		public void UpdateCalendarLookup(string sessionStr, EvbeDex.ZallaLio.Remoting.CalendarLookup data)
 		{
+			if(!RemoteSecurity.IsSessionValid(sessionStr))
+				throw new SessionTimeOutException();
+
 			EvbeDex.ZallaLio.MailStore.Calendaring.CalendarLookup calLookup = new EvbeDex.ZallaLio.MailStore.Calendaring.CalendarLookup();
 			calLookup.ConfigPath = DataManager.mailRootPath;
 			calLookup.Load();

@@ -662,7 +662,7 @@ namespace QualeLio.HelperClasses
 		/// <returns>The calendar lookup information, or null if it could not be retrieved.</returns>
 		public static EvbeDex.ZallaLio.Remoting.CalendarLookup GetCalendarLookup()
 		{
-			// These calls need no session. Any exception is swallowed, and null is returned.
+			// This call needs no session. Any exception is swallowed, and null is returned.
 			EvbeDex.ZallaLio.Remoting.CalendarLookup retVal = null;
 			try
 			{
@@ -678,16 +678,20 @@ namespace QualeLio.HelperClasses
 		/// <summary>
 		/// Writes calendar lookup information.
 		/// </summary>
+		/// <param name="usr">Session ID.</param>
 		/// <param name="data">The calendar lookup information to write.</param>
-		public static void UpdateCalendarLookup(EvbeDex.ZallaLio.Remoting.CalendarLookup data)
+		public static void UpdateCalendarLookup(EvbeDex.ZallaLio.Remoting.UserData usr, EvbeDex.ZallaLio.Remoting.CalendarLookup data)
 		{
 			try
 			{
 				// A failed write is passed back to the caller.
-				EvbeDex.ZallaLio.Remoting.RemoteMail.UpdateCalendarLookup(data);
+				EvbeDex.ZallaLio.Remoting.RemoteMail.UpdateCalendarLookup(usr.sessionStr, data);
 			}
-			catch
-			{ throw; }
+			catch (EvbeDex.ZallaLio.Remoting.SessionTimeOutException)
+			{
+				usr = RemoteWrapper.Login(usr.EmailAddress, usr.password);
+				EvbeDex.ZallaLio.Remoting.RemoteMail.UpdateCalendarLookup(usr.sessionStr, data);
+			}
 		}
 
 		/// <summary>

@@ -64,7 +64,7 @@ namespace QualeLio.Main
             data.lastAccessed = DateTime.Now;
             cl.Lookup[data.guid] = data;
 
-            RemoteWrapper.UpdateCalendarLookup(cl);
+            RemoteWrapper.UpdateCalendarLookup(Global.CurrentUser, cl);
 
             string link = ExportCalendarHailStormLink(HttpUtility.UrlEncode(EvbeDex.Web.WebPath.HttpAbsoluteRootPath + "Main/Calendar"), guid, "SmarterMail", Uri.EscapeDataString(calname), "%2F" + Uri.EscapeDataString(type) + "%2FAllItems%2Easpx", type);
             OKImageButton.ClientSideScriptOnClick = "window.location.href = '" + EvbeDex.Common.TextHelper.EscapeString(link) + "'; ClosePopup();";
