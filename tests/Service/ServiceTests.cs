@@ -332,5 +332,43 @@ namespace Tests.Service
 			Assert.True(RemoteServers.IsSMTPRunning && RemoteServers.IsPOPRunning && RemoteServers.IsIMAPRunning && RemoteServers.IsSpoolRunning);
 			Assert.ThrowsAny<Exception>(() => RemoteMail.AddDomain(service.Admin.sessionStr, new DomainData("second.test", Path.Combine(Path.GetTempPath(), "second.test"))));
 		}
+
+		/// <summary>
+		/// A caller without a valid session is refused (SessionTimeOutException) by the global settings, the system
+		/// administrator's credentials, the update of the calendar share table and the spool; the share table keeps
+		/// its entry.
+		/// </summary>
+		[Fact]
+		public void CallsWithoutAValidSessionAreRefused()
+		{
+			string bogus = "no-such-session";
+			CalendarLookupData share = new CalendarLookupData();
+			share.guid = Guid.NewGuid().ToString("B");
+			share.calendarName = share.password = share.shareOwner = "";
+			share.type = "calendar";
+			share.userName = "ann@" + ServiceFixture.Domain;
+			CalendarLookup lookup = new CalendarLookup();
+			lookup.Lookup[share.guid] = share;
+			RemoteMail.UpdateCalendarLookup(service.Admin.sessionStr, lookup);
+
+			Assert.Throws<SessionTimeOutException>(() => RemoteMail.GetGlobalMailSettings(bogus));
+			Assert.Throws<SessionTimeOutException>(() => RemoteMail.GetCredentials(bogus));
+			Assert.Throws<SessionTimeOutException>(() => RemoteMail.UpdateCalendarLookup(bogus, new CalendarLookup()));
+			Assert.True(RemoteMail.GetCalendarLookup().Lookup.ContainsKey(share.guid));
+			ISpool spool = (ISpool)Activator.GetObject(typeof(ISpool), "tcp://127.0.0.1:17001/Spool");
+			Assert.Throws<SessionTimeOutException>(() => spool.GetSpoolMessages(bogus));
+			Assert.Throws<SessionTimeOutException>(() => spool.GetSpoolMessageCount(bogus, true));
+			Assert.Throws<SessionTimeOutException>(() => spool.GetDecludeMessageCount(bogus, true));
+			Assert.Throws<SessionTimeOutException>(() => spool.GetGatewaySpoolCounts(bogus));
+			Assert.Throws<SessionTimeOutException>(() => spool.GetSpoolMessage(bogus, "none.eml", ""));
+			Assert.Throws<SessionTimeOutException>(() => spool.ListRecipients(bogus, "none.eml", ""));
+			Assert.Throws<SessionTimeOutException>(() => spool.RemoveMessage(bogus, "none.eml", ""));
+			Assert.Throws<SessionTimeOutException>(() => spool.RemoveAllMessages(bogus));
+			Assert.Throws<SessionTimeOutException>(() => spool.ResetAllMessages(bogus));
+			Assert.Throws<SessionTimeOutException>(() => spool.PushMessageDelivery(bogus, "none.eml", ""));
+			Assert.Throws<SessionTimeOutException>(() => spool.SetMessagePriority(bogus, "none.eml", "", 1));
+			Assert.Throws<SessionTimeOutException>(() => spool.SendMailListDigest(bogus, "list@" + ServiceFixture.Domain));
+			Assert.Throws<SessionTimeOutException>(() => spool.IsRunning(bogus));
+		}
 	}
 }
