@@ -222,7 +222,7 @@ namespace EvbeDex.ZallaLio.Remoting
 
 		// Calendar Lookup
 		CalendarLookup						GetCalendarLookup();
-		void								UpdateCalendarLookup(CalendarLookup data);
+		void								UpdateCalendarLookup(string sessionStr, CalendarLookup data);
 
 		// RSS
 		RSSData								GetRSSFeeds(string sessionStr, string domainName, string userName);
@@ -463,7 +463,7 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// string together with the address and password as byte arrays.
 		/// </summary>
 		string					InitializeSession();
-		Credential				GetCredentials(); 
+		Credential				GetCredentials(string sessionStr); 
 		/// <summary>
 		/// Name and password cross the wire as byte arrays together with encryptedKey rather than
 		/// as plain strings.

@@ -1382,12 +1382,13 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// <summary>
 		/// Sets the list of CalendarLookup feeds
 		/// </summary>
+		/// <param name="sessionStr">The current session string.</param>
 		/// <param name="data">The events to update</param>
-		public static void UpdateCalendarLookup(CalendarLookup data)
+		public static void UpdateCalendarLookup(string sessionStr, CalendarLookup data)
 		{
 			if(!IsConnected) throw( new Exception("Not connected to remote server.") );
 
-			mail.UpdateCalendarLookup( data );
+			mail.UpdateCalendarLookup( sessionStr, data );
 		}
 
 		/// <summary>
@@ -3674,12 +3675,13 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// <summary>
 		/// Returns the encrpytion flag to clients.
 		/// </summary>
+		/// <param name="sessionStr">The current session string.</param>
 		/// <returns></returns>
-		public static Credential GetCredentials()
+		public static Credential GetCredentials(string sessionStr)
 		{
 			if(!IsConnected) throw(new Exception("Not connected to remote server."));
 
-			return mail.GetCredentials();
+			return mail.GetCredentials(sessionStr);
 		}
 
 		/// <summary>
