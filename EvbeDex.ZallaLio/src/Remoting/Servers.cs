@@ -261,6 +261,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns>True if declude is installed</returns>
         public bool IsDecludeInstalled(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             Process[] processes = Process.GetProcessesByName("decludeproc");
             return (processes.Length > 0);
         }
@@ -273,6 +277,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns>Array of serverconnection per remote ip and type</returns>
         public ServerConnection[] GetConnectionInfoByIP(string sessionStr, ServerType serverType)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailSessionInfo[] connections;
 
             switch (serverType)
@@ -342,6 +350,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <param name="sessionId"></param>
         public void KillImapSession(string sessionStr, string sessionId)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.KillImapSession(sessionId);
         }
 
@@ -352,6 +364,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns></returns>
         public LoggedInUserInfo[] GetImapLoggedInUsers(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             return ConvertLoggedInUserInfo(MailServer.GetImapLoggedInUsers());
         }
 
@@ -377,6 +393,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns></returns>
         public FavoriteReport[] GetFavoriteReports(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             FavoriteReport[] favReports = new FavoriteReport[0];
             favReports = ConvertFavoriteReports(Mail.mailman.FavoriteReports.FavoriteReports);
             
@@ -512,6 +532,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns></returns>
         public CustomReport[] GetCustomReports(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             CustomReport[] customReports = new CustomReport[0];
             customReports = ConvertCustomReports(Mail.mailman.CustomReports.CustomReports);
             
@@ -526,6 +550,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns></returns>
         public CustomReport GetCustomReport(string sessionStr, string idReport)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             CustomReport result = null;
             EvbeDex.ZallaLio.MailStore.Stats.CustomReport cReport = Mail.mailman.CustomReports.GetReport(idReport);
 
@@ -546,6 +574,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <param name="customReport"></param>
         public void AddCustomReport(string sessionStr, CustomReport customReport)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             Mail.mailman.CustomReports.AddReport(ConvertCustomReport(customReport));
             Mail.mailman.SaveReports();
         }
@@ -557,6 +589,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <param name="customReport"></param>
         public void UpdateCustomReport(string sessionStr, CustomReport customReport)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             EvbeDex.ZallaLio.MailStore.Stats.CustomReport menuReport = ConvertCustomReport(customReport);
             Mail.mailman.CustomReports.UpdateCustomReport(menuReport);
             Mail.mailman.SaveReports();
@@ -569,6 +605,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <param name="idReport"></param>
         public void RemoveCustomReport(string sessionStr, string idReport)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             Mail.mailman.CustomReports.RemoveReport(idReport);
             Mail.mailman.SaveReports();
         }
@@ -667,6 +707,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns> bulk stats</returns>
         public ServerStatInfoGroup GetStats(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             // get bulk of stats
             EvbeDex.ZallaLio.ServerStatData[] data = MailServer.sst.Get(60 * 24 * 10);
             DeliveryStatData[] deliveryData = MailServer.ssd.Get(60 * 24 * 10);
@@ -684,6 +728,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns></returns>
         public StatisticDataResult GetStats2(string sessionStr, StatisticData2Request statRequest)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             int timeZoneIndex = TimeZoneImporter.GetCurrentTimeZone().Index;
 
             StatisticDataResult result = new StatisticDataResult();
@@ -882,6 +930,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns></returns>
         public CurrentStatistics GetCurrentStatistics(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             CurrentStatistics stats = new CurrentStatistics();
             stats.cpu = MailServer.serverStats.cpu;
             stats.memory = MailServer.serverStats.memory;
@@ -911,6 +963,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns></returns>
         public MessageTrafficStatistics GetMessageTrafficStatistics(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MessageTrafficStatistics msgStats = new MessageTrafficStatistics();
             msgStats.lastServiceStart = MailServer.lastStartTime;
 
