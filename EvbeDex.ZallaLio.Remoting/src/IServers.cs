@@ -3,20 +3,20 @@ using EvbeDex.ZallaLio.Remoting.DataClasses;
 namespace EvbeDex.ZallaLio.Remoting
 {
 	/// <summary>
-	/// Server process control, statistics and licensing; the start, stop and license members take
-	/// no session string.
+	/// Server process control, statistics and licensing; the status and license members take no
+	/// session string.
 	/// </summary>
 	public interface IServers
 	{
 		/// <summary>
 		/// Returns a ticket string used to poll GetTicketResults or to abort the running process.
 		/// </summary>
-		string				StartTickettedProcess(string processname, string options);
+		string				StartTickettedProcess(string sessionStr, string processname, string options);
 		/// <summary>
 		/// includeResultBody decides whether the result body comes back with the status.
 		/// </summary>
-		TicketResult		GetTicketResults(string ticket, bool includeResultBody);
-		void				AbortTickettedProcess(string ticket);
+		TicketResult		GetTicketResults(string sessionStr, string ticket, bool includeResultBody);
+		void				AbortTickettedProcess(string sessionStr, string ticket);
 
 		bool				IsSMTPRunning();
 		bool				IsSpoolRunning();
@@ -24,18 +24,18 @@ namespace EvbeDex.ZallaLio.Remoting
 		bool				IsIMAPRunning();
 		bool				IsPopRetrievalRunning();
 		bool				LDAP_IsRunning();
-		void				StartSMTPServer();
-		void				StopSMTPServer();
-		void				StartPOPServer();
-		void				StopPOPServer();
-		void				StartIMAPServer();
-		void				StopIMAPServer();
-		void				StartSpool();
-		void				StopSpool();
-		void				StartPopRetrievalServer();
-		void				StopPopRetrievalServer();
-		void				LDAP_StartServer();
-		void				LDAP_StopServer();
+		void				StartSMTPServer(string sessionStr);
+		void				StopSMTPServer(string sessionStr);
+		void				StartPOPServer(string sessionStr);
+		void				StopPOPServer(string sessionStr);
+		void				StartIMAPServer(string sessionStr);
+		void				StopIMAPServer(string sessionStr);
+		void				StartSpool(string sessionStr);
+		void				StopSpool(string sessionStr);
+		void				StartPopRetrievalServer(string sessionStr);
+		void				StopPopRetrievalServer(string sessionStr);
+		void				LDAP_StartServer(string sessionStr);
+		void				LDAP_StopServer(string sessionStr);
 		
 		CurrentStatistics	GetCurrentStatistics(string sessionStr);
 		MessageTrafficStatistics	GetMessageTrafficStatistics(string sessionStr);

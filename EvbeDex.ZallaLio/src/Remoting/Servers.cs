@@ -25,8 +25,12 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <param name="processname"></param>
         /// <param name="options"></param>
         /// <returns>A ticket to retrieve results</returns>
-        public string StartTickettedProcess(string processname, string options)
+        public string StartTickettedProcess(string sessionStr, string processname, string options)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             return MailServer.StartTickettedProcess(processname, options);
         }
 
@@ -34,8 +38,12 @@ namespace EvbeDex.ZallaLio.Remoting
         /// Get Results of a Tickettedprocess
         /// </summary>
         /// <param name="ticket">Ticket is received by StartTickettedProcess</param>
-        public TicketResult GetTicketResults(string ticket, bool includeResultBody)
+        public TicketResult GetTicketResults(string sessionStr, string ticket, bool includeResultBody)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             TicketResult result = MailServer.GetTicketResults(ticket);
             if (!includeResultBody)
             {
@@ -48,8 +56,12 @@ namespace EvbeDex.ZallaLio.Remoting
         /// Aborts a tickettedprocess, clears results if any
         /// </summary>
         /// <param name="ticket"></param>
-        public void AbortTickettedProcess(string ticket)
+        public void AbortTickettedProcess(string sessionStr, string ticket)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.AbortTickettedProcess(ticket);
         }
 
@@ -110,96 +122,144 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Starts the SMTP server
         /// </summary>
-        public void StartSMTPServer()
+        public void StartSMTPServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StartSMTPServer(true);
         }
 
         /// <summary>
         /// Stops the SMTP server
         /// </summary>
-        public void StopSMTPServer()
+        public void StopSMTPServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StopSMTPServer(true);
         }
 
         /// <summary>
         /// Starts the spool server
         /// </summary>
-        public void StartSpool()
+        public void StartSpool(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StartDeliveryServer(true);
         }
 
         /// <summary>
         /// Stops the spool server
         /// </summary>
-        public void StopSpool()
+        public void StopSpool(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StopDeliveryServer(true);
         }
 
         /// <summary>
         /// Starts the POP server
         /// </summary>
-        public void StartPOPServer()
+        public void StartPOPServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StartPOPServer(true);
         }
 
         /// <summary>
         /// Stops the POP server
         /// </summary>
-        public void StopPOPServer()
+        public void StopPOPServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StopPOPServer(true);
         }
 
         /// <summary>
         /// Starts the IMAP server
         /// </summary>
-        public void StartIMAPServer()
+        public void StartIMAPServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StartIMAPServer(true);
         }
 
         /// <summary>
         /// Stops the IMAP server
         /// </summary>
-        public void StopIMAPServer()
+        public void StopIMAPServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StopIMAPServer(true);
         }
 
         /// <summary>
         /// Starts the pop retrieval server
         /// </summary>
-        public void StartPopRetrievalServer()
+        public void StartPopRetrievalServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StartPopRetrievalServer(true);
         }
 
         /// <summary>
         /// Stops the pop retrieval server
         /// </summary>
-        public void StopPopRetrievalServer()
+        public void StopPopRetrievalServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StopPopRetrievalServer(true);
         }
 
         /// <summary>
         /// Starts the LDAP server
         /// </summary>
-        public void LDAP_StartServer()
+        public void LDAP_StartServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.LDAP_StartServer(true);
         }
 
         /// <summary>
         /// Stops the LDAP server
         /// </summary>
-        public void LDAP_StopServer()
+        public void LDAP_StopServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.LDAP_StopServer(true);
         }
 
