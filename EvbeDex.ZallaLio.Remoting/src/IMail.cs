@@ -228,7 +228,7 @@ namespace EvbeDex.ZallaLio.Remoting
 		RSSData								GetRSSFeeds(string sessionStr, string domainName, string userName);
 		void								UpdateRSSFeeds(string sessionStr, string domainName, string userName, RSSData data);
 		RSSData								GetMainRSSFeeds();
-		void								UpdateMainRSSFeeds(RSSData data);
+		void								UpdateMainRSSFeeds(string sessionStr, RSSData data);
 
 
 		// Priority override

@@ -1405,12 +1405,13 @@ namespace EvbeDex.ZallaLio.Remoting
 		/// <summary>
 		/// Sets the list of RSS feeds
 		/// </summary>
+		/// <param name="sessionStr">The current session string.</param>
 		/// <param name="data">The events to update</param>
-		public static void UpdateMainRSSFeeds(RSSData data)
+		public static void UpdateMainRSSFeeds(string sessionStr, RSSData data)
 		{
 			if(!IsConnected) throw( new Exception("Not connected to remote server.") );
 
-			mail.UpdateMainRSSFeeds( data );
+			mail.UpdateMainRSSFeeds( sessionStr, data );
 		}
 		#endregion
 

@@ -465,8 +465,11 @@ namespace EvbeDex.ZallaLio.Remoting
 			return data;
 		}
 		
-		public void UpdateMainRSSFeeds(EvbeDex.ZallaLio.Remoting.RSSData data)
+		public void UpdateMainRSSFeeds(string sessionStr, EvbeDex.ZallaLio.Remoting.RSSData data)
 		{
+			if(!RemoteSecurity.IsSessionValid(sessionStr))
+				throw new SessionTimeOutException();
+
 			EvbeDex.ZallaLio.MailStore.RSSData mainData = new EvbeDex.ZallaLio.MailStore.RSSData();
 			mainData.RSSPath = DataManager.mailRootPath;
 			mainData.Load();

@@ -1000,18 +1000,22 @@ namespace QualeLio.HelperClasses
 		}
 
 		/// <summary>
-		/// Writes the main RSS feeds for anonymous access
+		/// Writes the main RSS feeds
 		/// </summary>
+		/// <param name="usr">Session ID.</param>
 		/// <param name="data">The RSS feeds to write.</param>
-		public static void UpdateMainRSSFeeds(EvbeDex.ZallaLio.Remoting.RSSData data)
+		public static void UpdateMainRSSFeeds(EvbeDex.ZallaLio.Remoting.UserData usr, EvbeDex.ZallaLio.Remoting.RSSData data)
 		{
 			try
 			{
 				// A failed write is passed back to the caller.
-				EvbeDex.ZallaLio.Remoting.RemoteMail.UpdateMainRSSFeeds(data);
+				EvbeDex.ZallaLio.Remoting.RemoteMail.UpdateMainRSSFeeds(usr.sessionStr, data);
 			}
-			catch
-			{ throw; }
+			catch (EvbeDex.ZallaLio.Remoting.SessionTimeOutException)
+			{
+				usr = RemoteWrapper.Login(usr.EmailAddress, usr.password);
+				EvbeDex.ZallaLio.Remoting.RemoteMail.UpdateMainRSSFeeds(usr.sessionStr, data);
+			}
 		}
 
 		/// <summary>

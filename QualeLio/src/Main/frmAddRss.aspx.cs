@@ -144,7 +144,7 @@ namespace QualeLio.Main
                     break;
                 }
             }
-            RemoteWrapper.UpdateMainRSSFeeds(mainFeeds);
+            RemoteWrapper.UpdateMainRSSFeeds(QualeLio.Global.CurrentUser, mainFeeds);
 
         }
         private bool SanityCheck()
@@ -216,7 +216,7 @@ namespace QualeLio.Main
                 foundFeed = CreateFeed(NewFeedName.Text, NewFeedURL.Text, uid);
                 foundFeed.LastRefreshed = "1";
                 mainFeeds.Feeds.Add(foundFeed);
-                RemoteWrapper.UpdateMainRSSFeeds(mainFeeds);
+                RemoteWrapper.UpdateMainRSSFeeds(QualeLio.Global.CurrentUser, mainFeeds);
             }
 
             try
@@ -292,7 +292,7 @@ namespace QualeLio.Main
                         break;
                     }
                 }
-                RemoteWrapper.UpdateMainRSSFeeds(rssFeedData);
+                RemoteWrapper.UpdateMainRSSFeeds(QualeLio.Global.CurrentUser, rssFeedData);
             }
         }
 

@@ -153,7 +153,7 @@ namespace QualeLio.Main
 				}
 			}
 
-			RemoteWrapper.UpdateMainRSSFeeds(feeds);
+			RemoteWrapper.UpdateMainRSSFeeds(Global.CurrentUser, feeds);
 		}
 
 		private class RSSItem : IComparable<RSSItem>

@@ -2208,7 +2208,7 @@ namespace QualeLio.Services
                 if (String.Compare(rssUrl, feed.Data, true, System.Globalization.CultureInfo.InvariantCulture) == 0)
                 {
                     newRssCode = feed.UID;
-                    UpdateMainFeeds(newRssCode, 1);
+                    UpdateMainFeeds(userData, newRssCode, 1);
                     newFeed = CreateFeed(userData, EmailAddress, rssName, rssUrl, newRssCode, rssFolder);
                     break;
                 }
@@ -2219,7 +2219,7 @@ namespace QualeLio.Services
                 newFeed.LastRefreshed = "1";
 
                 mainFeeds.Feeds.Add(newFeed);
-                HelperClasses.RemoteWrapper.UpdateMainRSSFeeds(mainFeeds);
+                HelperClasses.RemoteWrapper.UpdateMainRSSFeeds(userData, mainFeeds);
             }
             
             return result;
@@ -2439,10 +2439,10 @@ namespace QualeLio.Services
                     break;
                 }
             }
-            HelperClasses.RemoteWrapper.UpdateMainRSSFeeds(userRss);
+            HelperClasses.RemoteWrapper.UpdateMainRSSFeeds(USER, userRss);
         }
 
-        private void UpdateMainFeeds(string UID, int value)
+        private void UpdateMainFeeds(UserData user, string UID, int value)
         {
             EvbeDex.ZallaLio.Remoting.RSSData mainFeeds = HelperClasses.RemoteWrapper.GetMainRSSFeeds();
             foreach (EvbeDex.ZallaLio.Remoting.RSSFeedData feed in mainFeeds.Feeds)
@@ -2460,7 +2460,7 @@ namespace QualeLio.Services
                     break;
                 }
             }
-            HelperClasses.RemoteWrapper.UpdateMainRSSFeeds(mainFeeds);
+            HelperClasses.RemoteWrapper.UpdateMainRSSFeeds(user, mainFeeds);
         }
 
 		/// <summary>

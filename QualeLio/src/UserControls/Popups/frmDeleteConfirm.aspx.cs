@@ -162,7 +162,7 @@ namespace QualeLio.UserControls.Popups {
             }
 
             HelperClasses.RemoteWrapper.UpdateRSSFeeds(Global.CurrentUser, Global.CurrentUser.domain, Global.CurrentUser.userName, userRSS);
-            HelperClasses.RemoteWrapper.UpdateMainRSSFeeds(mainRSSData);
+            HelperClasses.RemoteWrapper.UpdateMainRSSFeeds(Global.CurrentUser, mainRSSData);
         }
 
         public void DeleteFeed(string UID) {
