@@ -417,5 +417,34 @@ namespace Tests.Service
 			Assert.Throws<SessionTimeOutException>(() => spool.SendMailListDigest(bogus, "list@" + ServiceFixture.Domain));
 			Assert.Throws<SessionTimeOutException>(() => spool.IsRunning(bogus));
 		}
+
+		/// <summary>
+		/// The server start and stop, ticketted process, statistics, online user and custom report calls and the
+		/// update of the main RSS feeds refuse a caller without a valid session: SMTP and the spool keep running
+		/// and the feeds keep their entry.
+		/// </summary>
+		[Fact]
+		public void ServerCallsWithoutAValidSessionAreRefused()
+		{
+			string bogus = "bogus";
+			RSSData feeds = RemoteMail.GetMainRSSFeeds();
+			RSSFeedData feed = new RSSFeedData();
+			feed.UID = Guid.NewGuid().ToString("N");
+			feed.Data = "http://127.0.0.1/feed.xml";
+			feeds.Feeds.Add(feed);
+			RemoteMail.UpdateMainRSSFeeds(service.Admin.sessionStr, feeds);
+			IServers servers = (IServers)Activator.GetObject(typeof(IServers), "tcp://127.0.0.1:17001/Servers");
+
+			Assert.Throws<SessionTimeOutException>(() => servers.StopSMTPServer(bogus));
+			Assert.Throws<SessionTimeOutException>(() => servers.StopSpool(bogus));
+			Assert.Throws<SessionTimeOutException>(() => servers.StartTickettedProcess(bogus, "none", ""));
+			Assert.Throws<SessionTimeOutException>(() => RemoteServers.GetStats(bogus));
+			Assert.Throws<SessionTimeOutException>(() => RemoteServers.GetImapLoggedInUsers(bogus));
+			Assert.Throws<SessionTimeOutException>(() => RemoteServers.RemoveCustomReport(bogus, "none"));
+			Assert.Throws<SessionTimeOutException>(() => RemoteMail.UpdateMainRSSFeeds(bogus, new RSSData()));
+			Assert.True(RemoteServers.IsSMTPRunning && RemoteServers.IsSpoolRunning);
+			Assert.Contains(RemoteMail.GetMainRSSFeeds().Feeds.ToArray(), f => ((RSSFeedData)f).UID == feed.UID);
+			Assert.NotNull(RemoteServers.GetStats(service.Admin.sessionStr));
+		}
 	}
 }
