@@ -25,8 +25,12 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <param name="processname"></param>
         /// <param name="options"></param>
         /// <returns>A ticket to retrieve results</returns>
-        public string StartTickettedProcess(string processname, string options)
+        public string StartTickettedProcess(string sessionStr, string processname, string options)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             return MailServer.StartTickettedProcess(processname, options);
         }
 
@@ -34,8 +38,12 @@ namespace EvbeDex.ZallaLio.Remoting
         /// Get Results of a Tickettedprocess
         /// </summary>
         /// <param name="ticket">Ticket is received by StartTickettedProcess</param>
-        public TicketResult GetTicketResults(string ticket, bool includeResultBody)
+        public TicketResult GetTicketResults(string sessionStr, string ticket, bool includeResultBody)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             TicketResult result = MailServer.GetTicketResults(ticket);
             if (!includeResultBody)
             {
@@ -48,8 +56,12 @@ namespace EvbeDex.ZallaLio.Remoting
         /// Aborts a tickettedprocess, clears results if any
         /// </summary>
         /// <param name="ticket"></param>
-        public void AbortTickettedProcess(string ticket)
+        public void AbortTickettedProcess(string sessionStr, string ticket)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.AbortTickettedProcess(ticket);
         }
 
@@ -110,96 +122,144 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <summary>
         /// Starts the SMTP server
         /// </summary>
-        public void StartSMTPServer()
+        public void StartSMTPServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StartSMTPServer(true);
         }
 
         /// <summary>
         /// Stops the SMTP server
         /// </summary>
-        public void StopSMTPServer()
+        public void StopSMTPServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StopSMTPServer(true);
         }
 
         /// <summary>
         /// Starts the spool server
         /// </summary>
-        public void StartSpool()
+        public void StartSpool(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StartDeliveryServer(true);
         }
 
         /// <summary>
         /// Stops the spool server
         /// </summary>
-        public void StopSpool()
+        public void StopSpool(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StopDeliveryServer(true);
         }
 
         /// <summary>
         /// Starts the POP server
         /// </summary>
-        public void StartPOPServer()
+        public void StartPOPServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StartPOPServer(true);
         }
 
         /// <summary>
         /// Stops the POP server
         /// </summary>
-        public void StopPOPServer()
+        public void StopPOPServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StopPOPServer(true);
         }
 
         /// <summary>
         /// Starts the IMAP server
         /// </summary>
-        public void StartIMAPServer()
+        public void StartIMAPServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StartIMAPServer(true);
         }
 
         /// <summary>
         /// Stops the IMAP server
         /// </summary>
-        public void StopIMAPServer()
+        public void StopIMAPServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StopIMAPServer(true);
         }
 
         /// <summary>
         /// Starts the pop retrieval server
         /// </summary>
-        public void StartPopRetrievalServer()
+        public void StartPopRetrievalServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StartPopRetrievalServer(true);
         }
 
         /// <summary>
         /// Stops the pop retrieval server
         /// </summary>
-        public void StopPopRetrievalServer()
+        public void StopPopRetrievalServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.StopPopRetrievalServer(true);
         }
 
         /// <summary>
         /// Starts the LDAP server
         /// </summary>
-        public void LDAP_StartServer()
+        public void LDAP_StartServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.LDAP_StartServer(true);
         }
 
         /// <summary>
         /// Stops the LDAP server
         /// </summary>
-        public void LDAP_StopServer()
+        public void LDAP_StopServer(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.LDAP_StopServer(true);
         }
 
@@ -261,6 +321,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns>True if declude is installed</returns>
         public bool IsDecludeInstalled(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             Process[] processes = Process.GetProcessesByName("decludeproc");
             return (processes.Length > 0);
         }
@@ -273,6 +337,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns>Array of serverconnection per remote ip and type</returns>
         public ServerConnection[] GetConnectionInfoByIP(string sessionStr, ServerType serverType)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailSessionInfo[] connections;
 
             switch (serverType)
@@ -342,6 +410,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <param name="sessionId"></param>
         public void KillImapSession(string sessionStr, string sessionId)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MailServer.KillImapSession(sessionId);
         }
 
@@ -352,6 +424,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns></returns>
         public LoggedInUserInfo[] GetImapLoggedInUsers(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             return ConvertLoggedInUserInfo(MailServer.GetImapLoggedInUsers());
         }
 
@@ -377,6 +453,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns></returns>
         public FavoriteReport[] GetFavoriteReports(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             FavoriteReport[] favReports = new FavoriteReport[0];
             favReports = ConvertFavoriteReports(Mail.mailman.FavoriteReports.FavoriteReports);
             
@@ -512,6 +592,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns></returns>
         public CustomReport[] GetCustomReports(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             CustomReport[] customReports = new CustomReport[0];
             customReports = ConvertCustomReports(Mail.mailman.CustomReports.CustomReports);
             
@@ -526,6 +610,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns></returns>
         public CustomReport GetCustomReport(string sessionStr, string idReport)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             CustomReport result = null;
             EvbeDex.ZallaLio.MailStore.Stats.CustomReport cReport = Mail.mailman.CustomReports.GetReport(idReport);
 
@@ -546,6 +634,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <param name="customReport"></param>
         public void AddCustomReport(string sessionStr, CustomReport customReport)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             Mail.mailman.CustomReports.AddReport(ConvertCustomReport(customReport));
             Mail.mailman.SaveReports();
         }
@@ -557,6 +649,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <param name="customReport"></param>
         public void UpdateCustomReport(string sessionStr, CustomReport customReport)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             EvbeDex.ZallaLio.MailStore.Stats.CustomReport menuReport = ConvertCustomReport(customReport);
             Mail.mailman.CustomReports.UpdateCustomReport(menuReport);
             Mail.mailman.SaveReports();
@@ -569,6 +665,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <param name="idReport"></param>
         public void RemoveCustomReport(string sessionStr, string idReport)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             Mail.mailman.CustomReports.RemoveReport(idReport);
             Mail.mailman.SaveReports();
         }
@@ -667,6 +767,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns> bulk stats</returns>
         public ServerStatInfoGroup GetStats(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             // get bulk of stats
             EvbeDex.ZallaLio.ServerStatData[] data = MailServer.sst.Get(60 * 24 * 10);
             DeliveryStatData[] deliveryData = MailServer.ssd.Get(60 * 24 * 10);
@@ -684,6 +788,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns></returns>
         public StatisticDataResult GetStats2(string sessionStr, StatisticData2Request statRequest)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             int timeZoneIndex = TimeZoneImporter.GetCurrentTimeZone().Index;
 
             StatisticDataResult result = new StatisticDataResult();
@@ -882,6 +990,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns></returns>
         public CurrentStatistics GetCurrentStatistics(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             CurrentStatistics stats = new CurrentStatistics();
             stats.cpu = MailServer.serverStats.cpu;
             stats.memory = MailServer.serverStats.memory;
@@ -911,6 +1023,10 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns></returns>
         public MessageTrafficStatistics GetMessageTrafficStatistics(string sessionStr)
         {
+            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            {
+                throw new SessionTimeOutException();
+            }
             MessageTrafficStatistics msgStats = new MessageTrafficStatistics();
             msgStats.lastServiceStart = MailServer.lastStartTime;
 
