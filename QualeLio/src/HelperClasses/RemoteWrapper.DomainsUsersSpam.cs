@@ -532,18 +532,22 @@ namespace QualeLio.HelperClasses
 
         #region Sys Admin Login Wrappers
 
-        public static bool SetSysAdminLogin(UserData usr, string NewUserName, string NewPassword)
+        private static Credential GetCredentials(UserData usr)
         {
-            Credential cred;
             try
             {
-                cred = RemoteMail.GetCredentials(usr.sessionStr);
+                return RemoteMail.GetCredentials(usr.sessionStr);
             }
             catch (SessionTimeOutException)
             {
                 usr = Login(usr.EmailAddress, usr.password);
-                cred = RemoteMail.GetCredentials(usr.sessionStr);
+                return RemoteMail.GetCredentials(usr.sessionStr);
             }
+        }
+
+        public static bool SetSysAdminLogin(UserData usr, string NewUserName, string NewPassword)
+        {
+            Credential cred = GetCredentials(usr);
             int seed = BytesToString(Convert.FromBase64String(cred.encryptStr)).GetHashCode();
             Random r = new Random(seed);
             EvbeDex.Common.CryptographyHelper encHelper = new EvbeDex.Common.CryptographyHelper(CryptographyType.Passwords);
@@ -557,16 +561,7 @@ namespace QualeLio.HelperClasses
 
         public static void GetSysAdminLogin(UserData usr, out string username, out string password)
         {
-            Credential cred;
-            try
-            {
-                cred = RemoteMail.GetCredentials(usr.sessionStr);
-            }
-            catch (SessionTimeOutException)
-            {
-                usr = Login(usr.EmailAddress, usr.password);
-                cred = RemoteMail.GetCredentials(usr.sessionStr);
-            }
+            Credential cred = GetCredentials(usr);
             int seed = BytesToString(Convert.FromBase64String(cred.encryptStr)).GetHashCode();
             Random r = new Random(seed);
             EvbeDex.Common.CryptographyHelper encHelper = new EvbeDex.Common.CryptographyHelper(CryptographyType.Passwords);
@@ -577,16 +572,7 @@ namespace QualeLio.HelperClasses
 
         public static bool SetSysAdminLogin(UserData usr, string CurrentUserName, string CurrentPassword, string NewUserName, string NewPassword)
         {
-            Credential cred;
-            try
-            {
-                cred = RemoteMail.GetCredentials(usr.sessionStr);
-            }
-            catch (SessionTimeOutException)
-            {
-                usr = Login(usr.EmailAddress, usr.password);
-                cred = RemoteMail.GetCredentials(usr.sessionStr);
-            }
+            Credential cred = GetCredentials(usr);
             int seed = BytesToString(Convert.FromBase64String(cred.encryptStr)).GetHashCode();
             Random r = new Random(seed);
             EvbeDex.Common.CryptographyHelper encHelper = new EvbeDex.Common.CryptographyHelper(CryptographyType.Passwords);
