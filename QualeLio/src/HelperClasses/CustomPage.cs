@@ -621,6 +621,20 @@ namespace QualeLio.HelperClasses
 		}
 		#endregion
 
+		/// <summary>
+		/// The session's token that a delete link to the named page must carry.
+		/// </summary>
+		public static string GetDeleteToken(string page)
+		{
+			string token = HttpContext.Current.Session[page + "DeleteToken"] as string;
+			if (string.IsNullOrEmpty(token))
+			{
+				token = Guid.NewGuid().ToString("N");
+				HttpContext.Current.Session[page + "DeleteToken"] = token;
+			}
+			return token;
+		}
+
 		#region authentication methods
 		public static void SilentRelogin(HttpRequest Request, HttpSessionState Session)
 		{

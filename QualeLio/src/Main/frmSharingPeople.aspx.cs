@@ -96,7 +96,7 @@ namespace QualeLio.Main
                         SetForm_EditMode();
                         break;
                     case WebHelper.Mode.Delete:
-                        if (Request.QueryString["tok"] != GetDeleteToken())
+                        if (Request.QueryString["tok"] != GetDeleteToken("frmSharingPeople"))
                             Response.Redirect(m_ReturnPath, true);
                         DeleteShare();
                         break;
@@ -342,20 +342,6 @@ namespace QualeLio.Main
                 return;
             }
             Response.Redirect(GetReturnPath(), true);
-        }
-
-        /// <summary>
-        /// The session's token that a delete link must carry; frmSharingPermissions builds the links.
-        /// </summary>
-        public static string GetDeleteToken()
-        {
-            string token = HttpContext.Current.Session["frmSharingPeopleDeleteToken"] as string;
-            if (string.IsNullOrEmpty(token))
-            {
-                token = Guid.NewGuid().ToString("N");
-                HttpContext.Current.Session["frmSharingPeopleDeleteToken"] = token;
-            }
-            return token;
         }
 
         /// <summary>

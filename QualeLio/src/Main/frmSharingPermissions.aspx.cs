@@ -205,7 +205,7 @@ namespace QualeLio.Main
         {
             // Past page variables
             string strPeople = isTypeUser ? "user" : "group";
-            string redirectUrl = string.Format("frmSharingPeople.aspx?mode=delete&people={0}&id={1}&type={2}&data={3}&tok={4}", strPeople, HttpUtility.UrlEncode(id), m_item.ToString(), HttpUtility.UrlEncode(m_data), frmSharingPeople.GetDeleteToken());
+            string redirectUrl = string.Format("frmSharingPeople.aspx?mode=delete&people={0}&id={1}&type={2}&data={3}&tok={4}", strPeople, HttpUtility.UrlEncode(id), m_item.ToString(), HttpUtility.UrlEncode(m_data), GetDeleteToken("frmSharingPeople"));
             string urlWithReturnPath = AppendReturnPath(redirectUrl, PagePathAndQuery);
 
             return urlWithReturnPath;

@@ -42,7 +42,7 @@ namespace QualeLio.SystemAdmin.Reports
 				if (Request.QueryString["del"] != null && Request.QueryString["del"] != "")
 				{
 					string guid = Request.QueryString["del"];
-					if (Request.QueryString["tok"] == GetDeleteToken())
+					if (Request.QueryString["tok"] == GetDeleteToken("frmEmailReports"))
 						RemoteWrapper.RemoveEmailReport(QualeLio.Global.CurrentUser, guid);
 					Response.Redirect("frmEmailReports.aspx"); //This refreshes the page without the del request, as it would otherwise resubmit
 					return;
@@ -70,7 +70,7 @@ namespace QualeLio.SystemAdmin.Reports
 				DataRow dr = dt.NewRow();
 				dr["editURL"] = string.Format("frmEmailReport.aspx?edit={0}", report.id);
 				dr["report"] = report.name;
-				dr["deleteLink"] = string.Format("<a href=\"frmEmailReports.aspx?del={0}&amp;tok={2}\">{1}</a>", report.id, GlobalString("@delete"), GetDeleteToken());
+				dr["deleteLink"] = string.Format("<a href=\"frmEmailReports.aspx?del={0}&amp;tok={2}\">{1}</a>", report.id, GlobalString("@delete"), GetDeleteToken("frmEmailReports"));
 				dr["email"] = report.sendTo;
 				dt.Rows.Add(dr);
 			}
@@ -84,17 +84,6 @@ namespace QualeLio.SystemAdmin.Reports
 				HoverGridResults.CurrentPageIndex = 0;
 				HoverGridResults.DataBind();
 			}
-		}
-
-		private string GetDeleteToken()
-		{
-			string token = Session["frmEmailReportsDeleteToken"] as string;
-			if (string.IsNullOrEmpty(token))
-			{
-				token = Guid.NewGuid().ToString("N");
-				Session["frmEmailReportsDeleteToken"] = token;
-			}
-			return token;
 		}
 
 		/// <summary>

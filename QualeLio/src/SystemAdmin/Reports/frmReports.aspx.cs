@@ -28,7 +28,7 @@ namespace QualeLio.SystemAdmin.Reports
                 {
                     string sGuid = Request.QueryString["del"];
 
-                    if (Request.QueryString["tok"] == GetDeleteToken() && !sGuid.StartsWith("--"))
+                    if (Request.QueryString["tok"] == GetDeleteToken("frmReports") && !sGuid.StartsWith("--"))
                         HelperClasses.RemoteWrapper.RemoveReport(Global.CurrentUser, sGuid);
                     Response.Redirect("frmReports.aspx");
                     return;
@@ -60,7 +60,7 @@ namespace QualeLio.SystemAdmin.Reports
                 System.Data.DataRow dr = dt.NewRow();                
                 dr["editURL"] = isSystem ? "#" : string.Format("frmReport.aspx?edit={0}", report.guid);
                 dr["report"] = report.name;
-                dr["deleteLink"] = isSystem ? "" : string.Format("<a href=\"frmReports.aspx?del={0}&amp;tok={2}\">{1}</a>", report.guid, GlobalString("@delete"), GetDeleteToken());
+                dr["deleteLink"] = isSystem ? "" : string.Format("<a href=\"frmReports.aspx?del={0}&amp;tok={2}\">{1}</a>", report.guid, GlobalString("@delete"), GetDeleteToken("frmReports"));
                 dr["view"] = string.Format("<a href=\"frmViewReport.aspx?view={0}\">{1}</a>", report.guid, GlobalString("@view"));
                 dt.Rows.Add(dr);               
             }
@@ -74,17 +74,6 @@ namespace QualeLio.SystemAdmin.Reports
                 HoverGridResults.CurrentPageIndex = 0;
                 HoverGridResults.DataBind();
             }
-        }
-
-        private string GetDeleteToken()
-        {
-            string token = Session["frmReportsDeleteToken"] as string;
-            if (string.IsNullOrEmpty(token))
-            {
-                token = Guid.NewGuid().ToString("N");
-                Session["frmReportsDeleteToken"] = token;
-            }
-            return token;
         }
 
         private void SetLinks()
