@@ -123,13 +123,13 @@ namespace EvbeDex.ZallaLio.MailStore
                 {
                     arr.Add(tmp);
                 }
+                // Reading empties the table, so each notification is returned by only one GetAll call
+                // until it is added again.
+                ht.Clear();
             }
             // Sorting uses CompareTo, so the array runs from Error down to None.
             arr.Sort();
 
-            // Reading empties the table, so each notification is returned by only one GetAll call
-            // until it is added again.
-            ht.Clear();
             return (Notification[])arr.ToArray(typeof(Notification));
         }
 
