@@ -381,6 +381,21 @@ namespace Tests.Service
 		}
 
 		/// <summary>
+		/// A user the administrator disabled is listed as disabled, whether the list is searched or not.
+		/// </summary>
+		[Fact]
+		public void DisabledUserIsListedAsDisabledWithOrWithoutASearch()
+		{
+			string cora = "cora@" + ServiceFixture.Domain;
+			RemoteMail.AddUser(service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(), "Cora Day", "cora", ServiceFixture.Domain, "pw3"));
+			UserMailSettingsData settings = RemoteMail.GetUsersMailSettings(service.Admin.sessionStr, cora);
+			settings.isEnabled = false;
+			RemoteMail.SetUsersMailSettings(service.Admin.sessionStr, cora, settings);
+			Assert.True(Array.Find(RemoteMail.ListUsers(service.Admin.sessionStr, ServiceFixture.Domain), u => u.userName == "cora").securityFlags.IsDisabled);
+			Assert.True(Array.Find(RemoteMail.ListUsers(service.Admin.sessionStr, ServiceFixture.Domain, "cora"), u => u.userName == "cora").securityFlags.IsDisabled);
+		}
+
+		/// <summary>
 		/// A caller without a valid session is refused (SessionTimeOutException) by the global settings, the system
 		/// administrator's credentials, the update of the calendar share table and the spool; the share table keeps
 		/// its entry.

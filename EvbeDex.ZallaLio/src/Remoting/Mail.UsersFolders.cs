@@ -227,6 +227,7 @@ namespace EvbeDex.ZallaLio.Remoting
                 retVal[i].Description = user.Description;
                 retVal[i].securityFlags.AuthenticatingWindowsDomain = user.Security.AuthenticatingWindowsDomain;
                 retVal[i].securityFlags.AuthType = (AuthenticationType)Enum.Parse(typeof(AuthenticationType), user.Security.AuthType.ToString(), true);
+                retVal[i].securityFlags.IsDisabled = !user.Settings.isEnabled;
             } //for
             return retVal;
         } //ListUsers
