@@ -55,5 +55,31 @@ namespace Tests.Service
 			Assert.True(reloaded.GetUser("carol", ref carol));
 			Assert.NotEqual("Verdana", carol.Settings.composeFont);
 		}
+
+		/// <summary>
+		/// A user job whose item has no text for a parsed field ends that job only: the service (here the
+		/// test process) lives on and the next job runs.
+		/// </summary>
+		[Fact]
+		public void AFailingUserJobEndsOnlyThatJob()
+		{
+			string dave = "dave@" + TcpTestStore.Domain;
+			GlobalUpdate[] first = { new GlobalUpdate(GlobalUserUpdateFieldType.ComposeFontSize, "11") };
+			Assert.NotNull(UpdateUntil(delegate { GlobalUpdater.UpdateUserSettings(first, dave); }, delegate(Domain d)
+			{
+				User user = null;
+				return d.GetUser("dave", ref user) && user.Settings.composeFontSize == "11";
+			}));
+			while (GlobalUpdater.GetGlobalUpdateStatus().isRunning)
+				Thread.Sleep(50);
+			Thread.Sleep(200);
+			GlobalUpdater.UpdateUserSettings(new GlobalUpdate[] { new GlobalUpdate(GlobalUserUpdateFieldType.HeaderDisplay, (string)null) }, dave);
+			GlobalUpdate[] next = { new GlobalUpdate(GlobalUserUpdateFieldType.ComposeFontSize, "13") };
+			Assert.NotNull(UpdateUntil(delegate { GlobalUpdater.UpdateUserSettings(next, dave); }, delegate(Domain d)
+			{
+				User user = null;
+				return d.GetUser("dave", ref user) && user.Settings.composeFontSize == "13";
+			}));
+		}
 	}
 }

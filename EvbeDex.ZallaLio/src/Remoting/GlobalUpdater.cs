@@ -183,6 +183,11 @@ namespace EvbeDex.ZallaLio.Remoting
 					}
 				}
 			}
+			catch
+			{
+				// A failure ends this job only. An exception that left the worker thread would
+				// end the whole service.
+			}
 			finally
 			{
 				// The flag is cleared even when the job ends with an exception, so the status
