@@ -17,10 +17,10 @@ namespace Tests.Service
 		/// Asks for the job until a fresh read of the domain shows its result (a request made while
 		/// an earlier job still runs is dropped).
 		/// </summary>
-		private static Domain UpdateUntil(Action update, Func<Domain, bool> done)
+		private static Domain UpdateUntil(Action update, Func<Domain, bool> done, string domainName = TcpTestStore.Domain)
 		{
 			Domain live = null;
-			Assert.True(TcpTestStore.Get().GetDomain(TcpTestStore.Domain, out live));
+			Assert.True(TcpTestStore.Get().GetDomain(domainName, out live));
 			for (int i = 0; i < 100; i++)
 			{
 				update();
@@ -80,6 +80,29 @@ namespace Tests.Service
 				User user = null;
 				return d.GetUser("dave", ref user) && user.Settings.composeFontSize == "13";
 			}));
+		}
+
+		/// <summary>
+		/// The new-user defaults of a domain that has no users yet are changed and saved.
+		/// </summary>
+		[Fact]
+		public void NewUserDefaultsOfADomainWithoutUsersAreChangedAndSaved()
+		{
+			Mailman mailman = TcpTestStore.Get();
+			Assert.True(mailman.AddDomain("defaults.test", ""));
+			try
+			{
+				GlobalUpdate[] items = { new GlobalUpdate(GlobalUserUpdateFieldType.ComposeFont, "Verdana") };
+				Domain reloaded = UpdateUntil(delegate { GlobalUpdater.UpdateAllUserSettings(items, "defaults.test", GlobalUserUpdateType.UserDefaults); }, delegate(Domain d)
+				{
+					return d.settings.NewUserDefaultSettings.composeFont == "Verdana";
+				}, "defaults.test");
+				Assert.NotNull(reloaded);
+			}
+			finally
+			{
+				mailman.DeleteDomain("defaults.test", true);
+			}
 		}
 	}
 }

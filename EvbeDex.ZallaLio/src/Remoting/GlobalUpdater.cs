@@ -144,6 +144,9 @@ namespace EvbeDex.ZallaLio.Remoting
 					// without reporting an error.
 					if(Mail.mailman.GetDomain(domainName, out domain))
 					{
+						// The domain's new-user defaults are changed once, whether or not any
+						// user matches.
+						ChangeUserSettings(null, domain);
 						// userName comes straight from the request, so "*" or a wildcard address
 						// part can match many users.
 						User[] users = domain.ListUsers(userName);
@@ -154,7 +157,7 @@ namespace EvbeDex.ZallaLio.Remoting
 							// changed.
 							if(!users[i].IsLoaded)
 								users[i].Load();
-							ChangeUserSettings(users[i], domain);
+							ChangeUserSettings(users[i], null);
 							// Progress here is the index of the last user finished within the
 							// domain.
 							globalUpdateIndex = i;
@@ -168,6 +171,7 @@ namespace EvbeDex.ZallaLio.Remoting
 					domainsList = Mail.mailman.DomainsArr;
 					for(int i = 0; i < domainsList.Count; i++)
 					{
+						ChangeUserSettings(null, domainsList[i]);
 						// There is no try/catch inside this loop, so an exception on any user ends
 						// the whole job. Domains and users after it are left unchanged.
 						User[] users = domainsList[i].ListUsers(userName);
@@ -175,7 +179,7 @@ namespace EvbeDex.ZallaLio.Remoting
 						{
 							if(!users[j].IsLoaded)
 								users[j].Load();
-							ChangeUserSettings(users[j], domainsList[i]);
+							ChangeUserSettings(users[j], null);
 							// The index restarts at 0 for each domain, so it counts users within
 							// the current domain, not overall.
 							globalUpdateIndex = j;
@@ -208,14 +212,16 @@ namespace EvbeDex.ZallaLio.Remoting
 				if(userUpdateType == GlobalUserUpdateType.UserDefaults || userUpdateType == GlobalUserUpdateType.Both)
 					updateDomain = true;
 
-			// The user's own settings are changed only in settingsOnly or settingsAndDefaults
-			// mode. In defaultsOnly mode the user is read and loaded but not saved.
+			// The user's own settings are changed only when a user is supplied and the mode is
+			// settingsOnly or settingsAndDefaults. In defaultsOnly mode the user is read and
+			// loaded but not saved.
 			bool updateUser = false;
-			if(userUpdateType == GlobalUserUpdateType.UserSettings || userUpdateType == GlobalUserUpdateType.Both)
-				updateUser = true;
+			if(user != null)
+				if(userUpdateType == GlobalUserUpdateType.UserSettings || userUpdateType == GlobalUserUpdateType.Both)
+					updateUser = true;
 
-			// Each item is applied to the defaults and to the user in the same pass. Saving
-			// happens once, after all items, so a user gets all the changes in a single Save().
+			// Each item is applied to the defaults or to the user that was supplied. Saving
+			// happens once, after all items, so each gets all the changes in a single save.
 			foreach(GlobalUpdate updateItem in globalDomainUpdateItems)
 			{
 				if(updateDomain)
@@ -224,8 +230,7 @@ namespace EvbeDex.ZallaLio.Remoting
 					UpdateUserSettings(user, updateItem);
 			}
 
-			// The domain's defaults are saved once per user processed. A domain with 40 matching
-			// users therefore has SaveSettings called 40 times with the same values.
+			// The worker supplies the domain once per domain, so its defaults are saved once.
 			if(updateDomain)
 				domain.SaveSettings();
 			if(updateUser)
