@@ -81,12 +81,15 @@ namespace QualeLio.HelperClasses
             uriString = uriString.ToLowerInvariant();
 
             string mp = "";
-            if (mas.TryGetValue(uriString, out mp))
-                return mp;
+            lock (cacheLocker)
+            {
+                if (mas.TryGetValue(uriString, out mp))
+                    return mp;
+            }
 
             // The longest key that prefixes the path wins. The result, even an empty one, is
-            // stored under the exact path so the next lookup is a direct hit. Writes go under the
-            // lock because the cached dictionary is shared between requests.
+            // stored under the exact path so the next lookup is a direct hit. Reads and writes go
+            // under the lock because the cached dictionary is shared between requests.
             lock (cacheLocker)
             {
                 var mapping = "";
