@@ -125,6 +125,21 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// svcMailListAdmin takes back a list's whocanpost as GetRequestedListSettings wrote it: a list anyone may post
+		/// to stays so when a client writes the value it read.
+		/// </summary>
+		[Fact]
+		public void ListSettingsTakeWhoCanPostAsRead()
+		{
+			string auth = "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword><DomainName>" + ServiceFixture.Domain + "</DomainName><ListName>open</ListName>";
+			Assert.Contains("<Result>true</Result>", Soap(web, "svcMailListAdmin", "AddList", auth + "<Moderator>ann</Moderator><Description>Open</Description>"));
+			Assert.Contains("<Result>true</Result>", Soap(web, "svcMailListAdmin", "SetRequestedListSettings", auth + "<newSettings><string>whocanpost=anyone</string></newSettings>"));
+			string read = Regex.Match(Soap(web, "svcMailListAdmin", "GetRequestedListSettings", auth + "<requestedSettings><string>whocanpost</string></requestedSettings>"), "whocanpost=[^<]*").Value;
+			Assert.Contains("<Result>true</Result>", Soap(web, "svcMailListAdmin", "SetRequestedListSettings", auth + "<newSettings><string>" + read + "</string></newSettings>"));
+			Assert.Equal(MailListPostOptions.Anyone, RemoteMail.GetMailListMainSettings(web.Service.Admin.sessionStr, "open@" + ServiceFixture.Domain).postingPermissions);
+		}
+
+		/// <summary>
 		/// An activation asked for through svcProductInfo goes to the licence server's stand-in, which refuses the key;
 		/// the program stays unlicensed: the service holds no activation string and the licence is not activated.
 		/// </summary>

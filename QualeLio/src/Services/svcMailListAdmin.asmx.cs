@@ -142,10 +142,15 @@ namespace QualeLio.Services
                                     switch (settingData[1].ToLowerInvariant())
                                     {
                                         case "subscribersonly":
+                                        case "onlysubscriberscansend":
                                             mlSettings.postingPermissions = MailListPostOptions.SubscribersOnly;
                                             break;
                                         case "anyone":
+                                        case "anyonecansend":
                                             mlSettings.postingPermissions = MailListPostOptions.Anyone;
+                                            break;
+                                        case "onlylistcansend":
+                                            mlSettings.postingPermissions = MailListPostOptions.OnlyListCanSend;
                                             break;
                                         // Any value not recognised above, including an empty one,
                                         // sets moderator-only posting.
