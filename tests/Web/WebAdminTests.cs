@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Web;
+using System.Web.SessionState;
 using EvbeDex.ZallaLio.Remoting;
 using Tests.Service;
 using Tests.Tcp;
@@ -54,6 +59,29 @@ namespace Tests.Web
 
 			UserData bob = RemoteMail.GetUser(web.Service.Admin.sessionStr, "bob@" + ServiceFixture.Domain);
 			Assert.Equal("bob", bob.userName);
+		}
+
+		/// <summary>
+		/// ConfigUser.GetAll with a search string lists, for the signed-in system administrator, only the domain's
+		/// users whose names hold it.
+		/// </summary>
+		[Fact]
+		public void ConfigUsersListedBySearchString()
+		{
+			HttpContext.Current = new HttpContext(new HttpRequest("", web.Url, ""), new HttpResponse(TextWriter.Null));
+			SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
+				new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+			HttpContext.Current.Session["--CurrentUser--"] = web.Service.Admin;
+			try
+			{
+				Array users = (Array)Assembly.Load("QualeLio").GetType("QualeLio.HelperClasses.ConfigUser").GetMethod("GetAll", new Type[] { typeof(string), typeof(string) })
+					.Invoke(null, new object[] { ServiceFixture.Domain, "ann" });
+				Assert.Equal(new string[] { "ann" }, users.Cast<UserData>().Select(u => u.userName));
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
 		}
 
 		/// <summary>

@@ -48,8 +48,8 @@ namespace QualeLio.HelperClasses
 
 		public static ConfigUser[] GetAll(string domainName, string searchString)
 		{
-			// searchString is not passed on; every user in the domain is listed.
-			UserData[] users = RemoteMail.ListUsers(domainName, "");
+			// An empty searchString lists every user in the domain.
+			UserData[] users = RemoteMail.ListUsers(Global.CurrentUser.sessionStr, domainName, searchString);
 			// Each UserData is copied into a new ConfigUser.
 			ConfigUser[] ret = new ConfigUser[users.Length];
 			for (int i = 0; i < users.Length; i++)
