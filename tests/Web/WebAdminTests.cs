@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Web;
+using System.Web.SessionState;
 using EvbeDex.ZallaLio.Remoting;
 using Tests.Service;
 using Tests.Tcp;
@@ -54,6 +59,29 @@ namespace Tests.Web
 
 			UserData bob = RemoteMail.GetUser(web.Service.Admin.sessionStr, "bob@" + ServiceFixture.Domain);
 			Assert.Equal("bob", bob.userName);
+		}
+
+		/// <summary>
+		/// ConfigUser.GetAll with a search string lists, for the signed-in system administrator, only the domain's
+		/// users whose names hold it.
+		/// </summary>
+		[Fact]
+		public void ConfigUsersListedBySearchString()
+		{
+			HttpContext.Current = new HttpContext(new HttpRequest("", web.Url, ""), new HttpResponse(TextWriter.Null));
+			SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
+				new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+			HttpContext.Current.Session["--CurrentUser--"] = web.Service.Admin;
+			try
+			{
+				Array users = (Array)Assembly.Load("QualeLio").GetType("QualeLio.HelperClasses.ConfigUser").GetMethod("GetAll", new Type[] { typeof(string), typeof(string) })
+					.Invoke(null, new object[] { ServiceFixture.Domain, "ann" });
+				Assert.Equal(new string[] { "ann" }, users.Cast<UserData>().Select(u => u.userName));
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
 		}
 
 		/// <summary>
@@ -122,6 +150,21 @@ namespace Tests.Web
 				Assert.Contains("<string>autoresponderrestriction=" + restricted + "</string>", Soap(web, "svcDomainAdmin", "GetRequestedDomainSettings", auth
 					+ "<requestedSettings><string>autoresponderrestriction</string></requestedSettings>"));
 			}
+		}
+
+		/// <summary>
+		/// svcMailListAdmin takes back a list's whocanpost as GetRequestedListSettings wrote it: a list anyone may post
+		/// to stays so when a client writes the value it read.
+		/// </summary>
+		[Fact]
+		public void ListSettingsTakeWhoCanPostAsRead()
+		{
+			string auth = "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword><DomainName>" + ServiceFixture.Domain + "</DomainName><ListName>open</ListName>";
+			Assert.Contains("<Result>true</Result>", Soap(web, "svcMailListAdmin", "AddList", auth + "<Moderator>ann</Moderator><Description>Open</Description>"));
+			Assert.Contains("<Result>true</Result>", Soap(web, "svcMailListAdmin", "SetRequestedListSettings", auth + "<newSettings><string>whocanpost=anyone</string></newSettings>"));
+			string read = Regex.Match(Soap(web, "svcMailListAdmin", "GetRequestedListSettings", auth + "<requestedSettings><string>whocanpost</string></requestedSettings>"), "whocanpost=[^<]*").Value;
+			Assert.Contains("<Result>true</Result>", Soap(web, "svcMailListAdmin", "SetRequestedListSettings", auth + "<newSettings><string>" + read + "</string></newSettings>"));
+			Assert.Equal(MailListPostOptions.Anyone, RemoteMail.GetMailListMainSettings(web.Service.Admin.sessionStr, "open@" + ServiceFixture.Domain).postingPermissions);
 		}
 
 		/// <summary>
