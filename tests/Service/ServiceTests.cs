@@ -338,6 +338,21 @@ namespace Tests.Service
 		}
 
 		/// <summary>
+		/// The event groups saved with the domain settings are in the domain's settings file, which the service reads
+		/// at its next start.
+		/// </summary>
+		[Fact]
+		public void DomainSettingsSaveTheirEventGroupsToTheDomainsFile()
+		{
+			string group = "group-" + Guid.NewGuid().ToString("N");
+			DomainSettingsData settings = RemoteMail.GetDomainSettings(service.Admin.sessionStr, ServiceFixture.Domain);
+			settings.eventGroups = new List<string> { group };
+			RemoteMail.SetDomainSettings(service.Admin.sessionStr, ServiceFixture.Domain, settings);
+			string domains = Path.Combine(Path.GetDirectoryName(RemoteMail.GetGlobalMailSettings(service.Admin.sessionStr).spoolPath.TrimEnd('/')), "Domains");
+			Assert.Contains(group, File.ReadAllText(Path.Combine(domains, ServiceFixture.Domain, "domainConfig.xml")));
+		}
+
+		/// <summary>
 		/// Intrusion detection rules of each type, denial of service on IMAP and on POP, read back with the type
 		/// and service they were saved with.
 		/// </summary>

@@ -500,6 +500,8 @@ namespace EvbeDex.ZallaLio.Remoting
             }
 
             dom.settings.emailWhitelist.SetList(emailWhitelist.ToArray());
+            dom.settings.eventGroups = settings.eventGroups;
+            dom.settings.alertProfiles = settings.alertProfiles;
             dom.SaveSettings();
 
             bool addSmtp = false;
@@ -538,9 +540,6 @@ namespace EvbeDex.ZallaLio.Remoting
             // Update the listcommand
             if (origPortListCommandAddress.ToLowerInvariant() != dom.settings.listCommandAddress.ToLowerInvariant())
                 mailman.UpdateListCommandAddressHash(dom.name, dom.settings.listCommandAddress, origPortListCommandAddress);
-
-            dom.settings.eventGroups = settings.eventGroups;
-            dom.settings.alertProfiles = settings.alertProfiles;
         }
     }
 }
