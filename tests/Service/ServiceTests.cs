@@ -338,6 +338,19 @@ namespace Tests.Service
 		}
 
 		/// <summary>
+		/// Domain settings read and saved back unchanged, as the web's domain settings page does, keep one entry a
+		/// spam check: the built-in Bayesian, reverse DNS, SPF and DomainKeys entries are not added again each save.
+		/// </summary>
+		[Fact]
+		public void DomainSettingsSavedBackUnchangedKeepOneEntryASpamCheck()
+		{
+			for (int i = 0; i < 2; i++)
+				RemoteMail.SetDomainSettings(service.Admin.sessionStr, ServiceFixture.Domain, RemoteMail.GetDomainSettings(service.Admin.sessionStr, ServiceFixture.Domain));
+			SpamCheckData[] checks = RemoteMail.GetDomainSettings(service.Admin.sessionStr, ServiceFixture.Domain).spamChecks;
+			Assert.Equal(checks.Select(c => c.Name).Distinct().Count(), checks.Length);
+		}
+
+		/// <summary>
 		/// The event groups saved with the domain settings are in the domain's settings file, which the service reads
 		/// at its next start.
 		/// </summary>

@@ -450,7 +450,8 @@ namespace EvbeDex.ZallaLio.Remoting
 
             ArrayList arrayList = new ArrayList();
             foreach (SpamCheckData spamCheck in settings.spamChecks)
-                arrayList.Add(new EvbeDex.ZallaLio.MailStore.SpamFilter(new EvbeDex.ZallaLio.MailStore.SpamCheck(spamCheck.Name, ""), spamCheck.Weight));
+                if (Array.IndexOf(new string[] { "Bayesian Filtering", "Reverse Dns Lookup", "_SPF", "_DK" }, spamCheck.Name) < 0) // these come from their own settings below
+                    arrayList.Add(new EvbeDex.ZallaLio.MailStore.SpamFilter(new EvbeDex.ZallaLio.MailStore.SpamCheck(spamCheck.Name, ""), spamCheck.Weight));
             arrayList.Add(new EvbeDex.ZallaLio.MailStore.SpamFilter(new EvbeDex.ZallaLio.MailStore.SpamCheck("Bayesian Filtering", ""), dom.settings.spamCheckBayesianFilteringWeight));
             arrayList.Add(new EvbeDex.ZallaLio.MailStore.SpamFilter(new EvbeDex.ZallaLio.MailStore.SpamCheck("Reverse Dns Lookup", ""), dom.settings.spamCheckReverseDNSWeight));
 
