@@ -48,6 +48,52 @@ namespace Tests.Tcp
 			}
 		}
 
+		/// <summary>
+		/// SEARCH NOT negates the key after it, one taking an argument (NOT FROM) or an UN- flag (NOT UNSEEN), of two
+		/// messages with one subject from carl and dana, carl's seen.
+		/// </summary>
+		[Fact]
+		public void SearchNotNegatesAKeyWithAnArgumentOrAnUnFlag()
+		{
+			Mailman mailman = TcpTestStore.Get();
+			string subject = "not " + Guid.NewGuid().ToString("N");
+			MailboxManager manager;
+			Assert.True(mailman.GetMailboxManager("alice@" + TcpTestStore.Domain, out manager));
+			foreach (string from in new string[] { "carl", "dana" })
+			{
+				string text = "From: " + from + "@remote.test\r\nTo: alice@" + TcpTestStore.Domain + "\r\nSubject: " + subject + "\r\n\r\nhello\r\n";
+				Assert.True(manager.AddMessage(ref text, "Inbox", false));
+			}
+			int count = manager.Inbox.MessageArr.Count;
+
+			int port = TcpServerTests.FreePort();
+			PooledIMAPServer server = new PooledIMAPServer(PopServerTests.Settings("imap"));
+			server.AddEndPoint(new IPEndPoint(IPAddress.Loopback, port));
+			server.Start();
+			try
+			{
+				using (LineClient client = new LineClient(port))
+				{
+					Assert.StartsWith("* OK", client.ReadLine());
+					Assert.StartsWith("c1 OK", client.Send("c1 LOGIN alice@" + TcpTestStore.Domain + " pw1"));
+					client.Send("c2 SELECT INBOX");
+					client.ReadUntil("c2 ");
+					client.Write("c3 STORE " + (count - 1) + " +FLAGS (\\Seen)\r\n");
+					client.ReadUntil("c3 ");
+					client.Write("c4 SEARCH SUBJECT \"" + subject + "\" NOT FROM carl\r\n");
+					Assert.Equal("* SEARCH " + count + "\nc4 OK SEARCH completed\n", client.ReadUntil("c4 "));
+					client.Write("c5 SEARCH SUBJECT \"" + subject + "\" NOT UNSEEN\r\n");
+					Assert.Equal("* SEARCH " + (count - 1) + "\nc5 OK SEARCH completed\n", client.ReadUntil("c5 "));
+					client.Send("c6 LOGOUT");
+				}
+			}
+			finally
+			{
+				server.Stop();
+				server.KillSessions();
+			}
+		}
+
 		[Fact]
 		public void ExaminedMailboxIsReadOnlyAndRefusesAFlagChange()
 		{

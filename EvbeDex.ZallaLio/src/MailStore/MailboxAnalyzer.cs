@@ -50,6 +50,7 @@ namespace EvbeDex.ZallaLio.MailStore
 
             bool uidSearch = false;
             bool sequenceSearch = false;
+            int negateFrom = -1;			// count of Criteria at a pending NOT, else -1
 
             MessageSet messageSet = new MessageSet();
 
@@ -304,16 +305,13 @@ namespace EvbeDex.ZallaLio.MailStore
                         Criteria.Add(criteria);
                         break;
 
-                    // NOT produces no key of its own. It rewrites the next token in place so that
-                    // the next pass of the loop reads it as its UN- form. For example, "NOT SEEN"
-                    // becomes "unSEEN", which upper-cases to UNSEEN. When NOT is the last token,
-                    // it is ignored.
+                    // NOT produces no key of its own. The keys that the next search key adds are
+                    // replaced below by one NotKey, so "NOT FROM x" and "NOT UNSEEN" work as well
+                    // as "NOT SEEN", and "NOT NOT" cancels out. When NOT is the last token, it is
+                    // ignored.
                     case "NOT":		// search argument required
-                        if (i + 1 < searchArguments.Length)
-                        {
-                            searchArguments[i + 1] = "un" + searchArguments[i + 1];
-                        }
-                        break;
+                        negateFrom = (negateFrom < 0) ? Criteria.Count : -1;
+                        continue;
 
                     case "OLD":		// no arguments
                         criteria = new FlagKey("RECENT", true);
@@ -610,6 +608,20 @@ namespace EvbeDex.ZallaLio.MailStore
                             return false;
                         }
                         break;
+                }
+
+                // The key after NOT: a sequence set or UID set adds no key and cannot be negated.
+                if (negateFrom >= 0)
+                {
+                    if (Criteria.Count == negateFrom)
+                    {
+                        rejectionInfo = "invalid arguments";
+                        return false;
+                    }
+                    SearchKey[] negated = (SearchKey[])Criteria.GetRange(negateFrom, Criteria.Count - negateFrom).ToArray(typeof(SearchKey));
+                    Criteria.RemoveRange(negateFrom, negated.Length);
+                    Criteria.Add(new NotKey(negated));
+                    negateFrom = -1;
                 }
             }
 
