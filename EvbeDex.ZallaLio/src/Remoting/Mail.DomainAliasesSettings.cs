@@ -450,7 +450,8 @@ namespace EvbeDex.ZallaLio.Remoting
 
             ArrayList arrayList = new ArrayList();
             foreach (SpamCheckData spamCheck in settings.spamChecks)
-                arrayList.Add(new EvbeDex.ZallaLio.MailStore.SpamFilter(new EvbeDex.ZallaLio.MailStore.SpamCheck(spamCheck.Name, ""), spamCheck.Weight));
+                if (Array.IndexOf(new string[] { "Bayesian Filtering", "Reverse Dns Lookup", "_SPF", "_DK" }, spamCheck.Name) < 0) // these come from their own settings below
+                    arrayList.Add(new EvbeDex.ZallaLio.MailStore.SpamFilter(new EvbeDex.ZallaLio.MailStore.SpamCheck(spamCheck.Name, ""), spamCheck.Weight));
             arrayList.Add(new EvbeDex.ZallaLio.MailStore.SpamFilter(new EvbeDex.ZallaLio.MailStore.SpamCheck("Bayesian Filtering", ""), dom.settings.spamCheckBayesianFilteringWeight));
             arrayList.Add(new EvbeDex.ZallaLio.MailStore.SpamFilter(new EvbeDex.ZallaLio.MailStore.SpamCheck("Reverse Dns Lookup", ""), dom.settings.spamCheckReverseDNSWeight));
 
@@ -500,6 +501,8 @@ namespace EvbeDex.ZallaLio.Remoting
             }
 
             dom.settings.emailWhitelist.SetList(emailWhitelist.ToArray());
+            dom.settings.eventGroups = settings.eventGroups;
+            dom.settings.alertProfiles = settings.alertProfiles;
             dom.SaveSettings();
 
             bool addSmtp = false;
@@ -538,9 +541,6 @@ namespace EvbeDex.ZallaLio.Remoting
             // Update the listcommand
             if (origPortListCommandAddress.ToLowerInvariant() != dom.settings.listCommandAddress.ToLowerInvariant())
                 mailman.UpdateListCommandAddressHash(dom.name, dom.settings.listCommandAddress, origPortListCommandAddress);
-
-            dom.settings.eventGroups = settings.eventGroups;
-            dom.settings.alertProfiles = settings.alertProfiles;
         }
     }
 }
