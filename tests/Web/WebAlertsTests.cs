@@ -1,4 +1,5 @@
 using System.Collections.Specialized;
+using System.Text.RegularExpressions;
 using System.Threading;
 using EvbeDex.ZallaLio.Remoting;
 using Tests.Service;
@@ -91,6 +92,31 @@ namespace Tests.Web
 					pop.Send("QUIT");
 				}
 			Assert.Contains("A message arrived.", text);
+		}
+
+		/// <summary>
+		/// An alert whose time of day runs overnight, from 22:00 to 06:00, keeps that window: its page shows it
+		/// again from 22:00 to 06:00, not the daytime 06:00 to 22:00.
+		/// </summary>
+		[Fact]
+		public void AlertTimeOfDayOvernightWindowIsKept()
+		{
+			Browser browser = LogIn();
+			browser.Get("Main/Alerts/frmAlert.aspx?level=user");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtHookName"] = "Night watch";
+			form["ctl00$MPH$ddEventCategory"] = "@EventCategory_Messages";
+			form["ctl00$MPH$ddEventType"] = "30000";
+			form["ctl00$MPH$enabled_timeofday"] = "on";
+			form["ctl00$MPH$conditiontype_timeofday"] = "Between";
+			form["ctl00$MPH$condition_timeofday"] = "22:00";
+			form["ctl00$MPH$condition2_timeofday"] = "06:00";
+			browser.PostBack("ctl00$MPH$btnSave", form);
+			string edit = Regex.Match(browser.Page, "frmAlert.aspx\\?level=user&amp;edit=([^\"]*)\">Night watch<").Groups[1].Value;
+			Assert.NotEqual("", edit);
+			browser.Get("Main/Alerts/frmAlert.aspx?level=user&edit=" + edit);
+			Assert.Matches("name=\"ctl00\\$MPH\\$condition_timeofday\"[^>]*value=\"22:00\"", browser.Page);
+			Assert.Matches("name=\"ctl00\\$MPH\\$condition2_timeofday\"[^>]*value=\"06:00\"", browser.Page);
 		}
 	}
 }

@@ -254,14 +254,8 @@ namespace QualeLio.Main.Alerts
                                       ? this.condition2_timeofday.SelectedDate.Value
                                       : UserInformation.GetUsersLocalTime();
 
-                // Swapping comes before the UTC conversion, so the order checked is the local
-                // order. An entry of 17:00 to 09:00 is saved as 09:00 to 17:00.
-                if (fromTime > toTime)
-                {
-                    DateTime swap = toTime;
-                    toTime = fromTime;
-                    fromTime = swap;
-                }
+                // A start later than the end is kept in its order: the window runs overnight, so
+                // 22:00 to 06:00 is saved as such (the condition reads it as passing midnight).
 
                 // we need to convert the local times back to utc.
                 DateTime fromDateTime = fromTime.Subtract(UserInformation.GetUserTimeZoneBias(fromTime));
