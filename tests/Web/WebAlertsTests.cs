@@ -1,6 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Text.RegularExpressions;
 using System.Threading;
+using EvbeDex.Events;
 using EvbeDex.ZallaLio.Remoting;
 using Tests.Service;
 using Tests.Tcp;
@@ -117,6 +120,23 @@ namespace Tests.Web
 			browser.Get("Main/Alerts/frmAlert.aspx?level=user&edit=" + edit);
 			Assert.Matches("name=\"ctl00\\$MPH\\$condition_timeofday\"[^>]*value=\"22:00\"", browser.Page);
 			Assert.Matches("name=\"ctl00\\$MPH\\$condition2_timeofday\"[^>]*value=\"06:00\"", browser.Page);
+		}
+
+		/// <summary>
+		/// The system administrator acting as the domain's administrator (from the domain list) sees that
+		/// administrator's reminders on the reminders popup, besides the system's.
+		/// </summary>
+		[Fact]
+		public void AdministratorActingAsDomainAdministratorSeesTheirReminders()
+		{
+			if (ServiceFixture.Login("dora@" + ServiceFixture.Domain, "secret3") == null)
+				RemoteMail.AddUser(web.Service.Admin.sessionStr, ServiceFixture.Domain, new UserData(new SecurityFlagsData(false, true), "Dora Hale", "dora", ServiceFixture.Domain, "secret3"));
+			Browser admin = new Browser(web).LogIn("admin", "admin");
+			admin.Get("SystemAdmin/frmDomains.aspx?ImpersonateDomain=" + ServiceFixture.Domain);
+			Assert.Contains("impersonating=true", admin.Address);
+			string email = RemoteMail.GetPrimaryDomainAdmin(web.Service.Admin.sessionStr, ServiceFixture.Domain).EmailAddress;
+			RemoteMail.SetUsersPopupAlerts(web.Service.Admin.sessionStr, email, new List<PopupAlertItem> { new PopupAlertItem("Renew the certificate", "Due this week.", DateTime.UtcNow) });
+			Assert.Contains("Renew the certificate", admin.Get("Main/Alerts/frmAlertPopup.aspx"));
 		}
 	}
 }

@@ -342,12 +342,11 @@ namespace QualeLio.Main.Alerts
 
 		private void GenerateGrids()
 		{
-			// An admin login sees only the system tab; user and domain grids are never built for
-			// it.
+			// An admin login sees the system tab; an admin acting as a user also sees that user's
+			// tabs below.
 			if (Global.CurrentAdmin != null)
 			{
 				this.GenerateGridSystem();
-				return;
 			}
 
 			if (Global.CurrentUser != Global.CurrentAdmin)
