@@ -211,9 +211,9 @@ namespace QualeLio.UserControls.PanelBarTemplates
                 RadTreeNode node = new RadTreeNode(disp, group, WebPath.VirtualAppPath + "Main/Alerts/frmAlerts.aspx?level=system&bygroup=" + group);
                 node.ImageUrl = ImagePath("folder.gif");
                 node.Attributes["folder"] = group;
-                // System groups are marked with level domain, not system, for the client rename
-                // and delete scripts.
-                node.Attributes["level"] = "domain";
+                // System groups are marked with level system for the client rename and delete
+                // scripts, as their links and AddLevel are.
+                node.Attributes["level"] = "system";
                 parent.Nodes.Add(node);
             }
         }
