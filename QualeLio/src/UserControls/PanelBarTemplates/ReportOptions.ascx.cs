@@ -203,18 +203,16 @@ namespace QualeLio.UserControls.PanelBarTemplates
 
                     if (RadCal.Visible)
                     {
-                        // Index 0 is read before the Count check below. With an empty selection
-                        // this throws, and the catch block is reached.
-                        currSessionStart = RadCalendar1.SelectedDates[0].Date;
-                        currSessionEnd = RadCalendar1.SelectedDates[RadCalendar1.SelectedDates.Count - 1].Date;
-
-
                         // Always true at this point, because the two values were just set to
                         // MinValue and MaxValue.
                         if (dtStart <= dtEnd)
                         {
+                            // With an empty selection the range falls back to today below.
                             if (RadCalendar1.SelectedDates.Count > 0)
                             {
+                                currSessionStart = RadCalendar1.SelectedDates[0].Date;
+                                currSessionEnd = RadCalendar1.SelectedDates[RadCalendar1.SelectedDates.Count - 1].Date;
+
                                 // The selection is scanned for its lowest and highest dates, so
                                 // selection order does not matter.
                                 foreach (Telerik.WebControls.RadDate currDate in RadCalendar1.SelectedDates)
