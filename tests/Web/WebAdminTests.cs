@@ -349,6 +349,23 @@ namespace Tests.Web
 			Assert.True(KB(domain[6]) >= KB(space) + 7, space + " -> " + domain[6]);
 		}
 
+		/// <summary>
+		/// On the message traffic report (the last 7 days) with its date fields shown, Get Report with the start date
+		/// left empty says that the dates are not valid and keeps the report's 7 days.
+		/// </summary>
+		[Fact]
+		public void ReportWithEmptyStartDateShowsErrorAndKeepsItsDays()
+		{
+			Browser admin = new Browser(web).LogIn("admin", "admin");
+			admin.Get("Reports/frmViewReport.aspx?reportID=4E2C0A8B6D9F4C1E3A5B7D9F1C3E5A7B");
+			admin.PostBack("ctl00$MPH$ReportOptions1$ShowDateRange", new NameValueCollection());
+			NameValueCollection form = WebDomainAdminTests.Fields(admin.Page);
+			form["ctl00$MPH$ReportOptions1$RadStartDate"] = "";
+			admin.PostBack("ctl00$MPH$ReportOptions1$GenReportButton", form);
+			Assert.Contains("TipTextFailure", admin.Page);
+			Assert.Equal(7, Regex.Matches(admin.Page, "<td align=\"left\">[0-9]+[./-][0-9]+[./-][0-9]+</td>").Count);
+		}
+
 		private static long KB(string text)
 		{
 			return long.Parse(text.Split(' ')[0].Replace(",", ""));

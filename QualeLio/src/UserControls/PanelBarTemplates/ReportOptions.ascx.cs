@@ -244,8 +244,8 @@ namespace QualeLio.UserControls.PanelBarTemplates
                     }
                     else if (RadDatePicker.Visible)
                     {
-                        // The cast throws if a picker is empty. The catch block is then reached,
-                        // and the unconverted values are still stored below.
+                        // The cast throws if a picker is empty. The catch block then shows the
+                        // error and keeps the stored range.
                         dtStart = (DateTime)RadStartDate.SelectedDate;
                         dtEnd = (DateTime)RadEndDate.SelectedDate;
                     }
@@ -266,7 +266,8 @@ namespace QualeLio.UserControls.PanelBarTemplates
             }
             catch
             {
-                PageString("ErrorDatesInvalid");
+                (this.Page as HelperClasses.CustomPage).ResultFailure = PageString("ErrorDatesInvalid");
+                return;
             }
 
             ReportUpdater.StartDate = dtStart;
