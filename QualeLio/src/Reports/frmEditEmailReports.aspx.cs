@@ -107,8 +107,8 @@ namespace QualeLio.Reports
         }
 
         /// <summary>
-        /// Any report whose custom report can no longer be loaded is deleted instead of shown, so
-        /// simply viewing this page can remove scheduled reports.
+        /// A report whose custom report is gone from the custom report list is deleted instead of
+        /// shown; one that fails to load for another reason is kept, though not listed this time.
         /// </summary>
         public void GenerateGrid()
         {
@@ -131,7 +131,8 @@ namespace QualeLio.Reports
                 }
                 catch
                 {
-                    ReportHelper.DeleteEmailReport(rep.id, isUser);
+                    if (!Array.Exists(ReportHelper.GetCustomReports(isUser), c => c.id == rep.idReport))
+                        ReportHelper.DeleteEmailReport(rep.id, isUser);
                 }
             }
             HyperGrid1.QuickBind<ModifiedEmailReport>(reportList);
