@@ -203,18 +203,16 @@ namespace QualeLio.UserControls.PanelBarTemplates
 
                     if (RadCal.Visible)
                     {
-                        // Index 0 is read before the Count check below. With an empty selection
-                        // this throws, and the catch block is reached.
-                        currSessionStart = RadCalendar1.SelectedDates[0].Date;
-                        currSessionEnd = RadCalendar1.SelectedDates[RadCalendar1.SelectedDates.Count - 1].Date;
-
-
                         // Always true at this point, because the two values were just set to
                         // MinValue and MaxValue.
                         if (dtStart <= dtEnd)
                         {
+                            // With an empty selection the range falls back to today below.
                             if (RadCalendar1.SelectedDates.Count > 0)
                             {
+                                currSessionStart = RadCalendar1.SelectedDates[0].Date;
+                                currSessionEnd = RadCalendar1.SelectedDates[RadCalendar1.SelectedDates.Count - 1].Date;
+
                                 // The selection is scanned for its lowest and highest dates, so
                                 // selection order does not matter.
                                 foreach (Telerik.WebControls.RadDate currDate in RadCalendar1.SelectedDates)
@@ -246,8 +244,8 @@ namespace QualeLio.UserControls.PanelBarTemplates
                     }
                     else if (RadDatePicker.Visible)
                     {
-                        // The cast throws if a picker is empty. The catch block is then reached,
-                        // and the unconverted values are still stored below.
+                        // The cast throws if a picker is empty. The catch block then shows the
+                        // error and keeps the stored range.
                         dtStart = (DateTime)RadStartDate.SelectedDate;
                         dtEnd = (DateTime)RadEndDate.SelectedDate;
                     }
@@ -268,7 +266,8 @@ namespace QualeLio.UserControls.PanelBarTemplates
             }
             catch
             {
-                PageString("ErrorDatesInvalid");
+                (this.Page as HelperClasses.CustomPage).ResultFailure = PageString("ErrorDatesInvalid");
+                return;
             }
 
             ReportUpdater.StartDate = dtStart;
