@@ -149,6 +149,25 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// A folder stays when the user opens a link from elsewhere that names it for deletion (no token of the
+		/// session); the delete link of the folder list deletes it.
+		/// </summary>
+		[Fact]
+		public void FolderIsDeletedByTheFolderListOnly()
+		{
+			Browser browser = LogIn();
+			browser.Get("Main/frmFolder.aspx");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtFolderName"] = "Old letters";
+			browser.PostBack("ctl00$MPH$SaveTextImageButton", form);
+			browser.Get("Main/frmFolders.aspx?deletefolder=Old+letters");
+			string folders = browser.Get("Main/frmFolders.aspx");
+			Assert.Contains("Old letters", folders);
+			browser.Get("Main/" + WebUtility.HtmlDecode(Regex.Match(folders, "href='(frmFolders.aspx\\?deletefolder=Old[^']*)'").Groups[1].Value));
+			Assert.DoesNotContain("Old letters", browser.Get("Main/frmFolders.aspx"));
+		}
+
+		/// <summary>
 		/// After the welcome wizard a new user (tia) lands on Default.aspx showing the Today page, which lists an unread
 		/// message that came in by SMTP, an event of today and a task due today, each saved on its page.
 		/// </summary>

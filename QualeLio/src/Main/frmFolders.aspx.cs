@@ -71,9 +71,9 @@ namespace QualeLio.Main
 					ResultFailure = PageString(PAGE_ErrorLoading);
 				}
 
-				// Delete a folder
+				// Delete a folder (only by the list's own links, which carry the session's delete token)
                 string deleteFolder = Request.QueryString["deletefolder"];
-                if ((deleteFolder != null) && (deleteFolder.Length > 0))
+                if ((deleteFolder != null) && (deleteFolder.Length > 0) && Request.QueryString["tok"] == GetDeleteToken("frmFolders"))
 				{
 					DeleteFolder(deleteFolder);
                     Response.Redirect(GetReturnPath("frmFolders.aspx"));
@@ -127,7 +127,7 @@ namespace QualeLio.Main
 			}
 			if (f.DeletingEnabled)
 			{
-                string deleteUrl = "frmFolders.aspx?deletefolder=" + HttpUtility.UrlEncode(f.Name).Replace("'", "%27");
+                string deleteUrl = "frmFolders.aspx?deletefolder=" + HttpUtility.UrlEncode(f.Name).Replace("'", "%27") + "&tok=" + GetDeleteToken("frmFolders");
                 deleteUrl = AppendReturnPath(deleteUrl, PagePathAndQuery);
                 string confirmText = string.Format(PageString("DeleteConfirmation"), HttpUtility.HtmlEncode(f.Name.Replace("\\", "\\\\").Replace("'", "\\'")));
                 dr["DeleteLink"] = string.Format("<a href='{0}' onclick=\"javascript: return confirm('{1}');\">{2}</a>", deleteUrl, confirmText, GlobalString("@Delete"));
