@@ -349,6 +349,22 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// A user's content filters stay when the user opens a link from elsewhere that deletes one or all of them
+		/// (no token of the session); the Delete All of the filter list deletes them.
+		/// </summary>
+		[Fact]
+		public void ContentFiltersAreDeletedByTheirPageOnly()
+		{
+			RemoteMail.SetUserContentFilters(web.Service.Admin.sessionStr, Ivy, new ContentFilterGroup[] { new ContentFilterGroup(1, "Receipts", ContentFilterGroupMatchType.And) });
+			Browser browser = LogIn();
+			browser.Get("Main/frmContentFilters.aspx?del=1");
+			browser.Get("Main/frmContentFilters.aspx?deleteall=true");
+			Assert.Single(RemoteMail.GetUserContentFilters(web.Service.Admin.sessionStr, Ivy));
+			browser.Get("Main/" + Regex.Match(browser.Page, "location.href = '([^']*)'").Groups[1].Value); // the page's Delete All
+			Assert.Empty(RemoteMail.GetUserContentFilters(web.Service.Admin.sessionStr, Ivy));
+		}
+
+		/// <summary>
 		/// A calendar another user shares with the user is on the shared resources page; mapped from there on the
 		/// mapped folder page, it is among the user's mapped resources.
 		/// </summary>

@@ -491,7 +491,7 @@ namespace QualeLio.Main {
       RadHelper.Setup(RadTV, this);
       #region Setup Page
       if (!this.IsPostBack) {
-        if (Request.QueryString["deleteall"] != null) {
+        if (Request.QueryString["deleteall"] != null && Request.QueryString["tok"] == GetDeleteToken("frmContentFilters")) {
           DeleteAll();
         }
         VS_DomainLevel = Request.QueryString["level"] != null && Request.QueryString["level"].ToLowerInvariant() == "domain";
@@ -563,7 +563,7 @@ namespace QualeLio.Main {
       if (Request.QueryString["level"] != null) {
         levelStr = "&level=" + Uri.EscapeDataString(Request.QueryString["level"]);
       }
-      this.DeleteAllLiteral.Text = "<script language=\"javascript\">function DeleteAllConfirm(){if (confirm('" + this.PageString("DeleteWarning") + "')) { location.href = 'frmContentFilters.aspx?deleteall=true" + levelStr + "'; }}</script>";
+      this.DeleteAllLiteral.Text = "<script language=\"javascript\">function DeleteAllConfirm(){if (confirm('" + this.PageString("DeleteWarning") + "')) { location.href = 'frmContentFilters.aspx?deleteall=true&tok=" + GetDeleteToken("frmContentFilters") + levelStr + "'; }}</script>";
       AllowWildcards.Text = PageString(PAGE_AllowWildcards);
       ShowGridFooter = true;
       HyperGrid1.Columns.Clear();
@@ -1219,7 +1219,7 @@ namespace QualeLio.Main {
     }
     public void DeleteIfRequested() {
       string tmp = Request.QueryString["del"];
-      if (tmp == null || tmp == "") return;
+      if (tmp == null || tmp == "" || Request.QueryString["tok"] != GetDeleteToken("frmContentFilters")) return;
       try {
         ContentFilterGroup[] filters = null;
         if (VS_DomainLevel) {
