@@ -340,6 +340,7 @@ namespace Tests.Web
 			browser.PostBack("ctl00$MPH$NextImageButton", form);
 			form = new NameValueCollection();
 			form["ctl00$MPH$txtRuleName"] = "Invoices";
+			form["ctl00$MPH$chkMoveToFolder"] = "on";
 			form["ctl00$MPH$txtMoveToFolder"] = "Receipts";
 			Assert.Contains("Invoices", browser.PostBack("ctl00$MPH$SaveTextImageButton", form)); // the filter list
 
@@ -362,6 +363,43 @@ namespace Tests.Web
 			Assert.Single(RemoteMail.GetUserContentFilters(web.Service.Admin.sessionStr, Ivy));
 			browser.Get("Main/" + Regex.Match(browser.Page, "location.href = '([^']*)'").Groups[1].Value); // the page's Delete All
 			Assert.Empty(RemoteMail.GetUserContentFilters(web.Service.Admin.sessionStr, Ivy));
+		}
+
+		/// <summary>
+		/// A domain content filter that moves to a folder, edited by the domain administrator (ann, made one: the
+		/// domain holds no more users) with the move box unchecked, moves no more.
+		/// </summary>
+		[Fact]
+		public void DomainContentFilterMovesNoMoreWhenTheMoveBoxIsUnchecked()
+		{
+			UserData ann = RemoteMail.GetUser(web.Service.Admin.sessionStr, "ann@" + ServiceFixture.Domain);
+			ann.securityFlags = new SecurityFlagsData(false, true);
+			ann.password = "secret9";
+			RemoteMail.UpdateUser(web.Service.Admin.sessionStr, "ann@" + ServiceFixture.Domain, ann);
+			Browser browser = new Browser(web).LogIn("ann@" + ServiceFixture.Domain, "secret9");
+			browser.Get("Main/frmContentFilters.aspx?level=domain&add=true");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$RadTV$check"] = "1:0"; // subject
+			browser.PostBack("ctl00$MPH$NextImageButton", form);
+			form = new NameValueCollection();
+			form["ctl00$MPH$txtWordsInSubject"] = "minutes";
+			browser.PostBack("ctl00$MPH$NextImageButton", form);
+			form = new NameValueCollection();
+			form["ctl00$MPH$txtRuleName"] = "Minutes";
+			form["ctl00$MPH$chkMoveToFolder"] = "on";
+			form["ctl00$MPH$txtMoveToFolder"] = "Minutes";
+			browser.PostBack("ctl00$MPH$SaveTextImageButton", form);
+			ContentFilterGroup rule = Array.Find(RemoteMail.GetDomainContentFilters(web.Service.Admin.sessionStr, ServiceFixture.Domain), g => g.title == "Minutes");
+			Assert.Equal(ContentFilterActionType.MoveToFolder, Assert.Single(rule.actions).type);
+
+			browser.Get("Main/frmContentFilters.aspx?level=domain&edit=" + rule.id);
+			browser.PostBack("ctl00$MPH$NextImageButton", WebDomainAdminTests.Fields(browser.Page));
+			browser.PostBack("ctl00$MPH$NextImageButton", WebDomainAdminTests.Fields(browser.Page));
+			form = WebDomainAdminTests.Fields(browser.Page);
+			Assert.Equal("Minutes", form["ctl00$MPH$txtMoveToFolder"]);
+			form.Remove("ctl00$MPH$chkMoveToFolder");
+			browser.PostBack("ctl00$MPH$SaveTextImageButton", form);
+			Assert.Empty(Array.Find(RemoteMail.GetDomainContentFilters(web.Service.Admin.sessionStr, ServiceFixture.Domain), g => g.id == rule.id).actions);
 		}
 
 		/// <summary>

@@ -1846,7 +1846,7 @@ namespace QualeLio.Main {
         if (chkActionBounce.Checked) {
           actions.Add(new ContentFilterAction2(ContentFilterActionType.Bounce.ToString(), ""));
         }
-        if (txtMoveToFolder.Text.Trim().Length > 0)
+        if (chkMoveToFolder.Checked && txtMoveToFolder.Text.Trim().Length > 0)
         {
             actions.Add(new ContentFilterAction2(ContentFilterActionType.MoveToFolder.ToString(), txtMoveToFolder.Text.Trim()));
         }
