@@ -350,6 +350,22 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// Words with braces typed on the filter wizard are shown as typed among the rule's conditions.
+		/// </summary>
+		[Fact]
+		public void ContentFilterWordsWithBracesAreShown()
+		{
+			Browser browser = LogIn();
+			browser.Get("Main/frmContentFilters.aspx?add=true");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$RadTV$check"] = "1:0"; // subject
+			browser.PostBack("ctl00$MPH$NextImageButton", form);
+			form = new NameValueCollection();
+			form["ctl00$MPH$txtWordsInSubject"] = "{draft}";
+			Assert.Contains("<u>{draft}</u>", browser.PostBack("ctl00$MPH$NextImageButton", form));
+		}
+
+		/// <summary>
 		/// A user's content filters stay when the user opens a link from elsewhere that deletes one or all of them
 		/// (no token of the session); the Delete All of the filter list deletes them.
 		/// </summary>

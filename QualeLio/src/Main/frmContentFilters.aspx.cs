@@ -1284,37 +1284,37 @@ namespace QualeLio.Main {
         formattedText.AppendLine(GetAppendedRule(PageString("FromSpecificAddresses") + ": {0}", MultiLineToCSV(txtFromAddresses)));
       }
       if (VS_FromDomain) {
-        formattedText.AppendFormat(GetAppendedRule(PageString("FromSpecificDomains") + ": {0}", MultiLineToCSV(txtFromDomains)));
+        formattedText.Append(GetAppendedRule(PageString("FromSpecificDomains") + ": {0}", MultiLineToCSV(txtFromDomains)));
       }
       if (VS_FromTrustedSender) {
         formattedText.AppendFormat(GetAppendedRule(PageString("FromTrustedSender")));
       }
       if (VS_WordsInSubject) {
-        formattedText.AppendFormat(GetAppendedRule(GlobalString("@Subject") + ": {0}", MultiLineToCSV(txtWordsInSubject)));
+        formattedText.Append(GetAppendedRule(GlobalString("@Subject") + ": {0}", MultiLineToCSV(txtWordsInSubject)));
       }
       if (VS_WordsInBody) {
-        formattedText.AppendFormat(GetAppendedRule(PageString("BodyText") + ": {0}", MultiLineToCSV(txtWordsInBody)));
+        formattedText.Append(GetAppendedRule(PageString("BodyText") + ": {0}", MultiLineToCSV(txtWordsInBody)));
       }
       if (VS_WordsInSubjectOrBody) {
-        formattedText.AppendFormat(GetAppendedRule(PageString("SubjectOrBodyText") + ": {0}", MultiLineToCSV(txtWordsInSubjectOrBody)));
+        formattedText.Append(GetAppendedRule(PageString("SubjectOrBodyText") + ": {0}", MultiLineToCSV(txtWordsInSubjectOrBody)));
       }
       if (VS_WordsInFrom) {
-        formattedText.AppendFormat(GetAppendedRule(GlobalString("@FromAddress") + ": {0}", MultiLineToCSV(txtWordsInFrom)));
+        formattedText.Append(GetAppendedRule(GlobalString("@FromAddress") + ": {0}", MultiLineToCSV(txtWordsInFrom)));
       }
       if (VS_WordsInTo) {
-        formattedText.AppendFormat(GetAppendedRule(GlobalString("@ToAddress") + ": {0}", MultiLineToCSV(txtWordsInTo)));
+        formattedText.Append(GetAppendedRule(GlobalString("@ToAddress") + ": {0}", MultiLineToCSV(txtWordsInTo)));
       }
       if (VS_WordsInHeaders) {
-        formattedText.AppendFormat(GetAppendedRule(PageString("EmailHeaders") + ": {0}", MultiLineToCSV(txtWordsInHeaders)));
+        formattedText.Append(GetAppendedRule(PageString("EmailHeaders") + ": {0}", MultiLineToCSV(txtWordsInHeaders)));
       }
       if (VS_WordsInMessage) {
-        formattedText.AppendFormat(GetAppendedRule(PageString("AnywhereInMessage") + ": {0}", MultiLineToCSV(txtWordsInMessage)));
+        formattedText.Append(GetAppendedRule(PageString("AnywhereInMessage") + ": {0}", MultiLineToCSV(txtWordsInMessage)));
       }
       if (VS_ToAddress) {
-        formattedText.AppendFormat(GetAppendedRule(PageString("ToSpecificAddresses") + ": {0}", MultiLineToCSV(txtToAddress)));
+        formattedText.Append(GetAppendedRule(PageString("ToSpecificAddresses") + ": {0}", MultiLineToCSV(txtToAddress)));
       }
       if (VS_ToDomain) {
-        formattedText.AppendFormat(GetAppendedRule(PageString("ToSpecificDomains") + ": {0}", MultiLineToCSV(txtToDomain)));
+        formattedText.Append(GetAppendedRule(PageString("ToSpecificDomains") + ": {0}", MultiLineToCSV(txtToDomain)));
       }
       if (VS_ToMe) {
         formattedText.AppendFormat(GetAppendedRule(PageString("OnlyToMe")));
@@ -1332,25 +1332,25 @@ namespace QualeLio.Main {
         formattedText.AppendFormat(GetAppendedRule(PageString("HasAnyAttachment")));
       }
       if (VS_AttFilename) {
-        formattedText.AppendFormat(GetAppendedRule(PageString("SpecificFilenames") + ": {0}", MultiLineToCSV(txtAttFilename)));
+        formattedText.Append(GetAppendedRule(PageString("SpecificFilenames") + ": {0}", MultiLineToCSV(txtAttFilename)));
       }
       if (VS_AttExtension) {
-        formattedText.AppendFormat(GetAppendedRule(PageString("SpecificExtensions") + ": {0}", MultiLineToCSV(txtAttExtension)));
+        formattedText.Append(GetAppendedRule(PageString("SpecificExtensions") + ": {0}", MultiLineToCSV(txtAttExtension)));
       }
       if (VS_AttSize) {
-        formattedText.AppendFormat(GetAppendedRule(PageString("OverSpecificSize") + ": {0}", MultiLineToCSV(txtAttSize)));
+        formattedText.Append(GetAppendedRule(PageString("OverSpecificSize") + ": {0}", MultiLineToCSV(txtAttSize)));
       }
       if (VS_MessageSizeOver) {
-        formattedText.AppendFormat(GetAppendedRule(PageString("MessageOverSize") + ": {0}", MultiLineToCSV(txtMessageSizeOver)));
+        formattedText.Append(GetAppendedRule(PageString("MessageOverSize") + ": {0}", MultiLineToCSV(txtMessageSizeOver)));
       }
       if (VS_MessageSizeUnder) {
-        formattedText.AppendFormat(GetAppendedRule(PageString("MessageUnderSize") + ": {0}", MultiLineToCSV(txtMessageSizeUnder)));
+        formattedText.Append(GetAppendedRule(PageString("MessageUnderSize") + ": {0}", MultiLineToCSV(txtMessageSizeUnder)));
       }
       if (VS_DateRange) {
         formattedText.AppendFormat(GetAppendedRule(PageString("ReceivedInDateRange") + ": {0}", calDateRangeStart.SelectedDate.Value.ToShortDateString(), calDateRangeStop.SelectedDate.Value.ToShortDateString()));
       }
       if (VS_SendingServerIP) {
-        formattedText.AppendFormat(GetAppendedRule(PageString("SentThroughSpecificServer") + ": {0}", MultiLineToCSV(txtSendingServerIP)));
+        formattedText.Append(GetAppendedRule(PageString("SentThroughSpecificServer") + ": {0}", MultiLineToCSV(txtSendingServerIP)));
       }
       if (VS_SpamWeight) {
         formattedText.AppendFormat(GetAppendedRule(PageString("SpamWeight") + ": {0}", lstSpamWeight.SelectedItem.Text));
