@@ -149,6 +149,25 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// A folder stays when the user opens a link from elsewhere that names it for deletion (no token of the
+		/// session); the delete link of the folder list deletes it.
+		/// </summary>
+		[Fact]
+		public void FolderIsDeletedByTheFolderListOnly()
+		{
+			Browser browser = LogIn();
+			browser.Get("Main/frmFolder.aspx");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$txtFolderName"] = "Old letters";
+			browser.PostBack("ctl00$MPH$SaveTextImageButton", form);
+			browser.Get("Main/frmFolders.aspx?deletefolder=Old+letters");
+			string folders = browser.Get("Main/frmFolders.aspx");
+			Assert.Contains("Old letters", folders);
+			browser.Get("Main/" + WebUtility.HtmlDecode(Regex.Match(folders, "href='(frmFolders.aspx\\?deletefolder=Old[^']*)'").Groups[1].Value));
+			Assert.DoesNotContain("Old letters", browser.Get("Main/frmFolders.aspx"));
+		}
+
+		/// <summary>
 		/// After the welcome wizard a new user (tia) lands on Default.aspx showing the Today page, which lists an unread
 		/// message that came in by SMTP, an event of today and a task due today, each saved on its page.
 		/// </summary>
@@ -321,12 +340,82 @@ namespace Tests.Web
 			browser.PostBack("ctl00$MPH$NextImageButton", form);
 			form = new NameValueCollection();
 			form["ctl00$MPH$txtRuleName"] = "Invoices";
+			form["ctl00$MPH$chkMoveToFolder"] = "on";
 			form["ctl00$MPH$txtMoveToFolder"] = "Receipts";
 			Assert.Contains("Invoices", browser.PostBack("ctl00$MPH$SaveTextImageButton", form)); // the filter list
 
 			SendBySmtp(Ivy, "From: sam@outside.test\r\nTo: " + Ivy + "\r\nSubject: Your invoice for March\r\n\r\nAmount due: 12.");
 			WaitFor(browser, "Main/frmMessages.aspx?folder=Receipts", "Your invoice for March");
 			Assert.DoesNotContain("Your invoice for March", browser.Get("Main/frmMessages.aspx?folder=Inbox"));
+		}
+
+		/// <summary>
+		/// Words with braces typed on the filter wizard are shown as typed among the rule's conditions.
+		/// </summary>
+		[Fact]
+		public void ContentFilterWordsWithBracesAreShown()
+		{
+			Browser browser = LogIn();
+			browser.Get("Main/frmContentFilters.aspx?add=true");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$RadTV$check"] = "1:0"; // subject
+			browser.PostBack("ctl00$MPH$NextImageButton", form);
+			form = new NameValueCollection();
+			form["ctl00$MPH$txtWordsInSubject"] = "{draft}";
+			Assert.Contains("<u>{draft}</u>", browser.PostBack("ctl00$MPH$NextImageButton", form));
+		}
+
+		/// <summary>
+		/// A user's content filters stay when the user opens a link from elsewhere that deletes one or all of them
+		/// (no token of the session); the Delete All of the filter list deletes them.
+		/// </summary>
+		[Fact]
+		public void ContentFiltersAreDeletedByTheirPageOnly()
+		{
+			RemoteMail.SetUserContentFilters(web.Service.Admin.sessionStr, Ivy, new ContentFilterGroup[] { new ContentFilterGroup(1, "Receipts", ContentFilterGroupMatchType.And) });
+			Browser browser = LogIn();
+			browser.Get("Main/frmContentFilters.aspx?del=1");
+			browser.Get("Main/frmContentFilters.aspx?deleteall=true");
+			Assert.Single(RemoteMail.GetUserContentFilters(web.Service.Admin.sessionStr, Ivy));
+			browser.Get("Main/" + Regex.Match(browser.Page, "location.href = '([^']*)'").Groups[1].Value); // the page's Delete All
+			Assert.Empty(RemoteMail.GetUserContentFilters(web.Service.Admin.sessionStr, Ivy));
+		}
+
+		/// <summary>
+		/// A domain content filter that moves to a folder, edited by the domain administrator (ann, made one: the
+		/// domain holds no more users) with the move box unchecked, moves no more.
+		/// </summary>
+		[Fact]
+		public void DomainContentFilterMovesNoMoreWhenTheMoveBoxIsUnchecked()
+		{
+			UserData ann = RemoteMail.GetUser(web.Service.Admin.sessionStr, "ann@" + ServiceFixture.Domain);
+			ann.securityFlags = new SecurityFlagsData(false, true);
+			ann.password = "secret9";
+			RemoteMail.UpdateUser(web.Service.Admin.sessionStr, "ann@" + ServiceFixture.Domain, ann);
+			Browser browser = new Browser(web).LogIn("ann@" + ServiceFixture.Domain, "secret9");
+			browser.Get("Main/frmContentFilters.aspx?level=domain&add=true");
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$RadTV$check"] = "1:0"; // subject
+			browser.PostBack("ctl00$MPH$NextImageButton", form);
+			form = new NameValueCollection();
+			form["ctl00$MPH$txtWordsInSubject"] = "minutes";
+			browser.PostBack("ctl00$MPH$NextImageButton", form);
+			form = new NameValueCollection();
+			form["ctl00$MPH$txtRuleName"] = "Minutes";
+			form["ctl00$MPH$chkMoveToFolder"] = "on";
+			form["ctl00$MPH$txtMoveToFolder"] = "Minutes";
+			browser.PostBack("ctl00$MPH$SaveTextImageButton", form);
+			ContentFilterGroup rule = Array.Find(RemoteMail.GetDomainContentFilters(web.Service.Admin.sessionStr, ServiceFixture.Domain), g => g.title == "Minutes");
+			Assert.Equal(ContentFilterActionType.MoveToFolder, Assert.Single(rule.actions).type);
+
+			browser.Get("Main/frmContentFilters.aspx?level=domain&edit=" + rule.id);
+			browser.PostBack("ctl00$MPH$NextImageButton", WebDomainAdminTests.Fields(browser.Page));
+			browser.PostBack("ctl00$MPH$NextImageButton", WebDomainAdminTests.Fields(browser.Page));
+			form = WebDomainAdminTests.Fields(browser.Page);
+			Assert.Equal("Minutes", form["ctl00$MPH$txtMoveToFolder"]);
+			form.Remove("ctl00$MPH$chkMoveToFolder");
+			browser.PostBack("ctl00$MPH$SaveTextImageButton", form);
+			Assert.Empty(Array.Find(RemoteMail.GetDomainContentFilters(web.Service.Admin.sessionStr, ServiceFixture.Domain), g => g.id == rule.id).actions);
 		}
 
 		/// <summary>
