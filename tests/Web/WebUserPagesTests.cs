@@ -49,6 +49,19 @@ namespace Tests.Web
 			}
 		}
 
+		/// <summary>Opens the filter wizard at the given page, checks the subject condition and gives it the words;
+		/// returns the page after the words step.</summary>
+		private static string SubjectFilterWizard(Browser browser, string page, string words)
+		{
+			browser.Get(page);
+			NameValueCollection form = new NameValueCollection();
+			form["ctl00$MPH$RadTV$check"] = "1:0"; // subject
+			browser.PostBack("ctl00$MPH$NextImageButton", form);
+			form = new NameValueCollection();
+			form["ctl00$MPH$txtWordsInSubject"] = words;
+			return browser.PostBack("ctl00$MPH$NextImageButton", form);
+		}
+
 		/// <summary>Gets the page until it holds the text (delivery runs apart from SMTP); gives the page.</summary>
 		private static string WaitFor(Browser browser, string path, string text)
 		{
@@ -331,14 +344,8 @@ namespace Tests.Web
 		public void ContentFilterIsAppliedByDelivery()
 		{
 			Browser browser = LogIn();
-			browser.Get("Main/frmContentFilters.aspx?add=true");
+			SubjectFilterWizard(browser, "Main/frmContentFilters.aspx?add=true", "invoice");
 			NameValueCollection form = new NameValueCollection();
-			form["ctl00$MPH$RadTV$check"] = "1:0"; // subject
-			browser.PostBack("ctl00$MPH$NextImageButton", form);
-			form = new NameValueCollection();
-			form["ctl00$MPH$txtWordsInSubject"] = "invoice";
-			browser.PostBack("ctl00$MPH$NextImageButton", form);
-			form = new NameValueCollection();
 			form["ctl00$MPH$txtRuleName"] = "Invoices";
 			form["ctl00$MPH$chkMoveToFolder"] = "on";
 			form["ctl00$MPH$txtMoveToFolder"] = "Receipts";
@@ -356,13 +363,7 @@ namespace Tests.Web
 		public void ContentFilterWordsWithBracesAreShown()
 		{
 			Browser browser = LogIn();
-			browser.Get("Main/frmContentFilters.aspx?add=true");
-			NameValueCollection form = new NameValueCollection();
-			form["ctl00$MPH$RadTV$check"] = "1:0"; // subject
-			browser.PostBack("ctl00$MPH$NextImageButton", form);
-			form = new NameValueCollection();
-			form["ctl00$MPH$txtWordsInSubject"] = "{draft}";
-			Assert.Contains("<u>{draft}</u>", browser.PostBack("ctl00$MPH$NextImageButton", form));
+			Assert.Contains("<u>{draft}</u>", SubjectFilterWizard(browser, "Main/frmContentFilters.aspx?add=true", "{draft}"));
 		}
 
 		/// <summary>
@@ -393,14 +394,8 @@ namespace Tests.Web
 			ann.password = "secret9";
 			RemoteMail.UpdateUser(web.Service.Admin.sessionStr, "ann@" + ServiceFixture.Domain, ann);
 			Browser browser = new Browser(web).LogIn("ann@" + ServiceFixture.Domain, "secret9");
-			browser.Get("Main/frmContentFilters.aspx?level=domain&add=true");
+			SubjectFilterWizard(browser, "Main/frmContentFilters.aspx?level=domain&add=true", "minutes");
 			NameValueCollection form = new NameValueCollection();
-			form["ctl00$MPH$RadTV$check"] = "1:0"; // subject
-			browser.PostBack("ctl00$MPH$NextImageButton", form);
-			form = new NameValueCollection();
-			form["ctl00$MPH$txtWordsInSubject"] = "minutes";
-			browser.PostBack("ctl00$MPH$NextImageButton", form);
-			form = new NameValueCollection();
 			form["ctl00$MPH$txtRuleName"] = "Minutes";
 			form["ctl00$MPH$chkMoveToFolder"] = "on";
 			form["ctl00$MPH$txtMoveToFolder"] = "Minutes";
