@@ -39,7 +39,10 @@ namespace QualeLio.Host
 				{
 					return;
 				}
-				ThreadPool.QueueUserWorkItem(Process, context);
+				// each request on a thread of its own: an abort that a page's redirect leaves unreset ends that thread alone, not a later request
+				Thread worker = new Thread(Process);
+				worker.IsBackground = true;
+				worker.Start(context);
 			}
 		}
 
