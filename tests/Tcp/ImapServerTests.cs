@@ -8,6 +8,28 @@ namespace Tests.Tcp
 {
 	public class ImapServerTests
 	{
+		/// <summary>Starts an IMAP server on a free port, runs the session from after its greeting, and stops the server.</summary>
+		internal static void Talk(Action<LineClient> session)
+		{
+			int port = TcpServerTests.FreePort();
+			PooledIMAPServer server = new PooledIMAPServer(PopServerTests.Settings("imap"));
+			server.AddEndPoint(new IPEndPoint(IPAddress.Loopback, port));
+			server.Start();
+			try
+			{
+				using (LineClient client = new LineClient(port))
+				{
+					Assert.StartsWith("* OK", client.ReadLine());
+					session(client);
+				}
+			}
+			finally
+			{
+				server.Stop();
+				server.KillSessions();
+			}
+		}
+
 		[Fact]
 		public void ImapLogsInSelectsFetchesAndStoresAFlag()
 		{
@@ -18,34 +40,21 @@ namespace Tests.Tcp
 			Assert.True(mailman.GetMailboxManager("alice@" + TcpTestStore.Domain, out manager));
 			Assert.True(manager.AddMessage(ref text, "Inbox", false));
 
-			int port = TcpServerTests.FreePort();
-			PooledIMAPServer server = new PooledIMAPServer(PopServerTests.Settings("imap"));
-			server.AddEndPoint(new IPEndPoint(IPAddress.Loopback, port));
-			server.Start();
-			try
+			Talk(client =>
 			{
-				using (LineClient client = new LineClient(port))
-				{
-					Assert.StartsWith("* OK", client.ReadLine());
-					Assert.StartsWith("a1 NO", client.Send("a1 LOGIN alice@" + TcpTestStore.Domain + " wrong"));
-					Assert.StartsWith("a2 OK", client.Send("a2 LOGIN alice@" + TcpTestStore.Domain + " pw1"));
-					Assert.Contains("* 1 EXISTS", client.Send("a3 SELECT INBOX") + client.ReadUntil("a3 "));
-					string fetched = client.Send("a4 FETCH 1 (FLAGS BODY.PEEK[HEADER.FIELDS (SUBJECT)])") + client.ReadUntil("a4 ");
-					Assert.Contains("Subject: " + subject, fetched);
-					Assert.Contains("a4 OK", fetched);
-					string stored = client.Send("a5 STORE 1 +FLAGS (\\Flagged)") + client.ReadUntil("a5 ");
-					Assert.Contains("\\FLAGGED", stored.ToUpperInvariant());
-					Assert.Contains("a5 OK", stored);
-					string flags = client.Send("a6 FETCH 1 (FLAGS)") + client.ReadUntil("a6 ");
-					Assert.Contains("\\FLAGGED", flags.ToUpperInvariant());
-					client.Send("a7 LOGOUT");
-				}
-			}
-			finally
-			{
-				server.Stop();
-				server.KillSessions();
-			}
+				Assert.StartsWith("a1 NO", client.Send("a1 LOGIN alice@" + TcpTestStore.Domain + " wrong"));
+				Assert.StartsWith("a2 OK", client.Send("a2 LOGIN alice@" + TcpTestStore.Domain + " pw1"));
+				Assert.Contains("* 1 EXISTS", client.Send("a3 SELECT INBOX") + client.ReadUntil("a3 "));
+				string fetched = client.Send("a4 FETCH 1 (FLAGS BODY.PEEK[HEADER.FIELDS (SUBJECT)])") + client.ReadUntil("a4 ");
+				Assert.Contains("Subject: " + subject, fetched);
+				Assert.Contains("a4 OK", fetched);
+				string stored = client.Send("a5 STORE 1 +FLAGS (\\Flagged)") + client.ReadUntil("a5 ");
+				Assert.Contains("\\FLAGGED", stored.ToUpperInvariant());
+				Assert.Contains("a5 OK", stored);
+				string flags = client.Send("a6 FETCH 1 (FLAGS)") + client.ReadUntil("a6 ");
+				Assert.Contains("\\FLAGGED", flags.ToUpperInvariant());
+				client.Send("a7 LOGOUT");
+			});
 		}
 
 		/// <summary>
@@ -66,32 +75,19 @@ namespace Tests.Tcp
 			}
 			int count = manager.Inbox.MessageArr.Count;
 
-			int port = TcpServerTests.FreePort();
-			PooledIMAPServer server = new PooledIMAPServer(PopServerTests.Settings("imap"));
-			server.AddEndPoint(new IPEndPoint(IPAddress.Loopback, port));
-			server.Start();
-			try
+			Talk(client =>
 			{
-				using (LineClient client = new LineClient(port))
-				{
-					Assert.StartsWith("* OK", client.ReadLine());
-					Assert.StartsWith("c1 OK", client.Send("c1 LOGIN alice@" + TcpTestStore.Domain + " pw1"));
-					client.Send("c2 SELECT INBOX");
-					client.ReadUntil("c2 ");
-					client.Write("c3 STORE " + (count - 1) + " +FLAGS (\\Seen)\r\n");
-					client.ReadUntil("c3 ");
-					client.Write("c4 SEARCH SUBJECT \"" + subject + "\" NOT FROM carl\r\n");
-					Assert.Equal("* SEARCH " + count + "\nc4 OK SEARCH completed\n", client.ReadUntil("c4 "));
-					client.Write("c5 SEARCH SUBJECT \"" + subject + "\" NOT UNSEEN\r\n");
-					Assert.Equal("* SEARCH " + (count - 1) + "\nc5 OK SEARCH completed\n", client.ReadUntil("c5 "));
-					client.Send("c6 LOGOUT");
-				}
-			}
-			finally
-			{
-				server.Stop();
-				server.KillSessions();
-			}
+				Assert.StartsWith("c1 OK", client.Send("c1 LOGIN alice@" + TcpTestStore.Domain + " pw1"));
+				client.Send("c2 SELECT INBOX");
+				client.ReadUntil("c2 ");
+				client.Write("c3 STORE " + (count - 1) + " +FLAGS (\\Seen)\r\n");
+				client.ReadUntil("c3 ");
+				client.Write("c4 SEARCH SUBJECT \"" + subject + "\" NOT FROM carl\r\n");
+				Assert.Equal("* SEARCH " + count + "\nc4 OK SEARCH completed\n", client.ReadUntil("c4 "));
+				client.Write("c5 SEARCH SUBJECT \"" + subject + "\" NOT UNSEEN\r\n");
+				Assert.Equal("* SEARCH " + (count - 1) + "\nc5 OK SEARCH completed\n", client.ReadUntil("c5 "));
+				client.Send("c6 LOGOUT");
+			});
 		}
 
 		[Fact]
@@ -103,26 +99,13 @@ namespace Tests.Tcp
 			Assert.True(mailman.GetMailboxManager("alice@" + TcpTestStore.Domain, out manager));
 			Assert.True(manager.AddMessage(ref text, "Inbox", false));
 
-			int port = TcpServerTests.FreePort();
-			PooledIMAPServer server = new PooledIMAPServer(PopServerTests.Settings("imap"));
-			server.AddEndPoint(new IPEndPoint(IPAddress.Loopback, port));
-			server.Start();
-			try
+			Talk(client =>
 			{
-				using (LineClient client = new LineClient(port))
-				{
-					Assert.StartsWith("* OK", client.ReadLine());
-					Assert.StartsWith("b1 OK", client.Send("b1 LOGIN alice@" + TcpTestStore.Domain + " pw1"));
-					Assert.Contains("b2 OK [READ-ONLY]", client.Send("b2 EXAMINE INBOX") + client.ReadUntil("b2 "));
-					Assert.StartsWith("b3 BAD", client.Send("b3 STORE 1 +FLAGS (\\Flagged)"));
-					client.Send("b4 LOGOUT");
-				}
-			}
-			finally
-			{
-				server.Stop();
-				server.KillSessions();
-			}
+				Assert.StartsWith("b1 OK", client.Send("b1 LOGIN alice@" + TcpTestStore.Domain + " pw1"));
+				Assert.Contains("b2 OK [READ-ONLY]", client.Send("b2 EXAMINE INBOX") + client.ReadUntil("b2 "));
+				Assert.StartsWith("b3 BAD", client.Send("b3 STORE 1 +FLAGS (\\Flagged)"));
+				client.Send("b4 LOGOUT");
+			});
 		}
 	}
 }
