@@ -96,6 +96,27 @@ namespace Tests.Service
 		}
 
 		/// <summary>
+		/// A report mail's quoted-printable HTML part keeps a title with characters beyond Latin-1: read back
+		/// by the store's MIME reader in the part's charset, it holds the title as typed.
+		/// </summary>
+		[Fact]
+		public void ReportMailKeepsTitleBeyondLatin1()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".eml");
+			EmailReportSettings settings = new EmailReportSettings();
+			settings.subject = "Zählung € Ōsaka";
+			EmailReportBuilder.BuildReportEmail(settings, path);
+			try
+			{
+				Assert.True(new EvbeDex.ZallaLio.Mime.MimeReader(path).Contains("<title>Zählung € Ōsaka</title>"));
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		/// <summary>
 		/// The system administrator's summary by domain gives a row a domain with the counters the
 		/// store keeps for it: messages under the contract's other name, connections under the same.
 		/// </summary>

@@ -236,7 +236,7 @@ namespace EvbeDex.ZallaLio.MailStore
 			// Setup header
 			sw.WriteLine( string.Format("--{0}", boundary) );
 			sw.WriteLine( "Content-Type: text/html;" );
-			sw.WriteLine( "        charset=\"us-ascii\"" );
+			sw.WriteLine( "        charset=\"utf-8\"" );
 			sw.WriteLine( "Content-Transfer-Encoding: quoted-printable" );
 			sw.Write("\r\n");
 

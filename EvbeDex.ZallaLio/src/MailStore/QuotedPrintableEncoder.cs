@@ -87,12 +87,22 @@ namespace EvbeDex.ZallaLio.MailStore
                                 continue;
                             }
                         }
-                        // Only the low byte of the char is encoded, e.g. 'é' (0xE9) becomes =E9.
-                        byte byte_ch = (byte)ch;
-                        sb.Append('=');
-                        sb.Append(base16[byte_ch >> 4]);
-                        sb.Append(base16[byte_ch & 15]);
-                        len += 3;
+                        // Each byte of the char in UTF-8 is encoded, e.g. 'é' becomes =C3=A9; a
+                        // surrogate pair is encoded as the one character it stands for.
+                        int count = char.IsSurrogatePair(Input, i) ? 2 : 1;
+                        foreach (byte byte_ch in Encoding.UTF8.GetBytes(Input.ToCharArray(i, count)))
+                        {
+                            if (len >= 73)
+                            {
+                                sb.Append("=\r\n");
+                                len = 0;
+                            }
+                            sb.Append('=');
+                            sb.Append(base16[byte_ch >> 4]);
+                            sb.Append(base16[byte_ch & 15]);
+                            len += 3;
+                        }
+                        i += count - 1;
                     }
                 }
             }
