@@ -658,6 +658,13 @@ namespace EvbeDex.ZallaLio.Remoting
                 newAddressBook.Add(ObjectTranslator.ToContactInfo(contactData));
             }
 
+            // The groups given replace the stored ones; without groups the stored ones are kept.
+            if (groups != null)
+                foreach (ContactGroupData groupData in groups)
+                    newAddressBook.groups.Add(ObjectTranslator.ToContactGroup(groupData));
+            else
+                newAddressBook.groups.AddRange(user.AddressBook.ContactGroups);
+
             foreach (EvbeDex.ZallaLio.MailStore.Sharing.Share share in user.AddressBook.Shares)
                 newAddressBook.AddShare(share);
 
