@@ -168,6 +168,20 @@ namespace Tests.Web
 		}
 
 		/// <summary>
+		/// svcMailListAdmin's RemoveSubscriber takes out an address that SetSubscriberList was given twice, in two
+		/// cases, and writes back the others alone.
+		/// </summary>
+		[Fact]
+		public void SubscriberListedTwiceInTwoCasesIsRemoved()
+		{
+			string auth = "<AuthUserName>admin</AuthUserName><AuthPassword>admin</AuthPassword><DomainName>" + ServiceFixture.Domain + "</DomainName><ListName>twice</ListName>";
+			Assert.Contains("<Result>true</Result>", Soap(web, "svcMailListAdmin", "AddList", auth + "<Moderator>ann</Moderator><Description>Twice</Description>"));
+			Assert.Contains("<Result>true</Result>", Soap(web, "svcMailListAdmin", "SetSubscriberList", auth + "<Subscribers><string>Dee@far.test</string><string>dee@far.test</string><string>eve@far.test</string></Subscribers>"));
+			Assert.Contains("<Result>true</Result>", Soap(web, "svcMailListAdmin", "RemoveSubscriber", auth + "<Subscriber>dee@far.test</Subscriber>"));
+			Assert.Equal(new string[] { "eve@far.test" }, RemoteMail.GetMailListSubscribers(web.Service.Admin.sessionStr, "twice@" + ServiceFixture.Domain));
+		}
+
+		/// <summary>
 		/// An activation asked for through svcProductInfo goes to the licence server's stand-in, which refuses the key;
 		/// the program stays unlicensed: the service holds no activation string and the licence is not activated.
 		/// </summary>

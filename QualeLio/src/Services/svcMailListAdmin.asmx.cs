@@ -782,6 +782,8 @@ namespace QualeLio.Services
                             newSubscribers[i++] = s;
                         }
                     }
+                    // An address listed more than once (in another case) leaves slots unfilled.
+                    Array.Resize(ref newSubscribers, i);
 
                     HelperClasses.RemoteWrapper.SetMailListSubscribers(ud, ListName.Split('@')[0] + "@" + DomainName, newSubscribers, (QualeLio.HelperClasses.ListTypes)listType);
                     result.Message = "Success";
