@@ -45,6 +45,9 @@ namespace Tests.Service
 			psi.RedirectStandardInput = true;
 			psi.EnvironmentVariables["ZALLALIO_DATA"] = folder;
 			psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+			// The email reports' definitions, copied into the data folder as README says.
+			Directory.CreateDirectory(folder);
+			Process.Start("cp", "-r \"" + Path.Combine(root, "EvbeDex.ZallaLio/bin/Service/Reports") + "\" \"" + folder + "\"").WaitForExit();
 			int hostPort = SmtpClientTests.StartMailHost(HostLog, HostData, out mailHost);
 			service = Process.Start(psi);
 			try
@@ -256,6 +259,64 @@ namespace Tests.Service
 			Assert.ThrowsAny<Exception>(() => RemoteMail.GetNotes(annData.sessionStr, bob));
 			Assert.ThrowsAny<Exception>(() => RemoteMail.AddNote(annData.sessionStr, bob, new NoteData()));
 			Assert.Empty(RemoteMail.GetNotes(service.Admin.sessionStr, bob));
+		}
+
+		/// <summary>
+		/// ann's address book saved whole with a contact group keeps the group with its contact; a save without
+		/// groups (the web's contact deletion reads them first, an older client sends none) keeps the stored ones.
+		/// </summary>
+		[Fact]
+		public void AddressBookSavedWithItsGroupsKeepsThem()
+		{
+			string ann = "ann@" + ServiceFixture.Domain;
+			UserData annData = ServiceFixture.Login(ann, "pw1");
+			ContactData contact = new ContactData();
+			contact.DisplayAs = "Dee Long";
+			contact.email = "dee@far.test";
+			ContactGroupData group = new ContactGroupData();
+			group.Name = "Friends";
+			group.AddContact(contact);
+			ContactData[] contacts;
+			ContactGroupData[] groups;
+			ContactGroupData favorites;
+			RemoteMail.SetAddressBook(annData.sessionStr, ann, new ContactData[] { contact }, new ContactGroupData[] { group }, null);
+			RemoteMail.GetAddressBook(annData.sessionStr, ann, out contacts, out groups, out favorites);
+			Assert.Equal(new string[] { contact.guid }, Array.Find(groups, g => g.Name == "Friends").ContactIDs);
+			RemoteMail.SetAddressBook(annData.sessionStr, ann, contacts, null, null);
+			RemoteMail.GetAddressBook(annData.sessionStr, ann, out contacts, out groups, out favorites);
+			Assert.Contains(groups, g => g.ID == group.ID);
+		}
+
+		/// <summary>
+		/// The system administrator's email report of the message traffic report (a trend of the server's own
+		/// statistics), sent now, reaches ann with the report.
+		/// </summary>
+		[Fact]
+		public void SystemEmailReportOfMessageTrafficIsSent()
+		{
+			CustomReport custom = new CustomReport();
+			custom.id = Guid.NewGuid().ToString("N");
+			custom.name = "Traffic";
+			custom.defaultDateRange = "Today";
+			CustomReportItem item = new CustomReportItem();
+			item.id = "item1";
+			item.idReport = "4E2C0A8B6D9F4C1E3A5B7D9F1C3E5A7B";
+			item.groupBy = "Daily";
+			item.chartType = "None";
+			custom.reportItems = new CustomReportItem[] { item };
+			RemoteServers.AddCustomReport(service.Admin.sessionStr, custom);
+			EmailReport report = new EmailReport();
+			report.id = Guid.NewGuid().ToString("N");
+			report.idReport = custom.id;
+			report.sendTo = "ann@" + ServiceFixture.Domain;
+			report.emailFormat = "1";
+			report.subject = "Traffic " + report.id;
+			RemoteMail.AddEmailReport(service.Admin.sessionStr, report);
+
+			RemoteMail.SendEmailReport(service.Admin.sessionStr, report.id);
+			string text = WaitForPop3(report.subject);
+			string body = Encoding.UTF8.GetString(Convert.FromBase64String(text.Substring(text.IndexOf("\n\n") + 2).TrimEnd('.', '\n').Replace("\n", "")));
+			Assert.Contains("Message Traffic\nDaily\tMessagesReceived", body);
 		}
 
 		/// <summary>

@@ -788,7 +788,7 @@ namespace EvbeDex.ZallaLio.Remoting
         /// <returns></returns>
         public StatisticDataResult GetStats2(string sessionStr, StatisticData2Request statRequest)
         {
-            if (!RemoteSecurity.IsSessionValid(sessionStr))
+            if (sessionStr != EmailReports.RemoteWrapper.passStr && !RemoteSecurity.IsSessionValid(sessionStr))
             {
                 throw new SessionTimeOutException();
             }

@@ -389,12 +389,12 @@ namespace QualeLio.Reports.DataQueries
                     else
                         for (int i = 0; i < stats.results[j].values.Length; i++)
                         {
-                            // On an empty table each series adds its own new rows and writes into
-                            // column j with no label offset. The second series therefore appends
-                            // rows below the first series' rows rather than filling the same ones.
-                            DataRow theRow = e.DataTbl.NewRow();
+                            // On an empty table the first series adds the rows and writes into
+                            // column j with no label offset. Each later series fills the same rows.
+                            DataRow theRow = i < e.DataTbl.Rows.Count ? e.DataTbl.Rows[i] : e.DataTbl.NewRow();
                             theRow[j] = stats.results[j].values[i];
-                            e.DataTbl.Rows.Add(theRow);
+                            if (theRow.RowState == DataRowState.Detached)
+                                e.DataTbl.Rows.Add(theRow);
                         }
                 }
             }

@@ -354,7 +354,7 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 			request.step = GetGrouping(e.GroupBy);
 			request.types = types;
 
-			return RemoteWrapper.remServers.GetStats2("", request);
+			return RemoteWrapper.remServers.GetStats2(RemoteWrapper.passStr, request);
 		}
 
 		/// <summary>
@@ -382,14 +382,15 @@ namespace EvbeDex.ZallaLio.Remoting.EmailReports.DataQueries
 						AdjustRows(e, stats, j);
 					else
 					{
-						// With no existing rows, every value of every result gets its own new row
-						// with only column j set. Three results of 10 values each therefore add 30
-						// rows.
+						// With no existing rows, the first result adds a row per value and each
+						// later result fills column j of those rows. Three results of 10 values each
+						// therefore give 10 rows.
 						for (int i=0; i< stats.results[j].values.Length; i++)
 						{
-							DataRow drNew = e.DataTbl.NewRow();
+							DataRow drNew = i < e.DataTbl.Rows.Count ? e.DataTbl.Rows[i] : e.DataTbl.NewRow();
 							drNew[j] = stats.results[j].values[i]; 
-							e.DataTbl.Rows.Add(drNew);
+							if (drNew.RowState == DataRowState.Detached)
+								e.DataTbl.Rows.Add(drNew);
 						}
 					}
 				}
